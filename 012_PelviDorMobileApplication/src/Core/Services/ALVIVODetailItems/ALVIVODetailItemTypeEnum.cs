@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+
+namespace PelviDor.Mobile.Application.Core.Services.ALVIVODetailItems
+{
+    /// <summary>
+    /// An enum containing the different anomalies detail item types
+    /// </summary>
+    public enum ALVIVODetailItemTypeEnum
+    {
+        /// <summary>
+        /// Text input
+        /// </summary>
+        Text,
+
+        /// <summary>
+        /// Boolean input
+        /// </summary>
+        Bool,
+
+        /// <summary>
+        /// Image input list
+        /// </summary>
+        PhotoList,
+
+        /// <summary>
+        /// Integer input
+        /// </summary>
+        Int,
+
+        /// <summary>
+        /// Date and Time input
+        /// </summary>
+        Date,
+
+        /// <summary>
+        /// List input
+        /// </summary>
+        List,
+
+        /// <summary>
+        /// Choose Signatures input
+        /// </summary>
+        Proof,
+
+        /// <summary>
+        /// Action selection input
+        /// </summary>
+        Behaviour,
+
+        /// <summary>
+        /// Barcode input
+        /// </summary>
+        BarcodeList,
+
+        /// <summary>
+        /// Point selection input
+        /// </summary>
+        PointList,
+
+        /// <summary>
+        /// PackageList input
+        /// </summary>
+        PackageList,
+
+        /// <summary>
+        /// MultiselectList input
+        /// </summary>
+        MultiSelectList
+    }
+}

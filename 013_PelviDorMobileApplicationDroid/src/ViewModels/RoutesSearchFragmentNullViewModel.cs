@@ -1,0 +1,12 @@
+using MvvmCross.ViewModels;
+
+namespace PelviDor.Mobile.Application.Droid.ViewModels
+{
+    /// <summary>
+    /// Placeholder view model with no state or behaviour, so this view can be shown without a real
+    /// model.
+    /// </summary>
+    public class RoutesSearchFragmentNullViewModel : MvxNullViewModel
+    {
+    }
+}

@@ -1,0 +1,25 @@
+using Android.Runtime;
+using PelviDor.Mobile.Application.ViewModels;
+using PelviDor.Mobile.Presentation.Logic.Common;
+using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
+using MvvmCross.Platforms.Android.Presenters.Attributes;
+using PelviDor.Mobile.Application.Droid.Views.Base;
+
+namespace PelviDor.Mobile.Application.Droid.Views
+{
+    [MvxFragmentPresentation(
+        typeof(HostViewModel),
+        Resource.Id.adgv_fragment_container,
+        true)]
+    [Register("pelvidor.mobile.application.droid.views.ServicesConfirmationView")]
+    public class ServicesConfirmationView : PelviDorHostedFragmentView<ServicesConfirmationViewModel>
+    {
+        protected override void SubscribeMessageEvents()
+        {
+            base.SubscribeMessageEvents();
+            // Cancel is handled only for messages in the confirmations presentation context, so
+            // cancels aimed at other screens are ignored.
+            SubscribeEvent<NotificationCancelMessage>(OnCancelAsync, PresentationContainer.ConfirmationsPresentation.Context);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using JalvaNex.Libraries.Utilities.Attributes;
+using MvvmCross;
+using MvvmCross.Localization;
+
+namespace PelviDor.Mobile.Business.Entities.Common
+{
+    /// <summary>
+    /// Unknown is value 0, so an unset PathTypeEnum reads as Unknown.
+    /// </summary>
+    public enum PathTypeEnum
+    {
+        [StringValue("<::: INVALID :::>")]
+        Unknown,
+        [StringValue("Default")]
+        Default,
+        [StringValue("Alternative")]
+        Alternative,
+    }
+}

@@ -1,0 +1,14 @@
+using PelviDor.Mobile.Business.Entities.Common;
+using PelviDor.Mobile.Business.Entities.Operation.Management;
+
+namespace PelviDor.Mobile.Business.Entities.Configuration
+{
+    /// <summary>
+    /// Pairs a barcode reading mode with its display text.
+    /// </summary>
+    public class ListBarcodeType
+    {
+        public BarcodeTypeEnum BarcodeType { get; set; }
+        public string Description { get; set; }
+    }
+}

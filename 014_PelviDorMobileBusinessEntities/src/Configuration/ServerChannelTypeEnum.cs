@@ -1,0 +1,17 @@
+using JalvaNex.Libraries.Utilities.Attributes;
+
+namespace PelviDor.Mobile.Business.Entities.Configuration {
+  /// <summary>Tipos de canales de servidor que existen</summary>
+  public enum ServerChannelTypeEnum {
+    /// <summary>Pro</summary>
+    PRO,
+    /// <summary>Test</summary>
+    TEST,
+    /// <summary>Pre</summary>
+    PRE,
+    /// <summary>Dev</summary>
+    DEV,
+    /// <summary>Entorno interno</summary>
+    VALLEDEX,
+  }
+}

@@ -1,0 +1,26 @@
+namespace PelviDor.Mobile.Business.Entities.Messaging {
+    /// <summary>
+    /// Kinds of messages the app generates itself. Numbering starts at 1, so
+    /// default(MessageKindEnum), which is 0, matches no named kind.
+    /// </summary>
+    public enum MessageKindEnum {
+        /// <summary>Tareas atrasadas</summary>
+        SelfGeneratedOverdueTasks = 1,
+        /// <summary>Recogidas atrasadas</summary>
+        SelfGeneratedOverduePickings = 2,
+        /// <summary>Entregas atrasadas</summary>
+        SelfGeneratedOverdueDeliveries = 3,
+        /// <summary>Batería baja</summary>
+        SelfGeneratedLowBattery = 4,
+        /// <summary>Nuevos mensajes internos</summary>
+        SelfGeneratedNewInternalMessages = 5,
+        /// <summary>Nuevo SMS</summary>
+        SelfGeneratedNewSMS = 6,
+        /// <summary>Llamada</summary>
+        SelfGeneratedNewCalls = 7,
+        /// <summary>Nueva tarea</summary>
+        SelfGeneratedNewTasks = 8,
+        /// <summary>Confirmación de servicio</summary>
+        SelfGeneratedServiceConfirmations = 9
+    }
+}

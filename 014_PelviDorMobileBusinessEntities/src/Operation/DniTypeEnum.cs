@@ -1,0 +1,15 @@
+using JalvaNex.Libraries.Utilities.Attributes;
+
+namespace PelviDor.Mobile.Business.Entities.Operation
+{
+    /// <summary>
+    /// The first StringValue text ends with a colon and the second does not.
+    /// </summary>
+    public enum DniTypeEnum
+    {
+        [StringValue("DNI/NIF/NIE:")]
+        Dni = 0,
+        [StringValue("Pasaporte")]
+        Passport = 1,
+    }
+}

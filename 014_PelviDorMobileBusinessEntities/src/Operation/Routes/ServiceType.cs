@@ -1,0 +1,19 @@
+using System;
+
+namespace PelviDor.Mobile.Business.Entities.Operation.Routes
+{
+    /// <summary>
+    /// Route service-type reference data.
+    /// </summary>
+    public class ServiceType
+    {
+        public int Id { get; set; }
+        public string Description { get; set; }
+
+        public bool IsExtra { get; set; }
+        public Guid RecordUID { get; set; }
+        public byte[] RowVersion { get; set; }
+
+        
+    }
+}

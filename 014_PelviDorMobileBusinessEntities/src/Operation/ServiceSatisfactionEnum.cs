@@ -1,0 +1,19 @@
+using JalvaNex.Libraries.Utilities.Attributes;
+
+namespace PelviDor.Mobile.Business.Entities.Operation
+{
+    /// <summary>
+    /// The one-character StringValue is the code stored for each rating.
+    /// </summary>
+    public enum ServiceSatisfactionEnum
+    {
+        [StringValue("¡")]
+        Unknown = 0,
+        [StringValue("J")]
+        Good,
+        [StringValue("K")]
+        Average,
+        [StringValue("L")]
+        Bad
+    }
+}

@@ -1,0 +1,22 @@
+using JalvaNex.Libraries.Utilities.Attributes;
+
+namespace PelviDor.Mobile.Business.Entities.Operation
+{
+    /// <summary>
+    /// Photo signatures differ only by code, "49SELLO" for pickings and "00SELLO" for deliveries,
+    /// and both have the label "SELLO".
+    /// </summary>
+    public enum SignerNameEnum
+    {
+        [StringValue("49SELLO", "SELLO")]
+        PickingPhotoSignature = 1,
+        [StringValue("00SELLO", "SELLO")]
+        DeliveryPhotoSignature,
+        [StringValue("BUZON", "BUZON")]
+        MailSignature,
+        [StringValue("AUTORIZADO", "AUTORIZADO")]
+        NoSignature,
+        [StringValue("BUZON CITIBOX", "BUZON CITIBOX")]
+        CitiBox
+    }
+}

@@ -1,0 +1,21 @@
+using JalvaNex.Libraries.Utilities.Attributes;
+
+namespace PelviDor.Mobile.Business.Entities.Operation
+{
+    /// <summary>
+    /// Only the first StringValue, a one-letter code, is filled in. Always is "S" and Never is "N".
+    /// </summary>
+    public enum UpdatedTimeMOsGenerationEnum
+    {
+        [StringValue("S", "")]
+        Always,
+        [StringValue("N", "")]
+        Never,
+        [StringValue("H", "")]
+        Hourly,
+        [StringValue("D", "")]
+        Daily,
+        [StringValue("C", "")]
+        OnTimeUpdate
+    }
+}

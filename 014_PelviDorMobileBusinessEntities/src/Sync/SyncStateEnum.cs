@@ -1,0 +1,14 @@
+namespace PelviDor.Mobile.Business.Entities.Sync
+{
+    /// <summary>
+    /// Numbered implicitly from 0 (Downloading = 0 to Success = 3). Downloading is therefore the
+    /// default value, and inserting a member shifts the members after it.
+    /// </summary>
+    public enum SyncStateEnum
+    {
+        Downloading,
+        Uploading,
+        Error,
+        Success,
+    }
+}

@@ -1,0 +1,19 @@
+using PelviDor.Mobile.Business.Entities.UserManagement.Profile;
+using System;
+
+namespace PelviDor.Mobile.Business.Entities.UserManagement
+{
+    /// <summary>
+    /// Bit flags, so a user can hold several profiles at once, for example MessengerUser |
+    /// PlatformUser = 18. Test membership with HasFlag or a bitwise AND rather than equality.
+    /// </summary>
+    [Flags]
+    public enum UserProfileEnum
+    {
+        Internal = 1, //Me dicen express
+        MessengerUser = 2,
+        PointMaticUser = 4,
+        PointCornerUser = 8,
+        PlatformUser = 16
+    }
+}

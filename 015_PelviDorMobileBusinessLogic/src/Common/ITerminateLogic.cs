@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace PelviDor.Mobile.Business.Logic.Common
+{
+    public interface ITerminateLogic
+    {
+        Task TerminateAsync();
+    }
+}

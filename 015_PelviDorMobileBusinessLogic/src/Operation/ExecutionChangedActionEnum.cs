@@ -1,0 +1,9 @@
+namespace PelviDor.Mobile.Business.Logic.Operation
+{
+    public enum ExecutionChangedActionEnum
+    {
+        Terminate,
+        Review,
+        None,
+    }
+}

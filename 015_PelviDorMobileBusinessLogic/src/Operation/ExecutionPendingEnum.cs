@@ -1,0 +1,12 @@
+namespace PelviDor.Mobile.Business.Logic.Operation
+{
+	public enum ExecutionPendingEnum
+	{
+		Pending,
+		NonExistent,
+		ErrorLoading,
+		PendingConfirmedServices,
+        AlreadyLoaded,
+        PendingPartialCourierDeposit
+	}
+}

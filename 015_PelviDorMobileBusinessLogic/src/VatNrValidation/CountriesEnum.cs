@@ -1,0 +1,9 @@
+namespace PelviDor.Mobile.Business.Logic.VatNrValidation
+{
+    public enum CountriesEnum
+    {
+        Any,
+        Portugal,
+        Spain,
+    }
+}

@@ -1,0 +1,11 @@
+namespace PelviDor.Mobile.Presentation.Logic.Views.Photos {
+    /// <summary>
+    /// Execution is 0, the default context.
+    /// </summary>
+    public enum PhotosContextEnum {
+        Execution = 0,
+        Assignment = 1,
+        Manifest = 2,
+        Anomaly = 3,
+    }
+}
