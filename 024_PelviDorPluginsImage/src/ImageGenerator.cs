@@ -31,13 +31,13 @@ namespace PelviDor.Plugins.Image
         public MemoryStream GenerateImage(ImageInfo imageInfo)
         {
             MemoryStream finishedImage = null;
-            // An absent stream becomes an empty array, so the decode below yields no bitmap
-            // instead of failing on null.
+            // An absent stream becomes an empty array, which is not decoded, so there is no
+            // bitmap instead of a failure on null.
             byte[] imageBytes = imageInfo.ImageStream != null ? imageInfo.ImageStream.ToArray(): new System.Collections.Generic.List<byte>().ToArray();
 
             using (var textPaint = new SKPaint())
             {
-                using (var imageFromStream = SKBitmap.Decode(imageBytes))
+                using (var imageFromStream = imageBytes.Length == 0 ? null : SKBitmap.Decode(imageBytes))
                 {
                     using (var fontStream = GetStream(ROBOTO_FONT_FILENAME))
                     {

@@ -67,10 +67,8 @@ namespace JalvaNex.Plugins.Barcode.ProductBarcodes
                     }
                     else
                     {
-                        // Starts at index 1, so the first character of the attribute text is
-                        // dropped; for "1,comCoresId=925" this yields "omCoresId" with the value
-                        // "925".
-                        IdAttribute = usageCfg[1].Substring(1, n - 1);
+                        // For "1,comCoresId=925" this yields "comCoresId" with the value "925".
+                        IdAttribute = usageCfg[1].Substring(0, n);
                         var values = usageCfg[1].Substring(n + 1).Split(';');
                         Values = new List<string>(values);
                     }

@@ -425,7 +425,7 @@ namespace JalvaNex.Plugins.Barcode.ProductBarcodes
                             if (appIdentifierDictionary.ContainsKey(iaQty.IA))
                             {
                                 QtyRead = true;
-                                Quantity = barcodeDefinition.GetEAN128AiDecimal(iaQty.IA);
+                                Quantity = barcodeDefinition.GetEAN128AiDecimal(iaQty.IA) * iaQty.Multiplier / iaQty.Divider;
                                 LockQuantity = !EAN128Manager.Processing.QtyEditable;
                                 break;
                             }

@@ -29,9 +29,10 @@ namespace JalvaNex.Plugins.Converters.Droid
         private void RegisterValueConverter()
         {
             var valueConverterRegistry = Mvx.IoCProvider.Resolve<IMvxValueConverterRegistry>();
-            // Adds every value converter in this assembly, replacing any earlier converter
-            // registered under the same name.
+            // Adds every value converter of this plugin (the shared converters are built into
+            // their own assembly), replacing any earlier converter registered under the same name.
             valueConverterRegistry.AddOrOverwriteFrom(GetType().Assembly);
+            valueConverterRegistry.AddOrOverwriteFrom(typeof(INativeVisibility).Assembly);
         }
 
         #endregion

@@ -12,6 +12,7 @@ using Plugin.Media;
 using Plugin.Media.Abstractions;
 using System;
 using System.IO;
+using Stream = System.IO.Stream;
 using System.Threading.Tasks;
 
 namespace JalvaNex.Plugins.Media.Droid

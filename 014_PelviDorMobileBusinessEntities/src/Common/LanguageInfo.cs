@@ -1,4 +1,3 @@
-using PelviDor.Mobile.Business.Entities.Operation.Management;
 
 namespace PelviDor.Mobile.Business.Entities.Common
 {

@@ -15,5 +15,9 @@ namespace PelviDor.Mobile.Business.Entities.Common
         Default,
         [StringValue("Alternative")]
         Alternative,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        None = 3,
     }
 }

@@ -38,6 +38,25 @@ namespace PelviDor.Mobile.Business.Entities.Common {
         /// <summary>Citibox</summary>
         [StringValue("Citibox", "Citibox")] Citibox = 15,
         /// <summary>Tipo de mercancía</summary>
-        [StringValue("DoblajeMot", "DoblajeMot")] MerchandiseType = 16
+        [StringValue("DoblajeMot", "DoblajeMot")] MerchandiseType = 16,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        ExtraRoutesServicesReasons = 17,
+        AddVehicleEntryPlatform = 18,
+        ManifestDelivery = 19,
+        DriverOrProviderExpressionClasify = 20,
+        VehicleExit = 21,
+        VehicleEnter = 22,
+        Vehicles_Exit = 23,
+        AnomaliasEntregas = 24,
+        AssignmentsFreeText = 25,
+        Assignment = 26,
+        PreClassifyToPlatform = 27,
+        DocumentInPlatform = 28,
+        SignatureCapture_Delivery = 29,
+        SignatureCapture_Picking = 30,
+        Internal = 31,
+        Task = Tasks,
     }
 }

@@ -4,6 +4,12 @@ namespace PelviDor.Mobile.Business.Entities.Common {
         /// <summary>Vibración</summary>
         Vibrate,
         /// <summary>Sin vibración</summary>
-        NoVibration
+        NoVibration,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Vibration = 2,
+        OnlyAlertsWithNotification = 3,
+        DontVibrate = 4,
     }
 }

@@ -10,6 +10,21 @@ namespace PelviDor.Mobile.Business.Entities.Configuration {
     /// <summary>Solo el usuario sin logar</summary>
     UnLoggedUser,
     /// <summary>Oculto</summary>
-    Hidden
-  }
+    Hidden,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Editable = 4,
+        ReadOnly = 5,
+        SuperUser = 6,
+        Visible = 7,
+        AllWorkers = 8,
+        Read = 9,
+        Write = 10,
+        OnlyAdmin = 11,
+        Everyone = 12,
+        OnlyDriver = 13,
+        User = 14,
+        Session = 15,
+    }
 }

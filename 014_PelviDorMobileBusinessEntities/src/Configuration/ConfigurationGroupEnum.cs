@@ -14,6 +14,26 @@ namespace PelviDor.Mobile.Business.Entities.Configuration {
     /// <summary>Lecturas de códigos de barras</summary>
     BarcodeReads,
     /// <summary>Menú principal</summary>
-    MainMenu
-  }
+    MainMenu,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        NotSet = 7,
+        DeliveryGroup = 8,
+        MiscGroup = 9,
+        Scanner = 10,
+        Configuration = 11,
+        Barcode = 12,
+        GroundDelivery = 13,
+        PlannedRoutes = 14,
+        Movil = 15,
+        Global = 16,
+        TravelTime = 17,
+        FastScan = 18,
+        Restricted = 19,
+        Setup = 20,
+        Personal = 21,
+        Driving = 22,
+        VibrateWaring = 23,
+    }
 }

@@ -1,5 +1,4 @@
 using PelviDor.Mobile.Business.Entities.Common;
-using PelviDor.Mobile.Business.Entities.Operation.Management;
 
 namespace PelviDor.Mobile.Business.Entities.Configuration
 {

@@ -13,5 +13,9 @@ namespace PelviDor.Mobile.Business.Entities.Configuration {
     DEV,
     /// <summary>Entorno interno</summary>
     VALLEDEX,
-  }
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        UseApplicationDefined = 5,
+    }
 }

@@ -23,6 +23,20 @@ namespace PelviDor.Mobile.Business.Entities.Messaging {
         /// <summary>Marcar un mensaje como leido</summary>
         [StringValue("Marcar como leído")] MarkAsRead = 0x40,
         /// <summary>Eliminar mensaje</summary>
-        [StringValue("Borrar")] Delete = 0x80
+        [StringValue("Borrar")] Delete = 0x80,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Read = 0x100,
+        StatusChanging = 0x200,
+        CancelMessage = 0x400,
+        ArchiveMessage = 0x800,
+        ReadMessage = 0x1000,
+        ReceiveMessage = 0x2000,
+        SEND = 0x4000,
+        MARK_READ = 0x8000,
+        Update = 0x10000,
+        Add = 0x20000,
+        DELETE = Delete,
     }
 }

@@ -21,6 +21,12 @@ namespace PelviDor.Mobile.Business.Entities.Messaging {
         /// <summary>Nueva tarea</summary>
         SelfGeneratedNewTasks = 8,
         /// <summary>Confirmación de servicio</summary>
-        SelfGeneratedServiceConfirmations = 9
+        SelfGeneratedServiceConfirmations = 9,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        ServiceConfirmation = 10,
+        NewSms = 11,
+        BAT = 12,
     }
 }

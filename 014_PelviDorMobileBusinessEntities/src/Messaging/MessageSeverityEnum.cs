@@ -7,5 +7,10 @@ namespace PelviDor.Mobile.Business.Entities.Messaging {
         High = 1,
         /// <summary>Severidad baja</summary>
         Low = 2,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Critic = 3,
+        Warning = 4,
     }
 }

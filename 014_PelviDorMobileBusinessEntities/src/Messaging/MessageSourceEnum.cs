@@ -10,6 +10,15 @@ namespace PelviDor.Mobile.Business.Entities.Messaging
         BackOffice,
         DeviceApp,
         DeviceUser,
-        MobileOperator
+        MobileOperator,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Central = 4,
+        BBDD = 5,
+        System = 6,
+        Service = 7,
+        MM = 8,
+        Mobile = 9,
     }
 }

@@ -14,6 +14,15 @@ namespace PelviDor.Mobile.Business.Entities.Messaging
         [StringValue("Leído")]
         Read = 2,
         [StringValue("Archivado")]
-        Archived = 3
+        Archived = 3,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Canceled = 4,
+        New = 5,
+        Closed = 6,
+        Draft = 7,
+        RECIBIDO = 8,
+        LEIDO = 9,
     }
 }

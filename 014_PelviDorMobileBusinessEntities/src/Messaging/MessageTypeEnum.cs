@@ -27,6 +27,33 @@ namespace PelviDor.Mobile.Business.Entities.Messaging
         [StringValue("Mensajes SMS nuevos")]
         NewSMSs = 8, // Ahora lo envia el mobile
         Statistics = 11,
-        Schedules = 12
+        Schedules = 12,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Messages = 13,
+        MessagesUnreadByApp = 14,
+        TasksNotRealized = 15,
+        Pendent = 16,
+        Pending = 17,
+        Message = 18,
+        MessageReceived = 19,
+        MessageSent = 20,
+        TaskType = 21,
+        Information = 22,
+        Assignment = 23,
+        TaskPending = 24,
+        InternalNotif = 25,
+        SelfMessage = 26,
+        DIN = 27,
+        UnconfirmedServicesFinish = 28,
+        ExpectedPackages = 29,
+        ConfirmedService = 30,
+        PENDIENTES = 31,
+        LEIDOS = 32,
+        Tasks = Task,
+        Schedule = Schedules,
+        InternalMessages = InternalMessage,
+        LateTask = LateTasks,
     }
 }

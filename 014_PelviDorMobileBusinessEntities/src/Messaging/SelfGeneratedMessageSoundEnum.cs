@@ -7,6 +7,11 @@ namespace PelviDor.Mobile.Business.Entities.Messaging
     {
         Urgent = 1,
         Normal = 2,
-        None = 4
+        None = 4,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Critical = 5,
+        NoSound = 6,
     }
 }

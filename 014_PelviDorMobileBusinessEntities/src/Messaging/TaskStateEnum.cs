@@ -20,5 +20,14 @@ namespace PelviDor.Mobile.Business.Entities.Messaging
         Pending = 4, // Pendiente de realizar, pendiente de confirmar y que quede cerrado por backoffice.
         [StringValue("Reasignar","Reasignar")]
         Reasigned = 5, // Reasignar tarea/nota de aviso.
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Read = 6,
+        NoTask = 7,
+        Unread = 8,
+        Finished = 9,
+        NonFinishable = 10,
+        Done = 11,
     }
 }

@@ -8,6 +8,14 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         MymoidAllowed,
         Capture1IsOptional,
         Capture2IsOptional,
-        Capture3IsOptional
+        Capture3IsOptional,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        ServiceModuleDePagamentoBitField = 4,
+        AllowsIncomingPackageCapture = 5,
+        AllowsDeliveryCapture = 6,
+        AllowsPickingCapture = 7,
+        AllowsDeliveryWithOnlyOnePicking = 8,
     }
 }

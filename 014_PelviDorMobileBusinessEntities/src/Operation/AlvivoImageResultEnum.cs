@@ -8,6 +8,11 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         Success = 0,
         ErrorLoadingBaseImage = -1,
         ErrorLoadingWatermarkImage = -2,
-        ErrorGeneratingImage = -3
+        ErrorGeneratingImage = -3,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        FileSaveError = 1,
+        Ok = 2,
     }
 }

@@ -16,5 +16,14 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         EndByAssignationOrder = 3,
         [StringValue("Label_Item_AssignedServicesOrder_EndInverted_Configuration")]
         EndByInvertedAssignationOrder = 4,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        None = 5,
+        StampingHourAdv = 6,
+        AscendingOrder = 7,
+        InverseOrder = 8,
+        ServicesWithoutOrderFirst = 9,
+        ServicesWithOrderInverseOrderFirst = 10,
     }
 }

@@ -17,5 +17,22 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         // Tercera ciudad -> 3CD
         [StringValue("03", "Tercera ciudad")]
         PaidBy3rdParty = 2, // "Pagados en origen", Sin amortización
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        [StringValue("04", "PrivateCollection")]
+        PrivateCollection = 3,
+        [StringValue("05", "ConCobyEnt")]
+        ConCobyEnt = 4,
+        [StringValue("06", "ConCobyVol")]
+        ConCobyVol = 5,
+        [StringValue("07", "ThirdPartyReception")]
+        ThirdPartyReception = 6,
+        [StringValue("08", "Deliver")]
+        Deliver = 7,
+        [StringValue("09", "CollectInUserFranquise")]
+        CollectInUserFranquise = 8,
+        [StringValue("10", "CollectInOtherFranquise")]
+        CollectInOtherFranquise = 9,
     }
 }

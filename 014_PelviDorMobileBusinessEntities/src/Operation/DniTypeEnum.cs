@@ -11,5 +11,9 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         Dni = 0,
         [StringValue("Pasaporte")]
         Passport = 1,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Unknown = 2,
     }
 }

@@ -8,6 +8,17 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         Default = 0, // No hay empty porque ya tengo la propiedad AllowMancipio
         Online = 1,
         Confirmation = 2,
-        UndocumentedAllowed = 3
+        UndocumentedAllowed = 3,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Normal = 4,
+        Manual = 5,
+        Delivery = 6,
+        ConfirmDeliveryOrder = 7,
+        OrdinaryService = 8,
+        ReadOnly = 9,
+        Express = 10,
+        Volume = 11,
     }
 }

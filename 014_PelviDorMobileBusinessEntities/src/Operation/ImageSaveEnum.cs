@@ -10,6 +10,23 @@ namespace PelviDor.Mobile.Business.Entities.Operation
     {
         Success = 1,
         ErrorDefaultPath = 2,
-        ErrorAlternativePath = 4
+        ErrorAlternativePath = 4,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        OK = 0x8,
+        AllImagesSavedCorrectly = 0x10,
+        NoPhotos = 0x20,
+        NoResultSave = 0x40,
+        Ok = 0x80,
+        Error = 0x100,
+        NotEnoughSpace = 0x200,
+        DiskFull = 0x400,
+        NoPathsAvailable = 0x800,
+        UsingAlternativeSignaturePath = 0x1000,
+        UsingAlternativeDestPath = 0x2000,
+        PhotoCompleteWriteError = 0x4000,
+        AllError = 0x8000,
+        PartialError = 0x10000,
     }
 }

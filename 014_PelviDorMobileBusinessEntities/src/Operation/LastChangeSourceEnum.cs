@@ -12,6 +12,19 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         [StringValue("T","")]
         Terminal = 1,
         [StringValue("A", "")]
-        NonDocumentedOnServer = 2
+        NonDocumentedOnServer = 2,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Received = 3,
+        Mobile = 4,
+        Server = 5,
+        App = 6,
+        ALVIVO = 7,
+        Alvivo = 8,
+        WebSync = 9,
+        Officer = 10,
+        NewAssignment = 11,
+        Synchronization = 12,
     }
 }

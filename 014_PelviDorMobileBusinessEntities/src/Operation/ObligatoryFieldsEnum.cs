@@ -17,6 +17,28 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         MustMakeCapture1ForReturn,
         AllowsGeofence,
         MustFillPersonalIdInPhotoSignature,
-        MustSetSignerNameManuallyInPhotoSignature
+        MustSetSignerNameManuallyInPhotoSignature,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        GeoLocalitzation = 12,
+        ServiceDonatBitField = 13,
+        ServiceFotoBitField = 14,
+        ServiceSignatureNombrePropiaBitField = 15,
+        ServiceFotoSignatureNombrePropiaBitField = 16,
+        ServiceSignatureNombreTitularBitField = 17,
+        ServiceTipoFirmanteBitField = 18,
+        IncomingPackageCapture = 19,
+        DeliveryCapture = 20,
+        PickingCapture = 21,
+        Exemption = 22,
+        DepositOnDelivery = 23,
+        OperatorCode = 24,
+        DeliveryTime = 25,
+        CollectedPayment = 26,
+        ReturnOnDeliverySender = 27,
+        BarCodeConfirmation = 28,
+        OnlyDeliveredAfternoon = 29,
+        OtherOneTimeDelivery = 30,
     }
 }

@@ -11,5 +11,9 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         Temporary = 0,
         [StringValue("P")]
         Persistent = 1,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Temporal = 2,
     }
 }

@@ -9,5 +9,18 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         Correct, // La mercancia es correcta
         Relabel, // La mercancia necesita etiquetado
         PassThroughPlatform, // Se ha marcado cambio CP/Plataforma
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        NO_CARGADO = 4,
+        CORRECTO = 5,
+        REETIQUETAR = 6,
+        PASO_POR_PLATAFORMA = 7,
+        FranchiseNotAllowed = 8,
+        ImportOutsideLaunchScan = 9,
+        WrongDestination = 10,
+        Ok = 11,
+        NotExists = 12,
+        Error = 13,
     }
 }

@@ -3,7 +3,6 @@ namespace PelviDor.Mobile.Business.Entities.Operation
     using System;
     using System.Collections.Generic;
     using JalvaNex.Libraries.Core.Models;
-    using PelviDor.Mobile.Libraries.Utilities.Extensions;
 
     /// <summary>
     /// Assignment of one service, its franchise and its scanned parcel barcodes. Every setter

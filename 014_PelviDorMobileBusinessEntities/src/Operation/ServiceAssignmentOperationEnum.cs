@@ -8,5 +8,24 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         Add = 0,
         Refuse = 1,
         Delete = 2,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Remove = 3,
+        None = 4,
+        Update = 5,
+        Refused = 6,
+        Modify = 7,
+        NotDelivered = 8,
+        Delivered = 9,
+        DeletedRecord = 10,
+        Assign = 11,
+        Accepted = 12,
+        ServiceRefused = 13,
+        CreateAssignment = 14,
+        New = 15,
+        Normal = 16,
+        ReopenDelivery = 17,
+        Service = 18,
     }
 }

@@ -9,5 +9,19 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         Barcode12 = 1,
         Barcode19 = 2,
         Barcode22 = 3,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Service = 4,
+        Volume = 5,
+        Retour = 6,
+        GENE = 7,
+        SOURCE = 8,
+        OldEan128 = 9,
+        Ean19 = 10,
+        Ean22 = 11,
+        Barcode22Digits = 12,
+        ParcelBc = 13,
+        Invalid = 14,
     }
 }

@@ -13,5 +13,11 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         Source,
         [StringValue("S", "")]
         Target,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        NoCobrar = 3,
+        Destino = 4,
+        Maritime = 5,
     }
 }

@@ -18,5 +18,14 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         PickingConfirmation,
         [StringValue("X", "Confirmación de Recogida y Entrega")]
         ConfirmBoth,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        NoConfirmado = 5,
+        ConfirmedByMessage = 6,
+        RefusedByMessage = 7,
+        UndeliveredOrPickingWithLabelConfirmationAndCompletedState = 8,
+        UndeliveredOrPickingWithInPersonConfirmationAndCompletedState = 9,
+        OP = 10,
     }
 }

@@ -1,5 +1,4 @@
 using JalvaNex.Libraries.Core.Models;
-using PelviDor.Mobile.Libraries.Utilities.Extensions;
 using MvvmCross;
 using System;
 using System.Collections.Generic;

@@ -16,6 +16,10 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         [StringValue("Label_Item_Phone")]
         Phone = 3,
         [StringValue("Label_Item_SendDate")]
-        SendDate = 4
+        SendDate = 4,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        OpeningTime = 5,
     }
 }

@@ -13,5 +13,10 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         Source,
         [StringValue("D", "Requiere gestión en Destino")]
         Target,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Normal = 3,
+        NoneSelected = 4,
     }
 }

@@ -14,6 +14,31 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         FromList = 3,
 
         // importado de mapas
-        FromMaps = 6
+        FromMaps = 6,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        BarcodeContext = 7,
+        Manual = 8,
+        ConfirmationCollection = 9,
+        OtherPickup = 10,
+        FromPlanRoute = 11,
+        ParcelAndEnvelopePickType = 12,
+        NotAppliable = 13,
+        Barcode = 14,
+        QuickService = 15,
+        Packages = 16,
+        Normal = 17,
+        PendingPickup = 18,
+        PendingManual = 19,
+        ReturnBullet = 20,
+        Deleted = 21,
+        Pickup = 22,
+        NationalRetention = 23,
+        WithoutPick = 24,
+        ConfirmAll = 25,
+        FromServices = 26,
+        Unknown = 27,
+        ManualEntry = 28,
     }
 }

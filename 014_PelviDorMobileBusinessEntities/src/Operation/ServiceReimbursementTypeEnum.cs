@@ -13,5 +13,18 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         Prepayment,
         [StringValue("R", "Reembolso")]
         Reimbursement,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        NoReembolso = 3,
+        MachineToMachineClearing = 4,
+        NoReimbursement = 5,
+        GastoEnvio = 6,
+        Pay = 7,
+        NotApplicable = 8,
+        Advances = 9,
+        Cash = 10,
+        Unknown = 11,
+        ServicesList = 12,
     }
 }

@@ -14,6 +14,10 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         [StringValue("K")]
         Average,
         [StringValue("L")]
-        Bad
+        Bad,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Poor = 4,
     }
 }

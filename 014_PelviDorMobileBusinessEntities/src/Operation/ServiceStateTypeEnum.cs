@@ -23,6 +23,32 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         [StringValue("FIN", "00")]
         Delivered = 6,
         [StringValue("D", "")]
-        Deleted = 8 // Dar de baja administrativa
+        Deleted = 8, // Dar de baja administrativa
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        FinishedOnDelivery = 9,
+        FinishedOnPickup = 10,
+        DeliveryRefused = 11,
+        PickingRefused = 12,
+        StandBy = 13,
+        Completed = 14,
+        Unassigned = 15,
+        UnknownState = 16,
+        ENDROUTE = 17,
+        UNASSIGNED = 18,
+        Incident = 19,
+        Finalized = 20,
+        Finished = 21,
+        ASSIGNED = 22,
+        WAITING = 23,
+        PICKED_UP = 24,
+        Unknown = 25,
+        TempIncident = 26,
+        Confirmed = 27,
+        Closed = 28,
+        Invoiced = 29,
+        Terminated = 30,
+        DELIVERED = Delivered,
     }
 }

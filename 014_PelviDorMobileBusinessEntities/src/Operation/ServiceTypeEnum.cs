@@ -8,7 +8,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation
     /// StringValue is a code from "1" to "4".
     /// </summary>
     [Flags]
-    public enum ServiceTypeEnum
+    public enum ServiceTypeEnum : long
     {
         [StringValue("1", "Entrega")]
         Delivery = 0x2,
@@ -17,6 +17,49 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         [StringValue("3", "Entrega no documentada")]
         NonDocumentedDelivery = 0x8,
         [StringValue("4", "Recogida no documentada")]
-        NonDocumentedPicking = 0x10
+        NonDocumentedPicking = 0x10,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        CustomerReturn = 0x1,
+        Pickup = 0x20,
+        Nondocumented = 0x40,
+        NonProgrammed = 0x80,
+        Manifest = 0x100,
+        Distribution = 0x200,
+        Luggage = 0x400,
+        CustomerPickup = 0x800,
+        Reopened = 0x1000,
+        Interfranchise = 0x2000,
+        Paquete = 0x4000,
+        ServicioRecogidaLogistica = 0x8000,
+        Regularized = 0x10000,
+        AssignmentIt = 0x20000,
+        Recogida = 0x40000,
+        Entrega_con_Recogida = 0x80000,
+        ServicioNoDocumentado = 0x100000,
+        Carga = 0x200000,
+        Document = 0x400000,
+        Assignment = 0x800000,
+        PlatformDelivery = 0x1000000,
+        Incident = 0x2000000,
+        PICK_SERVICE = 0x4000000,
+        DELIVER_SERVICE = 0x8000000,
+        Impromptu = 0x10000000,
+        Express = 0x20000000,
+        Exchange = 0x40000000,
+        Cataloguing = 0x80000000L,
+        NonDocDelivery = 0x100000000L,
+        NonDocPickup = 0x200000000L,
+        DELIVERIES = 0x400000000L,
+        PICKINGSPH = 0x800000000L,
+        Reexpedition = 0x1000000000L,
+        ReexpeditionDevolution = 0x2000000000L,
+        Delevery = 0x4000000000L,
+        Archive = 0x8000000000L,
+        StockEntry = 0x10000000000L,
+        StockExit = 0x20000000000L,
+        Return = 0x40000000000L,
+        DELIVERY = Delivery,
     }
 }

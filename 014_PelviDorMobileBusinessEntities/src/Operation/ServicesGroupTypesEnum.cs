@@ -21,6 +21,16 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         [StringValue("Label_Item_AddNewDeliveries")]
         AddNewDeliveriesToCurrentRoute = 5,
         [StringValue("Label_Item_AddNewPickings")]
-        AddNewPickingsToCurrentRoute = 6
+        AddNewPickingsToCurrentRoute = 6,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        None = 7,
+        Delivery = 8,
+        DeliveryWidthIssue = 9,
+        PickingWithIssue = 10,
+        NewDeliveriesAfterRouteCreated = 11,
+        NewPickingsAfterRouteCreated = 12,
+        Picking = Pickings,
     }
 }

@@ -18,6 +18,19 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         [StringValue("Label_Dialog_Item_PlannedRoute")]
         PlannedRoute = 4,
         [StringValue("Label_Dialog_Item_OrderManual")]
-        Manual = 5
+        Manual = 5,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        ProgrammedStartTime = 6,
+        ByPlannedRoute = 7,
+        Reverse = 8,
+        Route = 9,
+        None = 10,
+        Planning = 11,
+        NONE = 12,
+        PACKAGENUMBER = 13,
+        Unread = 14,
+        MANUAL = Manual,
     }
 }

@@ -17,6 +17,25 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         ServiceWithUnreadVolumesNotAllowed,
         CitiboxCaptureTypeNotAllowed,
         MandatorySignatureCaptureNotAllowed,
-        SignatureMustValidateServiceFiscalId
+        SignatureMustValidateServiceFiscalId,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        NotSignDoubt = 12,
+        MustValidateFiscalIdOnSignature = 13,
+        PartialServiceEnabled = 14,
+        AllVolumesMustBeReadWhenSigning = 15,
+        AllowsManualSignTypeInput = 16,
+        AllowsPaperSignTypeInput = 17,
+        AllowsElectronicSignTypeInput = 18,
+        AllowsPhonIdTypeInput = 19,
+        AllowsPackageVolumeCapture = 20,
+        AllowsPackageWillBeLeftOnTheDoor = 21,
+        AllowsPackageWillBeLeftOnTheDoorWithDescription = 22,
+        AllowsMultipleServiceSignature = 23,
+        AllowsNonDocumentedFormat = 24,
+        AllowsPalletCode = 25,
+        AllowsPalletCodeRequired = 26,
+        AllowsNextPalletCodeInputAutomatically = 27,
     }
 }

@@ -19,6 +19,46 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         [StringValue("X", "X")]
         NoSignature, // FLC_SIGNATURECAPTURETYPE = 1
         [StringValue("C", "C")]
-        Citibox
+        Citibox,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        StampPhoto = 5,
+        MailBoxPhoto = 6,
+        OnBehalfSignature = 7,
+        SIL = 8,
+        Camera = 9,
+        CameraWithQR = 10,
+        Captured = 11,
+        Email = 12,
+        Print = 13,
+        LEGEND = 14,
+        SINGLE_LABEL_ASSOCIATION = 15,
+        SINGLE_LABEL_EQUAL = 16,
+        SINGLE_LABEL_VOLUME = 17,
+        HAMMER_SIGNATURE = 18,
+        COMPLETE = 19,
+        SignatureOnly = 20,
+        SignatureAndPhoto = 21,
+        PhotoOnly = 22,
+        FreeSignature = 23,
+        SignatureConfirmation = 24,
+        Locker = 25,
+        None = 26,
+        Image = 27,
+        Drawing = 28,
+        SignaturePad = 29,
+        Additional = 30,
+        Manual = 31,
+        Paper = 32,
+        Electronic = 33,
+        Phone = 34,
+        Pallet = 35,
+        CompanySignature = 36,
+        Scanner = 37,
+        Both = 38,
+        Buro = 39,
+        Tablet = 40,
+        Signing = 41,
     }
 }

@@ -17,6 +17,13 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         [StringValue("AUTORIZADO", "AUTORIZADO")]
         NoSignature,
         [StringValue("BUZON CITIBOX", "BUZON CITIBOX")]
-        CitiBox
+        CitiBox,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        DestinationAuthorized = 6,
+        Customer = 7,
+        EnvelopeValidator = 8,
+        NotSign = 9,
     }
 }

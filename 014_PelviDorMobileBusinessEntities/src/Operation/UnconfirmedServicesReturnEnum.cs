@@ -7,6 +7,14 @@ namespace PelviDor.Mobile.Business.Entities.Operation
     {
         NoReturn,
         ReturnPicked,
-        ReturnNotPicked
+        ReturnNotPicked,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Unknown = 3,
+        Picked = 4,
+        NotNecessary = 5,
+        Authorized = 6,
+        NotAuthorized = 7,
     }
 }

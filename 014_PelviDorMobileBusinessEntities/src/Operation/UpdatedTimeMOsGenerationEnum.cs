@@ -16,6 +16,12 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         [StringValue("D", "")]
         Daily,
         [StringValue("C", "")]
-        OnTimeUpdate
+        OnTimeUpdate,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        NeverOnSyncOrErrorOrMinuteCheck = 5,
+        AutomaticCheckingWithErrors = 6,
+        MinuteCheckingNever = 7,
     }
 }

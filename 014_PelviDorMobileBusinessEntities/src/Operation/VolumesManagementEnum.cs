@@ -6,6 +6,24 @@ namespace PelviDor.Mobile.Business.Entities.Operation
     public enum VolumesManagementEnum
     {
         PerService = 0,
-        PerVolume = 1
+        PerVolume = 1,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Total = 2,
+        AllBarcodes = 3,
+        Active = 4,
+        Multiple = 5,
+        IndividualReading = 6,
+        NoVolumes = 7,
+        SelectVolumes = 8,
+        PickedUp = 9,
+        None = 10,
+        VolumeCapture = 11,
+        AllVolumesMustBeRead = 12,
+        Collections = 13,
+        VolumesNeeded = 14,
+        VolumeOnEveryStage = 15,
+        VolumeHandling = 16,
     }
 }

@@ -6,6 +6,10 @@ namespace PelviDor.Mobile.Business.Entities.Sync
     public enum ArrivalTimeHourTypeEnum
     {
         ETA = 2,
-        RoutePlanning = 4
+        RoutePlanning = 4,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        PlannedRoute_OptimalArrival = 5,
     }
 }

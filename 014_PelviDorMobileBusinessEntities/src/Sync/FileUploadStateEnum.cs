@@ -7,6 +7,12 @@ namespace PelviDor.Mobile.Business.Entities.Sync
     {
         ToUpload = 1,
         Uploaded = 2,
-        Error = 3
+        Error = 3,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Pending = 4,
+        Sent = 5,
+        Failed = 6,
     }
 }

@@ -26,5 +26,21 @@ namespace PelviDor.Mobile.Business.Entities.Sync
         Manifest,
         [StringValue("9")]
         DeliveryInAgencyFile,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Activities = 10,
+        Photo = 11,
+        ImageSignature = 12,
+        ImagePhoto = 13,
+        ImageDocumentPhoto = 14,
+        DebugLogFile = 15,
+        ErrorMobileOperation = 16,
+        ActivityLogFile = 17,
+        DocumentPhoto = 18,
+        ManifestPhoto = 19,
+        NotificationSignature = 20,
+        Signature = Signatures,
+        Image = Images,
     }
 }

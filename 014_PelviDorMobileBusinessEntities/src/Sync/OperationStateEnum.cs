@@ -12,5 +12,10 @@ namespace PelviDor.Mobile.Business.Entities.Sync
         Processing = 5,
         Processed = 6,
         ErrorProcessing = 7,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Pending = 8,
+        Idle = 9,
     }
 }

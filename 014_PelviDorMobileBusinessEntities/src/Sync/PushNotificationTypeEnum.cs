@@ -11,6 +11,13 @@ namespace PelviDor.Mobile.Business.Entities.Sync
     public enum PushNotificationTypeEnum
     {
         ServicesChanged = 1,
-        MessagesChanged = 2
+        MessagesChanged = 2,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Service = 0x4,
+        Task = 0x8,
+        MessagePending = 0x10,
+        PriorityMessagePending = 0x20,
     }
 }

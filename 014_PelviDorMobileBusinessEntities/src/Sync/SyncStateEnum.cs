@@ -10,5 +10,9 @@ namespace PelviDor.Mobile.Business.Entities.Sync
         Uploading,
         Error,
         Success,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Complete = 4,
     }
 }

@@ -37,6 +37,21 @@ namespace PelviDor.Mobile.Business.Entities.Sync
         /// <summary>
         /// Indica la necesidad de actualizar la hora del terminal
         /// </summary>
-        Date = 64
+        Date = 64,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        ActionsReset = 0x1,
+        Login = 0x80,
+        ReferenceDataSync = 0x100,
+        Downloads = 0x200,
+        Uploads = 0x400,
+        LastTraces = 0x800,
+        AcceptMessages = 0x1000,
+        UserMessages = 0x2000,
+        Operations = 0x4000,
+        Reference = 0x8000,
+        Upload = 0x10000,
+        All = 0x20000,
     }
 }

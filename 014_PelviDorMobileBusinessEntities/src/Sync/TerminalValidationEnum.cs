@@ -10,6 +10,23 @@ namespace PelviDor.Mobile.Business.Entities.Sync
         Nonexistent = 2,
         VersionObsolete = 3,
         VersionExpiring = 4,
-        Expired = 5,        
+        Expired = 5,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        TackerVersionExpired = 6,
+        NotWorkingTime = 7,
+        NotAuthorized = 8,
+        NotRegistered = 9,
+        DataIncomplete = 10,
+        DeviceNotFound = 11,
+        VehicleNotAssigned = 12,
+        ESNNotValid = 13,
+        LoginAsUnregistereDevice = 14,
+        VersionToleranceOut = 15,
+        VersionOut = 16,
+        Validated = 17,
+        ForceUpdate = 18,
+        Invalid = 19,
     }
 }

@@ -14,6 +14,11 @@ namespace PelviDor.Mobile.Business.Entities.UserManagement
         MessengerUser = 2,
         PointMaticUser = 4,
         PointCornerUser = 8,
-        PlatformUser = 16
+        PlatformUser = 16,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        INVALID = 0x20,
+        Crossing = 0x40,
     }
 }

@@ -9,7 +9,7 @@ namespace PelviDor.Mobile.Plugins.Courier.Authorization
         /// <summary>
         /// Hands back the stored token together with the moment it stops being usable.
         /// </summary>
-        Task<(string token, DateTime expiresAt)> GetTokenAsync(CancellationToken cancellationToken = default(CancellationToken));
+        Task<(string Token, DateTime ExpiresAt)> GetTokenAsync(CancellationToken cancellationToken = default(CancellationToken));
 
         /// <summary>
         /// expiresIn is an int duration, while GetTokenAsync returns an absolute expiresAt, so the

@@ -7,6 +7,11 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Assistants
         /// Holds only the two single actions, with no None or Both, so it can be iterated.
         /// </summary>
         Delivery = 1,
-        Picking = 2
+        Picking = 2,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        PICK = 3,
+        DELIVER = 4,
     }
 }

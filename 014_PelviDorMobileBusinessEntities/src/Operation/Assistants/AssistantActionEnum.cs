@@ -8,6 +8,12 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Assistants
         None = 0,
         Delivery = 1,
         Picking = 2,
-        Both = 3
+        Both = 3,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        DELIVER_PICK = 4,
+        DELIVER = 5,
+        PICK = 6,
     }
 }

@@ -9,5 +9,16 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Assistants
         OCR, // Ocr
         NFC, // Procesa orden NFC
         FDA, // Documentalistica por MRWMPParcelScanSample
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Other = 4,
+        None = 5,
+        AppPhoto = 6,
+        NONE = 7,
+        FDA_CAPTURE = 8,
+        OcrCirfa = 9,
+        Camera = 10,
+        Operation = 11,
     }
 }

@@ -8,5 +8,14 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Assistants
         Capture1 = 0,
         Capture2 = 1,
         Capture3 = 2,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        IncomingPackage = 3,
+        Delivery = 4,
+        Picking = 5,
+        Header = 6,
+        SecondaryLabel = 7,
+        Slipper = 8,
     }
 }

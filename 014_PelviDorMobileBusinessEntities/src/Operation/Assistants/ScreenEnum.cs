@@ -15,6 +15,21 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Assistants
         MailSignature = 8,
         AuthorizedSignature = 9,
         Returns = 10,
-        Citibox = 11
+        Citibox = 11,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        PostCheck = 12,
+        After_Returns = 13,
+        After_Delivery = 14,
+        ServicePostCheckList = 15,
+        ServicePreCheckList = 16,
+        Capture = 17,
+        PostScheduling = 18,
+        MailDelivery = 19,
+        NoSignatureScreen = 20,
+        PhotoScreen = 21,
+        SignatureScreen = 22,
+        PRECHECKLIST = PreCheckList,
     }
 }

@@ -18,6 +18,29 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Assistants
         SignatureAfterSigning = 9,
         ValorizationBeforeTotals = 10,
         PaymentBefore = 11,
-        ReturnsAfter = 12
+        ReturnsAfter = 12,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        List = 13,
+        ScanDocument = 14,
+        Signing = 15,
+        Summary = 16,
+        PrintingSomeDocuments = 17,
+        PrintingAllDocuments = 18,
+        CaptureDocument = 19,
+        ScanDNI = 20,
+        ReturnsAndExpenses = 21,
+        Totals = 22,
+        Payment = 23,
+        AdvanceShippingBankDraftReported = 24,
+        IdentifyLinealCode = 25,
+        IdentifyAuxLinealCode = 26,
+        IdentifyCod = 27,
+        IdentifyAuxCod = 28,
+        IdentifyCenter = 29,
+        IdentifySource = 30,
+        RecipientAssistantOffice = 31,
+        RecipientAssistantIncidents = 32,
     }
 }

@@ -57,7 +57,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation.OperationsModels
         {
             if (AnomaliesModel.StateType != StateTypeEnum.Anomaly.GetStringValue())
             {
-                JsonProperty anomalyValues = properties.FirstOrDefault(jp => jp.PropertyName == "AnomalyValues");
+                JsonProperty anomalyValues = properties.FirstOrDefault(jp => jp.UnderlyingName == "AnomalyValues");
 
                 if (anomalyValues != null)
                 {

@@ -1,4 +1,3 @@
-using static PelviDor.Mobile.Libraries.Utilities.Services.Enums.OperationEnum;
 
 namespace PelviDor.Mobile.Business.Entities.Operation.OperationsModels
 {

@@ -1,4 +1,3 @@
-using PelviDor.Mobile.Libraries.Utilities.Services.Geolocation.Models;
 
 namespace PelviDor.Mobile.Business.Entities.Operation.OperationsModels
 {

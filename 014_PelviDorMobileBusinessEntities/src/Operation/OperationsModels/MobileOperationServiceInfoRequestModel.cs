@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using static PelviDor.Mobile.Libraries.Utilities.Services.Enums.OperationEnum;
 
 namespace PelviDor.Mobile.Business.Entities.Operation.OperationsModels
 {

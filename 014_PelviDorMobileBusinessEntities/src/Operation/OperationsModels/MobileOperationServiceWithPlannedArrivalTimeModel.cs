@@ -1,5 +1,3 @@
-using PelviDor.Mobile.Libraries.Utilities.Servers.Models;
-using static PelviDor.Mobile.Libraries.Utilities.Services.Enums.OperationEnum;
 
 namespace PelviDor.Mobile.Business.Entities.Operation.OperationsModels
 {

@@ -1,5 +1,4 @@
 using System.Linq;
-using PelviDor.Mobile.Libraries.Utilities.Servers.Models;
 using Newtonsoft.Json.Serialization;
 
 namespace PelviDor.Mobile.Business.Entities.Operation.OperationsModels
@@ -72,19 +71,19 @@ namespace PelviDor.Mobile.Business.Entities.Operation.OperationsModels
             {
                 // Matching is on the JSON name, so a JsonProperty rename on a model property stops
                 // the removal.
-                var property = properties.FirstOrDefault(jp => jp.PropertyName == "ProviderCode");
+                var property = properties.FirstOrDefault(jp => jp.UnderlyingName == "ProviderCode");
                 if (property != null)
                     properties.Remove(property);
             }
             else
             {
-                var property = properties.FirstOrDefault(jp => jp.PropertyName == "VehicleSecurityRibbonDoesNotMatch");
+                var property = properties.FirstOrDefault(jp => jp.UnderlyingName == "VehicleSecurityRibbonDoesNotMatch");
                 if (property != null)
                     properties.Remove(property);
-                property = properties.FirstOrDefault(jp => jp.PropertyName == "VehicleSecurityRibbon");
+                property = properties.FirstOrDefault(jp => jp.UnderlyingName == "VehicleSecurityRibbon");
                 if (property != null)
                     properties.Remove(property);
-                property = properties.FirstOrDefault(jp => jp.PropertyName == "VehicleSecurityRibbonCompromised");
+                property = properties.FirstOrDefault(jp => jp.UnderlyingName == "VehicleSecurityRibbonCompromised");
                 if (property != null)
                     properties.Remove(property);
             }
@@ -92,7 +91,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation.OperationsModels
 
         void RemoveProperty(string propertyName, System.Collections.Generic.IList<JsonProperty> properties)
         {
-            var property = properties.FirstOrDefault(jp => jp.PropertyName == propertyName);
+            var property = properties.FirstOrDefault(jp => jp.UnderlyingName == propertyName);
             if (property != null)
                 properties.Remove(property);
         }

@@ -1,5 +1,4 @@
 using System.Linq;
-using PelviDor.Mobile.Libraries.Utilities.Servers.Models;
 using Newtonsoft.Json.Serialization;
 
 namespace PelviDor.Mobile.Business.Entities.Operation.OperationsModels
@@ -54,13 +53,13 @@ namespace PelviDor.Mobile.Business.Entities.Operation.OperationsModels
             // An empty or null provider code removes the ProviderCode key.
             if (string.IsNullOrEmpty(VehicleExitsPlatformModel.ProviderCode))
             {
-                var property = properties.FirstOrDefault(jp => jp.PropertyName == "ProviderCode");
+                var property = properties.FirstOrDefault(jp => jp.UnderlyingName == "ProviderCode");
                 if (property != null)
                     properties.Remove(property);
             }
             else
             {
-                var property = properties.FirstOrDefault(jp => jp.PropertyName == "VehicleSecurityRibbon");
+                var property = properties.FirstOrDefault(jp => jp.UnderlyingName == "VehicleSecurityRibbon");
                 if (property != null)
                     properties.Remove(property);
             }
@@ -68,7 +67,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation.OperationsModels
 
         void RemoveProperty(string propertyName, System.Collections.Generic.IList<JsonProperty> properties)
         {
-            var property = properties.FirstOrDefault(jp => jp.PropertyName == propertyName);
+            var property = properties.FirstOrDefault(jp => jp.UnderlyingName == propertyName);
             if (property != null)
                 properties.Remove(property);
         }

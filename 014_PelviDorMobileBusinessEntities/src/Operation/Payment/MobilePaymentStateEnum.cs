@@ -8,6 +8,16 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Payment
         NotStarted = 0, // No se ha iniciado
         Pending, // En proceso
         Canceled, // Estado final cancelada
-        Confirmed // Estado final confirmada
+        Confirmed, // Estado final confirmada
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        OrderConfirmed = 4,
+        None = 5,
+        Completed = 6,
+        Register = 7,
+        Success = 8,
+        Error = 9,
+        Complete = 10,
     }
 }

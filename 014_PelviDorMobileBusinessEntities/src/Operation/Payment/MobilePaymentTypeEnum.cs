@@ -14,5 +14,13 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Payment
         Regular = 1,
         [StringValue("M")]
         Mymoid = 2,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Mobile = 3,
+        PrePaid = 4,
+        Cash = 5,
+        ShowCode = 6,
+        MyMoid = Mymoid,
     }
 }

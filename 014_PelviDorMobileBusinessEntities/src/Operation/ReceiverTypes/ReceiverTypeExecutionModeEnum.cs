@@ -12,6 +12,13 @@ namespace PelviDor.Mobile.Business.Entities.Operation.ReceiverTypes
         [StringValue("E","")]
         Deliveries = 1,
         [StringValue("R","")]
-        Pickings = 2
+        Pickings = 2,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Orig = 3,
+        Dest = 4,
+        AllowManualSelectionOnDestination = 5,
+        All = 6,
     }
 }

@@ -1,4 +1,3 @@
-using PelviDor.Mobile.Business.Entities.Operation.Routes.APIRoutes.Response;
 using System;
 using System.Collections.Generic;
 

@@ -9,6 +9,18 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Routes
         Car = 1,
         Scooter = 2,
         ByFoot = 3,
-        Bike = 4
+        Bike = 4,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Van = 5,
+        Moto = 6,
+        Foot = 7,
+        Motorbike = 8,
+        Motorcycle = 9,
+        LCV = 10,
+        HCV = 11,
+        Bicycle = 12,
+        OnFoot = 13,
     }
 }

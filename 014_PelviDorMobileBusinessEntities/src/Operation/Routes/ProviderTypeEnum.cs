@@ -8,5 +8,11 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Routes
         AutonomousRed = 'R',
         ForeignRed = 'A',
         Franchise = 'F',
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        None = 83,
+        NetworkEmployed = 84,
+        NetworkEmployedOutsider = 85,
     }
 }

@@ -8,5 +8,26 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Routes
         None = 0,
         Entry = 1,
         Exit = 2,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Preload = 3,
+        Sincrono = 4,
+        Unknown = 5,
+        Arrival = 6,
+        Departure = 7,
+        Intervention = 8,
+        Download = 9,
+        FranchiseRoutes = 10,
+        ROUTE_OPERATION = 11,
+        ROUTE_PREPARATION = 12,
+        DELIVERY = 13,
+        SHIPPING = 14,
+        DispatchLoading = 15,
+        DispatchOwnerless = 16,
+        Out = 17,
+        RouteUnload = 18,
+        Pickup = 19,
+        Delivery = 20,
     }
 }

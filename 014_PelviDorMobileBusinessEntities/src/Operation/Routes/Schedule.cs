@@ -1,4 +1,3 @@
-using PelviDor.Mobile.Business.Entities.Operation.Franchises;
 using System;
 using System.Security;
 using System.Security.Cryptography;

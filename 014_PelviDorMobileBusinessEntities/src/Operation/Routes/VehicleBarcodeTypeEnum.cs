@@ -10,6 +10,21 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Routes
         Provider = 2,
         ProviderAndLicensePlate = 3,
         Route = 4,
-        UserFranchise = 5
+        UserFranchise = 5,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        CarrierVehicle = 6,
+        WHVehicle = 7,
+        DetailFranchise = 8,
+        PlateMediuim = 9,
+        PlateLarge = 10,
+        Franchise = 11,
+        License = 12,
+        Ribbon = 13,
+        VehicleRibbon = 14,
+        Platform = 15,
+        FranchiseAndUser = 16,
+        FranchiseUser = 17,
     }
 }

@@ -8,6 +8,12 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Volumes
         None = 0,
         Deposited =1,
         Incident = 2,
-        DepositFinalized = 3
+        DepositFinalized = 3,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        CancelDueToIncident = 4,
+        DepositedWithDeliveryAfterFinalize = 5,
+        NotDeposited = 6,
     }
 }

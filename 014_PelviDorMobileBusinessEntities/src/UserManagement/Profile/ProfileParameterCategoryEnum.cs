@@ -34,6 +34,24 @@ namespace PelviDor.Mobile.Business.Entities.UserManagement.Profile
         Utilities = 7,
 
         [StringValue("MainCategory_About_Title")]
-        About = 8
+        About = 8,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Delivery = 9,
+        PickUp = 10,
+        General = 11,
+        Navigation = 12,
+        Distribution = 13,
+        Maps = 14,
+        IVR = 15,
+        Inbox = 16,
+        GuessKeyboard = 17,
+        Telemetrics = 18,
+        Base = 19,
+        Statistics = 20,
+        DestinationFranchise = 21,
+        InternalMessages = 22,
+        Operations = 23,
     }
 }

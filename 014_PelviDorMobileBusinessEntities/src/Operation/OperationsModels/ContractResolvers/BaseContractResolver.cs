@@ -12,11 +12,11 @@ namespace PelviDor.Mobile.Business.Entities.Operation.OperationsModels.ContractR
     public abstract class BaseContractResolver : DefaultContractResolver
 	{
 	    /// <summary>
-	    /// Removes only the first property with that JSON name; a missing name does nothing.
+	    /// Removes only the first property of that member name; a missing name does nothing.
 	    /// </summary>
 	    protected void RemoveProperty(string propertyName, System.Collections.Generic.IList<JsonProperty> properties)
 		{
-			var property = properties.FirstOrDefault(jp => jp.PropertyName == propertyName);
+			var property = properties.FirstOrDefault(jp => jp.UnderlyingName == propertyName);
 
 			if(property != null)
 				properties.Remove(property);

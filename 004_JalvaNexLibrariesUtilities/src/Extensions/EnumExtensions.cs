@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using JalvaNex.Libraries.Utilities.Attributes;
+
+namespace JalvaNex.Libraries.Utilities.Extensions
+{
+    public static class EnumExtensions
+    {
+        /// <summary>
+        /// True when every bit of value is set in type, e.g. (A | B).Has(A); a zero value is
+        /// always held.
+        /// </summary>
+        public static bool Has<T>(this Enum type, T value)
+        {
+            var bits = Convert.ToInt64(type);
+            var valueBits = Convert.ToInt64(value);
+            return (bits & valueBits) == valueBits;
+        }
+
+        /// <summary>
+        /// The value of the member's StringValue, untranslated; the member name when it has none.
+        /// </summary>
+        public static string GetStringValue(this Enum value)
+        {
+            var field = value.GetType().GetTypeInfo().GetDeclaredField(value.ToString());
+            var attribute = field?.GetCustomAttribute<StringValueAttribute>(false);
+            return attribute == null ? value.ToString() : attribute.Value;
+        }
+
+        public static int GetIntValue(this Enum value)
+        {
+            return Convert.ToInt32(value);
+        }
+
+        public static IList<T> GetEnumValues<T>(this Type enumType)
+        {
+            return Enum.GetValues(enumType).Cast<T>().ToList();
+        }
+
+        /// <summary>
+        /// All members of the enum of value, keyed by the code of their StringValue; a member with
+        /// no attribute or no code is keyed by its name.
+        /// </summary>
+        public static Dictionary<string, Enum> GetAttributeCodeKeyDictionary(this Enum value)
+        {
+            return GetAttributeKeyDictionary(value, a => a.Code);
+        }
+
+        /// <summary>
+        /// All members of the enum of value, keyed by the value of their StringValue; a member with
+        /// no attribute is keyed by its name.
+        /// </summary>
+        public static Dictionary<string, Enum> GetAttributeValueKeyDictionary(this Enum value)
+        {
+            return GetAttributeKeyDictionary(value, a => a.Value);
+        }
+
+        private static Dictionary<string, Enum> GetAttributeKeyDictionary(Enum value, Func<StringValueAttribute, string> keySelector)
+        {
+            var enumType = value.GetType();
+            var result = new Dictionary<string, Enum>();
+
+            foreach (var field in enumType.GetTypeInfo().DeclaredFields.Where(f => f.IsStatic && f.IsPublic))
+            {
+                var member = (Enum)field.GetValue(null);
+                var attribute = field.GetCustomAttribute<StringValueAttribute>(false);
+                var key = attribute == null ? field.Name : (keySelector(attribute) ?? field.Name);
+                result[key] = member;
+            }
+
+            return result;
+        }
+    }
+}

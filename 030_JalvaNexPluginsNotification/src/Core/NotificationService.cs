@@ -1,0 +1,260 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using JalvaNex.Plugins.Notification.Exceptions;
+using JalvaNex.Plugins.Notification.Messages;
+using JalvaNex.Plugins.Notification.Messages.Base;
+using JalvaNex.Plugins.Notification.Messages.OneWay;
+using JalvaNex.Plugins.Notification.Messages.TwoWay.Question;
+using JalvaNex.Plugins.Notification.Messages.TwoWay.Result;
+using MvvmCross.Logging;
+
+namespace JalvaNex.Plugins.Notification.Core
+{
+    /// <summary>
+    /// Keeps the subscriptions by message type and context and delivers the messages to them. A
+    /// message goes to the subscriptions of its exact type; a subscription made without a context
+    /// and a message published without one both use <see cref="DefaultContext"/>.
+    /// </summary>
+    public class NotificationService : INotificationService
+    {
+        public const string DefaultContext = "DEFAULT";
+
+        #region Attributes
+
+        private readonly object _lock = new object();
+
+        private readonly List<Subscription> _subscriptions = new List<Subscription>();
+
+        /// <summary>
+        /// Delayed messages that found no subscriber and wait for the first one.
+        /// </summary>
+        private readonly List<PendingMessage> _pendingMessages = new List<PendingMessage>();
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// How long <see cref="DelayedPublishAsync"/> waits before it publishes.
+        /// </summary>
+        public TimeSpan PublishDelay { get; set; } = TimeSpan.FromMilliseconds(250);
+
+        #endregion
+
+        #region Subscriptions
+
+        public SubscriptionToken Subscribe<TMessage>(Func<TMessage, Task> handler, string context = DefaultContext)
+        {
+            if (handler == null)
+            {
+                throw new ArgumentNullException(nameof(handler));
+            }
+
+            return AddSubscription(typeof(TMessage), context, message => handler((TMessage)message), null);
+        }
+
+        public SubscriptionToken Subscribe<TMessage, TResult>(Func<TMessage, Task<TResult>> handler, string context = DefaultContext)
+        {
+            if (handler == null)
+            {
+                throw new ArgumentNullException(nameof(handler));
+            }
+
+            return AddSubscription(typeof(TMessage), context, null, async message => (object)await handler((TMessage)message));
+        }
+
+        public void Unsubscribe(SubscriptionToken token)
+        {
+            if (token == null)
+            {
+                return;
+            }
+
+            lock (_lock)
+            {
+                _subscriptions.RemoveAll(s => s.Token == token);
+            }
+        }
+
+        private SubscriptionToken AddSubscription(Type messageType, string context, Func<object, Task> oneWayHandler, Func<object, Task<object>> twoWayHandler)
+        {
+            var token = new SubscriptionToken(messageType, NormalizeContext(context));
+            List<PendingMessage> waiting;
+
+            lock (_lock)
+            {
+                _subscriptions.Add(new Subscription(token, oneWayHandler, twoWayHandler));
+
+                waiting = oneWayHandler == null
+                    ? new List<PendingMessage>()
+                    : _pendingMessages.Where(p => p.Message.GetType() == messageType && p.Context == token.Context).ToList();
+                _pendingMessages.RemoveAll(waiting.Contains);
+            }
+
+            // The waiting messages are published once the subscriber has been added and this call
+            // has returned to it.
+            foreach (var pending in waiting)
+            {
+                _ = Task.Run(() => SafePublishAsync(pending.Message, pending.Context));
+            }
+
+            return token;
+        }
+
+        private List<Subscription> GetSubscriptions(Type messageType, string context, bool twoWay)
+        {
+            lock (_lock)
+            {
+                return _subscriptions
+                    .Where(s => s.Token.MessageType == messageType && s.Token.Context == context && (twoWay ? s.TwoWayHandler != null : s.OneWayHandler != null))
+                    .ToList();
+            }
+        }
+
+        #endregion
+
+        #region Publish
+
+        public async Task PublishAsync(INotificationOneWayMessage message, string context = DefaultContext)
+        {
+            if (message == null)
+            {
+                throw new ArgumentNullException(nameof(message));
+            }
+
+            foreach (var subscription in GetSubscriptions(message.GetType(), NormalizeContext(context), false))
+            {
+                var handling = subscription.OneWayHandler(message);
+                if (handling != null)
+                {
+                    await handling;
+                }
+            }
+        }
+
+        public async Task<TResult> PublishAsync<TResult>(NotificationTwoWayMessage message, string context = DefaultContext)
+        {
+            if (message == null)
+            {
+                throw new ArgumentNullException(nameof(message));
+            }
+
+            context = NormalizeContext(context);
+            var subscription = GetSubscriptions(message.GetType(), context, true).LastOrDefault();
+            if (subscription == null)
+            {
+                PluginLog.Instance?.Warn($"Nobody answers {message.GetType().Name} in context {context}");
+                return default(TResult);
+            }
+
+            object result;
+            try
+            {
+                result = await subscription.TwoWayHandler(message);
+            }
+            catch (Exception ex)
+            {
+                throw new NotificationErrorException($"The answer to {message.GetType().Name} in context {context} failed", ex);
+            }
+
+            return result == null ? default(TResult) : (TResult)result;
+        }
+
+        public Task DelayedPublishAsync(INotificationOneWayMessage message, string context = DefaultContext, bool waitForSubscriber = false)
+        {
+            if (message == null)
+            {
+                throw new ArgumentNullException(nameof(message));
+            }
+
+            context = NormalizeContext(context);
+            _ = Task.Run(async () =>
+            {
+                await Task.Delay(PublishDelay);
+
+                lock (_lock)
+                {
+                    if (waitForSubscriber && !_subscriptions.Any(s => s.Token.MessageType == message.GetType() && s.Token.Context == context && s.OneWayHandler != null))
+                    {
+                        _pendingMessages.Add(new PendingMessage(message, context));
+                        return;
+                    }
+                }
+
+                await SafePublishAsync(message, context);
+            });
+
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Publishing on a worker has no caller to report to, so a failing subscriber is logged.
+        /// </summary>
+        private async Task SafePublishAsync(INotificationOneWayMessage message, string context)
+        {
+            try
+            {
+                await PublishAsync(message, context);
+            }
+            catch (Exception ex)
+            {
+                PluginLog.Instance?.Error(ex, $"Delivering {message.GetType().Name} in context {context} failed");
+            }
+        }
+
+        #endregion
+
+        #region Generic messages and questions
+
+        public Task PublishErrorNotificationAsync(string message, NotificationModeEnum mode = NotificationModeEnum.Persistent, string context = DefaultContext)
+            => PublishAsync(new NotificationGenericMessage(this, message, mode, NotificationSeverityEnum.Error), context);
+
+        public Task PublishInfoNotificationAsync(string message, NotificationModeEnum mode = NotificationModeEnum.Default, string context = DefaultContext)
+            => PublishAsync(new NotificationGenericMessage(this, message, mode, NotificationSeverityEnum.Information), context);
+
+        public Task<NotificationGenericQuestionResult> PublishGenericQuestionNotificationAsync(string question, NotificationTwoWayAnswersGroupEnum possibleAnswers = NotificationTwoWayAnswersGroupEnum.YesNo, string context = DefaultContext)
+            => PublishAsync<NotificationGenericQuestionResult>(new NotificationGenericQuestionMessage(this, question, possibleAnswers), context);
+
+        public Task<NotificationQuestionCustomAnswerResult> PublishQuestionWithCustomAnswerNotificationAsync(string question, IList<string> possibleAnswers, string context = DefaultContext)
+            => PublishAsync<NotificationQuestionCustomAnswerResult>(new NotificationQuestionWithCustomAnswerMessage(this, question, possibleAnswers), context);
+
+        #endregion
+
+        private static string NormalizeContext(string context) => string.IsNullOrEmpty(context) ? DefaultContext : context;
+
+        #region Nested types
+
+        private sealed class Subscription
+        {
+            public SubscriptionToken Token { get; }
+
+            public Func<object, Task> OneWayHandler { get; }
+
+            public Func<object, Task<object>> TwoWayHandler { get; }
+
+            public Subscription(SubscriptionToken token, Func<object, Task> oneWayHandler, Func<object, Task<object>> twoWayHandler)
+            {
+                Token = token;
+                OneWayHandler = oneWayHandler;
+                TwoWayHandler = twoWayHandler;
+            }
+        }
+
+        private sealed class PendingMessage
+        {
+            public INotificationOneWayMessage Message { get; }
+
+            public string Context { get; }
+
+            public PendingMessage(INotificationOneWayMessage message, string context)
+            {
+                Message = message;
+                Context = context;
+            }
+        }
+
+        #endregion
+    }
+}

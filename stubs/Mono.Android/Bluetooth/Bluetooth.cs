@@ -1,0 +1,210 @@
+// Stand-in for Mono.Android written for this project: android.bluetooth. The host example pairs
+// devices with the default adapter; a device's socket reads and writes the stream the host gives it
+// (a Bluetooth scanner writes its barcodes there).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Android.Runtime;
+
+namespace Android.Bluetooth
+{
+    public enum MajorDeviceClass
+    {
+        Misc = 0,
+        Computer = 256,
+        Phone = 512,
+        Networking = 768,
+        AudioVideo = 1024,
+        Peripheral = 1280,
+        Imaging = 1536,
+        Wearable = 1792,
+        Toy = 2048,
+        Health = 2304,
+        Uncategorized = 7936,
+    }
+
+    public enum DeviceClass
+    {
+        ImagingPrinter = 1664,
+        PeripheralNonKeyboardNonPointing = 1280,
+        PhoneSmart = 524,
+        Uncategorized = 7936,
+    }
+
+    public enum BondState
+    {
+        None = 10,
+        Bonding = 11,
+        Bonded = 12,
+    }
+
+    public class BluetoothClass : Java.Lang.Object
+    {
+        public BluetoothClass(MajorDeviceClass majorDeviceClass, DeviceClass deviceClass)
+        {
+            MajorDeviceClass = majorDeviceClass;
+            DeviceClass = deviceClass;
+        }
+
+        public MajorDeviceClass MajorDeviceClass { get; }
+
+        public DeviceClass DeviceClass { get; }
+    }
+
+    /// <summary>The phone's Bluetooth adapter: enabled, with the devices the host example paired.</summary>
+    public sealed class BluetoothAdapter : Java.Lang.Object
+    {
+        static BluetoothAdapter _default = new BluetoothAdapter();
+        readonly List<BluetoothDevice> _bonded = new List<BluetoothDevice>();
+
+        /// <summary>The adapter (null when the host example says the phone has none).</summary>
+        public static BluetoothAdapter DefaultAdapter => _default;
+
+        public static void SetDefaultAdapter(BluetoothAdapter adapter) => _default = adapter;
+
+        public const string ActionStateChanged = "android.bluetooth.adapter.action.STATE_CHANGED";
+        public const string ActionRequestEnable = "android.bluetooth.adapter.action.REQUEST_ENABLE";
+
+        public bool IsEnabled { get; set; } = true;
+
+        public bool IsDiscovering { get; private set; }
+
+        public string Name { get; set; } = "StandIn";
+
+        public string Address { get; set; } = "02:00:00:00:00:00";
+
+        public ICollection<BluetoothDevice> BondedDevices
+        {
+            get
+            {
+                lock (_bonded)
+                {
+                    return _bonded.ToArray();
+                }
+            }
+        }
+
+        /// <summary>Pairs a device (the host example's Bluetooth printers and scanners).</summary>
+        public void Pair(BluetoothDevice device)
+        {
+            lock (_bonded)
+            {
+                _bonded.RemoveAll(d => d.Address == device.Address);
+                _bonded.Add(device);
+            }
+        }
+
+        public bool Enable()
+        {
+            IsEnabled = true;
+            return true;
+        }
+
+        public bool Disable()
+        {
+            IsEnabled = false;
+            return true;
+        }
+
+        public bool StartDiscovery()
+        {
+            IsDiscovering = true;
+            return true;
+        }
+
+        public bool CancelDiscovery()
+        {
+            IsDiscovering = false;
+            return true;
+        }
+
+        public BluetoothDevice GetRemoteDevice(string address)
+        {
+            lock (_bonded)
+            {
+                return _bonded.Find(d => d.Address == address) ?? new BluetoothDevice(address, null, new BluetoothClass(MajorDeviceClass.Uncategorized, DeviceClass.Uncategorized), null);
+            }
+        }
+    }
+
+    public sealed class BluetoothDevice : Java.Lang.Object
+    {
+        public const string ActionFound = "android.bluetooth.device.action.FOUND";
+        public const string ActionAclConnected = "android.bluetooth.device.action.ACL_CONNECTED";
+        public const string ActionAclDisconnected = "android.bluetooth.device.action.ACL_DISCONNECTED";
+        public const string ExtraDevice = "android.bluetooth.device.extra.DEVICE";
+
+        readonly Func<Java.Util.UUID, Stream> _connector;
+
+        /// <summary>A device; connector gives the stream a socket to the service reads and writes (null: connecting fails).</summary>
+        public BluetoothDevice(string address, string name, BluetoothClass bluetoothClass, Func<Java.Util.UUID, Stream> connector)
+        {
+            Address = address;
+            Name = name;
+            BluetoothClass = bluetoothClass;
+            _connector = connector;
+        }
+
+        public string Address { get; }
+
+        public string Name { get; }
+
+        public BluetoothClass BluetoothClass { get; }
+
+        public BondState BondState => BondState.Bonded;
+
+        public BluetoothSocket CreateRfcommSocketToServiceRecord(Java.Util.UUID uuid) => new BluetoothSocket(this, uuid, _connector);
+
+        public BluetoothSocket CreateInsecureRfcommSocketToServiceRecord(Java.Util.UUID uuid) => CreateRfcommSocketToServiceRecord(uuid);
+
+        public override string ToString() => Address;
+    }
+
+    public sealed class BluetoothSocket : Java.Lang.Object, Java.IO.ICloseable
+    {
+        readonly Java.Util.UUID _uuid;
+        readonly Func<Java.Util.UUID, Stream> _connector;
+        Stream _stream;
+
+        internal BluetoothSocket(BluetoothDevice device, Java.Util.UUID uuid, Func<Java.Util.UUID, Stream> connector)
+        {
+            RemoteDevice = device;
+            _uuid = uuid;
+            _connector = connector;
+        }
+
+        public BluetoothDevice RemoteDevice { get; }
+
+        public bool IsConnected => _stream != null;
+
+        public Stream InputStream => _stream ?? throw new Java.IO.IOException("socket not connected");
+
+        public Stream OutputStream => _stream ?? throw new Java.IO.IOException("socket not connected");
+
+        /// <summary>Connects (blocking); fails as on a phone when the device does not answer.</summary>
+        public void Connect()
+        {
+            var stream = _connector?.Invoke(_uuid);
+            if (stream == null || !BluetoothAdapter.DefaultAdapter?.IsEnabled == true)
+            {
+                throw new Java.IO.IOException("read failed, socket might closed or timeout, read ret: -1");
+            }
+            _stream = stream;
+        }
+
+        public void Close()
+        {
+            _stream?.Dispose();
+            _stream = null;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Close();
+            }
+            base.Dispose(disposing);
+        }
+    }
+}

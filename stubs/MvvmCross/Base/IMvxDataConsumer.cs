@@ -1,0 +1,8 @@
+// Replacement for MvvmCross written for this project: something with a data context.
+namespace MvvmCross.Base
+{
+    public interface IMvxDataConsumer
+    {
+        object DataContext { get; set; }
+    }
+}

@@ -1,0 +1,101 @@
+// Stand-in for the company's server written for this project: the payment order calls of
+// MobilePaymentRemoteStore (027). The payment provider itself can't be had: an order the server
+// accepts counts as paid until it is cancelled.
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+
+namespace PelviDor.Server
+{
+    public static class PaymentEndpoints
+    {
+        private const string ResultOK = "true";
+        private const string ResultKO = "false";
+
+        public static void Map(WebApplication app, ServerStore store)
+        {
+            app.MapPost("/100/SetOrder", async (HttpContext context) =>
+            {
+                var order = await SyncEndpoints.ReadJsonAsync(context.Request);
+                var provider = ServerStore.Text(order, "PaymentProvider");
+                var mobile = ServerStore.Text(order, "Mobile") ?? "";
+                lock (store.Lock)
+                {
+                    // The amount travels in cents as text.
+                    string error = null;
+                    if (!store.Array("PaymentProviders").Select(p => p.GetValue<string>()).Contains(provider))
+                    {
+                        error = "UNKNOWN_PROVIDER";
+                    }
+                    else if (!int.TryParse(ServerStore.Text(order, "Amount"), out var cents) || cents <= 0)
+                    {
+                        error = "INVALID_AMOUNT";
+                    }
+                    else if (mobile.Length < 9 || !mobile.All(char.IsDigit))
+                    {
+                        error = "INVALID_MOBILE";
+                    }
+                    if (error != null)
+                    {
+                        return SyncEndpoints.Json(OrderOut("", ResultKO, error));
+                    }
+                    var orderId = Guid.NewGuid().ToString("N");
+                    var kept = order.DeepClone().AsObject();
+                    kept["UserName"] = context.GetCaller().UserName;
+                    kept["State"] = "Paid";
+                    store.Section("Orders")[orderId] = kept;
+                    store.Save();
+                    return SyncEndpoints.Json(OrderOut(orderId, ResultOK, ""));
+                }
+            });
+
+            app.MapGet("/100/CheckOrder/{provider}/{orderId}", (string provider, string orderId) =>
+            {
+                lock (store.Lock)
+                {
+                    var order = FindOrder(store, provider, orderId);
+                    if (order == null)
+                    {
+                        return SyncEndpoints.Json(OrderOut(orderId, ResultKO, "ORDER_NOT_FOUND"));
+                    }
+                    return ServerStore.Text(order, "State") == "Cancelled"
+                        ? SyncEndpoints.Json(OrderOut(orderId, ResultKO, "ORDER_CANCELLED"))
+                        : SyncEndpoints.Json(OrderOut(orderId, ResultOK, ""));
+                }
+            });
+
+            app.MapPut("/100/CancelOrder/{provider}/{orderId}", (string provider, string orderId) =>
+            {
+                lock (store.Lock)
+                {
+                    var order = FindOrder(store, provider, orderId);
+                    if (order == null)
+                    {
+                        return SyncEndpoints.Json(OrderOut(orderId, ResultKO, "ORDER_NOT_FOUND"));
+                    }
+                    order["State"] = "Cancelled";
+                    store.Save();
+                    return SyncEndpoints.Json(OrderOut(orderId, ResultOK, ""));
+                }
+            });
+        }
+
+        private static JsonObject FindOrder(ServerStore store, string provider, string orderId)
+        {
+            var order = store.Section("Orders")[orderId] as JsonObject;
+            return order != null && ServerStore.Text(order, "PaymentProvider") == provider ? order : null;
+        }
+
+        private static JsonObject OrderOut(string orderId, string resultCode, string resultDetail)
+        {
+            return new JsonObject
+            {
+                ["OrderId"] = orderId,
+                ["ResultCode"] = resultCode,
+                ["ResultDetail"] = resultDetail
+            };
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+using JalvaNex.Libraries.Utilities.UnitsConversions;
+using JalvaNex.Libraries.Utilities.UnitsConversions.Entities;
+using Xunit;
+
+namespace Libraries.Tests.Utilities
+{
+    public class UnitsConversionHelperTests
+    {
+        [Fact]
+        public void ConvertsThroughChainedAndReversedEntries()
+        {
+            Assert.Equal(63360, UnitsConversionHelper.Convert(UnitCategory.Length, 1, "mi", "in"), 6);
+            Assert.Equal(0.04916118, UnitsConversionHelper.Convert(UnitCategory.Volume, 3, "in3", "dm3"), 8);
+            Assert.Equal(2, UnitsConversionHelper.Convert(UnitCategory.Weight, 2000, "g", "kg"), 9);
+        }
+
+        [Fact]
+        public void UnknownPairThrows()
+        {
+            Assert.Throws<Exception>(() => UnitsConversionHelper.Convert(UnitCategory.Length, 1, "m", "kg"));
+        }
+
+        [Fact]
+        public void VolatileCustomConversionOverridesUntilCleared()
+        {
+            UnitsConversionHelper.RegisterCustomVolatileUnit(UnitCategory.Weight, "box", "caja");
+            UnitsConversionHelper.RegisterCustomVolatileConversion(UnitCategory.Weight, "box", "kg", 12, 1);
+            try
+            {
+                Assert.Equal(24, UnitsConversionHelper.Convert(UnitCategory.Weight, 2, "box", "kg"));
+                Assert.Equal(0.5, UnitsConversionHelper.Convert(UnitCategory.Weight, 6, "kg", "box"));
+            }
+            finally
+            {
+                UnitsConversionHelper.ClearCustomVolatileUnits();
+            }
+            Assert.Throws<Exception>(() => UnitsConversionHelper.Convert(UnitCategory.Weight, 2, "box", "kg"));
+        }
+
+        [Fact]
+        public void ForeignSpellingResolvesToItsStandardUnit()
+        {
+            var equivalencies = new StandardUnitsEquivalencies();
+            equivalencies.Register("Weight", "kilos", "KG");
+
+            Assert.Equal("kg", equivalencies.GetStandardUnit("kilos").Unit);
+            Assert.Null(equivalencies.GetStandardUnit("Length", "kilos"));
+            Assert.Throws<Exception>(() => equivalencies.Register((UnitCategory?)null, "x", "parsec"));
+        }
+    }
+}

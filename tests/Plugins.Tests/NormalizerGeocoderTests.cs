@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Plugin.NormalizerGeocoder.Abstractions;
+using Plugin.NormalizerGeocoder.Core.Entities;
+using Xunit;
+
+namespace Plugins.Tests
+{
+    public class NormalizerGeocoderTests
+    {
+        private static GoogleAddress Address(string formatted, string locationType, string countryCode, params string[] types)
+        {
+            return new GoogleAddress
+            {
+                PlaceId = "place-" + formatted.Length,
+                FormattedAddress = formatted,
+                Types = types,
+                Geometry = new GoogleGeometry { Location = new Location(41.3851, 2.1734), LocationType = locationType },
+                Components = new[]
+                {
+                    new GoogleAddressComponent { LongName = "5", ShortName = "5", Types = new[] { "street_number" } },
+                    new GoogleAddressComponent { LongName = "Carrer Major", ShortName = "C. Major", Types = new[] { "route" } },
+                    new GoogleAddressComponent { LongName = "Spain", ShortName = countryCode, Types = new[] { "country", "political" } },
+                    new GoogleAddressComponent { LongName = "08001", ShortName = "08001", Types = new[] { "postal_code" } }
+                }
+            };
+        }
+
+        private static async Task<NormalizedAddress> NormalizeAsync(params GoogleAddress[] results)
+        {
+            var geocoder = new NormalizerGeocoder();
+            var original = new OriginalAddress { Id = 7, Address = "Carrer Major, 5", Locality = "  Barcelona ", PostalCode = "8001", Country = "es" };
+            var cleaned = await geocoder.PreprocessedAddressAsync(original);
+            var response = new GeocodeResponse<GoogleAddress> { Status = "OK", Results = new List<GoogleAddress>(results) };
+            return await geocoder.PostprocessedAddressAsync(response, cleaned);
+        }
+
+        [Fact]
+        public async Task Address_is_cleaned_before_geocoding()
+        {
+            var cleaned = await new NormalizerGeocoder().PreprocessedAddressAsync(
+                new OriginalAddress { Id = 7, Address = "C/ Major, 5", Locality = "  Sant  Cugat ", PostalCode = "8 001", Country = " es" });
+
+            Assert.Equal(7, cleaned.Id);
+            Assert.Equal("C+Major+5", cleaned.Address);
+            Assert.Equal("Sant Cugat", cleaned.Locality);
+            Assert.Equal("08001", cleaned.PostalCode);
+            Assert.Equal("ES", cleaned.Country);
+        }
+
+        [Fact]
+        public async Task Rooftop_street_result_in_the_same_country_is_ok()
+        {
+            var normalized = await NormalizeAsync(
+                Address("Barcelona, Spain", "APPROXIMATE", "ES", "locality"),
+                Address("Carrer Major, 5, 08001 Barcelona, Spain", "ROOFTOP", "ES", "street_address"));
+
+            Assert.Equal("OK", normalized.Status);
+            Assert.Equal(AddressStatusType.OK, normalized.Result.Status);
+            Assert.Equal("Carrer Major", normalized.Result.Route);
+            Assert.Equal("5", normalized.Result.StreetNumber);
+            Assert.Equal("08001", normalized.Result.PostalCode);
+            Assert.Equal(41.3851f, normalized.Result.LocationLat);
+        }
+
+        [Fact]
+        public async Task Imprecise_or_foreign_results_are_left_to_check()
+        {
+            Assert.Equal("TO_CHECK", (await NormalizeAsync(Address("Carrer Major, Barcelona", "GEOMETRIC_CENTER", "ES", "route"))).Status);
+
+            var foreign = await NormalizeAsync(Address("Carrer Major, 5, Andorra", "ROOFTOP", "AD", "street_address"));
+            Assert.Equal("TO_CHECK", foreign.Status);
+            Assert.Equal(AddressStatusType.TO_CHECK, foreign.Result.Status);
+        }
+
+        [Fact]
+        public async Task Service_status_other_than_ok_is_passed_on()
+        {
+            var geocoder = new NormalizerGeocoder();
+            var response = new GeocodeResponse<GoogleAddress> { Status = "OVER_QUERY_LIMIT", Message = "quota" };
+            var normalized = await geocoder.PostprocessedAddressAsync(response, new OriginalAddress { Country = "ES" });
+
+            Assert.Equal("USAGE_LIMIT", normalized.Status);
+            Assert.Equal("quota", normalized.Message);
+        }
+    }
+}

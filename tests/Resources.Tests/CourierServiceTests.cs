@@ -1,0 +1,85 @@
+using System;
+using System.Threading.Tasks;
+using PelviDor.Mobile.Plugins.Courier;
+using PelviDor.Mobile.Plugins.Courier.Authorization;
+using PelviDor.Mobile.Plugins.Courier.Common;
+using PelviDor.Mobile.Plugins.Courier.Models;
+using Xunit;
+
+namespace Resources.Tests
+{
+    public class CourierServiceTests : IClassFixture<ServerFixture>
+    {
+        private readonly ServerFixture _server;
+
+        public CourierServiceTests(ServerFixture server)
+        {
+            _server = server;
+            Xamarin.Essentials.FileSystem.AppDataDirectory = server.Folder;
+        }
+
+        private CourierConfiguration Configuration(string secret = "locker-secret-01") => new CourierConfiguration
+        {
+            BaseURI = _server.Url + "/courier",
+            AuthorizationURI = "{0}/Token",
+            DeliveryParcelURI = "{0}/deliveries",
+            DeliveryParcelEventsURI = "{0}/deliveries/{1}/events",
+            DeliveryParcelCancelURI = "{0}/deliveries/{1}",
+            DeliveryParcelRetryURI = "{0}/deliveries/{1}/retry",
+            ClientId = "pelvidor-app",
+            ClientSecretId = secret,
+            ExternalId = "0010100042",
+            PhoneSupport = "900100200",
+            Username = "0010100042"
+        };
+
+        [Fact]
+        public async Task TokenIsRequestedOnceAndKeptUntilItExpires()
+        {
+            var holder = new TokenHolder();
+            await holder.SetTokenAsync("", 0);
+            var manager = new AuthorizationManager(holder);
+            var config = Configuration();
+            manager.Configure(new AuthorizationConfiguration
+            {
+                BaseURI = config.BaseURI, AuthorizationURI = config.AuthorizationURI, ClientId = config.ClientId,
+                ClientSecretId = config.ClientSecretId, ExternalId = config.ExternalId, Username = config.Username
+            });
+
+            var first = await manager.GetTokenAsync();
+            var second = await manager.GetTokenAsync();
+            await holder.SetTokenAsync(first.Object, -1);
+            var afterExpiry = await manager.GetTokenAsync();
+
+            Assert.Equal(ResponseStatusEnum.Success, first.Status);
+            Assert.Equal(first.Object, second.Object);
+            Assert.NotEqual(first.Object, afterExpiry.Object);
+        }
+
+        [Fact]
+        public async Task WrongSecretIsAnApiErrorAndNothingIsDeposited()
+        {
+            await new TokenHolder().SetTokenAsync("", 0);
+            var response = await new CourierService().DepositParcelAsync(Configuration("wrong"), new ParcelInfo("TRK-WRONG", "0001", "600111222"));
+
+            Assert.Equal(ResponseStatusEnum.Error, response.Status);
+            Assert.Equal("401", response.Error.HttpStatus);
+            Assert.Equal("invalid_client", response.Error.Code);
+        }
+
+        [Fact]
+        public async Task DuplicatedTrackingIsCancelledAndDepositedAgain()
+        {
+            var service = new CourierService();
+            var parcel = new ParcelInfo("TRK-" + Guid.NewGuid().ToString("N"), "0001", "600111222");
+
+            var first = await service.DepositParcelAsync(Configuration(), parcel);
+            var again = await service.DepositParcelAsync(Configuration(), parcel);
+            var events = await service.GetParceEventsAsync(Configuration(), parcel.Tracking);
+
+            Assert.Equal(ResponseStatusEnum.Success, again.Status);
+            Assert.False(string.IsNullOrEmpty(first.Object.BoxNumber));
+            Assert.Equal(new[] { "deposited", "cancelled", "deposited" }, events.Object.ConvertAll(e => e.EventType));
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using PelviDor.Mobile.Business.Entities.Sync;
+using PelviDor.Mobile.Libraries.Interfaces.Resources.Remote;
+using PelviDor.Mobile.Resources.Remote.Portable;
+using Xunit;
+
+namespace Resources.Tests
+{
+    public class RemoteStoreTests : IClassFixture<ServerFixture>
+    {
+        private const string UserName = "0010100042";
+        private const string Password = "ruta42";
+        private const string Device = "PDA-00101-01";
+
+        private readonly RemoteStore _store;
+
+        public RemoteStoreTests(ServerFixture server)
+        {
+            TestEnvironment.EnsureInitialized();
+            _store = new RemoteStore { ServiceUrl = server.Url };
+        }
+
+        private DeviceDetails Request(Guid lastSnapshot = default) => new DeviceDetails
+        {
+            UserName = UserName, Password = Password, DeviceID = Device, UserID = "00042", FranchiseID = "00101", LastSnapshotID = lastSnapshot
+        };
+
+        [Fact]
+        public async Task SignsInAndDownloadsTheAssignedServices()
+        {
+            var login = await _store.ValidateUserLoginAsync(new ValidateLoginRequest { UserName = UserName, Password = Password, DeviceID = Device, ESN = Device }, 300, 2);
+            var services = await _store.GetAssignedServicesAsync(Request());
+
+            Assert.True(login.ValidCredentials);
+            Assert.Equal(TerminalValidationEnum.Valid, login.TerminalValidation);
+            Assert.Equal(new[] { "0010100001", "0010100002" }, services.NewServices.Select(s => s.Number).OrderBy(n => n));
+        }
+
+        [Fact]
+        public async Task WrongPasswordIsRefused()
+        {
+            var request = new ValidateLoginRequest { UserName = UserName, Password = "wrong", DeviceID = Device, ESN = Device };
+
+            await Assert.ThrowsAsync<UnauthorizedException>(() => _store.ValidateUserLoginAsync(request, 300, 2));
+        }
+
+        [Fact]
+        public async Task DeliveryUploadedIsDeliveredOnTheNextDownload()
+        {
+            var first = await _store.GetAssignedServicesAsync(Request());
+            var operation = new MobileOperation
+            {
+                ID = Guid.NewGuid(),
+                OperationType = OperationTypeEnum.WSFinalizarServicio,
+                OperationTime = DateTime.Now,
+                Parameters = JsonConvert.SerializeObject(new { serviceNumber = "0010100001", volumesProcessed = 2 })
+            };
+
+            var upload = await _store.SendMobileUploadsAsync(new MobileUploadRequest
+            {
+                UserName = UserName, Password = Password, DeviceID = Device, Operations = new System.Collections.Generic.List<MobileOperation> { operation }
+            });
+            var next = await _store.GetAssignedServicesAsync(Request(first.NewSnapshotUID));
+
+            Assert.Equal(new[] { operation.ID }, upload.ProcessedOperationsList);
+            var delivered = Assert.Single(next.UpdatedServices);
+            Assert.Equal(("0010100001", "FIN"), (delivered.Number, delivered.CurrentState));
+        }
+    }
+}
