@@ -179,7 +179,7 @@ namespace PelviDor.Mobile.Libraries.Logging
             // With DELETE journal mode, the rollback journal file is removed after each
             // transaction, so only the database file stays in the Logs folder between writes.
             string configureCoommmand = string.Format("PRAGMA journal_mode=DELETE");
-            connection.Query<object>(configureCoommmand);
+            connection.ExecuteScalar<string>(configureCoommmand);
 
             _connection = connection;
             _currentDatabaseCreationDate = DateTime.Now;

@@ -14,6 +14,11 @@ namespace PelviDor.Mobile.Libraries.Logging
         PushNotifications,
         Activity,
         Geocoding,
-        Routing
+        Routing,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        GeneralBusiness,
+        Sync = Synchronization,
     }
 }

@@ -159,7 +159,7 @@ namespace PelviDor.Mobile.Libraries.Logging
 
             // Setting pragmas
             var pragma = string.Format("PRAGMA journal_mode=DELETE");
-            connection.Query<object>(pragma);
+            connection.ExecuteScalar<string>(pragma);
 
             // Creating a connection also replaces the shared connection and resets the creation
             // date, including when called from ExecuteNewConnection, whose using block then

@@ -127,7 +127,7 @@ namespace PelviDor.Mobile.Resources.Local.SQLiteDB
             localConnection = new SQLiteConnection(new SQLiteConnectionString(await GetDatabasePathAsync(), false, Device.DeviceId));
 
             var queryResults = string.Format("PRAGMA journal_mode=DELETE");
-            localConnection.Query<Object>(queryResults);
+            localConnection.ExecuteScalar<string>(queryResults);
 
             return localConnection;
         }

@@ -14,7 +14,7 @@ namespace PelviDor.Mobile.Resources.Remote.Portable
 	public class MobilePaymentRemoteStore : RemoteStoreBase, IMobilePaymentRemoteStore
 	{
         public string ServiceUrl { get; set; }
-        public int Timeout { get; set; }
+        public int Timeout { get; set; } = 100;
 
 		/// <summary>
 		/// The order is serialized as JSON and POSTed, since no method is given.

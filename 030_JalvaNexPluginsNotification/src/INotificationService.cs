@@ -11,24 +11,24 @@ namespace JalvaNex.Plugins.Notification
 {
     /// <summary>
     /// The messaging between view models, presentation, business logic and views. One-way messages
-    /// go to every subscriber of their exact type in the context they are published in; a two-way
+    /// go to every subscriber of their exact type in the channel they are published in; a two-way
     /// message (a question) goes to one such subscriber, whose answer the publisher awaits.
-    /// Contexts are plain names; "DEFAULT" is the one used when none is given.
+    /// Channels are plain names; "DEFAULT" is the one used when none is given.
     /// </summary>
     public interface INotificationService
     {
         /// <summary>
         /// Subscribes a handler to the one-way messages of type <typeparamref name="TMessage"/>
-        /// published in <paramref name="context"/>. The token undoes the subscription.
+        /// published in <paramref name="channel"/>. The token undoes the subscription.
         /// </summary>
-        SubscriptionToken Subscribe<TMessage>(Func<TMessage, Task> handler, string context = NotificationService.DefaultContext);
+        SubscriptionToken Subscribe<TMessage>(Func<TMessage, Task> handler, string channel = NotificationService.DefaultChannel);
 
         /// <summary>
         /// Subscribes a handler that answers the two-way messages of type
-        /// <typeparamref name="TMessage"/> asked in <paramref name="context"/>. When several
-        /// handlers answer the same type and context, the last one subscribed answers.
+        /// <typeparamref name="TMessage"/> asked in <paramref name="channel"/>. When several
+        /// handlers answer the same type and channel, the last one subscribed answers.
         /// </summary>
-        SubscriptionToken Subscribe<TMessage, TResult>(Func<TMessage, Task<TResult>> handler, string context = NotificationService.DefaultContext);
+        SubscriptionToken Subscribe<TMessage, TResult>(Func<TMessage, Task<TResult>> handler, string channel = NotificationService.DefaultChannel);
 
         /// <summary>
         /// Ends a subscription; a null or already ended token does nothing.
@@ -36,44 +36,45 @@ namespace JalvaNex.Plugins.Notification
         void Unsubscribe(SubscriptionToken token);
 
         /// <summary>
-        /// Hands the message to every subscriber of its type and context, one after the other,
+        /// Hands the message to every subscriber of its type and channel, one after the other,
         /// and completes when they all have handled it.
         /// </summary>
-        Task PublishAsync(INotificationOneWayMessage message, string context = NotificationService.DefaultContext);
+        Task PublishAsync(INotificationOneWayMessage message, string channel = NotificationService.DefaultChannel);
 
         /// <summary>
-        /// Asks the question to the last subscriber of its type and context and returns its
+        /// Asks the question to the last subscriber of its type and channel and returns its
         /// answer; with no subscriber the answer is null (default). A failing subscriber gives a
         /// <see cref="Exceptions.NotificationErrorException"/>.
         /// </summary>
-        Task<TResult> PublishAsync<TResult>(NotificationTwoWayMessage message, string context = NotificationService.DefaultContext);
+        Task<TResult> PublishAsync<TResult>(NotificationTwoWayMessage message, string channel = NotificationService.DefaultChannel);
 
         /// <summary>
         /// Publishes the message a moment later, on a worker, and returns at once without waiting
-        /// for the subscribers. With <paramref name="waitForSubscriber"/> a message that finds no
-        /// subscriber then is kept and goes to the first handler that subscribes to its type and
-        /// context.
+        /// for the subscribers. A message that answers a user's action
+        /// (<paramref name="userInteraction"/>: a scan, a closed screen) or that must be shown
+        /// (<paramref name="forceMessage"/>) must reach the user: when it finds no subscriber then,
+        /// it is kept and goes to the first handler that subscribes to its type and channel.
         /// </summary>
-        Task DelayedPublishAsync(INotificationOneWayMessage message, string context = NotificationService.DefaultContext, bool waitForSubscriber = false);
+        Task DelayedPublishAsync(INotificationOneWayMessage message, string channel = NotificationService.DefaultChannel, bool userInteraction = false, bool forceMessage = false);
 
         /// <summary>
         /// Publishes an error text as a generic message.
         /// </summary>
-        Task PublishErrorNotificationAsync(string message, NotificationModeEnum mode = NotificationModeEnum.Persistent, string context = NotificationService.DefaultContext);
+        Task PublishErrorNotificationAsync(string message, NotificationModeEnum mode = NotificationModeEnum.Persistent, string channel = NotificationService.DefaultChannel);
 
         /// <summary>
         /// Publishes an information text as a generic message.
         /// </summary>
-        Task PublishInfoNotificationAsync(string message, NotificationModeEnum mode = NotificationModeEnum.Default, string context = NotificationService.DefaultContext);
+        Task PublishInfoNotificationAsync(string message, NotificationModeEnum mode = NotificationModeEnum.Default, string channel = NotificationService.DefaultChannel);
 
         /// <summary>
         /// Asks a question with one of the fixed answer groups and returns the answer.
         /// </summary>
-        Task<NotificationGenericQuestionResult> PublishGenericQuestionNotificationAsync(string question, NotificationTwoWayAnswersGroupEnum possibleAnswers = NotificationTwoWayAnswersGroupEnum.YesNo, string context = NotificationService.DefaultContext);
+        Task<NotificationGenericQuestionResult> PublishGenericQuestionNotificationAsync(string question, NotificationTwoWayAnswersGroupEnum possibleAnswers = NotificationTwoWayAnswersGroupEnum.YesNo, string channel = NotificationService.DefaultChannel);
 
         /// <summary>
         /// Asks a question whose answers are the given texts and returns the chosen one.
         /// </summary>
-        Task<NotificationQuestionCustomAnswerResult> PublishQuestionWithCustomAnswerNotificationAsync(string question, IList<string> possibleAnswers, string context = NotificationService.DefaultContext);
+        Task<NotificationQuestionCustomAnswerResult> PublishQuestionWithCustomAnswerNotificationAsync(string question, IList<string> possibleAnswers, string channel = NotificationService.DefaultChannel);
     }
 }

@@ -49,7 +49,7 @@ namespace Honeywell.AIDC.CrossPlatform
     }
 
     /// <summary>The device's reader as the cross-platform SDK shows it.</summary>
-    public class BarcodeReader
+    public class BarcodeReader : IDisposable
     {
         static readonly List<BarcodeReader> _open = new List<BarcodeReader>();
 
@@ -102,6 +102,15 @@ namespace Honeywell.AIDC.CrossPlatform
         {
             IsTriggerOn = on;
             return Task.CompletedTask;
+        }
+
+        public void Dispose()
+        {
+            IsReaderOpened = false;
+            lock (_open)
+            {
+                _open.Remove(this);
+            }
         }
 
         /// <summary>Delivers a scanned barcode to the open, enabled readers (the user pulls the hardware trigger or the app's software trigger is on).</summary>

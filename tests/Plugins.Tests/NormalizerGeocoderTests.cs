@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Plugin.NormalizerGeocoder;
 using Plugin.NormalizerGeocoder.Abstractions;
 using Plugin.NormalizerGeocoder.Core.Entities;
 using Xunit;
@@ -71,6 +72,22 @@ namespace Plugins.Tests
             var foreign = await NormalizeAsync(Address("Carrer Major, 5, Andorra", "ROOFTOP", "AD", "street_address"));
             Assert.Equal("TO_CHECK", foreign.Status);
             Assert.Equal(AddressStatusType.TO_CHECK, foreign.Result.Status);
+        }
+
+        [Fact]
+        public async Task Daily_limit_allows_that_many_requests_and_then_refuses_without_asking_the_service()
+        {
+            Android.App.ActivityThread.Current.DataDirectory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "plugins-tests-" + System.Guid.NewGuid().ToString("N"));
+
+            var geocoder = new NormalizerGeocoderPluginImplementation();
+            geocoder.Init("key", 2);
+            Assert.False(geocoder.DailyLimitExceeded());
+            Assert.False(geocoder.DailyLimitExceeded());
+            Assert.True(geocoder.DailyLimitExceeded());
+
+            var refused = await geocoder.GeocodeAddressAsync("Carrer Major, 5", "Barcelona", "08001", "ES");
+            Assert.Equal("DAILY_LIMIT", refused.Status);
+            Assert.Null(refused.Result);
         }
 
         [Fact]

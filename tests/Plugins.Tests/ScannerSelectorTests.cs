@@ -13,6 +13,7 @@ using Xunit;
 
 namespace Plugins.Tests
 {
+    [Collection("Mvx")]
     public class ScannerSelectorTests
     {
         private class TestDevice : IDevice

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using PelviDor.Mobile.Business.Entities.Operation.Payment;
 using PelviDor.Mobile.Business.Entities.Sync;
 using PelviDor.Mobile.Libraries.Interfaces.Resources.Remote;
 using PelviDor.Mobile.Resources.Remote.Portable;
@@ -15,11 +16,13 @@ namespace Resources.Tests
         private const string Password = "ruta42";
         private const string Device = "PDA-00101-01";
 
+        private readonly ServerFixture _server;
         private readonly RemoteStore _store;
 
         public RemoteStoreTests(ServerFixture server)
         {
             TestEnvironment.EnsureInitialized();
+            _server = server;
             _store = new RemoteStore { ServiceUrl = server.Url };
         }
 
@@ -68,6 +71,20 @@ namespace Resources.Tests
             Assert.Equal(new[] { operation.ID }, upload.ProcessedOperationsList);
             var delivered = Assert.Single(next.UpdatedServices);
             Assert.Equal(("0010100001", "FIN"), (delivered.Number, delivered.CurrentState));
+        }
+    
+        [Fact]
+        public async Task PaymentOrderIsSetCheckedAndCancelled()
+        {
+            var payments = new MobilePaymentRemoteStore { ServiceUrl = _server.Url + "/" };
+
+            var order = await payments.SetPaymentOrderAsync(new Order("MYMOID", "600111222", "0010100001", "PAGO", "1250"), UserName, Password, Device);
+            var paid = await payments.CheckPaymentOrderAsync(order.OrderId, UserName, Password, Device);
+            await payments.CancelPaymentOrderAsync(order.OrderId, UserName, Password, Device);
+            var cancelled = await payments.CheckPaymentOrderAsync(order.OrderId, UserName, Password, Device);
+
+            Assert.Equal(("true", "true"), (order.ResultCode, paid.ResultCode));
+            Assert.Equal(("false", "ORDER_CANCELLED"), (cancelled.ResultCode, cancelled.ResultDetail));
         }
     }
 }

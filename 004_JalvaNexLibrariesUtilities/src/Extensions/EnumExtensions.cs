@@ -29,6 +29,22 @@ namespace JalvaNex.Libraries.Utilities.Extensions
             return attribute == null ? value.ToString() : attribute.Value;
         }
 
+        /// <summary>
+        /// The flags of type with those of value set, e.g. A.Add(B) is A | B.
+        /// </summary>
+        public static T Add<T>(this Enum type, T value)
+        {
+            return (T)Enum.ToObject(typeof(T), Convert.ToInt64(type) | Convert.ToInt64(value));
+        }
+
+        /// <summary>
+        /// The flags of type with those of value cleared, e.g. (A | B).Remove(B) is A.
+        /// </summary>
+        public static T Remove<T>(this Enum type, T value)
+        {
+            return (T)Enum.ToObject(typeof(T), Convert.ToInt64(type) & ~Convert.ToInt64(value));
+        }
+
         public static int GetIntValue(this Enum value)
         {
             return Convert.ToInt32(value);

@@ -58,5 +58,7 @@ namespace PelviDor.Mobile.Business.Entities.Common {
         SignatureCapture_Picking = 30,
         Internal = 31,
         Task = Tasks,
+        MotivosRegresionsEstats = RegressionStates,
+        NotasRecogidasServicios = 32,
     }
 }

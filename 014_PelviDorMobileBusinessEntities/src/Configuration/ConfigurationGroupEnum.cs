@@ -35,5 +35,6 @@ namespace PelviDor.Mobile.Business.Entities.Configuration {
         Personal = 21,
         Driving = 22,
         VibrateWaring = 23,
+        ApplicationParameters = 24,
     }
 }

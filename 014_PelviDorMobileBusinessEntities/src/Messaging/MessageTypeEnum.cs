@@ -51,9 +51,12 @@ namespace PelviDor.Mobile.Business.Entities.Messaging
         ConfirmedService = 30,
         PENDIENTES = 31,
         LEIDOS = 32,
+        [StringValue("Tarea")]
         Tasks = Task,
         Schedule = Schedules,
+        [StringValue("Mensajes Internos")]
         InternalMessages = InternalMessage,
+        [StringValue("Tareas tarde")]
         LateTask = LateTasks,
     }
 }

@@ -78,7 +78,6 @@ namespace PelviDor.Mobile.Business.Entities.Operation
 
         // Names the other parts use for this enum: a name that only differs in spelling
         // from a member above stands for that member; the rest follow on.
-        ReopenService = 0x80000000L,
         Picking = 0x100000000L,
         Delivery = 0x200000000L,
         DeliveryOne = 0x400000000L,
@@ -109,50 +108,173 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         DisputeEmpEsc = 0x800000000000000L,
         SubEnvase = 0x1000000000000000L,
         PatrulleroCerca = 0x2000000000000000L,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         AssignPassThroughPlatform = PassThroughPlatform,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         AssignPlatform = Platform,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         AssignReviewInPlatform = ReviewInPlatform,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         AssignWithholdInPlatform = WithholdInPlatform,
+        [ServiceType(ServiceTypeEnum.Picking)]
         AssignArrivalToPlatform = ArrivalToPlatform,
+        [ServiceType(ServiceTypeEnum.Picking)]
         AssignDepartureToPlatform = DepartureToPlatform,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         AssignArrivalFromPlatform = ArrivalFromPlatform,
+        [ServiceType(ServiceTypeEnum.Picking)]
         AssignConfirmationPickings = ConfirmationPickings,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         AssignConfirmationDeliveries = ConfirmationDeliveries,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         AssignMarkDeliveries = MarkDeliveries,
+        [ServiceType(ServiceTypeEnum.Picking)]
         AssignMarkPickings = MarkPickings,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         AssignPreClassifyPlatform = PreClassifyPlatform,
+        [ServiceType(ServiceTypeEnum.Delivery|ServiceTypeEnum.Picking)]
         AssignMarkServices = MarkServices,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         AssignLoadVehicle = LoadVehicle,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         AssignUnloadVehicle = UnloadVehicle,
+        [ServiceType(ServiceTypeEnum.Delivery | ServiceTypeEnum.Picking)]
         AssignRegressionStates = RegressionStates,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         AssignDepartureToPointCornerDestination = DepartureToPointCornerDestination,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         AssignDepositDeliveriesInPointCorner = DepositDeliveriesInPointCorner,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         AssignArrivalFromPointCornerDestination = ArrivalFromPointCornerDestination,
+        [ServiceType(ServiceTypeEnum.Picking)]
         AssignRemovePickingsFromPointCorner = RemovePickingsFromPointCorner,
+        [ServiceType(ServiceTypeEnum.Picking)]
         AssignArrivalFromPointCornerOrigin = ArrivalFromPointCornerOrigin,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         AssignMarkTransit = MarkTransit,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         CONFIRMATIONDELIVERIES = ConfirmationDeliveries,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         DEPARTURETOPOINTCORNERDESTINATION = DepartureToPointCornerDestination,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         DEPOSITDELIVERIESINPOINTCORNER = DepositDeliveriesInPointCorner,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         MARKDELIVERIES = MarkDeliveries,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         PASS_THROUGH_PLATFORM = PassThroughPlatform,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         WithHoldInPlatform = WithholdInPlatform,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         Loading = LoadVehicle,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         Unloading = UnloadVehicle,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         Load = LoadVehicle,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         Unload = UnloadVehicle,
+        [ServiceType(ServiceTypeEnum.Delivery)]
+        ReopenService = ReopenDeliveries,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         ReopenedDeliveries = ReopenDeliveries,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         Reopen = ReopenDeliveries,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         PreClassifyInPlatform = PreClassifyPlatform,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         ArrivalFromPointCornerForDestination = ArrivalFromPointCornerDestination,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         DepartureToPointCornerForDestination = DepartureToPointCornerDestination,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         NotificationReviewInPlatform = ReviewInPlatform,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         NotificationWithholdInPlatform = WithholdInPlatform,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         Review = ReviewInPlatform,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         PlatformReview = ReviewInPlatform,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         PlatformWithhold = WithholdInPlatform,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         PlatformPass = PassThroughPlatform,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         ConfirmDeliveries = ConfirmationDeliveries,
+        [ServiceType(ServiceTypeEnum.Picking)]
         ConfirmPickings = ConfirmationPickings,
+        // No single bit is left for the names below: each is the sign bit plus its own pair of
+        // lower bits, so Has() stays exact as long as two of them are not combined.
+        RecTrasladoCen = unchecked((long)0x8000000000000000UL) | 0x3L,
+        GuardarArchivo = unchecked((long)0x8000000000000000UL) | 0x5L,
+        DeliveryWeb = unchecked((long)0x8000000000000000UL) | 0x9L,
+        POD = unchecked((long)0x8000000000000000UL) | 0x11L,
+        NotDelivery = unchecked((long)0x8000000000000000UL) | 0x21L,
+        OnlyPhotosDeliveryWeb = unchecked((long)0x8000000000000000UL) | 0x41L,
+        BECInAlmOrigin = unchecked((long)0x8000000000000000UL) | 0x81L,
+        StockingAndChangeBec = unchecked((long)0x8000000000000000UL) | 0x101L,
+        Portfolio = unchecked((long)0x8000000000000000UL) | 0x201L,
+        B = unchecked((long)0x8000000000000000UL) | 0x401L,
+        Service = unchecked((long)0x8000000000000000UL) | 0x801L,
+        StockPickingDelivered = unchecked((long)0x8000000000000000UL) | 0x1001L,
+        DeliveryAssignment = unchecked((long)0x8000000000000000UL) | 0x2001L,
+        PointCorner = unchecked((long)0x8000000000000000UL) | 0x4001L,
+        DeliveryNotifyService = unchecked((long)0x8000000000000000UL) | 0x8001L,
+        PickingAssignment = unchecked((long)0x8000000000000000UL) | 0x10001L,
+        ServiceConfirmation = unchecked((long)0x8000000000000000UL) | 0x20001L,
+        PublicServiceConfirmation = unchecked((long)0x8000000000000000UL) | 0x40001L,
+        NotifyAboutClosedDelivery = unchecked((long)0x8000000000000000UL) | 0x80001L,
+        CreateVehicle = unchecked((long)0x8000000000000000UL) | 0x100001L,
+        UpdateVehicle = unchecked((long)0x8000000000000000UL) | 0x200001L,
+        ArrivalServiceAssignment = unchecked((long)0x8000000000000000UL) | 0x400001L,
+        DepartureServiceAssignment = unchecked((long)0x8000000000000000UL) | 0x800001L,
+        DocumentationPicking = unchecked((long)0x8000000000000000UL) | 0x1000001L,
+        BranchConfirmationPicking = unchecked((long)0x8000000000000000UL) | 0x2000001L,
+        ServiceReview = unchecked((long)0x8000000000000000UL) | 0x4000001L,
+        RouteToPlatform = unchecked((long)0x8000000000000000UL) | 0x8000001L,
+        DeliveriesFinished = unchecked((long)0x8000000000000000UL) | 0x10000001L,
+        PickingToPlatform = unchecked((long)0x8000000000000000UL) | 0x20000001L,
+        Return = unchecked((long)0x8000000000000000UL) | 0x40000001L,
+        PlatformToRoute = unchecked((long)0x8000000000000000UL) | 0x80000001L,
+        PickingsFinished = unchecked((long)0x8000000000000000UL) | 0x100000001L,
+        DestinationPointCorner = unchecked((long)0x8000000000000000UL) | 0x200000001L,
+        FinishTransitByPointCorner = unchecked((long)0x8000000000000000UL) | 0x400000001L,
+        TransitByPointCorner = unchecked((long)0x8000000000000000UL) | 0x800000001L,
+        FinishServicesInPuntoCorner = unchecked((long)0x8000000000000000UL) | 0x1000000001L,
+        FinishTransitByTransporter = unchecked((long)0x8000000000000000UL) | 0x2000000001L,
+        Pickups = unchecked((long)0x8000000000000000UL) | 0x4000000001L,
+        Find = unchecked((long)0x8000000000000000UL) | 0x8000000001L,
+        DELIVERY_ASSIGNATED = unchecked((long)0x8000000000000000UL) | 0x10000000001L,
+        DELIVERY_SCANNED = unchecked((long)0x8000000000000000UL) | 0x20000000001L,
+        DELIVERY_DONE = unchecked((long)0x8000000000000000UL) | 0x40000000001L,
+        DELIVERY_UNDONE = unchecked((long)0x8000000000000000UL) | 0x80000000001L,
+        DELIVERY_PHONE_SCANNED = unchecked((long)0x8000000000000000UL) | 0x100000000001L,
+        DELIVERY_MANUALLY_SCANNED = unchecked((long)0x8000000000000000UL) | 0x200000000001L,
+        DELIVERY_ASSIGNATED_DISTRIBUTION = unchecked((long)0x8000000000000000UL) | 0x400000000001L,
+        DELIVERY_IN_DEPOT = unchecked((long)0x8000000000000000UL) | 0x800000000001L,
+        DELIVERY_SATURDAY = unchecked((long)0x8000000000000000UL) | 0x1000000000001L,
+        DELIVERY_OUT_OF_DATE = unchecked((long)0x8000000000000000UL) | 0x2000000000001L,
+        DELIVERY_MERGED = unchecked((long)0x8000000000000000UL) | 0x4000000000001L,
+        DELIVERY_WAIT_1 = unchecked((long)0x8000000000000000UL) | 0x8000000000001L,
+        DELIVERY_WAIT_2 = unchecked((long)0x8000000000000000UL) | 0x10000000000001L,
+        DELIVERY_WAIT_3 = unchecked((long)0x8000000000000000UL) | 0x20000000000001L,
+        RECOLLECTION_ASSIGNATED = unchecked((long)0x8000000000000000UL) | 0x40000000000001L,
+        RECOLLECTION_SCANNED = unchecked((long)0x8000000000000000UL) | 0x80000000000001L,
+        RECOLLECTION_PHONE_SCANNED = unchecked((long)0x8000000000000000UL) | 0x100000000000001L,
+        RECOLLECTION_MANUALLY_SCANNED = unchecked((long)0x8000000000000000UL) | 0x200000000000001L,
+        RECOLLECTION_OUT_OF_DATE = unchecked((long)0x8000000000000000UL) | 0x400000000000001L,
+        RECOLLECTION_WAIT_1 = unchecked((long)0x8000000000000000UL) | 0x800000000000001L,
+        RECOLLECTION_WAIT_2 = unchecked((long)0x8000000000000000UL) | 0x1000000000000001L,
+        RECOLLECTION_WAIT_3 = unchecked((long)0x8000000000000000UL) | 0x2000000000000001L,
+        RECOLLECTION_DONE = unchecked((long)0x8000000000000000UL) | 0x6L,
+        RECOLLECTION_UNDONE = unchecked((long)0x8000000000000000UL) | 0xAL,
+        MULTIDELIVERY_DONE = unchecked((long)0x8000000000000000UL) | 0x12L,
+        BACK_DELIVERY = unchecked((long)0x8000000000000000UL) | 0x22L,
+        DELIVERY_END_DEPORT = unchecked((long)0x8000000000000000UL) | 0x42L,
+        RECOLLECTION_END_DEPORT = unchecked((long)0x8000000000000000UL) | 0x82L,
+        DELIVERY_BACK_END_DEPORT = unchecked((long)0x8000000000000000UL) | 0x102L,
+        MATERIAL_COLLECT = unchecked((long)0x8000000000000000UL) | 0x202L,
+        MATERIAL_COLLECTION_MERGED = unchecked((long)0x8000000000000000UL) | 0x402L,
+        OVER = unchecked((long)0x8000000000000000UL) | 0x802L,
+        OVER_ESP = unchecked((long)0x8000000000000000UL) | 0x1002L,
+        RETURN = unchecked((long)0x8000000000000000UL) | 0x2002L,
+        AIR = unchecked((long)0x8000000000000000UL) | 0x4002L,
     }
 }

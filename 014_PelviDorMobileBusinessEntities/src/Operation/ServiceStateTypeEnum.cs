@@ -49,6 +49,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         Closed = 28,
         Invoiced = 29,
         Terminated = 30,
+        [StringValue("FIN", "00")]
         DELIVERED = Delivered,
     }
 }

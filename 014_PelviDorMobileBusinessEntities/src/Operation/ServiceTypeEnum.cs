@@ -60,6 +60,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         StockEntry = 0x10000000000L,
         StockExit = 0x20000000000L,
         Return = 0x40000000000L,
+        [StringValue("1", "Entrega")]
         DELIVERY = Delivery,
     }
 }

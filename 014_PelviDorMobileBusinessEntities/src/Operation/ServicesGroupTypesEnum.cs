@@ -31,6 +31,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         PickingWithIssue = 10,
         NewDeliveriesAfterRouteCreated = 11,
         NewPickingsAfterRouteCreated = 12,
+        [StringValue("Label_Page_Title_Main_Pickings")]
         Picking = Pickings,
     }
 }

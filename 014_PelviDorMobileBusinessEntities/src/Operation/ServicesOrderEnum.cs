@@ -23,14 +23,16 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         // Names the other parts use for this enum: a name that only differs in spelling
         // from a member above stands for that member; the rest follow on.
         ProgrammedStartTime = 6,
-        ByPlannedRoute = 7,
+        [StringValue("Label_Dialog_Item_PlannedRoute")]
+        ByPlannedRoute = PlannedRoute,
         Reverse = 8,
         Route = 9,
         None = 10,
         Planning = 11,
-        NONE = 12,
+        NONE = None,
         PACKAGENUMBER = 13,
         Unread = 14,
+        [StringValue("Label_Dialog_Item_OrderManual")]
         MANUAL = Manual,
     }
 }

@@ -11,8 +11,8 @@ namespace PelviDor.Mobile.Business.Entities.Sync
 
         // Names the other parts use for this enum: a name that only differs in spelling
         // from a member above stands for that member; the rest follow on.
-        Pending = 4,
-        Sent = 5,
-        Failed = 6,
+        Pending = ToUpload,
+        Sent = Uploaded,
+        Failed = Error,
     }
 }

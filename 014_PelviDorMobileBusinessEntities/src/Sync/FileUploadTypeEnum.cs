@@ -40,7 +40,9 @@ namespace PelviDor.Mobile.Business.Entities.Sync
         DocumentPhoto = 18,
         ManifestPhoto = 19,
         NotificationSignature = 20,
+        [StringValue("1")]
         Signature = Signatures,
+        [StringValue("2")]
         Image = Images,
     }
 }

@@ -43,15 +43,15 @@ namespace PelviDor.Mobile.Business.Entities.Sync
         // from a member above stands for that member; the rest follow on.
         ActionsReset = 0x1,
         Login = 0x80,
-        ReferenceDataSync = 0x100,
-        Downloads = 0x200,
-        Uploads = 0x400,
+        ReferenceDataSync = ReferenceData,
+        Downloads = Services | Messages | ReferenceData,
+        Uploads = MobileOperations,
         LastTraces = 0x800,
         AcceptMessages = 0x1000,
-        UserMessages = 0x2000,
-        Operations = 0x4000,
-        Reference = 0x8000,
-        Upload = 0x10000,
+        UserMessages = Messages,
+        Operations = MobileOperations,
+        Reference = ReferenceData,
+        Upload = MobileOperations,
         All = 0x20000,
     }
 }

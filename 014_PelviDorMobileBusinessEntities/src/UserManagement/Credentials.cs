@@ -1,4 +1,6 @@
 using System;
+using System.Security.Cryptography;
+using System.Text;
 using PelviDor.Mobile.Business.Entities.Common;
 
 namespace PelviDor.Mobile.Business.Entities.UserManagement
@@ -23,6 +25,38 @@ namespace PelviDor.Mobile.Business.Entities.UserManagement
         public string VehicleType { get; set; }
         public Guid RecordUID { get; set; }
         public byte[] RowVersion { get; set; }
+
+        private string _passwordHash;
+
+        /// <summary>
+        /// SHA-256 of Password as hex unless a hash was set, so the stored credentials and the ones
+        /// typed at login compare by hash; no password gives no hash.
+        /// </summary>
+        public string PasswordHash
+        {
+            get
+            {
+                if (_passwordHash != null || Password == null)
+                    return _passwordHash;
+
+                using (var sha = SHA256.Create())
+                {
+                    var hash = sha.ComputeHash(Encoding.UTF8.GetBytes(Password));
+                    return BitConverter.ToString(hash).Replace("-", string.Empty);
+                }
+            }
+            set { _passwordHash = value; }
+        }
+
+        /// <summary>
+        /// Set when these credentials must not be used to sign in.
+        /// </summary>
+        public bool InvalidCredentials { get; set; }
+
+        /// <summary>
+        /// The user works at an assigned point corner (its type and code are set).
+        /// </summary>
+        public bool HasPointCorner => !string.IsNullOrEmpty(PointCornerType) && !string.IsNullOrEmpty(PointCornerCode);
 
         /// <summary>
         /// Format: Password|Profile|ValidUntil|PointCornerType|PointCornerCode|PointCornerRootType|

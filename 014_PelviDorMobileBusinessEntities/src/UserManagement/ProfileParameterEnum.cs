@@ -305,5 +305,6 @@ namespace PelviDor.Mobile.Business.Entities.UserManagement
         ALLOWEDANOMALIESCOLLECT = 270,
         ALLOWEDDELIVERYFINALIZEPOINTCORNERS = 271,
         ALLOWEDCOLLECTIONFINALIZEPOINTCORNERS = 272,
+        ConsultarPicosUnitarios,
     }
 }

@@ -8,7 +8,6 @@ using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
 using PelviDor.Mobile.Business.Entities.Operation.PointCorners;
 using PelviDor.Mobile.Business.Entities.Operation.Routes;
-using PelviDor.Mobile.Business.Entities.Profile;
 using PelviDor.Mobile.Business.Entities.Sync;
 using PelviDor.Mobile.Business.Entities.Sync.Anomalies;
 using PelviDor.Mobile.Business.Entities.UserManagement;
@@ -295,6 +294,11 @@ namespace PelviDor.Mobile.Business.Logic.Assignment
         /// Indica si se muestra el campo de matrícula o no
         /// </summary>
         public virtual bool CanAddLicensePlate => false;
+
+        /// <summary>
+        /// Indica si se muestra la selección de ruta o no
+        /// </summary>
+        public virtual bool CanAddRoute => false;
 
         /// <summary>
         /// Indica si la matrícula se puede introducir con el teclado (verdadero) o es obligatorio que sea por lectura del código de barras correspondiente (falso)

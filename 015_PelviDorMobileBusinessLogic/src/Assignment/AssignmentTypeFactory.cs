@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PelviDor.Mobile.Business.Entities.Operation;
-using PelviDor.Mobile.Business.Logic.Assignment.Common;
 using PelviDor.Mobile.Business.Logic.Assignment.Deliveries;
 using PelviDor.Mobile.Business.Logic.Assignment.Pickings;
 using PelviDor.Mobile.Business.Logic.Assignment.Services;

@@ -4,7 +4,6 @@ using PelviDor.Mobile.Business.Entities.Operation.PointCorners;
 using PelviDor.Mobile.Business.Entities.Operation.Routes;
 using PelviDor.Mobile.Business.Entities.Sync;
 using PelviDor.Mobile.Business.Entities.Sync.Anomalies;
-using PelviDor.Mobile.Business.Entities.Sync.Geolocation;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;

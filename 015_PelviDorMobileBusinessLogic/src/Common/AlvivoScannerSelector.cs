@@ -39,7 +39,7 @@ namespace PelviDor.Mobile.Business.Logic.Common
             // logoff even when a device is set.
             if(bluetoothDefault.MacAddress == GeneralConfiguration.GetBluetoothDisabledKey() || GeneralConfiguration.GetIgnoreBluetoothBarcodeProviderUntilLogoffVAlue())
             {
-                usableProviders = usableProviders.Where(p => p.Source != ScannerSourceEnum.BluetoothDevice);
+                usableProviders = usableProviders.Where(p => p.Source != ScannerSourceEnum.BluetoothSPP);
             }
             return usableProviders;
         }

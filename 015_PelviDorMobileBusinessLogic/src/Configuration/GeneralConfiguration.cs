@@ -17,7 +17,6 @@ using PelviDor.Mobile.Business.Logic.Common;
 using PelviDor.Mobile.Business.Logic.Configuration.ConfigurationTypes;
 using PelviDor.Mobile.Business.Logic.MobileOperations;
 using PelviDor.Mobile.Business.Logic.Notifications;
-using PelviDor.Mobile.Business.Logic.Services.Configuration;
 using PelviDor.Mobile.Business.Logic.Sync;
 using PelviDor.Mobile.Libraries.Interfaces.Common;
 using PelviDor.Mobile.Libraries.Interfaces.Configuration;

@@ -7,8 +7,6 @@ using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
 using PelviDor.Mobile.Business.Entities.Sync;
 using PelviDor.Mobile.Libraries.Interfaces.Operation;
-using PelviDor.Mobile.Libraries.Interfaces.Operation.References;
-using PelviDor.Mobile.Libraries.Utilities.Logging;
 
 
 namespace PelviDor.Mobile.Business.Logic.MobileOperations

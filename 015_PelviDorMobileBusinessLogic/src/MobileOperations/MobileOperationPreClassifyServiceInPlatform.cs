@@ -4,7 +4,6 @@ using JalvaNex.Libraries.Utilities.Extensions;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
 using PelviDor.Mobile.Business.Entities.Sync;
-using PelviDor.Mobile.Libraries.Interfaces.Operation.References;
 using PelviDor.Mobile.Libraries.Utilities;
 
 

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Sync;
-using PelviDor.Mobile.Libraries.Interfaces.Operation.RouteManagement;
 using MvvmCross;
 
 namespace PelviDor.Mobile.Business.Logic.MobileOperations

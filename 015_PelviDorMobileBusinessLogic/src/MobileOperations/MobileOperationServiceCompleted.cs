@@ -4,12 +4,9 @@ using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Logic.Operation;
 using PelviDor.Mobile.Business.Logic.Sync;
-using PelviDor.Mobile.Libraries.Interfaces.Operation.Calls;
-using PelviDor.Mobile.Libraries.Interfaces.Operation.RouteManagement;
 using MvvmCross;
 using Newtonsoft.Json;
 using JalvaNex.Libraries.Utilities.Extensions;
-using PelviDor.Mobile.Business.Logic.ReferenceData;
 using PelviDor.Mobile.Business.Entities.Sync;
 using PelviDor.Mobile.Libraries.Interfaces.Operation.Reference;
 

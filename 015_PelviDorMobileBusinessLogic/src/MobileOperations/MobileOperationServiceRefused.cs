@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
 using PelviDor.Mobile.Business.Entities.Sync;
-using PelviDor.Mobile.Business.Entities.Workflow;
 
 namespace PelviDor.Mobile.Business.Logic.MobileOperations
 {

@@ -6,9 +6,7 @@ using System.Threading.Tasks;
 
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
-using PelviDor.Mobile.Business.Entities.Pick;
 using PelviDor.Mobile.Business.Entities.Sync;
-using PelviDor.Mobile.Business.Entities.Workflow;
 using PelviDor.Mobile.Business.Logic.Operation;
 using PelviDor.Mobile.Business.Logic.Sync;
 using PelviDor.Mobile.Libraries.Utilities;
@@ -130,7 +128,30 @@ namespace PelviDor.Mobile.Business.Logic.MobileOperations
                 {OperationTypeEnum.DepositPickingPointCornerResult, typeof(MobileOperationInPointCorner) },
                 {OperationTypeEnum.ManualMarkTransit, typeof(MobileOperationMarkTransit) },
                 {OperationTypeEnum.CitiboxNotificationPicking, typeof(MobileOperationServiceCitibox) },
-                {OperationTypeEnum.DeliveryServiceOutside, typeof(MobileOperationAddFranchiseVehicle) }
+                {OperationTypeEnum.DeliveryServiceOutside, typeof(MobileOperationAddFranchiseVehicle) },
+                // Names other callers give the same operations: each goes to the handler of the model they pass.
+                {OperationTypeEnum.DeliveryServiceRead, typeof(MobileOperationServiceRead) },
+                {OperationTypeEnum.PickingServiceRead, typeof(MobileOperationServiceRead) },
+                {OperationTypeEnum.PlannedRoute_FinalResult, typeof(MobileOperationPlannedRoute) },
+                {OperationTypeEnum.OperationApplicationClose, typeof(MobileOperationApplicationClosed) },
+                {OperationTypeEnum.MobileConfigurationChanged, typeof(MobileOperationConfigurationChanged) },
+                {OperationTypeEnum.Manifest, typeof(MobileOperationManifestDelivery) },
+                {OperationTypeEnum.PreClassifyToPlatform, typeof(MobileOperationPreClassifyServiceInPlatform) },
+                {OperationTypeEnum.PickupMobileServiceGeolocated, typeof(MobileOperationServiceGeolocated) },
+                {OperationTypeEnum.DeliveryMobileServiceGeolocated, typeof(MobileOperationServiceGeolocated) },
+                {OperationTypeEnum.geolocalizacion_entrega, typeof(MobileOperationServiceGeolocated) },
+                {OperationTypeEnum.geolocalizacion_recogida, typeof(MobileOperationServiceGeolocated) },
+                {OperationTypeEnum.AppInitialized, typeof(MobileOperationApplicationInitialized) },
+                {OperationTypeEnum.AddExtraRoute, typeof(MobileOperationVehicleExtra) },
+                {OperationTypeEnum.G3NotificationResponse, typeof(MobileOperationRequestedCapture) },
+                {OperationTypeEnum.MobileOperationVehicleExitsPlatform, typeof(MobileOperationVehicleExitsPlatform) },
+                {OperationTypeEnum.VehicleExit, typeof(MobileOperationVehicleExitsPlatform) },
+                {OperationTypeEnum.VehicleEntersPlatform, typeof(MobileOperationVehicleEntersPlatform) },
+                {OperationTypeEnum.VehicleEntry, typeof(MobileOperationVehicleEntersPlatform) },
+                {OperationTypeEnum.P89_ADD_VEHICLE_PLAT, typeof(MobileOperationAddFranchiseVehicle) },
+                {OperationTypeEnum.ServInfo, typeof(MobileOperationServiceInfoRequest) },
+                {OperationTypeEnum.PassThroughPlatform, typeof(MobileOperationPassThroughPlatform) },
+                {OperationTypeEnum.RetryCitiboxService, typeof(MobileOperationServiceCitibox) }
             };
         }
 

@@ -51,7 +51,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
             _dataAccess = dataAccess ?? throw new ArgumentNullException(nameof(dataAccess));
             // Only public properties declared on the type itself are copied during updates.
             // Inherited properties keep their cached values.
-            _propertyList = typeof(Business.Entities.Operation.OperationType).GetProperties(includeInherited: false, includeNonPublic: false);
+            _propertyList = typeof(Business.Entities.Operation.OperationType).GetProperties(includeInherited: false, onlyPublic: true);
         }
 
         /// <inheritdoc />

@@ -46,7 +46,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
         public AllReceiverTypes(Store dataAccess)
         {
             // Only public properties declared on ReceiverType itself are copied during updates.
-            _propertyList = typeof(ReceiverType).GetProperties(includeInherited: false, includeNonPublic: false);
+            _propertyList = typeof(ReceiverType).GetProperties(includeInherited: false, onlyPublic: true);
             _dataAccess = dataAccess ?? throw new ArgumentNullException(nameof(dataAccess));
         }
 

@@ -23,7 +23,6 @@ namespace PelviDor.Mobile.Business.Logic.Operation
     using Libraries.Interfaces.UserManagement;
     using Libraries.Logging;
     using Libraries.Utilities;
-    using Libraries.Utilities.Extensions;
     using JalvaNex.Libraries.Utilities.Extensions;
     using JalvaNex.Plugins.Device;
     using JalvaNex.Plugins.Device.Core;

@@ -2,7 +2,6 @@ using GeoJSON.Net.Geometry;
 using PelviDor.Mobile.Business.Entities.Common;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Operation.ServiceLists;
-using PelviDor.Mobile.Business.Logic.Operation.ConcreteOperations;
 using PelviDor.Mobile.Business.Logic.Operation.Routing;
 using PelviDor.Mobile.Business.Logic.Sync;
 using PelviDor.Mobile.Libraries.Interfaces.Common;

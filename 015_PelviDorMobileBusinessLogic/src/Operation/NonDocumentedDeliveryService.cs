@@ -1,9 +1,11 @@
 using PelviDor.Mobile.Business.Entities.Common;
 using PelviDor.Mobile.Business.Entities.Operation;
+using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
 using PelviDor.Mobile.Business.Entities.Operation.PointCorners;
 using PelviDor.Mobile.Business.Entities.Sync;
 using PelviDor.Mobile.Business.Entities.Sync.Anomalies;
 using PelviDor.Mobile.Business.Logic.Notifications;
+using PelviDor.Mobile.Business.Logic.Common;
 using PelviDor.Mobile.Libraries.Utilities;
 using MvvmCross;
 using System;

@@ -15,7 +15,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
 
 		public static bool ServiceFranchiseChanged(this ServiceLocalChange change) => change.NewFranchise != string.Empty;
 
-		public static bool ServiceStateChanged(this ServiceLocalChange change) => change.NewState != ServiceLocalFinalStateEnum.NotChanged;
+		public static bool ServiceStateChanged(this ServiceLocalChange change) => change.NewState != ServiceStateTypeEnum.Unknow;
 		public static bool CheckIssuesAdded(this ServiceLocalChange change) => change.IssueTypeId != string.Empty;
 		public static bool CheckDeliveredVolumesChanged(this ServiceLocalChange change) => change.DeliveredVolumes != -1;
 		public static bool CheckCompletionTriesChanged(this ServiceLocalChange change) => change.CompletionTries != -1;

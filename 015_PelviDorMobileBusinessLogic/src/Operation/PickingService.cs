@@ -12,7 +12,6 @@ using PelviDor.Mobile.Libraries.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using IMessagesList = PelviDor.Mobile.Business.Logic.Messaging.IMessagesList;
 using MessagesList = PelviDor.Mobile.Business.Logic.Messaging.MessagesList;
 using OperationTypeEnum = PelviDor.Mobile.Business.Entities.Sync.OperationTypeEnum;
 

@@ -123,7 +123,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
             Assignments[assignment.ServiceNumber].Franchise = assignment.Franchise;
         }
 
-        public async Task DeleteServiceAsync(string serviceNumber, ServicePickTypeEnum pickType)
+        public async Task DeleteServiceAsync(string serviceNumber, ServicePickTypeEnum pickType = ServicePickTypeEnum.Deleted)
         {
             if (Assignments.ContainsKey(serviceNumber))
             {

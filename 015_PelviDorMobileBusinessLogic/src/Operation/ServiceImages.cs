@@ -8,7 +8,6 @@ using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Sync;
 using PelviDor.Mobile.Business.Entities.Sync.Anomalies;
 using PelviDor.Mobile.Business.Logic.Common;
-using PelviDor.Mobile.Business.Logic.Operation.Assistant;
 using PelviDor.Mobile.Business.Logic.Sync;
 using PelviDor.Mobile.Libraries.Interfaces.Anomalies;
 using PelviDor.Mobile.Libraries.Interfaces.Common;
@@ -193,7 +192,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
         /// Saves the issue photos and, if requested, a signature, all under the title "state
         /// name|services description".
         /// </summary>
-        public static async Task<(ImageSaveEnum, List<string>)> SaveIssueImagesAsync(IssueSave issueInfo, DateTime currentDate, Dictionary<Guid, string> operationIds, bool issueHasSignature)
+        public static async Task<(ImageSaveEnum Result, List<string> FileNames)> SaveIssueImagesAsync(IssueSave issueInfo, DateTime currentDate, Dictionary<Guid, string> operationIds, bool issueHasSignature)
         {
             await LoggingManager.Instance.LogImagesInfoAsync(">>>>> ISSUE IMAGES SAVE STARTED <<<<<");
             await LoggingManager.Instance.LogImagesInfoAsync($"Main service number: {issueInfo.Issue.ParentServiceNumber}");
@@ -603,7 +602,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
         /// UsingAlternativeDestPath and signature PhotoCompleteWriteError gives 2. NoPathsAvailable
         /// and UsingAlternativeSignaturePath are not checked and give 0 on their own.
         /// </summary>
-        public static int GetImageSaveGlobalResult(ImageSaveEnum photoSaveResult, ImageSaveEnum signatureSaveResult = ImageSaveEnum.Ok)
+        public static int GetImageSaveGlobalResult(this ImageSaveEnum photoSaveResult, ImageSaveEnum signatureSaveResult = ImageSaveEnum.Ok)
         {
             if (photoSaveResult.Has(ImageSaveEnum.PhotoCompleteWriteError) || signatureSaveResult.Has(ImageSaveEnum.PhotoCompleteWriteError))
             {

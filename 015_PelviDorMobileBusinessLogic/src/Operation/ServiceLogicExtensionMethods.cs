@@ -3,16 +3,13 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using PelviDor.Mobile.Business.Entities.Sync.Anomalies;
 using PelviDor.Mobile.Business.Entities.Operation;
-using PelviDor.Mobile.Business.Entities.Operation.Services;
 using PelviDor.Mobile.Business.Entities.Operation.PointCorners;
 using PelviDor.Mobile.Business.Logic.Operation.Assistants;
 using PelviDor.Mobile.Business.Logic.Operation.Services;
 using PelviDor.Mobile.Business.Entities.Operation.Assistants;
 using PelviDor.Mobile.Libraries.Utilities;
-using PelviDor.Mobile.Business.Entities.Operation.Fraction;
 using PelviDor.Mobile.Business.Entities.Sync;
 using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
-using PelviDor.Mobile.Business.Entities.Operation.Services.PickingService;
 
 namespace PelviDor.Mobile.Business.Logic.Operation
 {

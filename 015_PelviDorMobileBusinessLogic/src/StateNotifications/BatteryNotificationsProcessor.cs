@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using JalvaNex.Plugins.Device.Core;
 using PelviDor.Mobile.Business.Entities.Messaging;
 using PelviDor.Mobile.Business.Logic.Messaging;
-using PelviDor.Mobile.Business.Logic.Messaging.MessageProducers;
 using PelviDor.Mobile.Libraries.Logging;
 using PelviDor.Mobile.Libraries.Utilities;
 

@@ -18,12 +18,10 @@ using JalvaNex.Plugins.Notification.Messages;
 
 using MvvmCross;
 
-using PelviDor.Mobile.Business.Logic.Core;
 using PelviDor.Mobile.Libraries.CustomExceptions;
 using PelviDor.Mobile.Business.Logic.Notifications;
 using PelviDor.Mobile.Business.Logic.Common;
 using PelviDor.Mobile.Libraries.Interfaces.Resources.Remote;
-using PelviDor.Mobile.Libraries.Interfaces.Sync.Merge;
 using PelviDor.Plugins.GpsStatus.Core;
 
 namespace PelviDor.Mobile.Business.Logic.Sync

@@ -9,7 +9,6 @@ using PelviDor.Mobile.Business.Entities.Sync;
 using PelviDor.Mobile.Business.Logic.Messaging;
 using PelviDor.Mobile.Business.Logic.Notifications;
 using PelviDor.Mobile.Business.Logic.Operation;
-using PelviDor.Mobile.Business.Logic.Routing;
 using PelviDor.Mobile.Libraries.CustomExceptions;
 
 using JalvaNex.Libraries.Core.PluginServices;
@@ -85,10 +84,10 @@ namespace PelviDor.Mobile.Business.Logic.Sync
 			await logMethod.LogPointAsync("Reconciling snapshots (new messages)");
 			// The reconciled lists may be shorter than the lists in the response. The counts
 			// before and after reconciliation feed the persistence check below.
-			List<UserMessage> newMessages = await SyncProcessedItems.ReconcileSnapshotsAsync<UserMessage>(mResponse.NewMessages);
+			List<UserMessage> newMessages = await SyncProcessedItems.ReconcileSnapshotsAsync(mResponse.NewMessages);
 
 			await logMethod.LogPointAsync("Reconciling snapshots (updated messages)");
-			List<UserMessage> updatedMessages = await SyncProcessedItems.ReconcileSnapshotsAsync<UserMessage>(mResponse.UpdatedMessages);
+			List<UserMessage> updatedMessages = await SyncProcessedItems.ReconcileSnapshotsAsync(mResponse.UpdatedMessages);
 
 			SyncPersistenceExceptionParams syncExParam = new SyncPersistenceExceptionParams();
 			syncExParam.SyncInserts = mResponse.NewMessages.Count;

@@ -9,6 +9,7 @@ using PelviDor.Mobile.Business.Logic.Common;
 using PelviDor.Mobile.Business.Logic.Notifications;
 using PelviDor.Mobile.Libraries.Interfaces.Common;
 using PelviDor.Mobile.Plugins.Timer;
+using ITimer = PelviDor.Mobile.Plugins.Timer.ITimer;
 using MvvmCross;
 
 namespace PelviDor.Mobile.Business.Logic.Sync

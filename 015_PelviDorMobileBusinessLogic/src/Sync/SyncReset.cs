@@ -10,8 +10,6 @@ using PelviDor.Mobile.Business.Logic.Operation.Services.Lists;
 using PelviDor.Mobile.Business.Logic.Operation.VehiclesManagement;
 using PelviDor.Mobile.Business.Logic.UserManagement;
 using PelviDor.Mobile.Libraries.CustomExceptions;
-using PelviDor.Mobile.Libraries.CustomExceptions.Logic.Empaquetamiento;
-using PelviDor.Mobile.Libraries.CustomExceptions.Logic.Sync;
 using PelviDor.Mobile.Libraries.Interfaces.Common;
 using PelviDor.Mobile.Libraries.Interfaces.UserManagement;
 using PelviDor.Mobile.Libraries.Logging;

@@ -6,7 +6,6 @@ namespace PelviDor.Mobile.Business.Logic.Sync
 	using PelviDor.Mobile.Business.Entities.Sync;
 	using PelviDor.Mobile.Business.Logic.Messaging;
 	using PelviDor.Mobile.Libraries.Utilities.Sync;
-	using PelviDor.Mobile.Plugins.Courier.Packages;
 	using JalvaNex.Libraries.Utilities.Extensions;
 
 	/// <summary>

@@ -24,7 +24,6 @@ using JalvaNex.Plugins.Notification;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
-using PelviDor.Mobile.Business.Logic.StateNotifications.DataEvents;
 using PelviDor.Mobile.Libraries.Interfaces.UserManagement;
 using PelviDor.Mobile.Business.Entities.UserManagement;
 using PelviDor.Mobile.Resources.Local;
@@ -34,7 +33,6 @@ using PelviDor.Mobile.Libraries.Interfaces.Common.CollectionChanges;
 using PelviDor.Mobile.Business.Entities.Common;
 using System.Linq;
 using PelviDor.Mobile.Libraries.Logging;
-using PelviDor.Mobile.Libraries.Interfaces.StateNotifications;
 using PelviDor.Mobile.Libraries.Interfaces.Resources.Remote;
 using PelviDor.Mobile.Resources.Remote;
 using System.Collections.Generic;
@@ -278,7 +276,7 @@ namespace PelviDor.Mobile.Business.Logic.UserManagement
         {
             // The App Center user ID is the device ID, then a colon, then franchise followed by
             // user. For example, "dev1:ABCDE12345".
-            AppCenter.SetUserId($"{Device.DeviceId}:{franchiseID}{userID}");
+            Microsoft.AppCenter.AppCenter.SetUserId($"{Device.DeviceId}:{franchiseID}{userID}");
             var allServices = await AllServices.Instance;
             var synchronization = await Synchronization.Instance;
             var messagesList = await MessagesList.Instance;
@@ -316,7 +314,7 @@ namespace PelviDor.Mobile.Business.Logic.UserManagement
             var orderType = await ServicesOrderManager.GetCurrentOrderTypeAsync();
             // The default order is applied when none was saved, or when the previous order belongs
             // to another user or a reset.
-            if (orderType == ServicesOrderManager.ServicesOrderType.NotSaved || isDifferentUser || resetSync)
+            if (orderType == Business.Entities.Operation.ServicesOrderEnum.NONE || isDifferentUser || resetSync)
             {
                 // Apply the default services order
                 await ServicesOrderManager.ReorderAsync(allServices.Services.Values);

@@ -356,7 +356,7 @@ namespace PelviDor.Mobile.Business.Logic.UserManagement
             return default(RouteTypeEnum);
         }
 
-        public async Task<(bool RouteIsService, RouteTypeEnum RouteType)> ProfileMainIsRoutesAsync()
+        public async Task<(bool IsMain, RouteTypeEnum RouteType)> ProfileMainIsRoutesAsync()
         {
             var userAllowsServices    = await UserProfileAllowsServicesAsync();
             var userAllowsVehicle = await UserProfileAllowsVehiclesAsync();

@@ -13,13 +13,13 @@ using MvvmCross.Logging;
 namespace JalvaNex.Plugins.Notification.Core
 {
     /// <summary>
-    /// Keeps the subscriptions by message type and context and delivers the messages to them. A
-    /// message goes to the subscriptions of its exact type; a subscription made without a context
-    /// and a message published without one both use <see cref="DefaultContext"/>.
+    /// Keeps the subscriptions by message type and channel and delivers the messages to them. A
+    /// message goes to the subscriptions of its exact type; a subscription made without a channel
+    /// and a message published without one both use <see cref="DefaultChannel"/>.
     /// </summary>
     public class NotificationService : INotificationService
     {
-        public const string DefaultContext = "DEFAULT";
+        public const string DefaultChannel = "DEFAULT";
 
         #region Attributes
 
@@ -45,24 +45,24 @@ namespace JalvaNex.Plugins.Notification.Core
 
         #region Subscriptions
 
-        public SubscriptionToken Subscribe<TMessage>(Func<TMessage, Task> handler, string context = DefaultContext)
+        public SubscriptionToken Subscribe<TMessage>(Func<TMessage, Task> handler, string channel = DefaultChannel)
         {
             if (handler == null)
             {
                 throw new ArgumentNullException(nameof(handler));
             }
 
-            return AddSubscription(typeof(TMessage), context, message => handler((TMessage)message), null);
+            return AddSubscription(typeof(TMessage), channel, message => handler((TMessage)message), null);
         }
 
-        public SubscriptionToken Subscribe<TMessage, TResult>(Func<TMessage, Task<TResult>> handler, string context = DefaultContext)
+        public SubscriptionToken Subscribe<TMessage, TResult>(Func<TMessage, Task<TResult>> handler, string channel = DefaultChannel)
         {
             if (handler == null)
             {
                 throw new ArgumentNullException(nameof(handler));
             }
 
-            return AddSubscription(typeof(TMessage), context, null, async message => (object)await handler((TMessage)message));
+            return AddSubscription(typeof(TMessage), channel, null, async message => (object)await handler((TMessage)message));
         }
 
         public void Unsubscribe(SubscriptionToken token)
@@ -78,9 +78,9 @@ namespace JalvaNex.Plugins.Notification.Core
             }
         }
 
-        private SubscriptionToken AddSubscription(Type messageType, string context, Func<object, Task> oneWayHandler, Func<object, Task<object>> twoWayHandler)
+        private SubscriptionToken AddSubscription(Type messageType, string channel, Func<object, Task> oneWayHandler, Func<object, Task<object>> twoWayHandler)
         {
-            var token = new SubscriptionToken(messageType, NormalizeContext(context));
+            var token = new SubscriptionToken(messageType, NormalizeChannel(channel));
             List<PendingMessage> waiting;
 
             lock (_lock)
@@ -89,7 +89,7 @@ namespace JalvaNex.Plugins.Notification.Core
 
                 waiting = oneWayHandler == null
                     ? new List<PendingMessage>()
-                    : _pendingMessages.Where(p => p.Message.GetType() == messageType && p.Context == token.Context).ToList();
+                    : _pendingMessages.Where(p => p.Message.GetType() == messageType && p.Channel == token.Channel).ToList();
                 _pendingMessages.RemoveAll(waiting.Contains);
             }
 
@@ -97,18 +97,18 @@ namespace JalvaNex.Plugins.Notification.Core
             // has returned to it.
             foreach (var pending in waiting)
             {
-                _ = Task.Run(() => SafePublishAsync(pending.Message, pending.Context));
+                _ = Task.Run(() => SafePublishAsync(pending.Message, pending.Channel));
             }
 
             return token;
         }
 
-        private List<Subscription> GetSubscriptions(Type messageType, string context, bool twoWay)
+        private List<Subscription> GetSubscriptions(Type messageType, string channel, bool twoWay)
         {
             lock (_lock)
             {
                 return _subscriptions
-                    .Where(s => s.Token.MessageType == messageType && s.Token.Context == context && (twoWay ? s.TwoWayHandler != null : s.OneWayHandler != null))
+                    .Where(s => s.Token.MessageType == messageType && s.Token.Channel == channel && (twoWay ? s.TwoWayHandler != null : s.OneWayHandler != null))
                     .ToList();
             }
         }
@@ -117,14 +117,14 @@ namespace JalvaNex.Plugins.Notification.Core
 
         #region Publish
 
-        public async Task PublishAsync(INotificationOneWayMessage message, string context = DefaultContext)
+        public async Task PublishAsync(INotificationOneWayMessage message, string channel = DefaultChannel)
         {
             if (message == null)
             {
                 throw new ArgumentNullException(nameof(message));
             }
 
-            foreach (var subscription in GetSubscriptions(message.GetType(), NormalizeContext(context), false))
+            foreach (var subscription in GetSubscriptions(message.GetType(), NormalizeChannel(channel), false))
             {
                 var handling = subscription.OneWayHandler(message);
                 if (handling != null)
@@ -134,18 +134,18 @@ namespace JalvaNex.Plugins.Notification.Core
             }
         }
 
-        public async Task<TResult> PublishAsync<TResult>(NotificationTwoWayMessage message, string context = DefaultContext)
+        public async Task<TResult> PublishAsync<TResult>(NotificationTwoWayMessage message, string channel = DefaultChannel)
         {
             if (message == null)
             {
                 throw new ArgumentNullException(nameof(message));
             }
 
-            context = NormalizeContext(context);
-            var subscription = GetSubscriptions(message.GetType(), context, true).LastOrDefault();
+            channel = NormalizeChannel(channel);
+            var subscription = GetSubscriptions(message.GetType(), channel, true).LastOrDefault();
             if (subscription == null)
             {
-                PluginLog.Instance?.Warn($"Nobody answers {message.GetType().Name} in context {context}");
+                PluginLog.Instance?.Warn($"Nobody answers {message.GetType().Name} in channel {channel}");
                 return default(TResult);
             }
 
@@ -156,34 +156,34 @@ namespace JalvaNex.Plugins.Notification.Core
             }
             catch (Exception ex)
             {
-                throw new NotificationErrorException($"The answer to {message.GetType().Name} in context {context} failed", ex);
+                throw new NotificationErrorException($"The answer to {message.GetType().Name} in channel {channel} failed", ex);
             }
 
             return result == null ? default(TResult) : (TResult)result;
         }
 
-        public Task DelayedPublishAsync(INotificationOneWayMessage message, string context = DefaultContext, bool waitForSubscriber = false)
+        public Task DelayedPublishAsync(INotificationOneWayMessage message, string channel = DefaultChannel, bool userInteraction = false, bool forceMessage = false)
         {
             if (message == null)
             {
                 throw new ArgumentNullException(nameof(message));
             }
 
-            context = NormalizeContext(context);
+            channel = NormalizeChannel(channel);
             _ = Task.Run(async () =>
             {
                 await Task.Delay(PublishDelay);
 
                 lock (_lock)
                 {
-                    if (waitForSubscriber && !_subscriptions.Any(s => s.Token.MessageType == message.GetType() && s.Token.Context == context && s.OneWayHandler != null))
+                    if ((userInteraction || forceMessage) && !_subscriptions.Any(s => s.Token.MessageType == message.GetType() && s.Token.Channel == channel && s.OneWayHandler != null))
                     {
-                        _pendingMessages.Add(new PendingMessage(message, context));
+                        _pendingMessages.Add(new PendingMessage(message, channel));
                         return;
                     }
                 }
 
-                await SafePublishAsync(message, context);
+                await SafePublishAsync(message, channel);
             });
 
             return Task.CompletedTask;
@@ -192,15 +192,15 @@ namespace JalvaNex.Plugins.Notification.Core
         /// <summary>
         /// Publishing on a worker has no caller to report to, so a failing subscriber is logged.
         /// </summary>
-        private async Task SafePublishAsync(INotificationOneWayMessage message, string context)
+        private async Task SafePublishAsync(INotificationOneWayMessage message, string channel)
         {
             try
             {
-                await PublishAsync(message, context);
+                await PublishAsync(message, channel);
             }
             catch (Exception ex)
             {
-                PluginLog.Instance?.Error(ex, $"Delivering {message.GetType().Name} in context {context} failed");
+                PluginLog.Instance?.Error(ex, $"Delivering {message.GetType().Name} in channel {channel} failed");
             }
         }
 
@@ -208,21 +208,21 @@ namespace JalvaNex.Plugins.Notification.Core
 
         #region Generic messages and questions
 
-        public Task PublishErrorNotificationAsync(string message, NotificationModeEnum mode = NotificationModeEnum.Persistent, string context = DefaultContext)
-            => PublishAsync(new NotificationGenericMessage(this, message, mode, NotificationSeverityEnum.Error), context);
+        public Task PublishErrorNotificationAsync(string message, NotificationModeEnum mode = NotificationModeEnum.Persistent, string channel = DefaultChannel)
+            => PublishAsync(new NotificationGenericMessage(this, message, mode, NotificationSeverityEnum.Error), channel);
 
-        public Task PublishInfoNotificationAsync(string message, NotificationModeEnum mode = NotificationModeEnum.Default, string context = DefaultContext)
-            => PublishAsync(new NotificationGenericMessage(this, message, mode, NotificationSeverityEnum.Information), context);
+        public Task PublishInfoNotificationAsync(string message, NotificationModeEnum mode = NotificationModeEnum.Default, string channel = DefaultChannel)
+            => PublishAsync(new NotificationGenericMessage(this, message, mode, NotificationSeverityEnum.Information), channel);
 
-        public Task<NotificationGenericQuestionResult> PublishGenericQuestionNotificationAsync(string question, NotificationTwoWayAnswersGroupEnum possibleAnswers = NotificationTwoWayAnswersGroupEnum.YesNo, string context = DefaultContext)
-            => PublishAsync<NotificationGenericQuestionResult>(new NotificationGenericQuestionMessage(this, question, possibleAnswers), context);
+        public Task<NotificationGenericQuestionResult> PublishGenericQuestionNotificationAsync(string question, NotificationTwoWayAnswersGroupEnum possibleAnswers = NotificationTwoWayAnswersGroupEnum.YesNo, string channel = DefaultChannel)
+            => PublishAsync<NotificationGenericQuestionResult>(new NotificationGenericQuestionMessage(this, question, possibleAnswers), channel);
 
-        public Task<NotificationQuestionCustomAnswerResult> PublishQuestionWithCustomAnswerNotificationAsync(string question, IList<string> possibleAnswers, string context = DefaultContext)
-            => PublishAsync<NotificationQuestionCustomAnswerResult>(new NotificationQuestionWithCustomAnswerMessage(this, question, possibleAnswers), context);
+        public Task<NotificationQuestionCustomAnswerResult> PublishQuestionWithCustomAnswerNotificationAsync(string question, IList<string> possibleAnswers, string channel = DefaultChannel)
+            => PublishAsync<NotificationQuestionCustomAnswerResult>(new NotificationQuestionWithCustomAnswerMessage(this, question, possibleAnswers), channel);
 
         #endregion
 
-        private static string NormalizeContext(string context) => string.IsNullOrEmpty(context) ? DefaultContext : context;
+        private static string NormalizeChannel(string channel) => string.IsNullOrEmpty(channel) ? DefaultChannel : channel;
 
         #region Nested types
 
@@ -246,12 +246,12 @@ namespace JalvaNex.Plugins.Notification.Core
         {
             public INotificationOneWayMessage Message { get; }
 
-            public string Context { get; }
+            public string Channel { get; }
 
-            public PendingMessage(INotificationOneWayMessage message, string context)
+            public PendingMessage(INotificationOneWayMessage message, string channel)
             {
                 Message = message;
-                Context = context;
+                Channel = channel;
             }
         }
 

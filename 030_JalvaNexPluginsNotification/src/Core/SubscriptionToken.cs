@@ -3,7 +3,7 @@ using System;
 namespace JalvaNex.Plugins.Notification.Core
 {
     /// <summary>
-    /// Identifies one subscription of the notification service: the message type and context it
+    /// Identifies one subscription of the notification service: the message type and channel it
     /// listens to. Handing it to <see cref="INotificationService.Unsubscribe"/> ends it.
     /// </summary>
     public sealed class SubscriptionToken
@@ -12,12 +12,12 @@ namespace JalvaNex.Plugins.Notification.Core
 
         public Type MessageType { get; }
 
-        public string Context { get; }
+        public string Channel { get; }
 
-        internal SubscriptionToken(Type messageType, string context)
+        internal SubscriptionToken(Type messageType, string channel)
         {
             MessageType = messageType;
-            Context = context;
+            Channel = channel;
         }
     }
 }

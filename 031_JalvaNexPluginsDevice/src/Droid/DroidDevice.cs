@@ -92,7 +92,7 @@ namespace JalvaNex.Plugins.Device.Droid
                 return;
             }
 
-            var toneGenerator = new ToneGenerator(Android.Media.Stream.Notification, 100);
+            var toneGenerator = new ToneGenerator(Android.Media.AudioStream.Notification, 100);
             toneGenerator.StartTone(GetTone(soundType), SoundDuration);
             Task.Delay(SoundDuration * 2).ContinueWith(_ => toneGenerator.Release());
         }

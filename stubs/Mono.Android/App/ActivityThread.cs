@@ -249,12 +249,30 @@ namespace Android.App
             var previous = TopActivity;
             _activities.Add(activity);
             previous?.PerformPause();
+            RunUp(activity, savedInstanceState);
+            if (previous != null && !previous.IsFinishing && TopActivity != previous)
+            {
+                previous.PerformStop();
+            }
+            FlushFinished();
+            return activity;
+        }
+
+        /// <summary>Create, start, resume; an activity that finishes itself on the way stops there.</summary>
+        static void RunUp(Activity activity, Bundle savedInstanceState)
+        {
             activity.PerformCreate(savedInstanceState);
+            if (activity.IsFinishing)
+            {
+                return;
+            }
             activity.PerformStart();
             activity.PerformPostCreate(savedInstanceState);
+            if (activity.IsFinishing)
+            {
+                return;
+            }
             activity.PerformResume();
-            previous?.PerformStop();
-            return activity;
         }
 
         Type ResolveActivity(Intent intent)
@@ -315,15 +333,35 @@ namespace Android.App
                 }
                 return;
             }
-            if ((intent.Flags & ActivityFlags.ClearTask) != 0 || (intent.Flags & ActivityFlags.ClearTop) != 0)
+            var singleTop = (intent.Flags & ActivityFlags.SingleTop) != 0 || type.GetCustomAttributes(typeof(ActivityAttribute), false).Cast<ActivityAttribute>().Any(a => a.LaunchMode == Android.Content.PM.LaunchMode.SingleTop);
+            if ((intent.Flags & ActivityFlags.ClearTask) != 0)
             {
-                foreach (var old in _activities.Where(a => (intent.Flags & ActivityFlags.ClearTask) != 0 || a.GetType() == type).ToList())
+                foreach (var old in _activities.ToList())
                 {
-                    old.Finish();
+                    old.MarkFinishing();
+                }
+            }
+            else if ((intent.Flags & ActivityFlags.ClearTop) != 0)
+            {
+                var existing = _activities.LastOrDefault(a => a.GetType() == type && !a.IsFinishing);
+                if (existing != null)
+                {
+                    // The activities above the existing one end; it gets the intent itself when single top.
+                    foreach (var above in _activities.Skip(_activities.IndexOf(existing) + 1).ToList())
+                    {
+                        above.MarkFinishing();
+                    }
+                    if (singleTop)
+                    {
+                        FlushFinished();
+                        existing.PerformNewIntent(intent);
+                        return;
+                    }
+                    existing.MarkFinishing();
                 }
             }
             var previous = TopActivity;
-            if (previous != null && previous.GetType() == type && (intent.Flags & ActivityFlags.SingleTop) != 0)
+            if (previous != null && previous.GetType() == type && singleTop)
             {
                 previous.PerformNewIntent(intent);
                 return;
@@ -333,16 +371,20 @@ namespace Android.App
             activity.Attach(Application, intent, requestCode, caller);
             _activities.Add(activity);
             previous?.PerformPause();
-            activity.PerformCreate(null);
-            activity.PerformStart();
-            activity.PerformPostCreate(null);
-            activity.PerformResume();
-            if (previous != null && !previous.IsFinishing)
+            foreach (var ending in _activities.Where(a => a.IsFinishing && a != activity).ToList())
+            {
+                ending.PerformPause();
+            }
+            RunUp(activity, null);
+            if (previous != null && !previous.IsFinishing && TopActivity != previous)
             {
                 previous.PerformStop();
             }
             FlushFinished();
         }
+
+        /// <summary>An outside screen the app started for a result answers (the host example handled the intent).</summary>
+        public void DeliverResult(Activity activity, int requestCode, Result resultCode, Intent data) => activity.DeliverResult(requestCode, resultCode, data);
 
         /// <summary>The user presses back on the top activity.</summary>
         public void Back()

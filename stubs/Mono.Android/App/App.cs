@@ -227,7 +227,7 @@ namespace Android.App
         {
         }
 
-        public virtual void OnTrimMemory(TrimMemory level)
+        public virtual void OnTrimMemory(Android.Content.TrimMemory level)
         {
         }
 
@@ -259,17 +259,6 @@ namespace Android.App
 
             void OnActivityStopped(Activity activity);
         }
-    }
-
-    public enum TrimMemory
-    {
-        Complete = 80,
-        Moderate = 60,
-        Background = 40,
-        UiHidden = 20,
-        RunningCritical = 15,
-        RunningLow = 10,
-        RunningModerate = 5,
     }
 
     public class ContextThemeWrapper : ContextWrapper
@@ -427,7 +416,33 @@ namespace Android.App
             }
             DispatchFragments(f => f.PerformResume());
             OnPostResume();
+            if (_optionsMenu == null)
+            {
+                BuildOptionsMenu();
+            }
         }
+
+        Android.Views.Menu _optionsMenu;
+
+        /// <summary>The options menu (toolbar actions) as the activity and its fragments built it.</summary>
+        public IMenu OptionsMenu => _optionsMenu;
+
+        void BuildOptionsMenu()
+        {
+            var menu = new Android.Views.Menu();
+            var show = OnCreateOptionsMenu(menu);
+            CreateFragmentOptionsMenus(menu);
+            OnPrepareOptionsMenu(menu);
+            _optionsMenu = show ? menu : new Android.Views.Menu();
+        }
+
+        /// <summary>The support library's activities add their fragments' menus here.</summary>
+        protected virtual void CreateFragmentOptionsMenus(IMenu menu)
+        {
+        }
+
+        /// <summary>The user picks an item of the options menu (or the home button, Android.Resource.Id.Home).</summary>
+        public virtual bool SelectOptionsItem(IMenuItem item) => OnOptionsItemSelected(item);
 
         internal void PerformPause()
         {
@@ -590,7 +605,7 @@ namespace Android.App
         {
         }
 
-        public virtual void OnTrimMemory([GeneratedEnum] TrimMemory level)
+        public virtual void OnTrimMemory([GeneratedEnum] Android.Content.TrimMemory level)
         {
         }
 
@@ -697,6 +712,14 @@ namespace Android.App
 
         public void InvalidateOptionsMenu()
         {
+            if (IsResumed)
+            {
+                BuildOptionsMenu();
+            }
+            else
+            {
+                _optionsMenu = null;
+            }
         }
 
         public void RegisterForContextMenu(View view)
@@ -781,6 +804,9 @@ namespace Android.App
             IsFinishing = true;
             ActivityThread.Current.Finished(this);
         }
+
+        /// <summary>Marks the activity as finishing without ending it yet (the system ends it next).</summary>
+        internal void MarkFinishing() => IsFinishing = true;
 
         public void FinishAffinity()
         {
@@ -1117,9 +1143,11 @@ namespace Android.App
         {
         }
 
-        public void EnableLights(bool lights)
-        {
-        }
+        public void EnableLights(bool lights) => LightsEnabled = lights;
+
+        public bool LightsEnabled { get; private set; }
+
+        public bool ShouldShowLights() => LightsEnabled;
     }
 
     /// <summary>Shows notifications: each is recorded for the host example.</summary>
@@ -1163,8 +1191,41 @@ namespace Android.App
         }
     }
 
+    public enum Importance
+    {
+        Foreground = 100,
+        ForegroundService = 125,
+        Visible = 200,
+        Perceptible = 230,
+        Service = 300,
+        TopSleeping = 325,
+        CantSaveState = 350,
+        Cached = 400,
+        Background = 400,
+        Empty = 500,
+        Gone = 1000,
+    }
+
     public class ActivityManager : Java.Lang.Object
     {
+        public class RunningAppProcessInfo : Java.Lang.Object
+        {
+            public Importance Importance { get; set; } = Importance.Cached;
+
+            public string ProcessName { get; set; }
+
+            public int Pid { get; set; }
+        }
+
+        /// <summary>Foreground while one of the app's activities is resumed, else cached.</summary>
+        public static void GetMyMemoryState(RunningAppProcessInfo outState)
+        {
+            var top = ActivityThread.Current.TopActivity;
+            outState.Importance = top != null && top.IsResumed ? Importance.Foreground : Importance.Cached;
+            outState.ProcessName = ActivityThread.Current.PackageName;
+            outState.Pid = System.Environment.ProcessId;
+        }
+
         public class MemoryInfo : Java.Lang.Object
         {
             public long AvailMem { get; set; } = 512L * 1024 * 1024;

@@ -108,6 +108,10 @@ namespace Android.App
 
         public void SetOnShowListener(IDialogInterfaceOnShowListener listener) => _showListener = listener;
 
+        IDialogInterfaceOnKeyListener _keyListener;
+
+        public void SetOnKeyListener(IDialogInterfaceOnKeyListener onKeyListener) => _keyListener = onKeyListener;
+
         protected virtual string DescribeForRecord() => TitleText;
 
         public virtual void Show()
@@ -163,6 +167,10 @@ namespace Android.App
 
         public virtual bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e)
         {
+            if (_keyListener != null && _keyListener.OnKey(this, keyCode, e))
+            {
+                return true;
+            }
             var args = new DialogKeyEventArgs(true, keyCode, e);
             KeyPress?.Invoke(this, args);
             return args.Handled;
@@ -609,6 +617,20 @@ namespace Android.App
         {
         }
 
+        public DatePickerDialog(Context context, IOnDateSetListener listener, int year, int month, int dayOfMonth) : this(context, (EventHandler<DateSetEventArgs>)null, year, month, dayOfMonth)
+        {
+            SetButtonInternal(DialogInterface.ButtonPositive, "OK", w => listener?.OnDateSet(DatePicker, DatePicker.Year, DatePicker.Month, DatePicker.DayOfMonth));
+        }
+
+        public DatePickerDialog(Context context, int themeResId, IOnDateSetListener listener, int year, int monthOfYear, int dayOfMonth) : this(context, listener, year, monthOfYear, dayOfMonth)
+        {
+        }
+
+        public interface IOnDateSetListener : IJavaObject
+        {
+            void OnDateSet(DatePicker view, int year, int month, int dayOfMonth);
+        }
+
         public DatePicker DatePicker { get; }
 
         public void UpdateDate(int year, int month, int dayOfMonth) => DatePicker.UpdateDate(year, month, dayOfMonth);
@@ -647,6 +669,20 @@ namespace Android.App
 
         public TimePickerDialog(Context context, int themeResId, EventHandler<TimeSetEventArgs> callBack, int hourOfDay, int minute, bool is24HourView) : this(context, callBack, hourOfDay, minute, is24HourView)
         {
+        }
+
+        public TimePickerDialog(Context context, IOnTimeSetListener listener, int hourOfDay, int minute, bool is24HourView) : this(context, (EventHandler<TimeSetEventArgs>)null, hourOfDay, minute, is24HourView)
+        {
+            SetButtonInternal(DialogInterface.ButtonPositive, "OK", w => listener?.OnTimeSet(TimePicker, TimePicker.Hour, TimePicker.Minute));
+        }
+
+        public TimePickerDialog(Context context, int themeResId, IOnTimeSetListener listener, int hourOfDay, int minute, bool is24HourView) : this(context, listener, hourOfDay, minute, is24HourView)
+        {
+        }
+
+        public interface IOnTimeSetListener : IJavaObject
+        {
+            void OnTimeSet(TimePicker view, int hourOfDay, int minute);
         }
 
         public TimePicker TimePicker { get; }
@@ -915,7 +951,7 @@ namespace Android.App
             return had;
         }
 
-        ViewGroup Container(int id) => id == 0 ? null : _activity.FindViewById(id) as ViewGroup;
+        ViewGroup Container(int id) => id == 0 ? null : _activity.FindViewById<ViewGroup>(id);
 
         internal void Add(int containerId, Fragment fragment, string tag, List<Action> undo)
         {

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Android.Runtime;
 
 namespace Android.Bluetooth
@@ -152,6 +153,14 @@ namespace Android.Bluetooth
         public BluetoothClass BluetoothClass { get; }
 
         public BondState BondState => BondState.Bonded;
+
+        /// <summary>The service UUIDs the device offers (the host example gives them; SPP when none).</summary>
+        public IList<Java.Util.UUID> ServiceUuids { get; } = new List<Java.Util.UUID> { Java.Util.UUID.FromString("00001101-0000-1000-8000-00805F9B34FB") };
+
+        public Android.OS.ParcelUuid[] GetUuids() => ServiceUuids.Select(u => new Android.OS.ParcelUuid(u)).ToArray();
+
+        /// <summary>Starts a service discovery; the UUIDs are known at once here.</summary>
+        public bool FetchUuidsWithSdp() => BluetoothAdapter.DefaultAdapter?.IsEnabled == true;
 
         public BluetoothSocket CreateRfcommSocketToServiceRecord(Java.Util.UUID uuid) => new BluetoothSocket(this, uuid, _connector);
 

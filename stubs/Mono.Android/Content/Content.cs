@@ -52,6 +52,17 @@ namespace Android.Content
         MultiProcess = 4,
     }
 
+    public enum TrimMemory
+    {
+        Complete = 80,
+        Moderate = 60,
+        Background = 40,
+        UiHidden = 20,
+        RunningCritical = 15,
+        RunningLow = 10,
+        RunningModerate = 5,
+    }
+
     public enum ReceiverFlags
     {
         None = 0,
@@ -694,7 +705,11 @@ namespace Android.Content
 
         public virtual Context CreateConfigurationContext(Configuration overrideConfiguration) => this;
 
-        public virtual IntPtr ObtainStyledAttributes(int[] attrs) => IntPtr.Zero;
+        public Android.Content.Res.TypedArray ObtainStyledAttributes(int[] attrs) => new Android.Content.Res.TypedArray(null, attrs);
+
+        public Android.Content.Res.TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs) => new Android.Content.Res.TypedArray(set, attrs);
+
+        public Android.Content.Res.TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes) => new Android.Content.Res.TypedArray(set, attrs);
 
         public virtual Android.Content.Res.AssetManager Assets => ActivityThread.Current.Assets;
 
@@ -972,6 +987,13 @@ namespace Android.Content
         }
 
         public int Which { get; }
+    }
+
+    public enum DialogButtonType
+    {
+        Positive = -1,
+        Negative = -2,
+        Neutral = -3,
     }
 
     public static class DialogInterface

@@ -310,21 +310,81 @@ namespace Android.Content.Res
         }
     }
 
+    /// <summary>The values of a view's attributes for the attribute ids of a styleable (by attribute name).</summary>
     public class TypedArray : Java.Lang.Object
     {
+        readonly IAttributeSet _set;
+        readonly int[] _attrs;
+
+        public TypedArray(IAttributeSet set, int[] attrs)
+        {
+            _set = set;
+            _attrs = attrs ?? new int[0];
+        }
+
+        public int Length() => _attrs.Length;
+
+        string Raw(int index)
+        {
+            if (_set == null || index < 0 || index >= _attrs.Length)
+            {
+                return null;
+            }
+            string name;
+            try
+            {
+                name = ActivityThread.Current.Resources.GetResourceEntryName(_attrs[index]);
+            }
+            catch (Resources.NotFoundException)
+            {
+                return null;
+            }
+            return _set.GetAttributeValue(null, name);
+        }
+
+        public bool HasValue(int index) => Raw(index) != null;
+
         public void Recycle()
         {
         }
 
-        public int GetInt(int index, int defValue) => defValue;
+        public string GetString(int index) => Raw(index);
 
-        public bool GetBoolean(int index, bool defValue) => defValue;
+        public Java.Lang.ICharSequence GetText(int index) => Raw(index) is string text ? new Java.Lang.String(text) : null;
 
-        public string GetString(int index) => null;
+        public int GetInt(int index, int defValue) => int.TryParse(Raw(index), out var value) ? value : defValue;
 
-        public Android.Graphics.Color GetColor(int index, int defValue) => new Android.Graphics.Color(defValue);
+        public int GetInteger(int index, int defValue) => GetInt(index, defValue);
 
-        public float GetDimension(int index, float defValue) => defValue;
+        public bool GetBoolean(int index, bool defValue) => bool.TryParse(Raw(index), out var value) ? value : defValue;
+
+        public float GetFloat(int index, float defValue) => float.TryParse(Raw(index), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var value) ? value : defValue;
+
+        public float GetDimension(int index, float defValue) => GetFloat(index, defValue);
+
+        public int GetDimensionPixelSize(int index, int defValue) => (int)GetFloat(index, defValue);
+
+        public Android.Graphics.Color GetColor(int index, int defValue) => Raw(index) is string text && text.StartsWith("#") ? Android.Graphics.Color.ParseColor(text) : new Android.Graphics.Color(defValue);
+
+        /// <summary>A reference such as "@layout/item" (or a number) as the resource id.</summary>
+        public int GetResourceId(int index, int defValue)
+        {
+            var text = Raw(index);
+            if (text == null)
+            {
+                return defValue;
+            }
+            if (int.TryParse(text, out var id))
+            {
+                return id;
+            }
+            if (text.StartsWith("@"))
+            {
+                var found = ActivityThread.Current.Resources.GetIdentifier(text.Substring(1).Replace("+", string.Empty), null, null);
+                return found == 0 ? defValue : found;
+            }
+            return defValue;
+        }
     }
 }
 

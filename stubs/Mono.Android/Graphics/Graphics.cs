@@ -52,9 +52,9 @@ namespace Android.Graphics
 
         public static Color FromArgb(int a, int r, int g, int b) => new Color(r, g, b, a);
 
-        public static int Argb(int alpha, int red, int green, int blue) => new Color(red, green, blue, alpha).ToArgb();
+        public static Color Argb(int alpha, int red, int green, int blue) => new Color(red, green, blue, alpha);
 
-        public static int Rgb(int red, int green, int blue) => new Color(red, green, blue).ToArgb();
+        public static Color Rgb(int red, int green, int blue) => new Color(red, green, blue);
 
         public static int GetAlphaComponent(int color) => (color >> 24) & 0xFF;
 

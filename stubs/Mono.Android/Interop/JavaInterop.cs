@@ -127,7 +127,8 @@ namespace Java.Interop
 
         public unsafe JniObjectReference StartCreateInstance(string constructorSignature, Type declaringType, JniArgumentValue* parameters)
         {
-            return new JniObjectReference(JNIEnv.StartCreateInstance(declaringType, constructorSignature));
+            var className = declaringType == _members.ManagedPeerType ? _members.JniPeerTypeName : JNIEnv.JavaNameOf(declaringType);
+            return new JniObjectReference(JNIEnv.CreateInstance(className, constructorSignature, JniPeerMembers.Args("<init>." + constructorSignature, parameters)));
         }
 
         public unsafe void FinishCreateInstance(string constructorSignature, IJavaPeerable self, JniArgumentValue* parameters)

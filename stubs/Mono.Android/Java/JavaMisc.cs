@@ -579,3 +579,75 @@ namespace Android.Net
         public NetworkInfo[] GetAllNetworkInfo() => ActiveNetworkInfo == null ? new NetworkInfo[0] : new[] { ActiveNetworkInfo };
     }
 }
+
+namespace Java.Lang
+{
+    public static class Math
+    {
+        public const double E = System.Math.E;
+        public const double Pi = System.Math.PI;
+
+        public static double Sin(double a) => System.Math.Sin(a);
+
+        public static double Cos(double a) => System.Math.Cos(a);
+
+        public static double Tan(double a) => System.Math.Tan(a);
+
+        public static double Asin(double a) => System.Math.Asin(a);
+
+        public static double Acos(double a) => System.Math.Acos(a);
+
+        public static double Atan(double a) => System.Math.Atan(a);
+
+        public static double Atan2(double y, double x) => System.Math.Atan2(y, x);
+
+        public static double Sqrt(double a) => System.Math.Sqrt(a);
+
+        public static double Pow(double a, double b) => System.Math.Pow(a, b);
+
+        public static double Abs(double a) => System.Math.Abs(a);
+
+        public static double ToRadians(double angdeg) => angdeg / 180.0 * System.Math.PI;
+
+        public static double ToDegrees(double angrad) => angrad * 180.0 / System.Math.PI;
+
+        public static long Round(double a) => (long)System.Math.Floor(a + 0.5);
+    }
+}
+
+namespace Android
+{
+    /// <summary>The platform's permission names (android.Manifest).</summary>
+    public static class Manifest
+    {
+        public static class Permission
+        {
+            public const string AccessBackgroundLocation = "android.permission.ACCESS_BACKGROUND_LOCATION";
+            public const string AccessCoarseLocation = "android.permission.ACCESS_COARSE_LOCATION";
+            public const string AccessFineLocation = "android.permission.ACCESS_FINE_LOCATION";
+            public const string Camera = "android.permission.CAMERA";
+            public const string ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE";
+            public const string WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";
+            public const string CallPhone = "android.permission.CALL_PHONE";
+            public const string ReadPhoneState = "android.permission.READ_PHONE_STATE";
+            public const string Bluetooth = "android.permission.BLUETOOTH";
+            public const string BluetoothAdmin = "android.permission.BLUETOOTH_ADMIN";
+            public const string Internet = "android.permission.INTERNET";
+            public const string WriteSettings = "android.permission.WRITE_SETTINGS";
+            public const string ReceiveSms = "android.permission.RECEIVE_SMS";
+            public const string ReadSms = "android.permission.READ_SMS";
+        }
+    }
+}
+
+namespace Android.Runtime
+{
+    /// <summary>Resource ids need no fixing up here: the ids of the Resource classes are used as they are.</summary>
+    public static class ResourceIdManager
+    {
+        public static void UpdateIdValues()
+        {
+            Android.App.ActivityThread.Current.Resources.Reindex();
+        }
+    }
+}

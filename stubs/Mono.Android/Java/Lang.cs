@@ -11,10 +11,11 @@ namespace Java.Lang
     public class Object : IJavaObject, IJavaPeerable, IDisposable
     {
         IntPtr _handle;
+        readonly bool _managedPeer;
 
         public Object()
         {
-            _handle = JNIEnv.Add(this);
+            _managedPeer = true;
         }
 
         public Object(IntPtr handle, JniHandleOwnership transfer)
@@ -25,9 +26,23 @@ namespace Java.Lang
             }
         }
 
-        public IntPtr Handle => _handle;
+        /// <summary>
+        /// The object's handle. A peer made in managed code gets its handle the first time it is
+        /// asked for (then it stays in the handle table); a bound object gets it from its constructor.
+        /// </summary>
+        public IntPtr Handle
+        {
+            get
+            {
+                if (_handle == IntPtr.Zero && _managedPeer)
+                {
+                    _handle = JNIEnv.Add(this);
+                }
+                return _handle;
+            }
+        }
 
-        public JniObjectReference PeerReference => new JniObjectReference(_handle);
+        public JniObjectReference PeerReference => new JniObjectReference(Handle);
 
         public virtual JniPeerMembers JniPeerMembers => null;
 
@@ -35,7 +50,7 @@ namespace Java.Lang
 
         protected virtual System.Type ThresholdType => GetType();
 
-        public IntPtr JniIdentityHashCode => _handle;
+        public IntPtr JniIdentityHashCode => Handle;
 
         protected void SetHandle(IntPtr value, JniHandleOwnership transfer)
         {
@@ -75,9 +90,9 @@ namespace Java.Lang
         {
         }
 
-        public virtual string ToString(bool unused)
+        /// <summary>Java's finalize(); there is no Java collector here, so it is not called.</summary>
+        protected virtual void JavaFinalize()
         {
-            return ToString();
         }
 
         public void Notify()
@@ -123,6 +138,10 @@ namespace Java.Lang
         public static implicit operator Object(double value) => new Double(value);
 
         public static implicit operator Object(float value) => new Float(value);
+
+        public static implicit operator Object(Object[] value) => value == null ? null : new Android.Runtime.JavaObjectWrapper(value);
+
+        public static explicit operator Object[](Object value) => value is Android.Runtime.JavaObjectWrapper wrapper ? wrapper.Instance as Object[] : null;
 
         public static explicit operator string(Object value) => value?.ToString();
 
@@ -550,7 +569,7 @@ namespace Java.Lang
 
         public long TotalMemory() => GC.GetTotalMemory(false);
 
-        public long FreeMemory() => Math.Max(0, MaxMemory() - GC.GetTotalMemory(false));
+        public long FreeMemory() => System.Math.Max(0, MaxMemory() - GC.GetTotalMemory(false));
 
         public long MaxMemory() => GC.GetGCMemoryInfo().TotalAvailableMemoryBytes;
 

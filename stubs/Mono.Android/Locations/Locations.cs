@@ -8,8 +8,12 @@ using Android.Runtime;
 
 namespace Android.Locations
 {
-    public class Location : Java.Lang.Object
+    public class Location : Java.Lang.Object, IParcelable
     {
+        public int DescribeContents() => 0;
+
+        public void WriteToParcel(Parcel dest, ParcelableWriteFlags flags) => dest.WriteParcelable(this, flags);
+
         public Location(string provider)
         {
             Provider = provider;

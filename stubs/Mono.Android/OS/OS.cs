@@ -201,6 +201,10 @@ namespace Android.OS
 
         public void PutDouble(string key, double value) => Values[key] = value;
 
+        public void PutByte(string key, sbyte value) => Values[key] = value;
+
+        public sbyte GetByte(string key) => Read(key, (sbyte)0);
+
         public void PutFloat(string key, float value) => Values[key] = value;
 
         public void PutStringArray(string key, string[] value) => Values[key] = value;
@@ -267,6 +271,10 @@ namespace Android.OS
         }
 
         public void PutBundle(string key, Bundle value) => Values[key] = value;
+
+        public void PutParcelableArray(string key, IParcelable[] value) => Values[key] = value;
+
+        public IParcelable[] GetParcelableArray(string key) => Raw(key) as IParcelable[];
 
         public Bundle GetBundle(string key) => Raw(key) as Bundle;
 
@@ -404,6 +412,24 @@ namespace Android.OS
                 }
             }
         }
+    }
+
+    public sealed class ParcelUuid : Java.Lang.Object, IParcelable
+    {
+        public ParcelUuid(Java.Util.UUID uuid)
+        {
+            Uuid = uuid;
+        }
+
+        public Java.Util.UUID Uuid { get; }
+
+        public static ParcelUuid FromString(string uuid) => new ParcelUuid(Java.Util.UUID.FromString(uuid));
+
+        public int DescribeContents() => 0;
+
+        public void WriteToParcel(Parcel dest, ParcelableWriteFlags flags) => dest.WriteString(Uuid.ToString());
+
+        public override string ToString() => Uuid.ToString();
     }
 
     public class Message : Java.Lang.Object

@@ -111,6 +111,19 @@ namespace Android.Runtime
     public static class JavaClasses
     {
         static readonly Dictionary<string, Func<object, object[], object>> _methods = new Dictionary<string, Func<object, object[], object>>();
+        static bool _devicesInstalled;
+
+        /// <summary>The device libraries this stand-in carries register their Java side on first use.</summary>
+        static void InstallDevices()
+        {
+            if (_devicesInstalled)
+            {
+                return;
+            }
+            _devicesInstalled = true;
+            Android.Barcode.Device.DorroraScanner.Install();
+            Android.JavaLibraries.EasyPermissionsJava.Install();
+        }
 
         public static void Register(string className, string methodName, string signature, Func<object, object[], object> body)
         {
@@ -122,6 +135,7 @@ namespace Android.Runtime
 
         public static bool TryInvoke(string className, string methodName, string signature, object target, object[] args, out object result)
         {
+            InstallDevices();
             Func<object, object[], object> body;
             lock (_methods)
             {
@@ -234,6 +248,7 @@ namespace Android.Runtime
         static readonly Dictionary<IntPtr, object> _objects = new Dictionary<IntPtr, object>();
         static readonly Dictionary<object, IntPtr> _handles = new Dictionary<object, IntPtr>(ReferenceEqualityComparer.Instance);
         static readonly Dictionary<string, IntPtr> _classes = new Dictionary<string, IntPtr>();
+        static readonly Dictionary<IntPtr, JavaInstance> _javaSide = new Dictionary<IntPtr, JavaInstance>();
         static long _next = 0x1000;
 
         public static IntPtr Handle => IntPtr.Zero;
@@ -268,6 +283,11 @@ namespace Android.Runtime
                 if (_objects.TryGetValue(handle, out old))
                 {
                     _handles.Remove(old);
+                    if (old is JavaInstance javaSide)
+                    {
+                        // The Java object stays reachable: its managed wrapper now answers for the handle.
+                        _javaSide[handle] = javaSide;
+                    }
                 }
                 _objects[handle] = value;
                 _handles[value] = handle;
@@ -444,7 +464,45 @@ namespace Android.Runtime
 
         public static unsafe IntPtr StartCreateInstance(IntPtr jniClass, IntPtr constructorId, JValue* constructorParameters)
         {
-            return StartCreateInstance(jniClass, constructorId, new JValue[0]);
+            var instance = new JavaInstance(ClassName(jniClass));
+            var handle = Add(instance);
+            var ctor = GetManaged(constructorId) as JavaMethodInfo;
+            if (ctor != null)
+            {
+                object ignored;
+                JavaClasses.TryInvoke(instance.ClassName, "<init>", ctor.Signature, instance, Args(constructorParameters, ctor.Signature), out ignored);
+            }
+            return handle;
+        }
+
+        /// <summary>Creates the Java object of a class and runs its constructor with the given arguments.</summary>
+        internal static IntPtr CreateInstance(string className, string signature, object[] args)
+        {
+            var instance = new JavaInstance(className);
+            var handle = Add(instance);
+            object ignored;
+            JavaClasses.TryInvoke(className, "<init>", signature, instance, args, out ignored);
+            return handle;
+        }
+
+        /// <summary>The Java object behind a managed wrapper (null when the wrapper is a managed peer).</summary>
+        internal static JavaInstance JavaSideOf(object target)
+        {
+            if (target is JavaInstance instance)
+            {
+                return instance;
+            }
+            var javaObject = target as IJavaObject;
+            if (javaObject == null)
+            {
+                return null;
+            }
+            lock (_lock)
+            {
+                JavaInstance javaSide;
+                _handles.TryGetValue(target, out var handle);
+                return handle != IntPtr.Zero && _javaSide.TryGetValue(handle, out javaSide) ? javaSide : null;
+            }
         }
 
         public static void FinishCreateInstance(IntPtr instance, string jniCtorSignature, params JValue[] constructorParameters)
@@ -508,11 +566,12 @@ namespace Android.Runtime
         {
             object result;
             var className = method.ClassName;
-            if (target is JavaInstance instance)
+            var javaSide = JavaSideOf(target);
+            if (javaSide != null)
             {
-                className = instance.ClassName;
+                className = javaSide.ClassName;
             }
-            if (JavaClasses.TryInvoke(className, method.Name, method.Signature, target, args, out result))
+            if (JavaClasses.TryInvoke(className, method.Name, method.Signature, (object)javaSide ?? target, args, out result))
             {
                 return result;
             }

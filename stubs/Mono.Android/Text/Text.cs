@@ -462,6 +462,22 @@ namespace Android.Views.Animations
         public float GetInterpolation(float input) => (float)(Math.Cos((input + 1) * Math.PI) / 2.0) + 0.5f;
     }
 
+    public class AccelerateInterpolator : Java.Lang.Object, IInterpolator
+    {
+        readonly float _factor;
+
+        public AccelerateInterpolator() : this(1f)
+        {
+        }
+
+        public AccelerateInterpolator(float factor)
+        {
+            _factor = factor;
+        }
+
+        public float GetInterpolation(float input) => _factor == 1f ? input * input : (float)System.Math.Pow(input, 2 * _factor);
+    }
+
     public class DecelerateInterpolator : Java.Lang.Object, IInterpolator
     {
         public float GetInterpolation(float input) => 1f - (1f - input) * (1f - input);

@@ -401,8 +401,25 @@ namespace Android.Views
             {
                 found = MaterializeMissing(id, typeof(T));
             }
+            else if (!(found is T) && found.Materialized && found.Parent is ViewGroup parent && typeof(T).IsAssignableFrom(found.GetType()) == false)
+            {
+                // A view made for an earlier look-up by id is made again as the type asked for now.
+                var index = parent.IndexOfChild(found);
+                var replacement = LayoutInflater.CreateView(Context, typeof(T));
+                if (replacement is T)
+                {
+                    replacement.Id = id;
+                    replacement.Materialized = true;
+                    parent.RemoveView(found);
+                    parent.AddView(replacement, index);
+                    found = replacement;
+                }
+            }
             return found as T ?? (found == null ? null : (found as IJavaObject).JavaCast<T>());
         }
+
+        /// <summary>True for a view made by a look-up because the layout file is not on this machine.</summary>
+        internal bool Materialized { get; set; }
 
         public View FindViewById(int id)
         {
@@ -453,6 +470,7 @@ namespace Android.Views
                 if (view != null)
                 {
                     view.Id = id;
+                    view.Materialized = true;
                     layout.AddView(view);
                 }
                 return view;
@@ -1049,6 +1067,9 @@ namespace Android.Views
 
         internal IEnumerable<View> Children => _children.ToList();
 
+        /// <summary>The child views, in order (the host example walks the screen with it).</summary>
+        public IReadOnlyList<View> ChildViews => _children.ToList();
+
         public int ChildCount => _children.Count;
 
         public bool ClipChildren { get; set; } = true;
@@ -1336,12 +1357,14 @@ namespace Android.Views
         void UpdateViewLayout(View view, ViewGroup.LayoutParams @params);
     }
 
+    /// <summary>
+    /// Animates view properties. Animations end at once here: each value is set when asked for,
+    /// as the animation would end with it; end actions run when the animation "ends" (next post).
+    /// </summary>
     public class ViewPropertyAnimator : Java.Lang.Object
     {
         readonly View _view;
-        readonly List<Action> _changes = new List<Action>();
         Action _endAction;
-        Action _startAction;
 
         internal ViewPropertyAnimator(View view)
         {
@@ -1350,7 +1373,7 @@ namespace Android.Views
 
         ViewPropertyAnimator Change(Action change)
         {
-            _changes.Add(change);
+            change();
             return this;
         }
 
@@ -1378,43 +1401,36 @@ namespace Android.Views
 
         public ViewPropertyAnimator SetListener(Android.Animation.Animator.IAnimatorListener listener)
         {
-            _startAction = () => listener?.OnAnimationStart(null);
-            _endAction = () => listener?.OnAnimationEnd(null);
-            return this;
+            listener?.OnAnimationStart(null);
+            return End(() => listener?.OnAnimationEnd(null));
         }
 
-        public ViewPropertyAnimator WithEndAction(Java.Lang.IRunnable runnable)
-        {
-            _endAction = runnable.Run;
-            return this;
-        }
+        public ViewPropertyAnimator WithEndAction(Java.Lang.IRunnable runnable) => End(runnable.Run);
 
-        public ViewPropertyAnimator WithEndAction(Action action)
-        {
-            _endAction = action;
-            return this;
-        }
+        public ViewPropertyAnimator WithEndAction(Action action) => End(action);
 
         public ViewPropertyAnimator WithStartAction(Action action)
         {
-            _startAction = action;
+            action?.Invoke();
             return this;
         }
 
-        /// <summary>Animations end at once: the final values are set and the end action runs.</summary>
-        public void Start()
+        ViewPropertyAnimator End(Action action)
         {
-            _startAction?.Invoke();
-            foreach (var change in _changes)
+            _endAction = action;
+            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() =>
             {
-                change();
-            }
-            _changes.Clear();
-            _endAction?.Invoke();
+                var end = _endAction;
+                _endAction = null;
+                end?.Invoke();
+            });
+            return this;
         }
 
-        public void Cancel()
+        public void Start()
         {
         }
+
+        public void Cancel() => _endAction = null;
     }
 }

@@ -457,6 +457,10 @@ namespace Android.Views
             {
                 type = typeof(View);
             }
+            if (type == typeof(ViewGroup))
+            {
+                type = typeof(Android.Widget.FrameLayout);
+            }
             var withAttrs = type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) });
             if (withAttrs != null)
             {

@@ -234,6 +234,10 @@ namespace Android.Widget
         {
         }
 
+        protected HorizontalScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
         public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
     }
 
@@ -397,7 +401,7 @@ namespace Android.Widget
 
         public float TextSize { get; set; } = 14f;
 
-        public Typeface Typeface { get; private set; }
+        public Typeface Typeface { get; set; }
 
         public GravityFlags Gravity { get; set; }
 
@@ -425,16 +429,15 @@ namespace Android.Widget
 
         public Android.Text.Method.IKeyListener KeyListener { get; set; }
 
-        public bool Error => ErrorText != null;
+        /// <summary>The error shown on the view (null when none).</summary>
+        public string Error { get; set; }
 
-        public string ErrorText { get; private set; }
-
-        public void SetError(string error, Drawable icon) => ErrorText = error;
+        public void SetError(string error, Drawable icon) => Error = error;
 
         public Java.Lang.ICharSequence ErrorFormatted
         {
-            get => ErrorText == null ? null : new Java.Lang.String(ErrorText);
-            set => ErrorText = value?.ToString();
+            get => Error == null ? null : new Java.Lang.String(Error);
+            set => Error = value?.ToString();
         }
 
         public void SetTextColor(Color color) => CurrentTextColor = color;
@@ -503,7 +506,7 @@ namespace Android.Widget
 
         public Paint Paint { get; } = new Paint();
 
-        public TextPaint PaintFlags => new TextPaint();
+        public PaintFlags PaintFlags { get; set; }
 
         public int LineCount => string.IsNullOrEmpty(_text) ? 0 : _text.Split('\n').Length;
 
@@ -1393,6 +1396,10 @@ namespace Android.Widget
         public int DayOfMonth { get; private set; }
 
         public long MinDate { get; set; }
+
+        public bool CalendarViewShown { get; set; } = true;
+
+        public bool SpinnersShown { get; set; } = true;
 
         public long MaxDate { get; set; }
 

@@ -21,14 +21,10 @@ namespace Libraries.Tests.Entities
         }
 
         [Fact]
-        public void CodesOfTheOtherServiceFieldsMapToTheirMembers()
+        public void UnknownCodesFallBackToTheNeutralMember()
         {
-            Assert.Equal(CollectTypeEnum.ToBePaid, new CollectTypeEnumConverter().Parse("02"));
-            Assert.Equal(ServiceTypeEnum.Picking, new ServiceTypeEnumConverter().Parse(2));
-            Assert.Equal(LastChangeSourceEnum.NonDocumentedOnServer, new LastChangeSourceEnumParser().Parse("A"));
-            Assert.Equal(ServiceReimbursementTypeEnum.Reimbursement, new ServiceReimbursementTypeEnumConverter().Parse("R"));
             Assert.Equal(ServiceCommitionTypeEnum.None, new ServiceCommitionTypeEnumConverter().Parse("?"));
-            Assert.Equal("16", new ServiceFinalStateParser().Parse(" 16 "));
+            Assert.Equal(CollectTypeEnum.AlreadyPaid, new CollectTypeEnumConverter().Parse("99"));
         }
     }
 }

@@ -229,7 +229,7 @@ namespace JalvaNex.Plugins.Barcode.Droid.Bluetooth
                         var cleanBarcodeString = Regex.Replace(barcodeString.ToString(), CleanBarcodeRegexPattern, string.Empty);
 
                         if (!string.IsNullOrWhiteSpace(cleanBarcodeString))
-                            await Listener.OnScanResultAsync(this, new ScanResult(cleanBarcodeString, Source));
+                            await Listener.OnScanResultAsync(this, new ScanResult(cleanBarcodeString, Source, SymbologyEnum.OTHER));
 
                         barcodeString.Clear();
                     }

@@ -24,7 +24,7 @@ namespace JalvaNex.Plugins.Barcode.Droid.Honeywell
         #endregion //constants
 
         #region Member Variables
-        BarcodeReader _barcodeReader;
+        global::Honeywell.AIDC.CrossPlatform.BarcodeReader _barcodeReader;
         Timer _timer;
         #endregion Member Variables
 
@@ -236,7 +236,7 @@ namespace JalvaNex.Plugins.Barcode.Droid.Honeywell
             if (_barcodeReader == null)
             {
                 // Create an instance of BarcodeReader.
-                _barcodeReader = new BarcodeReader();
+                _barcodeReader = new global::Honeywell.AIDC.CrossPlatform.BarcodeReader();
 
                 //trigger the reader
                 await _barcodeReader.OpenAsync();

@@ -1,4 +1,5 @@
 using JalvaNex.Libraries.Utilities.CustomAttributes;
+using Newtonsoft.Json;
 
 namespace PelviDor.Mobile.Business.Entities.Operation.OperationsModels
 {
@@ -6,7 +7,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation.OperationsModels
     /// Vehicle load or unload record; the manual plate is kept apart from the scanned one.
     /// </summary>
     [CamelCaseNamingStrategy]
-    public class MobileOperationLoadOrUnloadVehicleModel : ServiceMobileOperationModel
+    public class MobileOperationLoadOrUnloadVehicleModel : ServiceMobileOperationModel, IAssignVolumesModel
     {
         public string LicensePlate { get; set; }
 
@@ -19,5 +20,11 @@ namespace PelviDor.Mobile.Business.Entities.Operation.OperationsModels
         public string Franchise { get; set; }
 
         public string RouteCode { get; set; }
+
+        /// <summary>
+        /// The volume bytes stay on the device and are never sent in the JSON.
+        /// </summary>
+        [JsonIgnore]
+        public byte[] Volumes { get; set; }
     }
 }

@@ -69,8 +69,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation.OperationsModels
             // Without a provider code the ProviderCode key is left out of the JSON entirely.
             if (string.IsNullOrEmpty(VehicleEntersPlatformModel.ProviderCode))
             {
-                // Matching is on the JSON name, so a JsonProperty rename on a model property stops
-                // the removal.
+                // Matching is on the member name, as the JSON names are camelCase.
                 var property = properties.FirstOrDefault(jp => jp.UnderlyingName == "ProviderCode");
                 if (property != null)
                     properties.Remove(property);

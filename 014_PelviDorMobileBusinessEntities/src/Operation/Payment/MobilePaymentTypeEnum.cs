@@ -21,6 +21,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Payment
         PrePaid = 4,
         Cash = 5,
         ShowCode = 6,
+        [StringValue("M")]
         MyMoid = Mymoid,
     }
 }

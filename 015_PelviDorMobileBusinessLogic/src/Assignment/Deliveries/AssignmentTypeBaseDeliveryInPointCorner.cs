@@ -1,5 +1,6 @@
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
+using PelviDor.Mobile.Business.Entities.Sync;
 using PelviDor.Mobile.Business.Logic.MobileOperations;
 using PelviDor.Mobile.Business.Logic.Sync;
 using JalvaNex.Libraries.Utilities.Extensions;

@@ -7,6 +7,7 @@ using PelviDor.Mobile.Business.Logic.MobileOperations;
 using PelviDor.Mobile.Business.Logic.Operation;
 using PelviDor.Mobile.Business.Logic.Sync;
 using PelviDor.Mobile.Business.Logic.UserManagement;
+using PelviDor.Mobile.Business.Logic.Common;
 using PelviDor.Mobile.Libraries.Interfaces.Anomalies;
 using PelviDor.Mobile.Libraries.Logging;
 using PelviDor.Mobile.Libraries.Utilities;
@@ -146,7 +147,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Deliveries
         // Se usará para hacer uso de las expresiones usuales en el envío de anomalías
         public override async Task<IList<KeyValuePair<string, string>>> GetUsualExpressionsAsync()
         {
-            IUsualExpressions usualExpressions = (await UsualExpressionsFactory.LoadAndGetInstanceAsync());
+            IUsualExpressionsManager usualExpressions = (await UsualExpressionsFactory.LoadAndGetInstanceAsync());
             IEnumerable<string> expresiones = usualExpressions.GetUsualExpressionsByContext(UsualExpressionContextEnum.AnomaliasEntregas.GetStringVal());
 
             // Each expression becomes both key and value; duplicate expressions would make

@@ -2,15 +2,9 @@ using PelviDor.Mobile.Business.Entities.Common;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
 using PelviDor.Mobile.Business.Entities.Sync;
-using PelviDor.Mobile.Business.Entities.Sync.DownloadOperationsModels;
-using PelviDor.Mobile.Business.Entities.Sync.Offline;
-using PelviDor.Mobile.Business.Entities.Sync.Relations;
 using PelviDor.Mobile.Business.Entities.UserManagement;
 using PelviDor.Mobile.Business.Logic.Operation;
-using PelviDor.Mobile.Business.Logic.Printer;
-using PelviDor.Mobile.Business.Logic.ScanGuidedAssignment;
 using PelviDor.Mobile.Business.Logic.Sync;
-using PelviDor.Mobile.Libraries.CustomExceptions.Common;
 using PelviDor.Mobile.Libraries.Logging;
 using JalvaNex.Libraries.Core.Factory;
 using JalvaNex.Libraries.Utilities.Extensions;
@@ -19,16 +13,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using PelviDor.Mobile.Business.Logic.Common;
-using PelviDor.Mobile.Business.Logic.GeoPoints;
-using PelviDor.Mobile.Business.Logic.Operation.PointCorners;
 using PelviDor.Mobile.Libraries.Interfaces.Common;
 using PelviDor.Mobile.Libraries.Interfaces.Operation;
-using PelviDor.Mobile.Libraries.Interfaces.Services;
-using PelviDor.Mobile.Business.Entities.Sync.GuidedAssignment;
-using PelviDor.Mobile.Libraries.Interfaces.Localization;
-using PelviDor.Mobile.Libraries.Utilities.Common;
 using PelviDor.Mobile.Business.Entities.Sync.Anomalies;
-using PelviDor.Mobile.Business.Entities.Sync.Operation;
 
 namespace PelviDor.Mobile.Business.Logic.Assignment.Deliveries
 {

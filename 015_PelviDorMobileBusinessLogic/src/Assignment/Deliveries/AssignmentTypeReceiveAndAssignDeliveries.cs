@@ -1,9 +1,7 @@
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
 using PelviDor.Mobile.Business.Entities.Sync;
-using PelviDor.Mobile.Business.Logic.GeoPoints;
 using PelviDor.Mobile.Business.Logic.Operation;
-using PelviDor.Mobile.Business.Logic.ScanGuidedAssignment;
 using PelviDor.Mobile.Business.Logic.Sync;
 using PelviDor.Mobile.Libraries.Interfaces.Operation;
 using JalvaNex.Libraries.Core.Factory;
@@ -12,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using PelviDor.Mobile.Business.Entities.Sync.Operation;
 
 namespace PelviDor.Mobile.Business.Logic.Assignment.Deliveries
 {

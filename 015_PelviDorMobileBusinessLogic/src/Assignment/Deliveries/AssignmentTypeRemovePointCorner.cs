@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Sync;
-using PelviDor.Mobile.Business.Logic.Operation.PointCorners;
 
 namespace PelviDor.Mobile.Business.Logic.Assignment.Deliveries
 {

@@ -3,15 +3,11 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Pickings
     using PelviDor.Mobile.Business.Entities.Operation;
     using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
     using PelviDor.Mobile.Business.Entities.Sync;
-    using PelviDor.Mobile.Business.Logic.Localization;
     using PelviDor.Mobile.Business.Logic.MobileOperations;
     using PelviDor.Mobile.Business.Logic.Operation;
-    using PelviDor.Mobile.Business.Logic.Operation.AssignmentHandlers;
-    using PelviDor.Mobile.Business.Logic.Operation.Results;
-    using PelviDor.Mobile.Business.Logic.Services.ConfigService;
-    using PelviDor.Mobile.Business.Logic.Services.Vehicle;
     using PelviDor.Mobile.Business.Logic.Sync;
     using PelviDor.Mobile.Libraries.Logging;
+    using JalvaNex.Libraries.Utilities.Extensions;
     using System;
     using System.Net.Http;
     using System.Threading.Tasks;

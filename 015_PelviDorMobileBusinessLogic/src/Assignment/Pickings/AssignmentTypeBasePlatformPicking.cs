@@ -2,27 +2,12 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Pickings
 {
     using PelviDor.Mobile.Business.Entities.Operation;
     using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
-    using PelviDor.Mobile.Business.Entities.Routes;
-    using PelviDor.Mobile.Business.Entities.Routing;
     using PelviDor.Mobile.Business.Entities.Sync;
     using PelviDor.Mobile.Business.Entities.UserManagement;
-    using PelviDor.Mobile.Business.Logic.Geolocation;
-    using PelviDor.Mobile.Business.Logic.Localization;
     using PelviDor.Mobile.Business.Logic.MobileOperations;
     using PelviDor.Mobile.Business.Logic.Operation;
-    using PelviDor.Mobile.Business.Logic.Operation.AssignmentHandlers;
-    using PelviDor.Mobile.Business.Logic.Operation.Results;
-    using PelviDor.Mobile.Business.Logic.Operation.Volumes;
-    using PelviDor.Mobile.Business.Logic.Services.ConfigService;
-    using PelviDor.Mobile.Business.Logic.Services.Entity;
-    using PelviDor.Mobile.Business.Logic.Services.MobileOperations;
-    using PelviDor.Mobile.Business.Logic.Services.Routing;
-    using PelviDor.Mobile.Business.Logic.Services.Vehicle;
     using PelviDor.Mobile.Business.Logic.Sync;
-    using PelviDor.Mobile.Business.Logic.Users;
-    using PelviDor.Mobile.Business.LogicInterfaces.Routing;
     using PelviDor.Mobile.Libraries.Logging;
-    using PelviDor.Mobile.Plugins.Courier.Logic;
     using JalvaNex.Libraries.Utilities.Extensions;
     using System;
     using System.Collections.Generic;
@@ -130,7 +115,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Pickings
                     var uploadOperation = await MobileOperationsFactory.GetUploadOperationAsync(
                         operationType,
                         model,
-                        notes: string.Empty).ConfigureAwait(false);
+                        string.Empty).ConfigureAwait(false);
 
                     // Details and Information repeat the service number and the user's store so
                     // they travel with the operation outside the model.

@@ -4,31 +4,17 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Pickings
     using System.Linq;
     using System.Net.Http;
     using System.Threading.Tasks;
-    using PelviDor.Mobile.Business.Entities.Cash;
     using PelviDor.Mobile.Business.Entities.Operation;
     using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
     using PelviDor.Mobile.Business.Entities.Operation.PointCorners;
     using PelviDor.Mobile.Business.Entities.Operation.Volumes;
-    using PelviDor.Mobile.Business.Entities.Routes;
-    using PelviDor.Mobile.Business.Entities.Routing;
     using PelviDor.Mobile.Business.Entities.Sync;
     using PelviDor.Mobile.Business.Entities.UserManagement;
-    using PelviDor.Mobile.Business.Entities.Utils;
-    using PelviDor.Mobile.Business.Entities.Versions;
-    using PelviDor.Mobile.Business.LogicInterfaces.Routing;
     using PelviDor.Mobile.Libraries.Logging;
-    using PelviDor.Mobile.Business.Logic.Geolocation;
     using PelviDor.Mobile.Business.Logic.MobileOperations;
     using PelviDor.Mobile.Business.Logic.Operation;
-    using PelviDor.Mobile.Business.Logic.Operation.Results;
-    using PelviDor.Mobile.Business.Logic.Operation.Volumes;
-    using PelviDor.Mobile.Business.Logic.Services.Vehicle;
-    using PelviDor.Mobile.Business.Logic.Services.ConfigService;
-    using PelviDor.Mobile.Business.Logic.Services.MobileOperations;
     using PelviDor.Mobile.Business.Logic.Sync;
-    using PelviDor.Mobile.Business.Logic.Users;
     using JalvaNex.Libraries.Utilities.Extensions;
-    using JalvaNex.Plugins.Barcode.Logic;
 
     /// <summary>
     /// Pick confirmation: assignments are saved locally and start a delivery execution instead of

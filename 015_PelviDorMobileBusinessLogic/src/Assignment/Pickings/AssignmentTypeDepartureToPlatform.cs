@@ -4,11 +4,8 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Pickings
     using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
     using PelviDor.Mobile.Business.Entities.Sync;
     using PelviDor.Mobile.Business.Entities.UserManagement;
-    using PelviDor.Mobile.Business.Logic.Geolocation;
     using PelviDor.Mobile.Business.Logic.MobileOperations;
-    using PelviDor.Mobile.Business.Logic.Services.ConfigService;
-    using PelviDor.Mobile.Business.Logic.Users;
-    using PelviDor.Mobile.Business.LogicInterfaces.Routing;
+    using PelviDor.Mobile.Business.Logic.Sync;
     using JalvaNex.Libraries.Utilities.Extensions;
     using System;
     using System.Collections.Generic;

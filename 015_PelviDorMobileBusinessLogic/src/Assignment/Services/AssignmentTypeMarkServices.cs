@@ -106,11 +106,11 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Services
             
             (ImageSaveEnum imageSaveResult, List<string> savedFileNames) = await ServiceImages.SavePhotosAsync(
                     photos: photos,
-                    assignmentDate: _assignmentDate,
-                    serviceNumber: serviceNumber,
-                    operationDescription: operationDescription,
-                    serviceNote: "",
-                    serviceImages: serviceImages);
+                    date: _assignmentDate,
+                    parentServiceNumber: serviceNumber,
+                    completedServicesTitle: operationDescription,
+                    state: "",
+                    operationIds: serviceImages);
 
             // These must be set before the base call, because GetMobileOperationModelAsync reads
             // them while building each operation.

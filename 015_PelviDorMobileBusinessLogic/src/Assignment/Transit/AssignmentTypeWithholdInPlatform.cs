@@ -4,7 +4,6 @@ using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
 using PelviDor.Mobile.Business.Entities.Sync;
 using PelviDor.Mobile.Business.Entities.Sync.Anomalies;
-using PelviDor.Mobile.Business.Logic.ApplicationSettings;
 using PelviDor.Mobile.Business.Logic.MobileOperations;
 using PelviDor.Mobile.Business.Logic.Operation;
 using PelviDor.Mobile.Business.Logic.Sync;

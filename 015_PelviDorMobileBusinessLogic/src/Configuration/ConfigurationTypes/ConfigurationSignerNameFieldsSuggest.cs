@@ -4,9 +4,6 @@ using PelviDor.Mobile.Business.Entities.Configuration;
 using PelviDor.Mobile.Libraries.Utilities;
 using PelviDor.Mobile.Libraries.Interfaces.Common;
 using JalvaNex.Plugins.Storage;
-using PelviDor.Mobile.Business.Entities.ConsolidatedOrder;
-using PelviDor.Mobile.Libraries.Interfaces.Crud;
-using PelviDor.Mobile.Libraries.Interfaces.SqliteData;
 
 namespace PelviDor.Mobile.Business.Logic.Configuration.ConfigurationTypes
 {

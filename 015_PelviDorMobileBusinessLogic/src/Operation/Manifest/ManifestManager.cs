@@ -101,7 +101,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Manifest
                         ParentServiceNumber = serviceNumber,
                         Notes = notes,
                         ManifestDate = groupDateTime.ToString("dd/MM/yyyy HH:mm:ss", _cultureInfo),
-                        PickType = manifestDelivery.IsManualRead ? (int)ManifestPick.Manual : (int)ManifestPick.Barcode,
+                        PickType = manifestDelivery.IsManualRead ? (int)ServicePickTypeEnum.UserTyped : (int)ServicePickTypeEnum.BarcodeRead,
                         NumberPictures = additionalPhotosCount + 1,
                         SavedImages = additionalPhotosCount,
                         G3code = null,

@@ -55,7 +55,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Reference
 			var allowedPointCornerStates = await profileParameters.GetAllowedFinalizePointCornersAsync(isDeliveryType);
             // Delivery accepts both Delivery and Both actions, while pickup accepts only Pickup.
             // The branches below narrow this further.
-            var filteredServiceTypePointCornerStates = pointCornerStates.Where(p => (isDeliveryType && (p.Action == (int)ServiceTypeAction.Delivery || p.Action == (int)ServiceTypeAction.Both)) || (!isDeliveryType && p.Action == (int)ServiceTypeAction.Pickup));
+            var filteredServiceTypePointCornerStates = pointCornerStates.Where(p => (isDeliveryType && (p.Action == (int)PointCornerStateActionEnum.Delivery || p.Action == (int)PointCornerStateActionEnum.PartialDelivery)) || (!isDeliveryType && p.Action == (int)PointCornerStateActionEnum.Picking));
             var filteredPointCorners = new List<ExecutionPointCorner>();
             Func<PointCornerState, string> getG3CodeFunc = pcs => pcs.G3Code;
 			Func<PointCornerState, string> getPartialServiceG3CodeFunc = pcs => "";
@@ -66,18 +66,18 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Reference
 			// Delivery state of type "X", or "" if there is none.
 			if (isDeliveryType && isPartialDelivery)
             {
-				var fullServicesPointCorners = filteredServiceTypePointCornerStates.Where(p => p.Action == (int)ServiceTypeAction.Delivery).ToList();
+				var fullServicesPointCorners = filteredServiceTypePointCornerStates.Where(p => p.Action == (int)PointCornerStateActionEnum.Delivery).ToList();
                 getPartialServiceG3CodeFunc = pcs => pcs.G3Code;
 				// fullServicesPointCorners is materialised with ToList before
 				// filteredServiceTypePointCornerStates is reassigned, so it still holds Delivery
 				// states rather than the narrowed Both set.
 				getG3CodeFunc = pcs => fullServicesPointCorners.FirstOrDefault(p => p.PointType == pcs.PointType)?.G3Code ?? "";
-				filteredServiceTypePointCornerStates = filteredServiceTypePointCornerStates.Where(p => p.Action == (int)ServiceTypeAction.Both);
+				filteredServiceTypePointCornerStates = filteredServiceTypePointCornerStates.Where(p => p.Action == (int)PointCornerStateActionEnum.PartialDelivery);
 			}
 			else if (isDeliveryType)
 			{
 				// A full delivery keeps only Delivery states, dropping Both.
-				filteredServiceTypePointCornerStates = filteredServiceTypePointCornerStates.Where(p => p.Action == (int)ServiceTypeAction.Delivery);
+				filteredServiceTypePointCornerStates = filteredServiceTypePointCornerStates.Where(p => p.Action == (int)PointCornerStateActionEnum.Delivery);
 			}
 
 			foreach (var pointState in filteredServiceTypePointCornerStates)
@@ -159,7 +159,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Reference
 			var pointCornerStates = await DataAccess.SelectAsync();
 			// This picks the first state of type "DMC" for the requested direction. Delivery here
 			// matches only Delivery, not Both, and an empty string is returned when none exists.
-			var pointCornerState = pointCornerStates.FirstOrDefault(p => (isDeliveryType && (p.Action == (int)ServiceTypeAction.Delivery) || (!isDeliveryType && p.Action == (int)ServiceTypeAction.Pickup)) && p.PointType.ToUpperInvariant() == "DMC");
+			var pointCornerState = pointCornerStates.FirstOrDefault(p => (isDeliveryType && (p.Action == (int)PointCornerStateActionEnum.Delivery) || (!isDeliveryType && p.Action == (int)PointCornerStateActionEnum.Picking)) && p.PointType.ToUpperInvariant() == "DMC");
 
 			return pointCornerState?.G3Code ?? "";
 		}

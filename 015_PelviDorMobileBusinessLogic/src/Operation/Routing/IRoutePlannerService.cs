@@ -22,9 +22,9 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Routing
 
         Task InvalidateRouteStopsAsync(IEnumerable<string> serviceNumbers, bool sendMobileOperation);
 
-        Task<(bool updated, bool partialUpdate, PlannedRoute plannedRoute)> PlanRouteAsync(PlanRouteRequest routeRequest, CancellationToken cancellationToken);
+        Task<(bool Success, bool Cancelled, PlannedRoute route)> PlanRouteAsync(PlanRouteRequest routeRequest, CancellationToken cancellationToken);
 
-        Task<(bool updated, bool partialUpdate, PlannedRoute plannedRoute)> PlanRouteAsync(IEnumerable<PlannedRouteStop> routeStops, CancellationToken cancellationToken);
+        Task<(bool Success, bool Cancelled, PlannedRoute route)> PlanRouteAsync(IEnumerable<PlannedRouteStop> routeStops, CancellationToken cancellationToken);
 
         Task SaveAsync(PlannedRoute plannedRoute);
 

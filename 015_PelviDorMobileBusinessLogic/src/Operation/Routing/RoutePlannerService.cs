@@ -16,7 +16,6 @@ using PelviDor.Mobile.Business.Entities.Sync;
 using PelviDor.Mobile.Business.Logic.Common;
 using PelviDor.Mobile.Business.Logic.MobileOperations;
 using PelviDor.Mobile.Business.Logic.Operation.Services.Order;
-using PelviDor.Mobile.Business.Logic.Operation.Services.ProcessServicesWithArrivalTime;
 using PelviDor.Mobile.Business.Logic.Sync;
 using PelviDor.Mobile.Libraries.CustomExceptions;
 using PelviDor.Mobile.Libraries.Interfaces.Configuration;
@@ -36,7 +35,7 @@ using JalvaNex.Libraries.Utilities.Extensions;
 using PelviDor.Plugins.GpsStatus.Core;
 using Newtonsoft.Json;
 using IServicePresentation = PelviDor.Mobile.Busines.Entities.Operation.IServicePresentation;
-using ServiceLogicExtensionMethods = PelviDor.Mobile.Business.Logic.Operation.Services.ProcessServicesWithArrivalTime.ServiceLogicExtensionMethods;
+using VehicleType = PelviDor.Mobile.Plugins.Routing.Model.Optimize.VehicleType;
 
 namespace PelviDor.Mobile.Business.Logic.Operation.Routing
 {
@@ -542,7 +541,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Routing
             var startGpsInfo = planRouteRequest.GpsInfo;
             var apiRequest = new OptimizeRouteRequest
             {
-                Configuration = new Configuration
+                Configuration = new PelviDor.Mobile.Plugins.Routing.Model.Optimize.Configuration
                 {
                     Routing = new PelviDor.Mobile.Plugins.Routing.Model.Optimize.Routing
                     {
@@ -637,7 +636,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Routing
             var currentUsage = configurationService.GetRoutingApiUsage();
             // The first use on a new day restarts the count at 1 instead of adding to the previous
             // day's count.
-            if (currentUsage.LastUseDate < DateTimeExtensions.GetCurrentDateTime(DateTime.Now).Date)
+            if (currentUsage.lastUseDate < DateTimeExtensions.GetCurrentDateTime(DateTime.Now).Date)
             {
                 currentUsage.UsageCount = 1;
             }

@@ -21,7 +21,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.VehiclesManagement
         public AllServiceTypes(Store store) : base(store)
         {
             // A null store throws ArgumentNullException before any access is used.
-            _dataAccess = store?.ServiceTypes ?? throw new ArgumentNullException(nameof(ServiceTypes));
+            _dataAccess = store?.ServiceTypes ?? throw new ArgumentNullException(nameof(store.ServiceTypes));
         }
 
         /// <summary>

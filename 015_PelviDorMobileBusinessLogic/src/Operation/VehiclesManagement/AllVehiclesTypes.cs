@@ -21,7 +21,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.VehiclesManagement
         public AllVehiclesTypes(Store store) : base(store)
         {
             // A null store throws ArgumentNullException before any access is used.
-            _dataAccess = store?.VehicleTypes ?? throw new ArgumentNullException(nameof(VehicleTypes));
+            _dataAccess = store?.VehicleTypes ?? throw new ArgumentNullException(nameof(store.VehicleTypes));
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace PelviDor.Mobile.Business.Logic.Sync.Converters
         {
             var entity = new Schedule
             {
-                Id = originObject.ID,
+                Id = Convert.ToInt32(originObject.ID),
                 RecordUID = originObject.RecordUID,
                 RowVersion = originObject.RowVersion.ToArray()
             };

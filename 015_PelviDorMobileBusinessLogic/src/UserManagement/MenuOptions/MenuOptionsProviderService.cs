@@ -14,7 +14,6 @@ using PelviDor.Mobile.Libraries.Interfaces.Configuration;
 using PelviDor.Mobile.Libraries.Interfaces.Device;
 using PelviDor.Mobile.Libraries.Interfaces.UserManagement;
 using PelviDor.Mobile.Libraries.Logging;
-using PelviDor.Mobile.Libraries.Logging.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -24,5 +24,10 @@ namespace JalvaNex.Libraries.Core.ViewModels.ContextualMenu
         /// The parent view model.
         /// </summary>
         public TParentViewModel Parent { get; }
+
+        /// <summary>
+        /// A child provides its options to its parent's application context, not one of its own.
+        /// </summary>
+        protected override bool OwnsApplicationContext => false;
     }
 }

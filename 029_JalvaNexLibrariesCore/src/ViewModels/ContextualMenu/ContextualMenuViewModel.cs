@@ -102,6 +102,12 @@ namespace JalvaNex.Libraries.Core.ViewModels.ContextualMenu
         public virtual bool HideMainContextualMenuOnProcessOption => true;
 
         /// <summary>
+        /// Whether the view model's options make an application context of their own (a view
+        /// model shown inside another one provides its options to its parent instead).
+        /// </summary>
+        protected virtual bool OwnsApplicationContext => true;
+
+        /// <summary>
         /// Tags of the view model's application context.
         /// </summary>
         protected virtual IEnumerable<string> ContextTags => Enumerable.Empty<string>();
@@ -156,10 +162,11 @@ namespace JalvaNex.Libraries.Core.ViewModels.ContextualMenu
                     return;
 
                 case ContextualMenuInitializationModeEnum.ReuseExisting:
-                    var current = ApplicationContextService.CurrentOptions;
-                    if (current != null)
+                    // The options already built are kept (and made current again); they are built
+                    // only the first time.
+                    if (AvailableContextCommands != null && AvailableContextCommands.Count > 0)
                     {
-                        AvailableContextCommands = current;
+                        SetApplicationContext();
                         UpdateAvailableContextCommands();
                         return;
                     }
@@ -168,7 +175,7 @@ namespace JalvaNex.Libraries.Core.ViewModels.ContextualMenu
 
                 case ContextualMenuInitializationModeEnum.Clear:
                     AvailableContextCommands = new ContextOptionsCollection();
-                    ApplicationContextService.SetContext(this, AvailableContextCommands, ContextTags);
+                    SetApplicationContext();
                     return;
             }
 
@@ -184,8 +191,19 @@ namespace JalvaNex.Libraries.Core.ViewModels.ContextualMenu
         {
             _providedContextCommands = CreateProvidedContextCommands();
             AvailableContextCommands = new ContextOptionsCollection(_providedContextCommands);
-            ApplicationContextService.SetContext(this, AvailableContextCommands, ContextTags);
+            SetApplicationContext();
             UpdateAvailableContextCommands();
+        }
+
+        /// <summary>
+        /// Makes the view model's options and tags the current application context, when it owns one.
+        /// </summary>
+        private void SetApplicationContext()
+        {
+            if (OwnsApplicationContext)
+            {
+                ApplicationContextService.SetContext(this, AvailableContextCommands, ContextTags);
+            }
         }
 
         /// <summary>

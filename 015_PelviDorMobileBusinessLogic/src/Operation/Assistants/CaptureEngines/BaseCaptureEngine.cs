@@ -64,7 +64,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Assistants.CaptureEngines
                                                                                              TextSource.GetText("Message_Error_UnexpectedTryAgain"),
                                                                                              NotificationModeEnum.OK,
                                                                                              NotificationSeverityEnum.Info),
-                                                              channel: "DEFAULT", forceMessage: true
+                                                              "DEFAULT", true
                 ).ConfigureAwait(continueOnCapturedContext: false);
             });
 

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using PelviDor.Mobile.Business.Entities.Operation.Assistants;
 
 namespace PelviDor.Mobile.Business.Logic.Operation.Assistants.CaptureEngines
@@ -9,5 +10,15 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Assistants.CaptureEngines
     internal class OcrCaptureEngine : BaseCaptureEngine
     {
         public override AssistantCaptureAppEnum AssistantCaptureApp => AssistantCaptureAppEnum.OcrCirfa;
+
+        protected override Task DoCaptureAsync()
+        {
+            throw new System.NotSupportedException();
+        }
+
+        protected override void UITestDoCapture(byte[] iconBytes)
+        {
+            throw new System.NotSupportedException();
+        }
     }
 }

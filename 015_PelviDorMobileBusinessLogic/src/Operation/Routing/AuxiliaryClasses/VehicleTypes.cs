@@ -1,6 +1,5 @@
 namespace PelviDor.Mobile.Business.Logic.Operation.Routing.AuxiliaryClasses
 {
-	using PelviDor.Mobile.Business.Entities.Operation.Logistics;
 	using Newtonsoft.Json;
 	
 	/// <summary>

@@ -16,7 +16,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services.Order
         /// </summary>
         private static Dictionary<ServicesOrderEnum, Type> _servicesOrderTypes = new Dictionary<ServicesOrderEnum, Type>
         {
-            {ServicesOrderEnum.ByAddress, typeof(ServicesOrderByAddress)},
+            {ServicesOrderEnum.ByAddress, typeof(ServicesOrderByStreet)},
             {ServicesOrderEnum.ByCustomer, typeof(ServicesOrderByCustomer)},
             {ServicesOrderEnum.ByDate, typeof(ServicesOrderByDate)},
             {ServicesOrderEnum.Manual, typeof(ServicesOrderManual)},

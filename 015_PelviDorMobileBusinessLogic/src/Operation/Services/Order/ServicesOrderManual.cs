@@ -7,7 +7,6 @@ using PelviDor.Mobile.Business.Entities.Configuration;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Busines.Entities.Operation;
 using PelviDor.Mobile.Libraries.Interfaces.Configuration;
-using PelviDor.Mobile.LocalStore;
 using PelviDor.Mobile.Resources.Local;
 using MvvmCross;
 

@@ -1,6 +1,5 @@
 using PelviDor.Mobile.Business.Entities.UserManagement;
 using PelviDor.Mobile.Business.Entities.UserManagement.Profile;
-using PelviDor.Mobile.Business.Logic.UserManagement.Profile;
 using System.Threading.Tasks;
 
 namespace PelviDor.Mobile.Business.Logic.UserManagement.MenuOptions.Items

@@ -235,6 +235,59 @@ namespace PelviDor.Mobile.Libraries.Interfaces.Configuration
         [JalvaNex.Libraries.Utilities.Attributes.StringValue("RoutePlanningSpeedFactorFoot")]
         RoutePlanningSpeedFactorFoot,
         [JalvaNex.Libraries.Utilities.Attributes.StringValue("RoutePlanningSpeedFactorBike")]
-        RoutePlanningSpeedFactorBike
+        RoutePlanningSpeedFactorBike,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        ConfigurationFactorHCV,
+        ChangeNotificationFranchise,
+        DeliveryEnabled,
+        InformIncidentsFranchisee,
+        Pin,
+        RouteByPhone,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("Idioma")]
+        ConfigurationLanguage = Language,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("Server Channel")]
+        ConfigurationServerChannel = ServerChannel,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("Frequent Menus")]
+        ConfigurationFrequentMenus = FrequentMenus,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("Assign Incident Group Type")]
+        ConfigurationAssignIncidentGroupBy = AssignIncidentGroupType,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("Bluetooth devices")]
+        DEFAULT_BLUETOOTH = BluetoothDevices,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("Bluetooth devices")]
+        ConfigurationBluetoothDevice = BluetoothDevices,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("DeliveriesDueInterval")]
+        ConfigurationDeliveriesDueNotification = DeliveriesDueInterval,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("PickingsDueInterval")]
+        ConfigurationPickingsDueNotification = PickingsDueInterval,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("TasksDueNotification")]
+        ConfigurationTasksDueNotification = TasksDueNotification,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("Vibration")]
+        ConfigurationVibration = Vibration,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("ListBarcodeType")]
+        ConfigurationListBarcodeType = ListBarcodeType,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("ListBarcodeType")]
+        EditBarcodeType = ListBarcodeType,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("SelfAssignBarcodeType")]
+        ConfigurationSelfAssignBarcodeType = SelfAssignBarcodeType,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("PlannedRouteVehicleType")]
+        ConfigurationPlanRouteVehicleType = PlannedRouteVehicleType,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("Label_Item_AssignedServicesOrder_Configuration")]
+        AsignedServicesOrder = AssignedServicesOrder,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("Lector de códigos")]
+        BarcodeReader = BarcodeReaderType,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("RoutePlanningSpeedFactorCar")]
+        ConfigurationFactorCar = RoutePlanningSpeedFactorCar,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("RoutePlanningSpeedFactorScooter")]
+        ConfigurationFactorMotorcycle = RoutePlanningSpeedFactorScooter,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("RoutePlanningSpeedFactorSmallTruck")]
+        ConfigurationFactorLCV = RoutePlanningSpeedFactorSmallTruck,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("RoutePlanningSpeedFactorFoot")]
+        ConfigurationFactorWalk = RoutePlanningSpeedFactorFoot,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("Sonido en avisos urgentes")]
+        UrgentWarning = PlayWarningSound,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("Sonido en avisos normales")]
+        MessagesSound = PlayNormalWarningSound,
     }
 }

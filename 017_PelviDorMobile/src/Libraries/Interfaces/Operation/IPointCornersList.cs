@@ -1,4 +1,4 @@
-namespace PelviDor.Mobile.Libraries.Interfaces.Operation
+namespace PelviDor.Mobile.Libraries.Interfaces.Operation.Reference
 {
 	using PelviDor.Mobile.Business.Entities.Operation.PointCorners;
 	using System.Collections.Generic;

@@ -1,4 +1,4 @@
-namespace PelviDor.Mobile.Libraries.Interfaces.Operation
+namespace PelviDor.Mobile.Libraries.Interfaces.Operation.Reference
 {
 	using System.Threading.Tasks;
 

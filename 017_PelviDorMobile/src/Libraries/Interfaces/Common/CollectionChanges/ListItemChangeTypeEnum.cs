@@ -9,6 +9,12 @@ namespace PelviDor.Mobile.Libraries.Interfaces.Common.CollectionChanges
         Delivery,
         Message,
         Task,
-        Parameter
+        Parameter,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Credential,
+        Incidence,
+        Service,
     }
 }

@@ -7,6 +7,17 @@ namespace PelviDor.Mobile.Libraries.Interfaces.Common.CollectionChanges
     {
         Insert,
         Update,
-        Delete
+        Delete,
+
+        // Names the other parts use for this enum: a name that only differs in spelling
+        // from a member above stands for that member; the rest follow on.
+        Add = Insert,
+        Added = Insert,
+        Modify = Update,
+        Updated = Update,
+        Remove = Delete,
+        REMOVE = Delete,
+        Removed = Delete,
+        Deleted = Delete,
     }
 }

@@ -3,16 +3,16 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using JalvaNex.Plugins.Barcode;
 using JalvaNex.Plugins.Bluetooth.Core;
-using NorreTia.Business.Entities.Configuration;
-using NorreTia.Business.Logic.Common;
-using NorreTia.Business.Logic.Configuration.ConfigurationTypes;
-using NorreTia.Libraries.Interfaces.Common;
-using NorreTia.Libraries.Interfaces.Configuration;
-using NorreTia.Libraries.Interfaces.Device;
-using NorreTia.Libraries.Interfaces.Resources.Configuration;
-using NorreTia.Libraries.Interfaces.UserManagement;
+using PelviDor.Mobile.Business.Entities.Configuration;
+using PelviDor.Mobile.Business.Logic.Common;
+using PelviDor.Mobile.Business.Logic.Configuration.ConfigurationTypes;
+using PelviDor.Mobile.Libraries.Interfaces.Common;
+using PelviDor.Mobile.Libraries.Interfaces.Configuration;
+using PelviDor.Mobile.Libraries.Interfaces.Device;
+using PelviDor.Mobile.Libraries.Interfaces.Resources.Configuration;
+using PelviDor.Mobile.Libraries.Interfaces.UserManagement;
 
-namespace NorreTia.Business.Logic.Configuration
+namespace PelviDor.Mobile.Business.Logic.Configuration
 {
     /// <summary>
     /// Builds the full set of configuration definitions in one place. Each entry is keyed by the

@@ -8,11 +8,11 @@ using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using JalvaNex.Plugins.Barcode;
 using JalvaNex.Plugins.Bluetooth.Core;
 using Newtonsoft.Json;
-using NorreTia.Libraries.Interfaces.Common;
-using NorreTia.Libraries.Interfaces.Configuration;
-using NorreTia.Libraries.Utilities;
+using PelviDor.Mobile.Libraries.Interfaces.Common;
+using PelviDor.Mobile.Libraries.Interfaces.Configuration;
+using PelviDor.Mobile.Libraries.Utilities;
 
-namespace NorreTia.Business.Logic.Configuration
+namespace PelviDor.Mobile.Business.Logic.Configuration
 {
     /// <summary>
     /// Setting whose options are the paired Bluetooth devices. The chosen device's MAC address is

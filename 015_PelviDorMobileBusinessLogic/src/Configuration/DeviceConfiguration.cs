@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using JalvaNex.Libraries.Utilities.Collections;
 
-namespace NorreTia.Business.Logic.Configuration
+namespace PelviDor.Mobile.Business.Logic.Configuration
 {
     /// <summary>
     /// Root of the stored device settings: device-wide attributes plus one entry per user id.

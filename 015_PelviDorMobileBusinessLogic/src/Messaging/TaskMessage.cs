@@ -1,0 +1,109 @@
+using PelviDor.Mobile.Business.Entities.Messaging;
+using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
+using PelviDor.Mobile.Business.Entities.Sync;
+using PelviDor.Mobile.Business.Logic.Sync;
+using PelviDor.Mobile.Libraries.Utilities;
+using System;
+using System.Threading.Tasks;
+
+namespace PelviDor.Mobile.Business.Logic.Messaging
+{
+    /// <summary>
+    /// Handles the tasks: a task created on the device and every change of a task's state are
+    /// stored and reported to the server.
+    /// </summary>
+    public class TaskMessage : MessageBaseClass
+    {
+        private static TaskMessage _instance;
+        public static TaskMessage Instance => _instance ?? (_instance = new TaskMessage());
+
+        private TaskMessage()
+        {
+        }
+
+        public override async Task ProcessActionAsync(MessageActionsEnum action, Message message)
+        {
+            switch (action)
+            {
+                case MessageActionsEnum.Add:
+                    await QueueOperationAsync(OperationTypeEnum.TaskMessageAssigned, action, message);
+                    break;
+
+                case MessageActionsEnum.Update:
+                    await (await MessagesList.Instance).UpdateEntityAsync(message);
+                    await QueueOperationAsync(GetOperationType(message.TaskState), action, message);
+                    break;
+
+                default:
+                    throw new Exception($"Acción no controlada ({nameof(TaskMessage)}:{action.ToString()}");
+            }
+        }
+
+        protected override Task<UploadOperation> ProcessMessageAsync(OperationTypeEnum operationType, MessageActionsEnum action, Message message)
+        {
+            var now = DateTime.Now.GetCurrentDateTime().ToString();
+            MobileOperationBaseModel model;
+            if (action == MessageActionsEnum.Add)
+            {
+                model = new MobileOperationTaskMessageAddedModel
+                {
+                    TaskId = message.MessagePK,
+                    OperDate = now,
+                    RecordUID = message.RecordUID.ToString(),
+                    Source = (int)message.Source,
+                    Subject = message.Subject,
+                    Message = message.MessageText,
+                    Notes = message.Notes,
+                    State = (int)message.TaskState,
+                    Recipient = message.Recipient,
+                    Date = message.Date?.ToString() ?? "",
+                    DueDate = message.DueDate?.ToString() ?? ""
+                };
+            }
+            else
+            {
+                model = new MobileOperationProcessTaskMessageModel
+                {
+                    TaskId = message.MessageID > 0 ? message.MessageID.ToString() : message.MessagePK,
+                    OperationDate = now,
+                    RecordUID = message.RecordUID.ToString(),
+                    State = (int)message.TaskState,
+                    Notes = message.Notes,
+                    Recipient = message.Recipient
+                };
+            }
+
+            return Task.FromResult(new UploadOperation(model, ""));
+        }
+
+        public override Task<int> GetClassificationAsync(Message message)
+        {
+            return Task.FromResult((int)message.TaskState);
+        }
+
+        /// <summary>
+        /// The operation that reports the task's new state.
+        /// </summary>
+        private static OperationTypeEnum GetOperationType(TaskStateEnum taskState)
+        {
+            switch (taskState)
+            {
+                case TaskStateEnum.Accepted:
+                    return OperationTypeEnum.TaskMessageAccepted;
+                case TaskStateEnum.Refused:
+                    return OperationTypeEnum.TaskMessageRefused;
+                case TaskStateEnum.Completed:
+                case TaskStateEnum.Finished:
+                case TaskStateEnum.Done:
+                    return OperationTypeEnum.TaskMessageFinalized;
+                default:
+                    return OperationTypeEnum.TaskMessageAssigned;
+            }
+        }
+
+        private async Task QueueOperationAsync(OperationTypeEnum operationType, MessageActionsEnum action, Message message)
+        {
+            await MobileOperationsList.Instance.AddOperationAsync(operationType, await ProcessMessageAsync(operationType, action, message), Guid.NewGuid());
+        }
+    }
+}
