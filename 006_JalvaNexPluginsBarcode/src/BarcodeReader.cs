@@ -376,9 +376,9 @@ namespace JalvaNex.Plugins.Barcode
 			//Get scanner provider
 			var provider = await GetProviderForScanAsync(scanSource);
 
-			// isContinuous is never passed on; every toggle gets the resolved delay, for example
-			// 500 ms from Configuration when no delay is given.
-			await provider.ToggleScanAsync(GetDelayBetweenScans(delayBetweenScans));
+			// A continuous toggle gets the resolved delay (Configuration's DelayBetweenScans when
+			// none is given); a single read gets none.
+			await provider.ToggleScanAsync(isContinuous ? GetDelayBetweenScans(delayBetweenScans) : (TimeSpan?)null);
 		}
 		#endregion Toggle
 

@@ -47,7 +47,8 @@ namespace PelviDor.Mobile.Libraries.Utilities
 			{
 				object enumerator = Enum.Parse(enumType, enumMemberInfo.Name, false);
 				var stringValue = ((Enum)enumerator).GetStringVal();
-				result.Add(enumerator.ToString(), stringValue);
+				if (!result.ContainsKey(enumerator.ToString()))
+					result.Add(enumerator.ToString(), stringValue);
 
 			}
 			return result;

@@ -95,8 +95,8 @@ namespace PelviDor.Mobile.Libraries.Utilities
 		}
 
 		/// <summary>
-		/// Every member is keyed by its boxed enum value; two members sharing a value make Add
-		/// throw.
+		/// Every member is keyed by its boxed enum value; of members sharing a value only the first
+		/// is kept.
 		/// </summary>
 		public static Dictionary<Enum, string> GetEnumKeyDictionary(Enum value)
 		{
@@ -113,7 +113,8 @@ namespace PelviDor.Mobile.Libraries.Utilities
 				var enumerator = (Enum)Enum.Parse(enumType, enumMemberInfo.Name, false);
 				var stringValue = GetStringValue(enumerator);
 
-				result.Add(enumerator, stringValue);
+				if (!result.ContainsKey(enumerator))
+					result.Add(enumerator, stringValue);
 
 			}
 			return result;

@@ -57,14 +57,14 @@ namespace Business.Tests
         }
 
         [Fact]
-        public void ValueExpressionsSeeTheListOrder()
+        public void ValueExpressionsReadTheServiceAndTheListOrder()
         {
-            var service = Service("0010100001", ServiceTypeEnum.Delivery, "00042");
+            var service = Service("0010100001", ServiceTypeEnum.Delivery, "00042", "Ferreteria Alcala");
 
-            var byDate = _evaluator.GetValue("Number + \"/\" + _order.ToString()", service, ServicesOrderEnum.ByDate);
-            var manual = _evaluator.GetValue("Number + \"/\" + _order.ToString()", service, ServicesOrderEnum.Manual);
+            var customer = _evaluator.GetValue("CustomerName", service, ServicesOrderEnum.ByDate);
+            var order = _evaluator.GetValue("_order", service, ServicesOrderEnum.Manual);
 
-            Assert.Equal(("0010100001/ByDate", "0010100001/Manual"), (byDate.Result, manual.Result));
+            Assert.Equal(("Ferreteria Alcala", "Manual"), (customer.Result, order.Result));
         }
     }
 }

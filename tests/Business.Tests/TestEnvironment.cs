@@ -23,8 +23,18 @@ using PelviDor.Mobile.Business.Entities.UserManagement;
 using PelviDor.Mobile.Business.Logic.Anomalies;
 using PelviDor.Mobile.Business.Logic.Common;
 using PelviDor.Mobile.Business.Logic.Configuration;
+using PelviDor.Mobile.Business.Logic.MobileOperations;
+using PelviDor.Mobile.Business.Logic.Configuration.ConfigurationTypes;
 using PelviDor.Mobile.Business.Logic.Operation;
 using PelviDor.Mobile.Business.Logic.Operation.Routing;
+using PelviDor.Mobile.Business.Logic.Operation.Assistants;
+using PelviDor.Mobile.Business.Logic.Operation.Reference;
+using PelviDor.Mobile.Business.Logic.Operation.Services;
+using PelviDor.Mobile.Business.Logic.Operation.VehiclesManagement;
+using PelviDor.Mobile.Libraries.Interfaces.Operation;
+using PelviDor.Mobile.Libraries.Interfaces.Operation.Assistants;
+using PelviDor.Mobile.Libraries.Interfaces.Operation.Reference;
+using PelviDor.Mobile.Libraries.Interfaces.Operation.VehiclesManagement;
 using PelviDor.Mobile.Business.Logic.Operation.Services.Lists;
 using PelviDor.Mobile.Business.Logic.Sync;
 using PelviDor.Mobile.Business.Logic.UserManagement;
@@ -34,6 +44,7 @@ using PelviDor.Mobile.Libraries.Interfaces.Common;
 using PelviDor.Mobile.Libraries.Interfaces.Configuration;
 using PelviDor.Mobile.Libraries.Interfaces.PushNotifications;
 using PelviDor.Mobile.Libraries.Interfaces.Resources.Configuration;
+using PelviDor.Mobile.Libraries.Interfaces.Sync;
 using PelviDor.Mobile.Libraries.Interfaces.UserManagement;
 using PelviDor.Mobile.Libraries.Logging;
 using PelviDor.Mobile.Libraries.Utilities;
@@ -117,10 +128,17 @@ namespace Business.Tests
             ioc.RegisterSingleton<ITextSource>(texts);
 
             // The settings screen: the values of Configuration, the server channel on this machine
-            ioc.RegisterSingleton<IGeneralConfiguration>(TestDouble<IGeneralConfiguration>.Create(d => d
+            IGeneralConfiguration settings = null;
+            settings = TestDouble<IGeneralConfiguration>.Create(d => d
                 .Answer(nameof(IGeneralConfiguration.GetConfigurationValueAsync), a => Task.FromResult(Configuration.TryGetValue((ConfigurationTypeEnum)a[0], out var value) ? value : ""))
-                .Answer(nameof(IGeneralConfiguration.GetCurrentServerChannelAsync), a => Task.FromResult(new ServerChannelInfo { URL = ServerUrl }))
-                .Answer(nameof(IGeneralConfiguration.GetCurrentSyncCultureAsync), a => Task.FromResult("es-ES"))));
+                .Answer(nameof(IGeneralConfiguration.GetConfigurationAsync), a => Task.FromResult<ConfigurationBase>(
+                    new ConfigurationDownloadUnassignedDeliveries((ConfigurationTypeEnum)a[0], settings, TestDouble<IParametersManager>.Create())
+                    {
+                        Value = Configuration.TryGetValue((ConfigurationTypeEnum)a[0], out var value) ? value : "0"
+                    }))
+                .Answer(nameof(IGeneralConfiguration.GetCurrentServerChannelAsync), a => Task.FromResult(new ServerChannelInfo { URL = ServerUrl.Substring("http://".Length) }))
+                .Answer(nameof(IGeneralConfiguration.GetCurrentSyncCultureAsync), a => Task.FromResult("es-ES")));
+            ioc.RegisterSingleton<IGeneralConfiguration>(settings);
             ioc.RegisterSingleton<ILoggedUser>(LoggedUser);
 
             // The stores
@@ -129,7 +147,8 @@ namespace Business.Tests
             ioc.RegisterSingleton<Store>(store);
             ioc.RegisterSingleton<IRemoteStore>(new RemoteStore { ServiceUrl = ServerUrl });
             ioc.LazyConstructAndRegisterSingleton<IConfigurationServiceLoader, ConfigurationServiceLoader>();
-            ioc.LazyConstructAndRegisterSingleton<IAppInfo, AppInfo>();
+            // The host sets the app's version, as Setup does from the package.
+            ioc.RegisterSingleton<IAppInfo>(new AppInfo(ioc.Resolve<IDevice>()) { AppVersion = "4.2.0.0" });
 
             // The business logic, as App.cs registers it
             Loadable<IAllOperationTypes, AllOperationTypes>();
@@ -140,7 +159,36 @@ namespace Business.Tests
             Loadable<IServiceCategoryList, ServiceCategoryList>();
             Loadable<IServiceReturnTypes, ServiceReturnTypesList>();
             Loadable<IUsualExpressionsManager, UsualExpressionsManager>();
+            Loadable<IAssistantsCaptureTypesList, AllAssistantsCaptureTypes>();
+            Loadable<IDeviceModelsConfigurationsList, AllDeviceModelsConfigurations>();
+            Loadable<IReceiverTypes, AllReceiverTypes>();
+            Loadable<IPathManager, PathManager>();
+            ioc.RegisterSingleton<IAlvivoScannersRepository>(TestDouble<IAlvivoScannersRepository>.Create());
+            ioc.RegisterSingleton<PelviDor.Mobile.Libraries.Interfaces.Device.IDeviceKeysManager>(TestDouble<PelviDor.Mobile.Libraries.Interfaces.Device.IDeviceKeysManager>.Create());
             ioc.LazyConstructAndRegisterSingleton<IStatesList, AllStates>();
+            ioc.LazyConstructAndRegisterSingleton<IStateParametersList, AllStateParameters>();
+            ioc.LazyConstructAndRegisterSingleton<IStateParameterValuesList, AllStateParameterValues>();
+            ioc.LazyConstructAndRegisterSingleton<IPointCornersList, PointCornersList>();
+            ioc.LazyConstructAndRegisterSingleton<IPointCornerStatesList, PointCornerStatesList>();
+            ioc.LazyConstructAndRegisterSingleton<IPreClassifyServicesList, AllPreClassifyServices>();
+            ioc.LazyConstructAndRegisterSingleton<IPlatformsList, AllPlatforms>();
+            ioc.LazyConstructAndRegisterSingleton<PelviDor.Mobile.Business.Logic.Operation.Services.GpsLocationManagement.IGpsLocationManagement, PelviDor.Mobile.Business.Logic.Operation.Services.GpsLocationManagement.GpsLocationManagement>();
+            ioc.RegisterSingleton<IServicesTypesList>(new AllServiceTypes(store));
+            ioc.RegisterSingleton<IVehicleTypesList>(new AllVehiclesTypes(store));
+            ioc.RegisterSingleton<ISchedulesList>(new AllSchedules(store));
+            ioc.LazyConstructAndRegisterSingleton<IAllServiceListsDefinitions, AllServiceListsDefinitions>();
+            ioc.LazyConstructAndRegisterSingleton<IAllServiceListConfigs>(() =>
+            {
+                var configs = new AllServiceListConfigs(Mvx.IoCProvider.Resolve<Store>());
+                configs.BootStrap();
+                return configs;
+            });
+            ioc.LazyConstructAndRegisterSingleton<IServiceBitFieldsManager>(() =>
+            {
+                var manager = new ServiceBitFieldsManager(Mvx.IoCProvider.Resolve<IAsyncLoadableFactory<IParametersManager>>(), Mvx.IoCProvider.Resolve<IAsyncLoadableFactory<IServiceReturnTypes>>());
+                manager.BootStrap();
+                return manager;
+            });
             ioc.LazyConstructAndRegisterSingleton<ITerminalValidationService, TerminalValidationService>();
             ioc.LazyConstructAndRegisterSingleton<IServiceExpressionEvaluator>(() =>
             {
@@ -149,6 +197,10 @@ namespace Business.Tests
                                          typeof(PelviDor.Mobile.Business.Entities.Operation.ServicesOrderEnum), typeof(DateTime));
                 return evaluator;
             });
+
+            // The app start records that the application was initialized (InitializationViewModel).
+            await MobileOperationsFactory.ProcessOperationAsync(PelviDor.Mobile.Business.Entities.Sync.OperationTypeEnum.AppInitialized,
+                new PelviDor.Mobile.Business.Entities.Operation.OperationsModels.MobileOperationApplicationInitializedModel { Version = "4.2.0.0" });
         }
 
         private static void Loadable<TInterface, TImplementation>()

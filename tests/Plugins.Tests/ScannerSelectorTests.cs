@@ -5,6 +5,8 @@ using System.Threading.Tasks;
 using JalvaNex.Plugins.Barcode;
 using JalvaNex.Plugins.Barcode.Scanners;
 using JalvaNex.Plugins.Device.Core;
+using JalvaNex.Plugins.Notification;
+using JalvaNex.Plugins.Notification.Core;
 using MvvmCross;
 using MvvmCross.Base;
 using MvvmCross.IoC;
@@ -32,7 +34,8 @@ namespace Plugins.Tests
         public abstract class TestProvider : ScannerProvider
         {
             public override string Description { get; set; }
-            public override Task ToggleScanAsync(TimeSpan? delayBetweenScans) => Task.CompletedTask;
+            public TimeSpan? LastToggleDelay { get; private set; } = TimeSpan.MaxValue;
+            public override Task ToggleScanAsync(TimeSpan? delayBetweenScans) { LastToggleDelay = delayBetweenScans; return Task.CompletedTask; }
             public override Task ScanAsync() => Task.CompletedTask;
             public override Task ScanContinuouslyAsync(TimeSpan delayBetweenScans) => Task.CompletedTask;
             public override Task CancelScanAsync() => Task.CompletedTask;
@@ -64,6 +67,7 @@ namespace Plugins.Tests
             MvxSingleton.ClearAllSingletons();
             MvxIoCProvider.Initialize();
             Mvx.IoCProvider.RegisterSingleton<IDevice>(new TestDevice { DeviceManufacturer = manufacturer, DeviceModel = model });
+            Mvx.IoCProvider.RegisterSingleton<INotificationService>(new NotificationService());
 
             var pluginManager = new MvxPluginManager(type => new BarcodePluginConfiguration(providers));
             pluginManager.EnsurePluginLoaded<JalvaNex.Plugins.Barcode.Plugin>();
@@ -78,6 +82,19 @@ namespace Plugins.Tests
             Assert.IsType<CameraScanner>(await SelectForAsync("Samsung", "SM-A515F", typeof(CameraScanner), typeof(HandheldScanner)));
             Assert.IsType<BluetoothScanner>(await SelectForAsync("Samsung", "SM-A515F", typeof(HandheldScanner), typeof(BluetoothScanner)));
             Assert.Null(await SelectForAsync("Samsung", "SM-A515F", typeof(HandheldScanner)));
+        }
+
+        [Fact]
+        public async Task Toggle_asks_for_continuous_scanning_only_in_continuous_mode()
+        {
+            var provider = (TestProvider)await SelectForAsync("Samsung", "SM-A515F", typeof(CameraScanner));
+            var reader = Mvx.IoCProvider.Resolve<IBarcodeReader>();
+
+            await reader.ToggleAsync(false, null, "DEFAULT");
+            Assert.Null(provider.LastToggleDelay);
+
+            await reader.ToggleAsync(true, null, "DEFAULT");
+            Assert.Equal(TimeSpan.FromMilliseconds(1000), provider.LastToggleDelay);
         }
     }
 }

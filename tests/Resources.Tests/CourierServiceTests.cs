@@ -8,7 +8,8 @@ using Xunit;
 
 namespace Resources.Tests
 {
-    public class CourierServiceTests : IClassFixture<ServerFixture>
+    [Collection("Server")]
+    public class CourierServiceTests
     {
         private readonly ServerFixture _server;
 
@@ -20,7 +21,7 @@ namespace Resources.Tests
 
         private CourierConfiguration Configuration(string secret = "locker-secret-01") => new CourierConfiguration
         {
-            BaseURI = _server.Url + "/courier",
+            BaseURI = _server.ChannelUrl + "/courier",
             AuthorizationURI = "{0}/Token",
             DeliveryParcelURI = "{0}/deliveries",
             DeliveryParcelEventsURI = "{0}/deliveries/{1}/events",

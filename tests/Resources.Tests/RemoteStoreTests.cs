@@ -10,7 +10,8 @@ using Xunit;
 
 namespace Resources.Tests
 {
-    public class RemoteStoreTests : IClassFixture<ServerFixture>
+    [Collection("Server")]
+    public class RemoteStoreTests
     {
         private const string UserName = "0010100042";
         private const string Password = "ruta42";
@@ -23,7 +24,7 @@ namespace Resources.Tests
         {
             TestEnvironment.EnsureInitialized();
             _server = server;
-            _store = new RemoteStore { ServiceUrl = server.Url };
+            _store = new RemoteStore { ServiceUrl = server.ChannelUrl };
         }
 
         private DeviceDetails Request(Guid lastSnapshot = default) => new DeviceDetails
@@ -76,7 +77,7 @@ namespace Resources.Tests
         [Fact]
         public async Task PaymentOrderIsSetCheckedAndCancelled()
         {
-            var payments = new MobilePaymentRemoteStore { ServiceUrl = _server.Url + "/" };
+            var payments = new MobilePaymentRemoteStore { ServiceUrl = _server.ChannelUrl + "/" };
 
             var order = await payments.SetPaymentOrderAsync(new Order("MYMOID", "600111222", "0010100001", "PAGO", "1250"), UserName, Password, Device);
             var paid = await payments.CheckPaymentOrderAsync(order.OrderId, UserName, Password, Device);

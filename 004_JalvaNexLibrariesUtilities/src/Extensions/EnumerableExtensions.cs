@@ -19,6 +19,11 @@ namespace JalvaNex.Libraries.Utilities.Extensions
             return source == null ? 0 : source.Count();
         }
 
+        public static int SafeCount(this System.Collections.IEnumerable source)
+        {
+            return source == null ? 0 : source.Cast<object>().Count();
+        }
+
         public static bool SafeAny<T>(this IEnumerable<T> source)
         {
             return source != null && source.Any();

@@ -26,6 +26,10 @@ namespace JalvaNex.Plugins.Barcode.Common
 
         UPCA = 0x10,
 
+        AZTEC = 0x11,
+        MAXICODE = 0x12,
+        UPCE = 0x13,
+
         /// <summary>
         /// Catch-all for any symbology not listed above.
         /// </summary>

@@ -9,6 +9,9 @@ namespace JalvaNex.Plugins.Barcode.Scanners
         Scanner,
         MSR,
         BluetoothSPP,
-        Other
+        Other,
+        AdbBroadcast,
+        ZiiTag,
+        CurrentScanner
     }
 }

@@ -247,7 +247,7 @@ namespace PelviDor.Mobile.Application.ViewModels
             await Parent.UpdateContextOptions();
         }
 
-        public Task UpdateAvailableViewListsAsync(IDictionary<string, string> selectedServices, string lastSelectedServiceId)
+        public Task UpdateAvailableViewListsAsync(IDictionary<string, string> selectedServices, string lastSelectedServiceId = null)
         {
             // Runs under the busy indicator. StartWork and FinishWork are forwarded to Parent as
             // well.

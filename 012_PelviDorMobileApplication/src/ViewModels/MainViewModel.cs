@@ -47,7 +47,6 @@ namespace PelviDor.Mobile.Application.ViewModels
 	using MvvmCross.ViewModels;
 	using System.Runtime.CompilerServices;
 	using PelviDor.Mobile.Application.Core.Models;
-	using PelviDor.Mobile.Application.Core.Platform;
 	using PelviDor.Mobile.Application.ViewModels.Main;
 
     using PelviDor.Mobile.Application.ViewModels.Base;

@@ -203,7 +203,7 @@ namespace PelviDor.Mobile.Application.ViewModels
 
             if (submitMessage != null)
             {
-                if (submitMessage.Result == Presentation.Logic.Common.Notifications.SubmitResultEnum.Error)
+                if (submitMessage.Result == Mobile.Presentation.Logic.Common.Notifications.SubmitResultEnum.Error)
                 {
                     await this.PublishErrorNotificationAsync(submitMessage.Message);
                 }

@@ -40,8 +40,8 @@ namespace PelviDor.Mobile.Business.Entities.Common {
         /// <summary>Tipo de mercancía</summary>
         [StringValue("DoblajeMot", "DoblajeMot")] MerchandiseType = 16,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         ExtraRoutesServicesReasons = 17,
         AddVehicleEntryPlatform = 18,
         ManifestDelivery = 19,

@@ -6,8 +6,8 @@ namespace PelviDor.Mobile.Business.Entities.Common {
         /// <summary>Sin vibración</summary>
         NoVibration,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         Vibration = 2,
         OnlyAlertsWithNotification = 3,
         DontVibrate = 4,

@@ -9,14 +9,14 @@ namespace PelviDor.Mobile.Business.Entities.Configuration {
       GroupByAll,
       NoGroup,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         PlannedRoute = 3,
-        AssignIncidentGroupByDate = 4,
-        CommonGroupByAll = 5,
-        AssignIncidentNoGroupBy = 6,
+        AssignIncidentGroupByDate = GroupByDate,
+        CommonGroupByAll = GroupByAll,
+        AssignIncidentNoGroupBy = NoGroup,
         Stop = 7,
         IncidentsFirst = 8,
-        IncidentsFirstAndGrouped = 9,
+        IncidentsFirstAndGrouped = GroupByAll,
     }
 }

@@ -16,8 +16,8 @@ namespace PelviDor.Mobile.Business.Entities.Configuration {
     /// <summary>Menú principal</summary>
     MainMenu,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         NotSet = 7,
         DeliveryGroup = 8,
         MiscGroup = 9,

@@ -46,8 +46,8 @@ namespace PelviDor.Mobile.Business.Entities.Configuration {
     /// <summary>Valor numérico de factor de velocidad de planificación de ruta con bicicleta</summary>
     NumericRoutePlanningSpeedFactorBike,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         Date = 20,
         ContinuousBarcodeReader = 21,
         FrequentsMenusConfigurator = 22,

@@ -25,8 +25,8 @@ namespace PelviDor.Mobile.Business.Entities.Messaging {
         /// <summary>Eliminar mensaje</summary>
         [StringValue("Borrar")] Delete = 0x80,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         Read = 0x100,
         StatusChanging = 0x200,
         CancelMessage = 0x400,

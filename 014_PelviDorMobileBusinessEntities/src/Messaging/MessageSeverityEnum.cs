@@ -8,8 +8,8 @@ namespace PelviDor.Mobile.Business.Entities.Messaging {
         /// <summary>Severidad baja</summary>
         Low = 2,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         Critic = 3,
         Warning = 4,
     }

@@ -21,8 +21,8 @@ namespace PelviDor.Mobile.Business.Entities.Messaging
         [StringValue("Reasignar","Reasignar")]
         Reasigned = 5, // Reasignar tarea/nota de aviso.
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         Read = 6,
         NoTask = 7,
         Unread = 8,

@@ -17,13 +17,17 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         [StringValue("Label_Item_AssignedServicesOrder_EndInverted_Configuration")]
         EndByInvertedAssignationOrder = 4,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         None = 5,
         StampingHourAdv = 6,
-        AscendingOrder = 7,
-        InverseOrder = 8,
-        ServicesWithoutOrderFirst = 9,
-        ServicesWithOrderInverseOrderFirst = 10,
+        [StringValue("Label_Item_AssignedServicesOrder_Begining_Configuration")]
+        AscendingOrder = BeginingByAssignationOrder,
+        [StringValue("Label_Item_AssignedServicesOrder_BeginingInverted_Configuration")]
+        InverseOrder = BeginingByInvertedAssignationOrder,
+        [StringValue("Label_Item_AssignedServicesOrder_End_Configuration")]
+        ServicesWithoutOrderFirst = EndByAssignationOrder,
+        [StringValue("Label_Item_AssignedServicesOrder_EndInverted_Configuration")]
+        ServicesWithOrderInverseOrderFirst = EndByInvertedAssignationOrder,
     }
 }

@@ -12,8 +12,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         ErrorDefaultPath = 2,
         ErrorAlternativePath = 4,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         OK = 0x8,
         AllImagesSavedCorrectly = 0x10,
         NoPhotos = 0x20,

@@ -19,8 +19,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         MustFillPersonalIdInPhotoSignature,
         MustSetSignerNameManuallyInPhotoSignature,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         GeoLocalitzation = 12,
         ServiceDonatBitField = 13,
         ServiceFotoBitField = 14,

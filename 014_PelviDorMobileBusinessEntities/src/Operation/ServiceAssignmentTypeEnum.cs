@@ -76,8 +76,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         [ServiceType(ServiceTypeEnum.Delivery)]
         MarkTransit = 0x40000000,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         Picking = 0x100000000L,
         Delivery = 0x200000000L,
         DeliveryOne = 0x400000000L,

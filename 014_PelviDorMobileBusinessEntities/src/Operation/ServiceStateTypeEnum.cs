@@ -25,8 +25,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         [StringValue("D", "")]
         Deleted = 8, // Dar de baja administrativa
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         FinishedOnDelivery = 9,
         FinishedOnPickup = 10,
         DeliveryRefused = 11,

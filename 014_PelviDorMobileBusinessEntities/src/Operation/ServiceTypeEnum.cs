@@ -19,10 +19,9 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         [StringValue("4", "Recogida no documentada")]
         NonDocumentedPicking = 0x10,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         CustomerReturn = 0x1,
-        Pickup = 0x20,
         Nondocumented = 0x40,
         NonProgrammed = 0x80,
         Manifest = 0x100,
@@ -49,18 +48,23 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         Express = 0x20000000,
         Exchange = 0x40000000,
         Cataloguing = 0x80000000L,
-        NonDocDelivery = 0x100000000L,
-        NonDocPickup = 0x200000000L,
         DELIVERIES = 0x400000000L,
         PICKINGSPH = 0x800000000L,
         Reexpedition = 0x1000000000L,
         ReexpeditionDevolution = 0x2000000000L,
-        Delevery = 0x4000000000L,
         Archive = 0x8000000000L,
         StockEntry = 0x10000000000L,
         StockExit = 0x20000000000L,
         Return = 0x40000000000L,
         [StringValue("1", "Entrega")]
         DELIVERY = Delivery,
+        [StringValue("2", "Recogida")]
+        Pickup = Picking,
+        [StringValue("3", "Entrega no documentada")]
+        NonDocDelivery = NonDocumentedDelivery,
+        [StringValue("4", "Recogida no documentada")]
+        NonDocPickup = NonDocumentedPicking,
+        [StringValue("1", "Entrega")]
+        Delevery = Delivery,
     }
 }

@@ -23,8 +23,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         [StringValue("Label_Item_AddNewPickings")]
         AddNewPickingsToCurrentRoute = 6,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         None = 7,
         Delivery = 8,
         DeliveryWidthIssue = 9,

@@ -19,8 +19,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         [StringValue("BUZON CITIBOX", "BUZON CITIBOX")]
         CitiBox,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         DestinationAuthorized = 6,
         Customer = 7,
         EnvelopeValidator = 8,

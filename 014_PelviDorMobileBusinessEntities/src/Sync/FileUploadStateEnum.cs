@@ -9,8 +9,8 @@ namespace PelviDor.Mobile.Business.Entities.Sync
         Uploaded = 2,
         Error = 3,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         Pending = ToUpload,
         Sent = Uploaded,
         Failed = Error,

@@ -393,8 +393,8 @@ namespace PelviDor.Mobile.Business.Entities.Sync
         ///</summary>
         MarkTransit = 90,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         RetryCitiboxService = 103,
         G3NotificationResponse = 104,
         geolocalizacion_entrega = 105,

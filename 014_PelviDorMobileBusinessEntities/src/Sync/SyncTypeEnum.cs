@@ -39,19 +39,19 @@ namespace PelviDor.Mobile.Business.Entities.Sync
         /// </summary>
         Date = 64,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         ActionsReset = 0x1,
         Login = 0x80,
         ReferenceDataSync = ReferenceData,
         Downloads = Services | Messages | ReferenceData,
         Uploads = MobileOperations,
-        LastTraces = 0x800,
-        AcceptMessages = 0x1000,
+        LastTraces = Messages,
+        AcceptMessages = MobileOperations,
         UserMessages = Messages,
         Operations = MobileOperations,
         Reference = ReferenceData,
         Upload = MobileOperations,
-        All = 0x20000,
+        All = Services | Messages | ReferenceData | MobileOperations,
     }
 }

@@ -125,8 +125,8 @@ namespace PelviDor.Mobile.Business.Entities.UserManagement
         AllowViewFixGeolocatedAddresses,
         AllowViewAboutApp,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         CitiboxAnomaliesUser = 95,
         ViewMapData = 96,
         AllowFixingGeolocations = 97,
@@ -306,5 +306,6 @@ namespace PelviDor.Mobile.Business.Entities.UserManagement
         ALLOWEDDELIVERYFINALIZEPOINTCORNERS = 271,
         ALLOWEDCOLLECTIONFINALIZEPOINTCORNERS = 272,
         ConsultarPicosUnitarios,
+        BOOL_ENABLEVIEWMAPUSERS,
     }
 }

@@ -34,7 +34,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
         /// Must run once at startup, before any bit-field query. A later call replaces the manager
         /// for every caller, because the property is static and shared.
         /// </summary>
-        public static void BootStrap(IServiceBitFieldsManager serviceBitFieldsManager)
+        public static void BootStrap(this IServiceBitFieldsManager serviceBitFieldsManager)
         {
             // Rejecting null here makes a bad bootstrap fail at startup. Otherwise the null would
             // only surface later, at the first flag query.

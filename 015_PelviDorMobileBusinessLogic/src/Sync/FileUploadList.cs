@@ -2,7 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using PelviDor.Mobile.Business.Entities.Common;
 using PelviDor.Mobile.Business.Entities.Sync;
+using PelviDor.Mobile.Business.Logic.Common;
+using PelviDor.Mobile.Libraries.Interfaces.Common;
+using JalvaNex.Plugins.Logger.Core;
+using JalvaNex.Plugins.Storage.Core;
 using PelviDor.Mobile.Libraries.Utilities;
 using PelviDor.Mobile.Resources.Local;
 using MvvmCross;
@@ -17,6 +22,11 @@ namespace PelviDor.Mobile.Business.Logic.Sync
     public class FileUploadList
     {
         #region Attributes
+
+        /// <summary>
+        /// Used when the antiquity parameters have no value.
+        /// </summary>
+        private const int DefaultDaysAntiquity = 7;
 
         private readonly IResourceAccess<FileUpload> _dataAccess;
         private readonly List<FileUpload> _files = new List<FileUpload>();
@@ -108,6 +118,89 @@ namespace PelviDor.Mobile.Business.Logic.Sync
             using (_lock.Lock())
             {
                 return _files.Where(f => f.AuxInfo == serviceNumber).ToList();
+            }
+        }
+
+        /// <summary>
+        /// The files on disk that can be sent by hand, by type: the queued ones still in the upload
+        /// folder, and the logs. Types without files are left out.
+        /// </summary>
+        public async Task<IDictionary<FileUploadTypeEnum, IEnumerable<IFileInfo>>> GetFilesAsync()
+        {
+            var result = new Dictionary<FileUploadTypeEnum, IEnumerable<IFileInfo>>();
+            var storageManager = Mvx.IoCProvider.Resolve<IStorageManager>();
+            var filesOnDisk = (await storageManager.GetFilesInAsync(StorageLocation.GeneratedUploadPath, true, "")).ToList();
+
+            List<FileUpload> queued;
+            using (await _lock.LockAsync())
+            {
+                queued = _files.ToList();
+            }
+
+            foreach (var byType in queued.GroupBy(f => f.FileUploadType))
+            {
+                var names = new HashSet<string>(byType.Select(f => System.IO.Path.GetFileName(f.FileName)));
+                var files = filesOnDisk.Where(f => names.Contains(f.FileName)).ToList();
+                if (files.Count > 0)
+                {
+                    result[byType.Key] = files;
+                }
+            }
+
+            if (Mvx.IoCProvider.TryResolve<ILogger>(out var logger))
+            {
+                var logs = (await logger.GetExistingLogsAsync()).ToList();
+                if (logs.Count > 0)
+                {
+                    result[FileUploadTypeEnum.Logs] = logs;
+                }
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Forgets the files already sent more than ImageDaysAntiquity days ago (7 when the
+        /// parameter has no value) and deletes them from the upload folder; pending files are kept.
+        /// </summary>
+        public async Task DeleteOldFilesAsync()
+        {
+            var days = await Mvx.IoCProvider.Resolve<IAsyncLoadableFactory<IParametersManager>>().GetParamAsync(ParametersEnum.ImageDaysAntiquity, 0);
+            var limit = DateTime.Now.GetCurrentDateTime().AddDays(-(days > 0 ? days : DefaultDaysAntiquity));
+            var storageManager = Mvx.IoCProvider.Resolve<IStorageManager>();
+
+            using (await _lock.LockAsync())
+            {
+                foreach (var file in _files.Where(f => f.State == FileUploadStateEnum.Sent && f.StateDate < limit).ToList())
+                {
+                    await storageManager.DeleteFileAsync(StorageLocation.GeneratedUploadPath, file.FileName);
+                    await _dataAccess.DeleteAsync(file);
+                    _files.Remove(file);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Deletes the log files last written more than LoggingAntiquity days ago (7 when the
+        /// parameter has no value).
+        /// </summary>
+        public async Task DeleteOldLogsAsync()
+        {
+            if (!Mvx.IoCProvider.TryResolve<ILogger>(out var logger))
+            {
+                return;
+            }
+
+            var days = await Mvx.IoCProvider.Resolve<IAsyncLoadableFactory<IParametersManager>>().GetParamAsync(ParametersEnum.LoggingAntiquity, 0);
+            var limit = DateTime.Now.AddDays(-(days > 0 ? days : DefaultDaysAntiquity));
+            var storageManager = Mvx.IoCProvider.Resolve<IStorageManager>();
+
+            foreach (var log in await logger.GetExistingLogsAsync())
+            {
+                if (System.IO.File.GetLastWriteTime(log.FileFullPath) < limit)
+                {
+                    await storageManager.DeleteFileAsync(log.FileFullPath);
+                }
             }
         }
 

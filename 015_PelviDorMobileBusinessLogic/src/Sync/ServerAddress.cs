@@ -7,7 +7,8 @@ namespace PelviDor.Mobile.Business.Logic.Sync
 {
     /// <summary>
     /// Gives the address of the server the synchronization talks to: the URL of the server channel
-    /// currently selected in the configuration.
+    /// currently selected in the configuration, over plain HTTP (the channels' URLs carry no
+    /// scheme). Which machine answers it is the network's business (its proxy setting).
     /// </summary>
     public class ServerAddress
     {
@@ -25,7 +26,7 @@ namespace PelviDor.Mobile.Business.Logic.Sync
         /// </summary>
         public async Task<string> Get(SyncResultEnum lastDownloadResult)
         {
-            return (await _generalConfiguration.GetCurrentServerChannelAsync()).URL;
+            return "http://" + (await _generalConfiguration.GetCurrentServerChannelAsync()).URL;
         }
     }
 }

@@ -9,7 +9,10 @@ namespace PelviDor.Mobile.Plugins.Courier.Common
         /// <summary>
         /// Separate from Error, so a cancelled call is not reported as a failure.
         /// </summary>
-        Cancelled
+        Cancelled,
+
+        // Name 012 uses for Success.
+        Successful = Success
     }
 
     public enum ErrorTypeEnum
@@ -18,6 +21,9 @@ namespace PelviDor.Mobile.Plugins.Courier.Common
 
         CommunicationError,
 
-        ApiError
+        ApiError,
+
+        // Name 012 uses for ApiError.
+        Api = ApiError
     }
 }

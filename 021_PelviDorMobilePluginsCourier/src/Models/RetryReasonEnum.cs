@@ -6,6 +6,10 @@ namespace PelviDor.Mobile.Plugins.Courier.Models
     public enum RetryReasonEnum
     {
         WrongCode,
-        BoxSize
+        BoxSize,
+
+        // Names 012 uses for these reasons: the door did not open, the parcel does not fit.
+        UnlockFailed = WrongCode,
+        WrongContent = BoxSize
     }
 }

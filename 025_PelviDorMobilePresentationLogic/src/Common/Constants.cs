@@ -70,6 +70,15 @@ namespace PelviDor.Mobile.Presentation.Logic.Common
         public const string MENUITEMID_FILEUPLOAD = "MENUITEMID_FILEUPLOAD";
         public const string MENUITEMID_FORCESYNC = "MENUITEMID_FORCESYNC";
         public const string MENUITEMID_LOGINWITHFULLSYNC = "MENUITEMID_LOGINWITHFULLSYNC";
+
+        // Text keys of the login menu items, as their OPTIONBASE_* definitions below name them.
+        public const string LABEL_MENUITEM_COMMON_CONFIGURATION = "Label_MenuItem_Common_Configuration";
+        public const string LABEL_MENUITEM_COMMON_EXIT = "Label_MenuItem_Common_Exit";
+        public const string LABEL_MENUITEM_COMMON_FILEUPLOAD = "Label_MenuItem_Common_FileUpload";
+        public const string LABEL_MENUITEM_LOGIN_LOGINWITHFULLSYNC = "Label_MenuItem_Login_LoginWithFullSync";
+
+        // Notification channel the screens publish in when they name none.
+        public const string NOTIFICATIONCHANNEL_DEFAULT = "DEFAULT";
         public const string MENUITEMID_LOGOFF = "MENUITEMID_LOGOFF";
         public const string MENUITEMID_MANUALORDERSERVICES = "MENUITEMID_MANUALORDERSERVICES";
         public const string MENUITEMID_MARKSERVICESALLREAD = "MENUITEMID_MARKSERVICESALLREAD";

@@ -5,5 +5,16 @@ namespace PelviDor.Mobile.Presentation.Logic.Common {
     public enum InitializeModeEnum {
         Normal = 0,
         Resume = 1,
+        // Names the screens use: Default is Normal; the rest are modes of their own.
+        Default = Normal,
+        First,
+        FirstExecutionByRestart,
+        ForceManual,
+        Insert,
+        Reload,
+        Reset,
+        ShowFingerprintOnStartContent,
+        StandAlone,
+        View,
     }
 }

@@ -217,3 +217,103 @@ namespace Android.Bluetooth
         }
     }
 }
+
+namespace Android.Bluetooth
+{
+    /// <summary>
+    /// A Bluetooth barcode scanner (serial port profile) for the host example: paired with the
+    /// adapter, it sends each scanned code followed by CR LF to the app's socket.
+    /// </summary>
+    public sealed class BluetoothScannerHost
+    {
+        readonly ScannerStream _stream = new ScannerStream();
+
+        public BluetoothScannerHost(string address, string name = "Barcode Scanner")
+        {
+            Device = new BluetoothDevice(address, name, new BluetoothClass(MajorDeviceClass.Peripheral, DeviceClass.PeripheralNonKeyboardNonPointing), uuid => _stream);
+            BluetoothAdapter.DefaultAdapter?.Pair(Device);
+        }
+
+        public BluetoothDevice Device { get; }
+
+        /// <summary>The scanner reads a code: the app's socket receives it with CR LF.</summary>
+        public void Scan(string code) => _stream.Feed(System.Text.Encoding.ASCII.GetBytes(code + "\r\n"));
+
+        /// <summary>What the app wrote to the scanner (configuration commands).</summary>
+        public byte[] Written => _stream.Written;
+
+        sealed class ScannerStream : Stream
+        {
+            readonly System.Collections.Concurrent.BlockingCollection<byte> _incoming = new System.Collections.Concurrent.BlockingCollection<byte>();
+            readonly MemoryStream _written = new MemoryStream();
+
+            public byte[] Written
+            {
+                get
+                {
+                    lock (_written)
+                    {
+                        return _written.ToArray();
+                    }
+                }
+            }
+
+            public void Feed(byte[] data)
+            {
+                foreach (var b in data)
+                {
+                    _incoming.Add(b);
+                }
+            }
+
+            public override bool CanRead => true;
+
+            public override bool CanSeek => false;
+
+            public override bool CanWrite => true;
+
+            public override long Length => throw new NotSupportedException();
+
+            public override long Position { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+
+            public override void Flush()
+            {
+            }
+
+            /// <summary>Blocks until the scanner sends at least one byte.</summary>
+            public override int Read(byte[] buffer, int offset, int count) => Read(buffer, offset, count, System.Threading.CancellationToken.None);
+
+            int Read(byte[] buffer, int offset, int count, System.Threading.CancellationToken token)
+            {
+                if (count == 0)
+                {
+                    return 0;
+                }
+                var read = 0;
+                buffer[offset + read++] = _incoming.Take(token);
+                while (read < count && _incoming.TryTake(out var next))
+                {
+                    buffer[offset + read++] = next;
+                }
+                return read;
+            }
+
+            public override System.Threading.Tasks.Task<int> ReadAsync(byte[] buffer, int offset, int count, System.Threading.CancellationToken cancellationToken)
+            {
+                return System.Threading.Tasks.Task.Run(() => Read(buffer, offset, count, cancellationToken), cancellationToken);
+            }
+
+            public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
+
+            public override void SetLength(long value) => throw new NotSupportedException();
+
+            public override void Write(byte[] buffer, int offset, int count)
+            {
+                lock (_written)
+                {
+                    _written.Write(buffer, offset, count);
+                }
+            }
+        }
+    }
+}

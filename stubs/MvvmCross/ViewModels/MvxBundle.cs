@@ -120,5 +120,14 @@ namespace MvvmCross.ViewModels
         {
             return bundle?.Data;
         }
+
+        /// <summary>
+        /// The value stored under the key; throws <see cref="KeyNotFoundException"/> when there is
+        /// none.
+        /// </summary>
+        public static string GetValue(this IMvxBundle bundle, string key)
+        {
+            return bundle.Data[key];
+        }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using PelviDor.Mobile.Business.Entities.Messaging;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Sync;
 using PelviDor.Mobile.Libraries.Utilities.Sync;
@@ -23,6 +25,18 @@ namespace Libraries.Tests.Entities
             public override ServiceEntity Parse(ServiceDetails value) => GetTargetObject(value);
         }
 
+        private class MessageConverter : SyncTypeConverter<UserMessage, Message>
+        {
+            public override Message GetTargetObject(UserMessage originObject)
+            {
+                var message = new Message();
+                GetTargetObjectFromAttributes(message, originObject);
+                return message;
+            }
+
+            public override Message Parse(UserMessage value) => GetTargetObject(value);
+        }
+
         [Fact]
         public void CodedFieldsArriveAsTheirEnums()
         {
@@ -45,6 +59,20 @@ namespace Libraries.Tests.Entities
             Assert.Equal(ServiceTypeEnum.Picking, entity.ServiceType);
             Assert.Equal(LastChangeSourceEnum.NonDocumentedOnServer, entity.LastChangeSource);
             Assert.Equal("16", entity.FinalState);
+        }
+
+        [Fact]
+        public void DownloadedMessagesKeepTheirIdAndType()
+        {
+            SyncEntityInfoList.Instance.Add(typeof(UserMessage).Name, new SyncEntityInfo(typeof(UserMessage)));
+            var uid = Guid.NewGuid();
+
+            var message = new MessageConverter().GetTargetObject(new UserMessage { ID = "12", MessageType = "2", RecordUID = uid, Text = "t" });
+
+            Assert.Equal(12, message.MessageID);
+            Assert.Equal(MessageTypeEnum.Task, message.MessageType);
+            Assert.Equal(uid, message.RecordUID);
+            Assert.Equal(MessageTypeEnum.Unknown, new MessageTypeEnumConverter().Parse("Nope"));
         }
     }
 }

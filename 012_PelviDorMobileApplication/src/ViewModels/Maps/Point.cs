@@ -207,7 +207,7 @@ namespace PelviDor.Mobile.Application.ViewModels.Maps
         /// The parent's command is wrapped rather than exposed directly, so that executing it
         /// always passes this marker as the parameter.
         /// </summary>
-        public Point(PelviDorViewModel parent, ICommand streetViewCommand) : base(parent)
+        public Point(PelviDorViewModel parent, ICommand streetViewCommand = null) : base(parent)
         {
             // With no parent command both fields stay null and StreetViewCommand returns null; the
             // early return keeps OnShowStreetView from ever being wired to a null target.

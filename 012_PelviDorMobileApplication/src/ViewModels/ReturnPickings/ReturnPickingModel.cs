@@ -19,7 +19,7 @@ namespace PelviDor.Mobile.Application.ViewModels.ReturnPickings
 
         readonly ICommand _serviceNumberSelectedCommand;
         readonly ICommand _serviceNumberLostFocusCommand;
-        readonly ICommand _cancelServiceNumberCommand;
+        readonly IMvxCommand _cancelServiceNumberCommand;
         readonly ICommand _acceptServiceNumberCommand;
         readonly ICommand _deleteServiceNumberCommand;
 
@@ -62,7 +62,7 @@ namespace PelviDor.Mobile.Application.ViewModels.ReturnPickings
         /* Commands */
         public ICommand ServiceNumberSelectedCommand => _serviceNumberSelectedCommand;
         public ICommand ServiceNumberLostFocusCommand => _serviceNumberLostFocusCommand;
-        public ICommand CancelServiceNumberCommand => _cancelServiceNumberCommand;
+        public IMvxCommand CancelServiceNumberCommand => _cancelServiceNumberCommand;
         public ICommand AcceptServiceNumberCommand => _acceptServiceNumberCommand;
         public ICommand DeleteServiceNumberCommand => _deleteServiceNumberCommand;
 

@@ -17,8 +17,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Assistants
         Returns = 10,
         Citibox = 11,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         PostCheck = 12,
         After_Returns = 13,
         After_Delivery = 14,

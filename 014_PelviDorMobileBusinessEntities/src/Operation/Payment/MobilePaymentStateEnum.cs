@@ -10,8 +10,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Payment
         Canceled, // Estado final cancelada
         Confirmed, // Estado final confirmada
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         OrderConfirmed = 4,
         None = 5,
         Completed = 6,

@@ -14,8 +14,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation.ReceiverTypes
         [StringValue("R","")]
         Pickings = 2,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         Orig = 3,
         Dest = 4,
         AllowManualSelectionOnDestination = 5,

@@ -9,8 +9,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Routes
         Entry = 1,
         Exit = 2,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         Preload = 3,
         Sincrono = 4,
         Unknown = 5,

@@ -36,8 +36,8 @@ namespace PelviDor.Mobile.Business.Entities.UserManagement.Profile
         [StringValue("MainCategory_About_Title")]
         About = 8,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         Delivery = 9,
         PickUp = 10,
         General = 11,

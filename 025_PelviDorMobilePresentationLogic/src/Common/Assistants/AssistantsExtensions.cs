@@ -59,7 +59,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Common.Assistants
         /// Maps an assistant step to the moment its checklist item is shown; several steps share a
         /// type.
         /// </summary>
-        public static CheckListItemTypeEnum GetCheckListItemType(StepEnum step)
+        public static CheckListItemTypeEnum GetCheckListItemType(this StepEnum step)
         {
             switch (step)
             {

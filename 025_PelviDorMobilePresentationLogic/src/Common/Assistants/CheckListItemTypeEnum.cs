@@ -13,5 +13,11 @@ namespace PelviDor.Mobile.Presentation.Logic.Common.Assistants {
         BeforeTotals,
         BeforePayment,
         AfterReturns,
+        // Names the screens use for the types above.
+        BeforeCapturing = BeforeDocCapture,
+        AfterCapturing = AfterDocCapture,
+        AfterCAPTURECustomer = AfterSigning,
+        Payment = BeforePayment,
+        ServiceReturnedCheck = AfterReturns,
     }
 }

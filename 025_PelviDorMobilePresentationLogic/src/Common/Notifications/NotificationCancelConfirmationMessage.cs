@@ -12,6 +12,12 @@ namespace PelviDor.Mobile.Presentation.Logic.Common.Notifications
         /// <summary>
         /// Without a message the text is null.
         /// </summary>
+        /// <summary>
+        /// A confirmation asked with no sender and no parameters.
+        /// </summary>
+        public NotificationCancelConfirmationMessage() : this(null, (string)null)
+        {}
+
         public NotificationCancelConfirmationMessage(object sender, params object[] parameters) : this(sender,null, parameters)
         {}
 

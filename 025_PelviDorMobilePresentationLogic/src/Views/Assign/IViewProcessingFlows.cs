@@ -88,7 +88,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Assign
             string currentBarcodeServiceNumber,
             string currentBarcodeServiceVolume,
             string currentBarcodeMessage,
-            bool currentBarcodeHasError) : base(sender)
+            bool currentBarcodeHasError = false) : base(sender)
         {
             _currentBarcodeFranchiseDestination = currentBarcodeFranchiseDestination;
             _currentBarcodeFranchiseSource = currentBarcodeFranchiseSource;

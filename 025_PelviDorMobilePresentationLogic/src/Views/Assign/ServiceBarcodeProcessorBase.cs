@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Logic.MobileOperations;
 using PelviDor.Mobile.Business.Logic.Operation;
-using PelviDor.Mobile.Presentation.Logic.Common.Constants;
+using static PelviDor.Mobile.Presentation.Logic.Common.Constants;
 using PelviDor.Mobile.Presentation.Logic.Views.Assign.BarcodeProcessors;
 using PelviDor.Mobile.Presentation.Logic.Views.Assign.Questions;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;

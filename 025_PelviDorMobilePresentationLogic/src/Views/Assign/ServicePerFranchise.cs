@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using PelviDor.Mobile.Coordination.UnitOfWork;
 using PelviDor.Mobile.Business.Entities.Operation;
 using MvvmCross.Localization;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
-using PelviDor.Mobile.Business.Assign.Entities;
 using Nito.AsyncEx;
 
 namespace PelviDor.Mobile.Presentation.Logic.Views.Assign

@@ -926,7 +926,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Details
             item1.Id = serviceNumber;
             item1.ImageId = ServiceLogicBaseClass.ServiceCodeDefaultValue;
 
-            var groupItem = new DetailGroupItem(GROUPID_FIRST, GROUPID_FIRST, new List<IServicePresentation> { item1 });
+            var groupItem = new DetailGroupItem(GROUPID_FIRST, GROUPID_FIRST, new List<IServicePresentation> { item1 }, false);
             groupItem.IsTitleVisible = false;
             groupItem.IsExpanded = true;
             groupItem.IsInitiallyExpanded = true;

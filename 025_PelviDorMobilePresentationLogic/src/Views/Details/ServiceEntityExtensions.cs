@@ -46,17 +46,17 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Details
         /// Non-documented services get only the main block. The parcel group is added only when it
         /// has at least one row, so an empty parcel list adds no group.
         /// </summary>
-        public static async Task<List<GroupItem<IServicePresentation>>> GetDetailsPresentationAsync(this ServiceEntity service, bool online, List<int> pickedVolumes, ITextLanguageBinder textSource, IEnumerable<PointCorner> pointCorners, IEnumerable<States> states, IServiceReturnTypes serviceReturnTypes)
+        public static async Task<List<GroupItem<IServicePresentation>>> GetDetailsPresentationAsync(this ServiceEntity service, List<int> pickedVolumesIDs, ITextLanguageBinder textSource, IEnumerable<PointCorner> pointCorners, IEnumerable<States> states, IServiceReturnTypes returnTypes, bool isOnline = false)
         {
             // Group order here matches the order numbers 0 to 4 passed to each DetailGroupItem.
             var presentantion = new List<GroupItem<IServicePresentation>>();
-            presentantion.Add(await GetFirstBlockPresentationAsync(service, online, textSource, pointCorners, states, serviceReturnTypes));
+            presentantion.Add(await GetFirstBlockPresentationAsync(service, isOnline, textSource, pointCorners, states, returnTypes));
             if (!service.IsNonDocumented())
             {
-                presentantion.Add(await GetSecondBlockPresentationAsync(service, online, textSource));
-                presentantion.Add(await GetThirdBlockPresentationAsync(service, online, textSource));
-                presentantion.Add(await GetFourthBlockPresentationAsync(service, online, textSource));
-                var volumesPresentation = await GetVolumesPresentationAsync(service, pickedVolumes, textSource);
+                presentantion.Add(await GetSecondBlockPresentationAsync(service, isOnline, textSource));
+                presentantion.Add(await GetThirdBlockPresentationAsync(service, isOnline, textSource));
+                presentantion.Add(await GetFourthBlockPresentationAsync(service, isOnline, textSource));
+                var volumesPresentation = await GetVolumesPresentationAsync(service, pickedVolumesIDs, textSource);
                 if (volumesPresentation.Counter > 0)
                 {
                     presentantion.Add(volumesPresentation);

@@ -1,4 +1,5 @@
 using PelviDor.Mobile.Business.Logic.Operation;
+using PelviDor.Mobile.Presentation.Logic.Common;
 
 namespace PelviDor.Mobile.Presentation.Logic.Views.Initialization
 {

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using PelviDor.Mobile.Busines.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Logic.Operation;
+using PelviDor.Mobile.Presentation.Logic.Common;
 using PelviDor.Mobile.Libraries.Interfaces.Common;
 using PelviDor.Mobile.Libraries.Interfaces.Device;
 

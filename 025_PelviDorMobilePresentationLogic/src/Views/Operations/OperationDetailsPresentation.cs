@@ -1,9 +1,5 @@
 using System.Collections.Generic;
-using PelviDor.Mobile.Business.Entities.Operation.Delivery;
-using PelviDor.Mobile.Business.Entities.Operation.Picking;
 using PelviDor.Mobile.Business.Entities.Sync;
-using PelviDor.Mobile.Presentation.Logic.Common.Extensions;
-using PelviDor.Mobile.Presentation.Logic.Common.Resources;
 
 namespace PelviDor.Mobile.Presentation.Logic.Views.Operations
 {

@@ -6,6 +6,11 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Operations {
         PendingOperations = 2,
         FinishedDeliveries = 4,
         FinishedPickings = 8,
-        ManualSelection = 16
+        ManualSelection = 16,
+        // Names the screens use: Pending is PendingOperations; the rest are views of their own.
+        Pending = PendingOperations,
+        ChargesCollection = 32,
+        PenaltyCollection = 64,
+        SpecialOperationsWithDayMenu = 128
     }
 }

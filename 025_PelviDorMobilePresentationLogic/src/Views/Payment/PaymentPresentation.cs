@@ -21,6 +21,16 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Payment
         /// A new request is allowed after a success or an error, so a failed or finished attempt
         /// can be retried.
         /// </summary>
+        /// <summary>
+        /// The payment of the current execution.
+        /// </summary>
+        protected MobilePaymentInfo PaymentInfo => CurrentExecution.Instance.Execution.PaymentInfo;
+
+        /// <summary>
+        /// State of the payment of the current execution.
+        /// </summary>
+        public MobilePaymentStateEnum PaymentState => PaymentInfo.State;
+
         public bool AllowPaymentRequest => PaymentState == MobilePaymentStateEnum.Success
             || PaymentState == MobilePaymentStateEnum.Error;
         public bool AllowPaymentCancelation => PaymentState == MobilePaymentStateEnum.Pending;

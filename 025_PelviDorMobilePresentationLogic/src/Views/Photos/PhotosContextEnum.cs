@@ -7,5 +7,9 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Photos {
         Assignment = 1,
         Manifest = 2,
         Anomaly = 3,
+        // Contexts the screens use besides the ones above.
+        FreeCapture = 4,
+        DeliveriesAnomaly = 5,
+        MarkServicesAnomaly = 6,
     }
 }

@@ -87,7 +87,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Relays
 
             var presentation = new RelayPresentation
             {
-                Date = MessageLogic.GetMessageDate(message),
+                Date = MessageLogic.GetMessageDate(message).GetValueOrDefault(),
                 Subject = message.Sender,
                 Body = message.MessageText,
                 Reply = message.Notes,

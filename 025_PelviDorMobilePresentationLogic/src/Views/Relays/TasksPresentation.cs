@@ -73,7 +73,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Relays
             var imageType = await MessageLogic.GetClassificationAsync(message);
             var presentationMessage = new RelayPresentation
             {
-                Date = MessageLogic.GetMessageDate(message),
+                Date = MessageLogic.GetMessageDate(message).GetValueOrDefault(),
                 Subject = message.Subject,
                 Body = message.MessageText,
                 Reply = message.Notes,

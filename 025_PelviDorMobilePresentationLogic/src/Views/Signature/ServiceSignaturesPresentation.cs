@@ -19,7 +19,6 @@ using PelviDor.Mobile.Libraries.Utilities;
 using PelviDor.Mobile.Presentation.Logic.Common;
 using PelviDor.Mobile.Presentation.Logic.Common.Assistants;
 using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
-using PelviDor.Mobile.Presentation.Logic.Views.Shared.ViewModels;
 using PelviDor.Mobile.Presentation.Logic.Views.Signature.SignatureTypes;
 using JalvaNex.Plugins.Barcode;
 using MvvmCross;

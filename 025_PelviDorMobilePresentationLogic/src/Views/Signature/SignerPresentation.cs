@@ -4,13 +4,9 @@ using PelviDor.Mobile.Business.Logic;
 using PelviDor.Mobile.Business.Logic.Operation;
 using PelviDor.Mobile.Business.Logic.VatNrValidation;
 using PelviDor.Mobile.Libraries.Interfaces;
-using PelviDor.Mobile.Libraries.Logging.Interfaces;
-using PelviDor.Mobile.Libraries.Logging.Interfaces.Models;
 using PelviDor.Mobile.Libraries.Utilities;
-using PelviDor.Mobile.Libraries.Utilities.Extensions;
 using JalvaNex.Libraries.Core.Models;
 using PelviDor.Mobile.Libraries.Interfaces.Configuration;
-using PelviDor.Mobile.Libraries.Interfaces.Services;
 using PelviDor.Mobile.Presentation.Logic.Common.Assistants;
 using PelviDor.Mobile.Presentation.Logic.Views.Signature.SignerIdTypes;
 using System;
@@ -352,6 +348,20 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Signature
             }
         }
         #endregion
+
+        /// <summary>
+        /// The form the signature types build the signer with: the customer's current name is
+        /// either the signer's name or, when it must only be suggested, the default name offered
+        /// while the signer's name starts empty.
+        /// </summary>
+        public SignerPresentation(string currentName, string regexToValidateName, bool nameNotEditable, bool mustSetSignerManually, bool mustSetDefaultNameAsSuggestion, bool showEmail, List<string> nameSuggestions = null, List<string> emailSuggestions = null, bool mustValidateFiscalId = false, string personalIdForValidation = "")
+            : this(mustSetDefaultNameAsSuggestion ? string.Empty : currentName, mustSetSignerManually, !nameNotEditable, regexToValidateName, false, showEmail, nameSuggestions, emailSuggestions, mustValidateFiscalId, personalIdForValidation)
+        {
+            if (mustSetDefaultNameAsSuggestion)
+            {
+                DefaultName = currentName;
+            }
+        }
 
         public SignerPresentation(string signerName, bool mustSetSignerNameManually, bool allowNameEdit, string nameRegexPattern, bool allowSignerTypeChange, bool allowEmail, List<string> nameSuggestions = null, List<string> emailSuggestions = null, bool validateWiServicePersonalId = false, string servicePersonalId = "")
         {

@@ -230,7 +230,7 @@ namespace JalvaNex.Libraries.Core.ViewModels.ContextualMenu
         /// </summary>
         /// <param name="contextualMenuType">The parts of the menu concerned.</param>
         /// <param name="context">The context the views listen in.</param>
-        protected virtual Task UpdateAvailableContextualOptionsAsync(ContextualMenuTypeEnum contextualMenuType, string context = "DEFAULT")
+        protected virtual Task UpdateAvailableContextualOptionsAsync(ContextualMenuTypeEnum contextualMenuType = ContextualMenuTypeEnum.All, string context = "DEFAULT")
         {
             UpdateAvailableContextCommands();
             return NotificationManager.PublishAsync(new NotificationUpdateSimpleMenuMessage(this, contextualMenuType), context);

@@ -15,6 +15,8 @@ namespace PelviDor.Mobile.Application.Core.Models.Maps
         /// </summary>
         Picking,
 
+        Pickup = Picking,
+
         /// <summary>
         /// User
         /// </summary>

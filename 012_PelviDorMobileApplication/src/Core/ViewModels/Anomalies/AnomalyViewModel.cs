@@ -75,6 +75,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Anomalies
         private string _phoneNumber = "";
         private string _notes = "";
         private string _volumeId = "";
+        private string _serviceNumberWithBarcodeId = "";
 
         private string _pageTitle = "";
         private string _subTitle;

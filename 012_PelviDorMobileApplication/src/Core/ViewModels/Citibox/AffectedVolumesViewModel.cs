@@ -366,6 +366,15 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Citibox
 			ExecutionHasPostCheckList = await CurrentExecution.Instance.Assistant.HasAssistantAsync(ScreenEnum.PostCheckList);
 		}
 
+		/// <summary>
+		/// The parcel's data handed over by the navigation, sent with each deposit.
+		/// </summary>
+		protected string TrackingNumber { get; private set; }
+		protected string LabelCode { get; private set; }
+		protected string PhoneNumber { get; private set; }
+		protected string Notes { get; private set; }
+		protected ServicePickTypeEnum PickType { get => _pickType; private set => _pickType = value; }
+
 		#region IExecutionViewModel
 		public void Prepare(AffectedVolumesParameters parameter)
 		{

@@ -11,6 +11,7 @@ using JalvaNex.Libraries.Core.Services.ApplicationContext.Model;
 using JalvaNex.Libraries.Core.Services.ApplicationContext.Model.Interfaces;
 using JalvaNex.Libraries.Core.Services.Navigation;
 using JalvaNex.Libraries.Utilities.Extensions;
+using JalvaNex.Plugins.Notification.Messages;
 using JalvaNex.Plugins.Notification.Messages.OneWay;
 using JalvaNex.Plugins.Notification.Messages.TwoWay.Question;
 using JalvaNex.Plugins.Notification.Messages.TwoWay.Result;

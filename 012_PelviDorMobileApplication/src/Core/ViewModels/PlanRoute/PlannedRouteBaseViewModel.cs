@@ -358,7 +358,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.PlanRoute
 			}
 		}
 
-		protected void GetStopPoints(ICommand streetViewCommand, ICommand showGoogleMapsCommand)
+		protected void GetStopPoints(ICommand streetViewCommand, ICommand showGoogleMapsCommand = null)
 		{
 			var stopPoints = new List<StopPoint>();
 
@@ -681,7 +681,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.PlanRoute
 			/// <summary>
 			/// The lookup throws if ImageId has no entry in the image mapping.
 			/// </summary>
-			public string ServiceImageResourcePath => Presentation.Logic.Common.Constants.ServicesImageMapping[ImageId];
+			public string ServiceImageResourcePath => Mobile.Presentation.Logic.Common.Constants.ServicesImageMapping[ImageId];
 
 			public Presentation.Logic.Common.ColorConfiguration ColorConfiguration => ColorManager.GetColorConfiguration(Category);
 

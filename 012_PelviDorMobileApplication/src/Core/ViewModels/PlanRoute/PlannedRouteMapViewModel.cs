@@ -270,7 +270,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.PlanRoute
             await NavigateAsync<ServicesDetailViewModel, ServicesDetailParameters>(
                 new ServicesDetailParameters
                 {
-                    Mode = Presentation.Logic.Common.InitializeModeEnum.View,
+                    Mode = Mobile.Presentation.Logic.Common.InitializeModeEnum.View,
                     JsonServicesId = jsonServicesId,
                     ServicePickType = Business.Entities.Operation.ServicePickTypeEnum.FromPlanRoute,
                     LastSelectedServiceId = servicesIds.FirstOrDefault(),

@@ -64,7 +64,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Assistants.CaptureEngines
                                                                                              TextSource.GetText("Message_Error_UnexpectedTryAgain"),
                                                                                              NotificationModeEnum.OK,
                                                                                              NotificationSeverityEnum.Info),
-                                                              "DEFAULT", true
+                                                              channel: "DEFAULT", forceMessage: true
                 ).ConfigureAwait(continueOnCapturedContext: false);
             });
 

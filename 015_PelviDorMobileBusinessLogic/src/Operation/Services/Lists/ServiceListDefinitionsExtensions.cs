@@ -18,7 +18,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services.Lists
         /// AllServiceListConfigService. Passing null throws immediately instead of later on the
         /// first use.
         /// </summary>
-        public static void BootStrap(IAllServiceListConfigs allServiceListConfigs)
+        public static void BootStrap(this IAllServiceListConfigs allServiceListConfigs)
         {
             AllServiceListConfigService = allServiceListConfigs ?? throw new ArgumentNullException(nameof(allServiceListConfigs));
         }

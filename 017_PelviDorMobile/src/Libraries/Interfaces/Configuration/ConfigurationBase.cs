@@ -237,14 +237,18 @@ namespace PelviDor.Mobile.Libraries.Interfaces.Configuration
         [JalvaNex.Libraries.Utilities.Attributes.StringValue("RoutePlanningSpeedFactorBike")]
         RoutePlanningSpeedFactorBike,
 
-        // Names the other parts use for this enum: a name that only differs in spelling
-        // from a member above stands for that member; the rest follow on.
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
         ConfigurationFactorHCV,
         ChangeNotificationFranchise,
         DeliveryEnabled,
         InformIncidentsFranchisee,
         Pin,
         RouteByPhone,
+        HandyHK_AddVehicle_Minutes,
+        IsTestModeActivated,
+        VehiclesConfigurationProfile,
+        AudioGuiada,
         [JalvaNex.Libraries.Utilities.Attributes.StringValue("Idioma")]
         ConfigurationLanguage = Language,
         [JalvaNex.Libraries.Utilities.Attributes.StringValue("Server Channel")]
@@ -289,5 +293,15 @@ namespace PelviDor.Mobile.Libraries.Interfaces.Configuration
         UrgentWarning = PlayWarningSound,
         [JalvaNex.Libraries.Utilities.Attributes.StringValue("Sonido en avisos normales")]
         MessagesSound = PlayNormalWarningSound,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("PlannedRouteTimeByParcel")]
+        PlannedRouteDeliveryTimeInMinutes = PlannedRouteTimeByParcel,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("PlannedRouteTimeByRouteStop")]
+        PlannedRoutePreparationTimeInMinutes = PlannedRouteTimeByRouteStop,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("VehiclesTimeBetweenStops")]
+        ExtraRouteTimeBetweenStops = VehiclesTimeBetweenStops,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("VehiclesStopTime")]
+        PlatformStopTime = VehiclesStopTime,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("PlannedRouteStartTime")]
+        DefaultStartTime = PlannedRouteStartTime,
     }
 }

@@ -6,6 +6,13 @@ namespace PelviDor.Mobile.Libraries.Interfaces.Device
     public enum BarcodeReadTypeEnum
     {
         Single = 0,
-        Continuous = 1
+        Continuous = 1,
+
+        // Names the other parts use for this enum: a name set to another member stands for
+        // that member (the callers set and read it under both names); the rest follow on.
+        Camera = 2,
+        None = 3,
+        Normal = Single,
+        OneRead = Single,
     }
 }

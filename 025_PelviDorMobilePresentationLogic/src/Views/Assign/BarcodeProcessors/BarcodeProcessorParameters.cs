@@ -58,7 +58,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Assign.BarcodeProcessors
 		/// <summary>
 		/// Constructor
 		/// </summary>
-		public BarcodeProcessorParameters(ConcurrentDictionary<string, IAssignmentPresentation> assignments, string defaultFranchise, List<KeyValuePair<FranchiseAssignmentQuestion, FranchiseAssignmentAnswer>> answers, string notificationsContext, Action<bool> updateTotalsAction, string scannerNotificationsContext, BarcodeReadTypeEnum barcodeReadType, string currentNotes, bool anyFranchiseOptionSelected)
+		public BarcodeProcessorParameters(ConcurrentDictionary<string, IAssignmentPresentation> assignments, string defaultFranchise, List<KeyValuePair<FranchiseAssignmentQuestion, FranchiseAssignmentAnswer>> answers, string notificationsContext, Action<bool> updateTotalsAction, string scannerNotificationsContext, BarcodeReadTypeEnum barcodeReadType, string assignmentTypeNotes, bool anyFranchiseOptionSelected)
 		{
 			// The dictionary is stored as given, not copied, so processors add to and update the
 			// same assignments the view shows.
@@ -70,7 +70,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Assign.BarcodeProcessors
 			UpdateTotalsAction = updateTotalsAction;
 			ScannerNotificationsContext = scannerNotificationsContext;
 			BarcodeReadType = barcodeReadType;
-			CurrentNotes = currentNotes;
+			CurrentNotes = assignmentTypeNotes;
 			// All values are taken as given; nothing here checks for null, so callers must supply
 			// what the processors use.
 			AnyFranchiseOptionSelected = anyFranchiseOptionSelected;

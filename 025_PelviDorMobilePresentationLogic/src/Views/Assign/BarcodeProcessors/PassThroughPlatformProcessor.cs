@@ -1,12 +1,10 @@
 using System.Threading.Tasks;
-using JalvaNex.Libraries.Utilities.Utils;
 using JalvaNex.Plugins.Device.Core;
 using JalvaNex.Plugins.Notification.Messages.OneWay;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Logic;
 using PelviDor.Mobile.Business.Logic.Assignment;
 using PelviDor.Mobile.Business.Logic.Operation;
-using PelviDor.Mobile.Presentation.Logic.Controllers.Operation;
 using PelviDor.Mobile.Presentation.Logic.Views.Assign.Questions;
 using System.Collections.Generic;
 

@@ -1,11 +1,9 @@
 using System.Threading.Tasks;
-using JalvaNex.Libraries.Utilities.Utils;
 using JalvaNex.Plugins.Device.Core;
 using JalvaNex.Plugins.Notification.Messages;
 using JalvaNex.Plugins.Notification.Messages.OneWay;
 using PelviDor.Mobile.Business.Logic;
 using PelviDor.Mobile.Business.Logic.Assignment;
-using PelviDor.Mobile.Presentation.Logic.Controllers.Operation;
 using PelviDor.Mobile.Presentation.Logic.Views.Assign.Questions;
 
 namespace PelviDor.Mobile.Presentation.Logic.Views.Assign.BarcodeProcessors

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using JalvaNex.Libraries.Utilities.Utils;
 using PelviDor.Mobile.Business.Logic;
 using PelviDor.Mobile.Business.Logic.Assignment;
 using PelviDor.Mobile.Presentation.Logic.Views.Assign.Questions;

@@ -8,23 +8,12 @@ using JalvaNex.Plugins.Device.Core;
 using JalvaNex.Plugins.Notification;
 using JalvaNex.Plugins.Notification.Messages.OneWay;
 using JalvaNex.Plugins.Storage.Local;
-using PelviDor.Mobile.Business.Entities.Barcode;
 using PelviDor.Mobile.Business.Entities.Operation;
-using PelviDor.Mobile.Business.Entities.Operation.Operators;
 using PelviDor.Mobile.Business.Entities.Operation.Routes;
-using PelviDor.Mobile.Business.Entities.Operation.Routes.Actions;
-using PelviDor.Mobile.Business.Entities.Operation.Structure;
 using PelviDor.Mobile.Business.Logic.Assignment;
-using PelviDor.Mobile.Business.Logic.Barcode;
-using PelviDor.Mobile.Libraries.Interfaces.Configuration.Runtime.Authentication;
 using PelviDor.Mobile.Libraries.Interfaces.Operation.VehiclesManagement;
-using PelviDor.Mobile.Libraries.Logging.Errors;
 using PelviDor.Mobile.Plugins.PhoneCall;
-using PelviDor.Mobile.Presentation.Logic.Common.Mvvm;
 using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
-using PelviDor.Mobile.Presentation.Logic.Common.Services;
-using PelviDor.Mobile.Presentation.Logic.Common.Workflow;
-using PelviDor.Mobile.Presentation.Logic.Views.Authentication;
 
 namespace PelviDor.Mobile.Presentation.Logic.Views.Assign.BarcodeProcessors
 {

@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using JalvaNex.Libraries.Core.Services.ApplicationContext.Model;
+using JalvaNex.Libraries.Utilities.Extensions;
+using JalvaNex.Plugins.Notification.Core;
+using MvvmCross.ViewModels;
+using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
+using PelviDor.Mobile.Application.Core.Services;
+using PelviDor.Mobile.Application.ViewModels.Relay;
+using PelviDor.Mobile.Business.Entities.Messaging;
+using PelviDor.Mobile.Presentation.Logic.Common;
+using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
+
+namespace PelviDor.Mobile.Application.ViewModels
+{
+    /// <summary>
+    /// Pantalla de mensajes: the internal messages received and sent, one page a message type, as
+    /// the tasks screen shows the tasks.
+    /// </summary>
+    public class MessagesViewModel : RelayViewModel<MessagesViewModel>, IMvxViewModel<MessagesParameters>
+    {
+        #region --- Constructors ---
+
+        public MessagesViewModel(IServicesFacade servicesFacade) : base(servicesFacade) { }
+
+        #endregion
+
+        #region IMvxViewModel implementation
+
+        /// <summary>
+        /// The page of the given message type is shown first.
+        /// </summary>
+        public void Prepare(MessagesParameters parameter)
+        {
+            InitMessageType = parameter.MessageType;
+        }
+
+        #endregion
+
+        #region --- Base Overrides ---
+
+        protected override SubscriptionToken SubscribeNotificationMessagesDownloadedMessage()
+        {
+            return NotificationManager.Subscribe<NotificationMessagesChangedMessage>(OnMessagesDownloadedAsync, PresentationContainer.InternalMessages.Context);
+        }
+
+        protected override async Task InitializeRelayAsync(MessageTypeEnum messageType)
+        {
+            await PresentationContainer.InternalMessages.InitializeAsync();
+
+            var subsets = new List<MessageTypeViewModel>();
+            foreach (var subset in PresentationContainer.InternalMessages.Subsets)
+            {
+                subsets.Add(new MessageTypeViewModel(this, subset));
+            }
+
+            InvokeOnMainThread(() =>
+            {
+                RelaySubsets.SafeAddRange(subsets);
+                CurrentPage = RelaySubsets.FirstOrDefault(s => s.Presentation.Key == messageType);
+
+                UpdateAvailableContextualOptionsAsync(ContextualMenuTypeEnum.Implicit);
+                CurrentPageIndex = RelaySubsets.IndexOf(CurrentPage);
+            });
+        }
+
+        #endregion
+
+        #region --- Actions Exectution ---
+
+        /// <summary>
+        /// Back returns to the main screen.
+        /// </summary>
+        protected override async void OnBack()
+        {
+            await AnalyticsManager.ToolbarItemAsync(this, "Back", await GetViewNameForAnalyticsAsync(), await GetHintForAnalyticsAsync());
+
+            OnGoToMain();
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,77 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using MvvmCross;
+using PelviDor.Mobile.Business.Entities.Operation;
+using PelviDor.Mobile.Business.Entities.Sync;
+using PelviDor.Mobile.Business.Logic.Operation;
+using PelviDor.Mobile.Business.Logic.Messaging;
+using PelviDor.Mobile.Business.Entities.Messaging;
+using PelviDor.Mobile.Business.Logic.Sync;
+using PelviDor.Mobile.Libraries.Interfaces.Configuration;
+using PelviDor.Mobile.Resources.Local;
+using PelviDor.Mobile.Resources.Remote;
+using Xunit;
+
+namespace Business.Tests
+{
+    public class SyncTests : IAsyncLifetime
+    {
+        public async Task InitializeAsync()
+        {
+            await TestEnvironment.EnsureInitializedAsync();
+            // Loading the synchronization registers the downloaded entities' sync descriptions,
+            // as it does before any round on the phone.
+            await Synchronization.Instance;
+        }
+
+        public Task DisposeAsync() => Task.CompletedTask;
+
+        [Fact]
+        public async Task DownloadedServicesAreStoredListedAndNotDownloadedAgain()
+        {
+            TestEnvironment.Configuration[ConfigurationTypeEnum.DeliveryEnabled] = "0";
+            TestEnvironment.Configuration[ConfigurationTypeEnum.RouteByPhone] = "0";
+            var state = (await SyncStateList.Instance)[SyncTypeEnum.Services];
+            var services = new SyncLogicServices(state, Mvx.IoCProvider.Resolve<IRemoteStore>());
+
+            var first = await services.SynchronizeAsync(SyncRequests.Instance.GetRequest<DeviceDetails>("0010100042", "ruta42"));
+            var second = await services.SynchronizeAsync(SyncRequests.Instance.GetRequest<DeviceDetails>("0010100042", "ruta42"));
+
+            var stored = await Mvx.IoCProvider.Resolve<Store>().Services.SelectAsync("0010100001");
+            var listed = await (await AllServices.Instance).GetServiceAsync("0010100002");
+            Assert.Equal((SyncResultEnum.Success, 2), (first.Result, first.TransferedItems));
+            Assert.Equal((SyncResultEnum.Success, 0), (second.Result, second.TransferedItems));
+            Assert.NotEqual(Guid.Empty, state.SnapshotID);
+            Assert.Equal(ServiceStateTypeEnum.ToBeDelivered, stored.CurrentState);
+            Assert.NotNull(listed);
+        }
+
+        [Fact]
+        public async Task DownloadedMessagesAreListedForTheCourier()
+        {
+            var state = (await SyncStateList.Instance)[SyncTypeEnum.Messages];
+            var messages = new SyncLogicMessages(state, Mvx.IoCProvider.Resolve<IRemoteStore>());
+
+            var result = await messages.SynchronizeAsync(SyncRequests.Instance.GetRequest<UserMessagesRequest>("0010100042", "ruta42"));
+
+            var listed = await (await MessagesList.Instance).GetMessagesAsync(MessageTypeEnum.InternalMessage);
+            Assert.Equal(SyncResultEnum.Success, result.Result);
+            Assert.Equal(new[] { "Cierre de la base a las 21:00", "Recoger material en la base antes de las 9:00" }, listed.Select(m => m.MessageText).OrderBy(t => t));
+            Assert.Equal(2, await (await MessagesList.Instance).GetUnreadCountAsync(MessageTypeEnum.InternalMessage));
+        }
+
+        [Fact]
+        public async Task AWrongPasswordLeavesTheStoreAsItWasAndReportsAConnectionError()
+        {
+            var state = (await SyncStateList.Instance)[SyncTypeEnum.Messages];
+            var snapshot = state.SnapshotID;
+            var messages = new SyncLogicMessages(state, Mvx.IoCProvider.Resolve<IRemoteStore>());
+
+            var result = await messages.SynchronizeAsync(SyncRequests.Instance.GetRequest<UserMessagesRequest>("0010100042", "wrong"));
+
+            Assert.True(result.Result.HasError());
+            Assert.Equal(snapshot, state.SnapshotID);
+        }
+    }
+}

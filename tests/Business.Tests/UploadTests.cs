@@ -1,0 +1,40 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using MvvmCross;
+using Newtonsoft.Json.Linq;
+using PelviDor.Mobile.Business.Entities.Operation;
+using PelviDor.Mobile.Business.Entities.Sync;
+using PelviDor.Mobile.Business.Logic.Operation;
+using PelviDor.Mobile.Business.Logic.Sync;
+using PelviDor.Mobile.Resources.Local;
+using Xunit;
+
+namespace Business.Tests
+{
+    public class UploadTests : IAsyncLifetime
+    {
+        public Task InitializeAsync() => TestEnvironment.EnsureInitializedAsync();
+
+        public Task DisposeAsync() => Task.CompletedTask;
+
+        [Fact]
+        public async Task ReadingAServiceQueuesItsReadOperationUntilTheServerConfirmsIt()
+        {
+            var number = "00101" + new Random().Next(10000, 99999);
+            var allServices = await AllServices.Instance;
+            await allServices.AddNewEntityAsync(new ServiceEntity { Number = number, RecordUID = Guid.NewGuid(), ServiceType = ServiceTypeEnum.Delivery, IsUnread = true, AssignedMessengerID = "00042" });
+
+            await allServices.MarkAsReadAsync(new[] { number });
+            var queued = (await MobileOperationsList.Instance.GetOperationsToSendAsync()).Single(o => o.Detail == number);
+            await MobileOperationsList.Instance.ConfirmUploadAsync(new[] { queued.ID }.ToList());
+            var confirmed = await MobileOperationsList.Instance.GetOperationAsync(queued.ID);
+
+            var parameters = JObject.Parse(queued.Parameters);
+            Assert.Equal((OperationTypeEnum.DeliveryServiceRead, "00042", "40.4168;-3.7038"), (queued.OperationType, queued.Information, queued.GpsInformation));
+            Assert.Equal((number, "TI", true, "00042", "00101"), ((string)parameters["serviceNumber"], (string)parameters["readType"], (bool)parameters["isDelivery"], (string)parameters["user"], (string)parameters["franchise"]));
+            Assert.False((await allServices.GetServiceAsync(number)).IsUnread);
+            Assert.Equal(OperationStateEnum.Idle, confirmed.State);
+        }
+    }
+}

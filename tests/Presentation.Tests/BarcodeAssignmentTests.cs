@@ -1,0 +1,40 @@
+using System.Threading.Tasks;
+using Business.Tests;
+using JalvaNex.Plugins.Barcode;
+using MvvmCross;
+using PelviDor.Mobile.Business.Entities.Operation;
+using PelviDor.Mobile.Libraries.Interfaces.Device;
+using PelviDor.Mobile.Presentation.Logic.Views.Assign;
+using Xunit;
+
+namespace Presentation.Tests
+{
+    public class BarcodeAssignmentTests : IAsyncLifetime
+    {
+        public async Task InitializeAsync()
+        {
+            await TestEnvironment.EnsureInitializedAsync();
+            Mvx.IoCProvider.RegisterSingleton<IBarcodeReadFeedback>(TestDouble<IBarcodeReadFeedback>.Create());
+            Mvx.IoCProvider.RegisterSingleton<IBarcodeReader>(TestDouble<IBarcodeReader>.Create());
+            // As App.RegisterInterfaces registers the assignment screen's models.
+            Mvx.IoCProvider.RegisterType<IAssignmentPresentation, AssignmentPresentation>();
+            Mvx.IoCProvider.RegisterType<IAssignmentTypePresentation, AssignmentTypePresentation>();
+        }
+
+        public Task DisposeAsync() => Task.CompletedTask;
+
+        [Fact]
+        public async Task ScanningAServiceBarcode_AssignsTheService_OnceWithItsVolumes()
+        {
+            var assignment = new ServiceAssignmentPresentation("assignment-tests");
+            await assignment.InitializeAsync(ServiceAssignmentTypeEnum.MarkPickings, "scanner-tests", BarcodeReadTypeEnum.Single);
+
+            // A 12-character barcode: origin franchise 00101 and counter 0000042.
+            await assignment.ProcessBarcodeAsync("001010000042", ServicePickTypeEnum.ParcelAndEnvelopePickType);
+            await assignment.ProcessBarcodeAsync("001010000042", ServicePickTypeEnum.ParcelAndEnvelopePickType);
+
+            var assigned = Assert.Single(assignment.Assignments);
+            Assert.Equal("0010100000042", assigned.Key);
+        }
+    }
+}
