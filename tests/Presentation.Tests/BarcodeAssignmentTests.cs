@@ -29,12 +29,14 @@ namespace Presentation.Tests
             var assignment = new ServiceAssignmentPresentation("assignment-tests");
             await assignment.InitializeAsync(ServiceAssignmentTypeEnum.MarkPickings, "scanner-tests", BarcodeReadTypeEnum.Single);
 
-            // A 12-character barcode: origin franchise 00101 and counter 0000042.
-            await assignment.ProcessBarcodeAsync("001010000042", ServicePickTypeEnum.ParcelAndEnvelopePickType);
-            await assignment.ProcessBarcodeAsync("001010000042", ServicePickTypeEnum.ParcelAndEnvelopePickType);
+            // A 19-character barcode: type P, destination 00101 (the user's store), origin 00101,
+            // counter 0000042.
+            await assignment.ProcessBarcodeAsync("P001010010100000042", ServicePickTypeEnum.ParcelAndEnvelopePickType);
+            await assignment.ProcessBarcodeAsync("P001010010100000042", ServicePickTypeEnum.ParcelAndEnvelopePickType);
 
             var assigned = Assert.Single(assignment.Assignments);
             Assert.Equal("0010100000042", assigned.Key);
+            Assert.Equal(2, assigned.Value.VolumesRead);
         }
     }
 }

@@ -9,14 +9,11 @@ using JalvaNex.Libraries.Utilities.Extensions;
 
 using JalvaNex.Plugins.Bluetooth.Core;
 using JalvaNex.Plugins.Notification.Messages.TwoWay.Question;
-using JalvaNex.Plugins.Notification.Messages.TwoWay.Response;
 using JalvaNex.Plugins.Notification.Messages.TwoWay.Result;
-using JalvaNex.Plugins.Notification.Services.Options;
 using PelviDor.Mobile.Application.Core.Extensions;
 using PelviDor.Mobile.Application.Core.Messages;
 using PelviDor.Mobile.Application.Core.Models.Configuration;
 using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
-using PelviDor.Mobile.Application.Core.Resources.Resx.Application;
 using PelviDor.Mobile.Application.Core.Services;
 using PelviDor.Mobile.Application.ViewModels.Base;
 using PelviDor.Mobile.Application.ViewModels.Main;

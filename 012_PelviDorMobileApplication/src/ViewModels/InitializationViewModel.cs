@@ -3,8 +3,6 @@ using System.Threading.Tasks;
 using PelviDor.Mobile.Application.Core.ViewModels.Citibox;
 using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
 using PelviDor.Mobile.Application.Core.Services;
-using PelviDor.Mobile.Application.Core.Services.Operation;
-using PelviDor.Mobile.Application.Core.Services.Operation.Facades;
 using PelviDor.Mobile.Business.Entities.Common;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using PelviDor.Mobile.Application.Core.Messages;
-using PelviDor.Mobile.Application.Core.Messages.OneWay;
-using PelviDor.Mobile.Application.Core.Models.Constants;
 using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
 using PelviDor.Mobile.Application.Core.Services;
 using JalvaNex.Libraries.Core.Extensions;

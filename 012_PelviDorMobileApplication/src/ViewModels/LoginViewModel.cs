@@ -337,9 +337,9 @@ namespace PelviDor.Mobile.Application.ViewModels
 					// Profiles filtered to routes open RoutesViewModel and clear the navigation
 					// stack. Other profiles push MainViewModel and then refresh both unread push
 					// counters.
-					if (mainRoutesParameters.isProfileFiltered)
+					if (mainRoutesParameters.IsMain)
 					{
-						await this.NavigateAsync<RoutesViewModel, RoutesParameters>(new RoutesParameters { ManagementType = mainRoutesParameters.profileRouteType }, NavigationStackModeEnum.ClearStack);
+						await this.NavigateAsync<RoutesViewModel, RoutesParameters>(new RoutesParameters { ManagementType = mainRoutesParameters.RouteType }, NavigationStackModeEnum.ClearStack);
 					}
 					else
 					{

@@ -35,13 +35,11 @@ namespace PelviDor.Mobile.Application.ViewModels
 	using PelviDor.Mobile.Application.Core.ViewModels.PlanRoute;
 	using PelviDor.Mobile.Business.Entities.Common;
 	using PelviDor.Mobile.Business.Entities.UserManagement;
-	using PelviDor.Mobile.Business.Logic.Common.MessageBox;
 	using PelviDor.Mobile.Business.Logic.Messaging;
 	using PelviDor.Mobile.Business.Logic.Operation.Routing;
 	using PelviDor.Mobile.Busines.Entities.Operation;
 	using PelviDor.Mobile.Libraries.Interfaces.UserManagement;
 	using PelviDor.Mobile.Plugins.BitmapCreator;
-	using PelviDor.Mobile.Plugins.GpsStatus.Messages;
 	using MvvmCross;
 	using MvvmCross.Navigation;
 	using MvvmCross.ViewModels;
@@ -52,12 +50,10 @@ namespace PelviDor.Mobile.Application.ViewModels
     using PelviDor.Mobile.Application.ViewModels.Base;
     using PelviDor.Mobile.Business.Entities;
     using PelviDor.Mobile.Business.Logic.Operation.Services.Lists;
-    using PelviDor.Mobile.Busines.Entities.Configuration;
     using JalvaNex.Libraries.Core.Services.Barcode;
 
     using MvvmCross.Base;
 
-    using PelviDor.Mobile.Application.ViewModels.ServicesDetails;
 
     using JalvaNex.Libraries.Core.Extensions;
 
@@ -742,8 +738,8 @@ namespace PelviDor.Mobile.Application.ViewModels
                                                    // If service belongs to manager, we need to update it on AssignmentManager also:
                                                    ServiceAssignmentTypeEnum serviceAssignmentType =
                                                        currentService.Type == ServiceTypeEnum.Pickup
-                                                           ? ServiceAssignmentTypeEnum.Pickups
-                                                           : ServiceAssignmentTypeEnum.Deliveries;
+                                                           ? ServiceAssignmentTypeEnum.AutoAssignPicking
+                                                           : ServiceAssignmentTypeEnum.ReopenDeliveries;
 
                                                    var assignmentManager = AssignmentTypeFactory.GetAssignmetType(serviceAssignmentType);
                                                    await assignmentManager.LoadAsync();

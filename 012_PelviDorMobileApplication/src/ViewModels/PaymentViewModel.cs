@@ -23,7 +23,6 @@ using PelviDor.Mobile.Business.Entities.Operation.Assistants;
 using PelviDor.Mobile.Business.Entities.Operation.Payment;
 using PelviDor.Mobile.Presentation.Logic.Common.Assistants;
 using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
-using PelviDor.Mobile.Presentation.Logic.Common.States.EventArguments;
 using PelviDor.Mobile.Presentation.Logic.Views.Payment;
 using MvvmCross.Commands;
 using MvvmCross.ViewModels;
@@ -481,11 +480,11 @@ namespace PelviDor.Mobile.Application.ViewModels
                     new SignatureParameters()
                     {
                         SignatureViewNavigation = new SignatureViewModelNavigation(
-                            Mode: this.Mode,
-                            QuickCheckRequested: false,
-                            CustomerName: "",
-                            QuickCheckOrDescriptionStep: false,
-                            VisualizeContext: false)
+                            this.Mode,
+                            false,
+                            "",
+                            false,
+                            false)
                     },
                     NavigationStackModeEnum.First);
             }

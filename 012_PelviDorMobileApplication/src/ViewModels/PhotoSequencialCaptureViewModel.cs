@@ -9,7 +9,6 @@ using JalvaNex.Libraries.Core.Attributes;
 using JalvaNex.Libraries.Utilities.Extensions;
 
 using PelviDor.Mobile.Libraries.Logging;
-using PelviDor.Mobile.Application.Core.Attributes;
 using PelviDor.Mobile.Application.ViewModels.Photos;
 using PelviDor.Mobile.Business.Entities.Operation.Assistants.CaptureEngines;
 using PelviDor.Mobile.Business.Logic.Operation.Assistants.CaptureEngines;

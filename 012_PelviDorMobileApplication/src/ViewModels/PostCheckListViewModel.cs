@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 
 using JalvaNex.Libraries.Core.Attributes;
 
-using PelviDor.Mobile.Application.Core.Attributes;
 using PelviDor.Mobile.Presentation.Logic.Common;
 using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
 using PelviDor.Mobile.Presentation.Logic.Views.CheckList;

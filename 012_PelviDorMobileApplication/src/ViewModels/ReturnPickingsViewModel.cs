@@ -17,8 +17,6 @@ using JalvaNex.Plugins.Notification.Messages;
 using PelviDor.Mobile.Presentation.Logic.Common;
 using PelviDor.Mobile.Presentation.Logic.Common.Assistants;
 using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
-using PelviDor.Mobile.Presentation.Logic.Service;
-using PelviDor.Mobile.Presentation.Logic.Views.Common;
 using PelviDor.Mobile.Presentation.Logic.Views.ReturnPicking;
 using PelviDor.Mobile.Business.Entities.Operation.Assistants;
 using PelviDor.Mobile.Business.Logic.Common;
@@ -31,7 +29,6 @@ using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
 using PelviDor.Mobile.Application.Core.Services;
 using PelviDor.Mobile.Application.Core.Extensions;
 using PelviDor.Mobile.Application.ViewModels.ReturnPickings;
-using JalvaNex.Plugins.Notification.Events;
 
 namespace PelviDor.Mobile.Application.ViewModels
 {

@@ -19,17 +19,14 @@ using MvvmCross.ViewModels;
 using PelviDor.Mobile.Application.Core.Extensions;
 using PelviDor.Mobile.Application.Core.Messages;
 using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
-using PelviDor.Mobile.Application.Core.Services.Downloading;
 using PelviDor.Mobile.Application.Core.ViewModels.Anomalies;
 using PelviDor.Mobile.Application.ViewModels.Base;
 using PelviDor.Mobile.Application.ViewModels.Details;
 using PelviDor.Mobile.Application.ViewModels.Main;
-using PelviDor.Mobile.Business.Contracts.Operation;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Operation.PointCorners;
 using PelviDor.Mobile.Business.Entities.UserManagement;
 using PelviDor.Mobile.Business.Logic.Operation;
-using PelviDor.Mobile.Libraries.Exceptions;
 using PelviDor.Mobile.Libraries.Interfaces.Device;
 using PelviDor.Mobile.Libraries.Logging;
 using PelviDor.Mobile.Libraries.Utilities;
@@ -658,7 +655,7 @@ namespace PelviDor.Mobile.Application.ViewModels
 					// Reprocesses the current page's own barcode with its original pick type, so
 					// the online data downloads again.
 					var tmp = ServicesDetailPresentation.ElementAt(CurrentPageIndex);
-					await AddBarcodeAsync(tmp.ServiceBarcode, SymbologyEnum.Unknown, tmp.PickType);
+					await AddBarcodeAsync(tmp.ServiceBarcode, SymbologyEnum.OTHER, tmp.PickType);
 					return true;
 				default:
 					return await base.ProcessOptionAsync(selectedOptionId);
@@ -845,7 +842,7 @@ namespace PelviDor.Mobile.Application.ViewModels
 			{
 				// Manually typed barcodes are tagged PendingManual so that they can be told apart
 				// from scanned ones.
-				AddBarcodeAsync(BarcodeNumber, SymbologyEnum.Unknown, ServicePickTypeEnum.PendingManual);
+				AddBarcodeAsync(BarcodeNumber, SymbologyEnum.OTHER, ServicePickTypeEnum.PendingManual);
 			}
 		}
 

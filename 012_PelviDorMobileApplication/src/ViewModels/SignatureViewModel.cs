@@ -37,7 +37,6 @@ using Newtonsoft.Json;
 using PelviDor.Mobile.Application.ViewModels.Main;
 using PelviDor.Mobile.Application.ViewModels.Maps;
 using PelviDor.Mobile.Application.Core.ViewModels.Citibox;
-using PelviDor.Mobile.Libraries.Utilities.Extensions;
 
 namespace PelviDor.Mobile.Application.ViewModels
 {
@@ -405,7 +404,7 @@ namespace PelviDor.Mobile.Application.ViewModels
         /// </summary>
         protected override Task ProcessBarcodeReaderResultAsync(string barcodeText, SymbologyEnum symbology)
         {
-            if (symbology == SymbologyEnum.QRCode)
+            if (symbology == SymbologyEnum.QRCODE)
             {
                 SelectedSignatureType.SignatureType.ProcessBarcode(barcodeText);
 

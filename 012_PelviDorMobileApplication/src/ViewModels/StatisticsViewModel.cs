@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using JalvaNex.Libraries.Core.Attributes;
 using JalvaNex.Libraries.Utilities.Extensions;
 using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
-using PelviDor.Mobile.Application.Core.Navigation;
 using PelviDor.Mobile.Application.Core.Services;
 using PelviDor.Mobile.Application.ViewModels.Base;
 using PelviDor.Mobile.Application.ViewModels.Statistics;

@@ -2,7 +2,6 @@ using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
 using PelviDor.Mobile.Application.Core.Services;
 using PelviDor.Mobile.Application.ViewModels.Base;
 using PelviDor.Mobile.Application.ViewModels.Relay;
-using PelviDor.Mobile.Business.Entities.Common.Model;
 using PelviDor.Mobile.Business.Entities.Messaging;
 using PelviDor.Mobile.Business.Logic.Notifications;
 using PelviDor.Mobile.Library.Extensions;

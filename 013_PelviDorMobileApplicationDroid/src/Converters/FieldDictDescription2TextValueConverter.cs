@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using PelviDor.Mobile.Libraries.Interfaces.Resources.Fields;
-using PelviDor.Mobile.Libraries.Interfaces.Resources.FieldsDictionary;
 using PelviDor.Mobile.Libraries.Logging;
 using MvvmCross;
 using MvvmCross.Converters;

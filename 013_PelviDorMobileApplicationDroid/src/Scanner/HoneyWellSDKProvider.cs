@@ -11,7 +11,6 @@ using Android.OS;
 using Android.Content;
 using MvvmCross;
 using MvvmCross.Platforms.Android;
-using PelviDor.Mobile.Application.Core.Settings;
 
 namespace PelviDor.Mobile.Application.Droid.Scanner
 {

@@ -455,7 +455,7 @@ namespace PelviDor.Mobile.Application.Droid.Views
                 ScanResult result;
                 // Reported as a camera scan with an unknown symbology, since no real scanner
                 // produced it.
-                result = new ScanResult(barcode, ScannerSourceEnum.Camera, SymbologyEnum.Unknown);
+                result = new ScanResult(barcode, ScannerSourceEnum.Camera, SymbologyEnum.OTHER);
 
                 NotificationScannerReadResultMessage selfMsg = new NotificationScannerReadResultMessage(this, result);
                 // Fire-and-forget: the task is not awaited, so any exceptions it throws are not

@@ -14,10 +14,8 @@ using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Libraries.Logging;
 using PelviDor.Mobile.Presentation.Logic.Common;
 using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
-using PelviDor.Mobile.Presentation.Logic.Common.Notifications.Messages;
 using PelviDor.Mobile.Application.Droid.Helpers;
 using JalvaNex.Libraries.Core.ViewModels;
-using PelviDor.Mobile.InputOutputs;
 using JalvaNex.Libraries.Droid.Mappings;
 using JalvaNex.Libraries.Droid.Messages;
 

@@ -5,12 +5,9 @@ using PelviDor.Mobile.Application.Droid.Controls.Views;
 using PelviDor.Mobile.Application.Droid.Helpers;
 using PelviDor.Mobile.Application.Droid.Views.Base;
 using PelviDor.Mobile.Application.ViewModels;
-using PelviDor.Mobile.Business.Entities.WebServiceResults.Financial;
 using PelviDor.Mobile.Libraries.Logging;
-using PelviDor.Mobile.Outputs;
 using PelviDor.Mobile.Presentation.Logic.Common;
 using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
-using PelviDor.Mobile.Presentation.Logic.Common.Notifications.Messages;
 using KeyEvent = Android.Views.Keycode;
 
 namespace PelviDor.Mobile.Application.Droid.Views

@@ -17,7 +17,6 @@ using JalvaNex.Plugins.Barcode.Messages;
 using Android;
 using Android.Support.Design.Widget;
 using System.Threading.Tasks;
-using PelviDor.Mobile.Presentation.Logic.Common.DeviceIntegration;
 using System.Linq;
 using JalvaNex.Libraries.Droid.Support.V7.Views;
 using PelviDor.Mobile.Business.Entities.Operation;
@@ -139,7 +138,7 @@ namespace PelviDor.Mobile.Application.Droid.Views
             {
                 // Injected codes are tagged as coming from the current scanner with an unknown
                 // symbology.
-                ScanResult result = new ScanResult(barcode, JalvaNex.Plugins.Barcode.Scanners.ScannerSourceEnum.CurrentScanner, SymbologyEnum.UNKNOWN);
+                ScanResult result = new ScanResult(barcode, JalvaNex.Plugins.Barcode.Scanners.ScannerSourceEnum.CurrentScanner, SymbologyEnum.OTHER);
                 NotificationScannerReadResultMessage notification = new NotificationScannerReadResultMessage(this, result);
                 ((PelviDorViewModel)ViewModel).OnBarcodeResultAsync(notification);
             }

@@ -13,7 +13,6 @@ using JalvaNex.Libraries.Core.Exceptions;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using JalvaNex.Libraries.Droid.Support.V4.Components.Adapters;
 using JalvaNex.Libraries.Droid.Support.V4.Components.Controls;
-using JalvaNex.Libraries.Utilities.Helpers;
 using JalvaNex.Plugins.Notification;
 using JalvaNex.Plugins.Notification.Messages;
 using PelviDor.Mobile.Presentation.Logic.Common;

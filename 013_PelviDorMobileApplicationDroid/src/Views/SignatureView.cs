@@ -8,7 +8,6 @@ using Android.Widget;
 using PelviDor.Mobile.Application.Droid.Controls.Adapters;
 using PelviDor.Mobile.Application.Droid.Controls.Views;
 using PelviDor.Mobile.Application.Droid.Views.Base;
-using PelviDor.Mobile.Application.Extensions;
 using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Presentation.Logic.Common;
 using PelviDor.Mobile.Presentation.Logic.Common.Notifications;

@@ -12,7 +12,6 @@ using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Libraries.Logging;
 using PelviDor.Mobile.Presentation.Logic.Common;
 using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
-using PelviDor.Mobile.Presentation.Logic.Common.Notifications.Messages;
 using Android.App;
 using Android.Content;
 using Android.Views;
@@ -24,11 +23,9 @@ using FragmentManager = Android.App.FragmentManager;
 using FileProvider = Android.Support.V4.Content.FileProvider;
 using Android.Support.V4.Widget;
 using JalvaNex.Libraries.Core.ViewModels;
-using PelviDor.Mobile.InputOutputs;
 using JalvaNex.Libraries.Droid.Mappings;
 using JalvaNex.Libraries.Droid.Messages;
 using Android.Text;
-using Schedule = PelviDor.Mobile.Outputs.Schedule;
 
 
 namespace PelviDor.Mobile.Application.Droid.Views

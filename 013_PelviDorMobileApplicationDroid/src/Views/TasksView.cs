@@ -13,7 +13,6 @@ using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Libraries.Logging;
 using PelviDor.Mobile.Presentation.Logic.Common;
 using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
-using PelviDor.Mobile.Presentation.Logic.Common.Notifications.Messages;
 using JalvaNex.Libraries.Core.ViewModels;
 using PelviDor.Mobile.Application.Droid.Helpers;
 using JalvaNex.Libraries.Droid.Mappings;

@@ -22,13 +22,13 @@ namespace PelviDor.Mobile.Business.Logic.Assignment
         static readonly Dictionary<ServiceAssignmentTypeEnum, Type> _assignmentTypes =
               new Dictionary<ServiceAssignmentTypeEnum, Type>()
               {
-                  { ServiceAssignmentTypeEnum.AssignDeliveryInPointCorner     , typeof (AssignmentTypeAssignDeliveryInPointCorner) },
+                  { ServiceAssignmentTypeEnum.AssignInPointCorner     , typeof (AssignmentTypeAssignDeliveryInPointCorner) },
                   { ServiceAssignmentTypeEnum.AutoAssignDelivery              , typeof (AssignmentTypeAutoAssignDelivery) },
-                  { ServiceAssignmentTypeEnum.AssignPicking                   , typeof (AssignmentTypePicking) },
+                  { ServiceAssignmentTypeEnum.AutoAssignPicking                   , typeof (AssignmentTypePicking) },
                   { ServiceAssignmentTypeEnum.AssignPassThroughPlatform       , typeof (AssignmentTypePassThroughPlatform) },
                   { ServiceAssignmentTypeEnum.AssignPlatform                  , typeof (AssignmentTypePlatform) },
-                  { ServiceAssignmentTypeEnum.AssignRemovePointCorner         , typeof (AssignmentTypeRemovePointCorner) },
-                  { ServiceAssignmentTypeEnum.AssignReopenDelivery            , typeof (AssignmentTypeReopenDelivery) },
+                  { ServiceAssignmentTypeEnum.RemoveFromPointCorner         , typeof (AssignmentTypeRemovePointCorner) },
+                  { ServiceAssignmentTypeEnum.ReopenDeliveries            , typeof (AssignmentTypeReopenDelivery) },
                   { ServiceAssignmentTypeEnum.AssignReviewInPlatform          , typeof (AssignmentTypeReviewInPlatform) },
                   { ServiceAssignmentTypeEnum.AssignWithholdInPlatform        , typeof (AssignmentTypeWithholdInPlatform) },
                   { ServiceAssignmentTypeEnum.AssignArrivalToPlatform         , typeof (AssignmentTypeArrivalToPlatform) },
@@ -42,8 +42,8 @@ namespace PelviDor.Mobile.Business.Logic.Assignment
                   { ServiceAssignmentTypeEnum.AssignMarkServices              , typeof (AssignmentTypeMarkServices) },
                   { ServiceAssignmentTypeEnum.AssignLoadVehicle               , typeof (AssignmentTypeLoadVehicle) },
                   { ServiceAssignmentTypeEnum.AssignUnloadVehicle             , typeof (AssignmentTypeUnloadVehicle) },
-                  { ServiceAssignmentTypeEnum.AssignPickAndAssignDelivery     , typeof (AssignmentTypePickAndAssignDeliveries) },
-                  { ServiceAssignmentTypeEnum.AssignReceiveAndAssignDelivery  , typeof (AssignmentTypeReceiveAndAssignDeliveries) },
+                  { ServiceAssignmentTypeEnum.PickAndAssignDeliveryForDistribution     , typeof (AssignmentTypePickAndAssignDeliveries) },
+                  { ServiceAssignmentTypeEnum.ReceiveAndAssignDeliveryForDistribution  , typeof (AssignmentTypeReceiveAndAssignDeliveries) },
                   { ServiceAssignmentTypeEnum.AssignRegressionStates          , typeof (AssignmentTypeRegressionStates) },
                   { ServiceAssignmentTypeEnum.AssignDepartureToPointCornerDestination    , typeof (AssignmentTypeDepartureToPointCornerDestination) },
                   { ServiceAssignmentTypeEnum.AssignDepositDeliveriesInPointCorner   , typeof (AssignmentTypeDepositDeliveriesInPointCorner) },

@@ -66,13 +66,20 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                 // Only the first attribute decides the format set. Delivery assignments accept 19
                 // and 22 characters, and every other assignment also accepts 12.
                 var attributes = value.GetServiceTypeAttributes(typeInfo);
+                // Names the other parts added to the enum without a ServiceType attribute are no
+                // assignment kinds of their own and get no barcode rule.
+                if (attributes == null || attributes.Length == 0)
+                {
+                    continue;
+                }
 
                 string regex = attributes[0].ServiceType == ServiceTypeEnum.Delivery
                     ? _deliveryBarcodeValidation
                     : _serviceBarcodeValidation;
 
                 var barcodeInfo = new AssignmentBarcodeInfo { BarcodeRegex = regex, ServiceType = attributes[0].ServiceType };
-                AssignmentBarcodeValidation.Add(value, barcodeInfo);
+                // Aliases give the same value more than once; each value is kept once.
+                AssignmentBarcodeValidation[value] = barcodeInfo;
             }
         }
 

@@ -22,6 +22,7 @@ using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
 using PelviDor.Mobile.Application.Core.Services;
 using PelviDor.Mobile.Application.Core.Services.Analytics;
 using PelviDor.Mobile.Business.Entities.Common;
+using PelviDor.Mobile.Business.Entities.Operation.Payment;
 using PelviDor.Mobile.Business.Logic;
 using PelviDor.Mobile.Business.Logic.Common;
 using PelviDor.Mobile.Business.Logic.Operation;
@@ -39,6 +40,7 @@ using PelviDor.Plugins.Image;
 using PelviDor.Mobile.Business.Logic.AppCenter;
 using PelviDor.Mobile.Business.Logic.Operation.Services;
 using PelviDor.Mobile.Business.Logic.UserManagement;
+using PelviDor.Mobile.Business.Logic.UserManagement.MenuOptions;
 using PelviDor.Mobile.Libraries.Interfaces.Operation.Assistants;
 using PelviDor.Mobile.Resources.Local;
 using JalvaNex.Plugins.Bluetooth.Core;
@@ -188,6 +190,30 @@ namespace PelviDor.Mobile.Application.ViewModels.Base
         public IMvxCommand BarcodeCommand { get; }
 
         /// <summary>
+        /// The group left expanded in the service lists, shared by the screens; a login with full
+        /// sync clears it.
+        /// </summary>
+        public static string ExpandedGroupId { get; set; }
+
+        /// <summary>
+        /// Whether the services and the payment of the execution may still change: not while its
+        /// mobile payment is pending or confirmed.
+        /// </summary>
+        public bool AllowPaymentDataChange
+        {
+            get
+            {
+                var state = CurrentExecution.Instance.Execution?.PaymentInfo?.State;
+                return state != MobilePaymentStateEnum.Pending && state != MobilePaymentStateEnum.Confirmed;
+            }
+        }
+
+        /// <summary>
+        /// Whether the execution in progress was restored after the app restarted.
+        /// </summary>
+        protected bool ExecutionWasReloaded => CurrentExecution.Instance.ExecutionWasReloaded;
+
+        /// <summary>
         /// Whether leaving the screen loses an execution in progress.
         /// </summary>
         protected virtual bool MustCancelExecution => false;
@@ -306,6 +332,24 @@ namespace PelviDor.Mobile.Application.ViewModels.Base
             }
 
             return await base.ProcessOptionAsync(selectedOptionId);
+        }
+
+        /// <summary>
+        /// The profile's service lists that the menu offers; read again each time the menu is
+        /// shown to a logged-in user.
+        /// </summary>
+        protected IList<ProfileServicesListMenuOption> ServiceListOptions { get; private set; }
+
+        public override async Task OnMenuShownAsync()
+        {
+            await base.OnMenuShownAsync();
+
+            if (LoggedUser.UserLoggedIn)
+            {
+                ServiceListOptions = (await Mvx.IoCProvider.Resolve<IMenuOptionsProvider>().GetMenuOptionsAsync())
+                    .OfType<ProfileServicesListMenuOption>()
+                    .ToList();
+            }
         }
 
         /// <summary>

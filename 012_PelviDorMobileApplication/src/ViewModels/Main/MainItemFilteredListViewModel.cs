@@ -11,14 +11,12 @@ using System.Windows.Input;
 using JalvaNex.Libraries.Core.Attributes;
 using JalvaNex.Libraries.Core.Types;
 using JalvaNex.Libraries.Utilities.Extensions;
-using JalvaNex.Libraries.Utilities.Serialization;
 using JalvaNex.Plugins.Notification.Messages;
 using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.ViewModels;
 using MvvmCross.WeakSubscription;
 using PelviDor.Mobile.Busines.Entities.Operation;
-using PelviDor.Mobile.Business.Entities.BaseData.Parameter;
 using PelviDor.Mobile.Business.Entities.Configuration;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Operation.ServiceLists;
@@ -32,10 +30,7 @@ using PelviDor.Mobile.Libraries.Interfaces.UserManagement;
 using PelviDor.Mobile.Libraries.Logging;
 using PelviDor.Mobile.Application.Core;
 using PelviDor.Mobile.Application.Core.Messages;
-using PelviDor.Mobile.Business.Entities.UserManagement.Users;
-using PelviDor.Mobile.Libraries.Interfaces.Configuration.FromServices.Services;
 using PelviDor.Mobile.Presentation.Logic.Common;
-using PelviDor.Mobile.Presentation.Logic.Views.Common;
 using PelviDor.Mobile.Presentation.Logic.Views.Main;
 
 namespace PelviDor.Mobile.Application.ViewModels.Main

@@ -15,7 +15,6 @@ using PelviDor.Mobile.Libraries.Utilities;
 using PelviDor.Mobile.Presentation.Logic;
 using PelviDor.Mobile.Presentation.Logic.Common;
 using PelviDor.Mobile.Presentation.Logic.Services;
-using PelviDor.Mobile.Presentation.Logic.ViewModels.Common;
 using JalvaNex.Libraries.Core.Attributes;
 using JalvaNex.Libraries.Core.Services.ApplicationContext;
 using JalvaNex.Libraries.Core.Services.ApplicationContext.Model.Interfaces;

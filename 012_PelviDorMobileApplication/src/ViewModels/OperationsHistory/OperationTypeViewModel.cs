@@ -59,15 +59,15 @@ namespace PelviDor.Mobile.Application.ViewModels.OperationsHistory
             _operationSelectedCommand = new MvxCommand<OperationPresentation>(OnOperationSelected);
         }
 
-        public void LoadOperations(bool forceReload = false, List<OperationTypeEnum> operationsTypes = null, bool showOnlyOperationsWiAmounts = false)
+        public void LoadOperations(bool useSelectedOperationTypes = false, List<OperationTypeEnum> operationsTypesList = null, bool justOneAmount = false)
         {
             // Loads only when nothing is cached or when a reload is forced. Otherwise the call
             // does nothing, even if the types or amount options differ.
-            if (AllOperations.IsNullOrEmpty() || forceReload)
+            if (AllOperations.IsNullOrEmpty() || useSelectedOperationTypes)
             {
                 DoWorkAsync(async () =>
                 {
-                    var operations = await Presentation.GetOperationsAsync(OperationType, operationsTypes, showOnlyOperationsWiAmounts);
+                    var operations = await Presentation.GetOperationsAsync(OperationType, operationsTypesList, justOneAmount);
                     // Carries each group's expanded state over from the previous list by Id before
                     // that list is cleared.
                     MergeCurrentExpandedState(operations);
@@ -165,7 +165,7 @@ namespace PelviDor.Mobile.Application.ViewModels.OperationsHistory
         }
 
         /// <summary>
-        /// Clearing the cache makes the next LoadOperations fetch again even without forceReload.
+        /// Clearing the cache makes the next LoadOperations fetch again even without useSelectedOperationTypes.
         /// </summary>
         public void ResetOperationsList()
         {

@@ -1,4 +1,3 @@
-using PelviDor.Mobile.Application.ViewModels.Delivery;
 using PelviDor.Mobile.Business.Entities.Operation.Payment;
 using JalvaNex.Libraries.Core.Attributes;
 using JalvaNex.Libraries.Core.Models;

@@ -14,8 +14,6 @@ using PelviDor.Mobile.Application.Core.Messages;
 using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
 using PelviDor.Mobile.Application.ViewModels.Assistants;
 using PelviDor.Mobile.Application.ViewModels.Base;
-using PelviDor.Mobile.Application.ViewModels.Menu;
-using PelviDor.Mobile.Application.ViewModels.Preview.Execution;
 using PelviDor.Mobile.Business.Entities.Operation.Assistants;
 using PelviDor.Mobile.Business.Logic.Operation;
 using PelviDor.Mobile.Business.Logic.Operation.Assistants;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using MvvmCross.Commands;
 using JalvaNex.Libraries.Core.Attributes;
-using PelviDor.Mobile.Application.Core.Helpers;
 using PelviDor.Mobile.Application.Core.Messages;
 using PelviDor.Mobile.Application.Core.Models.Relay;
 using PelviDor.Mobile.Application.ViewModels.Base;

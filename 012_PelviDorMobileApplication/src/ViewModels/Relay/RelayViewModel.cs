@@ -1,5 +1,4 @@
 using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
-using PelviDor.Mobile.Application.Core.Helpers;
 using PelviDor.Mobile.Application.Core.Messages;
 using PelviDor.Mobile.Application.Core.Services;
 using PelviDor.Mobile.Application.ViewModels.Base;

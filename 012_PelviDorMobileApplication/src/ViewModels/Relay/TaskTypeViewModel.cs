@@ -1,4 +1,3 @@
-using PelviDor.Mobile.Application.Core.Services.Analytics.Activities;
 using PelviDor.Mobile.Business.Entities.Messaging;
 using PelviDor.Mobile.Presentation.Logic.Common;
 using PelviDor.Mobile.Presentation.Logic.Views.Relays;

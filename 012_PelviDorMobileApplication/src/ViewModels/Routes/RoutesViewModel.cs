@@ -7,7 +7,6 @@ using JalvaNex.Plugins.Barcode.Common;
 using PelviDor.Mobile.Application.Core.Messages;
 using PelviDor.Mobile.Application.Core.Models.Routes;
 using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
-using PelviDor.Mobile.Application.Core.Common;
 using PelviDor.Mobile.Application.Core.Services;
 using PelviDor.Mobile.Application.Core.Models.Vehicle;
 using PelviDor.Mobile.Application.Core.Services.Analytics;

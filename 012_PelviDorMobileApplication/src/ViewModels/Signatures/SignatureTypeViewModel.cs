@@ -15,11 +15,9 @@ using JalvaNex.Libraries.Core.Attributes;
 using JalvaNex.Plugins.Media.Core.Model;
 using JalvaNex.Plugins.Storage.Core;
 using System.Linq;
-using PelviDor.Mobile.Business.Logic.Resources;
 using JalvaNex.Libraries.Core.Services.Navigation;
 using JalvaNex.Plugins.Notification.Messages;
 using MvvmCross;
-using PelviDor.Mobile.Application.ViewModels.Preview.Execution;
 using PelviDor.Mobile.Application.ViewModels.Maps;
 using PelviDor.Mobile.Application.ViewModels.Assistants;
 using PelviDor.Mobile.Presentation.Logic.Common.Assistants;
@@ -28,12 +26,10 @@ using PelviDor.Mobile.Business.Entities.Operation.Assistants;
 using PelviDor.Mobile.Business.Entities.Operation.Assistants.CaptureEngines;
 using PelviDor.Mobile.Business.Logic.Operation.Assistants;
 using PelviDor.Mobile.Business.Logic.Operation.Assistants.CaptureEngines;
-using PelviDor.Mobile.Business.Logic.Common.Assistants;
 using PelviDor.Mobile.Presentation.Logic.Common;
 using System.Collections.ObjectModel;
 using MvvmCross.WeakSubscription;
 using System.ComponentModel;
-using PelviDor.Mobile.Application.ViewModels.Assistants.Common;
 
 namespace PelviDor.Mobile.Application.ViewModels.Signatures
 {
@@ -337,7 +333,7 @@ namespace PelviDor.Mobile.Application.ViewModels.Signatures
                     Parent.UpdateAvailableContextCommandsAsync();
                 }
 
-                if(e.PropertyName == nameof(SignatureType.LabelCode) || e.PropertyName == nameof(SignatureType.SelectedPhoneNumber))
+                if(e.PropertyName == nameof(Presentation.Logic.Views.Signature.SignatureTypes.CitiboxSignatureType.LabelCode) || e.PropertyName == nameof(Presentation.Logic.Views.Signature.SignatureTypes.CitiboxSignatureType.SelectedPhoneNumber))
                 {
                     Parent.UpdateAvailableContextCommandsAsync();
                 }

@@ -128,7 +128,7 @@ namespace PelviDor.Mobile.Application.Droid.Scanner.Adb
 
                 scanValue = broadcastReceiverIntent.GetStringExtra(DATA_STRING_TAG);
 
-                await this.Listener.OnScanResultAsync(this, new ScanResult(scanValue, scanSource, SymbologyEnum.Unknown));
+                await this.Listener.OnScanResultAsync(this, new ScanResult(scanValue, scanSource, SymbologyEnum.OTHER));
             }
             catch (Exception ex)
             {

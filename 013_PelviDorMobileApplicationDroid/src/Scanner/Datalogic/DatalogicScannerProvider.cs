@@ -4,7 +4,6 @@ using Android.Runtime;
 using Com.Datalogic.Decode;
 using Com.Datalogic.Decode.Configuration;
 using Com.Datalogic.Device.Configuration;
-using PelviDor.Mobile.Application.Droid.Scanner.Broadcast;
 using JalvaNex.Libraries.Core;
 using JalvaNex.Plugins.Barcode.Common;
 using JalvaNex.Plugins.Barcode.Scanners;
@@ -67,7 +66,7 @@ namespace PelviDor.Mobile.Application.Droid.Scanner.Datalogic
         /// <summary>
         /// Indica el origen del provider
         /// </summary>
-        public override ScannerSourceEnum Source { get { return ScannerSourceEnum.InternalDevice; } }
+        public override ScannerSourceEnum Source { get { return ScannerSourceEnum.Scanner; } }
 
         
         /// <summary>
@@ -497,39 +496,39 @@ namespace PelviDor.Mobile.Application.Droid.Scanner.Datalogic
                 case ("codabar"):
                     return SymbologyEnum.Codabar;
                 case ("ean8"):
-                    return SymbologyEnum.Ean8;
+                    return SymbologyEnum.EAN8;
                 case ("ean13"):
-                    return SymbologyEnum.Ean13;
+                    return SymbologyEnum.EAN13;
                 case ("code39"):
-                    return SymbologyEnum.Code39;
+                    return SymbologyEnum.CODE39;
                 case ("interleaved25"):
-                    return SymbologyEnum.Interleaved25;
+                    return SymbologyEnum.I2OF5;
                 case ("discrete25"):
                     // The device name "discrete25" corresponds to Industrial25 in the app's enum.
                     return SymbologyEnum.Industrial25;
                 // CODE 93
                 case ("code93"):
-                    return SymbologyEnum.Code93;
+                    return SymbologyEnum.CODE93;
                 // CODE128
                 case ("code128"):
-                    return SymbologyEnum.Code128;
+                    return SymbologyEnum.CODE128;
                 // EAN128
                 case ("gs1128"):
-                    return SymbologyEnum.Ean128;
+                    return SymbologyEnum.EAN128;
                 // PDF417
                 case ("pdf417"):
-                    return SymbologyEnum.Pdf417;
+                    return SymbologyEnum.PDF417;
                 // DATAMATRIX
                 case ("datamatrix"):
-                    return SymbologyEnum.Datamatrix;
+                    return SymbologyEnum.DATAMATRIX;
                 // QR
                 case ("qrcode"):
-                    return SymbologyEnum.Qrcode;
+                    return SymbologyEnum.QRCODE;
                 // UPCA
                 case ("upca"):
-                    return SymbologyEnum.Upca;
+                    return SymbologyEnum.UPCA;
                 default:
-                    return SymbologyEnum.UNKNOWN;
+                    return SymbologyEnum.OTHER;
             }
         }
 

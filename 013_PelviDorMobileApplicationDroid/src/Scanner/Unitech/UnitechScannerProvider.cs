@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
-using PelviDor.Mobile.Application.Droid.Scanner.Broadcast;
 using JalvaNex.Libraries.Core;
 using JalvaNex.Plugins.Barcode.Common;
 using JalvaNex.Plugins.Barcode.Scanners;
@@ -85,7 +84,7 @@ namespace PelviDor.Mobile.Application.Droid.Scanner.Unitech
         /// <summary>
         /// Indica el origen del provider
         /// </summary>
-        public override ScannerSourceEnum Source { get { return ScannerSourceEnum.InternalDevice; } }
+        public override ScannerSourceEnum Source { get { return ScannerSourceEnum.Scanner; } }
         #endregion
 
         #region PROTECTED PROPIEDADES
@@ -555,35 +554,35 @@ namespace PelviDor.Mobile.Application.Droid.Scanner.Unitech
             switch (symbology)
             {
                 case ((char)0x44):
-                    return SymbologyEnum.Ean8;
+                    return SymbologyEnum.EAN8;
                 case ((char)0x64):
-                    return SymbologyEnum.Ean13;
+                    return SymbologyEnum.EAN13;
                 case ((char)0x62):
-                    return SymbologyEnum.Code39;
+                    return SymbologyEnum.CODE39;
                 case ((char)0x65):
-                    return SymbologyEnum.Interleaved25;
+                    return SymbologyEnum.I2OF5;
                 case ((char)0x69):
-                    return SymbologyEnum.Code93;
+                    return SymbologyEnum.CODE93;
                 case ((char)0x6A):
-                    return SymbologyEnum.Code128;
+                    return SymbologyEnum.CODE128;
                 case ((char)0x49):
-                    return SymbologyEnum.Ean128;
+                    return SymbologyEnum.EAN128;
                 case ((char)0x72):
-                    return SymbologyEnum.Pdf417;
+                    return SymbologyEnum.PDF417;
                 case ((char)0x77):
-                    return SymbologyEnum.Datamatrix;
+                    return SymbologyEnum.DATAMATRIX;
                 case ((char)0x73):
-                    return SymbologyEnum.Qrcode;
+                    return SymbologyEnum.QRCODE;
                 case ((char)0x79):
-                    return SymbologyEnum.Aztec;
+                    return SymbologyEnum.AZTEC;
                 case ((char)0x7B):
-                    return SymbologyEnum.Maxicode;
+                    return SymbologyEnum.MAXICODE;
                 case ((char)0x7D):
-                    return SymbologyEnum.Upce;
+                    return SymbologyEnum.UPCE;
                 case ((char)0x63):
-                    return SymbologyEnum.Upca;
+                    return SymbologyEnum.UPCA;
                 default:
-                    return SymbologyEnum.UNKNOWN;
+                    return SymbologyEnum.OTHER;
             }
         }
         #endregion

@@ -9,7 +9,6 @@ using Android.Widget;
 using PelviDor.Mobile.Application.Core.ViewModels.Base;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Logic.Notifications;
-using PelviDor.Mobile.Business.Logic.Texts;
 using JalvaNex.Libraries.Core.ViewModels.ContextualMenu;
 using PelviDor.Mobile.Application.Droid.Views.Contextual;
 using MvvmCross.Binding.Bindings.Target.Construction;

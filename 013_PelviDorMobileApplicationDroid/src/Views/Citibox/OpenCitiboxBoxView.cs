@@ -142,7 +142,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.Citibox
     }
 
     [MvxFragmentPresentation(
-        typeof(ViewModels.HostViewModel),
+        typeof(PelviDor.Mobile.Application.ViewModels.HostViewModel),
         Resource.Id.fragment_hosted_host,
         true)]
     [Register("pelvidor.mobile.application.droid.views.Citibox.OpenCitiboxBoxView")]

@@ -8,7 +8,6 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using PelviDor.Mobile.Application.Core.ViewModels.G3Notifications;
-using PelviDor.Mobile.Business.Entities.G3Notifications;
 using PelviDor.Mobile.Libraries.Logging;
 using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
@@ -20,7 +19,7 @@ using PelviDor.Mobile.Application.Droid.Views.Base;
 namespace PelviDor.Mobile.Application.Droid.Views.G3Notifications
 {
     [MvxFragmentPresentation(
-       typeof(ViewModels.HostViewModel),
+       typeof(PelviDor.Mobile.Application.ViewModels.HostViewModel),
        Resource.Id.fragment_hosted_host,
        true)]
     [Register("pelvidor.mobile.application.droid.views.G3Notifications.G3Notifications")]

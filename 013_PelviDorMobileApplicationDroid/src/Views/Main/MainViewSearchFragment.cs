@@ -16,8 +16,6 @@ using MvvmCross;
 using JalvaNex.Libraries.Core.Utils;
 using PelviDor.Mobile.Application.ViewModels;
 using JalvaNex.Libraries.Core.ViewModels.Support;
-using PelviDor.Mobile.Application.Core.Consts;
-using PelviDor.Mobile.Application.Core.ViewModels.MainViewModelsSelection;
 using MvvmCross.Platforms.Android;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Views;

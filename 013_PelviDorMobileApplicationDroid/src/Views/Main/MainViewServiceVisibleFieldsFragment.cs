@@ -16,8 +16,6 @@ using MvvmCross.Platforms.Android.Binding.BindingContext;
 using JalvaNex.Libraries.Core.Utils;
 using PelviDor.Mobile.Application.ViewModels;
 using JalvaNex.Libraries.Core.ViewModels.Support;
-using PelviDor.Mobile.Application.Core.Consts;
-using PelviDor.Mobile.Application.Core.ViewModels.MainViewModelsSelection;
 using AlertDialog = Android.Support.V7.App.AlertDialog;
 
 namespace PelviDor.Mobile.Application.Droid.Views.Main

@@ -9,7 +9,6 @@ using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Views;
 using MvvmCross.Platforms.Android.Views.Fragments;
 using PelviDor.Mobile.Application.ViewModels.Routes;
-using PelviDor.Mobile.Application.Core.Consts;
 using Android.Support.V7.Widget;
 using AlertDialog = Android.Support.V7.App.AlertDialog;
 

@@ -18,7 +18,6 @@ namespace PelviDor.Mobile.Application.Droid.Views.Main
     using MvvmCross.Platforms.Android.Binding.BindingContext;
     using JalvaNex.Libraries.Core.ViewModels;
     using PelviDor.Mobile.Application.Core.ViewModels;
-    using PelviDor.Mobile.Application.Core.ViewModels.Tools;
     using JalvaNex.Libraries.Droid.Support.V7.Components.Controls;
 
     /// <summary>

@@ -9,7 +9,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Deliveries
     /// </summary>
     internal class AssignmentTypeAssignDeliveryInPointCorner : AssignmentTypeBaseDeliveryInPointCorner
     {
-        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.AssignDeliveryInPointCorner;
+        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.AssignInPointCorner;
         public override bool ShowUserPointCorner => true;
         protected override bool UpdateServicesOnAssignAdd => true;
 

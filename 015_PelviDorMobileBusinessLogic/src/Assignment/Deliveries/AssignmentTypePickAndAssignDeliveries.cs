@@ -34,7 +34,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Deliveries
         {
             get
             {
-                return ServiceAssignmentTypeEnum.PICKANDASSIGNDELIVERIES;
+                return ServiceAssignmentTypeEnum.PickAndAssignDeliveryForDistribution;
             }
         }
 

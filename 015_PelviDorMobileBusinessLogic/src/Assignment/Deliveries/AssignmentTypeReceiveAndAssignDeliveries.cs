@@ -17,7 +17,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Deliveries
 	{
 		public override bool MustAskConfirmationOnExitIfEmpty => false;
 		public override bool CreateImmeadiateMoOnServiceRefused => true;
-		public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.ReceiveAndAssign;
+		public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.ReceiveAndAssignDeliveryForDistribution;
 
 		public override bool HandlesNonDocumentedServices => true;
 

@@ -10,7 +10,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Deliveries
 	/// </summary>
 	internal class AssignmentTypeRemovePointCorner : AssignmentTypeBaseDeliveryInPointCorner
     {
-        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.RemovePointCorner;
+        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.RemoveFromPointCorner;
 
         public override bool ShowPointCornerList => true;
 

@@ -20,7 +20,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Deliveries
     /// </summary>
     internal class AssignmentTypeReopenDelivery : AssignmentTypeBase
     {
-        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.Deliveries;
+        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.ReopenDeliveries;
 
         public override ServiceTypeEnum ServiceTypeForEmptyService => ServiceTypeEnum.Delivery;
         public override bool MustAskConfirmationOnExitIfEmpty => false;

@@ -12,7 +12,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Pickings
     internal class AssignmentTypeAssignPickingsInPointCorner : AssignmentTypeBasePickingInPointCorner
     {
         public override ServiceAssignmentTypeEnum AssignmentType =>
-            ServiceAssignmentTypeEnum.AssignarRecogidasPuntoRincon;
+            ServiceAssignmentTypeEnum.AssignPickingsInPointCorner;
 
         public override bool ShowUserPointCorner => true;
 

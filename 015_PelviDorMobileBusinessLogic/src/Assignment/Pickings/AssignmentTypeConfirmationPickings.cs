@@ -29,7 +29,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Pickings
         public override bool MustCreateMobileOperation => false;
 
         /// <inheritdoc />
-        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.ConfirmPicking;
+        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.ConfirmationPickings;
 
         /// <inheritdoc />
         public override bool MustAskConfirmationOnExitIfEmpty => false;

@@ -30,7 +30,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Pickings
         public override bool CanSelectFranchise => true;
 
         /// <inheritdoc />
-        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.DepartureFromBagToPlatform;
+        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.DepartureToPlatform;
 
         /// <inheritdoc />
         public override IEnumerable<ServiceAssignmentTypeEnum> RelatedAssignmentTypes
@@ -40,7 +40,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Pickings
             {
                 var assignments = new List<ServiceAssignmentTypeEnum>
                 {
-                    ServiceAssignmentTypeEnum.DepartureFromBagToPlatform,
+                    ServiceAssignmentTypeEnum.DepartureToPlatform,
                 };
                 if (_arrivalToPlatformAllowed)
                 {

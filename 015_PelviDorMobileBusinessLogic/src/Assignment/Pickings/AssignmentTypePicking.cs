@@ -27,7 +27,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Pickings
         public override bool CreateImmeadiateMoOnServiceRefused => true;
 
         /// <inheritdoc />
-        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.Pickings;
+        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.AutoAssignPicking;
 
         /// <inheritdoc />
         public override bool HandlesNonDocumentedServices => true;

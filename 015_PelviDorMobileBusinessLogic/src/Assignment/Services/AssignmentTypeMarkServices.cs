@@ -30,7 +30,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Services
         public override bool ShowAcceptIconOnSubmit => true;
 
         public override ServiceAssignmentTypeEnum AssignmentType =>
-            ServiceAssignmentTypeEnum.ServicePicking;
+            ServiceAssignmentTypeEnum.MarkServices;
 
         public override string BarcodeLabel =>
             TextSource.GetText("ServiceAssignmentView_DetailviewBarcode_Label_Picking");

@@ -28,7 +28,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Services
         public override bool ShowAcceptIconOnSubmit => true;
 
         public override ServiceAssignmentTypeEnum AssignmentType =>
-            ServiceAssignmentTypeEnum.AssignarEstadoServicio;
+            ServiceAssignmentTypeEnum.RegressionStates;
 
         public override string BarcodeLabel =>
             TextSource.GetText("ServiceAssignmentView_DetailviewBarcode_Label_Picking");

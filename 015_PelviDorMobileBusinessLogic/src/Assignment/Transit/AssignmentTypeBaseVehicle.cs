@@ -77,7 +77,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Transit
 
         }
 
-        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.Transit;
+        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.LoadVehicle;
 
         public override bool CanSubmitOnlyIfValidLicensePlate => false;
 

@@ -19,7 +19,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Transit
     {
         public override ServiceTypeEnum ServiceTypeForEmptyService => ServiceTypeEnum.Carga;
 
-        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.Transit;
+        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.LoadVehicle;
 
         public override bool MustAskConfirmationOnExitIfEmpty => false;
 

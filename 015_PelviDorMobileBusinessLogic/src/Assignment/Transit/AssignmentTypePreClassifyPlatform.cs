@@ -22,7 +22,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Transit
     {
         public override ServiceTypeEnum ServiceTypeForEmptyService => ServiceTypeEnum.Carga;
 
-        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.PRE_CLASSIFY_TO_PLATFORM;
+        public override ServiceAssignmentTypeEnum AssignmentType => ServiceAssignmentTypeEnum.PreClassifyPlatform;
 
         public override string BarcodeLabel => this.TextSource.GetText("ServiceAssignmentView_DetailviewBarcode_Label_Delivery");
 

@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using PelviDor.Mobile.Libraries.Interfaces.Configuration;
 using System.Threading.Tasks;
 using PelviDor.Mobile.Libraries.Utilities;
-using PelviDor.Mobile.Presentation.Logic.Constants;
 
 namespace PelviDor.Mobile.Application.Core.Models.Configuration
 {

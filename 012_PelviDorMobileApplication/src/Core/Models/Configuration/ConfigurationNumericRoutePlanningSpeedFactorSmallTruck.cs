@@ -2,7 +2,6 @@ using PelviDor.Mobile.Libraries.Interfaces.Configuration;
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
-using static PelviDor.Mobile.Libraries.Interfaces.Configuration.ConfigurationEnum;
 
 namespace PelviDor.Mobile.Application.Core.Models.Configuration
 {

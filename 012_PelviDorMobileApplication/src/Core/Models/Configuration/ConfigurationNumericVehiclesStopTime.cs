@@ -1,7 +1,6 @@
 using PelviDor.Mobile.Libraries.Interfaces.Configuration;
 using System;
 using System.Threading.Tasks;
-using static PelviDor.Mobile.Libraries.Interfaces.Configuration.ConfigurationEnum;
 
 namespace PelviDor.Mobile.Application.Core.Models.Configuration
 {

@@ -485,7 +485,7 @@ namespace PelviDor.Mobile.Application.Core.Models.Vehicle
         /// Builds a display route from a schedule and looks up the vehicle and service descriptions
         /// from the given lists.
         /// </summary>
-        public static Route GetRouteFromSchedule(Schedule schedule, System.Collections.Generic.IEnumerable<ServiceType> serviceTypes, System.Collections.Generic.IEnumerable<VehicleType> vehicleTypes, MvvmCross.Localization.IMvxLanguageBinder textSource, bool vehicleDescriptionAndServiceTypeVisible = false, bool previousRealHourVisible = false)
+        public static Route GetRouteFromSchedule(this Schedule schedule, System.Collections.Generic.IEnumerable<ServiceType> serviceTypes, System.Collections.Generic.IEnumerable<VehicleType> vehicleTypes, MvvmCross.Localization.IMvxLanguageBinder textSource, bool vehicleDescriptionAndServiceTypeVisible = false, bool previousRealHourVisible = false)
         {
             var route = new Route();
             route.Active = schedule.Active;

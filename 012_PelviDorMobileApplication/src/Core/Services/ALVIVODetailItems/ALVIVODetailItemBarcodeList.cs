@@ -1,7 +1,6 @@
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using PelviDor.Mobile.Application.Core.ViewModels.Anomalies;
 using PelviDor.Mobile.Business.Entities.Sync.Anomalies;
-using PelviDor.Mobile.Libraries.Interfaces.Language;
 using MvvmCross;
 using System.Collections.Generic;
 using PelviDor.Mobile.Business.Entities.Operation;

@@ -1,4 +1,3 @@
-using PelviDor.Mobile.Libraries.Interfaces.Language;
 using System;
 using System.Collections.Generic;
 using PelviDor.Mobile.Business.Entities.Sync.Anomalies;

@@ -1,5 +1,4 @@
 using PelviDor.Mobile.Business.Entities.Sync.Anomalies;
-using PelviDor.Mobile.Libraries.Interfaces.Language;
 using System;
 using System.Collections.Generic;
 

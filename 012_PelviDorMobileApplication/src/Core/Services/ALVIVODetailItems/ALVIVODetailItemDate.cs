@@ -1,4 +1,3 @@
-using PelviDor.Mobile.Libraries.Interfaces.Language;
 using MvvmCross.Commands;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,4 @@
-using PelviDor.Mobile.Application.Core.ViewModels.ReturnedServices;
-using PelviDor.Mobile.Business.Entities.Picking;
 using System.Collections.Generic;
-using static PelviDor.Mobile.Business.Entities.Converters.ReturnedServiceBarcodeConverter;
 
 namespace PelviDor.Mobile.Application.Core.ViewModels.Anomalies
 {

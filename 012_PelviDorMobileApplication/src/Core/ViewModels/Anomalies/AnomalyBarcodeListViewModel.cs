@@ -4,7 +4,6 @@ using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Logic.Operation;
 using PelviDor.Mobile.Libraries.Interfaces.Device;
 using PelviDor.Mobile.Presentation.Logic.Common;
-using PelviDor.Mobile.Presentation.Logic.Repositories;
 using JalvaNex.Libraries.Core.Attributes;
 using JalvaNex.Libraries.Core.Models;
 using JalvaNex.Libraries.Core.Services.ApplicationContext.Extensions;
@@ -14,20 +13,16 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Linq;
-using PelviDor.Mobile.Business.Entities.Localizations;
 using GeoJSON.Net.Geometry;
 using MvvmCross.ViewModels;
 using MvvmCross.Commands;
 using System.Windows.Input;
 using System;
-using PelviDor.Mobile.Business.Entities.Routing;
 using System.Text.RegularExpressions;
 using JalvaNex.Libraries.Utilities.Extensions;
 using JalvaNex.Plugins.Notification.Messages;
 using JalvaNex.Plugins.Device.Core;
 using JalvaNex.Plugins.Barcode.Common;
-using PelviDor.Mobile.Application.Core.ViewModels.ReturnedServices;
-using PelviDor.Mobile.Business.Entities.Picking;
 
 namespace PelviDor.Mobile.Application.Core.ViewModels.Anomalies
 {

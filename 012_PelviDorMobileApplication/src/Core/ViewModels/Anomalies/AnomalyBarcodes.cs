@@ -1,10 +1,7 @@
 using JalvaNex.Libraries.Core.Models;
 
-using PelviDor.Mobile.Business.Entities.Routing;
-using static PelviDor.Mobile.Business.Entities.Converters.RouteManifestBarcodeConverter;
 using System.Collections.Generic;
 using PelviDor.Mobile.Business.Entities.Operation;
-using PelviDor.Mobile.Business.Entities.Picking;
 
 namespace PelviDor.Mobile.Application.Core.ViewModels.Anomalies
 {

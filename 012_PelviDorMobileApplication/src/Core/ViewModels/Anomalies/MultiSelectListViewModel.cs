@@ -14,7 +14,6 @@ using JalvaNex.Libraries.Core.Services.ApplicationContext.Model.Interfaces;
 using JalvaNex.Libraries.Core.Services.Message.Model;
 using JalvaNex.Libraries.Utilities.Extensions;
 using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
-using PelviDor.Mobile.Application.Core.Resources.Localization;
 using PelviDor.Mobile.Application.Core.Services;
 using PelviDor.Mobile.Application.ViewModels.Base;
 using MvvmCross.ViewModels;

@@ -3,15 +3,10 @@ using MvvmCross;
 using PelviDor.Mobile.Application.Core.Messages;
 using PelviDor.Mobile.Application.Core.Services;
 using PelviDor.Mobile.Application.Core.ViewModels.Citibox;
-using PelviDor.Mobile.Application.Core.ViewModels.Common;
-using PelviDor.Mobile.Application.Utilities;
 using PelviDor.Mobile.Application.ViewModels.Base;
-using PelviDor.Mobile.Business.Entities.Citibox;
 using PelviDor.Mobile.Business.Entities.Common;
-using PelviDor.Mobile.Business.Entities.Common.Parameters;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Operation.OperationsModels;
-using PelviDor.Mobile.Business.Entities.Session;
 using PelviDor.Mobile.Business.Entities.Sync;
 using PelviDor.Mobile.Business.Logic.Common;
 using PelviDor.Mobile.Business.Logic.MobileOperations;
@@ -196,7 +191,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Base
             _cancellationTokenSource?.Cancel();
         }
 
-        public async Task CreateAndSendServiceCitiboxMobileOperationAsync(ServiceExecution serviceExecution, string tracking, string labelCode, string phoneNumber, Int32 boxNumber, string notes, ServicePickTypeEnum pickType, Boolean success = true, String errorMessage = "", Boolean retry = false, String retryReasonDescritpion = "", String action = "", String endPoint = "", Boolean cancel = false)
+        public async Task CreateAndSendServiceCitiboxMobileOperationAsync(ServiceExecution serviceExecution, string tracking, string labelCode, string phoneNumber, Int32 boxNumber, string notes, ServicePickTypeEnum pickType, Boolean success = true, String errorMessage = "", Boolean retry = false, String retryReasonDescritpion = "", String action = "", String endpoint = "", Boolean finishVolume = false)
         {
             var serviceNumber = serviceExecution.ServiceNumber;
 
@@ -212,7 +207,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Base
             // Action is always the ask-mailbox constant unless retry or cancel replaces it. The
             // action argument is ignored otherwise.
             model.Action = Constants.CITIBOX_SERVICE_ACTION_ASK_MAILBOX;
-            // The endpoint follows the parent's delivery or picking type, not the endPoint
+            // The endpoint follows the parent's delivery or picking type, not the endpoint
             // argument. Only cancel uses that argument, and because cancel is checked after retry,
             // it overrides the retry endpoint.
             model.EndPoint = serviceExecution.Parent.IsDeliveryType() ? Constants.CITIBOX_SERVICE_ENDPOINT_DELIVERIES : Constants.CITIBOX_SERVICE_ENDPOINT_PICKINGS;
@@ -243,9 +238,9 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Base
                 model.Width = (Int32)volume.Width;
             }
 
-            if (cancel)
+            if (finishVolume)
             {
-                model.EndPoint = endPoint;
+                model.EndPoint = endpoint;
                 model.Action = action;
             }
 

@@ -1,5 +1,3 @@
-using PelviDor.Mobile.Application.Core.ViewModels.Operation;
-using PelviDor.Mobile.Business.Entities.Citibox;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Presentation.Logic.Services;
 namespace PelviDor.Mobile.Application.Core.ViewModels.Citibox

@@ -1,14 +1,11 @@
 using PelviDor.Mobile.Business.Entities.Operation;
-using PelviDor.Mobile.Business.Entities.User;
+using DepositStateEnum = PelviDor.Mobile.Business.Entities.Operation.Volumes.VolumeDepositStateEnum;
 using PelviDor.Mobile.Business.Logic;
 using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
-using PelviDor.Mobile.Application.Core.Services.Configuration;
 using PelviDor.Mobile.Application.Core.Services;
 using PelviDor.Mobile.Application.Core.ViewModels.Base;
-using PelviDor.Mobile.Application.Resources;
 using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Application.ViewModels.Base;
-using PelviDor.Mobile.Application.ViewModels.Citibox;
 using PelviDor.Mobile.Application.ViewModels.Main;
 using JalvaNex.Libraries.Core.Attributes;
 using JalvaNex.Libraries.Core.Services.ApplicationContext.Extensions;
@@ -17,7 +14,6 @@ using JalvaNex.Libraries.Core.Services.ApplicationContext.Model.Interfaces;
 using JalvaNex.Libraries.Core.Services.Localization;
 using JalvaNex.Libraries.Utilities.Extensions;
 using PelviDor.Mobile.Presentation.Logic.Common;
-using PelviDor.Mobile.Presentation.Logic.Common.ContextualMenu;
 using MvvmCross.Commands;
 using MvvmCross.ViewModels;
 using Plugin.Permissions.Abstractions;
@@ -37,12 +33,9 @@ using System.Windows.Input;
 using System.Threading.Tasks;
 using JalvaNex.Plugins.Barcode.Common;
 using PelviDor.Mobile.Business.Logic.Operation;
-using PelviDor.Mobile.Application.Core.Models.Interfaces;
 using Constants = PelviDor.Mobile.Presentation.Logic.Common.Constants;
 using PelviDor.Mobile.Business.Entities.Operation.Assistants;
-using PelviDor.Mobile.Presentation.Logic.ViewModels.Citibox;
 using Xamarin.Essentials;
-using PelviDor.Mobile.Presentation.Logic.Common.BackButton;
 
 namespace PelviDor.Mobile.Application.Core.ViewModels.Citibox
 {

@@ -8,10 +8,8 @@ using JalvaNex.Plugins.Notification.Messages.OneWay;
 using JalvaNex.Plugins.Notification.Messages.TwoWay.Question;
 using JalvaNex.Plugins.Notification.Messages.TwoWay.Result;
 using PelviDor.Mobile.Application.Core.Extensions;
-using PelviDor.Mobile.Application.Core.Helpers.Notifications;
 using PelviDor.Mobile.Application.Core.Messages;
 using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
-using PelviDor.Mobile.Application.Core.Models.ViewModelParameters.PanelBase;
 using PelviDor.Mobile.Application.Core.Services;
 using PelviDor.Mobile.Application.Core.Services.NotificationDetailItems;
 using PelviDor.Mobile.Application.Core.Services.Notifications;
@@ -558,7 +556,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.G3Notifications
                 {
                     CaptureID = _notificationContent.captureID,
                     CaptureType = _notificationContent.capturetype,
-                    Capture = DetailItemCaptureImage == null ? "" : DetailItemCaptureImage.Capture == NotificationDetailItemCaptureImage.CaptureTypeEnum.DOCUMENT ? TYPE_DOCUMENT : TYPE_IMAGE,
+                    Capture = DetailItemCaptureImage == null ? "" : DetailItemCaptureImage.Capture == NotificationCaptureImageTypeEnum.Document ? TYPE_DOCUMENT : TYPE_IMAGE,
                     Status = "cancel",
                 };
 
@@ -838,7 +836,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.G3Notifications
                     CaptureType = _notificationContent.capturetype,
                     Status = "finished",
                     ImageName = fileName,
-                    Capture = DetailItemCaptureImage.Capture == NotificationDetailItemCaptureImage.CaptureTypeEnum.DOCUMENT ? TYPE_DOCUMENT : TYPE_IMAGE,
+                    Capture = DetailItemCaptureImage.Capture == NotificationCaptureImageTypeEnum.Document ? TYPE_DOCUMENT : TYPE_IMAGE,
                 };
 
                 await MobileOperationsFactory.ProcessOperationAsync(OperationTypeEnum.G3NotificationResponse, mobileOperationRequestedCaptureModel);
@@ -851,7 +849,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.G3Notifications
                     CaptureType = _notificationContent.capturetype,
                     Status = "cancel",
                     ImageName = fileName,
-                    Capture = DetailItemCaptureImage.Capture == NotificationDetailItemCaptureImage.CaptureTypeEnum.DOCUMENT ? TYPE_DOCUMENT : TYPE_IMAGE,
+                    Capture = DetailItemCaptureImage.Capture == NotificationCaptureImageTypeEnum.Document ? TYPE_DOCUMENT : TYPE_IMAGE,
                 };
 
                 await MobileOperationsFactory.ProcessOperationAsync(OperationTypeEnum.G3NotificationResponse, mobileOperationRequestedCaptureModel);

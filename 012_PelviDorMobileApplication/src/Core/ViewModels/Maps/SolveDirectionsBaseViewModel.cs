@@ -31,7 +31,6 @@ using JalvaNex.Libraries.Core.Services.Navigation;
 using JalvaNex.Libraries.Utilities.Extensions;
 using JalvaNex.Plugins.Notification;
 using JalvaNex.Plugins.Notification.Messages.OneWay;
-using JalvaNex.Plugins.Notification.Messages.ViewNavigation;
 
 namespace PelviDor.Mobile.Application.Core.ViewModels.Maps
 {

@@ -14,7 +14,6 @@ using JalvaNex.Libraries.Core.Services.ApplicationContext;
 using JalvaNex.Libraries.Core.Services.ApplicationContext.Model.Interfaces;
 using JalvaNex.Libraries.Core.Services.Navigation;
 using JalvaNex.Libraries.Utilities.Extensions;
-using JalvaNex.Libraries.Utilities.Extensions.Enumeration;
 using JalvaNex.Plugins.Barcode.Common;
 using JalvaNex.Plugins.Notification.Messages;
 using MvvmCross.Commands;

@@ -1,16 +1,12 @@
 using GeoJSON.Net.Geometry;
-using PelviDor.Mobile.Application.Core.Common;
 using PelviDor.Mobile.Application.Core.Extensions;
 using PelviDor.Mobile.Application.Core.Models.Maps;
 using PelviDor.Mobile.Application.Core.Models.PlanRoute;
-using PelviDor.Mobile.Application.Core.Models.Settings;
 using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
 using PelviDor.Mobile.Application.ViewModels.PlanRoute;
 using PelviDor.Mobile.Business.Entities.Common;
 using PelviDor.Mobile.Business.Entities.Configuration;
-using PelviDor.Mobile.Business.Entities.Exceptions;
 using PelviDor.Mobile.Business.Entities.Operation;
-using PelviDor.Mobile.Business.Entities.Operation.Incidents;
 using PelviDor.Mobile.Business.Entities.Operation.Routes;
 using PelviDor.Mobile.Business.Entities.Operation.ServiceLists;
 using PelviDor.Mobile.Business.Logic.Common;

@@ -9,7 +9,6 @@ using PelviDor.Mobile.Application.Core.Models;
 using PelviDor.Mobile.Application.Core.Models.Maps;
 using PelviDor.Mobile.Application.Droid.Controls.ViewHolders;
 using PelviDor.Mobile.Application.ViewModels.Maps;
-using PelviDor.Mobile.Libraries.Interfaces.Droid;
 using PelviDor.Mobile.Libraries.Logging;
 using MvvmCross;
 using MvvmCross.Converters;

@@ -1,7 +1,6 @@
 namespace PelviDor.Mobile.Application.Droid.Views.Routes.Details
 {
     using Android.Runtime;
-    using PelviDor.Mobile.Application.Core.Definitions.Constants;
     using PelviDor.Mobile.Application.Droid.Views.Base;
     using PelviDor.Mobile.Application.ViewModels;
     using PelviDor.Mobile.Application.ViewModels.RouteDetails;

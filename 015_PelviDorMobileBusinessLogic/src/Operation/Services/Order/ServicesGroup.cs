@@ -4,6 +4,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services.Order
     using PelviDor.Mobile.Busines.Entities.Operation;
 
     using System.Collections.Generic;
+    using System.Threading.Tasks;
 
     /// <summary>
     /// Group of service presentations built by a services order; it marks whether it belongs to the
@@ -13,6 +14,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services.Order
     {
         private bool _isPlannedRoutesContext;
         private bool _isPlannedRouteStop;
+        private string _timeLimitInfo;
 
         /// <summary>
         /// Whether the group is shown in the planned routes list.
@@ -46,9 +48,34 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services.Order
             }
         }
 
+        /// <summary>
+        /// The time limit shown in the group's header (for a planned route stop, its HH:mm).
+        /// </summary>
+        public string TimeLimitInfo
+        {
+            get => _timeLimitInfo;
+            set
+            {
+                if (_timeLimitInfo != value)
+                {
+                    _timeLimitInfo = value;
+                    RaisePropertyChanged(() => TimeLimitInfo);
+                }
+            }
+        }
+
         public ServicesGroup(string id, string title, IEnumerable<IServicePresentation> collection, int order = 0, string icon = "")
             : base(id, title, collection, order, icon)
         {
+        }
+
+        /// <summary>
+        /// Whether the group's services follow the order type of the list; groups built for other
+        /// purposes (such as the stops of a route confirmation) report false.
+        /// </summary>
+        protected virtual Task<bool> GetOrderTypeAsync()
+        {
+            return Task.FromResult(true);
         }
 
         /// <summary>
@@ -59,6 +86,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services.Order
         {
             IsPlannedRoutesContext = groupToCopy.IsPlannedRoutesContext;
             IsPlannedRouteStop = groupToCopy.IsPlannedRouteStop;
+            TimeLimitInfo = groupToCopy.TimeLimitInfo;
         }
     }
 }

@@ -12,6 +12,7 @@ using JalvaNex.Plugins.Barcode.Common;
 using JalvaNex.Plugins.Notification.Messages.OneWay;
 using PelviDor.Mobile.Application.Core.Extensions;
 using PelviDor.Mobile.Application.Core.Models.PlanRoute;
+using ProviderTypeEnum = PelviDor.Mobile.Application.Core.Models.PlanRoute.ProviderTypeEnum;
 using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
 using PelviDor.Mobile.Application.Core.Models.Vehicle;
 using PelviDor.Mobile.Application.Core.Services;

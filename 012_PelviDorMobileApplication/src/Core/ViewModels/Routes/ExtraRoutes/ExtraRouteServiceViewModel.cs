@@ -14,19 +14,10 @@ using JalvaNex.Libraries.Utilities.Extensions;
 using PelviDor.Mobile.Business.Entities.Common;
 using PelviDor.Mobile.Application.Core.Services;
 using JalvaNex.Libraries.Core.Services.Navigation;
-using PelviDor.Mobile.Libraries.Routes.ResourcesDB;
 using JalvaNex.Libraries.Core.Attributes;
 using PelviDor.Mobile.Libraries.Logging;
-using PelviDor.Mobile.Application.Core.Resources;
-using PelviDor.Mobile.Libraries.Interfaces.Operation.VehiclesManagement.Models;
-using PelviDor.Mobile.Application.Core.Services.RouteFranchise;
 using PelviDor.Mobile.Application.Core.Models.PlanRoute;
-using PelviDor.Mobile.Application.Core.Helpers;
-using PelviDor.Mobile.Extensions.Resources.Remote;
-using PelviDor.Mobile.Business.Entities.Errors;
-using JalvaNex.Libraries.Utilities.Common;
 using PelviDor.Mobile.Application.Core.Extensions;
-using PelviDor.Mobile.Business.Entities.Operation.Routes.ExtraTransport;
 using MvvmCross.ViewModels;
 
 namespace PelviDor.Mobile.Application.Core.ViewModels.Routes.ExtraRoutes

@@ -23,7 +23,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.VolumesReceived.Execution
         public VolumesReceivedAnomalySelfAssignExecution(VolumesReceivedParameters navParameters)
             : base(navParameters) { }
 
-        public override async Task<(bool, string, int)> AddVolumeAsync(string barcode)
+        public override async Task<(bool Success, string ServiceNumber, int VolumeNumber)> AddVolumeAsync(string barcode)
         {
             // Get the volume
             string serviceNumber = ServiceBarcodeLogic.Instance.GetServiceNumber(barcode);

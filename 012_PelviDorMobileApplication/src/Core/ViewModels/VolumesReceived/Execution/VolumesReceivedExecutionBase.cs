@@ -94,7 +94,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.VolumesReceived.Execution
 
         public abstract bool ValidateBarcode(string barcode);
 
-        public abstract Task<(bool, string, int)> AddVolumeAsync(string barcode);
+        public abstract Task<(bool Success, string ServiceNumber, int VolumeNumber)> AddVolumeAsync(string barcode);
 
         public abstract Task DeleteVolumesAsync(System.Collections.Generic.IEnumerable<VolumeReceived> selectedVolumes);
 

@@ -1,0 +1,31 @@
+namespace PelviDor.Mobile.Application.Droid
+{
+    /// <summary>
+    /// Presentation constants the views read as Constants.Presentation.*; no part holds them.
+    /// </summary>
+    public static class Constants
+    {
+        public static class Presentation
+        {
+            /// <summary>
+            /// Message contexts (channels) the views subscribe on.
+            /// </summary>
+            public static class ContextType
+            {
+                /// <summary>
+                /// The channel messages are published on when no other is named.
+                /// </summary>
+                public const string Default = "DEFAULT";
+            }
+
+            /// <summary>
+            /// The pages MainView shows in its list container.
+            /// </summary>
+            public enum MainViewPageType
+            {
+                Filtered,
+                DragSort
+            }
+        }
+    }
+}

@@ -1,0 +1,592 @@
+// Host example written for this project: the screen on top and what a person does on the phone,
+// one typed line an action.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Windows.Input;
+using Android.App;
+using Android.Content;
+using Android.Graphics;
+using Android.Locations;
+using Android.Provider;
+using Android.Views;
+using Android.Widget;
+using SupportFragment = Android.Support.V4.App.Fragment;
+using SupportFragmentActivity = Android.Support.V4.App.FragmentActivity;
+
+namespace AndroidHost
+{
+    internal sealed class Host
+    {
+        private const string Help = @"Actions (one a line):
+  show                         print the screen on top again
+  set <Property> <value>       set a property of the view model on top, as a bound view would
+  run <Command> [argument]     run a command of the view model on top; @List[i] is an item of its list List
+  views                        list the views of the screen; click <n>, type <n> <text>, done <n> act on them
+  menu [n]                     list the options menu, or select its item n; home presses the home button
+  answer <positive|negative|neutral|item n>   answer the open dialog
+  back | background | foreground
+  scan <code> [camera|honeywell|datawedge|datalogic|dorrora]   read a barcode (default: the scanner the app uses)
+  gps <latitude> <longitude>   set the position
+  photo | cancel               take the picture the app asked the camera for, or back out of the camera
+  sign                         draw a signature on the signature pad of the screen
+  wait [seconds]               let the app work
+  quit";
+
+        private readonly object _lock = new object();
+        private readonly List<string> _shown = new List<string>();
+        private List<View> _views = new List<View>();
+        private (Activity Activity, Intent Intent, int RequestCode)? _pendingCamera;
+
+        public Host()
+        {
+            ActivityThread.Current.MessageShown += (sender, message) =>
+            {
+                lock (_lock)
+                {
+                    _shown.Add(message.ToString());
+                }
+            };
+            ActivityThread.Current.ExternalIntentHandler = (activity, intent, requestCode) =>
+            {
+                if (intent.Action != MediaStore.ActionImageCapture)
+                {
+                    return false;
+                }
+                _pendingCamera = (activity, intent, requestCode);
+                lock (_lock)
+                {
+                    _shown.Add("[camera] the app opened the camera: type photo or cancel");
+                }
+                return true;
+            };
+        }
+
+        public int Run(TextReader input)
+        {
+            Console.WriteLine("Type help for the actions.");
+            Settle(TimeSpan.FromSeconds(20));
+            Print();
+            string line;
+            while (Prompt() && (line = input.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                {
+                    continue;
+                }
+                if (line == "quit" || line == "exit")
+                {
+                    break;
+                }
+                try
+                {
+                    if (Perform(line))
+                    {
+                        Settle(TimeSpan.FromSeconds(20));
+                        Print();
+                    }
+                }
+                catch (Exception e)
+                {
+                    var inner = e is System.Reflection.TargetInvocationException t && t.InnerException != null ? t.InnerException : e;
+                    Console.WriteLine($"! {inner.GetType().Name}: {inner.Message}");
+                }
+            }
+            return 0;
+        }
+
+        private static bool Prompt()
+        {
+            Console.Write("> ");
+            return true;
+        }
+
+        /// <summary>
+        /// Does one action; false when there is nothing new to show.
+        /// </summary>
+        private bool Perform(string line)
+        {
+            var parts = line.Split(' ', 2);
+            var verb = parts[0].ToLowerInvariant();
+            var rest = parts.Length > 1 ? parts[1].Trim() : null;
+            var top = ActivityThread.Current.TopActivity;
+            switch (verb)
+            {
+                case "help":
+                    Console.WriteLine(Help);
+                    return false;
+                case "show":
+                    return true;
+                case "set":
+                    SetProperty(rest);
+                    return true;
+                case "run":
+                    RunCommand(rest);
+                    return true;
+                case "views":
+                    PrintViews();
+                    return false;
+                case "click":
+                    View(rest).PerformClick();
+                    return true;
+                case "type":
+                {
+                    var typed = rest.Split(' ', 2);
+                    ((TextView)View(typed[0])).Text = typed.Length > 1 ? typed[1] : string.Empty;
+                    return true;
+                }
+                case "done":
+                    ((TextView)View(rest)).OnEditorAction(Android.Views.InputMethods.ImeAction.Done);
+                    return true;
+                case "menu":
+                    return Menu(top, rest);
+                case "home":
+                    top.SelectOptionsItem(new Android.Views.MenuItem(0, Android.Resource.Id.Home, 0, null));
+                    return true;
+                case "answer":
+                    Answer(rest);
+                    return true;
+                case "back":
+                    ActivityThread.Current.Back();
+                    return true;
+                case "background":
+                    ActivityThread.Current.Background();
+                    return true;
+                case "foreground":
+                    ActivityThread.Current.Foreground();
+                    return true;
+                case "scan":
+                    Scan(rest);
+                    return true;
+                case "gps":
+                {
+                    var position = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => double.Parse(p, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    LocationManager.SetHostLocation(position[0], position[1]);
+                    Plugin.Geolocator.CrossGeolocator.SetPosition(position[0], position[1]);
+                    return true;
+                }
+                case "photo":
+                case "cancel":
+                    Camera(verb == "photo");
+                    return true;
+                case "sign":
+                    Sign();
+                    return true;
+                case "wait":
+                    Thread.Sleep(TimeSpan.FromSeconds(rest == null ? 2 : double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)));
+                    return true;
+                default:
+                    Console.WriteLine("Unknown action; type help.");
+                    return false;
+            }
+        }
+
+        #region The screen on top
+
+        /// <summary>
+        /// The screen's activity and its visible fragments, the newest last.
+        /// </summary>
+        private static IEnumerable<object> Screens(Activity activity)
+        {
+            yield return activity;
+            var fragments = new List<object>();
+            if (activity is SupportFragmentActivity supportActivity)
+            {
+                fragments.AddRange(VisibleFragments(supportActivity.SupportFragmentManager.Fragments));
+            }
+            fragments.AddRange(activity.FragmentManager.Fragments.Where(f => f.IsVisible));
+            foreach (var fragment in fragments)
+            {
+                yield return fragment;
+            }
+        }
+
+        private static IEnumerable<object> VisibleFragments(IEnumerable<SupportFragment> fragments)
+        {
+            foreach (var fragment in fragments.Where(f => f.IsVisible))
+            {
+                yield return fragment;
+                foreach (var child in VisibleFragments(fragment.ChildFragmentManager?.Fragments ?? new List<SupportFragment>()))
+                {
+                    yield return child;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The view model a person acts on: the newest visible fragment's, else the activity's.
+        /// </summary>
+        private static object TopViewModel()
+        {
+            var top = ActivityThread.Current.TopActivity ?? throw new InvalidOperationException("No activity is running.");
+            return Screens(top).Reverse().Select(Reflection.ViewModelOf).FirstOrDefault(vm => vm != null)
+                   ?? throw new InvalidOperationException("The screen on top has no view model.");
+        }
+
+        private void Print()
+        {
+            var output = new StringBuilder();
+            var top = ActivityThread.Current.TopActivity;
+            if (top == null)
+            {
+                output.AppendLine("=== no activity: the app has ended");
+            }
+            else
+            {
+                foreach (var screen in Screens(top))
+                {
+                    output.AppendLine($"=== {(screen is Activity ? "activity" : "fragment")} {screen.GetType().Name}");
+                    var viewModel = Reflection.ViewModelOf(screen);
+                    if (viewModel == null)
+                    {
+                        continue;
+                    }
+                    output.AppendLine($"  view model {viewModel.GetType().Name}");
+                    var commands = new List<string>();
+                    foreach (var property in Reflection.Properties(viewModel))
+                    {
+                        if (Reflection.IsCommand(property))
+                        {
+                            var command = Reflection.Read(property, viewModel) as ICommand;
+                            if (command != null)
+                            {
+                                commands.Add(CanExecute(command) ? property.Name : property.Name + " (disabled)");
+                            }
+                            continue;
+                        }
+                        output.AppendLine($"  {property.Name} = {Reflection.Describe(Reflection.Read(property, viewModel))}");
+                    }
+                    output.AppendLine("  commands: " + string.Join(", ", commands));
+                }
+            }
+            foreach (var dialog in Dialog.Open.Where(d => d.IsShowing))
+            {
+                output.AppendLine("=== dialog " + DescribeDialog(dialog));
+            }
+            lock (_lock)
+            {
+                foreach (var message in _shown)
+                {
+                    output.AppendLine("  shown " + message);
+                }
+                _shown.Clear();
+            }
+            Console.Write(output.ToString());
+        }
+
+        private static bool CanExecute(ICommand command)
+        {
+            try
+            {
+                return command.CanExecute(null);
+            }
+            catch (Exception)
+            {
+                return true;
+            }
+        }
+
+        private static string DescribeDialog(Dialog dialog)
+        {
+            var text = new StringBuilder(dialog.TitleText ?? string.Empty);
+            if (dialog is AlertDialog alert)
+            {
+                if (!string.IsNullOrEmpty(alert.MessageText))
+                {
+                    text.Append(": " + alert.MessageText);
+                }
+                if (alert.Items != null)
+                {
+                    text.Append(" items: " + string.Join(" ", alert.Items.Select((item, i) => $"[{i}] {item}")));
+                }
+                var buttons = new[] { ("positive", DialogButtonType.Positive), ("negative", DialogButtonType.Negative), ("neutral", DialogButtonType.Neutral) }
+                    .Select(b => (b.Item1, Button: alert.GetButton((int)b.Item2)))
+                    .Where(b => b.Button.Visibility == ViewStates.Visible && b.Button.Text != null)
+                    .Select(b => $"{b.Item1} \"{b.Button.Text}\"");
+                text.Append(" buttons: " + string.Join(", ", buttons));
+            }
+            return text.ToString();
+        }
+
+        /// <summary>
+        /// Waits until the app stops changing what it shows (screens, properties, messages), at
+        /// most the given time: work the app started in the background goes on meanwhile.
+        /// </summary>
+        private void Settle(TimeSpan most)
+        {
+            var end = DateTime.UtcNow + most;
+            string last = null;
+            var quiet = 0;
+            while (DateTime.UtcNow < end && quiet < 5)
+            {
+                Thread.Sleep(100);
+                Android.OS.Looper.MainLooper?.RunPending();
+                var now = Snapshot();
+                quiet = now == last ? quiet + 1 : 0;
+                last = now;
+            }
+        }
+
+        private string Snapshot()
+        {
+            try
+            {
+                var top = ActivityThread.Current.TopActivity;
+                var text = new StringBuilder(top?.GetType().FullName ?? "-");
+                if (top != null)
+                {
+                    foreach (var screen in Screens(top))
+                    {
+                        text.Append('|').Append(screen.GetType().Name);
+                        var viewModel = Reflection.ViewModelOf(screen);
+                        if (viewModel != null)
+                        {
+                            foreach (var property in Reflection.Properties(viewModel).Where(p => !Reflection.IsCommand(p)))
+                            {
+                                text.Append(';').Append(Reflection.Describe(Reflection.Read(property, viewModel)));
+                            }
+                        }
+                    }
+                }
+                lock (_lock)
+                {
+                    text.Append('#').Append(_shown.Count).Append('#').Append(Dialog.Open.Count);
+                }
+                return text.ToString();
+            }
+            catch (Exception e)
+            {
+                // A list the app changes while it is read: not settled yet.
+                return e.GetType().Name + DateTime.UtcNow.Ticks;
+            }
+        }
+
+        #endregion
+
+        #region Actions
+
+        private static void SetProperty(string text)
+        {
+            var parts = (text ?? string.Empty).Split(' ', 2);
+            var viewModel = TopViewModel();
+            var property = viewModel.GetType().GetProperty(parts[0], System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase)
+                           ?? throw new ArgumentException($"{viewModel.GetType().Name} has no property {parts[0]}.");
+            var value = parts.Length > 1 ? parts[1] : string.Empty;
+            property.SetValue(viewModel, value.StartsWith("@") ? Reflection.Argument(viewModel, value) : Reflection.Convert(value, property.PropertyType));
+        }
+
+        private static void RunCommand(string text)
+        {
+            var parts = (text ?? string.Empty).Split(' ', 2);
+            var viewModel = TopViewModel();
+            var property = viewModel.GetType().GetProperty(parts[0], System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase);
+            var command = property?.GetValue(viewModel) as ICommand
+                          ?? throw new ArgumentException($"{viewModel.GetType().Name} has no command {parts[0]}.");
+            var argument = Reflection.Argument(viewModel, parts.Length > 1 ? parts[1] : null);
+            var parameterType = command.GetType().GetInterfaces().Concat(new[] { command.GetType() })
+                .SelectMany(t => t.IsGenericType ? t.GetGenericArguments() : Type.EmptyTypes)
+                .FirstOrDefault();
+            if (argument is string typed && parameterType != null && parameterType != typeof(string) && parameterType != typeof(object))
+            {
+                argument = Reflection.Convert(typed, parameterType);
+            }
+            if (!command.CanExecute(argument))
+            {
+                Console.WriteLine($"{parts[0]} can't run now.");
+                return;
+            }
+            command.Execute(argument);
+        }
+
+        private void PrintViews()
+        {
+            var top = ActivityThread.Current.TopActivity ?? throw new InvalidOperationException("No activity is running.");
+            _views = new List<View>();
+            var roots = Screens(top).Select(s => s is Activity a ? a.ContentView : s is SupportFragment f ? f.View : (s as Fragment)?.View)
+                .Concat(Dialog.Open.Where(d => d.IsShowing).Select(d => d.ContentView))
+                .Where(v => v != null)
+                .Distinct();
+            foreach (var root in roots)
+            {
+                Collect(root, 0);
+            }
+        }
+
+        private void Collect(View view, int depth)
+        {
+            if (view.Visibility != ViewStates.Visible)
+            {
+                return;
+            }
+            _views.Add(view);
+            var text = view is TextView textView && !string.IsNullOrEmpty(textView.Text) ? $" \"{textView.Text}\"" : string.Empty;
+            var id = view.Id > 0 ? " " + Reflection.IdName(view.Id) : string.Empty;
+            Console.WriteLine($"{_views.Count - 1,3} {new string(' ', depth * 2)}{view.GetType().Name}{id}{text}");
+            if (view is ViewGroup group)
+            {
+                foreach (var child in group.ChildViews)
+                {
+                    Collect(child, depth + 1);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A view of the last "views" listing by its number, or by its id name or text.
+        /// </summary>
+        private View View(string key)
+        {
+            if (int.TryParse(key, out var index) && index >= 0 && index < _views.Count)
+            {
+                return _views[index];
+            }
+            return _views.FirstOrDefault(v => (v.Id > 0 && Reflection.IdName(v.Id) == key) || (v is TextView t && t.Text == key))
+                   ?? throw new ArgumentException($"No view {key} in the last listing; type views.");
+        }
+
+        private static bool Menu(Activity top, string item)
+        {
+            var menu = top.OptionsMenu;
+            if (menu == null || menu.Size() == 0)
+            {
+                Console.WriteLine("The screen has no options menu.");
+                return false;
+            }
+            if (item == null)
+            {
+                for (var i = 0; i < menu.Size(); i++)
+                {
+                    var entry = menu.GetItem(i);
+                    if (entry.IsVisible)
+                    {
+                        Console.WriteLine($"{i,3} {entry.TitleFormatted} ({Reflection.IdName(entry.ItemId)})");
+                    }
+                }
+                return false;
+            }
+            top.SelectOptionsItem(menu.GetItem(int.Parse(item)));
+            return true;
+        }
+
+        private static void Answer(string answer)
+        {
+            var dialog = Dialog.Open.LastOrDefault(d => d.IsShowing) as AlertDialog
+                         ?? throw new InvalidOperationException("No question is open.");
+            var words = (answer ?? string.Empty).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            switch (words.FirstOrDefault())
+            {
+                case "positive":
+                    dialog.ClickButton((int)DialogButtonType.Positive);
+                    break;
+                case "negative":
+                    dialog.ClickButton((int)DialogButtonType.Negative);
+                    break;
+                case "neutral":
+                    dialog.ClickButton((int)DialogButtonType.Neutral);
+                    break;
+                case "item":
+                    dialog.ClickItem(int.Parse(words[1]));
+                    break;
+                default:
+                    throw new ArgumentException("answer positive, negative, neutral or item <n>");
+            }
+        }
+
+        /// <summary>
+        /// The barcode goes to the scanner the app uses: a camera scan that waits, the claimed
+        /// Honeywell readers, the DataWedge profile the app set up, else the Datalogic and Dorrora
+        /// devices' listeners. Naming a scanner sends it there only.
+        /// </summary>
+        private static void Scan(string text)
+        {
+            var parts = (text ?? throw new ArgumentException("scan <code> [scanner]")).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            var code = parts[0];
+            switch (parts.Length > 1 ? parts[1] : null)
+            {
+                case "camera":
+                    ZXing.Mobile.MobileBarcodeScanner.Deliver(code);
+                    return;
+                case "honeywell":
+                    Honeywell.AIDC.HoneywellScanner.Scan(code);
+                    return;
+                case "datawedge":
+                    Symbol.DataWedge.DataWedgeService.Scan(code);
+                    return;
+                case "datalogic":
+                    Com.Datalogic.DatalogicScanner.Scan(code);
+                    return;
+                case "dorrora":
+                    Android.Barcode.Device.DorroraScanner.Scan(code);
+                    return;
+            }
+            if ((ZXing.Mobile.MobileBarcodeScanner.IsScanning && ZXing.Mobile.MobileBarcodeScanner.Deliver(code))
+                || Honeywell.AIDC.HoneywellScanner.Scan(code) > 0
+                || Symbol.DataWedge.DataWedgeService.Scan(code))
+            {
+                return;
+            }
+            Com.Datalogic.DatalogicScanner.Scan(code);
+            Android.Barcode.Device.DorroraScanner.Scan(code);
+        }
+
+        /// <summary>
+        /// The camera screen the app opened answers: with a picture written where the app asked
+        /// for it, or backed out of.
+        /// </summary>
+        private void Camera(bool take)
+        {
+            var pending = _pendingCamera ?? throw new InvalidOperationException("The app has not opened the camera.");
+            _pendingCamera = null;
+            if (!take)
+            {
+                ActivityThread.Current.DeliverResult(pending.Activity, pending.RequestCode, Result.Canceled, null);
+                return;
+            }
+            var output = pending.Intent.GetParcelableExtra(MediaStore.ExtraOutput) as Android.Net.Uri;
+            using (var bitmap = Bitmap.CreateBitmap(1280, 960, Bitmap.Config.Argb8888))
+            {
+                var canvas = new Canvas(bitmap);
+                canvas.DrawColor(Color.LightGray);
+                canvas.DrawRect(400 + DateTime.Now.Second * 5, 300, 800 + DateTime.Now.Second * 5, 700, new Paint { Color = Color.DarkGray });
+                using (var stream = output != null ? ActivityThread.Current.ContentResolver.OpenOutputStream(output) : new MemoryStream())
+                {
+                    bitmap.Compress(Bitmap.CompressFormat.Jpeg, 90, stream);
+                }
+            }
+            ActivityThread.Current.DeliverResult(pending.Activity, pending.RequestCode, Result.Ok, new Intent());
+        }
+
+        /// <summary>
+        /// Draws a stroke on the signature pad of the screen on top.
+        /// </summary>
+        private void Sign()
+        {
+            PrintViewsQuietly();
+            var pad = _views.OfType<SignaturePad.SignaturePadView>().FirstOrDefault()
+                      ?? throw new InvalidOperationException("The screen has no signature pad.");
+            var stroke = Enumerable.Range(0, 40).Select(i => new System.Drawing.PointF(20 + i * 12, 120 + (float)(Math.Sin(i / 3.0) * 60))).ToArray();
+            pad.AddStroke(stroke);
+        }
+
+        private void PrintViewsQuietly()
+        {
+            var output = Console.Out;
+            Console.SetOut(TextWriter.Null);
+            try
+            {
+                PrintViews();
+            }
+            finally
+            {
+                Console.SetOut(output);
+            }
+        }
+
+        #endregion
+    }
+}
