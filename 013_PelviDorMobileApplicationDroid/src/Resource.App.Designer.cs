@@ -1,7 +1,7 @@
 // Resource ids of the resources under Resources/ that the other three Resource designer files
 // (taken from another build) do not hold. Existing ids keep their values; each new one follows
 // on after the last id of its type, and types the designers lack get their own type byte.
-// Regenerate after adding resources: python3 tools/genres.py (kept in /tmp/biz during the port).
+// Regenerated from Resources/ by /work/notes/business-genres.py.
 namespace PelviDor.Mobile.Application.Droid
 {
     public partial class Resource

@@ -297,9 +297,8 @@ namespace PelviDor.Server
         private static void ApplyOperation(ServerStore store, Caller caller, JsonObject operation)
         {
             var type = ServerStore.Text(operation, "OperationType");
-            var effect = type == null ? null : store.Section("OperationEffects")[type] as JsonObject;
             var parametersText = ServerStore.Text(operation, "Parameters");
-            if (effect == null || string.IsNullOrEmpty(parametersText))
+            if (type == null || string.IsNullOrEmpty(parametersText))
             {
                 return;
             }
@@ -316,7 +315,11 @@ namespace PelviDor.Server
             var service = store.Array("Services").OfType<JsonObject>()
                 .FirstOrDefault(s => ServerStore.Text(s, "Number") == number
                                      && ServerStore.Text(s, "AssignedFranchiseID") == caller.FranchiseID);
-            if (service == null)
+            // An effect for the operation type and the service's type ("AddIssue/1") comes before
+            // the one for the operation type alone.
+            var effects = store.Section("OperationEffects");
+            var effect = service == null ? null : (effects[$"{type}/{ServerStore.Text(service, "ServiceType")}"] ?? effects[type]) as JsonObject;
+            if (effect == null)
             {
                 return;
             }

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Plugins.Tests
 {
+    [Collection("Mvx")]
     public class NormalizerGeocoderTests
     {
         private static GoogleAddress Address(string formatted, string locationType, string countryCode, params string[] types)
@@ -88,6 +89,22 @@ namespace Plugins.Tests
             var refused = await geocoder.GeocodeAddressAsync("Carrer Major, 5", "Barcelona", "08001", "ES");
             Assert.Equal("DAILY_LIMIT", refused.Status);
             Assert.Null(refused.Result);
+        }
+
+        [Fact]
+        public async Task Gps_status_plugin_hands_the_app_a_geocoder_that_keeps_to_the_daily_limit()
+        {
+            Android.App.ActivityThread.Current.DataDirectory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "plugins-tests-" + System.Guid.NewGuid().ToString("N"));
+            MvvmCross.Base.MvxSingleton.ClearAllSingletons();
+            MvvmCross.IoC.MvxIoCProvider.Initialize();
+            new MvvmCross.Plugin.MvxPluginManager(null).EnsurePluginLoaded<PelviDor.Plugins.GpsStatus.Platforms.Android.Plugin>();
+
+            var provider = MvvmCross.Mvx.IoCProvider.Resolve<PelviDor.Mobile.Plugins.GpsExtended.INormalizerGeocoderProvider>();
+            provider.Init("key", 0);
+            var normalized = await provider.GetGeocodeAddressForMobileAsync("Carrer Major, 5", "ES", "Barcelona", "08001");
+
+            Assert.Equal("DAILY_LIMIT", normalized.Status);
+            Assert.Equal("Carrer Major, 5", normalized.OriginalAddress.Address);
         }
 
         [Fact]

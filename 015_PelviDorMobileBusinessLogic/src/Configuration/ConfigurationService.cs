@@ -317,7 +317,7 @@ namespace PelviDor.Mobile.Business.Logic.Configuration
         public UserInfo GetUser()
         {
             var json = DeviceAttributes.GetValue(UserKey, null);
-            return string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<UserInfo>(json);
+            return string.IsNullOrEmpty(json) ? new UserInfo() : JsonConvert.DeserializeObject<UserInfo>(json);
         }
 
         public Task SetUserAsync(UserInfo user) => SetDeviceValueAsync(UserKey, user == null ? null : JsonConvert.SerializeObject(user));

@@ -5,7 +5,7 @@ using System.Linq;
 namespace PelviDor.Mobile.Business.Logic.Sync
 {
     /// <summary>
-    /// All four categories are added up front, so the indexer never misses for these keys.
+    /// The categories a download reads (date, reference data, services, messages) are added up front, so the indexer never misses for these keys.
     /// </summary>
     public class SyncResultsList : Dictionary<SyncTypeEnum, SyncResult>
     {
@@ -15,6 +15,7 @@ namespace PelviDor.Mobile.Business.Logic.Sync
             this.Add(SyncTypeEnum.ReferenceData, new SyncResult());
             this.Add(SyncTypeEnum.Services, new SyncResult());
             this.Add(SyncTypeEnum.LastTraces, new SyncResult());
+            this.Add(SyncTypeEnum.Date, new SyncResult());
         }
 
         public bool HasErrors

@@ -1,5 +1,4 @@
 using MvvmCross.Platforms.Android.Binding.Target;
-using PelviDor.Mobile.Application.Droid.Controls.Interfaces;
 using PelviDor.Mobile.Application.Droid.Controls.Views;
 using System;
 

@@ -10,6 +10,7 @@ using PelviDor.Mobile.Application.Droid.Controls.Views.PlannedRouteMaps;
 using PelviDor.Mobile.Application.Droid.Views;
 using PelviDor.Mobile.Application.Droid.Views.Maps;
 using PelviDor.Mobile.Application.Droid.Views.PlanRoutes;
+using PlannedRouteMapView = PelviDor.Mobile.Application.Droid.Controls.Views.PlannedRouteMaps.PlannedRouteMapView;
 using PelviDor.Mobile.Application.ViewModels.PlanRoute;
 using MvvmCross;
 using MvvmCross.Binding;

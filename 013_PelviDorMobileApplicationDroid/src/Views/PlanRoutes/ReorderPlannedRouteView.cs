@@ -28,7 +28,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.PlanRoutes
         private Dialog _planRouteBusyIndicator;
         protected Dialog PlanRouteBusyIndicator { get { return _planRouteBusyIndicator; } }
 
-        private PlannedRouteMapView _mapView;
+        private Controls.Views.PlannedRouteMaps.PlannedRouteMapView _mapView;
 
         public Dialog CreateProgressDialog()
         {
@@ -66,7 +66,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.PlanRoutes
             // The map view is a plain view, not a map fragment, so each fragment lifecycle call
             // below must be forwarded to it by hand. Leaving one out can keep the map from drawing
             // or leak its resources.
-            _mapView = rootView.FindViewById<PlannedRouteMapView>(Resource.Id.mapDirections);
+            _mapView = rootView.FindViewById<Controls.Views.PlannedRouteMaps.PlannedRouteMapView>(Resource.Id.mapDirections);
             // The saved state is passed on so the map can restore itself after the fragment is
             // recreated.
             _mapView?.OnCreate(savedInstanceState);

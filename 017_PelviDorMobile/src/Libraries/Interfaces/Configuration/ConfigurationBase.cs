@@ -241,10 +241,8 @@ namespace PelviDor.Mobile.Libraries.Interfaces.Configuration
         // that member (the callers set and read it under both names); the rest follow on.
         ConfigurationFactorHCV,
         ChangeNotificationFranchise,
-        DeliveryEnabled,
         InformIncidentsFranchisee,
         Pin,
-        RouteByPhone,
         HandyHK_AddVehicle_Minutes,
         IsTestModeActivated,
         VehiclesConfigurationProfile,
@@ -303,5 +301,9 @@ namespace PelviDor.Mobile.Libraries.Interfaces.Configuration
         PlatformStopTime = VehiclesStopTime,
         [JalvaNex.Libraries.Utilities.Attributes.StringValue("PlannedRouteStartTime")]
         DefaultStartTime = PlannedRouteStartTime,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("Predescargar entregas sin mensajero")]
+        DeliveryEnabled = DownloadUnassignedDeliveries,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("Predescargar recogidas sin mensajero")]
+        RouteByPhone = DownloadUnassignedPickings,
     }
 }
