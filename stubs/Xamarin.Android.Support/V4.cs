@@ -67,7 +67,7 @@ namespace Android.Support.V4.App
 
         public bool RetainInstance { get; set; }
 
-        public bool HasOptionsMenu { get; private set; }
+        public bool HasOptionsMenu { get; set; }
 
         public bool UserVisibleHint { get; set; } = true;
 
@@ -901,6 +901,23 @@ namespace Android.Support.V4.App
         public const string CategoryMessage = "msg";
         public const string CategoryService = "service";
 
+        /// <summary>A button of a notification.</summary>
+        public class Action : Java.Lang.Object
+        {
+            public Action(int icon, string title, PendingIntent intent)
+            {
+                Icon = icon;
+                Title = title;
+                ActionIntent = intent;
+            }
+
+            public int Icon { get; }
+
+            public string Title { get; }
+
+            public PendingIntent ActionIntent { get; }
+        }
+
         public class Builder : Java.Lang.Object
         {
             readonly Notification _notification = new Notification();
@@ -1008,6 +1025,8 @@ namespace Android.Support.V4.App
             public Builder SetFullScreenIntent(PendingIntent intent, bool highPriority) => this;
 
             public Builder AddAction(int icon, string title, PendingIntent intent) => this;
+
+            public Builder AddAction(Action action) => AddAction(action.Icon, action.Title, action.ActionIntent);
 
             public Builder AddAction(int icon, Java.Lang.ICharSequence title, PendingIntent intent) => this;
 

@@ -1216,3 +1216,15 @@ namespace Android.Support.V7.App
         }
     }
 }
+
+namespace Android.Support.V7.Widget
+{
+    /// <summary>Tooltips of views (kept as the view's content description here).</summary>
+    public static class TooltipCompat
+    {
+        public static void SetTooltipText(Android.Views.View view, string tooltipText)
+        {
+            view.ContentDescription = tooltipText;
+        }
+    }
+}

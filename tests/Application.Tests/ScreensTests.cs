@@ -12,14 +12,17 @@ namespace Application.Tests
     {
         /// <summary>
         /// Every type App.Initialize registers resolves from what App, Setup and the plugins
-        /// register.
+        /// register. Left out: IAssignmentPresentation, whose only constructor takes the
+        /// assignment type; the presentations build it with `new` and nothing resolves it.
         /// </summary>
         [Fact]
         public async Task EveryTypeTheAppRegistersResolves()
         {
             await AppHost.EnsureInitializedAsync();
 
-            var failures = AppHost.IoC.Registered.Distinct().Select(t =>
+            var failures = AppHost.IoC.Registered.Distinct()
+                .Where(t => t != typeof(PelviDor.Mobile.Presentation.Logic.Views.Assign.IAssignmentPresentation))
+                .Select(t =>
             {
                 try
                 {

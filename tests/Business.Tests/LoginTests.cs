@@ -21,6 +21,9 @@ using PelviDor.Mobile.Plugins.GpsExtended;
 using PelviDor.Mobile.Resources.Local;
 using PelviDor.Mobile.Resources.Remote;
 using PelviDor.Plugins.GpsStatus.Core;
+using PelviDor.Mobile.Business.Logic.Operation;
+using PelviDor.Mobile.Business.Entities.Operation;
+using PelviDor.Mobile.Busines.Entities.Operation;
 using Xunit;
 
 namespace Business.Tests
@@ -69,6 +72,16 @@ namespace Business.Tests
         {
             var result = await LoginAsync("0010100042", "ruta42");
             var loggedIn = _loggedUser.UserLoggedIn;
+            // A first login clears the courier's services order; his list must still be ordered.
+            TestEnvironment.LoggedUser.UserLoggedIn = true;
+            try
+            {
+                Assert.Single(await ServicesOrderManager.GetOrderedServicesAsync(new[] { new ServiceEntity { Number = "0010100001", ServiceType = ServiceTypeEnum.Delivery } }));
+            }
+            finally
+            {
+                TestEnvironment.LoggedUser.UserLoggedIn = false;
+            }
             await _loggedUser.LogoffUserAsync(Mvx.IoCProvider.Resolve<IGeneralConfiguration>(), TestDouble<IBarcodeReader>.Create(), TestDouble<IBluetoothManager>.Create());
 
             var credentials = await Mvx.IoCProvider.Resolve<IAsyncLoadableFactory<ICredentialsList>>().LoadAndGetInstanceAsync();

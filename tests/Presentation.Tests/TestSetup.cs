@@ -3,7 +3,6 @@ using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using JalvaNex.Plugins.Notification;
 using JalvaNex.Plugins.Notification.Core;
 using MvvmCross;
-using MvvmCross.Base;
 using MvvmCross.IoC;
 using MvvmCross.Localization;
 
@@ -12,13 +11,13 @@ using MvvmCross.Localization;
 namespace Presentation.Tests
 {
     /// <summary>
-    /// A fresh IoC container with the notification service and the texts the presentations use.
+    /// A fresh notification service and the texts the presentations use, registered over the
+    /// app environment's container when a test class has set one up (it is set up once a run).
     /// </summary>
     internal static class TestSetup
     {
         public static NotificationService Reset(IDictionary<string, string> texts = null)
         {
-            MvxSingleton.ClearAllSingletons();
             MvxIoCProvider.Initialize();
             var notifications = new NotificationService();
             Mvx.IoCProvider.RegisterSingleton<INotificationService>(notifications);

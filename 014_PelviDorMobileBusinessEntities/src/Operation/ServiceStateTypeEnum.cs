@@ -43,7 +43,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         ASSIGNED = 22,
         WAITING = 23,
         PICKED_UP = 24,
-        Unknown = 25,
+        [StringValue("", "")]
+        Unknown = Unknow,
         TempIncident = 26,
         Confirmed = 27,
         Closed = 28,

@@ -631,6 +631,8 @@ namespace Android.App
 
         public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
 
+        public bool RequestWindowFeature(WindowFeatures featureId) => true;
+
         public virtual bool OnPrepareOptionsMenu(IMenu menu) => true;
 
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
@@ -1103,6 +1105,7 @@ namespace Android.App
         AutoCancel = 16,
         NoClear = 32,
         ForegroundService = 64,
+        ShowLights = 1,
     }
 
     public enum NotificationImportance
@@ -1180,6 +1183,8 @@ namespace Android.App
     {
         public const int RtcWakeup = 0;
 
+        public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation) => Set((int)type, triggerAtMillis, operation);
+
         public void Set(int type, long triggerAtMillis, PendingIntent operation)
         {
             var delay = Math.Max(0, triggerAtMillis - Java.Lang.JavaSystem.CurrentTimeMillis());
@@ -1189,6 +1194,14 @@ namespace Android.App
         public void Cancel(PendingIntent operation)
         {
         }
+    }
+
+    public enum AlarmType
+    {
+        RtcWakeup = 0,
+        Rtc = 1,
+        ElapsedRealtimeWakeup = 2,
+        ElapsedRealtime = 3
     }
 
     public enum Importance
@@ -1216,6 +1229,34 @@ namespace Android.App
 
             public int Pid { get; set; }
         }
+
+        /// <summary>A task: its top activity (the host's activity stack is the app's one task).</summary>
+        public class RunningTaskInfo : Java.Lang.Object
+        {
+            public Android.Content.ComponentName TopActivity { get; set; }
+        }
+
+        public class RecentTaskInfo : RunningTaskInfo
+        {
+        }
+
+        public class AppTask : Java.Lang.Object
+        {
+            public RecentTaskInfo TaskInfo { get; set; }
+        }
+
+        private static Android.Content.ComponentName TopComponent()
+        {
+            var top = ActivityThread.Current.TopActivity;
+            return top == null ? null : new Android.Content.ComponentName(ActivityThread.Current.PackageName, top.GetType().FullName);
+        }
+
+        public System.Collections.Generic.IList<RunningTaskInfo> GetRunningTasks(int maxNum)
+        {
+            return new System.Collections.Generic.List<RunningTaskInfo> { new RunningTaskInfo { TopActivity = TopComponent() } };
+        }
+
+        public System.Collections.Generic.IList<AppTask> AppTasks => new System.Collections.Generic.List<AppTask> { new AppTask { TaskInfo = new RecentTaskInfo { TopActivity = TopComponent() } } };
 
         /// <summary>Foreground while one of the app's activities is resumed, else cached.</summary>
         public static void GetMyMemoryState(RunningAppProcessInfo outState)

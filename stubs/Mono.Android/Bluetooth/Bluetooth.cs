@@ -9,7 +9,7 @@ using Android.Runtime;
 
 namespace Android.Bluetooth
 {
-    public enum MajorDeviceClass
+    public enum MajorClass
     {
         Misc = 0,
         Computer = 256,
@@ -22,6 +22,22 @@ namespace Android.Bluetooth
         Toy = 2048,
         Health = 2304,
         Uncategorized = 7936,
+    }
+
+    /// <summary>The major classes under the name that the plugins' code uses.</summary>
+    public static class MajorDeviceClass
+    {
+        public const MajorClass Misc = MajorClass.Misc;
+        public const MajorClass Computer = MajorClass.Computer;
+        public const MajorClass Phone = MajorClass.Phone;
+        public const MajorClass Networking = MajorClass.Networking;
+        public const MajorClass AudioVideo = MajorClass.AudioVideo;
+        public const MajorClass Peripheral = MajorClass.Peripheral;
+        public const MajorClass Imaging = MajorClass.Imaging;
+        public const MajorClass Wearable = MajorClass.Wearable;
+        public const MajorClass Toy = MajorClass.Toy;
+        public const MajorClass Health = MajorClass.Health;
+        public const MajorClass Uncategorized = MajorClass.Uncategorized;
     }
 
     public enum DeviceClass
@@ -41,13 +57,13 @@ namespace Android.Bluetooth
 
     public class BluetoothClass : Java.Lang.Object
     {
-        public BluetoothClass(MajorDeviceClass majorDeviceClass, DeviceClass deviceClass)
+        public BluetoothClass(MajorClass majorDeviceClass, DeviceClass deviceClass)
         {
             MajorDeviceClass = majorDeviceClass;
             DeviceClass = deviceClass;
         }
 
-        public MajorDeviceClass MajorDeviceClass { get; }
+        public MajorClass MajorDeviceClass { get; }
 
         public DeviceClass DeviceClass { get; }
     }

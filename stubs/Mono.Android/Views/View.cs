@@ -496,6 +496,11 @@ namespace Android.Views
 
         #region Drawing and layout
 
+        /// <summary>The drawables follow the view's state at once here: nothing to refresh.</summary>
+        public void RefreshDrawableState()
+        {
+        }
+
         public virtual void Invalidate()
         {
         }

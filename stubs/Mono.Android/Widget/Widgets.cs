@@ -472,6 +472,8 @@ namespace Android.Widget
 
         public void SetMaxLines(int maxLines) => MaxLines = maxLines;
 
+        public void SetMinLines(int minLines) => MinLines = minLines;
+
         public void SetLines(int lines) => Lines = lines;
 
         public void SetAllCaps(bool allCaps)

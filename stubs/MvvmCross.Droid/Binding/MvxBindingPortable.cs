@@ -354,9 +354,11 @@ namespace MvvmCross.Binding.BindingContext
 
 namespace MvvmCross.Binding.Attributes
 {
-    /// <summary>Marks the property that a view binds by default.</summary>
-    [AttributeUsage(AttributeTargets.Property)]
-    public class MvxSetToNullAfterBindingAttribute : Attribute
+    /// <summary>
+    /// The app imports this namespace but uses none of its attributes; a namespace only exists in an
+    /// assembly through a type.
+    /// </summary>
+    internal static class NamespaceMarker
     {
     }
 }

@@ -11,7 +11,6 @@ using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Presenters;
 using MvvmCross.Platforms.Android.Views;
-using MvvmCross.Platforms.Android.Views.Fragments;
 using MvvmCross.ViewModels;
 
 namespace MvvmCross.Droid.Support.V7.AppCompat
@@ -61,7 +60,7 @@ namespace MvvmCross.Droid.Support.V7.AppCompat
 
         protected override void OnCreate(Bundle bundle)
         {
-            if (_viewModel == null)
+            if (_viewModel == null && !(this is MvxSplashScreenActivity))
             {
                 Request = MvxViewRequestRelay.Take(Intent);
                 if (Mvx.IoCProvider != null && Mvx.IoCProvider.CanResolve<IMvxViewModelLoader>())

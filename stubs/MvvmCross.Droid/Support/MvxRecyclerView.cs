@@ -256,10 +256,6 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
             if (holder is IMvxRecyclerViewHolder viewHolder)
             {
                 viewHolder.DataContext = dataContext;
-                if (viewHolder.Id == -1)
-                {
-                    viewHolder.Id = holder.AdapterPosition;
-                }
             }
         }
 

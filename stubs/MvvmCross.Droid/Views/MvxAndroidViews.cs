@@ -21,6 +21,12 @@ namespace MvvmCross.Platforms.Android.Views
         void MvxInternalStartActivityForResult(Intent intent, int requestCode);
     }
 
+    /// <summary>A fragment of a view model.</summary>
+    public interface IMvxFragmentView : IMvxView, IMvxBindingContextOwner
+    {
+        string UniqueImmutableCacheTag { get; }
+    }
+
     /// <summary>
     /// The requests handed to views that the system creates (activities): the presenter puts the
     /// request here and its key in the intent; the view takes it back when it is created.
@@ -157,11 +163,3 @@ namespace MvvmCross.Platforms.Android.Views
     }
 }
 
-namespace MvvmCross.Platforms.Android.Views.Fragments
-{
-    /// <summary>A fragment of a view model.</summary>
-    public interface IMvxFragmentView : IMvxView, IMvxBindingContextOwner
-    {
-        string UniqueImmutableCacheTag { get; }
-    }
-}

@@ -15,7 +15,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Assistants
         Other = 4,
         None = 5,
         AppPhoto = 6,
-        NONE = 7,
+        NONE = None,
         FDA_CAPTURE = 8,
         OcrCirfa = 9,
         Camera = 10,

@@ -13,7 +13,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Payment
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
         OrderConfirmed = 4,
-        None = 5,
+        None = NotStarted,
         Completed = 6,
         Register = 7,
         Success = 8,

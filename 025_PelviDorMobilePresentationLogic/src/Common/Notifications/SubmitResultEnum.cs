@@ -44,7 +44,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Common.Notifications {
         NothingToSubmit,
         OkDataProcessed,
         PaymentOrderConfirm,
-        Photo,
+        Photo = DigitalizeDocument,
         RequireSignature,
         ReturnPicking = ProcessRelatedPickings,
         SubmitErrorMissingFiles,

@@ -21,6 +21,12 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services.Order
             {ServicesOrderEnum.ByDate, typeof(ServicesOrderByDate)},
             {ServicesOrderEnum.Manual, typeof(ServicesOrderManual)},
             {ServicesOrderEnum.ByPlannedRoute, typeof(ServicesOrderByPlannedRoute)},
+            // The stored states with no order chosen (-1 cleared for a new user, None when none is
+            // stored, PACKAGENUMBER after a reorder made outside the services screen) list by
+            // date, the order the main screen starts with.
+            {ServicesOrderEnum.Unknown, typeof(ServicesOrderByDate)},
+            {ServicesOrderEnum.None, typeof(ServicesOrderByDate)},
+            {ServicesOrderEnum.PACKAGENUMBER, typeof(ServicesOrderByDate)},
         };
 
         /// <summary>

@@ -240,8 +240,6 @@ namespace PelviDor.Mobile.Libraries.Interfaces.Configuration
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
         ConfigurationFactorHCV,
-        ChangeNotificationFranchise,
-        InformIncidentsFranchisee,
         Pin,
         HandyHK_AddVehicle_Minutes,
         IsTestModeActivated,
@@ -305,5 +303,9 @@ namespace PelviDor.Mobile.Libraries.Interfaces.Configuration
         DeliveryEnabled = DownloadUnassignedDeliveries,
         [JalvaNex.Libraries.Utilities.Attributes.StringValue("Predescargar recogidas sin mensajero")]
         RouteByPhone = DownloadUnassignedPickings,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("Sonido al recibir entregas pendientes")]
+        InformIncidentsFranchisee = PlaySoundPendingDeliveries,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("Sonido al recibir recogidas pendientes")]
+        ChangeNotificationFranchise = PlaySoundPendingPickings,
     }
 }

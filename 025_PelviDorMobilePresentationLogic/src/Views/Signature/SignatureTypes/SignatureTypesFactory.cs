@@ -22,7 +22,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Signature.SignatureTypes
             { SignatureCaptureTypeEnum.Mail     , typeof(MailSignatureType)     }
           , { SignatureCaptureTypeEnum.NoSignature, typeof(NoSignatureType)     }
           , { SignatureCaptureTypeEnum.Photo      , typeof(PhotoSignatureType)    }
-          , { SignatureCaptureTypeEnum.Signing    , typeof(SigningSignatureType)  }
+          , { SignatureCaptureTypeEnum.Signature  , typeof(SigningSignatureType)  }
           , { SignatureCaptureTypeEnum.Citibox    , typeof(CitiboxSignatureType)  }
         };
 

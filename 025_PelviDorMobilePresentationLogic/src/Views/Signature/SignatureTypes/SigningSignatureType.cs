@@ -23,7 +23,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Signature.SignatureTypes
         protected override ScreenEnum InstructionsScreen => ScreenEnum.SignatureScreen;
 
         public override bool ShowEmail => !CalledFromIncidentAssign;
-        public override SignatureCaptureTypeEnum SignatureType => SignatureCaptureTypeEnum.Signing;
+        public override SignatureCaptureTypeEnum SignatureType => SignatureCaptureTypeEnum.Signature;
 
         public override bool SignatureOptional => _signatureOptional;
 

@@ -203,14 +203,16 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Views
             }
         }
 
-        protected void SubscribeEvent<TMessage>(Func<TMessage, Task> handler)
+        /// <summary>Subscribes a handler of a message on a channel until the view is paused.</summary>
+        protected void SubscribeEvent<TMessage>(Func<TMessage, Task> handler, string channel = JalvaNex.Plugins.Notification.Core.NotificationService.DefaultChannel)
         {
-            _subscriptions.Add(NotificationService.Subscribe(handler));
+            _subscriptions.Add(NotificationService.Subscribe(handler, channel));
         }
 
-        protected void SubscribeEvent<TMessage, TResult>(Func<TMessage, Task<TResult>> handler)
+        /// <summary>Subscribes a handler that answers a message on a channel until the view is paused.</summary>
+        protected void SubscribeEvent<TMessage, TResult>(Func<TMessage, Task<TResult>> handler, string channel = JalvaNex.Plugins.Notification.Core.NotificationService.DefaultChannel)
         {
-            _subscriptions.Add(NotificationService.Subscribe(handler));
+            _subscriptions.Add(NotificationService.Subscribe(handler, channel));
         }
 
         protected virtual void UnsubscribeMessageEvents()

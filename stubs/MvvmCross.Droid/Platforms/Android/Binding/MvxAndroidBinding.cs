@@ -138,6 +138,21 @@ namespace MvvmCross.Platforms.Android.Binding.BindingContext
             return context.BindingInflate(resourceId, viewGroup, attachToRoot);
         }
 
+        /// <summary>Gives a fragment a binding context that inflates with its activity's inflater.</summary>
+        public static void EnsureBindingContextIsSet(this MvvmCross.Platforms.Android.Views.IMvxFragmentView fragment)
+        {
+            var activity = (fragment as global::Android.Support.V4.App.Fragment)?.Activity ?? (Context)(fragment as global::Android.App.Fragment)?.Activity;
+            if (fragment.BindingContext == null)
+            {
+                fragment.BindingContext = new MvxAndroidBindingContext(activity ?? global::Android.App.Application.Context, null, fragment.DataContext);
+            }
+
+            if (activity != null && fragment.BindingContext is IMvxAndroidBindingContext androidContext && androidContext.LayoutInflaterHolder == null)
+            {
+                androidContext.LayoutInflaterHolder = new MvxSimpleLayoutInflaterHolder(LayoutInflater.From(activity));
+            }
+        }
+
         public static IMvxAndroidBindingContext AndroidBindingContext(this IMvxBindingContextOwner owner)
         {
             return owner.BindingContext as IMvxAndroidBindingContext;

@@ -1,0 +1,178 @@
+// JalvaNex.Libraries.Droid, written for this project from its callers: the base of the activities
+// whose options menu shows their view model's context options, with an optional navigation drawer.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.OS;
+using Android.Runtime;
+using Android.Support.V4.Widget;
+using Android.Views;
+using Android.Widget;
+using JalvaNex.Libraries.Core.Messages.OneWay;
+using JalvaNex.Libraries.Core.Services.ApplicationContext.Model.Interfaces;
+using JalvaNex.Libraries.Core.ViewModels.ContextualMenu;
+using MvvmCross.Droid.Support.V7.AppCompat;
+using MvvmCross.Platforms.Android.Binding.BindingContext;
+using MvvmCross.ViewModels;
+
+namespace JalvaNex.Libraries.Droid.Support.V7.Views.ContextualMenu
+{
+    public abstract class AppCompatContextualMenuActivityBase<TViewModel> : AppCompatActivityBase<TViewModel>
+        where TViewModel : class, IMvxViewModel
+    {
+        /// <summary>Menu item id to option id of the menu shown.</summary>
+        private readonly Dictionary<int, string> _menuOptions = new Dictionary<int, string>();
+        private MvxActionBarDrawerToggle _drawerToggle;
+
+        protected AppCompatContextualMenuActivityBase()
+        {
+        }
+
+        protected AppCompatContextualMenuActivityBase(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        /// <summary>The layout with the drawer, the toolbar and the content frame the page goes into (0: the page alone).</summary>
+        public virtual int DrawerBaseLayoutResourceId => 0;
+
+        protected ContextualMenuViewModel ContextualMenuViewModel => ViewModel as ContextualMenuViewModel;
+
+        #region Layout
+
+        protected override void GetAndSetBaseView()
+        {
+            if (DrawerBaseLayoutResourceId == 0)
+            {
+                base.GetAndSetBaseView();
+                return;
+            }
+
+            var baseView = this.BindingInflate(DrawerBaseLayoutResourceId, null);
+            var contentId = Resources.GetIdentifier("content_frame", "id", PackageName);
+            var content = contentId == 0 ? null : baseView.FindViewById<ViewGroup>(contentId);
+            var pageId = GetBasePageNameResourceId();
+            if (content != null && pageId != 0)
+            {
+                this.BindingInflate(pageId, content, true);
+            }
+
+            SetContentView(baseView);
+            InitializeBaseToolbar();
+
+            var drawerId = Resources.GetIdentifier("drawer_layout", "id", PackageName);
+            var drawer = drawerId == 0 ? null : FindViewById<DrawerLayout>(drawerId);
+            if (drawer != null && Toolbar != null)
+            {
+                _drawerToggle = GetActionBarDrawerToggle(drawer, Toolbar);
+                drawer.AddDrawerListener(_drawerToggle);
+                SupportActionBar?.SetDisplayHomeAsUpEnabled(true);
+                SupportActionBar?.SetHomeButtonEnabled(true);
+                _drawerToggle.SyncState();
+            }
+        }
+
+        protected virtual MvxActionBarDrawerToggle GetActionBarDrawerToggle(DrawerLayout drawer, Android.Support.V7.Widget.Toolbar toolbar)
+        {
+            return new MvxActionBarDrawerToggle(this, drawer, toolbar, 0, 0);
+        }
+
+        #endregion
+
+        #region Menu
+
+        protected override void SubscribeMessageEvents()
+        {
+            base.SubscribeMessageEvents();
+            SubscribeEvent<NotificationUpdateSimpleMenuMessage>(OnUpdateMenuAsync);
+        }
+
+        private Task OnUpdateMenuAsync(NotificationUpdateSimpleMenuMessage message)
+        {
+            RunOnUiThread(InvalidateOptionsMenu);
+            return Task.CompletedTask;
+        }
+
+        public override bool OnCreateOptionsMenu(IMenu menu)
+        {
+            BuildMenu(menu);
+            return true;
+        }
+
+        public override bool OnPrepareOptionsMenu(IMenu menu)
+        {
+            menu.Clear();
+            BuildMenu(menu);
+            return base.OnPrepareOptionsMenu(menu);
+        }
+
+        private void BuildMenu(IMenu menu)
+        {
+            _menuOptions.Clear();
+            var options = ContextualMenuViewModel?.AvailableContextCommands;
+            if (options == null)
+            {
+                return;
+            }
+
+            foreach (var option in options.Where(o => o.IsActive))
+            {
+                var menuItemId = GetContextOptionId(option);
+                if (_menuOptions.ContainsKey(menuItemId))
+                {
+                    continue;
+                }
+
+                _menuOptions[menuItemId] = option.Id;
+                AddMenuItem(menu, menuItemId, option);
+            }
+        }
+
+        /// <summary>Adds the menu item of an option (its text, its icon, enabled as the option is).</summary>
+        protected virtual void AddMenuItem(IMenu menu, int menuItemId, IOption option)
+        {
+            var item = menu.Add(0, menuItemId, 0, option.Text);
+            item.SetEnabled(option.IsEnabled);
+            var iconId = GetResourceIdFromImageId(option.ImageId);
+            if (iconId != 0)
+            {
+                item.SetIcon(iconId);
+            }
+
+            item.SetShowAsAction(option.VisibleIfPossible ? ShowAsAction.IfRoom : ShowAsAction.Never);
+        }
+
+        /// <summary>The menu item id of an option (its position among the view model's options, from Menu.First).</summary>
+        protected virtual int GetContextOptionId(IOption option)
+        {
+            var options = ContextualMenuViewModel?.AvailableContextCommands;
+            var index = options == null ? -1 : options.IndexOf(option);
+            return MenuFirst + Math.Max(index, 0);
+        }
+
+        private const int MenuFirst = 1;
+
+        public override bool OnOptionsItemSelected(IMenuItem item)
+        {
+            if (_drawerToggle != null && item.ItemId == Android.Resource.Id.Home && _drawerToggle.OnOptionsItemSelected(item))
+            {
+                return true;
+            }
+
+            if (_menuOptions.TryGetValue(item.ItemId, out var optionId))
+            {
+                var command = ContextualMenuViewModel?.ProcessOptionCommand;
+                if (command != null && command.CanExecute(optionId))
+                {
+                    command.Execute(optionId);
+                }
+
+                return true;
+            }
+
+            return base.OnOptionsItemSelected(item);
+        }
+
+        #endregion
+    }
+}
