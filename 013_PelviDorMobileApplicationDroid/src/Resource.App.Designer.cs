@@ -285,6 +285,8 @@ namespace PelviDor.Mobile.Application.Droid
             public const int AppThemeDarkActionBar = 2131689472; // 0x7f0f0000
             public const int MyTheme = 2131689473; // 0x7f0f0001
             public const int Theme_Splash = 2131689474; // 0x7f0f0002
+            public const int ConfirmRoutePlace_TextDateCommit = 2131689475; // 0x7f0f0003
+            public const int _normalSpanPrimaryDark = 2131689476; // 0x7f0f0004
         }
     }
 }

@@ -22,7 +22,6 @@ using PelviDor.Mobile.Application.Droid.Controls.Views.Maps;
 using PelviDor.Mobile.Application.Droid.Controls.Views.PlannedRouteMaps;
 using PelviDor.Mobile.Application.Droid.Controls.Views.SolveDirectionFragmentViewPager;
 using PelviDor.Mobile.Application.Droid.Converters;
-using PelviDor.Mobile.Application.Droid.Presenters;
 using PelviDor.Mobile.Application.Droid.Scanner;
 using PelviDor.Mobile.Application.Droid.Scanner.Datalogic;
 using PelviDor.Mobile.Application.Droid.Scanner.Unitech;

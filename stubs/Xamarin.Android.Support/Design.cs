@@ -219,6 +219,8 @@ namespace Android.Support.Design.Widget
         public void Show() => Visibility = ViewStates.Visible;
 
         public void Hide() => Visibility = ViewStates.Gone;
+
+        public void SetVisibility([GeneratedEnum] ViewStates visibility) => Visibility = visibility;
     }
 
     /// <summary>A short message at the bottom of the screen: shown messages are recorded.</summary>
@@ -269,6 +271,8 @@ namespace Android.Support.Design.Widget
         public Snackbar SetAction(int resId, Action<View> clickHandler) => SetAction(View.Resources.GetString(resId), clickHandler);
 
         public Snackbar SetAction(string text, View.IOnClickListener listener) => SetAction(text, v => listener.OnClick(v));
+
+        public Snackbar SetAction(int resId, View.IOnClickListener listener) => SetAction(View.Resources.GetString(resId), listener);
 
         public Snackbar SetActionTextColor(Android.Graphics.Color color) => this;
 

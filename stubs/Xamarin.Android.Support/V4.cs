@@ -187,7 +187,7 @@ namespace Android.Support.V4.App
         {
         }
 
-        public virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
+        public virtual void OnActivityResult(int requestCode, int resultCode, Intent data)
         {
         }
 
@@ -954,6 +954,8 @@ namespace Android.Support.V4.App
             public Builder SetSmallIcon(int icon) => this;
 
             public Builder SetLargeIcon(Bitmap icon) => this;
+
+            public Builder SetBadgeIconType(int icon) => this;
 
             public Builder SetColor(int argb) => this;
 

@@ -133,6 +133,10 @@ namespace Android.Support.V7.App
             {
             }
 
+            protected override Android.App.AlertDialog NewDialog(Context context) => new AlertDialog(context);
+
+            public new AlertDialog Create() => (AlertDialog)base.Create();
+
             public new Builder SetTitle(string title) => (Builder)base.SetTitle(title);
 
             public new Builder SetTitle(int titleId) => (Builder)base.SetTitle(titleId);

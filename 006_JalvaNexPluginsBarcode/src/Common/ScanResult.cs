@@ -29,6 +29,21 @@ namespace JalvaNex.Plugins.Barcode.Common
         }
 
         /// <summary>
+        /// A code of unknown symbology.
+        /// </summary>
+        public ScanResult(string code, ScannerSourceEnum source) : this(code, source, SymbologyEnum.OTHER)
+        {
+        }
+
+        /// <summary>
+        /// A code handed in without a scanner (e.g. typed or injected): it counts as read by the
+        /// current scanner, with unknown symbology.
+        /// </summary>
+        public ScanResult(string code) : this(code, ScannerSourceEnum.CurrentScanner, SymbologyEnum.OTHER)
+        {
+        }
+
+        /// <summary>
         /// Creates a new definition on each call.
         /// </summary>
         public ProductBarcodeDefinition GetProductBarcodeDefinition()

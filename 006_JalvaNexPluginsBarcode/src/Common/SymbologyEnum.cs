@@ -30,6 +30,13 @@ namespace JalvaNex.Plugins.Barcode.Common
         MAXICODE = 0x12,
         UPCE = 0x13,
 
+        Codabar = CODABAR,
+
+        /// <summary>
+        /// Industrial 2 of 5, also named Discrete 2 of 5.
+        /// </summary>
+        Industrial25 = D2OF5,
+
         /// <summary>
         /// Catch-all for any symbology not listed above.
         /// </summary>

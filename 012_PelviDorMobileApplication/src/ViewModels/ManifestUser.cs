@@ -16,7 +16,7 @@ namespace PelviDor.Mobile.Application.ViewModels
         /// </summary>
         public string UserId { get; }
 
-        public string Description { get; }
+        public string Description { get; set; }
 
         public ManifestUser()
         {

@@ -1,6 +1,7 @@
 using Com.Honeywell.Aidc;
 using PelviDor.Mobile.Libraries.Logging;
 using JalvaNex.Libraries.Core.Services.Culture;
+using JalvaNex.Plugins.Barcode.Common;
 using JalvaNex.Plugins.Barcode.Scanners;
 using JalvaNex.Libraries.Core;
 using System;

@@ -6,7 +6,6 @@ using Android.OS;
 using Android.Util;
 using Android.Views;
 using PelviDor.Mobile.Application.Core.Messages;
-using PelviDor.Mobile.Application.Droid.Extensions;
 using PelviDor.Mobile.Application.ViewModels;
 using JalvaNex.Libraries.Droid.Support.V7.Views.SimpleMenu;
 using JalvaNex.Libraries.Utilities.Extensions;

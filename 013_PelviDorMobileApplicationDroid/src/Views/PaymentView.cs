@@ -2,7 +2,6 @@ using Android.OS;
 using Android.Support.V4.App;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using PelviDor.Mobile.Application.Droid.Controls.Views;
-using PelviDor.Mobile.Application.Droid.Helpers;
 using PelviDor.Mobile.Application.Droid.Views.Base;
 using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Libraries.Logging;

@@ -5,7 +5,6 @@ using Android.Support.V4.View;
 using Android.Views;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using PelviDor.Mobile.Application.Core.Messages;
-using PelviDor.Mobile.Application.Droid.Controls.ViewsPager;
 using PelviDor.Mobile.Application.Droid.Views.Base;
 using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Business.Logic.Operation;

@@ -25,7 +25,6 @@ using JalvaNex.Libraries.Core.ViewModels;
 using JalvaNex.Plugins.Bluetooth.Messages;
 using PelviDor.Mobile.Libraries.Logging;
 using PelviDor.Mobile.Application.Droid.Controls.Views;
-using PelviDor.Mobile.Application.Droid.Helpers;
 using PelviDor.Mobile.Application.Droid.ViewModels;
 using PelviDor.Mobile.Application.Droid.Views.Base;
 using PelviDor.Mobile.Application.ViewModels;
@@ -44,6 +43,7 @@ using Toolbar = Android.Support.V7.Widget.Toolbar;
 using AlertDialog = Android.Support.V7.App.AlertDialog;
 using Process = Android.OS.Process;
 using Thread = System.Threading.Thread;
+using DialogCancelListenerEx = PelviDor.Mobile.Application.Droid.Controls.Utilities.DialogCancelListener;
 
 
 namespace PelviDor.Mobile.Application.Droid.Views

@@ -7,14 +7,12 @@ using Android.Support.V7.Widget;
 using Android.Util;
 using Android.Views;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
-using PelviDor.Mobile.Application.Droid.Adapters;
 using PelviDor.Mobile.Application.Droid.Views.Base;
 using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Libraries.Logging;
 using PelviDor.Mobile.Presentation.Logic.Common;
 using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
 using JalvaNex.Libraries.Core.ViewModels;
-using PelviDor.Mobile.Application.Droid.Helpers;
 using JalvaNex.Libraries.Droid.Mappings;
 using JalvaNex.Libraries.Droid.Messages;
 

@@ -72,6 +72,22 @@ namespace PelviDor.Mobile.Business.Logic.Messaging
             return operation;
         }
 
+        /// <summary>
+        /// Marks the message read (from the list, or once it has been viewed) in the given list;
+        /// with <paramref name="queueOperation"/> the read is also queued for upload, as
+        /// MARK_READ does.
+        /// </summary>
+        public async Task MarkOrViewServiceAsync(MessageActionsEnum action, Message message, MessagesList messagesList, bool queueOperation)
+        {
+            message.State = MessageStateEnum.LEIDO;
+            await messagesList.UpdateEntityAsync(message);
+
+            if (queueOperation)
+            {
+                await QueueOperationAsync(OperationTypeEnum.InternalMessageRead, MessageActionsEnum.MARK_READ, message);
+            }
+        }
+
         public override Task<int> GetClassificationAsync(Message message)
         {
             return Task.FromResult(0);

@@ -105,11 +105,11 @@ namespace PelviDor.Mobile.Business.Logic.Messaging
         }
 
         /// <summary>
-        /// Overdue tasks now.
+        /// Overdue tasks now, as the numeric text the push notification counters hold.
         /// </summary>
-        public Task<int> GetCountOverdueTasksAsync()
+        public async Task<string> GetCountOverdueTasksAsync()
         {
-            return GetOverdueTasksCountAsync(DateTime.Now);
+            return (await GetOverdueTasksCountAsync(DateTime.Now)).ToString();
         }
 
         #endregion Queries

@@ -5,5 +5,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
         Terminate,
         Review,
         None,
+        GotoMain = Terminate,
+        ReloadServices = Review,
     }
 }

@@ -119,12 +119,12 @@ namespace JalvaNex.Libraries.Core.ViewModels
         /// <summary>
         /// Goes back (see <see cref="OnBack"/>).
         /// </summary>
-        public ICommand BackCommand { get; }
+        public IMvxCommand BackCommand { get; }
 
         /// <summary>
         /// Goes home (see <see cref="OnHome"/>).
         /// </summary>
-        public ICommand HomeCommand { get; }
+        public IMvxCommand HomeCommand { get; }
 
         #endregion
 

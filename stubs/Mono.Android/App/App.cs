@@ -354,6 +354,9 @@ namespace Android.App
 
         public string CallingPackage => ResultTo?.PackageName;
 
+        /// <summary>The activity that gets this one's result; null when it was not started for a result.</summary>
+        public ComponentName CallingActivity => RequestCode >= 0 ? ResultTo?.ComponentName : null;
+
         public int TaskId => 1;
 
         internal int RequestCode { get; private set; } = -1;

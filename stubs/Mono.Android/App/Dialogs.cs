@@ -513,9 +513,12 @@ namespace Android.App
                 return this;
             }
 
+            /// <summary>The dialog Create fills (a support-library builder makes its own AlertDialog).</summary>
+            protected virtual AlertDialog NewDialog(Context context) => new AlertDialog(context);
+
             public virtual AlertDialog Create()
             {
-                var dialog = new AlertDialog(_context);
+                var dialog = NewDialog(_context);
                 _built = dialog;
                 dialog.SetTitle(_title);
                 dialog.SetMessage(_message);

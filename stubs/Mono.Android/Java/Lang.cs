@@ -65,12 +65,12 @@ namespace Java.Lang
 
         public static T GetObject<T>(IntPtr handle, JniHandleOwnership transfer) where T : class
         {
-            return JNIEnv.GetManaged(handle) as T;
+            return JNIEnv.GetPeer(handle, typeof(T), transfer) as T;
         }
 
         public static T GetObject<T>(IntPtr jnienv, IntPtr handle, JniHandleOwnership transfer) where T : class
         {
-            return JNIEnv.GetManaged(handle) as T;
+            return JNIEnv.GetPeer(handle, typeof(T), transfer) as T;
         }
 
         public static Object GetObject(IntPtr handle, JniHandleOwnership transfer)

@@ -89,7 +89,8 @@ namespace Android.JavaLibraries
 
         static object Field(object request, params string[] names)
         {
-            if (request is JavaInstance instance)
+            var instance = request as JavaInstance ?? JNIEnv.JavaSideOf(request);
+            if (instance != null)
             {
                 foreach (var name in names)
                 {

@@ -322,6 +322,33 @@ namespace Android.Runtime
             }
         }
 
+        /// <summary>
+        /// The managed peer of a handle: for a Java object that already has a wrapper, that wrapper;
+        /// for one that has none yet, a new wrapper of the given type made with its
+        /// (IntPtr, JniHandleOwnership) constructor, as the runtime does for objects Java returns.
+        /// </summary>
+        internal static object GetPeer(IntPtr handle, Type type, JniHandleOwnership transfer)
+        {
+            var value = GetManaged(handle);
+            if (!(value is JavaInstance instance))
+            {
+                return value;
+            }
+            lock (_lock)
+            {
+                foreach (var javaSide in _javaSide)
+                {
+                    object peer;
+                    if (ReferenceEquals(javaSide.Value, instance) && _objects.TryGetValue(javaSide.Key, out peer))
+                    {
+                        return peer;
+                    }
+                }
+            }
+            var constructor = type.IsAbstract || type.IsInterface ? null : type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(IntPtr), typeof(JniHandleOwnership) }, null);
+            return constructor == null ? value : constructor.Invoke(new object[] { handle, transfer });
+        }
+
         #endregion
 
         #region Classes and ids

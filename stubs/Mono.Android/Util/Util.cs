@@ -130,7 +130,17 @@ namespace Android.Util
             return null;
         }
 
-        public int GetAttributeResourceValue(string namespace_, string attribute, int defaultValue) => GetAttributeIntValue(namespace_, attribute, defaultValue);
+        /// <summary>A reference such as "@+id/name" or "@layout/name" as the resource id it names (or a number).</summary>
+        public int GetAttributeResourceValue(string namespace_, string attribute, int defaultValue)
+        {
+            var value = GetAttributeValue(namespace_, attribute);
+            if (value != null && value.StartsWith("@"))
+            {
+                var id = Android.App.ActivityThread.Current.Resources.GetIdentifier(value.Substring(1).Replace("+", string.Empty), null, null);
+                return id == 0 ? defaultValue : id;
+            }
+            return GetAttributeIntValue(namespace_, attribute, defaultValue);
+        }
 
         public bool GetAttributeBooleanValue(string namespace_, string attribute, bool defaultValue)
         {

@@ -397,34 +397,10 @@ namespace Android.Views
         public T FindViewById<T>(int id) where T : View
         {
             var found = FindViewTraversal(id);
-            if (found == null)
-            {
-                found = MaterializeMissing(id, typeof(T));
-            }
-            else if (!(found is T) && found.Materialized && found.Parent is ViewGroup parent && typeof(T).IsAssignableFrom(found.GetType()) == false)
-            {
-                // A view made for an earlier look-up by id is made again as the type asked for now.
-                var index = parent.IndexOfChild(found);
-                var replacement = LayoutInflater.CreateView(Context, typeof(T));
-                if (replacement is T)
-                {
-                    replacement.Id = id;
-                    replacement.Materialized = true;
-                    parent.RemoveView(found);
-                    parent.AddView(replacement, index);
-                    found = replacement;
-                }
-            }
             return found as T ?? (found == null ? null : (found as IJavaObject).JavaCast<T>());
         }
 
-        /// <summary>True for a view made by a look-up because the layout file is not on this machine.</summary>
-        internal bool Materialized { get; set; }
-
-        public View FindViewById(int id)
-        {
-            return FindViewTraversal(id) ?? MaterializeMissing(id, typeof(View));
-        }
+        public View FindViewById(int id) => FindViewTraversal(id);
 
         public T FindViewWithTag<T>(Java.Lang.Object tag) where T : View => FindViewWithTag(tag) as T;
 
@@ -451,31 +427,6 @@ namespace Android.Views
         internal virtual View FindViewTraversal(int id)
         {
             return id != NoId && Id == id ? this : null;
-        }
-
-        /// <summary>
-        /// No layout files are on this machine: a view inflated from a layout resource makes the
-        /// child that the code asks for, of the type it asks for, the first time it is looked up.
-        /// </summary>
-        internal virtual View MaterializeMissing(int id, Type type)
-        {
-            var root = this;
-            while (root.Parent is View parent && !(root is ViewGroup g && g.LayoutResourceId != 0))
-            {
-                root = parent;
-            }
-            if (root is ViewGroup layout && layout.LayoutResourceId != 0 && id != NoId && id != 0)
-            {
-                var view = LayoutInflater.CreateView(Context, type);
-                if (view != null)
-                {
-                    view.Id = id;
-                    view.Materialized = true;
-                    layout.AddView(view);
-                }
-                return view;
-            }
-            return null;
         }
 
         public bool Post(Action action) => Handler.Post(action);

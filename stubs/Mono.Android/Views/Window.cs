@@ -1,5 +1,5 @@
-// Stand-in for Mono.Android written for this project: windows, key and touch events, menus and
-// the layout inflater (no layout files here: an inflated layout makes its views as they are asked for).
+// Stand-in for Mono.Android written for this project: windows, key and touch events and menus
+// (the layout inflater is in LayoutInflater.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -409,80 +409,6 @@ namespace Android.Views
         public void RemoveView(View view) => _views.Remove(view);
 
         public void UpdateViewLayout(View view, ViewGroup.LayoutParams @params) => view.LayoutParameters = @params;
-    }
-
-    /// <summary>
-    /// Builds the views of a layout resource. The layout files are not on this machine, so the
-    /// root is a frame that makes each child the first time the code looks it up by id.
-    /// </summary>
-    public class LayoutInflater : Java.Lang.Object
-    {
-        readonly Context _context;
-
-        protected LayoutInflater(Context context)
-        {
-            _context = context;
-        }
-
-        public static LayoutInflater From(Context context) => new LayoutInflater(context);
-
-        public static LayoutInflater FromContext(Context context) => new LayoutInflater(context);
-
-        public Context Context => _context;
-
-        public IFactory2 Factory2 { get; set; }
-
-        public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
-
-        public virtual View Inflate(int resource, ViewGroup root, bool attachToRoot)
-        {
-            var view = new Android.Widget.FrameLayout(_context) { LayoutResourceId = resource };
-            view.RaiseFinishInflate();
-            if (root != null && attachToRoot)
-            {
-                root.AddView(view);
-                return root;
-            }
-            return view;
-        }
-
-        public View Inflate(System.Xml.XmlReader parser, ViewGroup root) => Inflate(0, root);
-
-        public LayoutInflater CloneInContext(Context newContext) => new LayoutInflater(newContext);
-
-        /// <summary>Makes a view of the given type for a context, with the constructor a layout uses.</summary>
-        public static View CreateView(Context context, Type type)
-        {
-            if (type == null || type.IsAbstract || !typeof(View).IsAssignableFrom(type))
-            {
-                type = typeof(View);
-            }
-            if (type == typeof(ViewGroup))
-            {
-                type = typeof(Android.Widget.FrameLayout);
-            }
-            var withAttrs = type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) });
-            if (withAttrs != null)
-            {
-                return (View)withAttrs.Invoke(new object[] { context, null });
-            }
-            var plain = type.GetConstructor(new[] { typeof(Context) });
-            if (plain != null)
-            {
-                return (View)plain.Invoke(new object[] { context });
-            }
-            return new View(context);
-        }
-
-        public interface IFactory : IJavaObject
-        {
-            View OnCreateView(string name, Context context, IAttributeSet attrs);
-        }
-
-        public interface IFactory2 : IFactory
-        {
-            View OnCreateView(View parent, string name, Context context, IAttributeSet attrs);
-        }
     }
 
     #region Menus

@@ -38,7 +38,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels
         private string _releaseNotes;
         private bool _viewVisible;
 
-        private readonly ICommand _checkUpdateCommand;
+        private readonly IMvxCommand _checkUpdateCommand;
 
 
         #endregion
@@ -142,7 +142,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels
             }
         }
 
-        public ICommand CheckUpdateCommand
+        public IMvxCommand CheckUpdateCommand
         {
             get => _checkUpdateCommand;
         }

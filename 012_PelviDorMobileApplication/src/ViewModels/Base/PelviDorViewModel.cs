@@ -22,6 +22,7 @@ using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
 using PelviDor.Mobile.Application.Core.Services;
 using PelviDor.Mobile.Application.Core.Services.Analytics;
 using PelviDor.Mobile.Business.Entities.Common;
+using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Operation.Payment;
 using PelviDor.Mobile.Business.Logic;
 using PelviDor.Mobile.Business.Logic.Common;
@@ -151,7 +152,7 @@ namespace PelviDor.Mobile.Application.ViewModels.Base
         /// <summary>
         /// The channel of the screen's notifications: its presentation's context when it has one.
         /// </summary>
-        protected string ViewModelContext => Presentation?.Context ?? Constants.NOTIFICATIONCHANNEL_DEFAULT;
+        public string ViewModelContext => Presentation?.Context ?? Constants.NOTIFICATIONCHANNEL_DEFAULT;
 
         /// <summary>
         /// The presentation whose submit and cancel the screen drives; none by default.
@@ -188,6 +189,26 @@ namespace PelviDor.Mobile.Application.ViewModels.Base
         /// Starts a read of the scanner.
         /// </summary>
         public IMvxCommand BarcodeCommand { get; }
+
+        /// <summary>
+        /// Switches between single and continuous reading, as the read type option does, on
+        /// screens where the read type may change.
+        /// </summary>
+        public IMvxCommand BarcodeTypeCommand { get; }
+
+        /// <summary>
+        /// Goes back to the main list (see <see cref="OnGoToMain"/>).
+        /// </summary>
+        public IMvxCommand GoToMainCommand { get; }
+
+        /// <summary>
+        /// The signed-in user as the menu shows it: user name and franchise; empty with nobody
+        /// signed in.
+        /// </summary>
+        public string UserInfo
+            => LoggedUser.UserLoggedIn && LoggedUser.User != null
+                ? $"{LoggedUser.User.Username} ({LoggedUser.User.StoreID})"
+                : string.Empty;
 
         /// <summary>
         /// The group left expanded in the service lists, shared by the screens; a login with full
@@ -249,6 +270,8 @@ namespace PelviDor.Mobile.Application.ViewModels.Base
 
             BarcodeToggleCommand = new MvxAsyncCommand(() => BarcodeReader.ToggleAsync(BarcodeReadType == BarcodeReadTypeEnum.Continuous, null, Constants.NOTIFICATIONCHANNEL_DEFAULT));
             BarcodeCommand = new MvxCommand(OnBarcode);
+            BarcodeTypeCommand = new MvxAsyncCommand(OnBarcodeTypeAsync);
+            GoToMainCommand = new MvxCommand(OnGoToMain);
 
             OPTION_ADDPHOTOS = CreateOption(Constants.OPTIONBASE_ADDPHOTOS);
             OPTION_ADVANCE = new OptionExtended(Constants.OPTIONBASE_ADVANCE, TextSource.GetText(Constants.OPTIONBASE_ADVANCE.ResourceKey), ProcessOptionCommand, checkable: true);
@@ -383,6 +406,27 @@ namespace PelviDor.Mobile.Application.ViewModels.Base
             BarcodeReader.ScanAsync(BarcodeReadType == BarcodeReadTypeEnum.Continuous, null, Constants.NOTIFICATIONCHANNEL_DEFAULT);
         }
 
+        private async Task OnBarcodeTypeAsync()
+        {
+            if (CanChangeBarcodeReadType)
+            {
+                await ToggleBarcodeReadTypeAsync();
+            }
+        }
+
+        /// <summary>
+        /// A scan key of the device (or the scanner's trigger) went down (<paramref name="keyDown"/>
+        /// true) or up: going down starts a read, as the barcode option does, on screens that take
+        /// the scan keys; the read ends by itself, so going up starts nothing.
+        /// </summary>
+        public virtual void OnBarcodeKeyPressed(bool keyDown)
+        {
+            if (keyDown && AllowBarcodeReadKeys)
+            {
+                OnBarcode();
+            }
+        }
+
         /// <summary>
         /// Hands every code read to <see cref="ProcessBarcodeReaderResultAsync"/>; a failed read
         /// is shown to the driver.
@@ -499,6 +543,24 @@ namespace PelviDor.Mobile.Application.ViewModels.Base
         protected virtual void OnGoToMain()
         {
             NavigateAsync<MainViewModel, MainParameters>(new MainParameters(), NavigationStackModeEnum.Root);
+        }
+
+        /// <summary>
+        /// The execution changed under the driver and some of its services remain: the services
+        /// detail opens again, above the main list, with the remaining services (keyed by number)
+        /// picked as before.
+        /// </summary>
+        public void ForceServicesDetailsNavigation(Dictionary<string, string> remainingServicesIds, ServicePickTypeEnum pickType)
+        {
+            NavigateAsync<ServicesDetailViewModel, ServicesDetailParameters>(new ServicesDetailParameters
+            {
+                Mode = Mode,
+                JsonServicesId = JsonConverter.SerializeObject(remainingServicesIds),
+                ServicePickType = pickType,
+                LastSelectedServiceId = remainingServicesIds.Keys.FirstOrDefault(),
+                BarcodeReadType = BarcodeReadType,
+                IsOnline = false
+            }, NavigationStackModeEnum.ClearFirst);
         }
 
         /// <summary>

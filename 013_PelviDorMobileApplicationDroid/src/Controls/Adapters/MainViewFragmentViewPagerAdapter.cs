@@ -1,6 +1,5 @@
 using Android.Support.V4.App;
 using JalvaNex.Libraries.Droid.Support.V4.Components.Adapters;
-using PelviDor.Mobile.Application.Droid.Fragments.ALVIVO;
 using System;
 using System.Collections.Specialized;
 using MvvmCross.Platforms.Android.Binding.BindingContext;

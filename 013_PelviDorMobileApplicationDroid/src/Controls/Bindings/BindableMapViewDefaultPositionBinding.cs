@@ -18,6 +18,7 @@ using PelviDor.Mobile.Application.ViewModels.Maps;
 
 namespace PelviDor.Mobile.Application.Droid.Controls.Bindings
 {
+    using ViewModels = PelviDor.Mobile.Application.ViewModels;
     /// <summary>
     /// Moves the map camera to a position given as "latitude;longitude", for example
     /// "40.4168;-3.7038".

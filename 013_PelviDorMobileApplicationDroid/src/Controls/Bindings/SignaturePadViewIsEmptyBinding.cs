@@ -2,7 +2,6 @@ using MvvmCross.Binding;
 using MvvmCross.Platforms.Android.Binding;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.Target;
-using PelviDor.Mobile.Application.Droid.Controls.Extensions;
 using PelviDor.Mobile.Application.Droid.Controls.Views;
 using SignaturePad;
 using System;

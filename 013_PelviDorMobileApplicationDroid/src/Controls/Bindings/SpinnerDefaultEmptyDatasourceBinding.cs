@@ -1,7 +1,6 @@
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using MvvmCross;
 using MvvmCross.Platforms.Android.Binding.Target;
-using PelviDor.Mobile.Application.Droid.Controls.Extensions;
 using PelviDor.Mobile.Application.Droid.Controls.Views;
 using System;
 using System.Collections.Generic;

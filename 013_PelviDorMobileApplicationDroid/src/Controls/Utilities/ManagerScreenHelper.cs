@@ -107,5 +107,13 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Utilities
 
             HiddenToolbar = false;
         }
+
+        /// <summary>
+        /// Returns the view to its laid-out position (translation 0).
+        /// </summary>
+        public void ShowShowControlAnimation(View view)
+        {
+            ShowShowControlAnimation(view, 0);
+        }
     }
 }

@@ -7,6 +7,7 @@ using Android.Text.Style;
 using Android.Util;
 using Android.Widget;
 using Java.Lang;
+using ResourceALVIVO = PelviDor.Mobile.Application.Droid.Resource;
 
 namespace PelviDor.Mobile.Application.Droid.Controls.Views
 {

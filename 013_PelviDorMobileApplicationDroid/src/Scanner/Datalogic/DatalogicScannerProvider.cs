@@ -14,6 +14,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Timers;
+using Environment = System.Environment;
 
 namespace PelviDor.Mobile.Application.Droid.Scanner.Datalogic
 {

@@ -10,7 +10,6 @@ using PelviDor.Mobile.Application.Core.ViewModels.Base;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Logic.Notifications;
 using JalvaNex.Libraries.Core.ViewModels.ContextualMenu;
-using PelviDor.Mobile.Application.Droid.Views.Contextual;
 using MvvmCross.Binding.Bindings.Target.Construction;
 using JalvaNex.Libraries.Droid.Support.V7.Views.ContextualMenu;
 using MvvmCross.Binding.BindingContext;

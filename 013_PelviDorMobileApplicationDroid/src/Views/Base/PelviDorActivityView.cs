@@ -30,11 +30,8 @@ using JalvaNex.Plugins.Notification.Messages;
 using JalvaNex.Plugins.Notification.Messages.TwoWay.Question;
 using JalvaNex.Plugins.Notification.Messages.TwoWay.Result;
 using PelviDor.Mobile.Application.Core.Messages;
-using PelviDor.Mobile.Application.Droid.Application;
 using PelviDor.Mobile.Application.Droid.Controls.Utilities;
 using PelviDor.Mobile.Application.Droid.Controls.Views;
-using PelviDor.Mobile.Application.Droid.Managers;
-using PelviDor.Mobile.Application.Droid.Utilities;
 using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Application.ViewModels.Base;
 using PelviDor.Mobile.Business.Logic.Notifications;
@@ -45,6 +42,7 @@ using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
 using MvvmCross;
 using MvvmCross.Droid.Support.V7.AppCompat;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
+using DialogCancelListenerEx = PelviDor.Mobile.Application.Droid.Controls.Utilities.DialogCancelListener;
 
 namespace PelviDor.Mobile.Application.Droid.Views.Base
 {
@@ -111,6 +109,8 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
 		public override bool SubscribeBusyNotifications => true;
 
 		protected ITextLanguageBinder TextSource => Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+
+		protected new PelviDorViewModel MyViewModel => ViewModel;
 
 		#endregion
 

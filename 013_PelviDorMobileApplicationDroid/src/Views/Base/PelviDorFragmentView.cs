@@ -30,6 +30,8 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
         private IMvxLanguageBinder _textSource;
         protected IMvxLanguageBinder TextSource => this._textSource ?? (this._textSource = Mvx.IoCProvider.Resolve<IMvxLanguageBinder>());
 
+        protected new TViewModel TypedViewModel => ViewModel as TViewModel;
+
         /// <summary>
         /// Menu item id to option id for the current menu; rebuilt whenever the menu is refreshed.
         /// </summary>
@@ -211,14 +213,14 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
                         // Options shown if room go in startingGroupId, the rest in startingGroupId
                         // + 1, which always lies in the overflow menu.
                         menu.Add(startingGroupId, groupId, 1, o.Text)
-                            .SetShowAsAction(ShowAsAction.IfRoom)
+                            .SetShowAsActionFlags(ShowAsAction.IfRoom)
                             .SetIcon(GetContextOptionResourceId(o.ImageId))
                             .SetEnabled(o.IsEnabled);
                     }
                     else
                     {
                         menu.Add(startingGroupId + 1, groupId, 1, o.Text)
-                            .SetShowAsAction(ShowAsAction.Never)
+                            .SetShowAsActionFlags(ShowAsAction.Never)
                             .SetEnabled(o.IsEnabled);
                     }
 

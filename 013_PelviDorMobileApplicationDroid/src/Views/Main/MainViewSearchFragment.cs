@@ -8,7 +8,6 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
-using PelviDor.Mobile.Application.Droid.Utils;
 using JalvaNex.Libraries.Droid.Support.V7.Components.Controls;
 using JalvaNex.Libraries.Droid.Utils;
 using JalvaNex.Libraries.Core.Logger;

@@ -21,11 +21,9 @@ using Android.Widget;
 using Google.Places;
 using PelviDor.Mobile.Application.Core.Messages;
 using PelviDor.Mobile.Application.Core.ViewModels.Maps;
-using PelviDor.Mobile.Application.Droid.Controls.Extensions;
 using PelviDor.Mobile.Application.Droid.Controls.Views.Maps;
 using PelviDor.Mobile.Application.Droid.Controls.Views.PlacePicker;
 using PelviDor.Mobile.Application.Droid.Views.Base;
-using PelviDor.Mobile.Application.Droid.Views.Dialogs;
 using PelviDor.Mobile.Application.Droid.Views.Maps.ContractResolver;
 using PelviDor.Mobile.Application.ViewModels.Maps;
 using PelviDor.Mobile.Business.Logic.Operation;
@@ -54,6 +52,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.Maps
         /// Resolved from the MvvmCross IoC container on first use, then cached in the field.
         /// </summary>
         protected IMvxLanguageBinder TextSource => _textSource ??= MvvmCross.Mvx.IoCProvider.Resolve<IMvxLanguageBinder>();
+        protected JalvaNex.Plugins.Notification.INotificationService NotificationManager => MvvmCross.Mvx.IoCProvider.Resolve<JalvaNex.Plugins.Notification.INotificationService>();
         #region Atributes
         /// <summary>
         /// Request codes tell the two results apart in ExecuteOnActivityResultReceived, so they

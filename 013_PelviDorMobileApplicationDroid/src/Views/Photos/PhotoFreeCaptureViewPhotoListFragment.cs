@@ -2,8 +2,6 @@ namespace PelviDor.Mobile.Application.Droid.Views.Photos
 {
     using Android.OS;
     using JalvaNex.Libraries.Droid.Support.V4.Components.Controls;
-    using PelviDor.Mobile.Application.Droid.Controls.Photos;
-    using PelviDor.Mobile.Application.Droid.Messages;
     using PelviDor.Mobile.Application.Droid.Views.Base;
     using PelviDor.Mobile.Application.ViewModels;
 

@@ -4,7 +4,6 @@ using Android.Runtime;
 using Android.Views;
 using PelviDor.Mobile.Application.Core.Messages;
 using PelviDor.Mobile.Application.Core.ViewModels.PlanRoute;
-using PelviDor.Mobile.Application.Droid.Utils;
 using PelviDor.Mobile.Application.Droid.Views.Base;
 using PelviDor.Mobile.Application.Droid.Views.Main;
 using PelviDor.Mobile.Application.ViewModels;

@@ -8,5 +8,6 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Assign {
         NewFranchise = 2,
         UserFranchise = 3,
         Refuse = 4,
+        UNKNOWN = NoAnswer,
     }
 }

@@ -33,6 +33,9 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Assign {
     public enum VolumesStateEnum {
         Valid,
         Invalid,
-        Complete
+        Complete,
+        UNKNOWKN,
+        ERROR = Invalid,
+        VALID = Valid
     }
 }

@@ -34,5 +34,17 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Assign
             Question = (FranchiseAssignmentQuestion)parameters[0];
             AssignAnswer = assignAnswer;
         }
+
+        /// <summary>
+        /// The driver's choice among the question's options: a chosen option is the Yes answer,
+        /// no choice the No answer.
+        /// </summary>
+        public NotificationAskFranchiseResult(FranchiseAssignAnswerTypeEnum assignAnswer, List<object> parameters)
+            : this(assignAnswer == FranchiseAssignAnswerTypeEnum.NoAnswer
+                    ? JalvaNex.Plugins.Notification.Messages.TwoWay.Question.NotificationTwoWayAnswersEnum.No
+                    : JalvaNex.Plugins.Notification.Messages.TwoWay.Question.NotificationTwoWayAnswersEnum.Yes,
+                assignAnswer, parameters)
+        {
+        }
     }
 }

@@ -35,6 +35,66 @@ namespace PelviDor.Mobile.Application.Core.Models.Maps
         /// <summary>
         /// User Selected
         /// </summary>
-        UserSelected
+        UserSelected,
+
+        /// <summary>
+        /// Origin
+        /// </summary>
+        Origin,
+
+        /// <summary>
+        /// Origin Selected
+        /// </summary>
+        OriginSelected,
+
+        /// <summary>
+        /// Destination
+        /// </summary>
+        Destination,
+
+        /// <summary>
+        /// Destination Selected
+        /// </summary>
+        DestinationSelected,
+
+        /// <summary>
+        /// Parcel
+        /// </summary>
+        Parcel,
+
+        /// <summary>
+        /// Parcel Selected
+        /// </summary>
+        ParcelSelected,
+
+        /// <summary>
+        /// Open and idle
+        /// </summary>
+        OpenIdle,
+
+        /// <summary>
+        /// Open and idle, marked
+        /// </summary>
+        OpenIdleMark,
+
+        /// <summary>
+        /// Closed and idle
+        /// </summary>
+        ClosedIdle,
+
+        /// <summary>
+        /// Open and in operation
+        /// </summary>
+        OpenInOperation,
+
+        /// <summary>
+        /// Open and in operation, marked
+        /// </summary>
+        OpenInOperationMark,
+
+        /// <summary>
+        /// Closed and in operation
+        /// </summary>
+        ClosedInOperation
     }
 }

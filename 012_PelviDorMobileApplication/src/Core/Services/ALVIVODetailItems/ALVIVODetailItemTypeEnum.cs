@@ -66,6 +66,41 @@ namespace PelviDor.Mobile.Application.Core.Services.ALVIVODetailItems
         /// <summary>
         /// MultiselectList input
         /// </summary>
-        MultiSelectList
+        MultiSelectList,
+
+        /// <summary>
+        /// Hyperlink input
+        /// </summary>
+        Hyperlink,
+
+        /// <summary>
+        /// Coordinates input
+        /// </summary>
+        Coordinates,
+
+        /// <summary>
+        /// Barcode input (a single code)
+        /// </summary>
+        Barcode,
+
+        /// <summary>
+        /// Received volumes input: the package list
+        /// </summary>
+        VolumesReceived = PackageList,
+
+        /// <summary>
+        /// Date and Time input
+        /// </summary>
+        Datetime = Date,
+
+        /// <summary>
+        /// Text input
+        /// </summary>
+        String = Text,
+
+        /// <summary>
+        /// Boolean input
+        /// </summary>
+        Boolean = Bool
     }
 }

@@ -132,14 +132,14 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.PlanRoute
             }
         }
 
-        public ICommand ConfirmServicesGrouptypesCommand => _confirmServicesGrouptypesCommand;
-        public ICommand CancelServicesGroupTypesCommand => _cancelServicesGroupTypesCommand;
+        public IMvxCommand ConfirmServicesGrouptypesCommand => _confirmServicesGrouptypesCommand;
+        public IMvxCommand CancelServicesGroupTypesCommand => _cancelServicesGroupTypesCommand;
 
         #endregion Properties
 
         #region Commands
-        private readonly ICommand _confirmServicesGrouptypesCommand;
-        private readonly ICommand _cancelServicesGroupTypesCommand;
+        private readonly IMvxCommand _confirmServicesGrouptypesCommand;
+        private readonly IMvxCommand _cancelServicesGroupTypesCommand;
         #endregion
 
         #region Constructor

@@ -1,5 +1,4 @@
 using Android.Views;
-using PelviDor.Mobile.Application.Droid.Controls.Views.SignatureFragments;
 using PelviDor.Mobile.Application.ViewModels.Signatures;
 using PelviDor.Mobile.Business.Entities.Operation;
 using JalvaNex.Libraries.Droid.Support.V4.Components.Adapters;

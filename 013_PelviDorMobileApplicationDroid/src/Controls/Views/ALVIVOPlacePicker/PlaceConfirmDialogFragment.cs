@@ -4,6 +4,7 @@ using Android.Graphics;
 using Android.OS;
 using Android.Support.Transitions;
 using Android.Support.V7.App;
+using AlertDialog = Android.Support.V7.App.AlertDialog;
 using Android.Views;
 using Android.Widget;
 using FFImageLoading;

@@ -8,6 +8,7 @@ using MvvmCross;
 using MvvmCross.Localization;
 using MvvmCross.Platforms.Android;
 using System;
+using DetailItemIntDialogFragment = PelviDor.Mobile.Application.Droid.Controls.Views.NumberPickerDialogFragment;
 
 namespace PelviDor.Mobile.Application.Droid.Controls.Views.DetailItems
 {

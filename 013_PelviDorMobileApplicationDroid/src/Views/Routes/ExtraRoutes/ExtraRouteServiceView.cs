@@ -12,21 +12,15 @@ using PelviDor.Mobile.Application.Core.Models.Routes;
 using PelviDor.Mobile.Application.Core.ViewModels;
 using PelviDor.Mobile.Application.Core.ViewModels.Routes.ExtraRoutes;
 using PelviDor.Mobile.Application.Droid.Controls.Utilities;
-using PelviDor.Mobile.Application.Droid.Controls.Utilities.ListAdapter;
-using PelviDor.Mobile.Application.Droid.Extensions;
-using PelviDor.Mobile.Application.Droid.Messages;
 using PelviDor.Mobile.Application.Droid.Views.Base;
 using PelviDor.Mobile.Application.Droid.Controls;
-using PelviDor.Mobile.Application.Droid.Messages.Plugins.Barcode;
-using PelviDor.Mobile.Application.Droid.Messages.Plugins.Notification;
-using PelviDor.Mobile.Application.Droid.Messages.Plugins.Notification.CallBacks;
-using PelviDor.Mobile.Application.Droid.Messages.Plugins.Platform;
 using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Application.ViewModels.Routes.ExtraRoutes;
 using MvvmCross.Droid.Support.V7.RecyclerView.ItemTemplates;
 using MvvmCross.Platforms.Android.Binding.Views;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using Plugin.CurrentActivity;
+using DialogButtonType = Android.Content.DialogButtonType;
 
 namespace PelviDor.Mobile.Application.Droid.Views.Routes.ExtraRoutes
 {

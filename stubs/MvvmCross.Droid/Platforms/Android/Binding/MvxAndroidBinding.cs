@@ -1,8 +1,8 @@
 // Stand-in for MvvmCross's Android binding (MvvmCross.Platforms.Android.Binding.*) written for this
 // project: the Android binding context that inflates layouts for a data context, the base of the
 // app's own target bindings, weak event subscriptions of views, and the bindable list views.
-// Layout files are not on this machine, so inflating makes the views the stand-in makes; the
-// app's own bindings are made through the registry in code.
+// Inflating reads the app's layout files through the Android stand-in's inflater; the app's own
+// bindings are made through the registry in code.
 using System;
 using System.Collections;
 using System.Reflection;

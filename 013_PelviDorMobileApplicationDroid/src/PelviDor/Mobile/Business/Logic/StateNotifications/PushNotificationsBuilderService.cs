@@ -29,6 +29,7 @@ using JalvaNex.Plugins.Notification;
 using MvvmCross;
 using MvvmCross.Localization;
 using MvvmCross.Platforms.Android;
+using Resource = PelviDor.Mobile.Application.Droid.Resource;
 
 namespace PelviDor.Mobile.Business.Logic.StateNotifications
 {
@@ -314,7 +315,7 @@ namespace PelviDor.Mobile.Business.Logic.StateNotifications
 
             // Assigned directly, so GetCountOverdueTasksAsync must give a numeric string for
             // SendNotification's parsing to succeed.
-            LateTasksCount = await messagesList.GetCountOverdueTasksAsync();
+            LateTasksCount = (await messagesList.GetCountOverdueTasksAsync()).ToString();
 
             var parameterShowViewActive = await GetNotificationsViewActiveParameter();
 

@@ -1,0 +1,161 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Views;
+using JalvaNex.Libraries.Core.Services.LanguageBinder;
+using JalvaNex.Libraries.Droid.Support.V7.Views;
+using MvvmCross;
+using MvvmCross.Platforms.Android.Binding.BindingContext;
+using MvvmCross.Views;
+using PelviDor.Mobile.Application.ViewModels;
+using PelviDor.Mobile.Application.ViewModels.Base;
+using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
+
+namespace PelviDor.Mobile.Application.Droid.Views.Base
+{
+    /// <summary>
+    /// A screen shown inside a host activity: what the host and the presenter read of it.
+    /// </summary>
+    public abstract class PelviDorHostedFragmentView : AppCompatFragmentBase
+    {
+        /// <summary>
+        /// Whether the host's toolbar scrolls away with this screen's content.
+        /// </summary>
+        public virtual bool AnimateToolbar => false;
+
+        /// <summary>
+        /// Whether showing this screen replaces the host's current fragment even when it is of the
+        /// same type.
+        /// </summary>
+        public virtual bool AlwaysReplaceFragment => false;
+
+        /// <summary>
+        /// When set, the child fragment shown inside this screen builds the options menu.
+        /// </summary>
+        protected bool DelegateContextOptionsToChild { get; set; }
+
+        protected ITextLanguageBinder TextSource => Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+
+        /// <summary>
+        /// Back pressed on this screen; true when handled here.
+        /// </summary>
+        protected virtual bool OnBackPressed()
+        {
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// A hosted screen of a view model: layout Fragment_ plus the class name, bound to the view
+    /// model, which the host view model hosts while the screen is shown.
+    /// </summary>
+    public abstract class PelviDorHostedFragmentView<TViewModel> : PelviDorHostedFragmentView
+        where TViewModel : PelviDorViewModel
+    {
+        private TViewModel _subscribedViewModel;
+
+        public new TViewModel ViewModel
+        {
+            get => base.ViewModel as TViewModel;
+            set => base.ViewModel = value;
+        }
+
+        protected new TViewModel TypedViewModel => ViewModel;
+
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {
+            this.HasOptionsMenu = !DelegateContextOptionsToChild;
+
+            base.OnCreateView(inflater, container, savedInstanceState);
+
+            string layoutName = $"Fragment_{this.GetType().Name}";
+            FieldInfo layoutId = typeof(Resource.Layout).GetField(layoutName);
+            if (layoutId == null)
+            {
+                throw new Android.Content.Res.Resources.NotFoundException(layoutName);
+            }
+
+            return this.BindingInflate((int)layoutId.GetRawConstantValue(), null);
+        }
+
+        public override void OnResume()
+        {
+            base.OnResume();
+
+            if (TypedViewModel != null && _subscribedViewModel != TypedViewModel)
+            {
+                if (_subscribedViewModel != null)
+                {
+                    _subscribedViewModel.PropertyChanged -= OnPropertyChanged;
+                }
+
+                _subscribedViewModel = TypedViewModel;
+                _subscribedViewModel.PropertyChanged += OnPropertyChanged;
+            }
+
+            // The host view model passes its commands and menu on to the screen it hosts.
+            if ((Activity as IMvxView)?.ViewModel is HostViewModel host && TypedViewModel != null)
+            {
+                _ = host.OnHostedViewShownAsync(TypedViewModel);
+            }
+        }
+
+        public override void OnDestroy()
+        {
+            if (_subscribedViewModel != null)
+            {
+                _subscribedViewModel.PropertyChanged -= OnPropertyChanged;
+                _subscribedViewModel = null;
+            }
+
+            base.OnDestroy();
+        }
+
+        protected virtual void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+        }
+
+        protected virtual Task OnCancelAsync(NotificationCancelMessage msg)
+        {
+            if (msg.GotoMain)
+            {
+                TypedViewModel?.GoToMainCommand.Execute(null);
+            }
+
+            return Task.FromResult(true);
+        }
+
+        /// <summary>
+        /// Lets the user pick one of the options; gives its index, or -1 when the dialog is cancelled.
+        /// </summary>
+        protected Task<int> ShowSimpleSelectionDialogAsync(string title, IList<string> options)
+        {
+            var selection = new TaskCompletionSource<int>();
+
+            var builder = new AlertDialog.Builder(Activity);
+            builder.SetTitle(title);
+            builder.SetItems(options.ToArray(), (sender, args) => selection.TrySetResult(args.Which));
+            builder.SetOnCancelListener(new DialogCancelListener(() => selection.TrySetResult(-1)));
+            Activity.RunOnUiThread(() => builder.Show());
+
+            return selection.Task;
+        }
+
+        private class DialogCancelListener : Java.Lang.Object, IDialogInterfaceOnCancelListener
+        {
+            private readonly System.Action _onCancel;
+
+            public DialogCancelListener(System.Action onCancel)
+            {
+                _onCancel = onCancel;
+            }
+
+            public void OnCancel(IDialogInterface dialog) => _onCancel();
+        }
+    }
+}
