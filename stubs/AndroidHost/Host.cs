@@ -23,9 +23,11 @@ namespace AndroidHost
     internal sealed class Host
     {
         private const string Help = @"Actions (one a line):
-  show                         print the screen on top again
+  show [Path]                  print the screen on top again, or the value at a path of its view model
   set <Property> <value>       set a property of the view model on top, as a bound view would
   run <Command> [argument]     run a command of the view model on top; @List[i] is an item of its list List
+                               (names are paths, as in bindings: List[i].Name)
+  select <List> <@item>        add the item to a list of the view model, as a tapped selectable list does
   views                        list the views of the screen; click <n>, type <n> <text>, done <n> act on them
   menu [n]                     list the options menu, or select its item n; home presses the home button
   answer <positive|negative|neutral|item n>   answer the open dialog
@@ -121,6 +123,15 @@ namespace AndroidHost
                     Console.WriteLine(Help);
                     return false;
                 case "show":
+                    if (rest != null)
+                    {
+                        var value = Reflection.Path(TopViewModel(), rest);
+                        Console.WriteLine(Reflection.Describe(value, value is IEnumerable && !(value is string) ? 0 : 1));
+                        return false;
+                    }
+                    return true;
+                case "select":
+                    Select(rest);
                     return true;
                 case "set":
                     SetProperty(rest);
@@ -322,14 +333,24 @@ namespace AndroidHost
             var end = DateTime.UtcNow + most;
             string last = null;
             var quiet = 0;
-            while (DateTime.UtcNow < end && quiet < 5)
+            while (DateTime.UtcNow < end && quiet < 10)
             {
                 Thread.Sleep(100);
                 Android.OS.Looper.MainLooper?.RunPending();
                 var now = Snapshot();
-                quiet = now == last ? quiet + 1 : 0;
+                quiet = now == last && !Busy() ? quiet + 1 : 0;
                 last = now;
             }
+        }
+
+        /// <summary>
+        /// Whether a view model of the screen shows that it is working.
+        /// </summary>
+        private static bool Busy()
+        {
+            var top = ActivityThread.Current.TopActivity;
+            return top != null && Screens(top).Select(Reflection.ViewModelOf)
+                .Any(vm => vm?.GetType().GetProperty("IsBusy")?.GetValue(vm) is true);
         }
 
         private string Snapshot()
@@ -374,19 +395,30 @@ namespace AndroidHost
         {
             var parts = (text ?? string.Empty).Split(' ', 2);
             var viewModel = TopViewModel();
-            var property = viewModel.GetType().GetProperty(parts[0], System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase)
-                           ?? throw new ArgumentException($"{viewModel.GetType().Name} has no property {parts[0]}.");
+            var (owner, name) = Reflection.Owner(viewModel, parts[0]);
+            var property = owner.GetType().GetProperty(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase)
+                           ?? throw new ArgumentException($"{owner.GetType().Name} has no property {name}.");
             var value = parts.Length > 1 ? parts[1] : string.Empty;
-            property.SetValue(viewModel, value.StartsWith("@") ? Reflection.Argument(viewModel, value) : Reflection.Convert(value, property.PropertyType));
+            property.SetValue(owner, value.StartsWith("@") ? Reflection.Argument(viewModel, value) : Reflection.Convert(value, property.PropertyType));
+        }
+
+        /// <summary>
+        /// Adds an item to a list of the view model, as a selectable list view does when it is tapped.
+        /// </summary>
+        private static void Select(string text)
+        {
+            var parts = (text ?? string.Empty).Split(' ', 2);
+            var viewModel = TopViewModel();
+            var list = Reflection.Path(viewModel, parts[0]) as IList ?? throw new ArgumentException($"{parts[0]} is not a list.");
+            list.Add(Reflection.Argument(viewModel, parts.Length > 1 ? parts[1] : null));
         }
 
         private static void RunCommand(string text)
         {
             var parts = (text ?? string.Empty).Split(' ', 2);
             var viewModel = TopViewModel();
-            var property = viewModel.GetType().GetProperty(parts[0], System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase);
-            var command = property?.GetValue(viewModel) as ICommand
-                          ?? throw new ArgumentException($"{viewModel.GetType().Name} has no command {parts[0]}.");
+            var command = Reflection.Path(viewModel, parts[0]) as ICommand
+                          ?? throw new ArgumentException($"{parts[0]} is not a command.");
             var argument = Reflection.Argument(viewModel, parts.Length > 1 ? parts[1] : null);
             var parameterType = command.GetType().GetInterfaces().Concat(new[] { command.GetType() })
                 .SelectMany(t => t.IsGenericType ? t.GetGenericArguments() : Type.EmptyTypes)
@@ -451,6 +483,8 @@ namespace AndroidHost
 
         private static bool Menu(Activity top, string item)
         {
+            // Opening the menu prepares it again, as Android does each time it is shown.
+            top.InvalidateOptionsMenu();
             var menu = top.OptionsMenu;
             if (menu == null || menu.Size() == 0)
             {

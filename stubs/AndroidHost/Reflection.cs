@@ -55,7 +55,7 @@ namespace AndroidHost
         {
             try
             {
-                return view?.GetType().GetProperty("ViewModel", BindingFlags.Public | BindingFlags.Instance)?.GetValue(view);
+                return (view as MvvmCross.Views.IMvxView)?.ViewModel;
             }
             catch (TargetInvocationException)
             {
@@ -152,22 +152,41 @@ namespace AndroidHost
         /// </summary>
         public static object Argument(object viewModel, string text)
         {
-            if (text == null || !text.StartsWith("@"))
+            return text == null || !text.StartsWith("@") ? text : Path(viewModel, text.Substring(1));
+        }
+
+        /// <summary>
+        /// The value at a path of properties from the view model, as a binding's source path:
+        /// "Name", "Name[i]" (the i-th item of a list), "Name[i].Other".
+        /// </summary>
+        public static object Path(object viewModel, string path)
+        {
+            var value = viewModel;
+            foreach (var step in path.Split('.'))
             {
-                return text;
+                var name = step;
+                int? index = null;
+                var open = name.IndexOf('[');
+                if (open > 0 && name.EndsWith("]"))
+                {
+                    index = int.Parse(name.Substring(open + 1, name.Length - open - 2), CultureInfo.InvariantCulture);
+                    name = name.Substring(0, open);
+                }
+                var property = value.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase)
+                               ?? throw new ArgumentException($"{value.GetType().Name} has no property {name}.");
+                value = property.GetValue(value);
+                value = index.HasValue ? ((IEnumerable)value).Cast<object>().ElementAt(index.Value) : value;
             }
-            var name = text.Substring(1);
-            int? index = null;
-            var open = name.IndexOf('[');
-            if (open > 0 && name.EndsWith("]"))
-            {
-                index = int.Parse(name.Substring(open + 1, name.Length - open - 2), CultureInfo.InvariantCulture);
-                name = name.Substring(0, open);
-            }
-            var property = viewModel.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase)
-                           ?? throw new ArgumentException($"The view model has no property {name}.");
-            var value = property.GetValue(viewModel);
-            return index.HasValue ? ((IEnumerable)value).Cast<object>().ElementAt(index.Value) : value;
+            return value;
+        }
+
+        /// <summary>
+        /// The object holding the last property of a path, and that property's name.
+        /// </summary>
+        public static (object Owner, string Name) Owner(object viewModel, string path)
+        {
+            var dot = path.LastIndexOf('.');
+            return dot < 0 ? (viewModel, path) : (Path(viewModel, path.Substring(0, dot)), path.Substring(dot + 1));
         }
 
         /// <summary>

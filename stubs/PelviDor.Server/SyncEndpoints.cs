@@ -311,7 +311,8 @@ namespace PelviDor.Server
             {
                 return;
             }
-            var number = ServerStore.Text(parameters, "ServiceNumber");
+            // A completed execution names its service as the parent of what it did.
+            var number = ServerStore.Text(parameters, "ServiceNumber") ?? ServerStore.Text(parameters, "ParentServiceNumber");
             var service = store.Array("Services").OfType<JsonObject>()
                 .FirstOrDefault(s => ServerStore.Text(s, "Number") == number
                                      && ServerStore.Text(s, "AssignedFranchiseID") == caller.FranchiseID);
@@ -339,6 +340,7 @@ namespace PelviDor.Server
             }
             service["LastChangeSourceUser"] = caller.UserID;
             store.Touch(ServiceUid(service));
+            Console.WriteLine($"{type} from {caller.UserID}: service {number} is {ServerStore.Text(service, "CurrentState")}");
         }
 
         public static async Task<JsonObject> ReadJsonAsync(HttpRequest request)

@@ -273,6 +273,11 @@ namespace Android.Support.V4.App
                 OnResume();
                 IsResumed = true;
                 _childFragmentManager?.Dispatch(f => f.ResumeNow());
+                if (HasOptionsMenu)
+                {
+                    // A fragment with a menu that comes to the screen makes the host build its menu again.
+                    Activity?.InvalidateOptionsMenu();
+                }
             }
         }
 
@@ -505,33 +510,52 @@ namespace Android.Support.V4.App
         {
         }
 
-        protected override void CreateFragmentOptionsMenus(IMenu menu)
+        protected override bool CreateFragmentOptionsMenus(IMenu menu)
         {
-            _supportFragmentManager?.Dispatch(f =>
+            var show = false;
+            foreach (var f in MenuFragments(_supportFragmentManager))
             {
-                if (f.HasOptionsMenu && !f.IsHidden)
-                {
-                    f.OnCreateOptionsMenu(menu, new MenuInflater(this));
-                    f.OnPrepareOptionsMenu(menu);
-                }
-            });
+                f.OnCreateOptionsMenu(menu, new MenuInflater(this));
+                show = true;
+            }
+            return show;
+        }
+
+        protected override bool PrepareFragmentOptionsMenus(IMenu menu)
+        {
+            var show = false;
+            foreach (var f in MenuFragments(_supportFragmentManager))
+            {
+                f.OnPrepareOptionsMenu(menu);
+                show = true;
+            }
+            return show;
         }
 
         public override bool SelectOptionsItem(IMenuItem item)
         {
-            if (OnOptionsItemSelected(item))
+            return OnOptionsItemSelected(item) || MenuFragments(_supportFragmentManager).Any(f => f.OnOptionsItemSelected(item));
+        }
+
+        /// <summary>
+        /// The shown fragments with a menu, each followed by its children's, as Android dispatches
+        /// menu calls.
+        /// </summary>
+        static IEnumerable<Fragment> MenuFragments(FragmentManager manager)
+        {
+            var fragments = new List<Fragment>();
+            manager?.Dispatch(fragments.Add);
+            foreach (var f in fragments.Where(f => !f.IsHidden))
             {
-                return true;
-            }
-            var handled = false;
-            _supportFragmentManager?.Dispatch(f =>
-            {
-                if (!handled && f.HasOptionsMenu && !f.IsHidden)
+                if (f.HasOptionsMenu)
                 {
-                    handled = f.OnOptionsItemSelected(item);
+                    yield return f;
                 }
-            });
-            return handled;
+                foreach (var child in MenuFragments(f.ChildFragmentManagerIfAny))
+                {
+                    yield return child;
+                }
+            }
         }
 
         public void SupportInvalidateOptionsMenu() => InvalidateOptionsMenu();

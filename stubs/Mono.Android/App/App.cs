@@ -433,16 +433,17 @@ namespace Android.App
         void BuildOptionsMenu()
         {
             var menu = new Android.Views.Menu();
-            var show = OnCreateOptionsMenu(menu);
-            CreateFragmentOptionsMenus(menu);
-            OnPrepareOptionsMenu(menu);
-            _optionsMenu = show ? menu : new Android.Views.Menu();
+            // As Android does: the activity's menu, then its fragments'; then each prepares it.
+            var show = OnCreateOptionsMenu(menu) | CreateFragmentOptionsMenus(menu);
+            var prepared = OnPrepareOptionsMenu(menu) | PrepareFragmentOptionsMenus(menu);
+            _optionsMenu = show && prepared ? menu : new Android.Views.Menu();
         }
 
         /// <summary>The support library's activities add their fragments' menus here.</summary>
-        protected virtual void CreateFragmentOptionsMenus(IMenu menu)
-        {
-        }
+        protected virtual bool CreateFragmentOptionsMenus(IMenu menu) => false;
+
+        /// <summary>The support library's activities let their fragments prepare the menu here.</summary>
+        protected virtual bool PrepareFragmentOptionsMenus(IMenu menu) => false;
 
         /// <summary>The user picks an item of the options menu (or the home button, Android.Resource.Id.Home).</summary>
         public virtual bool SelectOptionsItem(IMenuItem item) => OnOptionsItemSelected(item);

@@ -289,7 +289,8 @@ namespace Android.Content.Res
     /// <summary>The app's assets: files under the "assets" folder of the app's data folder.</summary>
     public class AssetManager : Java.Lang.Object
     {
-        static string Root => Path.Combine(ActivityThread.Current.DataDirectory, "assets");
+        // What the app ships beside its assembly stands for the package's assets.
+        static string Root => AppContext.BaseDirectory;
 
         public Stream Open(string fileName) => File.OpenRead(Path.Combine(Root, fileName));
 

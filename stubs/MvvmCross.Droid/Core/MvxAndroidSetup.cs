@@ -36,6 +36,8 @@ namespace MvvmCross.Platforms.Android.Core
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<IMvxAndroidCurrentTopActivity, MvxAndroidCurrentTopActivity>();
             Mvx.IoCProvider.RegisterSingleton<MvvmCross.Platforms.Android.Binding.ResourceHelpers.IMvxAppResourceTypeFinder>(
                 new MvvmCross.Platforms.Android.Binding.ResourceHelpers.MvxAppResourceTypeFinder(ExecutableAssembly));
+            Mvx.IoCProvider.RegisterSingleton<MvvmCross.Base.IMvxResourceLoader>(new MvvmCross.Plugin.ResourceLoader.Platforms.Android.MvxAndroidResourceLoader());
+            Mvx.IoCProvider.RegisterSingleton<MvvmCross.UI.IMvxNativeColor>(new MvvmCross.Plugin.Color.Platforms.Android.MvxAndroidColor());
             base.InitializeFirstChance();
         }
 

@@ -75,10 +75,6 @@ namespace MvvmCross.Droid.Support.V7.AppCompat
 
             base.OnCreate(bundle);
             ViewModel?.ViewCreated();
-            if (_viewModel != null && Mvx.IoCProvider.TryResolve(out IMvxAndroidViewPresenter presenter) && presenter is MvxAndroidViewPresenter androidPresenter)
-            {
-                androidPresenter.OnActivityCreated(this);
-            }
         }
 
         public override void SetContentView(int layoutResId)
@@ -90,6 +86,12 @@ namespace MvvmCross.Droid.Support.V7.AppCompat
         protected override void OnStart()
         {
             base.OnStart();
+            // Fragments waiting for this activity are shown once its content is set, as a
+            // transaction committed while it was created runs when it starts.
+            if (_viewModel != null && Mvx.IoCProvider.TryResolve(out IMvxAndroidViewPresenter presenter) && presenter is MvxAndroidViewPresenter androidPresenter)
+            {
+                androidPresenter.OnActivityCreated(this);
+            }
             ViewModel?.ViewAppearing();
         }
 

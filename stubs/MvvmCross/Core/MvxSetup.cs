@@ -155,12 +155,13 @@ namespace MvvmCross.Core
             var app = CreateApp() ?? throw new MvxException("CreateApp returned no app");
             Mvx.IoCProvider.RegisterSingleton(app);
             Mvx.IoCProvider.RegisterSingleton<IMvxViewModelLocatorCollection>(app);
-            InitializeValueConverters();
             InitializeViewModelTypeFinder();
             InitializeViewsContainer();
             InitializeViewDispatcher();
             LoadPlugins(pluginManager);
             InitializeApp(pluginManager, app);
+            // As the binding builder does at last chance: converters may use what the app registers.
+            InitializeValueConverters();
             InitializeViewLookup();
             InitializeLastChance();
             _setupLog?.Trace("Setup: Secondary end");

@@ -7,6 +7,7 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Views;
+using JalvaNex.Libraries.Core.Messages.OneWay;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using JalvaNex.Libraries.Droid.Support.V7.Views;
 using MvvmCross;
@@ -14,6 +15,7 @@ using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Views;
 using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Application.ViewModels.Base;
+using PelviDor.Mobile.Presentation.Logic.Common;
 using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
 
 namespace PelviDor.Mobile.Application.Droid.Views.Base
@@ -57,7 +59,17 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
     public abstract class PelviDorHostedFragmentView<TViewModel> : PelviDorHostedFragmentView
         where TViewModel : PelviDorViewModel
     {
+        /// <summary>
+        /// Items of this screen's options go after the host activity's own.
+        /// </summary>
+        private const int FirstOptionItemId = 1000;
+
         private TViewModel _subscribedViewModel;
+
+        /// <summary>
+        /// Menu item id to option id of the options this screen added to the menu.
+        /// </summary>
+        private readonly Dictionary<int, string> _menuOptions = new Dictionary<int, string>();
 
         public new TViewModel ViewModel
         {
@@ -114,6 +126,81 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
             }
 
             base.OnDestroy();
+        }
+
+        protected override void SubscribeMessageEvents()
+        {
+            base.SubscribeMessageEvents();
+
+            // The view model tells its views to build the menu again on its own channel.
+            if (TypedViewModel != null)
+            {
+                SubscribeEvent<NotificationUpdateSimpleMenuMessage>(OnUpdateMenuAsync, TypedViewModel.ViewModelContext);
+            }
+        }
+
+        private Task OnUpdateMenuAsync(NotificationUpdateSimpleMenuMessage message)
+        {
+            Activity?.RunOnUiThread(Activity.InvalidateOptionsMenu);
+            return Task.CompletedTask;
+        }
+
+        public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
+        {
+            base.OnCreateOptionsMenu(menu, inflater);
+            AddContextOptions(menu);
+        }
+
+        public override void OnPrepareOptionsMenu(IMenu menu)
+        {
+            AddContextOptions(menu);
+            base.OnPrepareOptionsMenu(menu);
+        }
+
+        public override bool OnOptionsItemSelected(IMenuItem item)
+        {
+            if (_menuOptions.TryGetValue(item.ItemId, out var optionId))
+            {
+                if (TypedViewModel != null && TypedViewModel.ProcessOptionCommand.CanExecute(optionId))
+                {
+                    TypedViewModel.ProcessOptionCommand.Execute(optionId);
+                }
+
+                return true;
+            }
+
+            return base.OnOptionsItemSelected(item);
+        }
+
+        /// <summary>
+        /// Puts the active context options of the view model in the menu, in place of the ones
+        /// added before; none when a child screen builds the menu.
+        /// </summary>
+        private void AddContextOptions(IMenu menu)
+        {
+            foreach (var itemId in _menuOptions.Keys)
+            {
+                menu.RemoveItem(itemId);
+            }
+
+            _menuOptions.Clear();
+            if (DelegateContextOptionsToChild || TypedViewModel?.AvailableContextCommands == null)
+            {
+                return;
+            }
+
+            var nextItemId = FirstOptionItemId;
+            foreach (var option in TypedViewModel.AvailableContextCommands.Where(o => o.IsActive))
+            {
+                var item = menu.Add(0, nextItemId, 1, option.Text).SetEnabled(option.IsEnabled);
+                if (option.ImageId != null && Activity != null)
+                {
+                    item.SetIcon(Resources.GetIdentifier(option.ImageId, "drawable", Activity.PackageName));
+                }
+
+                item.SetShowAsAction(option is OptionExtended extended && !extended.VisibleIfPossible ? ShowAsAction.Never : ShowAsAction.IfRoom);
+                _menuOptions.Add(nextItemId++, option.Id);
+            }
         }
 
         protected virtual void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
