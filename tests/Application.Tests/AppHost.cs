@@ -166,52 +166,6 @@ namespace Application.Tests
         }
 
         /// <summary>
-        /// The main screen once the courier 0010100042 has signed in (signs in the first time).
-        /// </summary>
-        public static async Task<PelviDor.Mobile.Application.ViewModels.MainViewModel> SignedInAsync()
-        {
-            var login = await AppHost.StartToLoginAsync();
-            var main = AppHost.Screens.Find<PelviDor.Mobile.Application.ViewModels.MainViewModel>();
-            if (main != null)
-            {
-                return main;
-            }
-
-            var mark = AppHost.Screens.Shown.Count;
-            SignIn(login, "0010100042", "ruta42");
-            return await AppHost.Screens.WaitForAsync<PelviDor.Mobile.Application.ViewModels.MainViewModel>(mark);
-        }
-
-        /// <summary>
-        /// The service in the first list (page) of the main screen, once the background download
-        /// has brought it (fails after 30 s).
-        /// </summary>
-        public static async Task<(PelviDor.Mobile.Application.ViewModels.Main.MainItemFilteredListViewModel Page, PelviDor.Mobile.Busines.Entities.Operation.IServicePresentation Service)> WaitForServiceAsync(PelviDor.Mobile.Application.ViewModels.MainViewModel main, string serviceNumber)
-        {
-            for (var waited = 0; waited < 150; waited++)
-            {
-                var page = main.ServicesViewModel?.ServiceTypes?.FirstOrDefault();
-                var service = page?.GroupedServices?.SelectMany(g => g.ChildrenAsObservable).FirstOrDefault(s => s.Id == serviceNumber);
-                if (service != null)
-                {
-                    return (page, service);
-                }
-                await Task.Delay(200);
-            }
-            throw new TimeoutException($"Service {serviceNumber} not listed; notified: {string.Join(" | ", AppHost.Notifications.Select(n => n.Message))}");
-        }
-
-        /// <summary>
-        /// Runs the screen's advance option and waits for the next screen of the type.
-        /// </summary>
-        public static Task<T> AdvanceAsync<T>(JalvaNex.Libraries.Core.ViewModels.ContextualMenu.ContextualMenuViewModel screen) where T : class, IMvxViewModel
-        {
-            var mark = AppHost.Screens.Shown.Count;
-            screen.ProcessOptionCommand.Execute(PelviDor.Mobile.Presentation.Logic.Common.Constants.MENUITEMID_ADVANCE);
-            return AppHost.Screens.WaitForAsync<T>(mark);
-        }
-
-        /// <summary>
         /// Waits until the app has shown a notification with the text (fails after 30 s).
         /// </summary>
         public static async Task WaitForNotificationAsync(string text)

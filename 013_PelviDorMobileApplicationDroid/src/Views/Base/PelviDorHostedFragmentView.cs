@@ -159,7 +159,13 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            if (_menuOptions.TryGetValue(item.ItemId, out var optionId))
+            string optionId;
+            lock (_menuOptions)
+            {
+                _menuOptions.TryGetValue(item.ItemId, out optionId);
+            }
+
+            if (optionId != null)
             {
                 if (TypedViewModel != null && TypedViewModel.ProcessOptionCommand.CanExecute(optionId))
                 {
@@ -178,28 +184,32 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
         /// </summary>
         private void AddContextOptions(IMenu menu)
         {
-            foreach (var itemId in _menuOptions.Keys)
+            // The menu may be built again from any thread that tells the activity to.
+            lock (_menuOptions)
             {
-                menu.RemoveItem(itemId);
-            }
-
-            _menuOptions.Clear();
-            if (DelegateContextOptionsToChild || TypedViewModel?.AvailableContextCommands == null)
-            {
-                return;
-            }
-
-            var nextItemId = FirstOptionItemId;
-            foreach (var option in TypedViewModel.AvailableContextCommands.Where(o => o.IsActive))
-            {
-                var item = menu.Add(0, nextItemId, 1, option.Text).SetEnabled(option.IsEnabled);
-                if (option.ImageId != null && Activity != null)
+                foreach (var itemId in _menuOptions.Keys)
                 {
-                    item.SetIcon(Resources.GetIdentifier(option.ImageId, "drawable", Activity.PackageName));
+                    menu.RemoveItem(itemId);
                 }
 
-                item.SetShowAsAction(option is OptionExtended extended && !extended.VisibleIfPossible ? ShowAsAction.Never : ShowAsAction.IfRoom);
-                _menuOptions.Add(nextItemId++, option.Id);
+                _menuOptions.Clear();
+                if (DelegateContextOptionsToChild || TypedViewModel?.AvailableContextCommands == null)
+                {
+                    return;
+                }
+
+                var nextItemId = FirstOptionItemId;
+                foreach (var option in TypedViewModel.AvailableContextCommands.Where(o => o.IsActive))
+                {
+                    var item = menu.Add(0, nextItemId, 1, option.Text).SetEnabled(option.IsEnabled);
+                    if (option.ImageId != null && Activity != null)
+                    {
+                        item.SetIcon(Resources.GetIdentifier(option.ImageId, "drawable", Activity.PackageName));
+                    }
+
+                    item.SetShowAsAction(option is OptionExtended extended && !extended.VisibleIfPossible ? ShowAsAction.Never : ShowAsAction.IfRoom);
+                    _menuOptions.Add(nextItemId++, option.Id);
+                }
             }
         }
 

@@ -108,6 +108,15 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Views.ContextualMenu
 
         private void BuildMenu(IMenu menu)
         {
+            // The menu may be built again from any thread that tells the activity to.
+            lock (_menuOptions)
+            {
+                BuildMenuItems(menu);
+            }
+        }
+
+        private void BuildMenuItems(IMenu menu)
+        {
             _menuOptions.Clear();
             var options = ContextualMenuViewModel?.AvailableContextCommands;
             if (options == null)
@@ -159,7 +168,13 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Views.ContextualMenu
                 return true;
             }
 
-            if (_menuOptions.TryGetValue(item.ItemId, out var optionId))
+            string optionId;
+            lock (_menuOptions)
+            {
+                _menuOptions.TryGetValue(item.ItemId, out optionId);
+            }
+
+            if (optionId != null)
             {
                 var command = ContextualMenuViewModel?.ProcessOptionCommand;
                 if (command != null && command.CanExecute(optionId))

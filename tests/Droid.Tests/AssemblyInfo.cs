@@ -1,0 +1,2 @@
+// One phone a test process: the tests share the app the launcher started.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]

@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Views;
+using MvvmCross.Views;
+using PelviDor.Mobile.Application.Droid.Views;
+using PelviDor.Server;
+using SupportFragment = Android.Support.V4.App.Fragment;
+using SupportFragmentActivity = Android.Support.V4.App.FragmentActivity;
+
+namespace Droid.Tests
+{
+    /// <summary>
+    /// The phone, once for the test process: the server replacement on 127.0.0.1 (reached through
+    /// HttpClient's proxy setting), a new install's data folder, and the app started as Android
+    /// starts it, from the launcher activity.
+    /// </summary>
+    internal static class Phone
+    {
+        private static readonly Lazy<Task> _start = new Lazy<Task>(StartAsync);
+
+        public static string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "droid-tests-" + Guid.NewGuid().ToString("N"));
+
+        public static string ServerStateFile => Path.Combine(DataFolder, "server-state.json");
+
+        /// <summary>
+        /// The screen the app came to after its start.
+        /// </summary>
+        public static object StartScreen { get; private set; }
+
+        public static Task EnsureStartedAsync() => _start.Value;
+
+        private static async Task StartAsync()
+        {
+            Directory.CreateDirectory(DataFolder);
+            var server = ServerProgram.Build(new[] { "--Port", "0", "--StateFile", ServerStateFile });
+            await server.StartAsync();
+            HttpClient.DefaultProxy = new WebProxy(server.Urls.First());
+            ActivityThread.Current.DataDirectory = Path.Combine(DataFolder, "AppData");
+            ActivityThread.Current.Launch(typeof(SplashScreen));
+            // The screen after the initialization one, in its host.
+            StartScreen = WaitFor<PelviDor.Mobile.Application.ViewModels.Base.PelviDorViewModel>(vm => !(vm is PelviDor.Mobile.Application.ViewModels.InitializationViewModel));
+        }
+
+        /// <summary>
+        /// The view model a person acts on: the newest visible fragment's, else the activity's.
+        /// </summary>
+        public static object TopViewModel()
+        {
+            var top = ActivityThread.Current.TopActivity;
+            if (top == null)
+            {
+                return null;
+            }
+            var screens = new List<object> { top };
+            if (top is SupportFragmentActivity activity)
+            {
+                screens.AddRange(Visible(activity.SupportFragmentManager.Fragments));
+            }
+            return screens.AsEnumerable().Reverse().Select(s => (s as IMvxView)?.ViewModel).FirstOrDefault(vm => vm != null);
+        }
+
+        private static IEnumerable<SupportFragment> Visible(IEnumerable<SupportFragment> fragments)
+        {
+            foreach (var fragment in fragments.Where(f => f.IsVisible))
+            {
+                yield return fragment;
+                foreach (var child in Visible(fragment.ChildFragmentManager.Fragments))
+                {
+                    yield return child;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Lets the app work until the screen on top shows a view model of the type, done with its
+        /// work (fails after 60 s).
+        /// </summary>
+        public static T WaitFor<T>(Func<T, bool> ready = null) where T : class
+        {
+            for (var waited = 0; waited < 600; waited++)
+            {
+                Android.OS.Looper.MainLooper?.RunPending();
+                if (TopViewModel() is T viewModel && (viewModel as JalvaNex.Libraries.Core.ViewModels.ViewModel)?.IsBusy != true
+                    && (ready == null || ready(viewModel)))
+                {
+                    return viewModel;
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException($"The app did not show {typeof(T).Name}; on top: {TopViewModel()?.GetType().Name}.");
+        }
+
+        /// <summary>
+        /// Picks the item of the screen's options menu with the text, as the driver taps it.
+        /// </summary>
+        public static void Menu(string text)
+        {
+            string last = null;
+            var steady = 0;
+            for (var waited = 0; waited < 600; waited++)
+            {
+                var top = ActivityThread.Current.TopActivity;
+                top.InvalidateOptionsMenu();
+                var items = Enumerable.Range(0, top.OptionsMenu.Size()).Select(top.OptionsMenu.GetItem).Where(i => i.IsVisible && i.IsEnabled).ToList();
+                // The screen is ready once its menu stays the same for half a second.
+                var now = string.Join("|", items.Select(i => i.TitleFormatted?.ToString()));
+                steady = now == last ? steady + 1 : 0;
+                last = now;
+                var item = items.FirstOrDefault(i => i.TitleFormatted?.ToString() == text);
+                if (item != null && steady >= 5)
+                {
+                    top.SelectOptionsItem(item);
+                    return;
+                }
+                Android.OS.Looper.MainLooper?.RunPending();
+                Thread.Sleep(100);
+            }
+            throw new InvalidOperationException($"The menu has no {text}; it has {last}.");
+        }
+
+        /// <summary>
+        /// The service as the server keeps it (waits up to 60 s for it to match).
+        /// </summary>
+        public static JsonObject ServerService(string number, Func<JsonObject, bool> ready)
+        {
+            JsonObject service = null;
+            for (var waited = 0; waited < 600; waited++)
+            {
+                if (File.Exists(ServerStateFile))
+                {
+                    try
+                    {
+                        service = (JsonNode.Parse(File.ReadAllText(ServerStateFile))?["Services"] as JsonArray)?
+                            .OfType<JsonObject>().FirstOrDefault(s => (string)s["Number"] == number);
+                    }
+                    catch (Exception e) when (e is IOException || e is System.Text.Json.JsonException)
+                    {
+                        // The server is writing the file.
+                    }
+                    if (service != null && ready(service))
+                    {
+                        return service;
+                    }
+                }
+                Android.OS.Looper.MainLooper?.RunPending();
+                Thread.Sleep(100);
+            }
+            return service;
+        }
+    }
+}
