@@ -458,6 +458,20 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
 		}
 
 		/// <summary>
+		/// The screen on top handles the back key first; what it leaves goes on as usual.
+		/// </summary>
+		public override void OnBackPressed()
+		{
+			if (SupportFragmentManager.Fragments.LastOrDefault(f => f.IsVisible) is PelviDorHostedFragmentView hostedFragmentView
+				&& hostedFragmentView.PerformBackPressed())
+			{
+				return;
+			}
+
+			base.OnBackPressed();
+		}
+
+		/// <summary>
 		/// Messages with no text produce no toast.
 		/// </summary>
 		protected virtual Task OnUnableToSubmitAsync(NotificationUnableToSubmitMessage obj)

@@ -50,6 +50,11 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
         {
             return false;
         }
+
+        /// <summary>
+        /// The host activity hands the back key to the screen on top first.
+        /// </summary>
+        internal bool PerformBackPressed() => OnBackPressed();
     }
 
     /// <summary>
