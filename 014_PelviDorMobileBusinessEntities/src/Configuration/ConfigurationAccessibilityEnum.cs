@@ -12,19 +12,21 @@ namespace PelviDor.Mobile.Business.Entities.Configuration {
     /// <summary>Oculto</summary>
     Hidden,
 
-        // Names the other parts use for this enum: a name set to another member stands for
-        // that member (the callers set and read it under both names); the rest follow on.
-        Editable = 4,
-        ReadOnly = 5,
-        SuperUser = 6,
-        Visible = 7,
-        AllWorkers = 8,
-        Read = 9,
-        Write = 10,
-        OnlyAdmin = 11,
-        Everyone = 12,
-        OnlyDriver = 13,
-        User = 14,
-        Session = 15,
+        // Names the other parts use for this enum: each stands for the member of who sees the
+        // setting (015's settings set it under these names; 015's configuration listing reads
+        // User for the signed-in driver's settings and Session for the ones before login, where
+        // 012's configuration screen takes the server channel as the first).
+        User = LoggedUser,
+        Session = UnLoggedUser,
+        OnlyDriver = LoggedUser,
+        AllWorkers = LoggedUser,
+        Visible = LoggedUser,
+        Read = LoggedUser,
+        Write = LoggedUser,
+        Editable = LoggedUser,
+        SuperUser = LoggedUser,
+        ReadOnly = Hidden,
+        OnlyAdmin = UnLoggedUser,
+        Everyone = AllUsers,
     }
 }

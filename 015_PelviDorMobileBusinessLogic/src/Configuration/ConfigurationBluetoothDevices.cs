@@ -100,7 +100,7 @@ namespace PelviDor.Mobile.Business.Logic.Configuration
             // Fixed position of this setting among the others.
             Order = 2;
             Accessibility = Business.Entities.Configuration.ConfigurationAccessibilityEnum.User;
-            ConfigurationKind = Business.Entities.Configuration.ConfigurationKindEnum.Local;
+            ConfigurationKind = Business.Entities.Configuration.ConfigurationKindEnum.BluetoothDevicesList;
             Description = ConfigurationType.GetStringVal();
             // Options are keyed by MAC address. ToDictionary throws on a duplicate key, so two
             // devices reporting the same address would make initialization fail.

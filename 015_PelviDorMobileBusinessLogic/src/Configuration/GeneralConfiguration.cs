@@ -217,9 +217,9 @@ namespace PelviDor.Mobile.Business.Logic.Configuration
 
             foreach (var config in GetConfigurationList())
             {
-                // Language falls back to "ES" and every other entry to an empty string, not to the
-                // default held in the entry.
-                string defaultValue = config.ConfigurationType == ConfigurationTypeEnum.ConfigurationLanguage ? "ES" : "";
+                // Language falls back to "ES" and every other entry to the value it holds (its
+                // default), as loading from the file does.
+                string defaultValue = config.ConfigurationType == ConfigurationTypeEnum.ConfigurationLanguage ? "ES" : config.Value;
                 string value = await GetConfigurationValueAsync(config.ConfigurationType, config.ConfigurationPersistenceKey, defaultValue);
 
                 //Com se trata de una lista para añadir en la pantalla de configuración, debemos coger la última configuración guardada

@@ -710,9 +710,9 @@ namespace Android.App
             }
         }
 
-        public virtual View FindViewById(int id) => _contentView?.FindViewById(id);
+        public virtual View FindViewById(int id) => Window.FindViewById(id);
 
-        public virtual T FindViewById<T>(int id) where T : View => _contentView == null ? null : _contentView.FindViewById<T>(id);
+        public virtual T FindViewById<T>(int id) where T : View => Window.FindViewById<T>(id);
 
         public void SetTitle(int titleId) => Title = GetString(titleId);
 

@@ -820,6 +820,7 @@ namespace Android.App
             Activity = activity;
             OnAttach(activity);
             OnCreate(null);
+            PerformCreateDialog();
             View = OnCreateView(LayoutInflater.From(activity), container, null);
             if (View != null)
             {
@@ -836,6 +837,11 @@ namespace Android.App
                 OnResume();
                 IsResumed = true;
             }
+        }
+
+        /// <summary>A dialog fragment makes its dialog here, before its view and OnActivityCreated, as Android does.</summary>
+        internal virtual void PerformCreateDialog()
+        {
         }
 
         internal void PerformRemove(ViewGroup container)
@@ -891,10 +897,14 @@ namespace Android.App
 
         public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
 
+        internal override void PerformCreateDialog()
+        {
+            Dialog = OnCreateDialog(null);
+        }
+
         public virtual void Show(FragmentManager manager, string tag)
         {
             manager.BeginTransaction().Add(this, tag).Commit();
-            Dialog = OnCreateDialog(null);
             var view = View;
             if (view != null)
             {

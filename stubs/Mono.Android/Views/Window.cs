@@ -262,17 +262,23 @@ namespace Android.Views
         }
     }
 
-    /// <summary>The window of an activity or dialog: its decor view holds the content view.</summary>
+    /// <summary>
+    /// The window of an activity or dialog: its decor view holds the content parent
+    /// (android.R.id.content), which holds the content view.
+    /// </summary>
     public class Window : Java.Lang.Object
     {
         readonly Context _context;
         readonly ViewGroup _decor;
+        readonly ViewGroup _contentParent;
         WindowManagerLayoutParams _attributes = new WindowManagerLayoutParams();
 
         public Window(Context context)
         {
             _context = context;
             _decor = new Android.Widget.FrameLayout(context);
+            _contentParent = new Android.Widget.FrameLayout(context) { Id = Android.Resource.Id.Content };
+            _decor.AddView(_contentParent);
         }
 
         public Context Context => _context;
@@ -295,14 +301,14 @@ namespace Android.Views
 
         internal void SetContentView(View view)
         {
-            _decor.RemoveAllViews();
+            _contentParent.RemoveAllViews();
             if (view != null)
             {
                 if (view.Parent is ViewGroup old)
                 {
                     old.RemoveView(view);
                 }
-                _decor.AddView(view);
+                _contentParent.AddView(view);
             }
         }
 

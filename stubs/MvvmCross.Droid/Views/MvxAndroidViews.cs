@@ -93,9 +93,22 @@ namespace MvvmCross.Platforms.Android.Views
             return Mvx.IoCProvider.Resolve<IMvxViewModelLoader>().LoadViewModel(request, savedState);
         }
 
-        /// <summary>The view model type a view class names (its generic argument, else the finder's answer).</summary>
+        /// <summary>
+        /// The view model type of a view class: the registered finder's answer (the app's finder may
+        /// map a view to another view model), else its generic argument.
+        /// </summary>
         public static Type FindViewModelType(Type viewType)
         {
+            IMvxViewModelTypeFinder finder = null;
+            if (Mvx.IoCProvider != null && Mvx.IoCProvider.TryResolve(out finder))
+            {
+                var found = finder.FindTypeOrNull(viewType);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+
             for (var type = viewType; type != null && type != typeof(object); type = type.BaseType)
             {
                 if (type.IsGenericType)
@@ -108,12 +121,6 @@ namespace MvvmCross.Platforms.Android.Views
                         }
                     }
                 }
-            }
-
-            IMvxViewModelTypeFinder finder = null;
-            if (Mvx.IoCProvider != null && Mvx.IoCProvider.TryResolve(out finder))
-            {
-                return finder.FindTypeOrNull(viewType);
             }
 
             return null;

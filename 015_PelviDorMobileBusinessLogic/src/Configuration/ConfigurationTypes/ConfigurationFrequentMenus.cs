@@ -53,7 +53,7 @@ namespace PelviDor.Mobile.Business.Logic.Configuration.ConfigurationTypes
             ConfigurationType = ConfigurationTypeEnum.ConfigurationFrequentMenus;
             Order = 6;
             Accessibility = ConfigurationAccessibilityEnum.Visible;
-            ConfigurationKind = ConfigurationKindEnum.Local;
+            ConfigurationKind = ConfigurationKindEnum.FrequentsMenusConfigurator;
             Description = ConfigurationTypeEnum.ConfigurationFrequentMenus.GetStringVal();
             Options = new Dictionary<string, string>();
             Value = string.Empty;

@@ -25,7 +25,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.Routes.ExtraRoutes
 {
     [Register("pelvidor.mobile.application.droid.views.extraroutes.ExtraRouteFranchiseView")]
     [MvxFragmentPresentation(typeof(HostViewModel), Resource.Id.contentFrame, addToBackStack: true)]
-    public class ExtraRouteFranchiseView : PelviDorHostedFragmentView<ExtraRoutePlatformViewModel>, Android.Views.View.IOnClickListener, Android.App.TimePickerDialog.IOnTimeSetListener
+    public class ExtraRouteFranchiseView : PelviDorHostedFragmentView<ExtraRouteFranchiseViewModel>, Android.Views.View.IOnClickListener, Android.App.TimePickerDialog.IOnTimeSetListener
     {
         /// <summary>
         /// Records which picker opened last, so OnTimeSet, shared by both pickers, knows which
