@@ -31,7 +31,8 @@ namespace Droid.Tests
             Phone.Menu("Continuar");
             Phone.WaitFor<ValorizationViewModel>();
             Phone.Menu("Continuar");
-            var signature = Phone.WaitFor<SignatureViewModel>(s => s.SignatureTypes?.Any(t => t.SignatureType is NoSignatureType) == true);
+            // The screen first shows its first signature type; then the driver swipes to no signature.
+            var signature = Phone.WaitFor<SignatureViewModel>(s => s.SelectedSignatureType != null && s.SignatureTypes?.Any(t => t.SignatureType is NoSignatureType) == true);
             signature.SelectedSignatureType = signature.SignatureTypes.First(t => t.SignatureType is NoSignatureType);
             Phone.Menu("Aceptar");
             Phone.WaitFor<MainServicesViewModel>();
