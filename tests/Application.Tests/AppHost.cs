@@ -22,6 +22,7 @@ using MvvmCross.Plugin.Json;
 using MvvmCross.ViewModels;
 using MvvmCross.Views;
 using PelviDor.Mobile.Application.Core;
+using Business.Tests;
 using PelviDor.Server;
 
 namespace Application.Tests

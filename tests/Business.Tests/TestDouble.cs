@@ -6,9 +6,10 @@ using System.Threading.Tasks;
 namespace Business.Tests
 {
     /// <summary>
-    /// Test double of an interface for the collaborators the tests don't exercise (the phone's
-    /// device, push notifications, the route planner, ...): each member answers what the test
-    /// sets for its name, otherwise the default value (a completed task for Task members).
+    /// Test double of an interface for the collaborators a test does not exercise (the phone's
+    /// device, scanner, push notifications...): each member answers what the test sets for its
+    /// name, otherwise the default value (an empty sequence for a sequence, a completed task for
+    /// Task members).
     /// </summary>
     public class TestDouble<T> : DispatchProxy where T : class
     {
@@ -47,10 +48,25 @@ namespace Business.Tests
             if (returnType.IsGenericType && returnType.GetGenericTypeDefinition() == typeof(Task<>))
             {
                 var result = returnType.GetGenericArguments()[0];
-                var value = result.IsValueType ? Activator.CreateInstance(result) : null;
-                return typeof(Task).GetMethod(nameof(Task.FromResult)).MakeGenericMethod(result).Invoke(null, new[] { value });
+                return typeof(Task).GetMethod(nameof(Task.FromResult)).MakeGenericMethod(result).Invoke(null, new[] { DefaultOf(result) });
             }
-            return returnType.IsValueType ? Activator.CreateInstance(returnType) : null;
+            return DefaultOf(returnType);
+        }
+
+        /// <summary>
+        /// The default value, an empty sequence for a sequence.
+        /// </summary>
+        private static object DefaultOf(Type type)
+        {
+            if (type.IsValueType)
+            {
+                return Activator.CreateInstance(type);
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumerable<>))
+            {
+                return Array.CreateInstance(type.GetGenericArguments()[0], 0);
+            }
+            return null;
         }
     }
 }
