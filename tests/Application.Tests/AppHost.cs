@@ -10,7 +10,6 @@ using JalvaNex.Plugins.Bluetooth.Core;
 using JalvaNex.Plugins.Device.Core;
 using JalvaNex.Plugins.Notification;
 using JalvaNex.Plugins.Notification.Core;
-using JalvaNex.Plugins.Notification.Messages.OneWay;
 using JalvaNex.Plugins.Storage.Core;
 using JalvaNex.Plugins.Storage.Local;
 using MvvmCross;
@@ -43,11 +42,6 @@ namespace Application.Tests
 
         public static Screens Screens { get; } = new Screens();
 
-        /// <summary>
-        /// The notifications the app showed (messages, errors), in order.
-        /// </summary>
-        public static List<NotificationGenericMessage> Notifications { get; } = new List<NotificationGenericMessage>();
-
         public static App App { get; private set; }
 
         /// <summary>
@@ -79,16 +73,7 @@ namespace Application.Tests
             ioc.RegisterType<IMvxJsonConverter, MvxJsonConverter>();
             ioc.RegisterSingleton<IMvxResourceLoader>(new FolderResourceLoader(AppContext.BaseDirectory));
             ioc.RegisterSingleton<IStorageManager>(new StorageManager(DataFolder));
-            var notifications = new NotificationService();
-            ioc.RegisterSingleton<INotificationService>(notifications);
-            notifications.Subscribe<NotificationGenericMessage>(m =>
-            {
-                lock (Notifications)
-                {
-                    Notifications.Add(m);
-                }
-                return Task.CompletedTask;
-            });
+            ioc.RegisterSingleton<INotificationService>(new NotificationService());
             ioc.RegisterSingleton<IDevice>(TestDouble<IDevice>.Create(d => d
                 .Answer(nameof(IDevice.DeviceId), a => "PDA-00101-01")
                 .Answer(nameof(IDevice.DeviceModel), a => "CT60")
@@ -147,42 +132,6 @@ namespace Application.Tests
             var mark = Screens.Shown.Count;
             await Mvx.IoCProvider.Resolve<IMvxAppStart>().StartAsync();
             return await Screens.WaitForAsync<PelviDor.Mobile.Application.ViewModels.LoginViewModel>(mark);
-        }
-    }
-
-    /// <summary>
-    /// What the courier does on the screens.
-    /// </summary>
-    internal static class Courier
-    {
-        /// <summary>
-        /// Types the user and password on the login screen and continues (the screen's advance
-        /// option).
-        /// </summary>
-        public static void SignIn(PelviDor.Mobile.Application.ViewModels.LoginViewModel login, string user, string password)
-        {
-            login.User = user;
-            login.Password = password;
-            login.ProcessOptionCommand.Execute(PelviDor.Mobile.Presentation.Logic.Common.Constants.MENUITEMID_ADVANCE);
-        }
-
-        /// <summary>
-        /// Waits until the app has shown a notification with the text (fails after 30 s).
-        /// </summary>
-        public static async Task WaitForNotificationAsync(string text)
-        {
-            for (var waited = 0; waited < 300; waited++)
-            {
-                lock (AppHost.Notifications)
-                {
-                    if (AppHost.Notifications.Any(n => n.Message == text))
-                    {
-                        return;
-                    }
-                }
-                await Task.Delay(100);
-            }
-            throw new TimeoutException($"No notification \"{text}\"; notified: {string.Join(" | ", AppHost.Notifications.Select(n => n.Message))}");
         }
     }
 
@@ -263,7 +212,7 @@ namespace Application.Tests
             }
             if (await Task.WhenAny(shown.Task, Task.Delay(TimeSpan.FromSeconds(30))) != shown.Task)
             {
-                throw new TimeoutException($"{typeof(T).Name} was not shown; shown: {string.Join(", ", Shown.Select(s => s.GetType().Name))}; notified: {string.Join(" | ", AppHost.Notifications.Select(n => n.Message))}");
+                throw new TimeoutException($"{typeof(T).Name} was not shown; shown: {string.Join(", ", Shown.Select(s => s.GetType().Name))}");
             }
             return (T)await shown.Task;
         }

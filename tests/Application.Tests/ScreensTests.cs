@@ -48,7 +48,8 @@ namespace Application.Tests
             await AppHost.EnsureInitializedAsync();
             var screens = typeof(App).Assembly.GetTypes()
                 .Where(t => typeof(IMvxViewModel).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters)
-                .Where(t => t.GetConstructors().Any(c => !c.GetParameters().Any(p => typeof(IMvxViewModel).IsAssignableFrom(p.ParameterType))));
+                .Where(t => t.GetConstructors().Any(c => !c.GetParameters().Any(p => typeof(IMvxViewModel).IsAssignableFrom(p.ParameterType))))
+                .ToList();
 
             var failures = screens.Select(t =>
             {
@@ -63,6 +64,7 @@ namespace Application.Tests
                 }
             }).Where(f => f != null).ToList();
 
+            Assert.Contains(typeof(PelviDor.Mobile.Application.ViewModels.LoginViewModel), screens);
             Assert.True(failures.Count == 0, string.Join("\n", failures));
         }
     }

@@ -68,6 +68,29 @@ namespace Business.Tests
         }
 
         [Fact]
+        public async Task ACourierTheServerBlocksIsRefused()
+        {
+            var result = await LoginAsync("0010100043", "ruta43");
+
+            Assert.Equal(CredentialCheckEnum.UserBlocked, result.Item1);
+            Assert.False(_loggedUser.UserLoggedIn);
+        }
+
+        [Fact]
+        public async Task ADeviceNotRegisteredForTheFranchiseIsRefusedWhenTheServerChecksDevices()
+        {
+            // A login brings the server's parameters (the device check among them) to the phone.
+            await LoginAsync("0010100042", "ruta42");
+            await _loggedUser.LogoffUserAsync(Mvx.IoCProvider.Resolve<IGeneralConfiguration>(), TestDouble<IBarcodeReader>.Create(), TestDouble<IBluetoothManager>.Create());
+
+            // The phone is registered for franchise 00101 only.
+            var result = await LoginAsync("0020200007", "mar07");
+
+            Assert.Equal((CredentialCheckEnum.Forbidden, TerminalValidationEnum.ESNNotValid), (result.Item1, result.Item2));
+            Assert.False(_loggedUser.UserLoggedIn);
+        }
+
+        [Fact]
         public async Task TheCourierLogsInWithHisReferenceDataAndLogsOff()
         {
             var result = await LoginAsync("0010100042", "ruta42");

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using JalvaNex.Plugins.Barcode;
@@ -93,7 +94,14 @@ namespace Business.Tests
         private static async Task InitializeAsync()
         {
             Directory.CreateDirectory(AppDataFolder);
-            var server = ServerProgram.Build(new[] { "--Port", "0", "--StateFile", Path.Combine(AppDataFolder, "server-state.json") });
+            // The server's data, with the parameters of the refused logins: the server checks the
+            // devices (ESN) and blocks courier 00043 of franchise 00101.
+            var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "server-data.json")));
+            data["ReferenceRecords"].AsArray().Add(new JsonObject { ["MessageType"] = "p", ["ID"] = "ESN", ["Text"] = "true" });
+            data["ReferenceRecords"].AsArray().Add(new JsonObject { ["MessageType"] = "p", ["ID"] = "UserIdsExcluded", ["FranchiseID"] = "00101", ["Text"] = "00043" });
+            var dataFile = Path.Combine(AppDataFolder, "server-data.json");
+            File.WriteAllText(dataFile, data.ToJsonString());
+            var server = ServerProgram.Build(new[] { "--Port", "0", "--DataFile", dataFile, "--StateFile", Path.Combine(AppDataFolder, "server-state.json") });
             await server.StartAsync();
             ServerUrl = server.Urls.First();
 

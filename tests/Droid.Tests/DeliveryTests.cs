@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
+using Android.Content;
 using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Presentation.Logic.Views.Signature.SignatureTypes;
 using Xunit;
@@ -9,10 +10,18 @@ namespace Droid.Tests
     public class DeliveryTests
     {
         [Fact]
-        public async Task ADeliveryGoesFromTheLoginThroughTheScreensToTheServer()
+        public async Task AnEmptyUserIsRefusedWithItsMessageThenADeliveryGoesFromTheLoginToTheServer()
         {
             await Phone.EnsureStartedAsync();
             var login = Phone.WaitFor<LoginViewModel>();
+            // The tests share the app, so the login's refusal comes first: an empty user shows its
+            // message in the app's message box (the keyboard's done key runs the advance option).
+            login.Password = "ruta42";
+            login.ProcessOptionCommand.Execute("MENUITEMID_ADVANCE");
+            var dialog = Phone.WaitForDialog();
+            Assert.Equal(login.TextSource.GetText("Message_Error_Login_EmptyCredentials"), dialog.MessageText);
+            dialog.ClickButton((int)DialogButtonType.Positive);
+
             login.User = "0010100042";
             login.Password = "ruta42";
             Phone.Menu("Continuar");

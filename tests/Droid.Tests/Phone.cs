@@ -45,8 +45,8 @@ namespace Droid.Tests
             HttpClient.DefaultProxy = new WebProxy(server.Urls.First());
             ActivityThread.Current.DataDirectory = Path.Combine(DataFolder, "AppData");
             ActivityThread.Current.Launch(typeof(SplashScreen));
-            // The screen after the initialization one, in its host.
-            StartScreen = WaitFor<PelviDor.Mobile.Application.ViewModels.Base.PelviDorViewModel>(vm => !(vm is PelviDor.Mobile.Application.ViewModels.InitializationViewModel));
+            // The screen after the initialization one (whose view model is no PelviDorViewModel), in its host.
+            StartScreen = WaitFor<PelviDor.Mobile.Application.ViewModels.Base.PelviDorViewModel>();
         }
 
         /// <summary>
@@ -95,7 +95,24 @@ namespace Droid.Tests
                 }
                 Thread.Sleep(100);
             }
-            throw new TimeoutException($"The app did not show {typeof(T).Name}; on top: {TopViewModel()?.GetType().Name}.");
+            throw new TimeoutException($"The app did not show {typeof(T).Name}; on top: {TopViewModel()?.GetType().Name}, {Dialog.Open.LastOrDefault(d => d.IsShowing)}.");
+        }
+
+        /// <summary>
+        /// The app's dialog on the screen (fails after 30 s).
+        /// </summary>
+        public static AlertDialog WaitForDialog()
+        {
+            for (var waited = 0; waited < 300; waited++)
+            {
+                Android.OS.Looper.MainLooper?.RunPending();
+                if (Dialog.Open.LastOrDefault(d => d.IsShowing) is AlertDialog dialog)
+                {
+                    return dialog;
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException($"The app showed no dialog; on top: {TopViewModel()?.GetType().Name}.");
         }
 
         /// <summary>

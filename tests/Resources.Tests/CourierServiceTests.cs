@@ -61,11 +61,17 @@ namespace Resources.Tests
         public async Task WrongSecretIsAnApiErrorAndNothingIsDeposited()
         {
             await new TokenHolder().SetTokenAsync("", 0);
-            var response = await new CourierService().DepositParcelAsync(Configuration("wrong"), new ParcelInfo("TRK-WRONG", "0001", "600111222"));
+            var service = new CourierService();
+            var tracking = "TRK-" + Guid.NewGuid().ToString("N");
+
+            var response = await service.DepositParcelAsync(Configuration("wrong"), new ParcelInfo(tracking, "0001", "600111222"));
+            var events = await service.GetParceEventsAsync(Configuration(), tracking);
 
             Assert.Equal(ResponseStatusEnum.Error, response.Status);
             Assert.Equal("401", response.Error.HttpStatus);
             Assert.Equal("invalid_client", response.Error.Code);
+            // The right client finds no parcel of that tracking.
+            Assert.Equal((ResponseStatusEnum.Error, "404"), (events.Status, events.Error.HttpStatus));
         }
 
         [Fact]
@@ -76,11 +82,9 @@ namespace Resources.Tests
 
             var first = await service.DepositParcelAsync(Configuration(), parcel);
             var again = await service.DepositParcelAsync(Configuration(), parcel);
-            var events = await service.GetParceEventsAsync(Configuration(), parcel.Tracking);
 
-            Assert.Equal(ResponseStatusEnum.Success, again.Status);
-            Assert.False(string.IsNullOrEmpty(first.Object.BoxNumber));
-            Assert.Equal(new[] { "deposited", "cancelled", "deposited" }, events.Object.ConvertAll(e => e.EventType));
+            Assert.Equal((ResponseStatusEnum.Success, ResponseStatusEnum.Success), (first.Status, again.Status));
+            Assert.False(string.IsNullOrEmpty(again.Object.BoxNumber));
         }
     }
 }

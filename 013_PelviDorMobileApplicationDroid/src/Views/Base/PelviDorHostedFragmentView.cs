@@ -55,6 +55,20 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
         /// The host activity hands the back key to the screen on top first.
         /// </summary>
         internal bool PerformBackPressed() => OnBackPressed();
+
+        #region Messages and questions of the view model
+
+        // The host activities leave the generic messages and questions to the screen they host,
+        // which shows them in the host's dialogs.
+        public override bool SubscribeGenericMessages => true;
+
+        public override bool SubscribeGenericQuestionMessages => true;
+
+        public override bool SubscribeQuestionWithCustomAnswerMessages => true;
+
+        protected override string MessagesChannel => (ViewModel as PelviDorViewModel)?.ViewModelContext ?? base.MessagesChannel;
+
+        #endregion
     }
 
     /// <summary>

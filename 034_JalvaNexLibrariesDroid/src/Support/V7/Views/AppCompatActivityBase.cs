@@ -28,7 +28,7 @@ using CoreViewModel = JalvaNex.Libraries.Core.ViewModels.ViewModel;
 
 namespace JalvaNex.Libraries.Droid.Support.V7.Views
 {
-    public abstract class AppCompatActivityBase<TViewModel> : MvxAppCompatActivity<TViewModel>
+    public abstract class AppCompatActivityBase<TViewModel> : MvxAppCompatActivity<TViewModel>, INotificationDialogsHost
         where TViewModel : class, IMvxViewModel
     {
         #region Fields
@@ -269,6 +269,12 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Views
             RunOnUiThread(FinishAffinity);
             return Task.CompletedTask;
         }
+
+        Task INotificationDialogsHost.ShowNotificationAsync(NotificationGenericMessage message) => OnNotificationGenericMessageAsync(message);
+
+        Task<NotificationGenericQuestionResult> INotificationDialogsHost.AskQuestionAsync(NotificationGenericQuestionMessage message) => OnNotificationGenericQuestionMessageAsync(message);
+
+        Task<NotificationQuestionCustomAnswerResult> INotificationDialogsHost.AskQuestionWithCustomAnswerAsync(NotificationQuestionWithCustomAnswerMessage message) => OnNotificationQuestionWithCustomAnswerMessageAsync(message);
 
         private string[] AnswerTexts(NotificationTwoWayAnswersGroupEnum answers)
         {

@@ -1,5 +1,6 @@
 // JalvaNex.Libraries.Droid, written for this project from its callers: the base of the apps'
-// support fragments; while resumed it receives the messages it subscribes to.
+// support fragments; while resumed it receives the messages it subscribes to, and a fragment that
+// subscribes to its view model's generic messages and questions shows them in its activity's dialogs.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -10,6 +11,9 @@ using JalvaNex.Libraries.Droid.Support.V4.Components.Adapters;
 using JalvaNex.Libraries.Droid.Support.V4.Components.Controls;
 using JalvaNex.Plugins.Notification;
 using JalvaNex.Plugins.Notification.Core;
+using JalvaNex.Plugins.Notification.Messages.OneWay;
+using JalvaNex.Plugins.Notification.Messages.TwoWay.Question;
+using JalvaNex.Plugins.Notification.Messages.TwoWay.Result;
 using MvvmCross;
 using MvvmCross.Droid.Support.V4;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
@@ -57,9 +61,50 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Views
             base.OnPause();
         }
 
+        public virtual bool SubscribeGenericMessages => false;
+
+        public virtual bool SubscribeGenericQuestionMessages => false;
+
+        public virtual bool SubscribeQuestionWithCustomAnswerMessages => false;
+
+        /// <summary>The channel in which the view model publishes its messages and questions.</summary>
+        protected virtual string MessagesChannel => JalvaNex.Plugins.Notification.Core.NotificationService.DefaultChannel;
+
         /// <summary>Subscribes to the messages this fragment handles while it is resumed.</summary>
         protected virtual void SubscribeMessageEvents()
         {
+            if (SubscribeGenericMessages)
+            {
+                SubscribeEvent<NotificationGenericMessage>(OnNotificationGenericMessageAsync, MessagesChannel);
+            }
+
+            if (SubscribeGenericQuestionMessages)
+            {
+                SubscribeEvent<NotificationGenericQuestionMessage, NotificationGenericQuestionResult>(OnNotificationGenericQuestionMessageAsync, MessagesChannel);
+            }
+
+            if (SubscribeQuestionWithCustomAnswerMessages)
+            {
+                SubscribeEvent<NotificationQuestionWithCustomAnswerMessage, NotificationQuestionCustomAnswerResult>(OnNotificationQuestionWithCustomAnswerMessageAsync, MessagesChannel);
+            }
+        }
+
+        /// <summary>The activity shows the message.</summary>
+        protected virtual Task OnNotificationGenericMessageAsync(NotificationGenericMessage message)
+        {
+            return (Activity as INotificationDialogsHost)?.ShowNotificationAsync(message) ?? Task.CompletedTask;
+        }
+
+        /// <summary>The activity asks the question; the answer goes back to the view model.</summary>
+        protected virtual Task<NotificationGenericQuestionResult> OnNotificationGenericQuestionMessageAsync(NotificationGenericQuestionMessage message)
+        {
+            return (Activity as INotificationDialogsHost)?.AskQuestionAsync(message) ?? Task.FromResult<NotificationGenericQuestionResult>(null);
+        }
+
+        /// <summary>The activity lets the person pick an answer; it goes back to the view model.</summary>
+        protected virtual Task<NotificationQuestionCustomAnswerResult> OnNotificationQuestionWithCustomAnswerMessageAsync(NotificationQuestionWithCustomAnswerMessage message)
+        {
+            return (Activity as INotificationDialogsHost)?.AskQuestionWithCustomAnswerAsync(message) ?? Task.FromResult<NotificationQuestionCustomAnswerResult>(null);
         }
 
         /// <summary>Subscribes a handler of a message on a channel until the view is paused.</summary>
