@@ -68,6 +68,25 @@ namespace Business.Tests
         }
 
         [Fact]
+        public async Task AnAppOlderThanTheVersionPastItsEndDateIsNotLoggedIn()
+        {
+            var appInfo = (AppInfo)Mvx.IoCProvider.Resolve<IAppInfo>();
+            appInfo.AppVersion = "4.1.0.0";
+            try
+            {
+                var result = await _loggedUser.LoginUserAsync(new Credentials { Username = "0010100042", Password = "ruta42" }, true,
+                                                              Mvx.IoCProvider.Resolve<IGeneralConfiguration>(), Mvx.IoCProvider.Resolve<IAsyncLoadableFactory<IProfileParametersList>>());
+
+                Assert.Equal(TerminalValidationEnum.ForceUpdate, result.Item2);
+                Assert.False(_loggedUser.UserLoggedIn);
+            }
+            finally
+            {
+                appInfo.AppVersion = "4.2.0.0";
+            }
+        }
+
+        [Fact]
         public async Task TheCourierLogsInWithHisReferenceDataAndLogsOff()
         {
             var result = await LoginAsync("0010100042", "ruta42");

@@ -271,7 +271,7 @@ namespace PelviDor.Mobile.Application.ViewModels
 
 			//No hay información suficiente en terminal para sincronizar
 			if (credentialCheck.Item1 == CredentialCheckEnum.Success && (credentialCheck.Item2 == TerminalValidationEnum.DataIncomplete ||
-				credentialCheck.Item2 == TerminalValidationEnum.DeviceNotFound))
+				credentialCheck.Item2 == TerminalValidationEnum.DeviceNotFound || credentialCheck.Item2 == TerminalValidationEnum.ForceUpdate))
 			{ //No hi ha informació
 				await this.PublishGenericBlockingNotificationAsync(await this.GetTerminalValidationMessageAsync(credentialCheck.Item2, await ParametersManagerFactory.LoadAndGetInstanceAsync()), JalvaNex.Plugins.Notification.Messages.NotificationSeverityEnum.Information);
 

@@ -230,7 +230,6 @@ namespace PelviDor.Mobile.Business.Entities.Common
         MaxMarginUpdateTime = 200,
         GenerateUpdatedTimeMOs = 201,
         SynchronizeTimeOut = 202,
-        DATA_VERSION = 203,
         ESN = 204,
         NormalizerGeocoderApiKey = 205,
         NormalizerGeocoderApiPriority = 206,

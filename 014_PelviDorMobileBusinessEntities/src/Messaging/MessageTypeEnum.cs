@@ -34,22 +34,37 @@ namespace PelviDor.Mobile.Business.Entities.Messaging
         Messages = 13,
         MessagesUnreadByApp = 14,
         TasksNotRealized = 15,
-        Pendent = 16,
-        Pending = 17,
-        Message = 18,
-        MessageReceived = 19,
+        [StringValue("Tareas tarde")]
+        Pendent = LateTasks,
+        [StringValue("Tarea")]
+        Pending = Task,
+        [StringValue("Mensajes Internos")]
+        Message = InternalMessage,
+        [StringValue("Mensajes Internos")]
+        MessageReceived = InternalMessage,
         MessageSent = 20,
-        TaskType = 21,
-        Information = 22,
-        Assignment = 23,
-        TaskPending = 24,
-        InternalNotif = 25,
-        SelfMessage = 26,
-        DIN = 27,
-        UnconfirmedServicesFinish = 28,
-        ExpectedPackages = 29,
-        ConfirmedService = 30,
-        PENDIENTES = 31,
+        [StringValue("Tarea")]
+        TaskType = Task,
+        [StringValue("Tarea")]
+        Information = Task,
+        [StringValue("Tareas tarde")]
+        Assignment = LateTasks,
+        [StringValue("Tarea")]
+        TaskPending = Task,
+        [StringValue("Mensajes Internos")]
+        InternalNotif = InternalMessage,
+        [StringValue("Avisos")]
+        SelfMessage = SelfGenerated,
+        [StringValue("Confirmaciones inmediatas")]
+        DIN = UnconfirmedServices,
+        [StringValue("Confirmaciones inmediatas")]
+        UnconfirmedServicesFinish = UnconfirmedServices,
+        [StringValue("Confirmaciones inmediatas")]
+        ExpectedPackages = UnconfirmedServices,
+        [StringValue("Confirmaciones inmediatas")]
+        ConfirmedService = UnconfirmedServices,
+        [StringValue("Mensajes Internos")]
+        PENDIENTES = InternalMessage,
         LEIDOS = 32,
         [StringValue("Tarea")]
         Tasks = Task,

@@ -14,7 +14,7 @@ namespace PelviDor.Mobile.Business.Entities.Sync
 
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
-        TackerVersionExpired = 6,
+        TackerVersionExpired = VersionObsolete,
         NotWorkingTime = 7,
         NotAuthorized = 8,
         NotRegistered = 9,
@@ -23,10 +23,10 @@ namespace PelviDor.Mobile.Business.Entities.Sync
         VehicleNotAssigned = 12,
         ESNNotValid = 13,
         LoginAsUnregistereDevice = 14,
-        VersionToleranceOut = 15,
-        VersionOut = 16,
-        Validated = 17,
-        ForceUpdate = 18,
+        VersionToleranceOut = VersionExpiring,
+        VersionOut = VersionObsolete,
+        Validated = Valid,
+        ForceUpdate = VersionObsolete,
         Invalid = 19,
     }
 }

@@ -23,16 +23,11 @@ namespace PelviDor.Mobile.Business.Logic.Messaging
             {
                 case MessageTypeEnum.SMS:
                     return SmsMessage.Instance;
-                case MessageTypeEnum.SelfMessage:
                 case MessageTypeEnum.SelfGenerated:
                     return SelfCreatedMessage.Instance;
-                case MessageTypeEnum.ConfirmedService:
-                case MessageTypeEnum.ExpectedPackages:
                 case MessageTypeEnum.UnconfirmedServices:
-                case MessageTypeEnum.UnconfirmedServicesFinish:
                     return ServiceConfirmations.Instance;
                 case MessageTypeEnum.Task:
-                case MessageTypeEnum.TaskPending:
                 case MessageTypeEnum.LateTasks:
                     return TaskMessage.Instance;
                 default:
