@@ -19,12 +19,12 @@ namespace PelviDor.Mobile.Application.Droid
             }
 
             /// <summary>
-            /// The pages MainView shows in its list container.
+            /// The pages MainView shows in its list container, by the FragmentId of their fragments.
             /// </summary>
             public enum MainViewPageType
             {
-                Filtered,
-                DragSort
+                Filtered = 0,
+                DragSort = 3
             }
         }
     }

@@ -17,7 +17,7 @@ namespace PelviDor.Mobile.Libraries.Utilities
 		/// </summary>
 		public static string GetResourceKey(this Enum e)
 		{
-			return $"{e.GetType().Name}_{e.ToString()}";
+			return $"{e.GetType().Name}_{e.GetMemberName()}";
 		}
 
 		public static string GetStringVal(this Enum e)

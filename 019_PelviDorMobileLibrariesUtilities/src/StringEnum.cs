@@ -1,5 +1,6 @@
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using JalvaNex.Libraries.Utilities.Attributes;
+using JalvaNex.Libraries.Utilities.Extensions;
 using MvvmCross;
 using System;
 using System.Collections.Generic;
@@ -40,7 +41,7 @@ namespace PelviDor.Mobile.Libraries.Utilities
 			{
 				// The field is found by member name, so a value that matches no single member
 				// (e.g. combined flags) gives a null field.
-				FieldInfo fi = type.GetTypeInfo().GetDeclaredField(value.ToString());
+				FieldInfo fi = type.GetTypeInfo().GetDeclaredField(value.GetMemberName());
 
 				StringValueAttribute[] attrs =
 				   fi.GetCustomAttributes(typeof(StringValueAttribute),
@@ -54,7 +55,7 @@ namespace PelviDor.Mobile.Libraries.Utilities
 				{
 					// With no StringValueAttribute the member name is used and cached as a new
 					// attribute, so later calls skip reflection.
-					output = value.ToString("g");
+					output = value.GetMemberName();
 					_stringValues.Add(value, new StringValueAttribute(output));
 				}
 			}
@@ -75,7 +76,7 @@ namespace PelviDor.Mobile.Libraries.Utilities
 			}
 			else
 			{
-				FieldInfo fi = type.GetTypeInfo().GetDeclaredField(value.ToString());
+				FieldInfo fi = type.GetTypeInfo().GetDeclaredField(value.GetMemberName());
 				StringValueAttribute[] attrs =
 				   fi.GetCustomAttributes(typeof(StringValueAttribute),
 										   false) as StringValueAttribute[];
@@ -86,7 +87,7 @@ namespace PelviDor.Mobile.Libraries.Utilities
 				}
 				else
 				{
-					output = value.ToString("g");
+					output = value.GetMemberName();
 					_stringValues.Add(value, new StringValueAttribute(output));
 				}
 			}

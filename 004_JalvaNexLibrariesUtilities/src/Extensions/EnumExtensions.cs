@@ -20,13 +20,26 @@ namespace JalvaNex.Libraries.Utilities.Extensions
         }
 
         /// <summary>
+        /// The name of the member declared first with this value. Enum.ToString may give any of
+        /// the names a value has, so an alias (another name callers use for the same member) would
+        /// stand in for it; this never does. A value no member has (combined flags) gives ToString.
+        /// </summary>
+        public static string GetMemberName(this Enum value)
+        {
+            return _memberNames.GetOrAdd(value, v => v.GetType().GetTypeInfo().DeclaredFields
+                .FirstOrDefault(f => f.IsStatic && f.IsPublic && v.Equals(f.GetValue(null)))?.Name ?? v.ToString());
+        }
+
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<Enum, string> _memberNames = new System.Collections.Concurrent.ConcurrentDictionary<Enum, string>();
+
+        /// <summary>
         /// The value of the member's StringValue, untranslated; the member name when it has none.
         /// </summary>
         public static string GetStringValue(this Enum value)
         {
-            var field = value.GetType().GetTypeInfo().GetDeclaredField(value.ToString());
+            var field = value.GetType().GetTypeInfo().GetDeclaredField(value.GetMemberName());
             var attribute = field?.GetCustomAttribute<StringValueAttribute>(false);
-            return attribute == null ? value.ToString() : attribute.Value;
+            return attribute == null ? value.GetMemberName() : attribute.Value;
         }
 
         /// <summary>
@@ -65,15 +78,15 @@ namespace JalvaNex.Libraries.Utilities.Extensions
         }
 
         /// <summary>
-        /// All members of the enum of value, keyed by the value of their StringValue; a member with
-        /// no attribute is keyed by its name.
+        /// The members of the enum of value that have a StringValue, keyed by its value; a member
+        /// with no attribute has no text and is left out.
         /// </summary>
         public static Dictionary<string, Enum> GetAttributeValueKeyDictionary(this Enum value)
         {
-            return GetAttributeKeyDictionary(value, a => a.Value);
+            return GetAttributeKeyDictionary(value, a => a.Value, false);
         }
 
-        private static Dictionary<string, Enum> GetAttributeKeyDictionary(Enum value, Func<StringValueAttribute, string> keySelector)
+        private static Dictionary<string, Enum> GetAttributeKeyDictionary(Enum value, Func<StringValueAttribute, string> keySelector, bool keyByName = true)
         {
             var enumType = value.GetType();
             var result = new Dictionary<string, Enum>();
@@ -82,6 +95,10 @@ namespace JalvaNex.Libraries.Utilities.Extensions
             {
                 var member = (Enum)field.GetValue(null);
                 var attribute = field.GetCustomAttribute<StringValueAttribute>(false);
+                if (attribute == null && !keyByName)
+                {
+                    continue;
+                }
                 var key = attribute == null ? field.Name : (keySelector(attribute) ?? field.Name);
                 result[key] = member;
             }

@@ -14,11 +14,11 @@ namespace PelviDor.Mobile.Business.Entities.Operation
 
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
-        OK = 0x8,
-        AllImagesSavedCorrectly = 0x10,
+        OK = Success,
+        AllImagesSavedCorrectly = Success,
         NoPhotos = 0x20,
         NoResultSave = 0x40,
-        Ok = 0x80,
+        Ok = Success,
         Error = 0x100,
         NotEnoughSpace = 0x200,
         DiskFull = 0x400,

@@ -14,6 +14,6 @@ namespace PelviDor.Mobile.Business.Entities.Operation
 
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
-        Temporal = 2,
+        Temporal = Temporary,
     }
 }

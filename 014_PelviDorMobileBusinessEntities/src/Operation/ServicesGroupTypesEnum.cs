@@ -26,11 +26,11 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
         None = 7,
-        Delivery = 8,
-        DeliveryWidthIssue = 9,
-        PickingWithIssue = 10,
-        NewDeliveriesAfterRouteCreated = 11,
-        NewPickingsAfterRouteCreated = 12,
+        Delivery = Deliveries,
+        DeliveryWidthIssue = DeliveriesWiIncidence,
+        PickingWithIssue = PickingsWiIncidence,
+        NewDeliveriesAfterRouteCreated = AddNewDeliveriesToCurrentRoute,
+        NewPickingsAfterRouteCreated = AddNewPickingsToCurrentRoute,
         [StringValue("Label_Page_Title_Main_Pickings")]
         Picking = Pickings,
     }

@@ -51,6 +51,8 @@ namespace PelviDor.Mobile.Business.Logic.MobileOperations
                 {OperationTypeEnum.ServiceReturnCollection, typeof(MobileOperationServiceCompleted)},
                 {OperationTypeEnum.AddIssue, typeof(MobileOperationAddIssue)},
                 {OperationTypeEnum.AddIssueWithAttachments, typeof(MobileOperationAddIssue)},
+                {OperationTypeEnum.DeliveryAddIssue, typeof(MobileOperationAddIssue)},
+                {OperationTypeEnum.PickingAddIssue, typeof(MobileOperationAddIssue)},
                 {OperationTypeEnum.ExitTransitPlatform, typeof(MobileOperationPassThroughPlatform)},
                 {OperationTypeEnum.EntryPointCorner, typeof(MobileOperationInPlatform)},
                 {OperationTypeEnum.EntryTransitPlatform, typeof(MobileOperationInPlatform) },

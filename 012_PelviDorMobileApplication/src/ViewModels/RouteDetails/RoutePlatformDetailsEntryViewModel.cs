@@ -124,14 +124,12 @@ namespace PelviDor.Mobile.Application.ViewModels.RouteDetails
                 VehicleSecurityRibbon = this.RibbonCode != null ? this.RibbonCode.ToString() : string.Empty
             };
 
-            bool RibbonCodeMatch = false;
-
             if (!string.IsNullOrEmpty(this.CurrentRoute.LastRibbonCode))
             {
                 selectedOperation.VehicleSecurityRibbonDoesNotMatch = this.RibbonCode != this.CurrentRoute.LastRibbonCode;
             }
 
-            selectedOperation.VehicleSecurityRibbonDoesNotMatch = !this.IsInitRouteConditionChecked && RibbonCodeMatch;
+            selectedOperation.VehicleSecurityRibbonDoesNotMatch = !this.IsInitRouteConditionChecked && selectedOperation.VehicleSecurityRibbonDoesNotMatch;
 
             selectedOperation.VehicleSecurityRibbonCompromised = this.Conditions.First(a => a.ConditionType == RouteDetailConditionTypeEnum.CompromisedRibbon).IsSelected;
 

@@ -12,13 +12,13 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Assistants
 
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
-        Other = 4,
-        None = 5,
-        AppPhoto = 6,
+        Other = Photo,
+        None = Photo,
+        AppPhoto = Photo,
         NONE = None,
-        FDA_CAPTURE = 8,
-        OcrCirfa = 9,
-        Camera = 10,
+        FDA_CAPTURE = FDA,
+        OcrCirfa = OCR,
+        Camera = Photo,
         Operation = 11,
     }
 }

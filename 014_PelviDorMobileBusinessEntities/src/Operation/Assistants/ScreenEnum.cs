@@ -19,17 +19,17 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Assistants
 
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
-        PostCheck = 12,
-        After_Returns = 13,
-        After_Delivery = 14,
-        ServicePostCheckList = 15,
-        ServicePreCheckList = 16,
+        PostCheck = PostCheckList,
+        After_Returns = Returns,
+        After_Delivery = PostCheckList,
+        ServicePostCheckList = PostCheckList,
+        ServicePreCheckList = PreCheckList,
         Capture = 17,
-        PostScheduling = 18,
-        MailDelivery = 19,
+        PostScheduling = PostCheckList,
+        MailDelivery = MailSignature,
         NoSignatureScreen = 20,
-        PhotoScreen = 21,
-        SignatureScreen = 22,
+        PhotoScreen = PhotoSignature,
+        SignatureScreen = Signature,
         PRECHECKLIST = PreCheckList,
     }
 }

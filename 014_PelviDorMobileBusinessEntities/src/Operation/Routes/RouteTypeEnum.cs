@@ -11,23 +11,23 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Routes
 
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
-        Preload = 3,
-        Sincrono = 4,
+        Preload = Entry,
+        Sincrono = Exit,
         Unknown = 5,
         Arrival = 6,
         Departure = 7,
         Intervention = 8,
-        Download = 9,
-        FranchiseRoutes = 10,
+        Download = Entry,
+        FranchiseRoutes = Entry,
         ROUTE_OPERATION = 11,
         ROUTE_PREPARATION = 12,
-        DELIVERY = 13,
-        SHIPPING = 14,
-        DispatchLoading = 15,
-        DispatchOwnerless = 16,
+        DELIVERY = Entry,
+        SHIPPING = Exit,
+        DispatchLoading = Exit,
+        DispatchOwnerless = Entry,
         Out = 17,
         RouteUnload = 18,
-        Pickup = 19,
-        Delivery = 20,
+        Pickup = Exit,
+        Delivery = Entry,
     }
 }

@@ -326,6 +326,16 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Details
         }
 
         /// <summary>
+        /// The details go on to the pre-check list when the execution has its assistant, as the
+        /// signatures go on to the post-check list; otherwise they are concluded.
+        /// </summary>
+        protected override async Task DoSubmitAsync(params object[] parameters)
+        {
+            var hasPreCheckList = await CurrentExecution.Instance.Assistant.HasAssistantAsync(Business.Entities.Operation.Assistants.ScreenEnum.PreCheckList);
+            await PublishSubmitMessageAsync(hasPreCheckList ? SubmitResultEnum.GotoPreCheckList : SubmitResultEnum.Concluded);
+        }
+
+        /// <summary>
         /// Without the details list there is nothing to store, so it completes without calling the
         /// base class.
         /// </summary>

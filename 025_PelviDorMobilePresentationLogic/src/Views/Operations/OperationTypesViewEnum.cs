@@ -7,10 +7,10 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Operations {
         FinishedDeliveries = 4,
         FinishedPickings = 8,
         ManualSelection = 16,
-        // Names the screens use: Pending is PendingOperations; the rest are views of their own.
+        // Names the screens use for the same views.
         Pending = PendingOperations,
-        ChargesCollection = 32,
-        PenaltyCollection = 64,
-        SpecialOperationsWithDayMenu = 128
+        ChargesCollection = FinishedDeliveries,
+        PenaltyCollection = FinishedPickings,
+        SpecialOperationsWithDayMenu = ManualSelection
     }
 }

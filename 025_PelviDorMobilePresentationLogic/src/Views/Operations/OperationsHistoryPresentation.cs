@@ -33,9 +33,9 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Operations
                 await base.InitializeAsync();
 
                 Subsets = new List<SubsetPresentation>();
-                // One subset is created per enum value, in declaration order, with its title taken
-                // from the value's string.
-                foreach (OperationTypesViewEnum item in Enum.GetValues(typeof(OperationTypesViewEnum)).Cast<OperationTypesViewEnum>().ToList())
+                // One subset is created per enum value (an alias is no value of its own), in
+                // declaration order, with its title taken from the value's string.
+                foreach (OperationTypesViewEnum item in Enum.GetValues(typeof(OperationTypesViewEnum)).Cast<OperationTypesViewEnum>().Distinct().ToList())
                 {
                     Subsets.Add(new SubsetPresentation() { Key = item, Title = item.GetStringVal() });
                 }

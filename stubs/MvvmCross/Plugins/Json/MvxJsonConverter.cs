@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 namespace MvvmCross.Plugin.Json
 {
     /// <summary>
-    /// Enums are written by name and read from a name or a number.
+    /// Enums are written by name (the first declared for the value) and read from a name or a number.
     /// </summary>
     public class MvxEnumJsonConverter : JsonConverter
     {
@@ -25,7 +25,9 @@ namespace MvvmCross.Plugin.Json
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
-            serializer.Serialize(writer, value.ToString());
+            // The name declared first for the value: an alias declared after it is the same member.
+            var field = Array.Find(value.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static), f => value.Equals(f.GetValue(null)));
+            serializer.Serialize(writer, field?.Name ?? value.ToString());
         }
     }
 

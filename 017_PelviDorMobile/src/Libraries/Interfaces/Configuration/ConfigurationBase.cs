@@ -47,7 +47,7 @@ namespace PelviDor.Mobile.Libraries.Interfaces.Configuration
             // the key is derived from it.
             Active = true;
             ConfigurationType = configType;
-            ConfigurationPersistenceKey = ConfigurationType.ToString();
+            ConfigurationPersistenceKey = JalvaNex.Libraries.Utilities.Extensions.EnumExtensions.GetMemberName(ConfigurationType);
             // Null dependencies are rejected here, so every instance, including clones, always
             // holds both.
             GeneralConfiguration = generalConfiguration?? throw new ArgumentNullException("generalConfiguration");
