@@ -241,10 +241,11 @@ namespace PelviDor.Mobile.Libraries.Interfaces.Configuration
         // that member (the callers set and read it under both names); the rest follow on.
         ConfigurationFactorHCV,
         Pin,
-        HandyHK_AddVehicle_Minutes,
         IsTestModeActivated,
         VehiclesConfigurationProfile,
         AudioGuiada,
+        [JalvaNex.Libraries.Utilities.Attributes.StringValue("VehiclesStopTime")]
+        HandyHK_AddVehicle_Minutes = VehiclesStopTime,
         [JalvaNex.Libraries.Utilities.Attributes.StringValue("Idioma")]
         ConfigurationLanguage = Language,
         [JalvaNex.Libraries.Utilities.Attributes.StringValue("Server Channel")]
