@@ -807,9 +807,7 @@ namespace PelviDor.Mobile.Application.ViewModels
                         List<string> lstServicesOrder;
                         if (!await profileParametersList.GetParamValueAsync(ProfileParameterEnum.AllowLocalRoutePlanning))
                         {
-                            // Without local route planning the planned-route order is hidden. The
-                            // answer index then refers to this shorter list, while
-                            // OnServicesOrderTypeSelected indexes the full dictionary.
+                            // Without local route planning the planned-route order is hidden.
                             lstServicesOrder = ServicesOrderValueKey.Where(a => a.Value != ServicesOrderEnum.ByPlannedRoute).Select(kvp => kvp.Key).Select(k => TextSource.GetText(k)).ToList();
                         }
                         else
@@ -1237,8 +1235,8 @@ namespace PelviDor.Mobile.Application.ViewModels
 
 
         /// <summary>
-        /// The index is applied to the full order dictionary in its insertion order. Errors are
-        /// logged without being awaited.
+        /// The answer is looked up by its text in the full order dictionary. Errors are logged
+        /// without being awaited.
         /// </summary>
         private void OnServicesOrderTypeSelected(NotificationQuestionCustomAnswerResult msg)
         {
@@ -1246,7 +1244,9 @@ namespace PelviDor.Mobile.Application.ViewModels
             {
                 if (msg != null && msg.SelectedAnswerIndex >= 0)
                 {
-                    var orderType = ServicesOrderValueKey.ElementAt(msg.SelectedAnswerIndex);
+                    // The answer is found by its text: without local route planning the list shown
+                    // leaves the planned route out, so its index is not the dictionary's.
+                    var orderType = ServicesOrderValueKey.First(kvp => TextSource.GetText(kvp.Key) == msg.SelectedAnswer);
 
                     OrderServices(orderType.Value);
                 }
