@@ -35,6 +35,8 @@ namespace AndroidHost
   scan <code> [camera|honeywell|datawedge|datalogic|dorrora]   read a barcode (default: the scanner the app uses)
   gps <latitude> <longitude>   set the position
   photo | cancel               take the picture the app asked the camera for, or back out of the camera
+  search <text>                type into the places search the app shows, which lists what it finds
+  choose <n>                   choose place n of the places search
   sign                         draw a signature on the signature pad of the screen
   wait [seconds]               let the app work
   quit";
@@ -43,6 +45,8 @@ namespace AndroidHost
         private readonly List<string> _shown = new List<string>();
         private List<View> _views = new List<View>();
         private (Activity Activity, Intent Intent, int RequestCode)? _pendingCamera;
+        private (Activity Activity, int RequestCode)? _pendingSearch;
+        private IList<Google.Places.Place> _places = new List<Google.Places.Place>();
 
         public Host()
         {
@@ -55,6 +59,15 @@ namespace AndroidHost
             };
             ActivityThread.Current.ExternalIntentHandler = (activity, intent, requestCode) =>
             {
+                if (intent.Action == Google.Places.Autocomplete.Action)
+                {
+                    _pendingSearch = (activity, requestCode);
+                    lock (_lock)
+                    {
+                        _shown.Add("[places] the app opened the places search: type search <text>");
+                    }
+                    return true;
+                }
                 if (intent.Action != MediaStore.ActionImageCapture)
                 {
                     return false;
@@ -65,6 +78,13 @@ namespace AndroidHost
                     _shown.Add("[camera] the app opened the camera: type photo or cancel");
                 }
                 return true;
+            };
+            Plugin.Media.MediaImplementation.CameraOpened += (sender, e) =>
+            {
+                lock (_lock)
+                {
+                    _shown.Add("[camera] the app opened the camera: type photo or cancel");
+                }
             };
         }
 
@@ -187,6 +207,12 @@ namespace AndroidHost
                     return true;
                 case "sign":
                     Sign();
+                    return true;
+                case "search":
+                    Search(rest);
+                    return true;
+                case "choose":
+                    Choose(int.Parse(rest));
                     return true;
                 case "wait":
                     Thread.Sleep(TimeSpan.FromSeconds(rest == null ? 2 : double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)));
@@ -574,6 +600,10 @@ namespace AndroidHost
         /// </summary>
         private void Camera(bool take)
         {
+            if (_pendingCamera == null && Plugin.Media.MediaImplementation.PressShutter(take))
+            {
+                return;
+            }
             var pending = _pendingCamera ?? throw new InvalidOperationException("The app has not opened the camera.");
             _pendingCamera = null;
             if (!take)
@@ -593,6 +623,48 @@ namespace AndroidHost
                 }
             }
             ActivityThread.Current.DeliverResult(pending.Activity, pending.RequestCode, Result.Ok, new Intent());
+        }
+
+        /// <summary>
+        /// Types into the places search the app opened, else into the search box of the screen on
+        /// top, and lists the places found; a box that finds none tells the app so.
+        /// </summary>
+        private void Search(string text)
+        {
+            _places = Google.Places.PlacesHost.Search(text);
+            for (var i = 0; i < _places.Count; i++)
+            {
+                Console.WriteLine($"{i,3} {_places[i].Address}");
+            }
+            if (_places.Count == 0)
+            {
+                Console.WriteLine("No places found.");
+                if (_pendingSearch == null)
+                {
+                    SearchBox().Fail(new Android.Gms.Common.Apis.Statuses(Android.Gms.Common.Apis.CommonStatusCodes.Error, "ZERO_RESULTS"));
+                }
+            }
+        }
+
+        /// <summary>Chooses a place the last search listed.</summary>
+        private void Choose(int index)
+        {
+            var place = _places[index];
+            if (_pendingSearch is var (activity, requestCode))
+            {
+                _pendingSearch = null;
+                ActivityThread.Current.DeliverResult(activity, requestCode, Result.Ok, Google.Places.Autocomplete.ResultFor(place));
+                return;
+            }
+            SearchBox().SelectPlace(place);
+        }
+
+        private static Google.Places.AutocompleteSupportFragment SearchBox()
+        {
+            var top = ActivityThread.Current.TopActivity ?? throw new InvalidOperationException("No activity is running.");
+            return Screens(top).OfType<SupportFragment>().SelectMany(f => new[] { f }.Concat(f.ChildFragmentManager.Fragments))
+                       .OfType<Google.Places.AutocompleteSupportFragment>().LastOrDefault()
+                   ?? throw new InvalidOperationException("The screen shows no places search.");
         }
 
         /// <summary>

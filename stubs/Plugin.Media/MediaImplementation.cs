@@ -1,9 +1,11 @@
-// Stand-in for Plugin.Media written for this project: there is no camera here, so taking a photo
-// draws a 1280 x 960 JPEG picture and saves it under "Pictures" in the app's files folder
-// (Xamarin.Essentials.FileSystem.AppDataDirectory). Picking from the gallery returns the last
+// Stand-in for Plugin.Media written for this project: there is no camera here. Taking a photo opens
+// the camera and waits until the host example presses the shutter (PressShutter(true)), which draws
+// a 1280 x 960 JPEG picture and saves it under "Pictures" in the app's files folder
+// (Xamarin.Essentials.FileSystem.AppDataDirectory), or backs out of it (PressShutter(false): no photo). Picking from the gallery returns the last
 // photo taken, or none (the person backed out) while none was taken. Videos are not supported.
 using System;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
 using SkiaSharp;
@@ -22,6 +24,21 @@ namespace Plugin.Media
 
         private int _photoCount;
 
+        private static TaskCompletionSource<bool> _shutter;
+
+        /// <summary>Raised when the app opens the camera, which then waits for the shutter.</summary>
+        public static event EventHandler CameraOpened;
+
+        /// <summary>
+        /// The person at the open camera takes the picture (true) or backs out (false); false when
+        /// no camera is open.
+        /// </summary>
+        public static bool PressShutter(bool take)
+        {
+            var shutter = Interlocked.Exchange(ref _shutter, null);
+            return shutter != null && shutter.TrySetResult(take);
+        }
+
         public bool IsCameraAvailable => true;
 
         public bool IsTakePhotoSupported => true;
@@ -30,11 +47,19 @@ namespace Plugin.Media
 
         public bool IsPickPhotoSupported => true;
 
-        public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
+        public async Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
         {
             if (options == null)
             {
                 throw new ArgumentNullException(nameof(options));
+            }
+
+            var shutter = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            Interlocked.Exchange(ref _shutter, shutter)?.TrySetResult(false);
+            CameraOpened?.Invoke(this, EventArgs.Empty);
+            if (!await shutter.Task)
+            {
+                return null;
             }
 
             var folder = Path.Combine(FileSystem.AppDataDirectory, "Pictures", options.Directory ?? string.Empty);
@@ -57,7 +82,7 @@ namespace Plugin.Media
                 _lastPhotoPath = path;
             }
 
-            return Task.FromResult(new MediaFile(path));
+            return new MediaFile(path);
         }
 
         public Task<MediaFile> PickPhotoAsync(PickMediaOptions options = null)

@@ -30,6 +30,9 @@ namespace Android.Support.Design.Widget
         {
         }
 
+        /// <summary>The children of a layout file get the coordinator's own layout parameters.</summary>
+        public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+
         public new class LayoutParams : MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height)

@@ -105,7 +105,15 @@ namespace Android.Support.V4.App
 
         public void StartActivity(Intent intent) => Host.StartActivity(intent);
 
-        public void StartActivityForResult(Intent intent, int requestCode) => Host.StartActivityForResult(intent, requestCode);
+        public void StartActivityForResult(Intent intent, int requestCode)
+        {
+            if (Host is FragmentActivity activity)
+            {
+                activity.StartActivityFromFragment(this, intent, requestCode);
+                return;
+            }
+            Host.StartActivityForResult(intent, requestCode);
+        }
 
         public void RequestPermissions(string[] permissions, int requestCode)
         {
@@ -231,7 +239,10 @@ namespace Android.Support.V4.App
 
         internal void PerformCreateView(ViewGroup container)
         {
-            View = OnCreateView(LayoutInflater.From(Host), container, null);
+            // The fragment's inflater makes the fragments its layout names as child fragments.
+            var inflater = LayoutInflater.From(Host);
+            inflater.Factory2 = new FragmentTagFactory(ChildFragmentManager);
+            View = OnCreateView(inflater, container, null);
             if (View != null)
             {
                 if (container != null && View.Parent == null)
@@ -490,6 +501,45 @@ namespace Android.Support.V4.App
 
         public virtual FragmentManager SupportFragmentManager => _supportFragmentManager ?? (_supportFragmentManager = new FragmentManager(this, null));
 
+        readonly List<Fragment> _resultFragments = new List<Fragment>();
+
+        /// <summary>
+        /// A fragment's request for a result: the result goes back to that fragment (the request
+        /// code carries which one in its upper bits, as on Android).
+        /// </summary>
+        public void StartActivityFromFragment(Fragment fragment, Intent intent, int requestCode)
+        {
+            if (requestCode < 0)
+            {
+                StartActivityForResult(intent, requestCode);
+                return;
+            }
+            _resultFragments.Add(fragment);
+            StartActivityForResult(intent, (_resultFragments.Count << 16) + (requestCode & 0xffff));
+        }
+
+        protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
+        {
+            var index = (requestCode >> 16) - 1;
+            if (index >= 0 && index < _resultFragments.Count)
+            {
+                _resultFragments[index].OnActivityResult(requestCode & 0xffff, (int)resultCode, data);
+                return;
+            }
+            base.OnActivityResult(requestCode, resultCode, data);
+        }
+
+        /// <summary>The activity's inflater also makes the fragments its layouts name with &lt;fragment&gt;.</summary>
+        public override LayoutInflater LayoutInflater
+        {
+            get
+            {
+                var inflater = base.LayoutInflater;
+                inflater.Factory2 = new FragmentTagFactory(SupportFragmentManager);
+                return inflater;
+            }
+        }
+
         protected override void DispatchFragments(Action<IFragmentLifecycle> action)
         {
             base.DispatchFragments(action);
@@ -570,6 +620,52 @@ namespace Android.Support.V4.App
     }
 
     /// <summary>Keeps the support fragments of an activity (or of a parent fragment) and their back stack.</summary>
+    /// <summary>
+    /// A layout's &lt;fragment android:name="..." android:id="..."/&gt;: the fragment class (its .NET name,
+    /// or the Java name whose last part is the class name) is made and added to the fragment manager
+    /// under the tag's id, and its view takes the tag's place, as FragmentActivity's factory does.
+    /// </summary>
+    internal sealed class FragmentTagFactory : Java.Lang.Object, LayoutInflater.IFactory2
+    {
+        readonly FragmentManager _manager;
+
+        public FragmentTagFactory(FragmentManager manager)
+        {
+            _manager = manager;
+        }
+
+        public View OnCreateView(string name, Context context, IAttributeSet attrs) => OnCreateView(null, name, context, attrs);
+
+        public View OnCreateView(View parent, string name, Context context, IAttributeSet attrs)
+        {
+            if (name != "fragment")
+            {
+                return null;
+            }
+            var className = attrs.GetAttributeValue(AttributeSet.AndroidNamespace, "name") ?? attrs.GetAttributeValue(null, "class");
+            var simpleName = className?.Substring(className.LastIndexOf('.') + 1);
+            var type = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
+                {
+                    try
+                    {
+                        return a.GetTypes();
+                    }
+                    catch (System.Reflection.ReflectionTypeLoadException e)
+                    {
+                        return e.Types.Where(t => t != null).ToArray();
+                    }
+                })
+                .Where(t => typeof(Fragment).IsAssignableFrom(t) && !t.IsAbstract)
+                .OrderBy(t => string.Equals(t.FullName, className, StringComparison.OrdinalIgnoreCase) ? 0 : 1)
+                .FirstOrDefault(t => string.Equals(t.FullName, className, StringComparison.OrdinalIgnoreCase) || t.Name == simpleName)
+                       ?? throw new InflateException($"Binary XML: error inflating class fragment {className}");
+            var id = attrs.GetAttributeResourceValue(AttributeSet.AndroidNamespace, "id", 0);
+            var fragment = (Fragment)Activator.CreateInstance(type);
+            _manager.BeginTransaction().Add(id, fragment, attrs.GetAttributeValue(AttributeSet.AndroidNamespace, "tag")).Commit();
+            return fragment.View ?? new FrameLayout(context);
+        }
+    }
+
     public class FragmentManager : Java.Lang.Object
     {
         readonly Android.App.Activity _host;

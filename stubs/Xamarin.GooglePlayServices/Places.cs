@@ -1,6 +1,7 @@
 // Stand-in for the Places SDKs written for this project (Google.Places and the older
-// Android.Gms.Location.Places): places are the ones the host example registers with PlacesHost;
-// the autocomplete fragment hands the place the host example picks to its listener.
+// Android.Gms.Location.Places): places are the ones the host example registers with PlacesHost or
+// finds with PlacesHost.Search (the geocoding service's streets); the autocomplete fragment hands
+// the place the host example picks to its listener.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -609,6 +610,39 @@ namespace Google.Places
         public static Func<PhotoMetadata, Bitmap> PhotoSource { get; set; }
 
         internal static Place Find(string id) => Known.FirstOrDefault(p => p.Id == id);
+
+        /// <summary>
+        /// The places for a typed text: the search asks the geocoding web service (through the
+        /// network's proxy setting; here its replacement, stubs/Geocoder, with its list of streets)
+        /// and keeps the places it finds, so that fetching them by id finds them too.
+        /// </summary>
+        public static IList<Place> Search(string text)
+        {
+            using (var client = new System.Net.Http.HttpClient())
+            {
+                var answer = System.Text.Json.Nodes.JsonNode.Parse(client.GetStringAsync("http://maps.googleapis.com/maps/api/geocode/json?address=" + Uri.EscapeDataString(text ?? string.Empty)).Result);
+                var places = new List<Place>();
+                foreach (var result in answer["results"]?.AsArray() ?? new System.Text.Json.Nodes.JsonArray())
+                {
+                    var location = result["geometry"]["location"];
+                    var components = result["address_components"].AsArray()
+                        .Select(c => new AddressComponent((string)c["long_name"], (string)c["short_name"], c["types"].AsArray().Select(t => (string)t).ToList()))
+                        .ToList();
+                    var address = (string)result["formatted_address"];
+                    var place = Place.InvokeBuilder()
+                        .SetId((string)result["place_id"])
+                        .SetName(address.Split(',')[0])
+                        .SetAddress(address)
+                        .SetAddressComponents(AddressComponents.NewInstance(components))
+                        .SetLatLng(new LatLng((double)location["lat"], (double)location["lng"]))
+                        .SetTypes(new List<Place.Type> { Place.Type.Route })
+                        .Build();
+                    Add(place);
+                    places.Add(place);
+                }
+                return places;
+            }
+        }
     }
 
     internal sealed class PlacesClient : Java.Lang.Object, IPlacesClient

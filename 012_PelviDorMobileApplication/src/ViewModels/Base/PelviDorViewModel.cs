@@ -293,7 +293,10 @@ namespace PelviDor.Mobile.Application.ViewModels.Base
         {
             await base.Initialize();
 
-            if (HasBarcodeReader)
+            // The host screen's view model takes the scanners' messages and hands them to the
+            // screen it shows (HostViewModel.OnBarcodeResultAsync); a hosted screen that took them
+            // too would handle each read twice, and again once it is no longer shown.
+            if (HasBarcodeReader && this is HostViewModel)
             {
                 SubscribeEvent<NotificationScannerReadResultMessage>(OnBarcodeResultAsync);
                 SubscribeEvent<NotificationScannerEnableResultMessage>(OnScannerEnabledAsync);

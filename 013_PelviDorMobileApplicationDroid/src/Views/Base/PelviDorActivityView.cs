@@ -270,6 +270,11 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
 				isRegistered = true;
 			}
 
+			//Los lectores que selecciona la configuración leen mientras la pantalla que toma códigos está delante
+			if (MyViewModel != null && MyViewModel.AllowBarcodeReadKeys)
+			{
+				ScannersSwitch.Change(reader => reader.EnableAllScannersAsync());
+			}
 		}
 
 		/// <summary>
@@ -283,6 +288,8 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
 				UnregisterReceiver(_gpsCheckBroadcastReceiver);
 				isRegistered = false;
 			}
+
+			ScannersSwitch.Change(reader => reader.DisableAllScannersAsync());
 
 			base.OnPause();
 		}
@@ -824,6 +831,33 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
 			else
 			{
 				return optionResourceId;
+			}
+		}
+	}
+	/// <summary>
+	/// Enables and disables the scanners one change after another, in the order the screens pause
+	/// and resume; a change that fails is logged.
+	/// </summary>
+	internal static class ScannersSwitch
+	{
+		private static readonly object _lock = new object();
+		private static Task _last = Task.CompletedTask;
+
+		public static void Change(Func<JalvaNex.Plugins.Barcode.IBarcodeReader, Task> change)
+		{
+			lock (_lock)
+			{
+				_last = _last.ContinueWith(async previous =>
+				{
+					try
+					{
+						await change(Mvx.IoCProvider.Resolve<JalvaNex.Plugins.Barcode.IBarcodeReader>());
+					}
+					catch (Exception e)
+					{
+						await LoggingManager.Instance.ErrorAsync(e);
+					}
+				}).Unwrap();
 			}
 		}
 	}

@@ -16,7 +16,10 @@ namespace Plugin.NormalizerGeocoder.Core.Services
     public class GoogleGeocoder : IGoogleGeocoder
     {
         #region Consts
-        private const string SERVICE_URL = "https://maps.googleapis.com/maps/api/geocode/json";
+        /// <summary>
+        /// Plain HTTP, so that the network's proxy setting can take the request to the service.
+        /// </summary>
+        private const string SERVICE_URL = "http://maps.googleapis.com/maps/api/geocode/json";
         #endregion Consts
 
         #region Fields
