@@ -1,6 +1,7 @@
 // Stand-in for the company's server written for this project: the payment order calls of
-// MobilePaymentRemoteStore (027). The payment provider itself can't be had: an order the server
-// accepts counts as paid until it is cancelled.
+// MobilePaymentRemoteStore (027). A billing stand-in: the payment provider can't be had, so an order
+// the server accepts stays unpaid (CheckOrder answers ORDER_NOT_PAID); only a test's own call of
+// MarkPaid marks it paid.
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -44,7 +45,7 @@ namespace PelviDor.Server
                     var orderId = Guid.NewGuid().ToString("N");
                     var kept = order.DeepClone().AsObject();
                     kept["UserName"] = context.GetCaller().UserName;
-                    kept["State"] = "Paid";
+                    kept["State"] = "Unpaid";
                     store.Section("Orders")[orderId] = kept;
                     store.Save();
                     return SyncEndpoints.Json(OrderOut(orderId, ResultOK, ""));
@@ -60,9 +61,15 @@ namespace PelviDor.Server
                     {
                         return SyncEndpoints.Json(OrderOut(orderId, ResultKO, "ORDER_NOT_FOUND"));
                     }
-                    return ServerStore.Text(order, "State") == "Cancelled"
-                        ? SyncEndpoints.Json(OrderOut(orderId, ResultKO, "ORDER_CANCELLED"))
-                        : SyncEndpoints.Json(OrderOut(orderId, ResultOK, ""));
+                    switch (ServerStore.Text(order, "State"))
+                    {
+                        case "Cancelled":
+                            return SyncEndpoints.Json(OrderOut(orderId, ResultKO, "ORDER_CANCELLED"));
+                        case "Paid":
+                            return SyncEndpoints.Json(OrderOut(orderId, ResultOK, ""));
+                        default:
+                            return SyncEndpoints.Json(OrderOut(orderId, ResultKO, "ORDER_NOT_PAID"));
+                    }
                 }
             });
 
@@ -80,6 +87,18 @@ namespace PelviDor.Server
                     return SyncEndpoints.Json(OrderOut(orderId, ResultOK, ""));
                 }
             });
+        }
+
+        /// <summary>
+        /// For tests only: marks an accepted order paid, as the provider would once the customer pays.
+        /// </summary>
+        public static void MarkPaid(ServerStore store, string orderId)
+        {
+            lock (store.Lock)
+            {
+                ((JsonObject)store.Section("Orders")[orderId])["State"] = "Paid";
+                store.Save();
+            }
         }
 
         private static JsonObject FindOrder(ServerStore store, string provider, string orderId)

@@ -8,6 +8,7 @@ using System.IO;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
 namespace PelviDor.Server
@@ -39,6 +40,7 @@ namespace PelviDor.Server
             var stateFile = builder.Configuration["StateFile"] ?? Path.Combine(AppContext.BaseDirectory, "server-state.json");
             var store = new ServerStore(dataFile, stateFile);
 
+            builder.Services.AddSingleton(store);
             var app = builder.Build();
             var pathBase = builder.Configuration["PathBase"];
             if (!string.IsNullOrEmpty(pathBase))

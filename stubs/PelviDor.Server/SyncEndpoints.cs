@@ -86,7 +86,7 @@ namespace PelviDor.Server
                     KeepGps(store, caller, request);
                     var visible = store.Array("UserMessages").OfType<JsonObject>()
                         .Where(m => ServerStore.Text(m, "FranchiseID") == caller.FranchiseID && IsFor(m, "UserID", caller.UserID))
-                        .Select(m => (ServerStore.RecordUid(m, $"message/{ServerStore.Text(m, "MessageType")}/{ServerStore.Text(m, "ID")}"), m));
+                        .Select(m => (ServerStore.RecordUid(m, $"message/{ServerStore.Text(m, "MessageType")}/{ServerStore.Text(m, "ID")}"), WithDates(m)));
                     var download = store.Diff(ServerStore.Text(request, "LastSnapshotID"), visible);
                     store.Save();
                     return Json(download.ToResponse("NewMessages", "UpdatedMessages", "DeletedMessages"));
@@ -245,6 +245,25 @@ namespace PelviDor.Server
                 ["ID"] = ServerStore.Text(record, "ID"),
                 ["Text"] = ServerStore.Text(record, "Text")?.Replace("{ServerUrl}", serverUrl)
             };
+        }
+
+        /// <summary>
+        /// "{Today}", "{Today-1}" and "{Today+1}" in a message's text become the server's date
+        /// (yyyy-MM-dd), so schedules and statistics fall around the day the server runs.
+        /// </summary>
+        private static JsonObject WithDates(JsonObject message)
+        {
+            var text = ServerStore.Text(message, "Text");
+            if (text == null || !text.Contains("{Today"))
+            {
+                return message;
+            }
+            var copy = message.DeepClone().AsObject();
+            var today = DateTime.Today;
+            copy["Text"] = text.Replace("{Today-1}", today.AddDays(-1).ToString("yyyy-MM-dd"))
+                               .Replace("{Today+1}", today.AddDays(1).ToString("yyyy-MM-dd"))
+                               .Replace("{Today}", today.ToString("yyyy-MM-dd"));
+            return copy;
         }
 
         /// <summary>

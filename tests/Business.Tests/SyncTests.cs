@@ -38,9 +38,9 @@ namespace Business.Tests
             var first = await services.SynchronizeAsync(SyncRequests.Instance.GetRequest<DeviceDetails>("0010100042", "ruta42"));
             var second = await services.SynchronizeAsync(SyncRequests.Instance.GetRequest<DeviceDetails>("0010100042", "ruta42"));
 
-            var stored = await Mvx.IoCProvider.Resolve<Store>().Services.SelectAsync("0010100001");
-            var listed = await (await AllServices.Instance).GetServiceAsync("0010100002");
-            Assert.Equal((SyncResultEnum.Success, 2), (first.Result, first.TransferedItems));
+            var stored = await Mvx.IoCProvider.Resolve<Store>().Services.SelectAsync("0010100000001");
+            var listed = await (await AllServices.Instance).GetServiceAsync("0010100000002");
+            Assert.Equal((SyncResultEnum.Success, 11), (first.Result, first.TransferedItems));
             Assert.Equal((SyncResultEnum.Success, 0), (second.Result, second.TransferedItems));
             Assert.NotEqual(Guid.Empty, state.SnapshotID);
             Assert.Equal(ServiceStateTypeEnum.ToBeDelivered, stored.CurrentState);
@@ -57,8 +57,8 @@ namespace Business.Tests
 
             var listed = await (await MessagesList.Instance).GetMessagesAsync(MessageTypeEnum.InternalMessage);
             Assert.Equal(SyncResultEnum.Success, result.Result);
-            Assert.Equal(new[] { "Cierre de la base a las 21:00", "Recoger material en la base antes de las 9:00" }, listed.Select(m => m.MessageText).OrderBy(t => t));
-            Assert.Equal(2, await (await MessagesList.Instance).GetUnreadCountAsync(MessageTypeEnum.InternalMessage));
+            Assert.Equal(new[] { "Cierre de la base a las 21:00", "La entrega de Bodega Chamberi pide confirmacion previa", "Recoger material en la base antes de las 9:00" }, listed.Select(m => m.MessageText).OrderBy(t => t));
+            Assert.Equal(3, await (await MessagesList.Instance).GetUnreadCountAsync(MessageTypeEnum.InternalMessage));
         }
 
         [Fact]

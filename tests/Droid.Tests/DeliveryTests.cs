@@ -18,9 +18,9 @@ namespace Droid.Tests
             Phone.Menu("Continuar");
 
             var services = Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?
-                .SelectMany(g => g.ChildrenAsObservable).Any(s => s.Id == "0010100001") == true);
+                .SelectMany(g => g.ChildrenAsObservable).Any(s => s.Id == "0010100000001") == true);
             var page = services.ServiceTypes[0];
-            var service = page.GroupedServices.SelectMany(g => g.ChildrenAsObservable).First(s => s.Id == "0010100001");
+            var service = page.GroupedServices.SelectMany(g => g.ChildrenAsObservable).First(s => s.Id == "0010100000001");
             // The list view adds the tapped service to the page's selection and runs its command;
             // the advance button runs the main screen's advance option.
             page.SelectedServices.Add(service);
@@ -38,7 +38,7 @@ namespace Droid.Tests
             Phone.WaitFor<MainServicesViewModel>();
 
             // The app's sync uploads the completed delivery.
-            var delivered = Phone.ServerService("0010100001", s => (string)s["CurrentState"] == "FIN");
+            var delivered = Phone.ServerService("0010100000001", s => (string)s["CurrentState"] == "FIN");
             Assert.Equal("FIN", (string)delivered["CurrentState"]);
         }
     }

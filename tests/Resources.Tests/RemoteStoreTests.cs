@@ -6,6 +6,7 @@ using PelviDor.Mobile.Business.Entities.Operation.Payment;
 using PelviDor.Mobile.Business.Entities.Sync;
 using PelviDor.Mobile.Libraries.Interfaces.Resources.Remote;
 using PelviDor.Mobile.Resources.Remote.Portable;
+using PelviDor.Server;
 using Xunit;
 
 namespace Resources.Tests
@@ -40,7 +41,8 @@ namespace Resources.Tests
 
             Assert.True(login.ValidCredentials);
             Assert.Equal(TerminalValidationEnum.Valid, login.TerminalValidation);
-            Assert.Equal(new[] { "0010100001", "0010100002" }, services.NewServices.Select(s => s.Number).OrderBy(n => n));
+            Assert.Equal(11, services.NewServices.Count);
+            Assert.All(services.NewServices, s => Assert.Equal("00042", s.AssignedMessengerID));
         }
 
         [Fact]
@@ -60,7 +62,7 @@ namespace Resources.Tests
                 ID = Guid.NewGuid(),
                 OperationType = OperationTypeEnum.WSFinalizarServicio,
                 OperationTime = DateTime.Now,
-                Parameters = JsonConvert.SerializeObject(new { serviceNumber = "0010100001", volumesProcessed = 2 })
+                Parameters = JsonConvert.SerializeObject(new { serviceNumber = "0010100000001", volumesProcessed = 2 })
             };
 
             var upload = await _store.SendMobileUploadsAsync(new MobileUploadRequest
@@ -71,20 +73,23 @@ namespace Resources.Tests
 
             Assert.Equal(new[] { operation.ID }, upload.ProcessedOperationsList);
             var delivered = Assert.Single(next.UpdatedServices);
-            Assert.Equal(("0010100001", "FIN"), (delivered.Number, delivered.CurrentState));
+            Assert.Equal(("0010100000001", "FIN"), (delivered.Number, delivered.CurrentState));
         }
     
         [Fact]
-        public async Task PaymentOrderIsSetCheckedAndCancelled()
+        public async Task PaymentOrderStaysUnpaidUntilPaidAndIsCancelled()
         {
             var payments = new MobilePaymentRemoteStore { ServiceUrl = _server.ChannelUrl + "/" };
 
-            var order = await payments.SetPaymentOrderAsync(new Order("MYMOID", "600111222", "0010100001", "PAGO", "1250"), UserName, Password, Device);
+            var order = await payments.SetPaymentOrderAsync(new Order("MYMOID", "600111222", "0010100000001", "PAGO", "1250"), UserName, Password, Device);
+            var unpaid = await payments.CheckPaymentOrderAsync(order.OrderId, UserName, Password, Device);
+            PaymentEndpoints.MarkPaid(_server.Store, order.OrderId);
             var paid = await payments.CheckPaymentOrderAsync(order.OrderId, UserName, Password, Device);
             await payments.CancelPaymentOrderAsync(order.OrderId, UserName, Password, Device);
             var cancelled = await payments.CheckPaymentOrderAsync(order.OrderId, UserName, Password, Device);
 
-            Assert.Equal(("true", "true"), (order.ResultCode, paid.ResultCode));
+            Assert.Equal(("true", "false", "ORDER_NOT_PAID"), (order.ResultCode, unpaid.ResultCode, unpaid.ResultDetail));
+            Assert.Equal("true", paid.ResultCode);
             Assert.Equal(("false", "ORDER_CANCELLED"), (cancelled.ResultCode, cancelled.ResultDetail));
         }
     }

@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using PelviDor.Server;
 using Xunit;
 
@@ -26,6 +27,8 @@ namespace Resources.Tests
         /// setting sends it here).
         /// </summary>
         public string ChannelUrl => "http://sync.courier.example/ALVIVOService/SyncService.svc";
+
+        public ServerStore Store => _app.Services.GetRequiredService<ServerStore>();
 
         public async Task InitializeAsync()
         {
