@@ -70,7 +70,8 @@ namespace Business.Tests
         [Fact]
         public async Task ACourierTheServerBlocksIsRefused()
         {
-            var result = await LoginAsync("0010100043", "ruta43");
+            // The server's data blocks courier 00044 (UserIdsExcluded).
+            var result = await LoginAsync("0010100044", "ruta44");
 
             Assert.Equal(CredentialCheckEnum.UserBlocked, result.Item1);
             Assert.False(_loggedUser.UserLoggedIn);

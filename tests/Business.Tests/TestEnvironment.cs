@@ -95,11 +95,10 @@ namespace Business.Tests
         {
             Directory.CreateDirectory(AppDataFolder);
             // The server's data, with the parameters of the refused logins: the server checks the
-            // devices (ESN), blocks courier 00043 of franchise 00101, and has a minimum required
-            // version past its end date that this app's version reaches.
+            // devices (ESN) and has a minimum required version past its end date that this app's
+            // version reaches.
             var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "server-data.json")));
             data["ReferenceRecords"].AsArray().Add(new JsonObject { ["MessageType"] = "p", ["ID"] = "ESN", ["Text"] = "true" });
-            data["ReferenceRecords"].AsArray().Add(new JsonObject { ["MessageType"] = "p", ["ID"] = "UserIdsExcluded", ["FranchiseID"] = "00101", ["Text"] = "00043" });
             data["ReferenceRecords"].AsArray().Add(new JsonObject { ["MessageType"] = "p", ["ID"] = "PARAM_MINIMUM_REQUIRED_VERSION", ["Text"] = "4.2.0.0|20260101|5" });
             var dataFile = Path.Combine(AppDataFolder, "server-data.json");
             File.WriteAllText(dataFile, data.ToJsonString());
@@ -118,7 +117,8 @@ namespace Business.Tests
             // The phone
             ioc.RegisterSingleton<IDevice>(TestDouble<IDevice>.Create(d => d
                 .Answer(nameof(IDevice.DeviceId), a => "PDA-00101-01")
-                .Answer(nameof(IDevice.DeviceModel), a => "CT60")));
+                .Answer(nameof(IDevice.DeviceModel), a => "CT60")
+                .Answer(nameof(IDevice.DeviceManufacturer), a => "Honeywell")));
             ioc.RegisterSingleton<IDateManager>(TestDouble<IDateManager>.Create(d => d
                 .Answer(nameof(IDateManager.GetCurrentDateTime), a => a[0])));
             ioc.RegisterSingleton<IGpsManager>(TestDouble<IGpsManager>.Create(d => d
