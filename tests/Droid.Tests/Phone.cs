@@ -95,7 +95,7 @@ namespace Droid.Tests
                 }
                 Thread.Sleep(100);
             }
-            throw new TimeoutException($"The app did not show {typeof(T).Name}; on top: {TopViewModel()?.GetType().Name}, {Dialog.Open.LastOrDefault(d => d.IsShowing)}.");
+            throw new TimeoutException($"The app did not show {typeof(T).Name}; on top: {TopViewModel()?.GetType().Name}, {(Dialog.Open.LastOrDefault(d => d.IsShowing) as AlertDialog)?.MessageText}.");
         }
 
         /// <summary>
