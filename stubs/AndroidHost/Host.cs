@@ -36,6 +36,8 @@ namespace AndroidHost
   gps <latitude> <longitude>   set the position
   photo | cancel               take the picture the app asked the camera for, or back out of the camera
   sign                         draw a signature on the signature pad of the screen
+  push <json>                  a push message from the company's server: the JSON object's members are its data
+  tap [id]                     tap the notification the app shows (the last one, or the one with that id)
   wait [seconds]               let the app work
   quit";
 
@@ -187,6 +189,12 @@ namespace AndroidHost
                     return true;
                 case "sign":
                     Sign();
+                    return true;
+                case "push":
+                    Push(rest);
+                    return true;
+                case "tap":
+                    Tap(rest);
                     return true;
                 case "wait":
                     Thread.Sleep(TimeSpan.FromSeconds(rest == null ? 2 : double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)));
@@ -605,6 +613,33 @@ namespace AndroidHost
                       ?? throw new InvalidOperationException("The screen has no signature pad.");
             var stroke = Enumerable.Range(0, 40).Select(i => new System.Drawing.PointF(20 + i * 12, 120 + (float)(Math.Sin(i / 3.0) * 60))).ToArray();
             pad.AddStroke(stroke);
+        }
+
+        /// <summary>
+        /// Delivers a push message to the app's messaging service, as Firebase does; a member that
+        /// is not a string (an object, a number) is given as its JSON text.
+        /// </summary>
+        private static void Push(string json)
+        {
+            var data = System.Text.Json.JsonDocument.Parse(json).RootElement.EnumerateObject()
+                .ToDictionary(p => p.Name, p => p.Value.ValueKind == System.Text.Json.JsonValueKind.String ? p.Value.GetString() : p.Value.GetRawText());
+            Firebase.Messaging.FirebaseMessaging.Deliver(new Firebase.Messaging.RemoteMessage(data));
+        }
+
+        /// <summary>
+        /// Taps a notification of the app: its content intent is sent, as the system does.
+        /// </summary>
+        private static void Tap(string id)
+        {
+            var manager = (NotificationManager)ActivityThread.Current.Application.GetSystemService(Context.NotificationService);
+            var notification = id == null
+                ? manager.Active.Values.LastOrDefault()
+                : manager.Active.GetValueOrDefault(int.Parse(id));
+            if (notification?.ContentIntent == null)
+            {
+                throw new InvalidOperationException("The app shows no such notification.");
+            }
+            notification.ContentIntent.Send();
         }
 
         private void PrintViewsQuietly()

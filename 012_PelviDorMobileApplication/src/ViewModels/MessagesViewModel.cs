@@ -65,9 +65,40 @@ namespace PelviDor.Mobile.Application.ViewModels
             });
         }
 
+        /// <summary>
+        /// The messages selected on the current page are deleted (on the device and on the
+        /// server) and leave every page.
+        /// </summary>
+        public override Task DeleteSelectedAsync()
+        {
+            return DeleteAsync(key => PresentationContainer.InternalMessages.DeleteSelectedAsync(key, CurrentPage.SelectedRelays.ToList()));
+        }
+
+        /// <summary>
+        /// The read messages of the current page are deleted.
+        /// </summary>
+        public override Task DeleteReadAsync()
+        {
+            return DeleteAsync(PresentationContainer.InternalMessages.DeleteReadAsync);
+        }
+
         #endregion
 
         #region --- Actions Exectution ---
+
+        private async Task DeleteAsync(System.Func<MessageTypeEnum, Task> delete)
+        {
+            if (CurrentPage == null)
+            {
+                return;
+            }
+
+            await DoWorkAsync(() => delete(CurrentPage.Presentation.Key), TextSource.GetText("Message_Busy_Processing"));
+
+            UpdateAllSubsetsLists();
+            UpdateAllCounters();
+            await UpdateAvailableContextCommandsAsync();
+        }
 
         /// <summary>
         /// Back returns to the main screen.

@@ -30,8 +30,20 @@ namespace PelviDor.Mobile.Business.Logic.Messaging
                     break;
 
                 case MessageActionsEnum.Update:
+                    if (message.TaskState == TaskStateEnum.Read)
+                    {
+                        goto case MessageActionsEnum.Read;
+                    }
                     await (await MessagesList.Instance).UpdateEntityAsync(message);
                     await QueueOperationAsync(GetOperationType(message.TaskState), action, message);
+                    break;
+
+                case MessageActionsEnum.Read:
+                case MessageActionsEnum.MarkAsRead:
+                    // Reading a task is kept on the device: the server has no operation for it.
+                    message.TaskState = TaskStateEnum.Read;
+                    message.State = MessageStateEnum.Read;
+                    await (await MessagesList.Instance).UpdateEntityAsync(message);
                     break;
 
                 default:
@@ -76,6 +88,38 @@ namespace PelviDor.Mobile.Business.Logic.Messaging
             return Task.FromResult(new UploadOperation(model, ""));
         }
 
+        /// <summary>
+        /// A downloaded task's text is "subject|body|due date|state|notes" (the due date as the
+        /// server writes dates, the state a TaskStateEnum name or number); the fields after the
+        /// subject may be left out. A text with no '|' is the body alone. The task arrives unread.
+        /// </summary>
+        public override void Parse(Message message, string text)
+        {
+            base.Parse(message, text);
+            message.TaskState = TaskStateEnum.Unread;
+
+            var fields = (text ?? "").Split('|');
+            if (fields.Length < 2)
+            {
+                return;
+            }
+
+            message.Subject = fields[0];
+            message.MessageText = fields[1];
+            if (fields.Length > 2 && DateTime.TryParse(fields[2], out var dueDate))
+            {
+                message.DueDate = dueDate;
+            }
+            if (fields.Length > 3 && !string.IsNullOrWhiteSpace(fields[3]) && Enum.TryParse(fields[3].Trim(), true, out TaskStateEnum state))
+            {
+                message.TaskState = state;
+            }
+            if (fields.Length > 4)
+            {
+                message.Notes = fields[4];
+            }
+        }
+
         public override Task<int> GetClassificationAsync(Message message)
         {
             return Task.FromResult((int)message.TaskState);
@@ -91,6 +135,7 @@ namespace PelviDor.Mobile.Business.Logic.Messaging
                 case TaskStateEnum.Accepted:
                     return OperationTypeEnum.TaskMessageAccepted;
                 case TaskStateEnum.Refused:
+                case TaskStateEnum.NonFinishable:
                     return OperationTypeEnum.TaskMessageRefused;
                 case TaskStateEnum.Completed:
                 case TaskStateEnum.Finished:
