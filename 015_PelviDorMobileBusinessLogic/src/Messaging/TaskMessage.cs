@@ -26,7 +26,7 @@ namespace PelviDor.Mobile.Business.Logic.Messaging
             switch (action)
             {
                 case MessageActionsEnum.Add:
-                    await QueueOperationAsync(OperationTypeEnum.TaskMessageAssigned, action, message);
+                    await QueueOperationAsync(OperationTypeEnum.TaskMessageAdded, action, message);
                     break;
 
                 case MessageActionsEnum.Update:
