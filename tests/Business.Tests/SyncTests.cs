@@ -73,5 +73,19 @@ namespace Business.Tests
             Assert.True(result.Result.HasError());
             Assert.Equal(snapshot, state.SnapshotID);
         }
+
+        [Fact]
+        public async Task ADownloadedTaskHasItsSubjectAndDueDateAndIsReadOnTheDevice()
+        {
+            var task = new UserMessageTypeConverter().Parse(new UserMessage { MessageType = "2", ID = "77", RecordUID = Guid.NewGuid(), RowVersion = new() { 1 }, Text = "Revisar furgoneta|Comprobar las ruedas|2026-12-20T18:00:00" });
+            var list = await MessagesList.Instance;
+            await list.AddNewEntityAsync(task);
+
+            await MessageFactory.Instance.GetMessage(MessageTypeEnum.Task).ProcessActionAsync(MessageActionsEnum.Read, task);
+
+            var stored = await list.GetMessageAsync("772");
+            Assert.Equal(("Revisar furgoneta", "Comprobar las ruedas", new DateTime(2026, 12, 20, 18, 0, 0)), (stored.Subject, stored.MessageText, stored.DueDate.Value));
+            Assert.Equal((TaskStateEnum.Read, MessageStateEnum.Read), (stored.TaskState, stored.State));
+        }
     }
 }
