@@ -37,7 +37,7 @@ namespace AndroidHost
   photo | cancel               take the picture the app asked the camera for, or back out of the camera
   sign                         draw a signature on the signature pad of the screen
   push <json>                  a push message from the company's server: the JSON object's members are its data
-  tap [id]                     tap the notification the app shows (the last one, or the one with that id)
+  tap [id [n]]                 tap the notification the app shows (the last one, or the one with that id), or its button n
   wait [seconds]               let the app work
   quit";
 
@@ -627,19 +627,29 @@ namespace AndroidHost
         }
 
         /// <summary>
-        /// Taps a notification of the app: its content intent is sent, as the system does.
+        /// Taps a notification of the app, or one of its buttons: its intent is sent, as the
+        /// system does. Without such a notification the ones shown are listed.
         /// </summary>
-        private static void Tap(string id)
+        private static void Tap(string rest)
         {
             var manager = (NotificationManager)ActivityThread.Current.Application.GetSystemService(Context.NotificationService);
-            var notification = id == null
+            var words = rest?.Split(' ', StringSplitOptions.RemoveEmptyEntries) ?? new string[0];
+            var notification = words.Length == 0
                 ? manager.Active.Values.LastOrDefault()
-                : manager.Active.GetValueOrDefault(int.Parse(id));
-            if (notification?.ContentIntent == null)
+                : manager.Active.GetValueOrDefault(int.Parse(words[0]));
+            var intent = words.Length > 1
+                ? notification?.Actions.ElementAtOrDefault(int.Parse(words[1])).Value
+                : notification?.ContentIntent;
+            if (intent == null)
             {
-                throw new InvalidOperationException("The app shows no such notification.");
+                Console.WriteLine("No such notification or button. The app shows:");
+                foreach (var shown in manager.Active)
+                {
+                    Console.WriteLine($"  {shown.Key} {shown.Value.Title}: {shown.Value.Text}" + string.Concat(shown.Value.Actions.Select((a, i) => $" [{i} {a.Key}]")));
+                }
+                return;
             }
-            notification.ContentIntent.Send();
+            intent.Send();
         }
 
         private void PrintViewsQuietly()

@@ -1050,11 +1050,15 @@ namespace Android.Support.V4.App
 
             public Builder SetFullScreenIntent(PendingIntent intent, bool highPriority) => this;
 
-            public Builder AddAction(int icon, string title, PendingIntent intent) => this;
+            public Builder AddAction(int icon, string title, PendingIntent intent)
+            {
+                _notification.Actions.Add(new KeyValuePair<string, PendingIntent>(title, intent));
+                return this;
+            }
 
             public Builder AddAction(Action action) => AddAction(action.Icon, action.Title, action.ActionIntent);
 
-            public Builder AddAction(int icon, Java.Lang.ICharSequence title, PendingIntent intent) => this;
+            public Builder AddAction(int icon, Java.Lang.ICharSequence title, PendingIntent intent) => AddAction(icon, title?.ToString(), intent);
 
             public Notification Build() => _notification;
         }

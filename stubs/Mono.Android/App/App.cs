@@ -1056,6 +1056,9 @@ namespace Android.App
 
         public PendingIntent ContentIntent { get; set; }
 
+        /// <summary>The notification's buttons: their titles and the intents they send.</summary>
+        public IList<KeyValuePair<string, PendingIntent>> Actions { get; } = new List<KeyValuePair<string, PendingIntent>>();
+
         public NotificationFlags Flags { get; set; }
 
         public string ChannelId { get; set; }
