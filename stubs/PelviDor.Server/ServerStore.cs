@@ -16,7 +16,7 @@ namespace PelviDor.Server
     {
         public static readonly JsonNodeOptions NodeOptions = new JsonNodeOptions { PropertyNameCaseInsensitive = true };
 
-        private static readonly string[] _objectSections = { "Versions", "Snapshots", "PushRegistrations", "UsersGps", "Orders", "CourierTokens", "Deposits" };
+        private static readonly string[] _objectSections = { "Versions", "Snapshots", "PushRegistrations", "UsersGps", "Orders", "CourierTokens", "Deposits", "OperationKinds", "StatisticsSent", "G3Answers" };
         private static readonly string[] _arraySections = { "Franchises", "Users", "Devices", "Services", "ReferenceRecords", "UserMessages", "Operations", "Files", "CourierClients", "CourierBoxes", "PaymentProviders" };
 
         private readonly string _stateFile;

@@ -84,9 +84,11 @@ namespace PelviDor.Server
                 lock (store.Lock)
                 {
                     KeepGps(store, caller, request);
+                    // A message the driver deleted is no longer sent; the day's statistics follow.
                     var visible = store.Array("UserMessages").OfType<JsonObject>()
-                        .Where(m => ServerStore.Text(m, "FranchiseID") == caller.FranchiseID && IsFor(m, "UserID", caller.UserID))
-                        .Select(m => (ServerStore.RecordUid(m, $"message/{ServerStore.Text(m, "MessageType")}/{ServerStore.Text(m, "ID")}"), WithDates(m)));
+                        .Where(m => ServerStore.Text(m, "FranchiseID") == caller.FranchiseID && IsFor(m, "UserID", caller.UserID) && ServerStore.Text(m, "Deleted") != "true")
+                        .Select(m => (MessageUid(m), WithDates(m)))
+                        .Concat(DailyStatistics.For(store, caller));
                     var download = store.Diff(ServerStore.Text(request, "LastSnapshotID"), visible);
                     store.Save();
                     return Json(download.ToResponse("NewMessages", "UpdatedMessages", "DeletedMessages"));
@@ -149,7 +151,7 @@ namespace PelviDor.Server
                             var kept = operation.DeepClone().AsObject();
                             kept["UserName"] = caller.UserName;
                             operations.Add(kept);
-                            ApplyOperation(store, caller, operation);
+                            Console.WriteLine(OperationEffects.Apply(store, caller, operation));
                         }
                         processed.Add(id);
                     }
@@ -222,7 +224,9 @@ namespace PelviDor.Server
             });
         }
 
-        private static string ServiceUid(JsonObject service) => ServerStore.RecordUid(service, $"service/{ServerStore.Text(service, "Number")}");
+        public static string ServiceUid(JsonObject service) => ServerStore.RecordUid(service, $"service/{ServerStore.Text(service, "Number")}");
+
+        public static string MessageUid(JsonObject message) => ServerStore.RecordUid(message, $"message/{ServerStore.Text(message, "MessageType")}/{ServerStore.Text(message, "ID")}");
 
         /// <summary>
         /// A record without the field is for everyone.
@@ -305,61 +309,6 @@ namespace PelviDor.Server
                 ["DeviceModel"] = ServerStore.Text(device, "Model") ?? "",
                 ["ESN"] = caller.DeviceID
             };
-        }
-
-        /// <summary>
-        /// An operation on a service of the caller's franchise changes the service as the data
-        /// file's OperationEffects say for its type; "{name}" takes the value of the operation's
-        /// parameter of that name. The change raises the service's row version, so the next
-        /// download carries it.
-        /// </summary>
-        private static void ApplyOperation(ServerStore store, Caller caller, JsonObject operation)
-        {
-            var type = ServerStore.Text(operation, "OperationType");
-            var parametersText = ServerStore.Text(operation, "Parameters");
-            if (type == null || string.IsNullOrEmpty(parametersText))
-            {
-                return;
-            }
-            JsonObject parameters;
-            try
-            {
-                parameters = JsonNode.Parse(parametersText, ServerStore.NodeOptions) as JsonObject;
-            }
-            catch (JsonException)
-            {
-                return;
-            }
-            // A completed execution names its service as the parent of what it did.
-            var number = ServerStore.Text(parameters, "ServiceNumber") ?? ServerStore.Text(parameters, "ParentServiceNumber");
-            var service = store.Array("Services").OfType<JsonObject>()
-                .FirstOrDefault(s => ServerStore.Text(s, "Number") == number
-                                     && ServerStore.Text(s, "AssignedFranchiseID") == caller.FranchiseID);
-            // An effect for the operation type and the service's type ("AddIssue/1") comes before
-            // the one for the operation type alone.
-            var effects = store.Section("OperationEffects");
-            var effect = service == null ? null : (effects[$"{type}/{ServerStore.Text(service, "ServiceType")}"] ?? effects[type]) as JsonObject;
-            if (effect == null)
-            {
-                return;
-            }
-            foreach (var change in effect)
-            {
-                var value = change.Value?.DeepClone();
-                var text = change.Value is JsonValue v && v.GetValueKind() == JsonValueKind.String ? v.GetValue<string>() : null;
-                if (text != null && text.StartsWith("{") && text.EndsWith("}"))
-                {
-                    value = parameters[text.Trim('{', '}')]?.DeepClone();
-                    if (value == null)
-                    {
-                        continue;
-                    }
-                }
-                service[change.Key] = value;
-            }
-            service["LastChangeSourceUser"] = caller.UserID;
-            store.Touch(ServiceUid(service));
-            Console.WriteLine($"{type} from {caller.UserID}: service {number} is {ServerStore.Text(service, "CurrentState")}");
         }
 
         public static async Task<JsonObject> ReadJsonAsync(HttpRequest request)

@@ -92,6 +92,7 @@ namespace Application.Tests
             ioc.RegisterSingleton<IDevice>(TestDouble<IDevice>.Create(d => d
                 .Answer(nameof(IDevice.DeviceId), a => "PDA-00101-01")
                 .Answer(nameof(IDevice.DeviceModel), a => "CT60")
+                .Answer(nameof(IDevice.DeviceManufacturer), a => "Honeywell")
                 .Answer(nameof(IDevice.OSVersion), a => "29")));
             ioc.RegisterSingleton<IBluetoothManager>(TestDouble<IBluetoothManager>.Create());
             ioc.RegisterSingleton<IMvxViewDispatcher>(Screens);

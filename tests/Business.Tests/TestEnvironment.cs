@@ -108,7 +108,8 @@ namespace Business.Tests
             // The phone
             ioc.RegisterSingleton<IDevice>(TestDouble<IDevice>.Create(d => d
                 .Answer(nameof(IDevice.DeviceId), a => "PDA-00101-01")
-                .Answer(nameof(IDevice.DeviceModel), a => "CT60")));
+                .Answer(nameof(IDevice.DeviceModel), a => "CT60")
+                .Answer(nameof(IDevice.DeviceManufacturer), a => "Honeywell")));
             ioc.RegisterSingleton<IDateManager>(TestDouble<IDateManager>.Create(d => d
                 .Answer(nameof(IDateManager.GetCurrentDateTime), a => a[0])));
             ioc.RegisterSingleton<IGpsManager>(TestDouble<IGpsManager>.Create(d => d

@@ -1,0 +1,223 @@
+// Stand-in for the company's server written for this project: what each operation the app uploads
+// changes in the server's data. The data file's OperationKinds names the operation types of each
+// kind (under every name the app sends them); each applied operation prints
+// "<operation> from <user>: <what changed>".
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace PelviDor.Server
+{
+    public static class OperationEffects
+    {
+        private const string TaskType = "2";
+        private const string InternalMessageType = "1";
+        private const string ScheduleType = "12";
+
+        /// <summary>
+        /// Applies one uploaded operation and tells what it changed.
+        /// </summary>
+        public static string Apply(ServerStore store, Caller caller, JsonObject operation)
+        {
+            var type = ServerStore.Text(operation, "OperationType");
+            var parameters = ReadParameters(ServerStore.Text(operation, "Parameters"));
+            var kind = store.Section("OperationKinds")
+                .FirstOrDefault(k => k.Value.AsArray().Any(n => n.GetValue<string>() == type)).Key;
+            var change = kind == null ? null : ApplyKind(store, caller, kind, parameters);
+            return $"{type} from {caller.UserID}: {change ?? "kept"}";
+        }
+
+        private static string ApplyKind(ServerStore store, Caller caller, string kind, JsonObject parameters)
+        {
+            switch (kind)
+            {
+                case "Task":
+                    return AddMessage(store, caller, TaskType, Value(parameters, "Recipient") ?? caller.UserID, Value(parameters, "Message") ?? Value(parameters, "Subject"),
+                        new JsonObject { ["Subject"] = Value(parameters, "Subject"), ["DueDate"] = Value(parameters, "DueDate") });
+                case "Message":
+                    return AddMessage(store, caller, InternalMessageType, Value(parameters, "SendToEveryone") == "1" ? null : caller.UserID, Value(parameters, "MessageText"), new JsonObject());
+                case "TaskState":
+                    return ChangeMessage(store, caller, Value(parameters, "TaskId"), "TaskState", Value(parameters, "State"));
+                case "MessageRead":
+                    return Value(parameters, "DeleteDate") != null
+                        ? ChangeMessage(store, caller, Value(parameters, "MessageId"), "Deleted", "true")
+                        : ChangeMessage(store, caller, Value(parameters, "MessageId"), "ReadDate", Value(parameters, "ReadDate") ?? DateTime.Now.ToString("s"));
+                case "VehicleEntry":
+                case "VehicleExit":
+                    return ChangeSchedule(store, caller, kind, parameters);
+                case "ExtraRoute":
+                    return AddSchedule(store, caller, Value(parameters, "ExtraRouteId"), Value(parameters, "ExtraRouteName"), Value(parameters, "ExtraRouteServiceTypeId"),
+                        Value(parameters, "ExtraRouteVehicleTypeId"), Value(parameters, "PredictedEnterDate"), Value(parameters, "PredictedExitDate"), Value(parameters, "ExtraRouteProviderLicensePlate"), "");
+                case "AddVehicle":
+                    return AddSchedule(store, caller, Value(parameters, "RouteId"), Value(parameters, "RouteName"), "0",
+                        Value(parameters, "VehicleType"), Value(parameters, "EntryDate"), "", Value(parameters, "LicensePlate"), Value(parameters, "EntryDate"));
+                case "G3":
+                    var captureId = Value(parameters, "CaptureID") ?? "";
+                    store.Section("G3Answers")[captureId] = new JsonObject
+                    {
+                        ["UserName"] = caller.UserName,
+                        ["Status"] = Value(parameters, "Status"),
+                        ["CaptureType"] = Value(parameters, "CaptureType"),
+                        ["SignImage"] = Value(parameters, "SignImage") ?? Value(parameters, "ImageName")
+                    };
+                    return $"G3 capture {captureId} answered {Value(parameters, "Status")}";
+                default:
+                    return ApplyToService(store, caller, kind, parameters);
+            }
+        }
+
+        /// <summary>
+        /// A service operation names its service, or the parent of what it did; the change raises
+        /// the service's row version, so the next download carries it.
+        /// </summary>
+        private static string ApplyToService(ServerStore store, Caller caller, string kind, JsonObject parameters)
+        {
+            var number = Value(parameters, "ServiceNumber") ?? Value(parameters, "ParentServiceNumber");
+            var service = store.Array("Services").OfType<JsonObject>()
+                .FirstOrDefault(s => ServerStore.Text(s, "Number") == number && ServerStore.Text(s, "AssignedFranchiseID") == caller.FranchiseID);
+            if (service == null)
+            {
+                return null;
+            }
+            var isPicking = ServerStore.Text(service, "ServiceType") == "2";
+            string change;
+            switch (kind)
+            {
+                case "Finish":
+                    service["CurrentState"] = isPicking ? "FIR" : "FIN";
+                    if (int.TryParse(Value(parameters, "VolumesProcessed"), out var volumes))
+                    {
+                        service["DeliveredVolumes"] = volumes;
+                    }
+                    change = "is " + service["CurrentState"];
+                    break;
+                case "Issue":
+                    service["CurrentState"] = isPicking ? "INR" : "INC";
+                    service["IssueCode"] = Value(parameters, "G3code");
+                    change = $"is {service["CurrentState"]} ({Value(parameters, "G3code")})";
+                    break;
+                case "Cancel":
+                    service["CurrentState"] = "D";
+                    change = "is D";
+                    break;
+                case "Reopen":
+                    service["CurrentState"] = isPicking ? "REC" : "PEN";
+                    change = "is " + service["CurrentState"];
+                    break;
+                case "SelfAssign":
+                    service["AssignedMessengerID"] = caller.UserID;
+                    change = "is assigned to " + caller.UserID;
+                    break;
+                case "Unassign":
+                    service["AssignedMessengerID"] = "";
+                    change = "is unassigned";
+                    break;
+                case "Position":
+                    if (!double.TryParse(Value(parameters, "Latitude"), NumberStyles.Float, CultureInfo.InvariantCulture, out var latitude)
+                        || !double.TryParse(Value(parameters, "Longitude"), NumberStyles.Float, CultureInfo.InvariantCulture, out var longitude))
+                    {
+                        return null;
+                    }
+                    service["Latitud"] = latitude;
+                    service["Longitud"] = longitude;
+                    change = $"is at {latitude.ToString(CultureInfo.InvariantCulture)};{longitude.ToString(CultureInfo.InvariantCulture)}";
+                    break;
+                default:
+                    return null;
+            }
+            service["LastChangeSourceUser"] = caller.UserID;
+            store.Touch(SyncEndpoints.ServiceUid(service));
+            return $"service {number} {change}";
+        }
+
+        private static string AddMessage(ServerStore store, Caller caller, string messageType, string userId, string text, JsonObject extra)
+        {
+            var messages = store.Array("UserMessages");
+            var id = messages.OfType<JsonObject>().Select(m => int.TryParse(ServerStore.Text(m, "ID"), out var n) ? n : 0).DefaultIfEmpty().Max() + 1;
+            var message = new JsonObject
+            {
+                ["MessageType"] = messageType,
+                ["ID"] = id.ToString(),
+                ["FranchiseID"] = caller.FranchiseID,
+                ["UserID"] = userId,
+                ["Text"] = text ?? "",
+                ["SentBy"] = caller.UserID
+            };
+            foreach (var field in extra.ToList())
+            {
+                extra.Remove(field.Key);
+                message[field.Key] = field.Value;
+            }
+            messages.Add(message);
+            return $"{(messageType == TaskType ? "task" : "message")} {id} kept for {userId ?? "everyone"}";
+        }
+
+        private static string ChangeMessage(ServerStore store, Caller caller, string id, string field, string value)
+        {
+            var message = store.Array("UserMessages").OfType<JsonObject>()
+                .FirstOrDefault(m => ServerStore.Text(m, "ID") == id && ServerStore.Text(m, "FranchiseID") == caller.FranchiseID);
+            if (message == null)
+            {
+                return null;
+            }
+            message[field] = value;
+            store.Touch(SyncEndpoints.MessageUid(message));
+            return $"message {id} {field} {value}";
+        }
+
+        /// <summary>
+        /// A schedule's text is "route|description|service type|vehicle type|predicted entry|
+        /// predicted exit|seal|licence plate|active|exit time|entry time|user" (the app's
+        /// UserMessageToScheduleConverter); entry and exit fill the times, seal and plate.
+        /// </summary>
+        private static string ChangeSchedule(ServerStore store, Caller caller, string kind, JsonObject parameters)
+        {
+            var scheduleId = Value(parameters, "VehicleScheduleId");
+            var routeCode = Value(parameters, "VehicleRouteCode");
+            var schedule = store.Array("UserMessages").OfType<JsonObject>()
+                .Where(m => ServerStore.Text(m, "MessageType") == ScheduleType && ServerStore.Text(m, "FranchiseID") == caller.FranchiseID)
+                .FirstOrDefault(m => ServerStore.Text(m, "ID") == scheduleId || ServerStore.Text(m, "Text")?.Split('|')[0] == routeCode);
+            if (schedule == null)
+            {
+                return null;
+            }
+            var fields = ServerStore.Text(schedule, "Text").Split('|').Concat(Enumerable.Repeat("", 12)).Take(12).ToArray();
+            var now = DateTime.Now.ToString("yyyy-MM-dd HH:mm");
+            fields[6] = Value(parameters, "VehicleSecurityRibbon") ?? fields[6];
+            fields[7] = Value(parameters, "VehicleLicensePlate") ?? fields[7];
+            fields[kind == "VehicleEntry" ? 10 : 9] = now;
+            fields[11] = caller.UserName;
+            schedule["Text"] = string.Join("|", fields);
+            store.Touch(SyncEndpoints.MessageUid(schedule));
+            return $"schedule {fields[0]} {(kind == "VehicleEntry" ? "entered" : "left")} at {now}";
+        }
+
+        private static string AddSchedule(ServerStore store, Caller caller, string route, string description, string serviceType, string vehicleType,
+                                          string enter, string exit, string plate, string entered)
+        {
+            var text = string.Join("|", route, description, serviceType ?? "0", vehicleType ?? "0", enter ?? DateTime.Now.ToString("s"), exit ?? "", "", plate ?? "", "1", "", entered ?? "", caller.UserName);
+            AddMessage(store, caller, ScheduleType, caller.UserID, text, new JsonObject());
+            return $"schedule {route} added";
+        }
+
+        private static JsonObject ReadParameters(string text)
+        {
+            try
+            {
+                return string.IsNullOrEmpty(text) ? new JsonObject() : JsonNode.Parse(text, ServerStore.NodeOptions) as JsonObject ?? new JsonObject();
+            }
+            catch (JsonException)
+            {
+                return new JsonObject();
+            }
+        }
+
+        private static string Value(JsonObject parameters, string name)
+        {
+            var value = ServerStore.Text(parameters, name);
+            return string.IsNullOrEmpty(value) || value == "null" ? null : value;
+        }
+    }
+}
