@@ -62,10 +62,13 @@ namespace PelviDor.Server
                 lock (store.Lock)
                 {
                     KeepGps(store, caller, request);
+                    // A record given again under the same key replaces the earlier one.
                     var visible = store.Array("ReferenceRecords").OfType<JsonObject>()
                         .Where(r => IsFor(r, "FranchiseID", caller.FranchiseID) && IsFor(r, "Platform", platform.ToString()))
                         .Select(r => (ServerStore.RecordUid(r, $"reference/{ServerStore.Text(r, "MessageType")}/{ServerStore.Text(r, "ID")}/{ServerStore.Text(r, "FranchiseID")}"),
                                       ReferenceRecord(r, serverUrl)))
+                        .GroupBy(r => r.Item1)
+                        .Select(g => g.Last())
                         .Concat(store.Array("Users").OfType<JsonObject>()
                             .Where(u => ServerStore.Text(u, "FranchiseID") == caller.FranchiseID)
                             .Select(u => CredentialsRecord(u)));
