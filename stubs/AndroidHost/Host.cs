@@ -20,7 +20,7 @@ using SupportFragmentActivity = Android.Support.V4.App.FragmentActivity;
 
 namespace AndroidHost
 {
-    internal sealed class Host
+    internal sealed partial class Host
     {
         private const string Help = @"Actions (one a line):
   show [Path]                  print the screen on top again, or the value at a path of its view model
@@ -28,7 +28,13 @@ namespace AndroidHost
   run <Command> [argument]     run a command of the view model on top; @List[i] is an item of its list List
                                (names are paths, as in bindings: List[i].Name)
   select <List> <@item>        add the item to a list of the view model, as a tapped selectable list does
-  views                        list the views of the screen; click <n>, type <n> <text>, done <n> act on them
+  views                        list the views of the screen (bound views, views with an id, lists and their rows)
+                               a view below is its number in the last listing, its id name or its text:
+  click <view>                 tap the view
+  type <view> <text>           type the text into the view (done <view>: the keyboard's done key)
+  item <list> <n>              tap row n of a list (or marker n of a map); choose <spinner> <n> picks item n
+  swipe <pager> <n>            swipe the pager to page n
+  check <view> [on|off]        tick the check box or switch (or set it)
   menu [n]                     list the options menu, or select its item n; home presses the home button
   answer <positive|negative|neutral|item n>   answer the open dialog
   back | background | foreground
@@ -41,7 +47,6 @@ namespace AndroidHost
 
         private readonly object _lock = new object();
         private readonly List<string> _shown = new List<string>();
-        private List<View> _views = new List<View>();
         private (Activity Activity, Intent Intent, int RequestCode)? _pendingCamera;
 
         public Host()
@@ -146,11 +151,20 @@ namespace AndroidHost
                     View(rest).PerformClick();
                     return true;
                 case "type":
-                {
-                    var typed = rest.Split(' ', 2);
-                    ((TextView)View(typed[0])).Text = typed.Length > 1 ? typed[1] : string.Empty;
+                    TypeInto(rest);
                     return true;
-                }
+                case "item":
+                    Item(rest);
+                    return true;
+                case "choose":
+                    Item(rest);
+                    return true;
+                case "swipe":
+                    Swipe(rest);
+                    return true;
+                case "check":
+                    Check(rest);
+                    return true;
                 case "done":
                     ((TextView)View(rest)).OnEditorAction(Android.Views.InputMethods.ImeAction.Done);
                     return true;
@@ -344,13 +358,14 @@ namespace AndroidHost
         }
 
         /// <summary>
-        /// Whether a view model of the screen shows that it is working.
+        /// Whether a view model of the screen shows that it is working or is still initializing.
         /// </summary>
         private static bool Busy()
         {
             var top = ActivityThread.Current.TopActivity;
             return top != null && Screens(top).Select(Reflection.ViewModelOf)
-                .Any(vm => vm?.GetType().GetProperty("IsBusy")?.GetValue(vm) is true);
+                .Any(vm => vm?.GetType().GetProperty("IsBusy")?.GetValue(vm) is true
+                         || (vm as MvvmCross.ViewModels.IMvxViewModel)?.InitializeTask?.IsCompleted == false);
         }
 
         private string Snapshot()
@@ -433,52 +448,6 @@ namespace AndroidHost
                 return;
             }
             command.Execute(argument);
-        }
-
-        private void PrintViews()
-        {
-            var top = ActivityThread.Current.TopActivity ?? throw new InvalidOperationException("No activity is running.");
-            _views = new List<View>();
-            var roots = Screens(top).Select(s => s is Activity a ? a.ContentView : s is SupportFragment f ? f.View : (s as Fragment)?.View)
-                .Concat(Dialog.Open.Where(d => d.IsShowing).Select(d => d.ContentView))
-                .Where(v => v != null)
-                .Distinct();
-            foreach (var root in roots)
-            {
-                Collect(root, 0);
-            }
-        }
-
-        private void Collect(View view, int depth)
-        {
-            if (view.Visibility != ViewStates.Visible)
-            {
-                return;
-            }
-            _views.Add(view);
-            var text = view is TextView textView && !string.IsNullOrEmpty(textView.Text) ? $" \"{textView.Text}\"" : string.Empty;
-            var id = view.Id > 0 ? " " + Reflection.IdName(view.Id) : string.Empty;
-            Console.WriteLine($"{_views.Count - 1,3} {new string(' ', depth * 2)}{view.GetType().Name}{id}{text}");
-            if (view is ViewGroup group)
-            {
-                foreach (var child in group.ChildViews)
-                {
-                    Collect(child, depth + 1);
-                }
-            }
-        }
-
-        /// <summary>
-        /// A view of the last "views" listing by its number, or by its id name or text.
-        /// </summary>
-        private View View(string key)
-        {
-            if (int.TryParse(key, out var index) && index >= 0 && index < _views.Count)
-            {
-                return _views[index];
-            }
-            return _views.FirstOrDefault(v => (v.Id > 0 && Reflection.IdName(v.Id) == key) || (v is TextView t && t.Text == key))
-                   ?? throw new ArgumentException($"No view {key} in the last listing; type views.");
         }
 
         private static bool Menu(Activity top, string item)
@@ -605,20 +574,6 @@ namespace AndroidHost
                       ?? throw new InvalidOperationException("The screen has no signature pad.");
             var stroke = Enumerable.Range(0, 40).Select(i => new System.Drawing.PointF(20 + i * 12, 120 + (float)(Math.Sin(i / 3.0) * 60))).ToArray();
             pad.AddStroke(stroke);
-        }
-
-        private void PrintViewsQuietly()
-        {
-            var output = Console.Out;
-            Console.SetOut(TextWriter.Null);
-            try
-            {
-                PrintViews();
-            }
-            finally
-            {
-                Console.SetOut(output);
-            }
         }
 
         #endregion

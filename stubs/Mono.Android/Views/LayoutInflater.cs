@@ -43,6 +43,12 @@ namespace Android.Views
 
         public IFactory2 Factory2 { get; set; }
 
+        /// <summary>
+        /// Told of each view this inflater makes from a layout element, with the element's attributes
+        /// (what a binding inflater reads its binding attributes from; not an Android member).
+        /// </summary>
+        public Action<View, IAttributeSet> ViewCreated { get; set; }
+
         Android.Content.Res.Resources Resources => _context?.Resources ?? Android.App.ActivityThread.Current.Resources;
 
         public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
@@ -221,6 +227,7 @@ namespace Android.Views
             {
                 SetVisibility(view, visibility.Value);
             }
+            ViewCreated?.Invoke(view, attrs);
             if (view is Android.Widget.TextView textView)
             {
                 if (element.Attribute(AndroidNamespace + "text") is XAttribute text && Text(text.Value) is string literal)

@@ -176,9 +176,29 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
 
         protected IMvxAndroidBindingContext BindingContext { get; }
 
-        public ICommand ItemClick { get; set; }
+        private ICommand _itemClick;
+        private ICommand _itemLongClick;
 
-        public ICommand ItemLongClick { get; set; }
+        /// <summary>Runs with the tapped item (rows already shown take it too).</summary>
+        public ICommand ItemClick
+        {
+            get => _itemClick;
+            set
+            {
+                _itemClick = value;
+                NotifyDataSetChanged();
+            }
+        }
+
+        public ICommand ItemLongClick
+        {
+            get => _itemLongClick;
+            set
+            {
+                _itemLongClick = value;
+                NotifyDataSetChanged();
+            }
+        }
 
         public IMvxTemplateSelector ItemTemplateSelector
         {
@@ -262,7 +282,12 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
         public override void OnViewAttachedToWindow(Java.Lang.Object holder)
         {
             base.OnViewAttachedToWindow(holder);
-            (holder as IMvxRecyclerViewHolder)?.OnAttachedToWindow();
+            if (holder is IMvxRecyclerViewHolder viewHolder)
+            {
+                viewHolder.Click = ItemClick ?? viewHolder.Click;
+                viewHolder.LongClick = ItemLongClick ?? viewHolder.LongClick;
+                viewHolder.OnAttachedToWindow();
+            }
         }
 
         public override void OnViewDetachedFromWindow(Java.Lang.Object holder)

@@ -1,8 +1,8 @@
 // Stand-in for MvvmCross's Android binding (MvvmCross.Platforms.Android.Binding.*) written for this
 // project: the Android binding context that inflates layouts for a data context, the base of the
 // app's own target bindings, weak event subscriptions of views, and the bindable list views.
-// Inflating reads the app's layout files through the Android stand-in's inflater; the app's own
-// bindings are made through the registry in code.
+// Inflating reads the app's layout files through the Android stand-in's inflater and binds each
+// view's MvxBind attribute (MvxViewBinding.cs).
 using System;
 using System.Collections;
 using System.Reflection;
@@ -13,6 +13,7 @@ using Android.Widget;
 using MvvmCross.Binding;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Binding.Bindings.Target;
+using MvvmCross.Platforms.Android.Binding;
 
 namespace MvvmCross.Platforms.Android.Binding.BindingContext
 {
@@ -61,12 +62,26 @@ namespace MvvmCross.Platforms.Android.Binding.BindingContext
             return BindingInflate(resourceId, viewGroup, viewGroup != null);
         }
 
+        /// <summary>Inflates the layout and binds each of its views that has an MvxBind attribute to this context's data.</summary>
         public virtual View BindingInflate(int resourceId, ViewGroup viewGroup, bool attachToRoot)
         {
-            var view = LayoutInflater.Inflate(resourceId, viewGroup, attachToRoot);
+            var inflated = new System.Collections.Generic.List<(View View, IAttributeSet Attrs)>();
+            var inflater = LayoutInflater.CloneInContext(LayoutInflater.Context ?? _droidContext);
+            inflater.ViewCreated = (created, attrs) => inflated.Add((created, attrs));
+            View view;
+            using (MvxAndroidBindingContextHelpers.Push(this))
+            {
+                view = inflater.Inflate(resourceId, viewGroup, attachToRoot);
+            }
+
             if (view != null)
             {
                 MvxAndroidBindingContextHelpers.SetTag(view, this);
+            }
+
+            foreach (var (created, attrs) in inflated)
+            {
+                MvxViewBinder.Bind(this, created, attrs);
             }
 
             return view;
@@ -293,25 +308,108 @@ namespace MvvmCross.Platforms.Android.Binding.Views
         public static int ReadDropDownListItemTemplateId(Context context, IAttributeSet attrs) => attrs?.GetAttributeResourceValue(null, "MvxDropDownItemTemplate", 0) ?? 0;
     }
 
-    /// <summary>A list view whose items come from ItemsSource, each inflated from the item template.</summary>
-    public class MvxListView : ListView
+    /// <summary>
+    /// The adapter of a list view or spinner: one row a item of ItemsSource, inflated from the item
+    /// template (the drop-down template for a spinner's open list) and bound to its item.
+    /// </summary>
+    public class MvxAdapter : BaseAdapter<object>
     {
-        public MvxListView(Context context, IAttributeSet attrs) : base(context, attrs)
+        private readonly Context _context;
+        private IEnumerable _itemsSource;
+
+        public MvxAdapter(Context context)
         {
-            ItemTemplateId = MvxAttributeHelpers.ReadListItemTemplateId(context, attrs);
+            _context = context;
         }
 
         public int ItemTemplateId { get; set; }
 
-        private IEnumerable _itemsSource;
+        public int DropDownItemTemplateId { get; set; }
 
         public IEnumerable ItemsSource
         {
             get => _itemsSource;
-            set => _itemsSource = value;
+            set
+            {
+                if (_itemsSource is System.Collections.Specialized.INotifyCollectionChanged oldCollection)
+                {
+                    oldCollection.CollectionChanged -= OnCollectionChanged;
+                }
+
+                _itemsSource = value;
+                if (_itemsSource is System.Collections.Specialized.INotifyCollectionChanged newCollection)
+                {
+                    newCollection.CollectionChanged += OnCollectionChanged;
+                }
+
+                NotifyDataSetChanged();
+            }
         }
 
-        public System.Windows.Input.ICommand ItemClick { get; set; }
+        private void OnCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) => NotifyDataSetChanged();
+
+        public override int Count => MvvmCross.Binding.Extensions.MvxEnumerableExtensions.Count(_itemsSource);
+
+        public override object this[int position] => MvvmCross.Binding.Extensions.MvxEnumerableExtensions.ElementAt(_itemsSource, position);
+
+        public int GetPosition(object item) => MvvmCross.Binding.Extensions.MvxEnumerableExtensions.GetPosition(_itemsSource, item);
+
+        public override long GetItemId(int position) => position;
+
+        public override View GetView(int position, View convertView, ViewGroup parent) => GetBoundView(position, convertView, parent, ItemTemplateId);
+
+        public override View GetDropDownView(int position, View convertView, ViewGroup parent) => GetBoundView(position, convertView, parent, DropDownItemTemplateId != 0 ? DropDownItemTemplateId : ItemTemplateId);
+
+        private View GetBoundView(int position, View convertView, ViewGroup parent, int templateId)
+        {
+            var item = this[position];
+            if (templateId == 0)
+            {
+                var text = convertView as TextView ?? new TextView(parent?.Context ?? _context);
+                text.Text = item?.ToString();
+                return text;
+            }
+
+            var rowContext = convertView == null ? null : BindingContext.MvxAndroidBindingContextHelpers.FindBindingContext(convertView);
+            if (rowContext != null)
+            {
+                rowContext.DataContext = item;
+                return convertView;
+            }
+
+            return new BindingContext.MvxAndroidBindingContext(parent?.Context ?? _context, null, item).BindingInflate(templateId, parent, false);
+        }
+    }
+
+    /// <summary>A list view whose rows come from ItemsSource through its MvxAdapter; ItemClick runs with the tapped item.</summary>
+    public class MvxListView : ListView
+    {
+        public MvxListView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            Adapter = new MvxAdapter(context) { ItemTemplateId = MvxAttributeHelpers.ReadListItemTemplateId(context, attrs) };
+            base.ItemClick += (sender, e) =>
+            {
+                var item = ((MvxAdapter)Adapter)[e.Position];
+                if (ItemClick != null && ItemClick.CanExecute(item))
+                {
+                    ItemClick.Execute(item);
+                }
+            };
+        }
+
+        public int ItemTemplateId
+        {
+            get => ((MvxAdapter)Adapter).ItemTemplateId;
+            set => ((MvxAdapter)Adapter).ItemTemplateId = value;
+        }
+
+        public IEnumerable ItemsSource
+        {
+            get => ((MvxAdapter)Adapter).ItemsSource;
+            set => ((MvxAdapter)Adapter).ItemsSource = value;
+        }
+
+        public new System.Windows.Input.ICommand ItemClick { get; set; }
     }
 
     /// <summary>A linear layout that makes one child a item of ItemsSource (inflated from the item template).</summary>

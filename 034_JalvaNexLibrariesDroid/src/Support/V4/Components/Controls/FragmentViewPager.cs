@@ -6,6 +6,7 @@ using Android.Content;
 using Android.Runtime;
 using Android.Util;
 using JalvaNex.Libraries.Droid.Support.V4.Components.Adapters;
+using MvvmCross.Binding.Extensions;
 
 namespace JalvaNex.Libraries.Droid.Support.V4.Components.Controls
 {
@@ -19,12 +20,15 @@ namespace JalvaNex.Libraries.Droid.Support.V4.Components.Controls
         {
         }
 
-        /// <summary>The items of the adapter (the pages).</summary>
+        private IEnumerable _itemsSource;
+
+        /// <summary>The items of the pages: kept until an adapter is set, and handed to it.</summary>
         public IEnumerable ItemsSource
         {
-            get => (Adapter as FragmentViewPagerAdapter)?.ItemsSource ?? (Adapter as FragmentViewPagerStateAdapter)?.ItemsSource;
+            get => _itemsSource ?? (Adapter as FragmentViewPagerAdapter)?.ItemsSource ?? (Adapter as FragmentViewPagerStateAdapter)?.ItemsSource;
             set
             {
+                _itemsSource = value;
                 if (Adapter is FragmentViewPagerAdapter adapter)
                 {
                     adapter.ItemsSource = value;
@@ -32,6 +36,41 @@ namespace JalvaNex.Libraries.Droid.Support.V4.Components.Controls
                 else if (Adapter is FragmentViewPagerStateAdapter stateAdapter)
                 {
                     stateAdapter.ItemsSource = value;
+                }
+            }
+        }
+
+        /// <summary>The pages' adapter; it shows the items given before it.</summary>
+        public new Android.Support.V4.View.PagerAdapter Adapter
+        {
+            get => base.Adapter;
+            set
+            {
+                base.Adapter = value;
+                if (_itemsSource != null)
+                {
+                    ItemsSource = _itemsSource;
+                }
+            }
+        }
+
+        /// <summary>The index of the page shown (a page the user turns to is told by PageSelected).</summary>
+        public int CurrentPageIndex
+        {
+            get => CurrentItem;
+            set => SetCurrentItem(value, true);
+        }
+
+        /// <summary>The item of the page shown.</summary>
+        public object CurrentPage
+        {
+            get => ItemsSource.ElementAt(CurrentItem);
+            set
+            {
+                var index = ItemsSource.GetPosition(value);
+                if (index >= 0)
+                {
+                    SetCurrentItem(index, true);
                 }
             }
         }

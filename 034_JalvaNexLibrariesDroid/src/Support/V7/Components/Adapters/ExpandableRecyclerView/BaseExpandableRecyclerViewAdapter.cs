@@ -149,4 +149,32 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Components.Adapters.ExpandableRecy
             }
         }
     }
+
+    /// <summary>
+    /// The adapter of an expandable list that has none of its own: group rows from the item
+    /// template, child rows from the child template (the item template when it has none).
+    /// </summary>
+    public class ExpandableRecyclerViewAdapter : BaseExpandableRecyclerViewAdapter<ParentViewHolder, MvxRecyclerViewHolder>
+    {
+        public ExpandableRecyclerViewAdapter() : this(MvxAndroidBindingContextHelpers.Current())
+        {
+        }
+
+        public ExpandableRecyclerViewAdapter(IMvxAndroidBindingContext bindingContext) : base(bindingContext)
+        {
+        }
+
+        public override ParentViewHolder OnCreateParentViewHolder(ViewGroup parentViewGroup)
+        {
+            var context = new MvxAndroidBindingContext(parentViewGroup.Context, BindingContext?.LayoutInflaterHolder);
+            return new ParentViewHolder(context.BindingInflate(ItemTemplateId, parentViewGroup, false), context);
+        }
+
+        public override MvxRecyclerViewHolder OnCreateChildViewHolder(ViewGroup childViewGroup)
+        {
+            var context = new MvxAndroidBindingContext(childViewGroup.Context, BindingContext?.LayoutInflaterHolder);
+            var templateId = ChildTemplateId != 0 ? ChildTemplateId : ItemTemplateId;
+            return new MvxRecyclerViewHolder(context.BindingInflate(templateId, childViewGroup, false), context) { Click = ItemClick, LongClick = ItemLongClick };
+        }
+    }
 }

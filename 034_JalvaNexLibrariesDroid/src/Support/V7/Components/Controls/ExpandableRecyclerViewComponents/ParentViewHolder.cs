@@ -64,7 +64,7 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Components.Controls.ExpandableRecy
         {
         }
 
-        public ExpandableRecyclerView(Context context, IAttributeSet attrs, int defStyle) : this(context, attrs, defStyle, null)
+        public ExpandableRecyclerView(Context context, IAttributeSet attrs, int defStyle) : this(context, attrs, defStyle, new ExpandableRecyclerViewAdapter())
         {
         }
 
