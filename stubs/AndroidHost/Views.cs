@@ -62,7 +62,9 @@ namespace AndroidHost
             }
             if (view is ViewGroup group)
             {
-                foreach (var child in group.ChildViews)
+                // A pager shows its current page only.
+                var pager = view as ViewPager;
+                foreach (var child in group.ChildViews.Where(c => pager?.CurrentPageObject == null || pager.Adapter.IsViewFromObject(c, pager.CurrentPageObject)))
                 {
                     Collect(child, depth, listed);
                 }
@@ -130,7 +132,7 @@ namespace AndroidHost
                     line += $" {list.Count} row(s)";
                     break;
                 case ViewPager pager:
-                    line += $" page {pager.CurrentItem} of {pager.Adapter?.Count ?? 0}" + (pager.Adapter != null && pager.Adapter.Count > 0 ? $" \"{pager.Adapter.GetPageTitleFormatted(pager.CurrentItem)}\"" : string.Empty);
+                    line += $" page {pager.CurrentItem} of {pager.Adapter?.Count ?? 0}";
                     break;
                 case Android.Gms.Maps.MapView map:
                     line += $" {map.Map.Markers.Count} marker(s)" + string.Concat(map.Map.Markers.Select((m, i) => $" [{i}] {m.Title}"));

@@ -1412,6 +1412,9 @@ namespace Android.Support.V4.View
             set => SetCurrentItem(value, true);
         }
 
+        /// <summary>The adapter's object of the page shown (what the host example shows; not an Android member).</summary>
+        public Java.Lang.Object CurrentPageObject => _pages.TryGetValue(_currentItem, out var page) ? page : null;
+
         public void SetCurrentItem(int item, bool smoothScroll)
         {
             if (_adapter == null || item < 0 || item >= _adapter.Count)

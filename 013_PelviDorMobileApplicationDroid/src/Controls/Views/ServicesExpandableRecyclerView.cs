@@ -4,7 +4,6 @@ using Android.Util;
 using JalvaNex.Libraries.Droid.Support.V7.Components.Controls.ExpandableRecyclerViewComponents;
 using PelviDor.Mobile.Application.Droid.Controls.Adapters;
 using System;
-using System.Collections;
 
 namespace PelviDor.Mobile.Application.Droid.Controls.Views
 {
@@ -28,10 +27,5 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views
             : base(context, attrs, defStyle, new ServicesExpandableRecyclerViewAdapter())
         {
         }
-
-        /// <summary>
-        /// The selected services (the bound selection list); clearing it clears the selection.
-        /// </summary>
-        public IList SelectedItems { get; set; }
     }
 }

@@ -2,9 +2,11 @@
 // groups (IGroupItem) whose rows are each group followed, while it is expanded, by its children.
 using System.Collections;
 using System.Collections.Generic;
+using System.Windows.Input;
 using Android.Views;
 using JalvaNex.Libraries.Core.Models;
 using JalvaNex.Libraries.Droid.Support.V7.Components.Controls.ExpandableRecyclerViewComponents;
+using MvvmCross.Commands;
 using MvvmCross.Droid.Support.V7.RecyclerView;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using RecyclerView = Android.Support.V7.Widget.RecyclerView;
@@ -40,6 +42,43 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Components.Adapters.ExpandableRecy
 
         /// <summary>Whether a child row can be selected.</summary>
         public bool SelectionEnabled { get; set; }
+
+        private Controls.ExpandableRecyclerViewComponents.ExpandableRecyclerView _list;
+        private ICommand _selectCommand;
+
+        public override void OnAttachedToRecyclerView(RecyclerView recyclerView)
+        {
+            base.OnAttachedToRecyclerView(recyclerView);
+            _list = recyclerView as Controls.ExpandableRecyclerViewComponents.ExpandableRecyclerView;
+        }
+
+        /// <summary>A tapped child row is selected or unselected (where selection is enabled), then ItemClick runs.</summary>
+        public override void OnViewAttachedToWindow(Java.Lang.Object holder)
+        {
+            base.OnViewAttachedToWindow(holder);
+            if (SelectionEnabled && holder is TChildViewHolder && holder is IMvxRecyclerViewHolder child)
+            {
+                child.Click = _selectCommand ?? (_selectCommand = new MvxCommand<object>(ToggleSelection, item => ItemClick?.CanExecute(item) ?? true));
+            }
+        }
+
+        private void ToggleSelection(object item)
+        {
+            var selected = _list?.SelectedItems;
+            if (selected != null)
+            {
+                if (selected.Contains(item))
+                {
+                    selected.Remove(item);
+                }
+                else
+                {
+                    selected.Add(item);
+                }
+            }
+
+            ItemClick?.Execute(item);
+        }
 
         protected override void SetItemsSource(IEnumerable value)
         {

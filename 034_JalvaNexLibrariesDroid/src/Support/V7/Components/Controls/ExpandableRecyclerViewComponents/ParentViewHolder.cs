@@ -79,5 +79,11 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Components.Controls.ExpandableRecy
         protected ExpandableRecyclerView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
+
+        /// <summary>
+        /// The selected children (the bound selection list): where the adapter allows selection, a
+        /// tapped child row is added to it, or taken out when it is in it.
+        /// </summary>
+        public System.Collections.IList SelectedItems { get; set; }
     }
 }
