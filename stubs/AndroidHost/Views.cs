@@ -29,7 +29,7 @@ namespace AndroidHost
             _views = new List<View>();
             var roots = Screens(top).Select(s => s is Activity a ? a.ContentView : s is SupportFragment f ? f.View : (s as Fragment)?.View)
                 .Concat(Dialog.Open.Where(d => d.IsShowing).Select(d => d.ContentView))
-                .Where(v => v != null)
+                .Where(v => v != null && (v.Parent == null || v == top.ContentView))
                 .Distinct();
             var listed = new HashSet<View>();
             foreach (var root in roots)

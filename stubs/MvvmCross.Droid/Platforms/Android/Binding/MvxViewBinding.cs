@@ -140,17 +140,23 @@ namespace MvvmCross.Platforms.Android.Binding
 
             _bound.AddOrUpdate(view, text);
 
+            // All the view's bindings listen before any takes its first value, so a target that
+            // tells of a change when another one is set (a pager's page when its items come) is heard.
+            var bindings = new List<MvxViewBinding>();
             foreach (var description in MvxBindingDescription.Parse(text))
             {
                 try
                 {
-                    context.RegisterBinding(view, new MvxViewBinding(context, view, attrs, description));
+                    bindings.Add(new MvxViewBinding(context, view, attrs, description));
+                    context.RegisterBinding(view, bindings[bindings.Count - 1]);
                 }
                 catch (Exception exception)
                 {
                     MvxBindingLog.Instance.Warn("Binding of {0}.{1} to {2} failed: {3}", view.GetType().Name, description.TargetName, description.SourcePath, exception.Message);
                 }
             }
+
+            bindings.ForEach(b => b.Start());
         }
     }
 
@@ -193,6 +199,11 @@ namespace MvvmCross.Platforms.Android.Binding
                 _target.ValueChanged += OnTargetChanged;
             }
 
+        }
+
+        /// <summary>Takes the data context's value and follows the data context from now on.</summary>
+        public void Start()
+        {
             _context.DataContextChanged += OnDataContextChanged;
             OnDataContextChanged(this, EventArgs.Empty);
         }
@@ -590,8 +601,8 @@ namespace MvvmCross.Platforms.Android.Binding
             ["Text"] = new[] { "AfterTextChanged" },
             ["Checked"] = new[] { "CheckedChange" },
             ["CurrentItem"] = new[] { "PageSelected" },
-            ["CurrentPageIndex"] = new[] { "PageSelected" },
-            ["CurrentPage"] = new[] { "PageSelected" },
+            ["CurrentPageIndex"] = new[] { "CurrentPageChanged", "PageSelected" },
+            ["CurrentPage"] = new[] { "CurrentPageChanged", "PageSelected" },
             ["SelectedItem"] = new[] { "ItemSelected", "SelectedItemChanged" },
             ["SelectedItemPosition"] = new[] { "ItemSelected" },
             ["Progress"] = new[] { "ProgressChanged" },

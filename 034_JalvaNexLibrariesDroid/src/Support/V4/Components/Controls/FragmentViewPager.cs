@@ -14,7 +14,11 @@ namespace JalvaNex.Libraries.Droid.Support.V4.Components.Controls
     {
         public FragmentViewPager(Context context, IAttributeSet attrs) : base(context, attrs)
         {
+            PageSelected += (sender, e) => CurrentPageChanged?.Invoke(this, EventArgs.Empty);
         }
+
+        /// <summary>Told when the page shown changes: a page the user turns to, or the first page of new items.</summary>
+        public event EventHandler CurrentPageChanged;
 
         protected FragmentViewPager(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
@@ -36,6 +40,11 @@ namespace JalvaNex.Libraries.Droid.Support.V4.Components.Controls
                 else if (Adapter is FragmentViewPagerStateAdapter stateAdapter)
                 {
                     stateAdapter.ItemsSource = value;
+                }
+
+                if (ItemsSource.Count() > 0)
+                {
+                    CurrentPageChanged?.Invoke(this, EventArgs.Empty);
                 }
             }
         }
