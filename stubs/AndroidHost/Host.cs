@@ -76,7 +76,7 @@ namespace AndroidHost
         public int Run(TextReader input)
         {
             Console.WriteLine("Type help for the actions.");
-            Settle(TimeSpan.FromSeconds(20));
+            Settle(TimeSpan.FromSeconds(120));
             Print();
             string line;
             while (Prompt() && (line = input.ReadLine()) != null)
@@ -94,7 +94,7 @@ namespace AndroidHost
                 {
                     if (Perform(line))
                     {
-                        Settle(TimeSpan.FromSeconds(20));
+                        Settle(TimeSpan.FromSeconds(120));
                         Print();
                     }
                 }
@@ -357,12 +357,64 @@ namespace AndroidHost
             }
         }
 
+        private readonly Dictionary<object, DateTime> _navigating = new Dictionary<object, DateTime>();
+        private MvvmCross.Navigation.IMvxNavigationService _navigation;
+
         /// <summary>
-        /// Whether a view model of the screen shows that it is working or is still initializing.
+        /// Follows the app's navigations (once its setup has made the navigation service): one is
+        /// going on from its start until its view model is shown and initialized.
         /// </summary>
-        private static bool Busy()
+        private void WatchNavigation()
         {
+            if (_navigation != null || MvvmCross.Mvx.IoCProvider == null || !MvvmCross.Mvx.IoCProvider.TryResolve(out _navigation))
+            {
+                return;
+            }
+            _navigation.WillNavigate += (sender, e) =>
+            {
+                lock (_navigating)
+                {
+                    _navigating[e.ViewModel ?? new object()] = DateTime.UtcNow;
+                }
+            };
+            _navigation.DidNavigate += (sender, e) =>
+            {
+                lock (_navigating)
+                {
+                    _navigating.Remove(e.ViewModel ?? new object());
+                }
+            };
+        }
+
+        /// <summary>
+        /// A navigation goes on until it ends; one that did not end (a refused or failed one) no
+        /// longer counts a few seconds after its view model's initialization, or after two minutes.
+        /// </summary>
+        private static bool Navigating(object viewModel, TimeSpan age)
+        {
+            var initialized = (viewModel as MvvmCross.ViewModels.IMvxViewModel)?.InitializeTask?.IsCompleted == true;
+            return age < TimeSpan.FromMinutes(2) && !(initialized && age > TimeSpan.FromSeconds(5));
+        }
+
+        /// <summary>
+        /// Whether the app is still starting or navigating, or a view model of the screen shows that it is working or is
+        /// still initializing.
+        /// </summary>
+        private bool Busy()
+        {
+            WatchNavigation();
+            lock (_navigating)
+            {
+                if (_navigation == null || _navigating.Any(n => Navigating(n.Key, DateTime.UtcNow - n.Value)))
+                {
+                    return true;
+                }
+            }
             var top = ActivityThread.Current.TopActivity;
+            if (top is MvvmCross.Platforms.Android.Views.MvxSplashScreenActivity)
+            {
+                return true;
+            }
             return top != null && Screens(top).Select(Reflection.ViewModelOf)
                 .Any(vm => vm?.GetType().GetProperty("IsBusy")?.GetValue(vm) is true
                          || (vm as MvvmCross.ViewModels.IMvxViewModel)?.InitializeTask?.IsCompleted == false);

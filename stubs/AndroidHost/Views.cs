@@ -27,9 +27,11 @@ namespace AndroidHost
         {
             var top = ActivityThread.Current.TopActivity ?? throw new InvalidOperationException("No activity is running.");
             _views = new List<View>();
-            var roots = Screens(top).Select(s => s is Activity a ? a.ContentView : s is SupportFragment f ? f.View : (s as Fragment)?.View)
+            // The activity's content, the views of fragments not shown inside it, the open dialogs.
+            var roots = new[] { top.ContentView }
+                .Concat(Screens(top).Select(s => s is SupportFragment f ? f.View : (s as Fragment)?.View).Where(v => v != null && !Descendants(top.ContentView).Contains(v)))
                 .Concat(Dialog.Open.Where(d => d.IsShowing).Select(d => d.ContentView))
-                .Where(v => v != null && (v.Parent == null || v == top.ContentView))
+                .Where(v => v != null)
                 .Distinct();
             var listed = new HashSet<View>();
             foreach (var root in roots)
@@ -56,6 +58,10 @@ namespace AndroidHost
             {
                 for (var i = 0; i < rows.Count; i++)
                 {
+                    if (rows[i].Visibility != ViewStates.Visible)
+                    {
+                        continue;
+                    }
                     Console.WriteLine($"    {new string(' ', depth * 2)}[{i}] {string.Join(" | ", Texts(rows[i]))}");
                 }
                 return;
