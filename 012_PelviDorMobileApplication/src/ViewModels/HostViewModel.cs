@@ -153,6 +153,7 @@ namespace PelviDor.Mobile.Application.ViewModels
 
             // Refresh promoted action to display it at correct time
             RaisePropertyChanged(() => PromotedAction);
+            RaisePropertyChanged(() => HostedViewModel);
             return Task.FromResult(true);
         }
 

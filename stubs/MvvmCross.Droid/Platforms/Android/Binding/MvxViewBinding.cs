@@ -1,7 +1,7 @@
 // Stand-in for MvvmCross's Android binding engine, written for this project (a small replacement,
 // not MvvmCross's code): reads the MvxBind attribute of each inflated view in MvvmCross's form
-// ("Target Source, Converter=Name, ConverterParameter=Value, FallbackValue=Value, Mode=TwoWay;
-// Target2 Source2") and binds the view to its binding context's data context. Sources are property
+// ("Target Source, Converter=Name, ConverterParameter=Value, FallbackValue=Value, Mode=TwoWay,
+// CommandParameter=Value; Target2 Source2") and binds the view to its binding context's data context. Sources are property
 // paths ("A.B", "List[0].Name", "." for the data context itself) followed through
 // INotifyPropertyChanged/INotifyCollectionChanged; targets are the target bindings the app
 // registers (Setup.FillTargetFactories), else a command to the view's event of that name (Click,
@@ -40,6 +40,8 @@ namespace MvvmCross.Platforms.Android.Binding
 
         public string FallbackValue { get; set; }
 
+        public string CommandParameter { get; set; }
+
         public MvxBindingMode Mode { get; set; }
 
         /// <summary>The parts of an MvxBind text, separated by ';' (quoted text keeps its ';' and ',').</summary>
@@ -71,6 +73,9 @@ namespace MvvmCross.Platforms.Android.Binding
                             break;
                         case "FallbackValue":
                             description.FallbackValue = value;
+                            break;
+                        case "CommandParameter":
+                            description.CommandParameter = value;
                             break;
                         case "Mode":
                             description.Mode = (MvxBindingMode)Enum.Parse(typeof(MvxBindingMode), value, true);
@@ -278,6 +283,11 @@ namespace MvvmCross.Platforms.Android.Binding
                 {
                     value = _description.FallbackValue;
                 }
+            }
+
+            if (_description.CommandParameter != null && value is ICommand command)
+            {
+                value = new MvxParameterCommand(command, _description.CommandParameter);
             }
 
             _updating = true;
@@ -732,6 +742,29 @@ namespace MvvmCross.Platforms.Android.Binding
 
             base.Dispose(isDisposing);
         }
+    }
+
+    /// <summary>A bound command that always runs with the binding's CommandParameter.</summary>
+    public class MvxParameterCommand : ICommand
+    {
+        private readonly ICommand _command;
+        private readonly object _parameter;
+
+        public MvxParameterCommand(ICommand command, object parameter)
+        {
+            _command = command;
+            _parameter = parameter;
+        }
+
+        public event EventHandler CanExecuteChanged
+        {
+            add => _command.CanExecuteChanged += value;
+            remove => _command.CanExecuteChanged -= value;
+        }
+
+        public bool CanExecute(object parameter) => _command.CanExecute(_parameter);
+
+        public void Execute(object parameter) => _command.Execute(_parameter);
     }
 
     /// <summary>Visible (Hidden): a true value shows (hides) the view, else it is gone.</summary>
