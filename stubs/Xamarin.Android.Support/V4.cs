@@ -1146,11 +1146,15 @@ namespace Android.Support.V4.App
 
             public Builder SetFullScreenIntent(PendingIntent intent, bool highPriority) => this;
 
-            public Builder AddAction(int icon, string title, PendingIntent intent) => this;
+            public Builder AddAction(int icon, string title, PendingIntent intent)
+            {
+                _notification.Actions.Add(new KeyValuePair<string, PendingIntent>(title, intent));
+                return this;
+            }
 
             public Builder AddAction(Action action) => AddAction(action.Icon, action.Title, action.ActionIntent);
 
-            public Builder AddAction(int icon, Java.Lang.ICharSequence title, PendingIntent intent) => this;
+            public Builder AddAction(int icon, Java.Lang.ICharSequence title, PendingIntent intent) => AddAction(icon, title?.ToString(), intent);
 
             public Notification Build() => _notification;
         }
@@ -1507,6 +1511,9 @@ namespace Android.Support.V4.View
             get => _currentItem;
             set => SetCurrentItem(value, true);
         }
+
+        /// <summary>The adapter's object of the page shown (what the host example shows; not an Android member).</summary>
+        public Java.Lang.Object CurrentPageObject => _pages.TryGetValue(_currentItem, out var page) ? page : null;
 
         public void SetCurrentItem(int item, bool smoothScroll)
         {
