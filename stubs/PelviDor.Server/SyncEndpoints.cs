@@ -15,6 +15,8 @@ namespace PelviDor.Server
 {
     public static class SyncEndpoints
     {
+        private static readonly string[] _finalStates = { "FIN", "FIR", "D" };
+
         public static void Map(WebApplication app, ServerStore store)
         {
             app.MapPost("/104/ValidateLogin/{version:int}/{platform:int}", async (HttpContext context, int version, int platform) =>
@@ -42,9 +44,11 @@ namespace PelviDor.Server
                 {
                     KeepGps(store, caller, request);
                     // The caller sees the services of its franchise assigned to it, and the
-                    // franchise's unassigned ones when it asks for them.
+                    // franchise's unassigned ones when it asks for them; a finished or cancelled
+                    // service is no longer sent, so the next download deletes it.
                     var visible = store.Array("Services").OfType<JsonObject>()
                         .Where(s => ServerStore.Text(s, "AssignedFranchiseID") == caller.FranchiseID
+                                    && !_finalStates.Contains(ServerStore.Text(s, "CurrentState"))
                                     && (ServerStore.Text(s, "AssignedMessengerID") == caller.UserID
                                         || (withUnassigned && string.IsNullOrEmpty(ServerStore.Text(s, "AssignedMessengerID")))))
                         .Select(s => (ServiceUid(s), s));

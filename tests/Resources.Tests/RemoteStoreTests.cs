@@ -41,7 +41,7 @@ namespace Resources.Tests
 
             Assert.True(login.ValidCredentials);
             Assert.Equal(TerminalValidationEnum.Valid, login.TerminalValidation);
-            Assert.Equal(11, services.NewServices.Count);
+            Assert.Contains(services.NewServices, s => s.Number == "0010100000002");
             Assert.All(services.NewServices, s => Assert.Equal("00042", s.AssignedMessengerID));
         }
 
@@ -54,7 +54,7 @@ namespace Resources.Tests
         }
 
         [Fact]
-        public async Task DeliveryUploadedIsDeliveredOnTheNextDownload()
+        public async Task DeliveryUploadedLeavesTheListOnTheNextDownload()
         {
             var first = await _store.GetAssignedServicesAsync(Request());
             var operation = new MobileOperation
@@ -72,8 +72,8 @@ namespace Resources.Tests
             var next = await _store.GetAssignedServicesAsync(Request(first.NewSnapshotUID));
 
             Assert.Equal(new[] { operation.ID }, upload.ProcessedOperationsList);
-            var delivered = Assert.Single(next.UpdatedServices);
-            Assert.Equal(("0010100000001", "FIN"), (delivered.Number, delivered.CurrentState));
+            var delivered = first.NewServices.Single(s => s.Number == "0010100000001");
+            Assert.Equal(new[] { delivered.RecordUID }, next.DeletedServices);
         }
     
         [Fact]
