@@ -25,21 +25,25 @@ namespace PelviDor.Server
             var parameters = ReadParameters(ServerStore.Text(operation, "Parameters"));
             var kind = store.Section("OperationKinds")
                 .FirstOrDefault(k => k.Value.AsArray().Any(n => n.GetValue<string>() == type)).Key;
-            var change = kind == null ? null : ApplyKind(store, caller, kind, parameters);
+            var change = kind == null ? null : ApplyKind(store, caller, kind, operation, parameters);
             return $"{type} from {caller.UserID}: {change ?? "kept"}";
         }
 
-        private static string ApplyKind(ServerStore store, Caller caller, string kind, JsonObject parameters)
+        private static string ApplyKind(ServerStore store, Caller caller, string kind, JsonObject operation, JsonObject parameters)
         {
             switch (kind)
             {
                 case "Task":
-                    return AddMessage(store, caller, TaskType, Value(parameters, "Recipient") ?? caller.UserID, Value(parameters, "Message") ?? Value(parameters, "Subject"),
-                        new JsonObject { ["Subject"] = Value(parameters, "Subject"), ["DueDate"] = Value(parameters, "DueDate") });
+                    // A task's text is "subject|text|due date|state|notes" (the app's TaskMessage).
+                    return AddMessage(store, caller, TaskType, UserId(caller, Value(parameters, "Recipient")),
+                        string.Join("|", Value(parameters, "Subject") ?? "", Value(parameters, "Message") ?? "", Value(parameters, "DueDate") ?? "", Value(parameters, "State") ?? "", Value(parameters, "Notes") ?? ""));
                 case "Message":
-                    return AddMessage(store, caller, InternalMessageType, Value(parameters, "SendToEveryone") == "1" ? null : caller.UserID, Value(parameters, "MessageText"), new JsonObject());
+                    // A sent message carries its text in the operation's details and its recipient
+                    // in the information; it is kept for the sender.
+                    return AddMessage(store, caller, InternalMessageType, Value(parameters, "SendToEveryone") == "1" ? null : caller.UserID,
+                        Value(parameters, "MessageText") ?? ServerStore.Text(operation, "Details"));
                 case "TaskState":
-                    return ChangeMessage(store, caller, Value(parameters, "TaskId"), "TaskState", Value(parameters, "State"));
+                    return ChangeTaskState(store, caller, Value(parameters, "TaskId"), Value(parameters, "State"));
                 case "MessageRead":
                     return Value(parameters, "DeleteDate") != null
                         ? ChangeMessage(store, caller, Value(parameters, "MessageId"), "Deleted", "true")
@@ -132,7 +136,7 @@ namespace PelviDor.Server
             return $"service {number} {change}";
         }
 
-        private static string AddMessage(ServerStore store, Caller caller, string messageType, string userId, string text, JsonObject extra)
+        private static string AddMessage(ServerStore store, Caller caller, string messageType, string userId, string text)
         {
             var messages = store.Array("UserMessages");
             var id = messages.OfType<JsonObject>().Select(m => int.TryParse(ServerStore.Text(m, "ID"), out var n) ? n : 0).DefaultIfEmpty().Max() + 1;
@@ -145,19 +149,13 @@ namespace PelviDor.Server
                 ["Text"] = text ?? "",
                 ["SentBy"] = caller.UserID
             };
-            foreach (var field in extra.ToList())
-            {
-                extra.Remove(field.Key);
-                message[field.Key] = field.Value;
-            }
             messages.Add(message);
             return $"{(messageType == TaskType ? "task" : "message")} {id} kept for {userId ?? "everyone"}";
         }
 
         private static string ChangeMessage(ServerStore store, Caller caller, string id, string field, string value)
         {
-            var message = store.Array("UserMessages").OfType<JsonObject>()
-                .FirstOrDefault(m => ServerStore.Text(m, "ID") == id && ServerStore.Text(m, "FranchiseID") == caller.FranchiseID);
+            var message = FindMessage(store, caller, id);
             if (message == null)
             {
                 return null;
@@ -165,6 +163,45 @@ namespace PelviDor.Server
             message[field] = value;
             store.Touch(SyncEndpoints.MessageUid(message));
             return $"message {id} {field} {value}";
+        }
+
+        /// <summary>
+        /// The task's new state is the fourth field of its text.
+        /// </summary>
+        private static string ChangeTaskState(ServerStore store, Caller caller, string id, string state)
+        {
+            var task = FindMessage(store, caller, id);
+            if (task == null)
+            {
+                return null;
+            }
+            var fields = ServerStore.Text(task, "Text").Split('|').ToList();
+            while (fields.Count < 5)
+            {
+                fields.Add("");
+            }
+            fields[3] = state ?? "";
+            task["Text"] = string.Join("|", fields);
+            store.Touch(SyncEndpoints.MessageUid(task));
+            return $"task {id} is in state {state}";
+        }
+
+        /// <summary>
+        /// A recipient given by its login name (franchise and user id) is the user id.
+        /// </summary>
+        private static string UserId(Caller caller, string recipient)
+        {
+            if (string.IsNullOrEmpty(recipient))
+            {
+                return caller.UserID;
+            }
+            return recipient.Length > 5 && recipient.StartsWith(caller.FranchiseID, StringComparison.Ordinal) ? recipient.Substring(5) : recipient;
+        }
+
+        private static JsonObject FindMessage(ServerStore store, Caller caller, string id)
+        {
+            return store.Array("UserMessages").OfType<JsonObject>()
+                .FirstOrDefault(m => ServerStore.Text(m, "ID") == id && ServerStore.Text(m, "FranchiseID") == caller.FranchiseID);
         }
 
         /// <summary>
@@ -198,7 +235,7 @@ namespace PelviDor.Server
                                           string enter, string exit, string plate, string entered)
         {
             var text = string.Join("|", route, description, serviceType ?? "0", vehicleType ?? "0", enter ?? DateTime.Now.ToString("s"), exit ?? "", "", plate ?? "", "1", "", entered ?? "", caller.UserName);
-            AddMessage(store, caller, ScheduleType, caller.UserID, text, new JsonObject());
+            AddMessage(store, caller, ScheduleType, caller.UserID, text);
             return $"schedule {route} added";
         }
 
