@@ -19,10 +19,12 @@ namespace PelviDor.Server
         public static IEnumerable<(string Uid, JsonObject Item)> For(ServerStore store, Caller caller)
         {
             var kinds = store.Section("OperationKinds");
+            var day = store.Today(caller.FranchiseID);
             string KindOf(string type) => kinds.FirstOrDefault(k => k.Value.AsArray().Any(n => n.GetValue<string>() == type)).Key;
             var today = store.Array("Operations").OfType<JsonObject>()
                 .Where(o => ServerStore.Text(o, "UserName") == caller.UserName
-                            && DateTime.TryParse(ServerStore.Text(o, "OperationTime"), out var time) && time.Date == DateTime.Today)
+                            && DateTime.TryParse(ServerStore.Text(o, "OperationTime"), null, System.Globalization.DateTimeStyles.AdjustToUniversal, out var time)
+                            && store.FranchiseTime(caller.FranchiseID, time).Date == day)
                 .Select(o => (Kind: KindOf(ServerStore.Text(o, "OperationType")), ServiceType: ServiceTypeOf(store, o)))
                 .ToList();
             var values = new[]
@@ -32,7 +34,7 @@ namespace PelviDor.Server
                 ("Incidencias", today.Count(o => o.Kind == "Issue")),
                 ("Operaciones enviadas", today.Count)
             };
-            var date = DateTime.Today.ToString("yyyy-MM-dd");
+            var date = day.ToString("yyyy-MM-dd");
             for (var order = 1; order <= values.Length; order++)
             {
                 var (description, count) = values[order - 1];

@@ -53,10 +53,10 @@ namespace PelviDor.Server
                     return ChangeSchedule(store, caller, kind, parameters);
                 case "ExtraRoute":
                     return AddSchedule(store, caller, Value(parameters, "ExtraRouteId"), Value(parameters, "ExtraRouteName"), Value(parameters, "ExtraRouteServiceTypeId"),
-                        Value(parameters, "ExtraRouteVehicleTypeId"), Value(parameters, "PredictedEnterDate"), Value(parameters, "PredictedExitDate"), Value(parameters, "ExtraRouteProviderLicensePlate"), "");
+                        Value(parameters, "ExtraRouteVehicleTypeId"), Value(parameters, "PredictedEnterDate"), Value(parameters, "PredictedExitDate"), Value(parameters, "ExtraRouteProviderLicensePlate"), "", "");
                 case "AddVehicle":
                     return AddSchedule(store, caller, Value(parameters, "RouteId"), Value(parameters, "RouteName"), "0",
-                        Value(parameters, "VehicleType"), Value(parameters, "EntryDate"), "", Value(parameters, "LicensePlate"), Value(parameters, "EntryDate"));
+                        Value(parameters, "VehicleType"), Value(parameters, "EntryDate"), "", Value(parameters, "LicensePlate"), "0", Value(parameters, "EntryDate"));
                 case "G3":
                     var captureId = Value(parameters, "CaptureID") ?? "";
                     store.Section("G3Answers")[captureId] = new JsonObject
@@ -207,7 +207,8 @@ namespace PelviDor.Server
         /// <summary>
         /// A schedule's text is "route|description|service type|vehicle type|predicted entry|
         /// predicted exit|seal|licence plate|active|exit time|entry time|user" (the app's
-        /// UserMessageToScheduleConverter); entry and exit fill the times, seal and plate.
+        /// UserMessageToScheduleConverter); entry and exit fill the times, seal and plate. An empty
+        /// "active" lists the route for entry, "0" for exit.
         /// </summary>
         private static string ChangeSchedule(ServerStore store, Caller caller, string kind, JsonObject parameters)
         {
@@ -224,6 +225,8 @@ namespace PelviDor.Server
             var now = DateTime.Now.ToString("yyyy-MM-dd HH:mm");
             fields[6] = Value(parameters, "VehicleSecurityRibbon") ?? fields[6];
             fields[7] = Value(parameters, "VehicleLicensePlate") ?? fields[7];
+            // An entered vehicle waits for its exit (not active); one that left is done (active).
+            fields[8] = kind == "VehicleEntry" ? "0" : "1";
             fields[kind == "VehicleEntry" ? 10 : 9] = now;
             fields[11] = caller.UserName;
             schedule["Text"] = string.Join("|", fields);
@@ -232,9 +235,9 @@ namespace PelviDor.Server
         }
 
         private static string AddSchedule(ServerStore store, Caller caller, string route, string description, string serviceType, string vehicleType,
-                                          string enter, string exit, string plate, string entered)
+                                          string enter, string exit, string plate, string active, string entered)
         {
-            var text = string.Join("|", route, description, serviceType ?? "0", vehicleType ?? "0", enter ?? DateTime.Now.ToString("s"), exit ?? "", "", plate ?? "", "1", "", entered ?? "", caller.UserName);
+            var text = string.Join("|", route, description, serviceType ?? "0", vehicleType ?? "0", enter ?? DateTime.Now.ToString("s"), exit ?? "", "", plate ?? "", active, "", entered ?? "", caller.UserName);
             AddMessage(store, caller, ScheduleType, caller.UserID, text);
             return $"schedule {route} added";
         }

@@ -74,6 +74,17 @@ namespace PelviDor.Server
                 .FirstOrDefault(u => Text(u, "FranchiseID") == franchiseId && Text(u, "UserID") == userId);
         }
 
+        /// <summary>
+        /// The franchise's day, in its time zone (as FranchiseDate answers).
+        /// </summary>
+        public DateTime Today(string franchiseId) => FranchiseTime(franchiseId, DateTime.UtcNow).Date;
+
+        public DateTime FranchiseTime(string franchiseId, DateTime utc)
+        {
+            var zone = TimeZoneInfo.FindSystemTimeZoneById(Text(FindFranchise(franchiseId), "TimeZone") ?? "UTC");
+            return TimeZoneInfo.ConvertTimeFromUtc(utc, zone);
+        }
+
         public JsonObject FindFranchise(string franchiseId)
         {
             return Array("Franchises").OfType<JsonObject>().FirstOrDefault(f => Text(f, "FranchiseID") == franchiseId);

@@ -94,7 +94,7 @@ namespace PelviDor.Server
                     // A message the driver deleted is no longer sent; the day's statistics follow.
                     var visible = store.Array("UserMessages").OfType<JsonObject>()
                         .Where(m => ServerStore.Text(m, "FranchiseID") == caller.FranchiseID && IsFor(m, "UserID", caller.UserID) && ServerStore.Text(m, "Deleted") != "true")
-                        .Select(m => (MessageUid(m), WithDates(m)))
+                        .Select(m => (MessageUid(m), WithDates(m, store.Today(caller.FranchiseID))))
                         .Concat(DailyStatistics.For(store, caller));
                     var download = store.Diff(ServerStore.Text(request, "LastSnapshotID"), visible);
                     store.Save();
@@ -259,10 +259,10 @@ namespace PelviDor.Server
         }
 
         /// <summary>
-        /// "{Today}", "{Today-1}" and "{Today+1}" in a message's text become the server's date
-        /// (yyyy-MM-dd), so schedules and statistics fall around the day the server runs.
+        /// "{Today}", "{Today-1}" and "{Today+1}" in a message's text become the franchise's date
+        /// (yyyy-MM-dd), so schedules and tasks fall around the day the server runs.
         /// </summary>
-        private static JsonObject WithDates(JsonObject message)
+        private static JsonObject WithDates(JsonObject message, DateTime today)
         {
             var text = ServerStore.Text(message, "Text");
             if (text == null || !text.Contains("{Today"))
@@ -270,7 +270,6 @@ namespace PelviDor.Server
                 return message;
             }
             var copy = message.DeepClone().AsObject();
-            var today = DateTime.Today;
             copy["Text"] = text.Replace("{Today-1}", today.AddDays(-1).ToString("yyyy-MM-dd"))
                                .Replace("{Today+1}", today.AddDays(1).ToString("yyyy-MM-dd"))
                                .Replace("{Today}", today.ToString("yyyy-MM-dd"));
