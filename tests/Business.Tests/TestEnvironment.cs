@@ -93,9 +93,11 @@ namespace Business.Tests
         private static async Task InitializeAsync()
         {
             Directory.CreateDirectory(AppDataFolder);
-            // The server's data, with a minimum required version past its end date that this app's version reaches.
+            // The server's data, with a DATA_VERSION past its end date that this app's version reaches.
             var data = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "server-data.json")));
-            data["ReferenceRecords"].AsArray().Add(System.Text.Json.Nodes.JsonNode.Parse("{\"MessageType\": \"p\", \"ID\": \"PARAM_MINIMUM_REQUIRED_VERSION\", \"Text\": \"4.2.0.0|20260101|5\"}"));
+            var records = data["ReferenceRecords"].AsArray();
+            records.Where(r => (string)r["ID"] == "DATA_VERSION").ToList().ForEach(r => records.Remove(r));
+            records.Add(System.Text.Json.Nodes.JsonNode.Parse("{\"MessageType\": \"p\", \"ID\": \"DATA_VERSION\", \"Text\": \"4.2.0.0|20260101|5\"}"));
             File.WriteAllText(Path.Combine(AppDataFolder, "server-data.json"), data.ToJsonString());
             var server = ServerProgram.Build(new[] { "--Port", "0", "--StateFile", Path.Combine(AppDataFolder, "server-state.json"), "--DataFile", Path.Combine(AppDataFolder, "server-data.json") });
             await server.StartAsync();

@@ -230,6 +230,7 @@ namespace PelviDor.Mobile.Business.Entities.Common
         MaxMarginUpdateTime = 200,
         GenerateUpdatedTimeMOs = 201,
         SynchronizeTimeOut = 202,
+        DATA_VERSION = PARAM_MINIMUM_REQUIRED_VERSION,
         ESN = 204,
         NormalizerGeocoderApiKey = 205,
         NormalizerGeocoderApiPriority = 206,

@@ -11,11 +11,21 @@ namespace PelviDor.Mobile.Business.Logic.Sync
 		{
 			return new Parameter
 			{
-				Name = string.IsNullOrEmpty(value.ID) ? "" : value.ID.Trim(),
+				Name = GetName(value.ID),
 				Value = value.Text,
 				RecordUID = value.RecordUID,
 				RowVersion =value.RowVersion.ToArray()
 			};
+		}
+
+		/// <summary>
+		/// A parameter sent under another name of its ParametersEnum member (an alias) is kept
+		/// under the name the parameters manager reads it by.
+		/// </summary>
+		private static string GetName(string id)
+		{
+			var name = string.IsNullOrEmpty(id) ? "" : id.Trim();
+			return System.Enum.IsDefined(typeof(ParametersEnum), name) ? ((ParametersEnum)System.Enum.Parse(typeof(ParametersEnum), name)).ToString("G") : name;
 		}
 
 		public object Parse(object value)

@@ -90,7 +90,7 @@ namespace PelviDor.Mobile.Business.Logic.Sync
         #region Validate terminal
 
         /// <summary>
-        /// PARAM_MINIMUM_REQUIRED_VERSION is read as "version|yyyyMMdd end date|tolerance", e.g. "x|20240110|5". With
+        /// DATA_VERSION is read as "version|yyyyMMdd end date|tolerance", e.g. "x|20240110|5". With
         /// an older app, a date past the end gives VersionOut, and fewer than 5 days left gives
         /// VersionToleranceOut.
         /// </summary>
@@ -101,11 +101,11 @@ namespace PelviDor.Mobile.Business.Logic.Sync
             {
                 // Without a valid version parameter no check is made and the terminal counts as
                 // valid.
-                if (!await ParametersManagerFactory.IsParamValidAsync(ParametersEnum.PARAM_MINIMUM_REQUIRED_VERSION))
+                if (!await ParametersManagerFactory.IsParamValidAsync(ParametersEnum.DATA_VERSION))
                     return TerminalValidationEnum.Valid;
 
                 errorContext = "get version parameter value";
-                var data = (await ParametersManagerFactory.GetParamAsync<String>(ParametersEnum.PARAM_MINIMUM_REQUIRED_VERSION, null)).Split('|');
+                var data = (await ParametersManagerFactory.GetParamAsync<String>(ParametersEnum.DATA_VERSION, null)).Split('|');
 
                 errorContext = "get version parameter value as int";
                 int version = data[0].GetVersionAsInt();
