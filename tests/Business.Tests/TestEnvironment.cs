@@ -95,11 +95,12 @@ namespace Business.Tests
         {
             Directory.CreateDirectory(AppDataFolder);
             // The server's data, with the parameters of the refused logins: the server checks the
-            // devices (ESN) and has a minimum required version past its end date that this app's
-            // version reaches.
+            // devices (ESN) and has a DATA_VERSION past its end date that this app's version reaches.
             var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "server-data.json")));
-            data["ReferenceRecords"].AsArray().Add(new JsonObject { ["MessageType"] = "p", ["ID"] = "ESN", ["Text"] = "true" });
-            data["ReferenceRecords"].AsArray().Add(new JsonObject { ["MessageType"] = "p", ["ID"] = "PARAM_MINIMUM_REQUIRED_VERSION", ["Text"] = "4.2.0.0|20260101|5" });
+            var records = data["ReferenceRecords"].AsArray();
+            records.Where(r => (string)r["ID"] == "DATA_VERSION" || (string)r["ID"] == "PARAM_MINIMUM_REQUIRED_VERSION").ToList().ForEach(r => records.Remove(r));
+            records.Add(new JsonObject { ["MessageType"] = "p", ["ID"] = "ESN", ["Text"] = "true" });
+            records.Add(new JsonObject { ["MessageType"] = "p", ["ID"] = "DATA_VERSION", ["Text"] = "4.2.0.0|20260101|5" });
             var dataFile = Path.Combine(AppDataFolder, "server-data.json");
             File.WriteAllText(dataFile, data.ToJsonString());
             var server = ServerProgram.Build(new[] { "--Port", "0", "--DataFile", dataFile, "--StateFile", Path.Combine(AppDataFolder, "server-state.json") });
