@@ -50,7 +50,7 @@ namespace Droid.Tests
         }
 
         /// <summary>
-        /// The view model a person acts on: the newest visible fragment's, else the activity's.
+        /// The view model a person acts on: the newest visible and resumed fragment's, else the activity's.
         /// </summary>
         public static object TopViewModel()
         {
@@ -69,7 +69,7 @@ namespace Droid.Tests
 
         private static IEnumerable<SupportFragment> Visible(IEnumerable<SupportFragment> fragments)
         {
-            foreach (var fragment in fragments.Where(f => f.IsVisible))
+            foreach (var fragment in fragments.Where(f => f.IsVisible && f.IsResumed))
             {
                 yield return fragment;
                 foreach (var child in Visible(fragment.ChildFragmentManager.Fragments))
