@@ -263,6 +263,12 @@ namespace PelviDor.Mobile.Application.Droid
             public const int view_operation_detail_page = 2131427765; // 0x7f0b01b5
             public const int view_photo_free_capture = 2131427766; // 0x7f0b01b6
             public const int view_photo_sequencial_capture = 2131427767; // 0x7f0b01b7
+            public const int item_checklist = 2131427768; // 0x7f0b01b8
+            public const int item_description = 2131427769; // 0x7f0b01b9
+            public const int item_key_value = 2131427770; // 0x7f0b01ba
+            public const int item_service_detail_group = 2131427771; // 0x7f0b01bb
+            public const int item_service_main = 2131427772; // 0x7f0b01bc
+            public const int item_valorization_amount = 2131427773; // 0x7f0b01bd
         }
         public partial class Menu
         {
