@@ -68,6 +68,49 @@ namespace Business.Tests
         }
 
         [Fact]
+        public async Task ACourierTheServerBlocksIsRefused()
+        {
+            // The server's data blocks courier 00044 (UserIdsExcluded).
+            var result = await LoginAsync("0010100044", "ruta44");
+
+            Assert.Equal(CredentialCheckEnum.UserBlocked, result.Item1);
+            Assert.False(_loggedUser.UserLoggedIn);
+        }
+
+        [Fact]
+        public async Task ADeviceNotRegisteredForTheFranchiseIsRefusedWhenTheServerChecksDevices()
+        {
+            // A login brings the server's parameters (the device check among them) to the phone.
+            await LoginAsync("0010100042", "ruta42");
+            await _loggedUser.LogoffUserAsync(Mvx.IoCProvider.Resolve<IGeneralConfiguration>(), TestDouble<IBarcodeReader>.Create(), TestDouble<IBluetoothManager>.Create());
+
+            // The phone is registered for franchise 00101 only.
+            var result = await LoginAsync("0020200007", "mar07");
+
+            Assert.Equal((CredentialCheckEnum.Forbidden, TerminalValidationEnum.ESNNotValid), (result.Item1, result.Item2));
+            Assert.False(_loggedUser.UserLoggedIn);
+        }
+
+        [Fact]
+        public async Task AnAppOlderThanTheVersionPastItsEndDateIsNotLoggedIn()
+        {
+            var appInfo = (AppInfo)Mvx.IoCProvider.Resolve<IAppInfo>();
+            appInfo.AppVersion = "4.1.0.0";
+            try
+            {
+                var result = await _loggedUser.LoginUserAsync(new Credentials { Username = "0010100042", Password = "ruta42" }, true,
+                                                              Mvx.IoCProvider.Resolve<IGeneralConfiguration>(), Mvx.IoCProvider.Resolve<IAsyncLoadableFactory<IProfileParametersList>>());
+
+                Assert.Equal(TerminalValidationEnum.ForceUpdate, result.Item2);
+                Assert.False(_loggedUser.UserLoggedIn);
+            }
+            finally
+            {
+                appInfo.AppVersion = "4.2.0.0";
+            }
+        }
+
+        [Fact]
         public async Task TheCourierLogsInWithHisReferenceDataAndLogsOff()
         {
             var result = await LoginAsync("0010100042", "ruta42");

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using JalvaNex.Plugins.Barcode;
@@ -93,7 +94,15 @@ namespace Business.Tests
         private static async Task InitializeAsync()
         {
             Directory.CreateDirectory(AppDataFolder);
-            var server = ServerProgram.Build(new[] { "--Port", "0", "--StateFile", Path.Combine(AppDataFolder, "server-state.json") });
+            // The server's data, with the parameters of the refused logins: the server checks the
+            // devices (ESN) and has a minimum required version past its end date that this app's
+            // version reaches.
+            var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "server-data.json")));
+            data["ReferenceRecords"].AsArray().Add(new JsonObject { ["MessageType"] = "p", ["ID"] = "ESN", ["Text"] = "true" });
+            data["ReferenceRecords"].AsArray().Add(new JsonObject { ["MessageType"] = "p", ["ID"] = "PARAM_MINIMUM_REQUIRED_VERSION", ["Text"] = "4.2.0.0|20260101|5" });
+            var dataFile = Path.Combine(AppDataFolder, "server-data.json");
+            File.WriteAllText(dataFile, data.ToJsonString());
+            var server = ServerProgram.Build(new[] { "--Port", "0", "--DataFile", dataFile, "--StateFile", Path.Combine(AppDataFolder, "server-state.json") });
             await server.StartAsync();
             ServerUrl = server.Urls.First();
 
@@ -108,7 +117,8 @@ namespace Business.Tests
             // The phone
             ioc.RegisterSingleton<IDevice>(TestDouble<IDevice>.Create(d => d
                 .Answer(nameof(IDevice.DeviceId), a => "PDA-00101-01")
-                .Answer(nameof(IDevice.DeviceModel), a => "CT60")));
+                .Answer(nameof(IDevice.DeviceModel), a => "CT60")
+                .Answer(nameof(IDevice.DeviceManufacturer), a => "Honeywell")));
             ioc.RegisterSingleton<IDateManager>(TestDouble<IDateManager>.Create(d => d
                 .Answer(nameof(IDateManager.GetCurrentDateTime), a => a[0])));
             ioc.RegisterSingleton<IGpsManager>(TestDouble<IGpsManager>.Create(d => d
