@@ -57,7 +57,8 @@ namespace Android.Views
 
         public View Inflate(System.Xml.XmlReader parser, ViewGroup root) => Inflate(XElement.Load(parser), 0, root, root != null);
 
-        public LayoutInflater CloneInContext(Context newContext) => new LayoutInflater(newContext);
+        /// <summary>A copy for another context that keeps this inflater's factory, as Android's does.</summary>
+        public LayoutInflater CloneInContext(Context newContext) => new LayoutInflater(newContext) { Factory2 = Factory2 };
 
         /// <summary>Makes a view of the given type for a context, with the constructor a layout uses.</summary>
         static View CreateView(Context context, Type type, IAttributeSet attrs)
