@@ -234,6 +234,7 @@ namespace PelviDor.Mobile.Application.Droid
             public const int item_service_detail = 2131427736; // 0x7f0b0198
             public const int item_service_detail_volume = 2131427737; // 0x7f0b0199
             public const int itemtemplate_default_parent = 2131427738; // 0x7f0b019a
+            public const int itemtemplate_menu_option = 2131427824; // 0x7f0b01f0
             public const int listitem_button_popup_item = 2131427739; // 0x7f0b019b
             public const int number_picker_dialog = 2131427740; // 0x7f0b019c
             public const int page_acceptance_terms_content = 2131427741; // 0x7f0b019d

@@ -15,6 +15,15 @@ using PelviDor.Mobile.Libraries.Interfaces.Device;
 using PelviDor.Mobile.Libraries.Interfaces.PushNotifications;
 using PelviDor.Mobile.Presentation.Logic.Common;
 using JalvaNex.Libraries.Core.Services.ApplicationContext.Model;
+using JalvaNex.Libraries.Core.Services.ApplicationContext.Model.Interfaces;
+using JalvaNex.Libraries.Utilities.Extensions;
+using MvvmCross.Commands;
+using PelviDor.Mobile.Application.Core.Models.MenuOptions;
+using PelviDor.Mobile.Application.Core.ViewModels;
+using PelviDor.Mobile.Business.Entities.UserManagement;
+using PelviDor.Mobile.Business.Entities.UserManagement.Profile;
+using PelviDor.Mobile.Business.Logic.UserManagement.MenuOptions;
+using PelviDor.Mobile.Libraries.Interfaces.UserManagement;
 using JalvaNex.Libraries.Core.Services.Navigation;
 using JalvaNex.Plugins.Barcode.Messages;
 using JalvaNex.Plugins.Notification.Messages;
@@ -424,6 +433,186 @@ namespace PelviDor.Mobile.Application.ViewModels
                 // marked as read.
                 await NotificationsBuilderService.OnPushNotificationActionReadAllClickAsync();
             }, TextSource.GetText("Message_Busy_Loading"));
+        }
+
+        #endregion
+
+        #region Driver's main menu
+
+        private IList<MenuOptionsGroupItem> _mainMenuOptions = new List<MenuOptionsGroupItem>();
+
+        /// <summary>
+        /// The driver's main menu (the side menu): the options the profile parameters turn on,
+        /// grouped by their category; read again each time the menu is shown.
+        /// </summary>
+        public IList<MenuOptionsGroupItem> MainMenuOptions
+        {
+            get => _mainMenuOptions;
+            private set => SetProperty(ref _mainMenuOptions, value);
+        }
+
+        /// <summary>
+        /// Runs an option of the main menu (its parameter is the option chosen).
+        /// </summary>
+        public IMvxAsyncCommand<IOption> MainMenuOptionCommand => _mainMenuOptionCommand ?? (_mainMenuOptionCommand = new MvxAsyncCommand<IOption>(OnMainMenuOptionAsync));
+
+        private IMvxAsyncCommand<IOption> _mainMenuOptionCommand;
+
+        /// <summary>
+        /// While the main menu is shown, the toolbar offers the configuration, the sync and the log
+        /// off.
+        /// </summary>
+        protected override IList<IOption> CreateProvidedContextCommands()
+        {
+            var options = base.CreateProvidedContextCommands();
+            options.Add(new OptionExtended(Constants.OPTIONBASE_CONFIGURATION, TextSource.GetText(Constants.OPTIONBASE_CONFIGURATION.ResourceKey), ProcessOptionCommand));
+            options.Add(new OptionExtended(Constants.OPTIONBASE_FORCESYNC, TextSource.GetText(Constants.OPTIONBASE_FORCESYNC.ResourceKey), ProcessOptionCommand));
+            options.Add(new OptionExtended(Constants.OPTIONBASE_LOGOFF, TextSource.GetText(Constants.OPTIONBASE_LOGOFF.ResourceKey), ProcessOptionCommand));
+            return options;
+        }
+
+        public override void UpdateAvailableContextCommands()
+        {
+            base.UpdateAvailableContextCommands();
+
+            foreach (var optionId in new[] { Constants.MENUITEMID_CONFIGURATION, Constants.MENUITEMID_FORCESYNC, Constants.MENUITEMID_LOGOFF })
+            {
+                AvailableContextCommands.SafeUpdateOption(optionId, o =>
+                {
+                    o.IsActive = IsMenuOptionsVisible && LoggedUser.UserLoggedIn;
+                    o.IsEnabled = true;
+                });
+            }
+        }
+
+        public override async Task<bool> ProcessOptionAsync(string selectedOptionId)
+        {
+            switch (selectedOptionId)
+            {
+                case Constants.MENUITEMID_CONFIGURATION:
+                    await EnsureExecutionIsCanceledAsync(() => this.NavigateAsync<ConfigurationViewModel, ConfigurationParameters>(
+                        new ConfigurationParameters { Mode = Mode, User = LoggedUser.User?.Username }), true);
+                    await CloseMenuAfterEnsuringExecutionCancelationAsync();
+                    return true;
+
+                case Constants.MENUITEMID_FORCESYNC:
+                    (await Synchronization.Instance).ForceSync();
+                    await CloseMenuAfterEnsuringExecutionCancelationAsync();
+                    return true;
+
+                case Constants.MENUITEMID_LOGOFF:
+                    await EnsureExecutionIsCanceledAsync(LogoffAsync, true);
+                    return true;
+            }
+
+            return await base.ProcessOptionAsync(selectedOptionId);
+        }
+
+        /// <summary>
+        /// Ends the driver's session and goes back to the login screen.
+        /// </summary>
+        private async Task LogoffAsync()
+        {
+            await DoWorkAsync(() => LoggedUser.LogoffUserAsync(GeneralConfiguration, BarcodeReader, ServicesFacade.BluetoothManager), TextSource.GetText("Message_Busy_Processing"));
+            IsMenuOptionsVisible = false;
+            await this.NavigateAsync<LoginViewModel, LoginParameters>(new LoginParameters(), NavigationStackModeEnum.ClearFirst);
+        }
+
+        /// <summary>
+        /// The main menu is shown: its options are read again (the hosted screen reads its service
+        /// lists too).
+        /// </summary>
+        public override async Task OnMenuShownAsync()
+        {
+            await base.OnMenuShownAsync();
+
+            if (HostedViewModel != null)
+            {
+                await HostedViewModel.OnMenuShownAsync();
+            }
+
+            if (!LoggedUser.UserLoggedIn)
+            {
+                return;
+            }
+
+            var options = (await Mvx.IoCProvider.Resolve<IMenuOptionsProvider>().GetMenuOptionsAsync()).ToList();
+            foreach (var option in options)
+            {
+                await option.UpdateAsync();
+                option.IsActive = true;
+                option.IsEnabled = true;
+                (option as ProfileMenuOptionBase)?.SetProcessCommand(MainMenuOptionCommand);
+            }
+
+            MainMenuOptions = options.GroupBy(o => o.Category).OrderBy(g => g.Key)
+                                     .Select(g => new MenuOptionsGroupItem(g.Key.ToString(), CategoryTitle(g.Key), g.ToList(), null, MainMenuOptionCommand, (int)g.Key))
+                                     .ToList();
+        }
+
+        /// <summary>
+        /// The title of a group of the main menu: its category's text, else the category's name.
+        /// </summary>
+        private string CategoryTitle(ProfileParameterCategoryEnum category)
+        {
+            var title = category.GetStringValue() == null ? null : TextSource.GetText(category.GetStringValue());
+            return string.IsNullOrEmpty(title) ? category.ToString() : title;
+        }
+
+        public override async Task OnMenuHiddenAsync()
+        {
+            await base.OnMenuHiddenAsync();
+
+            if (HostedViewModel != null)
+            {
+                await HostedViewModel.OnMenuHiddenAsync();
+            }
+        }
+
+        /// <summary>
+        /// Opens the screen of a main menu option: a service list on the main screen, else the screen
+        /// its profile parameter turns on.
+        /// </summary>
+        private async Task OnMainMenuOptionAsync(IOption option)
+        {
+            if (option == null || option is MenuOptionsGroupItem)
+            {
+                return;
+            }
+
+            await EnsureExecutionIsCanceledAsync(async () =>
+            {
+                if (!await ProcessServiceListOptionAsync(option.Id) && Enum.TryParse(option.Id, true, out ProfileParameterEnum parameter))
+                {
+                    await NavigateToMainMenuOptionAsync(parameter);
+                }
+            }, true);
+
+            await CloseMenuAfterEnsuringExecutionCancelationAsync();
+        }
+
+        private Task NavigateToMainMenuOptionAsync(ProfileParameterEnum parameter)
+        {
+            switch (parameter)
+            {
+                case ProfileParameterEnum.DailyStatistics:
+                    return this.NavigateAsync<StatisticsViewModel>();
+                case ProfileParameterEnum.OperationsHistory:
+                    return this.NavigateAsync<OperationsHistoryViewModel>();
+                case ProfileParameterEnum.ToDoListMobileView:
+                    return this.NavigateAsync<TasksViewModel, TasksParameters>(new TasksParameters { MessageType = MessageTypeEnum.Task });
+                case ProfileParameterEnum.WorkTracking:
+                    return this.NavigateAsync<TasksViewModel, TasksParameters>(new TasksParameters { MessageType = MessageTypeEnum.LateTask });
+                case ProfileParameterEnum.MessageMobileView:
+                case ProfileParameterEnum.MessageMobileViewNew:
+                    return this.NavigateAsync<MessagesViewModel, MessagesParameters>(new MessagesParameters { MessageType = MessageTypeEnum.PENDIENTES });
+                case ProfileParameterEnum.AllowDeliveryWithManifest:
+                    return this.NavigateAsync<ManifestDeliveriesViewModel>();
+                case ProfileParameterEnum.NoProfile:
+                    return this.NavigateAsync<AboutViewModel, AboutParameters>(new AboutParameters());
+            }
+
+            return Task.CompletedTask;
         }
 
         #endregion

@@ -318,7 +318,7 @@ namespace PelviDor.Mobile.Application.ViewModels
                 case "MENUITEMID_CANCELPAYMENT":
                     CancelPaymentOrderCommand.Execute(null);
                     return true;
-                case "MENUITEMID_CONFIRM":
+                case "MENUITEMID_CONFIRMPAYMENT":
                     ConfirmPaymentOrderCommand.Execute(null);
                     return true;
                 default:

@@ -145,7 +145,8 @@ namespace MvvmCross.Platforms.Android.Presenters
                     _pendingFragments.Add(new KeyValuePair<MvxFragmentPresentationAttribute, MvxViewModelRequest>(attribute, request));
                 }
 
-                var hostRequest = new MvxViewModelRequest(hostType);
+                // The host is shown on behalf of the fragment's navigation, with its presentation values.
+                var hostRequest = new MvxViewModelRequest(hostType) { PresentationValues = request.PresentationValues };
                 var hostAttribute = GetPresentationAttribute(hostRequest);
                 return ShowActivity(hostAttribute.ViewType, hostAttribute as MvxActivityPresentationAttribute ?? new MvxActivityPresentationAttribute { ViewType = hostAttribute.ViewType, ViewModelType = hostType }, hostRequest);
             }

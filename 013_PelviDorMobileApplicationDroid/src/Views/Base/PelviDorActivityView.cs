@@ -21,6 +21,7 @@ using FFImageLoading;
 using JalvaNex.Libraries.Core.Services.ApplicationContext.Model.Interfaces;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using JalvaNex.Libraries.Core.ViewModels;
+using JalvaNex.Libraries.Core.ViewModels.ContextualMenu;
 using JalvaNex.Libraries.Droid.Support.V7.Services.BarcodeOutputActivity;
 using JalvaNex.Libraries.Droid.Support.V7.Views;
 using JalvaNex.Libraries.Droid.Support.V7.Views.ContextualMenu;
@@ -620,6 +621,8 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
 		/// </summary>
 		protected virtual void OnDrawerOpen()
 		{
+			_ = MyViewModel.OnMenuShownAsync();
+
 			if (Toolbar != null)
 			{
 				Toolbar.Title = MyViewModel.UserInfo;
@@ -642,11 +645,57 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
 		/// </summary>
 		protected virtual void OnDrawerClose()
 		{
+			_ = MyViewModel.OnMenuHiddenAsync();
+
 			if (Toolbar != null)
 			{
 				Toolbar.Title = "";
 			}
 		}
+
+		#region Driver's main menu
+
+		/// <summary>
+		/// The menu shows the host's options and, when the hosted screen hands its menu on, the
+		/// hosted view model's.
+		/// </summary>
+		protected override IEnumerable<ContextualMenuViewModel> MenuViewModels
+		{
+			get
+			{
+				foreach (var viewModel in base.MenuViewModels)
+				{
+					yield return viewModel;
+				}
+
+				if (MyViewModel is HostViewModel host && host.HostedViewModel != null
+					&& SupportFragmentManager.Fragments.LastOrDefault(f => f.IsVisible) is PelviDorHostedFragmentView hosted && hosted.HandsMenuToHost)
+				{
+					yield return host.HostedViewModel;
+				}
+			}
+		}
+
+		/// <summary>
+		/// The drawer closes when its view model hides the menu (an option of it was run).
+		/// </summary>
+		protected override void OnViewModelSet()
+		{
+			base.OnViewModelSet();
+
+			if (MyViewModel != null)
+			{
+				MyViewModel.PropertyChanged += (sender, e) =>
+				{
+					if (e.PropertyName == nameof(MyViewModel.IsMenuOptionsVisible) && !MyViewModel.IsMenuOptionsVisible)
+					{
+						RunOnUiThread(() => FindViewById<DrawerLayout>(Resource.Id.drawer_layout)?.CloseDrawers());
+					}
+				};
+			}
+		}
+
+		#endregion
 
 		/// <summary>
 		/// Blocks the calling thread until the user picks an item or cancels, so it must run off
@@ -771,6 +820,12 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
 				// default up navigation.
 				if (item.ItemId == Android.Resource.Id.Home)
 				{
+					// With a drawer, the home button opens and closes the driver's main menu.
+					if (_drawerToggle != null && _drawerToggle.OnOptionsItemSelected(item))
+					{
+						return true;
+					}
+
 					//Acción que se ejecuta al pulsar el botón HOME de la activity
 					MyViewModel.HomeCommand.Execute(null);
 					return true;

@@ -9,6 +9,7 @@ using Android.OS;
 using Android.Views;
 using JalvaNex.Libraries.Core.Messages.OneWay;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
+using JalvaNex.Libraries.Core.ViewModels.ContextualMenu;
 using JalvaNex.Libraries.Droid.Support.V7.Views;
 using MvvmCross;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
@@ -40,6 +41,22 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
         /// When set, the child fragment shown inside this screen builds the options menu.
         /// </summary>
         protected bool DelegateContextOptionsToChild { get; set; }
+
+        #region Menu handed on to the host
+
+        /// <summary>
+        /// Whether this screen hands its menu on: the host activity then builds it from this
+        /// screen's view model.
+        /// </summary>
+        internal bool HandsMenuToHost => DelegateContextOptionsToChild;
+
+        /// <summary>
+        /// Whether this is the screen on top of the host (the newest shown): only its options are
+        /// in the menu, as only it takes the back key.
+        /// </summary>
+        protected bool IsScreenOnTop => (Activity as Android.Support.V4.App.FragmentActivity)?.SupportFragmentManager.Fragments.LastOrDefault(f => f.IsVisible) == this;
+
+        #endregion
 
         protected ITextLanguageBinder TextSource => Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
 
@@ -120,6 +137,8 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
             {
                 _ = host.OnHostedViewShownAsync(TypedViewModel);
             }
+
+            HandViewModelToSimpleHost();
         }
 
         public override void OnDestroy()
@@ -198,7 +217,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
                 }
 
                 _menuOptions.Clear();
-                if (DelegateContextOptionsToChild || TypedViewModel?.AvailableContextCommands == null)
+                if (DelegateContextOptionsToChild || !IsScreenOnTop || TypedViewModel?.AvailableContextCommands == null)
                 {
                     return;
                 }
@@ -217,6 +236,21 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
                 }
             }
         }
+
+        #region Back handed on by a simple host
+
+        /// <summary>
+        /// A simple host hands the back key to the view model it hosts: this screen's, while shown.
+        /// </summary>
+        private void HandViewModelToSimpleHost()
+        {
+            if ((Activity as IMvxView)?.ViewModel is ContextualMenuHostViewModel simpleHost && TypedViewModel != null)
+            {
+                simpleHost.HostedViewModel = TypedViewModel;
+            }
+        }
+
+        #endregion
 
         protected virtual void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {

@@ -21,8 +21,8 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Views.ContextualMenu
     public abstract class AppCompatContextualMenuActivityBase<TViewModel> : AppCompatActivityBase<TViewModel>
         where TViewModel : class, IMvxViewModel
     {
-        /// <summary>Menu item id to option id of the menu shown.</summary>
-        private readonly Dictionary<int, string> _menuOptions = new Dictionary<int, string>();
+        /// <summary>Menu item id to the view model and option id of the menu shown.</summary>
+        private readonly Dictionary<int, (ContextualMenuViewModel ViewModel, string OptionId)> _menuOptions = new Dictionary<int, (ContextualMenuViewModel, string)>();
         private MvxActionBarDrawerToggle _drawerToggle;
 
         protected AppCompatContextualMenuActivityBase()
@@ -38,6 +38,21 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Views.ContextualMenu
 
         protected ContextualMenuViewModel ContextualMenuViewModel => ViewModel as ContextualMenuViewModel;
 
+        /// <summary>
+        /// The view models whose options the menu shows: the activity's own, and the hosted screen's
+        /// when that screen hands its menu on to the host.
+        /// </summary>
+        protected virtual IEnumerable<ContextualMenuViewModel> MenuViewModels
+        {
+            get
+            {
+                if (ContextualMenuViewModel != null)
+                {
+                    yield return ContextualMenuViewModel;
+                }
+            }
+        }
+
         #region Layout
 
         protected override void GetAndSetBaseView()
@@ -45,6 +60,7 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Views.ContextualMenu
             if (DrawerBaseLayoutResourceId == 0)
             {
                 base.GetAndSetBaseView();
+                InitializeDrawerToggle();
                 return;
             }
 
@@ -59,7 +75,12 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Views.ContextualMenu
 
             SetContentView(baseView);
             InitializeBaseToolbar();
+            InitializeDrawerToggle();
+        }
 
+        /// <summary>The home button of the toolbar opens and closes the layout's drawer, when it has one.</summary>
+        private void InitializeDrawerToggle()
+        {
             var drawerId = Resources.GetIdentifier("drawer_layout", "id", PackageName);
             var drawer = drawerId == 0 ? null : FindViewById<DrawerLayout>(drawerId);
             if (drawer != null && Toolbar != null)
@@ -118,22 +139,30 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Views.ContextualMenu
         private void BuildMenuItems(IMenu menu)
         {
             _menuOptions.Clear();
-            var options = ContextualMenuViewModel?.AvailableContextCommands;
-            if (options == null)
+            foreach (var viewModel in MenuViewModels)
             {
-                return;
-            }
-
-            foreach (var option in options.Where(o => o.IsActive))
-            {
-                var menuItemId = GetContextOptionId(option);
-                if (_menuOptions.ContainsKey(menuItemId))
+                var options = viewModel.AvailableContextCommands;
+                if (options == null)
                 {
                     continue;
                 }
 
-                _menuOptions[menuItemId] = option.Id;
-                AddMenuItem(menu, menuItemId, option);
+                foreach (var option in options.Where(o => o.IsActive))
+                {
+                    var menuItemId = GetContextOptionId(option);
+                    while (_menuOptions.ContainsKey(menuItemId) && _menuOptions[menuItemId].OptionId != option.Id)
+                    {
+                        menuItemId += MenuOptionsMax;
+                    }
+
+                    if (_menuOptions.ContainsKey(menuItemId))
+                    {
+                        continue;
+                    }
+
+                    _menuOptions[menuItemId] = (viewModel, option.Id);
+                    AddMenuItem(menu, menuItemId, option);
+                }
             }
         }
 
@@ -151,15 +180,18 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Views.ContextualMenu
             item.SetShowAsAction(option.VisibleIfPossible ? ShowAsAction.IfRoom : ShowAsAction.Never);
         }
 
-        /// <summary>The menu item id of an option (its position among the view model's options, from Menu.First).</summary>
+        /// <summary>The menu item id of an option (its position among its view model's options, from Menu.First).</summary>
         protected virtual int GetContextOptionId(IOption option)
         {
-            var options = ContextualMenuViewModel?.AvailableContextCommands;
+            var options = MenuViewModels.Select(v => v.AvailableContextCommands).FirstOrDefault(o => o != null && o.Contains(option));
             var index = options == null ? -1 : options.IndexOf(option);
             return MenuFirst + Math.Max(index, 0);
         }
 
         private const int MenuFirst = 1;
+
+        /// <summary>Ids of two view models' options that would be the same are kept apart by this much.</summary>
+        private const int MenuOptionsMax = 100000;
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
@@ -168,18 +200,19 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Views.ContextualMenu
                 return true;
             }
 
-            string optionId;
+            (ContextualMenuViewModel ViewModel, string OptionId) option;
+            bool found;
             lock (_menuOptions)
             {
-                _menuOptions.TryGetValue(item.ItemId, out optionId);
+                found = _menuOptions.TryGetValue(item.ItemId, out option);
             }
 
-            if (optionId != null)
+            if (found)
             {
-                var command = ContextualMenuViewModel?.ProcessOptionCommand;
-                if (command != null && command.CanExecute(optionId))
+                var command = option.ViewModel.ProcessOptionCommand;
+                if (command != null && command.CanExecute(option.OptionId))
                 {
-                    command.Execute(optionId);
+                    command.Execute(option.OptionId);
                 }
 
                 return true;
