@@ -17,7 +17,6 @@ using PelviDor.Mobile.Presentation.Logic.Common;
 using JalvaNex.Libraries.Core.Services.ApplicationContext.Model;
 using JalvaNex.Libraries.Core.Services.ApplicationContext.Model.Interfaces;
 using JalvaNex.Libraries.Utilities.Extensions;
-using MvvmCross.Commands;
 using PelviDor.Mobile.Application.Core.Models.MenuOptions;
 using PelviDor.Mobile.Application.Core.ViewModels;
 using PelviDor.Mobile.Business.Entities.UserManagement;
@@ -162,6 +161,7 @@ namespace PelviDor.Mobile.Application.ViewModels
 
             // Refresh promoted action to display it at correct time
             RaisePropertyChanged(() => PromotedAction);
+            RaisePropertyChanged(() => HostedViewModel);
             return Task.FromResult(true);
         }
 
@@ -452,13 +452,6 @@ namespace PelviDor.Mobile.Application.ViewModels
         }
 
         /// <summary>
-        /// Runs an option of the main menu (its parameter is the option chosen).
-        /// </summary>
-        public IMvxAsyncCommand<IOption> MainMenuOptionCommand => _mainMenuOptionCommand ?? (_mainMenuOptionCommand = new MvxAsyncCommand<IOption>(OnMainMenuOptionAsync));
-
-        private IMvxAsyncCommand<IOption> _mainMenuOptionCommand;
-
-        /// <summary>
         /// While the main menu is shown, the toolbar offers the configuration, the sync and the log
         /// off.
         /// </summary>
@@ -505,6 +498,13 @@ namespace PelviDor.Mobile.Application.ViewModels
                     return true;
             }
 
+            var mainMenuOption = MainMenuOptions.SelectMany(g => g.ChildrenAsObservable).FirstOrDefault(o => o.Id == selectedOptionId);
+            if (mainMenuOption != null)
+            {
+                await OnMainMenuOptionAsync(mainMenuOption);
+                return true;
+            }
+
             return await base.ProcessOptionAsync(selectedOptionId);
         }
 
@@ -542,11 +542,11 @@ namespace PelviDor.Mobile.Application.ViewModels
                 await option.UpdateAsync();
                 option.IsActive = true;
                 option.IsEnabled = true;
-                (option as ProfileMenuOptionBase)?.SetProcessCommand(MainMenuOptionCommand);
+                (option as ProfileMenuOptionBase)?.SetProcessCommand(ProcessOptionCommand);
             }
 
             MainMenuOptions = options.GroupBy(o => o.Category).OrderBy(g => g.Key)
-                                     .Select(g => new MenuOptionsGroupItem(g.Key.ToString(), CategoryTitle(g.Key), g.ToList(), null, MainMenuOptionCommand, (int)g.Key))
+                                     .Select(g => new MenuOptionsGroupItem(g.Key.ToString(), CategoryTitle(g.Key), g.ToList(), null, ProcessOptionCommand, (int)g.Key) { IsActive = true, IsEnabled = true })
                                      .ToList();
         }
 
@@ -575,11 +575,6 @@ namespace PelviDor.Mobile.Application.ViewModels
         /// </summary>
         private async Task OnMainMenuOptionAsync(IOption option)
         {
-            if (option == null || option is MenuOptionsGroupItem)
-            {
-                return;
-            }
-
             await EnsureExecutionIsCanceledAsync(async () =>
             {
                 if (!await ProcessServiceListOptionAsync(option.Id) && Enum.TryParse(option.Id, true, out ProfileParameterEnum parameter))
