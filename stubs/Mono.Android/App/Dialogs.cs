@@ -319,7 +319,9 @@ namespace Android.App
             }
             CheckedItem = which;
             ItemHandler?.Invoke(which);
-            if (_buttons.Count == 0)
+            // A list without buttons of its own closes once an item is chosen (a button only
+            // looked at, as GetButton gives, is none).
+            if (_handlers.Count == 0)
             {
                 Dismiss();
             }

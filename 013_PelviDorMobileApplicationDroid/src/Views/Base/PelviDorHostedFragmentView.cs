@@ -143,6 +143,8 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
 
         public override void OnDestroy()
         {
+            HandHostToScreenBelow();
+
             if (_subscribedViewModel != null)
             {
                 _subscribedViewModel.PropertyChanged -= OnPropertyChanged;
@@ -247,6 +249,22 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
             if ((Activity as IMvxView)?.ViewModel is ContextualMenuHostViewModel simpleHost && TypedViewModel != null)
             {
                 simpleHost.HostedViewModel = TypedViewModel;
+            }
+        }
+
+        /// <summary>
+        /// When this screen goes while the host still hosts its view model, the host hosts the
+        /// screen now on top instead (the one below, which is not shown again when it stayed in
+        /// its own container).
+        /// </summary>
+        private void HandHostToScreenBelow()
+        {
+            if ((Activity as IMvxView)?.ViewModel is HostViewModel host && TypedViewModel != null && host.HostedViewModel == TypedViewModel
+                && Activity is Android.Support.V4.App.FragmentActivity activity
+                && activity.SupportFragmentManager.Fragments.LastOrDefault(f => f != this && f.IsVisible) is IMvxView below
+                && below.ViewModel is PelviDorViewModel belowViewModel)
+            {
+                _ = host.OnHostedViewShownAsync(belowViewModel);
             }
         }
 
