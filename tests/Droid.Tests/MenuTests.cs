@@ -1,0 +1,49 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Android.App;
+using JalvaNex.Libraries.Core.Services.LanguageBinder;
+using MvvmCross;
+using PelviDor.Mobile.Application.ViewModels;
+using PelviDor.Mobile.Libraries.Interfaces.UserManagement;
+using PelviDor.Mobile.Presentation.Logic.Common;
+using Xunit;
+
+namespace Droid.Tests
+{
+    public class MenuTests
+    {
+        [Fact]
+        public async Task TheMainScreenHasItsMenuAndTheDriversMenuLogsOff()
+        {
+            await Phone.EnsureStartedAsync();
+            var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+            if (Phone.TopViewModel() is LoginViewModel login)
+            {
+                login.User = "0010100042";
+                login.Password = "ruta42";
+                Phone.Menu("Continuar");
+            }
+
+            Phone.WaitFor<MainServicesViewModel>();
+            // The main screen hands its menu to the host, which shows the main view model's options.
+            var top = ActivityThread.Current.TopActivity;
+            top.InvalidateOptionsMenu();
+            var search = texts.GetText(Constants.OPTIONBASE_SEARCH.ResourceKey);
+            Assert.Contains(Enumerable.Range(0, top.OptionsMenu.Size()).Select(top.OptionsMenu.GetItem), i => i.TitleFormatted?.ToString() == search);
+
+            // The home button opens the driver's main menu: the profile's options, and log off.
+            top.SelectOptionsItem(new Android.Views.MenuItem(0, Android.Resource.Id.Home, 0, null));
+            var host = (HostViewModel)((MvvmCross.Views.IMvxView)top).ViewModel;
+            for (var waited = 0; waited < 300 && host.MainMenuOptions.Count == 0; waited++)
+            {
+                Android.OS.Looper.MainLooper?.RunPending();
+                System.Threading.Thread.Sleep(100);
+            }
+            Assert.Contains(host.MainMenuOptions.SelectMany(g => g.ChildrenAsObservable), o => o.Id == "AllowAssignedDeliveriesList");
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_LOGOFF.ResourceKey));
+
+            Phone.WaitFor<LoginViewModel>();
+            Assert.False(Mvx.IoCProvider.Resolve<ILoggedUser>().UserLoggedIn);
+        }
+    }
+}
