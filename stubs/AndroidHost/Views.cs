@@ -27,9 +27,10 @@ namespace AndroidHost
         {
             var top = ActivityThread.Current.TopActivity ?? throw new InvalidOperationException("No activity is running.");
             _views = new List<View>();
-            // The activity's content, the views of fragments not shown inside it, the open dialogs.
+            // The activity's content, the views of the visible fragments (but a pager's pages, which
+            // it shows itself), the open dialogs.
             var roots = new[] { top.ContentView }
-                .Concat(Screens(top).Select(s => s is SupportFragment f ? f.View : (s as Fragment)?.View).Where(v => v != null && !Descendants(top.ContentView).Contains(v)))
+                .Concat(Screens(top).OfType<SupportFragment>().Select(f => f.View).Where(v => v != null && !(v.Parent is ViewPager)))
                 .Concat(Dialog.Open.Where(d => d.IsShowing).Select(d => d.ContentView))
                 .Where(v => v != null)
                 .Distinct();
