@@ -266,9 +266,10 @@ namespace PelviDor.Mobile.Application.Droid
             public const int item_checklist = 2131427768; // 0x7f0b01b8
             public const int item_description = 2131427769; // 0x7f0b01b9
             public const int item_key_value = 2131427770; // 0x7f0b01ba
-            public const int item_service_detail_group = 2131427771; // 0x7f0b01bb
             public const int item_service_main = 2131427772; // 0x7f0b01bc
             public const int item_valorization_amount = 2131427773; // 0x7f0b01bd
+            public const int item_relay = 2131427774; // 0x7f0b01be
+            public const int item_element_text = 2131427775; // 0x7f0b01bf
         }
         public partial class Menu
         {

@@ -37,9 +37,14 @@ namespace JalvaNex.Libraries.Droid.Support.V4.Components.Adapters
             return GetBindableView(_source, _itemTemplateId);
         }
 
-        /// <summary>The view of the page: the template inflated for the item (null without a template).</summary>
+        /// <summary>The view of the page: the template inflated for the item (0: the pager's item template; null without one).</summary>
         protected virtual View GetBindableView(object source, int templateId)
         {
+            if (templateId == 0)
+            {
+                templateId = _itemTemplateId;
+            }
+
             if (templateId == 0)
             {
                 return null;
