@@ -6,6 +6,12 @@ namespace PelviDor.Mobile.Application.Droid
 {
 	public partial class Resource
 	{
+		public partial class Attribute
+		{
+			// The attribute of BindableMapView's styleable group: the layout of its markers.
+			public const int markItemTemplate = 2130903430;
+		}
+
 		public partial class Styleable
 		{
 			public static int[] ActionBar;
@@ -29,6 +35,7 @@ namespace PelviDor.Mobile.Application.Droid
 			public static int[] AppCompatTreeView;
 			public static int[] BindableFloatingActionButton;
 			public static int[] BindableMapView;
+			public const int BindableMapView_markItemTemplate = 0;
 			public static int[] BottomAppBar;
 			public static int[] BottomNavigationView;
 			public static int[] BottomSheetBehavior_Layout;

@@ -51,6 +51,7 @@ namespace AndroidHost
 
         public Host()
         {
+            System.Diagnostics.DiagnosticListener.AllListeners.Subscribe(new RequestCounter());
             ActivityThread.Current.MessageShown += (sender, message) =>
             {
                 lock (_lock)
@@ -357,6 +358,42 @@ namespace AndroidHost
             }
         }
 
+        private static int _requests;
+
+        /// <summary>
+        /// Counts the app's HTTP requests in flight (its talks with the server are work going on).
+        /// </summary>
+        private sealed class RequestCounter : IObserver<System.Diagnostics.DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        {
+            public void OnNext(System.Diagnostics.DiagnosticListener listener)
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener")
+                {
+                    listener.Subscribe(this);
+                }
+            }
+
+            public void OnNext(KeyValuePair<string, object> e)
+            {
+                if (e.Key == "System.Net.Http.HttpRequestOut.Start")
+                {
+                    Interlocked.Increment(ref _requests);
+                }
+                else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                {
+                    Interlocked.Decrement(ref _requests);
+                }
+            }
+
+            public void OnCompleted()
+            {
+            }
+
+            public void OnError(Exception error)
+            {
+            }
+        }
+
         private readonly Dictionary<object, DateTime> _navigating = new Dictionary<object, DateTime>();
         private MvvmCross.Navigation.IMvxNavigationService _navigation;
 
@@ -397,12 +434,16 @@ namespace AndroidHost
         }
 
         /// <summary>
-        /// Whether the app is still starting or navigating, or a view model of the screen shows that it is working or is
+        /// Whether the app is still starting, talking with the server or navigating, or a view model of the screen shows that it is working or is
         /// still initializing.
         /// </summary>
         private bool Busy()
         {
             WatchNavigation();
+            if (Volatile.Read(ref _requests) > 0)
+            {
+                return true;
+            }
             lock (_navigating)
             {
                 if (_navigation == null || _navigating.Any(n => Navigating(n.Key, DateTime.UtcNow - n.Value)))

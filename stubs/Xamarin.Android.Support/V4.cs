@@ -1138,8 +1138,14 @@ namespace Android.Support.V4.App
             return fragment;
         }
 
+        /// <summary>The page's fragment is removed (a later page at the position is made anew).</summary>
         public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
         {
+            if (_pages.TryGetValue(position, out var fragment) && fragment == @object)
+            {
+                _pages.Remove(position);
+                _manager.BeginTransaction().Remove(fragment).Commit();
+            }
         }
 
         public override bool IsViewFromObject(View view, Java.Lang.Object @object) => ((Fragment)@object).View == view;
@@ -1387,7 +1393,21 @@ namespace Android.Support.V4.View
                 _owner = owner;
             }
 
-            public override void OnChanged() => _owner.Populate();
+            public override void OnChanged() => _owner.DataSetChanged();
+        }
+
+        /// <summary>Pages whose object the adapter no longer has (PositionNone) are destroyed, then the current page is made.</summary>
+        void DataSetChanged()
+        {
+            foreach (var page in _pages.ToList())
+            {
+                if (_adapter.GetItemPosition(page.Value) == PagerAdapter.PositionNone)
+                {
+                    _pages.Remove(page.Key);
+                    _adapter.DestroyItem(this, page.Key, page.Value);
+                }
+            }
+            Populate();
         }
 
         void Populate()

@@ -116,6 +116,9 @@ namespace JalvaNex.Libraries.Droid.Support.V4.Components.Adapters
 
         public override Fragment GetItem(int position) => new ViewPagerFragment(BindingContext, ItemTemplateId, GetRawItem(position));
 
+        /// <summary>Pages are made anew when the items change (a page shows the item it was made for).</summary>
+        public override int GetItemPosition(Java.Lang.Object @object) => PositionNone;
+
         public virtual void NotifyDataSetChanged(NotifyCollectionChangedEventArgs e)
         {
             NotifyDataSetChanged();
