@@ -9,6 +9,7 @@ using Android.OS;
 using Android.Views;
 using JalvaNex.Libraries.Core.Messages.OneWay;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
+using JalvaNex.Libraries.Core.ViewModels.ContextualMenu;
 using JalvaNex.Libraries.Droid.Support.V7.Views;
 using MvvmCross;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
@@ -40,6 +41,22 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
         /// When set, the child fragment shown inside this screen builds the options menu.
         /// </summary>
         protected bool DelegateContextOptionsToChild { get; set; }
+
+        #region Menu handed on to the host
+
+        /// <summary>
+        /// Whether this screen hands its menu on: the host activity then builds it from this
+        /// screen's view model.
+        /// </summary>
+        internal bool HandsMenuToHost => DelegateContextOptionsToChild;
+
+        /// <summary>
+        /// Whether this is the screen on top of the host (the newest shown): only its options are
+        /// in the menu, as only it takes the back key.
+        /// </summary>
+        protected bool IsScreenOnTop => (Activity as Android.Support.V4.App.FragmentActivity)?.SupportFragmentManager.Fragments.LastOrDefault(f => f.IsVisible) == this;
+
+        #endregion
 
         protected ITextLanguageBinder TextSource => Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
 
@@ -134,10 +151,14 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
             {
                 _ = host.OnHostedViewShownAsync(TypedViewModel);
             }
+
+            HandViewModelToSimpleHost();
         }
 
         public override void OnDestroy()
         {
+            HandHostToScreenBelow();
+
             if (_subscribedViewModel != null)
             {
                 _subscribedViewModel.PropertyChanged -= OnPropertyChanged;
@@ -212,7 +233,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
                 }
 
                 _menuOptions.Clear();
-                if (DelegateContextOptionsToChild || TypedViewModel?.AvailableContextCommands == null)
+                if (DelegateContextOptionsToChild || !IsScreenOnTop || TypedViewModel?.AvailableContextCommands == null)
                 {
                     return;
                 }
@@ -231,6 +252,37 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
                 }
             }
         }
+
+        #region Back handed on by a simple host
+
+        /// <summary>
+        /// A simple host hands the back key to the view model it hosts: this screen's, while shown.
+        /// </summary>
+        private void HandViewModelToSimpleHost()
+        {
+            if ((Activity as IMvxView)?.ViewModel is ContextualMenuHostViewModel simpleHost && TypedViewModel != null)
+            {
+                simpleHost.HostedViewModel = TypedViewModel;
+            }
+        }
+
+        /// <summary>
+        /// When this screen goes while the host still hosts its view model, the host hosts the
+        /// screen now on top instead (the one below, which is not shown again when it stayed in
+        /// its own container).
+        /// </summary>
+        private void HandHostToScreenBelow()
+        {
+            if ((Activity as IMvxView)?.ViewModel is HostViewModel host && TypedViewModel != null && host.HostedViewModel == TypedViewModel
+                && Activity is Android.Support.V4.App.FragmentActivity activity
+                && activity.SupportFragmentManager.Fragments.LastOrDefault(f => f != this && f.IsVisible) is IMvxView below
+                && below.ViewModel is PelviDorViewModel belowViewModel)
+            {
+                _ = host.OnHostedViewShownAsync(belowViewModel);
+            }
+        }
+
+        #endregion
 
         protected virtual void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
