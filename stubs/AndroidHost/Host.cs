@@ -42,7 +42,7 @@ namespace AndroidHost
   gps <latitude> <longitude>   set the position
   photo | cancel               take the picture the app asked the camera for, or back out of the camera
   search <text>                type into the places search the app shows, which lists what it finds
-  choose <n>                   choose place n of the places search
+  place <n>                    choose place n of the places search
   sign                         draw a signature on the signature pad of the screen
   push <json>                  a push message from the company's server: the JSON object's members are its data
   tap [id [n]]                 tap the notification the app shows (the last one, or the one with that id), or its button n
@@ -57,6 +57,7 @@ namespace AndroidHost
 
         public Host()
         {
+            System.Diagnostics.DiagnosticListener.AllListeners.Subscribe(new RequestCounter());
             ActivityThread.Current.MessageShown += (sender, message) =>
             {
                 lock (_lock)
@@ -391,6 +392,42 @@ namespace AndroidHost
             }
         }
 
+        private static int _requests;
+
+        /// <summary>
+        /// Counts the app's HTTP requests in flight (its talks with the server are work going on).
+        /// </summary>
+        private sealed class RequestCounter : IObserver<System.Diagnostics.DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        {
+            public void OnNext(System.Diagnostics.DiagnosticListener listener)
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener")
+                {
+                    listener.Subscribe(this);
+                }
+            }
+
+            public void OnNext(KeyValuePair<string, object> e)
+            {
+                if (e.Key == "System.Net.Http.HttpRequestOut.Start")
+                {
+                    Interlocked.Increment(ref _requests);
+                }
+                else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                {
+                    Interlocked.Decrement(ref _requests);
+                }
+            }
+
+            public void OnCompleted()
+            {
+            }
+
+            public void OnError(Exception error)
+            {
+            }
+        }
+
         private readonly Dictionary<object, DateTime> _navigating = new Dictionary<object, DateTime>();
         private MvvmCross.Navigation.IMvxNavigationService _navigation;
 
@@ -431,12 +468,16 @@ namespace AndroidHost
         }
 
         /// <summary>
-        /// Whether the app is still starting or navigating, or a view model of the screen shows that it is working or is
+        /// Whether the app is still starting, talking with the server or navigating, or a view model of the screen shows that it is working or is
         /// still initializing.
         /// </summary>
         private bool Busy()
         {
             WatchNavigation();
+            if (Volatile.Read(ref _requests) > 0)
+            {
+                return true;
+            }
             lock (_navigating)
             {
                 if (_navigation == null || _navigating.Any(n => Navigating(n.Key, DateTime.UtcNow - n.Value)))
