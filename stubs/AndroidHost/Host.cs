@@ -244,12 +244,13 @@ namespace AndroidHost
         }
 
         /// <summary>
-        /// The view model a person acts on: the newest visible fragment's, else the activity's.
+        /// The view model a person acts on: the newest visible fragment's, else the activity's (a
+        /// placeholder MvxNullViewModel, as a pager's page may have, is none).
         /// </summary>
         private static object TopViewModel()
         {
             var top = ActivityThread.Current.TopActivity ?? throw new InvalidOperationException("No activity is running.");
-            return Screens(top).Reverse().Select(Reflection.ViewModelOf).FirstOrDefault(vm => vm != null)
+            return Screens(top).Reverse().Select(Reflection.ViewModelOf).FirstOrDefault(vm => vm != null && !(vm is MvvmCross.ViewModels.MvxNullViewModel))
                    ?? throw new InvalidOperationException("The screen on top has no view model.");
         }
 

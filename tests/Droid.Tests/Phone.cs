@@ -50,7 +50,8 @@ namespace Droid.Tests
         }
 
         /// <summary>
-        /// The view model a person acts on: the newest visible fragment's, else the activity's.
+        /// The view model a person acts on: the newest visible fragment's, else the activity's (a
+        /// placeholder MvxNullViewModel, as a pager's page may have, is none).
         /// </summary>
         public static object TopViewModel()
         {
@@ -64,7 +65,7 @@ namespace Droid.Tests
             {
                 screens.AddRange(Visible(activity.SupportFragmentManager.Fragments));
             }
-            return screens.AsEnumerable().Reverse().Select(s => (s as IMvxView)?.ViewModel).FirstOrDefault(vm => vm != null);
+            return screens.AsEnumerable().Reverse().Select(s => (s as IMvxView)?.ViewModel).FirstOrDefault(vm => vm != null && !(vm is MvvmCross.ViewModels.MvxNullViewModel));
         }
 
         private static IEnumerable<SupportFragment> Visible(IEnumerable<SupportFragment> fragments)
