@@ -263,19 +263,6 @@ namespace PelviDor.Mobile.Application.Droid
             public const int view_operation_detail_page = 2131427765; // 0x7f0b01b5
             public const int view_photo_free_capture = 2131427766; // 0x7f0b01b6
             public const int view_photo_sequencial_capture = 2131427767; // 0x7f0b01b7
-            public const int item_checklist = 2131427768; // 0x7f0b01b8
-            public const int item_description = 2131427769; // 0x7f0b01b9
-            public const int item_key_value = 2131427770; // 0x7f0b01ba
-            public const int item_service_main = 2131427772; // 0x7f0b01bc
-            public const int item_valorization_amount = 2131427773; // 0x7f0b01bd
-            public const int item_relay = 2131427774; // 0x7f0b01be
-            public const int item_element_text = 2131427775; // 0x7f0b01bf
-            public const int item_assignment = 2131427776; // 0x7f0b01c0
-            public const int item_confirmation = 2131427777; // 0x7f0b01c1
-            public const int item_description_value = 2131427778; // 0x7f0b01c2
-            public const int item_payment_type = 2131427779; // 0x7f0b01c3
-            public const int item_return_picking = 2131427780; // 0x7f0b01c4
-            public const int item_route = 2131427781; // 0x7f0b01c5
         }
         public partial class Menu
         {
