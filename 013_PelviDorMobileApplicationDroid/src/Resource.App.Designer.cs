@@ -6,6 +6,10 @@ namespace PelviDor.Mobile.Application.Droid
 {
     public partial class Resource
     {
+        public partial class Attribute
+        {
+            public const int markItemTemplate = 2130903430; // 0x7f030186
+        }
         public partial class Boolean
         {
             public const int setLocationOnMarkerClick = 2130968576; // 0x7f040000
