@@ -12,6 +12,8 @@ using MvvmCross;
 using JalvaNex.Plugins.Notification;
 using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Application.Droid.Views.Configuration;
+using PelviDor.Mobile.Application.Droid.Controls.Adapters;
+using MvvmCross.Platforms.Android.Binding.BindingContext;
 
 namespace PelviDor.Mobile.Application.Droid.Views
 {
@@ -45,6 +47,11 @@ namespace PelviDor.Mobile.Application.Droid.Views
 
             var view = base.OnCreateView(inflater, container, savedInstanceState);
             _recyclerView = view.FindViewById<MvxRecyclerView>(Resource.Id.RVDeliveryList);
+            if (_recyclerView != null)
+            {
+                // The fields are shown each as the card of its kind.
+                _recyclerView.Adapter = new DetailItemsRecyclerViewAdapter(BindingContext as IMvxAndroidBindingContext);
+            }
             return view;
         }
 
