@@ -49,13 +49,14 @@ namespace AndroidHost
         }
 
         /// <summary>
-        /// The view model of an MvvmCross activity or fragment (its ViewModel property), or null.
+        /// The view model of an MvvmCross activity or fragment (its ViewModel property), or null (also for a null view model).
         /// </summary>
         public static object ViewModelOf(object view)
         {
             try
             {
-                return (view as MvvmCross.Views.IMvxView)?.ViewModel;
+                var viewModel = (view as MvvmCross.Views.IMvxView)?.ViewModel;
+                return viewModel is MvvmCross.ViewModels.MvxNullViewModel ? null : viewModel;
             }
             catch (TargetInvocationException)
             {

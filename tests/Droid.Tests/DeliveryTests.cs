@@ -1,6 +1,9 @@
 using System.Linq;
 using System.Threading.Tasks;
+using PelviDor.Mobile.Application.Droid;
+using PelviDor.Mobile.Application.Droid.Controls.Views;
 using PelviDor.Mobile.Application.ViewModels;
+using PelviDor.Mobile.Busines.Entities.Operation;
 using PelviDor.Mobile.Presentation.Logic.Views.Signature.SignatureTypes;
 using Xunit;
 
@@ -12,28 +15,24 @@ namespace Droid.Tests
         public async Task ADeliveryGoesFromTheLoginThroughTheScreensToTheServer()
         {
             await Phone.EnsureStartedAsync();
-            var login = Phone.WaitFor<LoginViewModel>();
-            login.User = "0010100042";
-            login.Password = "ruta42";
+            Phone.WaitFor<LoginViewModel>();
+            Phone.Type(Resource.Id.multiAutoCompleteTextviewLoginNiss, "0010100042");
+            Phone.Type(Resource.Id.loginViewPassword, "ruta42");
             Phone.Menu("Continuar");
 
-            var services = Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?
+            // The driver taps the service in the list of deliveries, then the action button.
+            Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?
                 .SelectMany(g => g.ChildrenAsObservable).Any(s => s.Id == "0010100000001") == true);
-            var page = services.ServiceTypes[0];
-            var service = page.GroupedServices.SelectMany(g => g.ChildrenAsObservable).First(s => s.Id == "0010100000001");
-            // The list view adds the tapped service to the page's selection and runs its command;
-            // the advance button runs the main screen's advance option.
-            page.SelectedServices.Add(service);
-            page.SelectItemCommand.Execute(service);
-            services.Parent.ProcessOptionCommand.Execute("MENUITEMID_ADVANCE");
+            Phone.Row<ServicesExpandableRecyclerView>(Resource.Id.servicesExpandableRecyclerView, item => (item as IServicePresentation)?.Id == "0010100000001").PerformClick();
+            Phone.View<Android.Views.View>(Resource.Id.Drawer_BaseView_OptionsFloatingActionButton).PerformClick();
 
             Phone.WaitFor<ServicesDetailViewModel>();
             Phone.Menu("Continuar");
             Phone.WaitFor<ValorizationViewModel>();
             Phone.Menu("Continuar");
-            // The screen first shows its first signature type; then the driver swipes to no signature.
+            // The screen first shows its first signature type; the driver swipes to no signature.
             var signature = Phone.WaitFor<SignatureViewModel>(s => s.SelectedSignatureType != null && s.SignatureTypes?.Any(t => t.SignatureType is NoSignatureType) == true);
-            signature.SelectedSignatureType = signature.SignatureTypes.First(t => t.SignatureType is NoSignatureType);
+            Phone.View<SignatureViewPager>(Resource.Id.pager).SetCurrentItem(signature.SignatureTypes.IndexOf(signature.SignatureTypes.First(t => t.SignatureType is NoSignatureType)), true);
             Phone.Menu("Aceptar");
             Phone.WaitFor<MainServicesViewModel>();
 

@@ -64,7 +64,7 @@ namespace Droid.Tests
             {
                 screens.AddRange(Visible(activity.SupportFragmentManager.Fragments));
             }
-            return screens.AsEnumerable().Reverse().Select(s => (s as IMvxView)?.ViewModel).FirstOrDefault(vm => vm != null);
+            return screens.AsEnumerable().Reverse().Select(s => (s as IMvxView)?.ViewModel).FirstOrDefault(vm => vm != null && !(vm is MvvmCross.ViewModels.MvxNullViewModel));
         }
 
         private static IEnumerable<SupportFragment> Visible(IEnumerable<SupportFragment> fragments)
@@ -96,6 +96,64 @@ namespace Droid.Tests
                 Thread.Sleep(100);
             }
             throw new TimeoutException($"The app did not show {typeof(T).Name}; on top: {TopViewModel()?.GetType().Name}.");
+        }
+
+        /// <summary>
+        /// The view with the id on the screen on top, in the activity's content or a visible
+        /// fragment's view, the first that matches (waits up to 60 s for it).
+        /// </summary>
+        public static T View<T>(int id, Func<T, bool> matches = null) where T : View
+        {
+            for (var waited = 0; waited < 600; waited++)
+            {
+                var top = ActivityThread.Current.TopActivity;
+                var screens = new List<object> { top };
+                if (top is SupportFragmentActivity activity)
+                {
+                    screens.AddRange(Visible(activity.SupportFragmentManager.Fragments));
+                }
+                var found = screens.Select(s => s is Activity a ? a.ContentView : (s as SupportFragment)?.View)
+                    .Where(v => v != null).SelectMany(Tree).OfType<T>().FirstOrDefault(v => v.Id == id && (matches == null || matches(v)));
+                if (found != null)
+                {
+                    return found;
+                }
+                Android.OS.Looper.MainLooper?.RunPending();
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException($"The screen shows no view {id}.");
+        }
+
+        private static IEnumerable<View> Tree(View view)
+        {
+            yield return view;
+            foreach (var child in (view as ViewGroup)?.ChildViews.SelectMany(Tree) ?? Enumerable.Empty<View>())
+            {
+                yield return child;
+            }
+        }
+
+        /// <summary>
+        /// The driver types the text into the view (the edit text inside it).
+        /// </summary>
+        public static void Type(int id, string text)
+        {
+            var view = View<View>(id);
+            while (!(view is Android.Widget.TextView))
+            {
+                view = ((ViewGroup)view).ChildViews.First();
+            }
+            ((Android.Widget.TextView)view).Text = text;
+        }
+
+        /// <summary>
+        /// The row of the list whose item matches (waits up to 60 s for it).
+        /// </summary>
+        public static View Row<T>(int id, Func<object, bool> item) where T : Android.Support.V7.Widget.RecyclerView
+        {
+            MvvmCross.Droid.Support.V7.RecyclerView.IMvxRecyclerViewHolder Find(T list) =>
+                list.ViewHolders.OfType<MvvmCross.Droid.Support.V7.RecyclerView.IMvxRecyclerViewHolder>().FirstOrDefault(h => item(h.DataContext));
+            return ((Android.Support.V7.Widget.RecyclerView.ViewHolder)Find(View<T>(id, list => Find(list) != null))).ItemView;
         }
 
         /// <summary>
