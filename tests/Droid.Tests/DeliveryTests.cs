@@ -1,7 +1,10 @@
 using System.Linq;
 using System.Threading.Tasks;
 using Android.Content;
+using PelviDor.Mobile.Application.Droid;
+using PelviDor.Mobile.Application.Droid.Controls.Views;
 using PelviDor.Mobile.Application.ViewModels;
+using PelviDor.Mobile.Busines.Entities.Operation;
 using PelviDor.Mobile.Presentation.Logic.Views.Signature.SignatureTypes;
 using Xunit;
 
@@ -15,34 +18,30 @@ namespace Droid.Tests
             await Phone.EnsureStartedAsync();
             var login = Phone.WaitFor<LoginViewModel>();
             // The tests share the app, so the login's refusal comes first: an empty user shows its
-            // message in the app's message box (the keyboard's done key runs the advance option).
-            login.Password = "ruta42";
-            login.ProcessOptionCommand.Execute("MENUITEMID_ADVANCE");
+            // message in the app's message box.
+            Phone.Type(Resource.Id.loginViewPassword, "ruta42");
+            Phone.Menu("Continuar");
             var dialog = Phone.WaitForDialog();
             Assert.Equal(login.TextSource.GetText("Message_Error_Login_EmptyCredentials"), dialog.MessageText);
             dialog.ClickButton((int)DialogButtonType.Positive);
 
-            login.User = "0010100042";
-            login.Password = "ruta42";
+            Phone.Type(Resource.Id.multiAutoCompleteTextviewLoginNiss, "0010100042");
+            Phone.Type(Resource.Id.loginViewPassword, "ruta42");
             Phone.Menu("Continuar");
 
-            var services = Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?
+            // The driver taps the service in the list of deliveries, then the action button.
+            Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?
                 .SelectMany(g => g.ChildrenAsObservable).Any(s => s.Id == "0010100000001") == true);
-            var page = services.ServiceTypes[0];
-            var service = page.GroupedServices.SelectMany(g => g.ChildrenAsObservable).First(s => s.Id == "0010100000001");
-            // The list view adds the tapped service to the page's selection and runs its command;
-            // the advance button runs the main screen's advance option.
-            page.SelectedServices.Add(service);
-            page.SelectItemCommand.Execute(service);
-            services.Parent.ProcessOptionCommand.Execute("MENUITEMID_ADVANCE");
+            Phone.Row<ServicesExpandableRecyclerView>(Resource.Id.servicesExpandableRecyclerView, item => (item as IServicePresentation)?.Id == "0010100000001").PerformClick();
+            Phone.View<Android.Views.View>(Resource.Id.Drawer_BaseView_OptionsFloatingActionButton).PerformClick();
 
             Phone.WaitFor<ServicesDetailViewModel>();
             Phone.Menu("Continuar");
             Phone.WaitFor<ValorizationViewModel>();
             Phone.Menu("Continuar");
-            // The screen first shows its first signature type; then the driver swipes to no signature.
+            // The screen first shows its first signature type; the driver swipes to no signature.
             var signature = Phone.WaitFor<SignatureViewModel>(s => s.SelectedSignatureType != null && s.SignatureTypes?.Any(t => t.SignatureType is NoSignatureType) == true);
-            signature.SelectedSignatureType = signature.SignatureTypes.First(t => t.SignatureType is NoSignatureType);
+            Phone.View<SignatureViewPager>(Resource.Id.pager).SetCurrentItem(signature.SignatureTypes.IndexOf(signature.SignatureTypes.First(t => t.SignatureType is NoSignatureType)), true);
             Phone.Menu("Aceptar");
             Phone.WaitFor<MainServicesViewModel>();
 
