@@ -483,14 +483,16 @@ namespace PelviDor.Mobile.Application.ViewModels
             switch (selectedOptionId)
             {
                 case Constants.MENUITEMID_CONFIGURATION:
-                    await EnsureExecutionIsCanceledAsync(() => this.NavigateAsync<ConfigurationViewModel, ConfigurationParameters>(
-                        new ConfigurationParameters { Mode = Mode, User = LoggedUser.User?.Username }), true);
-                    await CloseMenuAfterEnsuringExecutionCancelationAsync();
+                    await EnsureExecutionIsCanceledAsync(async () =>
+                    {
+                        await OnMenuHiddenAsync();
+                        await this.NavigateAsync<ConfigurationViewModel, ConfigurationParameters>(new ConfigurationParameters { Mode = Mode, User = LoggedUser.User?.Username });
+                    }, true);
                     return true;
 
                 case Constants.MENUITEMID_FORCESYNC:
+                    await OnMenuHiddenAsync();
                     (await Synchronization.Instance).ForceSync();
-                    await CloseMenuAfterEnsuringExecutionCancelationAsync();
                     return true;
 
                 case Constants.MENUITEMID_LOGOFF:
@@ -513,8 +515,8 @@ namespace PelviDor.Mobile.Application.ViewModels
         /// </summary>
         private async Task LogoffAsync()
         {
+            await OnMenuHiddenAsync();
             await DoWorkAsync(() => LoggedUser.LogoffUserAsync(GeneralConfiguration, BarcodeReader, ServicesFacade.BluetoothManager), TextSource.GetText("Message_Busy_Processing"));
-            IsMenuOptionsVisible = false;
             await this.NavigateAsync<LoginViewModel, LoginParameters>(new LoginParameters(), NavigationStackModeEnum.ClearFirst);
         }
 
@@ -577,13 +579,13 @@ namespace PelviDor.Mobile.Application.ViewModels
         {
             await EnsureExecutionIsCanceledAsync(async () =>
             {
+                // The menu closes (the screens shown leave its state) before the option's screen opens.
+                await OnMenuHiddenAsync();
                 if (!await ProcessServiceListOptionAsync(option.Id) && Enum.TryParse(option.Id, true, out ProfileParameterEnum parameter))
                 {
                     await NavigateToMainMenuOptionAsync(parameter);
                 }
             }, true);
-
-            await CloseMenuAfterEnsuringExecutionCancelationAsync();
         }
 
         private Task NavigateToMainMenuOptionAsync(ProfileParameterEnum parameter)

@@ -141,6 +141,9 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Views.ContextualMenu
             _menuOptions.Clear();
             foreach (var viewModel in MenuViewModels)
             {
+                // The menu shows the options as they are now (what they depend on may have changed
+                // since they were last updated).
+                viewModel.UpdateAvailableContextCommands();
                 var options = viewModel.AvailableContextCommands;
                 if (options == null)
                 {
