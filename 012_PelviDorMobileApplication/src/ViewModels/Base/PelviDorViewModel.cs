@@ -542,7 +542,8 @@ namespace PelviDor.Mobile.Application.ViewModels.Base
 
         protected virtual void OnGoToMain()
         {
-            NavigateAsync<MainViewModel, MainParameters>(new MainParameters(), NavigationStackModeEnum.Root);
+            // The main screen loads its lists from its navigation parameters.
+            NavigateAsync<MainViewModel, MainParameters>(new MainParameters { NavigationParameters = new Main.MainViewModelNavigationParameters { Mode = Mode } }, NavigationStackModeEnum.Root);
         }
 
         /// <summary>
