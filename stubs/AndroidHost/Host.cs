@@ -348,7 +348,7 @@ namespace AndroidHost
             var end = DateTime.UtcNow + most;
             string last = null;
             var quiet = 0;
-            while (DateTime.UtcNow < end && quiet < 10)
+            while (DateTime.UtcNow < end && quiet < 20)
             {
                 Thread.Sleep(100);
                 Android.OS.Looper.MainLooper?.RunPending();
