@@ -18,9 +18,11 @@ namespace Droid.Tests
             await Phone.EnsureStartedAsync();
             var login = Phone.WaitFor<LoginViewModel>();
             // The tests share the app, so the login's refusal comes first: an empty user shows its
-            // message in the app's message box.
+            // message in the app's message box (the login may show the last user: the driver clears it;
+            // the keyboard's done key signs in).
+            Phone.Type(Resource.Id.multiAutoCompleteTextviewLoginNiss, "");
             Phone.Type(Resource.Id.loginViewPassword, "ruta42");
-            Phone.Menu("Continuar");
+            Phone.View<Android.Widget.TextView>(Resource.Id.loginViewPassword).OnEditorAction(Android.Views.InputMethods.ImeAction.Done);
             var dialog = Phone.WaitForDialog();
             Assert.Equal(login.TextSource.GetText("Message_Error_Login_EmptyCredentials"), dialog.MessageText);
             dialog.ClickButton((int)DialogButtonType.Positive);
