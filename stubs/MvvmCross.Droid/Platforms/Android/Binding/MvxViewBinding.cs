@@ -475,6 +475,15 @@ namespace MvvmCross.Platforms.Android.Binding
         /// <summary>Listens to each object along the path; a change anywhere follows the path again.</summary>
         private void Subscribe()
         {
+            // Changes may come on several threads at once: the path is followed again by one at a time.
+            lock (_unsubscribe)
+            {
+                SubscribePath();
+            }
+        }
+
+        private void SubscribePath()
+        {
             Unsubscribe();
             var current = _root;
             foreach (var step in _steps)
@@ -527,12 +536,15 @@ namespace MvvmCross.Platforms.Android.Binding
 
         private void Unsubscribe()
         {
-            foreach (var undo in _unsubscribe)
+            lock (_unsubscribe)
             {
-                undo();
-            }
+                foreach (var undo in _unsubscribe)
+                {
+                    undo();
+                }
 
-            _unsubscribe.Clear();
+                _unsubscribe.Clear();
+            }
         }
 
         public void Dispose()
