@@ -327,6 +327,9 @@ namespace PelviDor.Mobile.Business.Logic.UserManagement
             // Start GPS
             await GpsManager.StartAsync();
 
+            // Sent before the sync starts: its upload disposes the HttpClient the sync's requests share.
+            await ConfigurePushNotificationsAsync(synchronization);
+
             // Processing services
             await synchronization.StartAsync();
 
@@ -342,8 +345,6 @@ namespace PelviDor.Mobile.Business.Logic.UserManagement
             await (await GetConfigServiceAsync()).SetLastUserAsync(User.Username);
 
             await CreateSessionInitializedMobileOperation(resetSync, generalConfiguration);
-
-            await ConfigurePushNotificationsAsync(synchronization);
 
             // Subscribers get the logged-in message only after sync, GPS and notifications are
             // already running.
