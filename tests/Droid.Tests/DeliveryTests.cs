@@ -35,6 +35,8 @@ namespace Droid.Tests
             Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?
                 .SelectMany(g => g.ChildrenAsObservable).Any(s => s.Id == "0010100000001") == true);
             Phone.Row<ServicesExpandableRecyclerView>(Resource.Id.servicesExpandableRecyclerView, item => (item as IServicePresentation)?.Id == "0010100000001").PerformClick();
+            // The driver sees the row selected before the action button.
+            Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes[0].SelectedServices.Any(s => s.Id == "0010100000001"));
             Phone.View<Android.Views.View>(Resource.Id.Drawer_BaseView_OptionsFloatingActionButton).PerformClick();
 
             Phone.WaitFor<ServicesDetailViewModel>();
