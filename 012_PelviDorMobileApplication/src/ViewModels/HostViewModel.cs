@@ -4,7 +4,10 @@ using PelviDor.Mobile.Application.Core.Services.Notifications;
 using PelviDor.Mobile.Application.Core.ViewModels.G3Notifications;
 using PelviDor.Mobile.Application.ViewModels.Base;
 using PelviDor.Mobile.Application.ViewModels.Main;
+using PelviDor.Mobile.Application.ViewModels.Routes;
 using PelviDor.Mobile.Business.Entities.Messaging;
+using PelviDor.Mobile.Business.Entities.Operation;
+using PelviDor.Mobile.Business.Entities.Operation.Routes;
 using PelviDor.Mobile.Business.Entities.Operation.ServiceLists;
 using PelviDor.Mobile.Business.Logic;
 using PelviDor.Mobile.Business.Logic.Common;
@@ -607,10 +610,59 @@ namespace PelviDor.Mobile.Application.ViewModels
                     return this.NavigateAsync<ManifestDeliveriesViewModel>();
                 case ProfileParameterEnum.NoProfile:
                     return this.NavigateAsync<AboutViewModel, AboutParameters>(new AboutParameters());
+                case ProfileParameterEnum.ZPlataformLDMVehicleEntryCollector:
+                    return this.NavigateAsync<RoutesViewModel, RoutesParameters>(new RoutesParameters { ManagementType = RouteTypeEnum.Entry });
+                case ProfileParameterEnum.ZPlatformLDMVehicleExitCollector:
+                    return this.NavigateAsync<RoutesViewModel, RoutesParameters>(new RoutesParameters { ManagementType = RouteTypeEnum.Exit });
+            }
+
+            var assignmentType = SelfAssignmentTypeOf(parameter);
+            if (assignmentType != null)
+            {
+                return this.NavigateAsync<SelfAssignViewModel, SelfAssignParameters>(new SelfAssignParameters { Mode = InitializeModeEnum.First, AssignmentType = assignmentType.Value });
             }
 
             return Task.CompletedTask;
         }
+
+        /// <summary>
+        /// The self-assignment a main menu option opens: the assignment type (015's
+        /// AssignmentTypeFactory) that does what the option's title names; null for the others.
+        /// </summary>
+        private static ServiceAssignmentTypeEnum? SelfAssignmentTypeOf(ProfileParameterEnum parameter) => parameter switch
+        {
+            ProfileParameterEnum.ZPlataformCardReader => ServiceAssignmentTypeEnum.Platform,
+            ProfileParameterEnum.TakeAndAssignDeliveries => ServiceAssignmentTypeEnum.PickAndAssignDeliveryForDistribution,
+            ProfileParameterEnum.ArrivalFromPlatform => ServiceAssignmentTypeEnum.ArrivalFromPlatform,
+            ProfileParameterEnum.ReceiveAndAssginDeliveries => ServiceAssignmentTypeEnum.ReceiveAndAssignDeliveryForDistribution,
+            ProfileParameterEnum.AssignDeliveries => ServiceAssignmentTypeEnum.AutoAssignDelivery,
+            ProfileParameterEnum.ReopenedPackagesDeliveryCourier => ServiceAssignmentTypeEnum.ReopenDeliveries,
+            ProfileParameterEnum.PackagesDeliveryCourier => ServiceAssignmentTypeEnum.MarkDeliveries,
+            ProfileParameterEnum.AssignInPointCorner => ServiceAssignmentTypeEnum.AssignInPointCorner,
+            ProfileParameterEnum.PointCornerRemovalCourier => ServiceAssignmentTypeEnum.RemoveFromPointCorner,
+            ProfileParameterEnum.TakeFromPointCornerDelivery => ServiceAssignmentTypeEnum.DepartureToPointCornerDestination,
+            ProfileParameterEnum.DepositDeliveryInPointCorner => ServiceAssignmentTypeEnum.DepositDeliveriesInPointCorner,
+            ProfileParameterEnum.ConfirmDeliveries => ServiceAssignmentTypeEnum.ConfirmationDeliveries,
+            ProfileParameterEnum.ArrivalFromPointCornerDelivery => ServiceAssignmentTypeEnum.ArrivalFromPointCornerDestination,
+            ProfileParameterEnum.ZPlatformAssignCollector => ServiceAssignmentTypeEnum.AutoAssignPicking,
+            ProfileParameterEnum.ZPlatformConfirmation => ServiceAssignmentTypeEnum.ConfirmationPickings,
+            ProfileParameterEnum.ZPlatformLDMDepartureCollector => ServiceAssignmentTypeEnum.DepartureToPlatform,
+            ProfileParameterEnum.ZPlataformLDMArrivalCollector => ServiceAssignmentTypeEnum.ArrivalToPlatform,
+            ProfileParameterEnum.ZPlatformCollectedPackageCollector => ServiceAssignmentTypeEnum.MarkPickings,
+            ProfileParameterEnum.AutomaticInPointCornerAssignCollector => ServiceAssignmentTypeEnum.AssignPickingsInPointCorner,
+            ProfileParameterEnum.AutomaticInPointCornerRemovalCollector => ServiceAssignmentTypeEnum.RemovePickingsFromPointCorner,
+            ProfileParameterEnum.AutomaticInPointCornerArrivalCollector => ServiceAssignmentTypeEnum.ArrivalFromPointCornerOrigin,
+            ProfileParameterEnum.PickupMileageFranchise => ServiceAssignmentTypeEnum.MarkServices,
+            ProfileParameterEnum.UpdatePackagesDeliveryCourier => ServiceAssignmentTypeEnum.RegressionStates,
+            ProfileParameterEnum.ZPlatformStepOverCollector => ServiceAssignmentTypeEnum.PassThroughPlatform,
+            ProfileParameterEnum.ZPlatformReview => ServiceAssignmentTypeEnum.ReviewInPlatform,
+            ProfileParameterEnum.WithholdInPlatform => ServiceAssignmentTypeEnum.WithholdInPlatform,
+            ProfileParameterEnum.ZPlatformPreClassification => ServiceAssignmentTypeEnum.PreClassifyPlatform,
+            ProfileParameterEnum.AutomaticTransitMarking => ServiceAssignmentTypeEnum.MarkTransit,
+            ProfileParameterEnum.VehicleLoadInPlatform => ServiceAssignmentTypeEnum.LoadVehicle,
+            ProfileParameterEnum.VehicleUnloadInPlatform => ServiceAssignmentTypeEnum.UnloadVehicle,
+            _ => null,
+        };
 
         #endregion
 

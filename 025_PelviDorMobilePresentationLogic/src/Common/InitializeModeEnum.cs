@@ -7,7 +7,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Common {
         Resume = 1,
         // Names the screens use: Default is Normal; the rest are modes of their own.
         Default = Normal,
-        First,
+        First = 2,
         FirstExecutionByRestart,
         ForceManual,
         Insert,
