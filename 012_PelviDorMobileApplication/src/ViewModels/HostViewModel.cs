@@ -82,6 +82,11 @@ namespace PelviDor.Mobile.Application.ViewModels
         /// </summary>
         protected override bool MustCancelExecution => base.MustCancelExecution || HostedViewModel is IExecutionViewModel;
 
+        /// <summary>
+        /// The hosted screen holds the execution, and its view shows the questions of its channel.
+        /// </summary>
+        protected override string ExecutionQuestionsChannel => HostedViewModel?.ViewModelContext ?? base.ExecutionQuestionsChannel;
+
         protected override bool SubscribeNotificationDeletedDatabaseErrorMessage => false;
 
         protected override bool SubscribeNotificationGpsDisabledMessage => false;
@@ -279,7 +284,7 @@ namespace PelviDor.Mobile.Application.ViewModels
 
                         NotificationGenericQuestionResult result =
                             (await NotificationManager.PublishGenericQuestionNotificationAsync(
-                                message, NotificationTwoWayAnswersGroupEnum.YesNo)) as
+                                message, NotificationTwoWayAnswersGroupEnum.YesNo, ExecutionQuestionsChannel)) as
                             NotificationGenericQuestionResult;
                         if (result != null && result.Answer == NotificationTwoWayAnswersEnum.Yes)
                         {

@@ -160,6 +160,12 @@ namespace PelviDor.Mobile.Application.ViewModels.Base
         protected virtual PresentationBase Presentation => null;
 
         /// <summary>
+        /// The channel in which the driver is asked to give up the execution: that of the screen
+        /// holding it, whose view shows its questions.
+        /// </summary>
+        protected virtual string ExecutionQuestionsChannel => ViewModelContext;
+
+        /// <summary>
         /// Single reading stops the scanner after each code; continuous reading keeps it on.
         /// </summary>
         public virtual BarcodeReadTypeEnum BarcodeReadType
@@ -530,7 +536,7 @@ namespace PelviDor.Mobile.Application.ViewModels.Base
                 if (askConfirmation)
                 {
                     var answer = await NotificationManager.PublishGenericQuestionNotificationAsync(
-                        TextSource.GetText("Message_Question_ConfirmLooseCaptureChanges"), NotificationTwoWayAnswersGroupEnum.YesNo);
+                        TextSource.GetText("Message_Question_ConfirmLooseCaptureChanges"), NotificationTwoWayAnswersGroupEnum.YesNo, ExecutionQuestionsChannel);
                     if (answer == null || answer.Answer != NotificationTwoWayAnswersEnum.Yes)
                     {
                         return;
