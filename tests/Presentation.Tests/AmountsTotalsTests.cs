@@ -34,7 +34,8 @@ namespace Presentation.Tests
             foreach (var service in services)
             {
                 service.ServiceType = type;
-                service.Parent = new ServiceEntity { Number = service.ServiceNumber, ServiceType = type };
+                service.Parent ??= new ServiceEntity { Number = service.ServiceNumber };
+                service.Parent.ServiceType = type;
                 CurrentExecution.Instance.Execution.ServicesExecution.Add(service.ServiceNumber, service);
             }
 
@@ -70,6 +71,16 @@ namespace Presentation.Tests
 
             Assert.Equal(4m, amounts.Total.TotalReembursement);
             Assert.Equal(4m, amounts.Total.TotalPayment);
+        }
+
+        [Fact]
+        public async Task AServiceWhoseVolumesMustAllBeRead_ShowsTheErrorThatOpensTheVolumesReceived()
+        {
+            // Bit 8 of the delivery's sign types: every volume must be read before signing.
+            var amounts = await ShowAmountsAsync(ServiceTypeEnum.Delivery,
+                new ServiceExecution { ServiceNumber = "S3", VolumesTotal = 3, VolumesProcessed = 1, Parent = new ServiceEntity { Number = "S3", SignTypesAllowed = "100" } });
+
+            Assert.True(amounts.Amounts.Single().ShowError);
         }
     }
 }

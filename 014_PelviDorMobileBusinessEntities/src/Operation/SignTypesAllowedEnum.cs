@@ -24,7 +24,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         NotSignDoubt = 12,
         MustValidateFiscalIdOnSignature = 13,
         PartialServiceEnabled = 14,
-        AllVolumesMustBeReadWhenSigning = 15,
+        AllVolumesMustBeReadWhenSigning = ServiceWithUnreadVolumesNotAllowed,
         AllowsManualSignTypeInput = 16,
         AllowsPaperSignTypeInput = 17,
         AllowsElectronicSignTypeInput = 18,

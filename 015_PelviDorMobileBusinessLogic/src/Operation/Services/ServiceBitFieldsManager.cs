@@ -76,6 +76,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services
 				new SignTypesAllowedFieldsBit(SignTypesAllowedEnum.AllowsPackageWillBeLeftOnTheDoorWithDescription, 6, 18, Parameters, false, true),
 				new SignTypesAllowedFieldsBit(SignTypesAllowedEnum.AllowsMultipleServiceSignature,					7, 19, Parameters, false, false),
 				new SignTypesAllowedFieldsBit(SignTypesAllowedEnum.AllowsNonDocumentedFormat,						8, 20, Parameters, true, false),
+				new SignTypesAllowedFieldsBit(SignTypesAllowedEnum.AllVolumesMustBeReadWhenSigning,				8, 20, Parameters, false, false),
 				new SignTypesAllowedFieldsBit(SignTypesAllowedEnum.AllowsPalletCode,								9, 21, Parameters, false, false),
 				new SignTypesAllowedFieldsBit(SignTypesAllowedEnum.AllowsPalletCodeRequired,						10, 22, Parameters, false, false),
 				new SignTypesAllowedFieldsBit(SignTypesAllowedEnum.AllowsNextPalletCodeInputAutomatically,			11, 23, Parameters, false, false),
