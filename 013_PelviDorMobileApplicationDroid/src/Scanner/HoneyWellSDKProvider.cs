@@ -51,7 +51,7 @@ namespace PelviDor.Mobile.Application.Droid.Scanner
 
         public override ScannerFeaturesEnum Features => ScannerFeaturesEnum.DelayBetweenScans | ScannerFeaturesEnum.BarcodeTimeout;
 
-        public override ScannerSourceEnum Source => ScannerSourceEnum.Camera;
+        public override ScannerSourceEnum Source => ScannerSourceEnum.Scanner;
 
         protected INotificationService NotificationManager => _notificationManager ?? (_notificationManager = Mvx.IoCProvider.Resolve<INotificationService>());
         protected Context CurrentActivity => Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
@@ -139,7 +139,7 @@ namespace PelviDor.Mobile.Application.Droid.Scanner
         {
             // The listener is awaited before rearming, so the next scan waits for the result to be
             // handled.
-            await Listener.OnScanResultAsync(this, new ScanResult(readEvent.BarcodeData, ScannerSourceEnum.Camera));
+            await Listener.OnScanResultAsync(this, new ScanResult(readEvent.BarcodeData, Source));
 
             if (this.ContinuousMode)
             {
