@@ -38,5 +38,16 @@ namespace Presentation.Tests
             Assert.Equal("0010100000042", assigned.Key);
             Assert.Equal(2, assigned.Value.VolumesRead);
         }
+
+        [Fact]
+        public async Task AScannedDelivery_CanBeSelfAssigned()
+        {
+            var assignment = new ServiceAssignmentPresentation("self-assignment-tests");
+            await assignment.InitializeAsync(ServiceAssignmentTypeEnum.AutoAssignDelivery, "scanner-tests", BarcodeReadTypeEnum.Single);
+
+            await assignment.ProcessBarcodeAsync("E001010010100000043", ServicePickTypeEnum.ParcelAndEnvelopePickType);
+
+            Assert.True(await assignment.CanSubmitAsync());
+        }
     }
 }

@@ -26,6 +26,6 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         New = 15,
         Normal = 16,
         ReopenDelivery = 17,
-        Service = 18,
+        Service = Add,
     }
 }

@@ -200,6 +200,10 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         ConfirmDeliveries = ConfirmationDeliveries,
         [ServiceType(ServiceTypeEnum.Picking)]
         ConfirmPickings = ConfirmationPickings,
+        [ServiceType(ServiceTypeEnum.Delivery)]
+        DeliveryAssignment = AutoAssignDelivery,
+        [ServiceType(ServiceTypeEnum.Picking)]
+        PickingAssignment = AutoAssignPicking,
         // No single bit is left for the names below: each is the sign bit plus its own pair of
         // lower bits, so Has() stays exact as long as two of them are not combined.
         RecTrasladoCen = unchecked((long)0x8000000000000000UL) | 0x3L,
@@ -214,10 +218,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         B = unchecked((long)0x8000000000000000UL) | 0x401L,
         Service = unchecked((long)0x8000000000000000UL) | 0x801L,
         StockPickingDelivered = unchecked((long)0x8000000000000000UL) | 0x1001L,
-        DeliveryAssignment = unchecked((long)0x8000000000000000UL) | 0x2001L,
         PointCorner = unchecked((long)0x8000000000000000UL) | 0x4001L,
         DeliveryNotifyService = unchecked((long)0x8000000000000000UL) | 0x8001L,
-        PickingAssignment = unchecked((long)0x8000000000000000UL) | 0x10001L,
         ServiceConfirmation = unchecked((long)0x8000000000000000UL) | 0x20001L,
         PublicServiceConfirmation = unchecked((long)0x8000000000000000UL) | 0x40001L,
         NotifyAboutClosedDelivery = unchecked((long)0x8000000000000000UL) | 0x80001L,
