@@ -87,5 +87,19 @@ namespace Business.Tests
             Assert.Equal(("Revisar furgoneta", "Comprobar las ruedas", new DateTime(2026, 12, 20, 18, 0, 0)), (stored.Subject, stored.MessageText, stored.DueDate.Value));
             Assert.Equal((TaskStateEnum.Read, MessageStateEnum.Read), (stored.TaskState, stored.State));
         }
+
+        [Fact]
+        public async Task AMessageMarkedReadIsInTheStateTheReadPageLists()
+        {
+            var message = new UserMessageTypeConverter().Parse(new UserMessage { MessageType = "1", ID = "78", RecordUID = Guid.NewGuid(), RowVersion = new() { 1 }, Text = "Llego tarde a la base" });
+            var list = await MessagesList.Instance;
+            await list.AddNewEntityAsync(message);
+
+            await MessageFactory.Instance.GetMessage(MessageTypeEnum.InternalMessage).ProcessActionAsync(MessageActionsEnum.MARK_READ, message);
+
+            var state = (await list.GetMessageAsync("781")).State;
+            await list.RemoveEntityAsync("781");
+            Assert.Equal(MessageStateEnum.RECIBIDO, state);
+        }
     }
 }

@@ -22,7 +22,7 @@ namespace PelviDor.Mobile.Business.Entities.Messaging
         New = 5,
         Closed = 6,
         Draft = 7,
-        RECIBIDO = 8,
-        LEIDO = 9,
+        RECIBIDO = Read,
+        LEIDO = Read,
     }
 }
