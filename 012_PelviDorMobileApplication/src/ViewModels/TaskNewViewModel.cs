@@ -369,7 +369,7 @@ namespace PelviDor.Mobile.Application.ViewModels
                 // task list.
                 if (submitMessage.Result == SubmitResultEnum.Error)
                 {
-                    await this.PublishErrorNotificationAsync(submitMessage.Message);
+                    await this.PublishErrorNotificationAsync(submitMessage.Message, context: ViewModelContext);
                 }
                 else
                 {
