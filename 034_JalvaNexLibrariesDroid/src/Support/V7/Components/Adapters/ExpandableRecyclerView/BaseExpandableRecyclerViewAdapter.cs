@@ -52,11 +52,11 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Components.Adapters.ExpandableRecy
             _list = recyclerView as Controls.ExpandableRecyclerViewComponents.ExpandableRecyclerView;
         }
 
-        /// <summary>A tapped child row is selected or unselected (where selection is enabled), then ItemClick runs.</summary>
+        /// <summary>A tapped child row is selected or unselected (where selection is enabled or a selection list is bound), then ItemClick runs.</summary>
         public override void OnViewAttachedToWindow(Java.Lang.Object holder)
         {
             base.OnViewAttachedToWindow(holder);
-            if (SelectionEnabled && holder is TChildViewHolder && holder is IMvxRecyclerViewHolder child)
+            if ((SelectionEnabled || _list?.SelectedItems != null) && holder is TChildViewHolder && holder is IMvxRecyclerViewHolder child)
             {
                 child.Click = _selectCommand ?? (_selectCommand = new MvxCommand<object>(ToggleSelection, item => ItemClick?.CanExecute(item) ?? true));
             }
