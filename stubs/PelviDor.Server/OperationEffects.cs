@@ -36,12 +36,13 @@ namespace PelviDor.Server
                 case "Task":
                     // A task's text is "subject|text|due date|state|notes" (the app's TaskMessage).
                     return AddMessage(store, caller, TaskType, UserId(caller, Value(parameters, "Recipient")),
-                        string.Join("|", Value(parameters, "Subject") ?? "", Value(parameters, "Message") ?? "", Value(parameters, "DueDate") ?? "", Value(parameters, "State") ?? "", Value(parameters, "Notes") ?? ""));
+                        string.Join("|", Value(parameters, "Subject") ?? "", Value(parameters, "Message") ?? "", Value(parameters, "DueDate") ?? "", Value(parameters, "State") ?? "", Value(parameters, "Notes") ?? ""),
+                        Value(parameters, "TaskId"));
                 case "Message":
                     // A sent message carries its text in the operation's details and its recipient
                     // in the information; it is kept for the sender.
                     return AddMessage(store, caller, InternalMessageType, Value(parameters, "SendToEveryone") == "1" ? null : caller.UserID,
-                        Value(parameters, "MessageText") ?? ServerStore.Text(operation, "Details"));
+                        Value(parameters, "MessageText") ?? ServerStore.Text(operation, "Detail"), Value(parameters, "MessageId"));
                 case "TaskState":
                     return ChangeTaskState(store, caller, Value(parameters, "TaskId"), Value(parameters, "State"));
                 case "MessageRead":
@@ -136,7 +137,11 @@ namespace PelviDor.Server
             return $"service {number} {change}";
         }
 
-        private static string AddMessage(ServerStore store, Caller caller, string messageType, string userId, string text)
+        /// <summary>
+        /// A task or message made on the device keeps the device's id (AppID), by which its later
+        /// changes name it; the sender's device already holds it, so it is not sent back there.
+        /// </summary>
+        private static string AddMessage(ServerStore store, Caller caller, string messageType, string userId, string text, string appId = null)
         {
             var messages = store.Array("UserMessages");
             var id = messages.OfType<JsonObject>().Select(m => int.TryParse(ServerStore.Text(m, "ID"), out var n) ? n : 0).DefaultIfEmpty().Max() + 1;
@@ -147,7 +152,8 @@ namespace PelviDor.Server
                 ["FranchiseID"] = caller.FranchiseID,
                 ["UserID"] = userId,
                 ["Text"] = text ?? "",
-                ["SentBy"] = caller.UserID
+                ["SentBy"] = caller.UserID,
+                ["AppID"] = appId
             };
             messages.Add(message);
             return $"{(messageType == TaskType ? "task" : "message")} {id} kept for {userId ?? "everyone"}";
@@ -160,8 +166,9 @@ namespace PelviDor.Server
             {
                 return null;
             }
+            // Not sent again: the device made the change, and a message record carries no state,
+            // so it would arrive unread again.
             message[field] = value;
-            store.Touch(SyncEndpoints.MessageUid(message));
             return $"message {id} {field} {value}";
         }
 
@@ -201,7 +208,7 @@ namespace PelviDor.Server
         private static JsonObject FindMessage(ServerStore store, Caller caller, string id)
         {
             return store.Array("UserMessages").OfType<JsonObject>()
-                .FirstOrDefault(m => ServerStore.Text(m, "ID") == id && ServerStore.Text(m, "FranchiseID") == caller.FranchiseID);
+                .FirstOrDefault(m => (ServerStore.Text(m, "ID") == id || ServerStore.Text(m, "AppID") == id) && ServerStore.Text(m, "FranchiseID") == caller.FranchiseID);
         }
 
         /// <summary>

@@ -91,9 +91,11 @@ namespace PelviDor.Server
                 lock (store.Lock)
                 {
                     KeepGps(store, caller, request);
-                    // A message the driver deleted is no longer sent; the day's statistics follow.
+                    // A message the driver deleted is no longer sent, nor one its device made; the
+                    // day's statistics follow.
                     var visible = store.Array("UserMessages").OfType<JsonObject>()
-                        .Where(m => ServerStore.Text(m, "FranchiseID") == caller.FranchiseID && IsFor(m, "UserID", caller.UserID) && ServerStore.Text(m, "Deleted") != "true")
+                        .Where(m => ServerStore.Text(m, "FranchiseID") == caller.FranchiseID && IsFor(m, "UserID", caller.UserID) && ServerStore.Text(m, "Deleted") != "true"
+                                    && !(ServerStore.Text(m, "AppID") != null && ServerStore.Text(m, "SentBy") == caller.UserID))
                         .Select(m => (MessageUid(m), WithDates(m, store.Today(caller.FranchiseID))))
                         .Concat(DailyStatistics.For(store, caller));
                     var download = store.Diff(ServerStore.Text(request, "LastSnapshotID"), visible);

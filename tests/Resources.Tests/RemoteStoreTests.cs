@@ -75,7 +75,30 @@ namespace Resources.Tests
             var delivered = first.NewServices.Single(s => s.Number == "0010100000001");
             Assert.Equal(new[] { delivered.RecordUID }, next.DeletedServices);
         }
-    
+
+        [Fact]
+        public async Task ATaskMadeOnTheDeviceTakesItsStateChangeAndIsNotSentBackToIt()
+        {
+            var taskId = Guid.NewGuid().ToString();
+            MobileOperation Operation(OperationTypeEnum type, object parameters) => new MobileOperation
+            {
+                ID = Guid.NewGuid(), OperationType = type, OperationTime = DateTime.Now, Parameters = JsonConvert.SerializeObject(parameters)
+            };
+
+            await _store.SendMobileUploadsAsync(new MobileUploadRequest
+            {
+                UserName = UserName, Password = Password, DeviceID = Device, Operations = new System.Collections.Generic.List<MobileOperation>
+                {
+                    Operation(OperationTypeEnum.TaskMessageAdded, new { taskId, subject = "Llamar al cliente", recipient = UserName, state = 2 }),
+                    Operation(OperationTypeEnum.TaskMessageFinalized, new { taskId, state = 9 })
+                }
+            });
+            var messages = await _store.GetUserMessagesAsync(new UserMessagesRequest { UserName = UserName, Password = Password, DeviceID = Device, UserID = "00042", FranchiseID = "00101" });
+
+            Assert.DoesNotContain(messages.NewMessages, m => m.Text.StartsWith("Llamar al cliente"));
+            Assert.Contains(_server.Store.Array("UserMessages"), m => ServerStore.Text(m.AsObject(), "Text") == "Llamar al cliente|||9|");
+        }
+
         [Fact]
         public async Task PaymentOrderStaysUnpaidUntilPaidAndIsCancelled()
         {
