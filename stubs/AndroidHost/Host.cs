@@ -491,6 +491,12 @@ namespace AndroidHost
             {
                 return true;
             }
+            // A dialog with buttons or items waits for the person: the work behind it waits too.
+            if (Dialog.Open.Any(d => d.IsShowing && d is AlertDialog alert && (alert.Items != null
+                    || new[] { DialogButtonType.Positive, DialogButtonType.Negative, DialogButtonType.Neutral }.Select(b => alert.GetButton((int)b)).Any(b => b.Visibility == ViewStates.Visible && b.Text != null))))
+            {
+                return false;
+            }
             return top != null && Screens(top).Select(Reflection.ViewModelOf)
                 .Any(vm => vm?.GetType().GetProperty("IsBusy")?.GetValue(vm) is true
                          || (vm as MvvmCross.ViewModels.IMvxViewModel)?.InitializeTask?.IsCompleted == false);
