@@ -48,11 +48,12 @@ namespace PelviDor.Server
                     kept["State"] = "Unpaid";
                     store.Section("Orders")[orderId] = kept;
                     store.Save();
+                    Console.WriteLine($"SetOrder from {context.GetCaller().UserID}: order {orderId} of {ServerStore.Text(order, "Amount")} cents to {mobile} is Unpaid");
                     return SyncEndpoints.Json(OrderOut(orderId, ResultOK, ""));
                 }
             });
 
-            app.MapGet("/100/CheckOrder/{provider}/{orderId}", (string provider, string orderId) =>
+            app.MapGet("/100/CheckOrder/{provider}/{orderId}", (HttpContext context, string provider, string orderId) =>
             {
                 lock (store.Lock)
                 {
@@ -61,6 +62,7 @@ namespace PelviDor.Server
                     {
                         return SyncEndpoints.Json(OrderOut(orderId, ResultKO, "ORDER_NOT_FOUND"));
                     }
+                    Console.WriteLine($"CheckOrder from {context.GetCaller().UserID}: order {orderId} is {ServerStore.Text(order, "State")}");
                     switch (ServerStore.Text(order, "State"))
                     {
                         case "Cancelled":
@@ -73,7 +75,7 @@ namespace PelviDor.Server
                 }
             });
 
-            app.MapPut("/100/CancelOrder/{provider}/{orderId}", (string provider, string orderId) =>
+            app.MapPut("/100/CancelOrder/{provider}/{orderId}", (HttpContext context, string provider, string orderId) =>
             {
                 lock (store.Lock)
                 {
@@ -84,6 +86,7 @@ namespace PelviDor.Server
                     }
                     order["State"] = "Cancelled";
                     store.Save();
+                    Console.WriteLine($"CancelOrder from {context.GetCaller().UserID}: order {orderId} is Cancelled");
                     return SyncEndpoints.Json(OrderOut(orderId, ResultOK, ""));
                 }
             });

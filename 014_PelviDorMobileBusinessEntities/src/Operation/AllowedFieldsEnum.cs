@@ -12,7 +12,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation
 
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
-        ServiceModuleDePagamentoBitField = 4,
+        ServiceModuleDePagamentoBitField = MymoidAllowed,
         AllowsIncomingPackageCapture = 5,
         AllowsDeliveryCapture = 6,
         AllowsPickingCapture = 7,

@@ -17,7 +17,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
         NoReembolso = 3,
-        MachineToMachineClearing = 4,
+        MachineToMachineClearing = Reimbursement,
         NoReimbursement = 5,
         GastoEnvio = 6,
         Pay = 7,

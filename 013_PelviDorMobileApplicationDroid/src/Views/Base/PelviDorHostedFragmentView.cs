@@ -238,6 +238,9 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
                     return;
                 }
 
+                // The menu shows the options as they are now (what they depend on may have changed
+                // since they were last updated).
+                TypedViewModel.UpdateAvailableContextCommands();
                 var nextItemId = FirstOptionItemId;
                 foreach (var option in TypedViewModel.AvailableContextCommands.Where(o => o.IsActive))
                 {

@@ -12,12 +12,12 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Payment
 
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
-        OrderConfirmed = 4,
+        OrderConfirmed = Confirmed,
         None = NotStarted,
-        Completed = 6,
+        Completed = Confirmed,
         Register = 7,
-        Success = 8,
-        Error = 9,
-        Complete = 10,
+        Success = NotStarted,
+        Error = Canceled,
+        Complete = Confirmed,
     }
 }

@@ -17,10 +17,10 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Payment
 
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
-        Mobile = 3,
+        Mobile = Mymoid,
         PrePaid = 4,
         Cash = 5,
-        ShowCode = 6,
+        ShowCode = Mymoid,
         [StringValue("M")]
         MyMoid = Mymoid,
     }

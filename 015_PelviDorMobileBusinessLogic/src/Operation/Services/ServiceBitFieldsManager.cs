@@ -50,6 +50,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services
 			_serviceBitFields = new List<ServiceBitField>
 			{
 				new AllowedFieldsBit(AllowedFieldsEnum.AllowsDeliveryWithOnlyOnePicking,							0, 12, Parameters, false, false),
+				new AllowedFieldsBit(AllowedFieldsEnum.MymoidAllowed,											1, 13, Parameters, false, false),
 				new AllowedFieldsBit(AllowedFieldsEnum.AllowsIncomingPackageCapture,								2, 14, Parameters, false, false),
 				new AllowedFieldsBit(AllowedFieldsEnum.AllowsDeliveryCapture,										3, 15, Parameters, false, false),
 				new AllowedFieldsBit(AllowedFieldsEnum.AllowsPickingCapture,										4, 16, Parameters, false, false),
