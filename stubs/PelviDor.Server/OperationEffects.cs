@@ -96,6 +96,12 @@ namespace PelviDor.Server
                         service["DeliveredVolumes"] = volumes;
                     }
                     change = "is " + service["CurrentState"];
+                    // A delivery with a return to pick tells whether the driver picked it.
+                    if (Value(parameters, "PickedReturn") == "1")
+                    {
+                        service["ReturnPicked"] = Value(parameters, "ReturnNumber") ?? number;
+                        change += $", its return {service["ReturnPicked"]} picked";
+                    }
                     break;
                 case "Issue":
                     service["CurrentState"] = isPicking ? "INR" : "INC";
