@@ -18,10 +18,6 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Payment
     public class PaymentPresentation : PresentationBase
     {
         /// <summary>
-        /// A new request is allowed after a success or an error, so a failed or finished attempt
-        /// can be retried.
-        /// </summary>
-        /// <summary>
         /// The payment of the current execution.
         /// </summary>
         protected MobilePaymentInfo PaymentInfo => CurrentExecution.Instance.Execution.PaymentInfo;
@@ -31,6 +27,10 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Payment
         /// </summary>
         public MobilePaymentStateEnum PaymentState => PaymentInfo.State;
 
+        /// <summary>
+        /// A request is allowed before any was made (Success is the state not started) and after
+        /// one was cancelled (Error), so a cancelled order can be requested again.
+        /// </summary>
         public bool AllowPaymentRequest => PaymentState == MobilePaymentStateEnum.Success
             || PaymentState == MobilePaymentStateEnum.Error;
         public bool AllowPaymentCancelation => PaymentState == MobilePaymentStateEnum.Pending;
