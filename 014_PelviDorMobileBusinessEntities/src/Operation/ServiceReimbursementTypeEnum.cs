@@ -22,8 +22,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         GastoEnvio = 6,
         Pay = 7,
         NotApplicable = 8,
-        Advances = 9,
-        Cash = 10,
+        Advances = Prepayment,
+        Cash = Reimbursement,
         Unknown = 11,
         ServicesList = 12,
     }
