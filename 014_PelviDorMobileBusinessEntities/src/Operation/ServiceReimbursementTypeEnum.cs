@@ -17,13 +17,13 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
         NoReembolso = 3,
-        MachineToMachineClearing = 4,
+        MachineToMachineClearing = Reimbursement,
         NoReimbursement = 5,
         GastoEnvio = 6,
         Pay = 7,
         NotApplicable = 8,
-        Advances = 9,
-        Cash = 10,
+        Advances = Prepayment,
+        Cash = Reimbursement,
         Unknown = 11,
         ServicesList = 12,
     }
