@@ -801,7 +801,8 @@ namespace Android.Support.V4.App
             {
                 return null;
             }
-            return _parent?.View?.FindViewById<ViewGroup>(id) ?? _host?.FindViewById<ViewGroup>(id);
+            // A layout's <fragment> has the id of its own view, which need not be a container.
+            return (_parent?.View?.FindViewById<View>(id) ?? _host?.FindViewById<View>(id)) as ViewGroup;
         }
 
         internal void Add(int containerId, Fragment fragment, string tag, List<Action> undo)

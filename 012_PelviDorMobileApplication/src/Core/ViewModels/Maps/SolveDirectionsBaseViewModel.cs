@@ -881,15 +881,16 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Maps
         /// <summary>
         /// Returns the 1-based position of the selected service's address among the distinct
         /// addresses still shown. For example, with shown addresses A, B, B, C and a selected
-        /// service at B, the result is 2. If the selected address is not among them, the number of
-        /// distinct addresses is returned; when Services is null it is 1.
+        /// service at B, the result is 2. If the selected address is not among them (or no point is
+        /// selected yet, before the view is bound), the number of distinct addresses is returned;
+        /// when Services is null it is 1.
         /// </summary>
         private int GetTitlePartialCounter()
         {
             int partialCounter = 0;
             if (this.Services != null)
             {
-                var serviceFirst = this.Services.FirstOrDefault(a => a.Number == SelectedMapPoint.Number);
+                var serviceFirst = this.Services.FirstOrDefault(a => a.Number == SelectedMapPoint?.Number);
                 string addressSelected = serviceFirst?.GetCustomerAddress();
 
                 // Uses the same filter and ordering as LoadServicesAsync so the counter follows

@@ -1,4 +1,3 @@
-using Android.Support.V4.View;
 using MvvmCross.Binding;
 using MvvmCross.Binding.Extensions;
 using MvvmCross.Platforms.Android.Binding.Target;
@@ -7,8 +6,9 @@ using System;
 namespace PelviDor.Mobile.Application.Droid.Controls.Views.SolveDirectionFragmentViewPager
 {
     /// <summary>
-    /// TwoWay: the bound item moves the pager to that item's page, and a page the user turns to is
-    /// reported back as its item. An item not among the pager's items is ignored.
+    /// TwoWay: the bound item moves the pager to that item's page, and the page shown (one the user
+    /// turns to, or the first page of new items) is reported back as its item. An item not among
+    /// the pager's items is ignored.
     /// </summary>
     public class SolveDirectionFragmentViewPagerCurrentPageTargetBinding : MvxAndroidTargetBinding
     {
@@ -39,20 +39,20 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views.SolveDirectionFragmen
         {
             if (_viewPager != null)
             {
-                _viewPager.PageSelected += ViewPager_PageSelected;
+                _viewPager.CurrentPageChanged += ViewPager_CurrentPageChanged;
             }
         }
 
-        private void ViewPager_PageSelected(object sender, ViewPager.PageSelectedEventArgs e)
+        private void ViewPager_CurrentPageChanged(object sender, EventArgs e)
         {
-            FireValueChanged(_viewPager.ItemsSource.ElementAt(e.Position));
+            FireValueChanged(_viewPager.CurrentPage);
         }
 
         protected override void Dispose(bool isDisposing)
         {
             if (isDisposing && _viewPager != null)
             {
-                _viewPager.PageSelected -= ViewPager_PageSelected;
+                _viewPager.CurrentPageChanged -= ViewPager_CurrentPageChanged;
             }
 
             base.Dispose(isDisposing);
