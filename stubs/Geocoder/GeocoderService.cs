@@ -168,7 +168,8 @@ namespace Geocoder
                 ["geometry"] = new JsonObject
                 {
                     ["location"] = new JsonObject { ["lat"] = street.Latitude, ["lng"] = street.Longitude },
-                    ["location_type"] = number == null ? "GEOMETRIC_CENTER" : "RANGE_INTERPOLATED"
+                    // A numbered address of a listed street is answered as that building's position.
+                    ["location_type"] = number == null ? "GEOMETRIC_CENTER" : "ROOFTOP"
                 },
                 ["address_components"] = components
             };
