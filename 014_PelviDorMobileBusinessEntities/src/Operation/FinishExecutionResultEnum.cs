@@ -46,8 +46,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         PhotoSaveError = 0x80000000L,
         DocumentSaveWarning = 0x100000000L,
         DocumentSaveError = 0x200000000L,
-        MissingImageFiles = 0x400000000L,
-        Completed = 0x800000000L,
+        MissingImageFiles = ErrorMissingPhotoFiles,
+        Completed = OkDataProcessed,
         ImageSaveError = 0x1000000000L,
     }
 }
