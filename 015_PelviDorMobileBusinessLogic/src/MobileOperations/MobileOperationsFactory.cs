@@ -142,6 +142,7 @@ namespace PelviDor.Mobile.Business.Logic.MobileOperations
                 {OperationTypeEnum.DeliveryServiceRead, typeof(MobileOperationServiceRead) },
                 {OperationTypeEnum.PickingServiceRead, typeof(MobileOperationServiceRead) },
                 {OperationTypeEnum.PlannedRoute_FinalResult, typeof(MobileOperationPlannedRoute) },
+                {OperationTypeEnum.PlannedRouteTruncated_CourierStopCompleted, typeof(MobileOperationStopCompleted) },
                 {OperationTypeEnum.OperationApplicationClose, typeof(MobileOperationApplicationClosed) },
                 {OperationTypeEnum.MobileConfigurationChanged, typeof(MobileOperationConfigurationChanged) },
                 {OperationTypeEnum.Manifest, typeof(MobileOperationManifestDelivery) },
