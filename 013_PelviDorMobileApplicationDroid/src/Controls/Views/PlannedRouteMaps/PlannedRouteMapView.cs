@@ -55,6 +55,9 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views.PlannedRouteMaps
         /// </summary>
         public void FillUpMap(List<StopPoint> stopPoints)
         {
+            // BindableMapView keys and titles its markers by the point's number, which a stop has
+            // not: its title (its planned arrival) stands for it.
+            stopPoints?.Where(p => p.Number == null).ToList().ForEach(p => p.Number = p.Title);
             FillUpMap(stopPoints?.Cast<Point>().ToList());
             DrawLine();
         }
