@@ -12,6 +12,8 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Components.Controls
 {
     public class SelectableRecyclerView : MvxRecyclerView
     {
+        private System.Collections.IList _selectedItems;
+
         public SelectableRecyclerView(Context context, IAttributeSet attrs) : this(context, attrs, 0)
         {
         }
@@ -26,6 +28,20 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Components.Controls
 
         protected SelectableRecyclerView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
+        }
+
+        /// <summary>
+        /// The selected items (the bound selection list): a tapped row's item is added to it, or
+        /// taken out when it is in it, and each row shows whether its item is in it.
+        /// </summary>
+        public System.Collections.IList SelectedItems
+        {
+            get => _selectedItems;
+            set
+            {
+                _selectedItems = value;
+                Adapter?.NotifyDataSetChanged();
+            }
         }
     }
 }

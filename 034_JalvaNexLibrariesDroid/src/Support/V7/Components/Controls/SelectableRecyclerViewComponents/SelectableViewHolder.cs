@@ -8,7 +8,7 @@ using MvvmCross.Platforms.Android.Binding.BindingContext;
 
 namespace JalvaNex.Libraries.Droid.Support.V7.Components.Controls.SelectableRecyclerViewComponents
 {
-    /// <summary>The holder of an item that can be selected (its view shows the selection).</summary>
+    /// <summary>The holder of an item that can be selected (its view shows the selection; a checkable view is checked).</summary>
     public class SelectableViewHolder : MvxRecyclerViewHolder
     {
         private bool _isSelected;
@@ -30,6 +30,10 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Components.Controls.SelectableRecy
                 if (ItemView != null)
                 {
                     ItemView.Selected = value;
+                    if (ItemView is Android.Widget.ICheckable checkable)
+                    {
+                        checkable.Checked = value;
+                    }
                 }
             }
         }
