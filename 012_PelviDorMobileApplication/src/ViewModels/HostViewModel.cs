@@ -613,6 +613,8 @@ namespace PelviDor.Mobile.Application.ViewModels
                     return this.NavigateAsync<MessagesViewModel, MessagesParameters>(new MessagesParameters { MessageType = MessageTypeEnum.PENDIENTES });
                 case ProfileParameterEnum.AllowDeliveryWithManifest:
                     return this.NavigateAsync<ManifestDeliveriesViewModel>();
+                case ProfileParameterEnum.ExpectedPackagesQueryCourier:
+                    return this.NavigateAsync<ServicesConfirmationViewModel, ServicesConfirmationParameters>(new ServicesConfirmationParameters());
                 case ProfileParameterEnum.NoProfile:
                     return this.NavigateAsync<AboutViewModel, AboutParameters>(new AboutParameters());
                 case ProfileParameterEnum.ZPlataformLDMVehicleEntryCollector:

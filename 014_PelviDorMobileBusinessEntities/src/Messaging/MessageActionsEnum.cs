@@ -29,7 +29,7 @@ namespace PelviDor.Mobile.Business.Entities.Messaging {
         // that member (the callers set and read it under both names); the rest follow on.
         Read = 0x100,
         StatusChanging = 0x200,
-        CancelMessage = 0x400,
+        CancelMessage = Process,
         ArchiveMessage = 0x800,
         ReadMessage = 0x1000,
         ReceiveMessage = 0x2000,

@@ -21,8 +21,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation
 
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
-        NoConfirmado = 5,
-        ConfirmedByMessage = 6,
+        NoConfirmado = NoConfirmation,
+        ConfirmedByMessage = DeliveryConfirmation,
         RefusedByMessage = 7,
         UndeliveredOrPickingWithLabelConfirmationAndCompletedState = 8,
         UndeliveredOrPickingWithInPersonConfirmationAndCompletedState = 9,

@@ -11,6 +11,8 @@ using JalvaNex.Libraries.Core.Messages.OneWay;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using JalvaNex.Libraries.Core.ViewModels.ContextualMenu;
 using JalvaNex.Libraries.Droid.Support.V7.Views;
+using JalvaNex.Plugins.Notification.Messages.TwoWay.Question;
+using JalvaNex.Plugins.Notification.Messages.TwoWay.Result;
 using MvvmCross;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Views;
@@ -176,6 +178,13 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
             if (TypedViewModel != null)
             {
                 SubscribeEvent<NotificationUpdateSimpleMenuMessage>(OnUpdateMenuAsync, TypedViewModel.ViewModelContext);
+            }
+
+            // Questions with answers to pick come on the default channel too (the services
+            // confirmation's), where the host activity leaves them to the screen it hosts.
+            if (MessagesChannel != JalvaNex.Plugins.Notification.Core.NotificationService.DefaultChannel)
+            {
+                SubscribeEvent<NotificationQuestionWithCustomAnswerMessage, NotificationQuestionCustomAnswerResult>(OnNotificationQuestionWithCustomAnswerMessageAsync);
             }
         }
 
