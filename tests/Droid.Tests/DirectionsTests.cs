@@ -25,8 +25,12 @@ namespace Droid.Tests
                 login.Password = "ruta42";
                 Phone.Menu("Continuar");
             }
-            Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?
-                .SelectMany(g => g.ChildrenAsObservable).Any(s => s.Id == "0010100000011") == true);
+            var group = Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?
+                .SelectMany(g => g.ChildrenAsObservable).Any(s => s.Id == "0010100000011") == true)
+                .ServiceTypes[0].GroupedServices.First(g => g.ChildrenAsObservable.Any(s => s.Id == "0010100000011"));
+
+            // Solving counts the open groups' services: after a planned route it stands in the unplanned group, which the driver opens.
+            group.IsExpanded = true;
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_SOLVEDIRECTION.ResourceKey));
 
             // The points' pager shows the first point, the service the driver solves.
