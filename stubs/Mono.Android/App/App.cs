@@ -754,9 +754,20 @@ namespace Android.App
 
         public void SetRequestedOrientation(ScreenOrientation orientation) => RequestedOrientation = orientation;
 
-        public void RunOnUiThread(Action action) => action();
+        /// <summary>Runs at once on the main thread; from another thread it is posted to the main looper, as Android does.</summary>
+        public void RunOnUiThread(Action action)
+        {
+            if (Looper.MyLooper() == Looper.MainLooper)
+            {
+                action();
+            }
+            else
+            {
+                new Handler(Looper.MainLooper).Post(action);
+            }
+        }
 
-        public void RunOnUiThread(Java.Lang.IRunnable action) => action.Run();
+        public void RunOnUiThread(Java.Lang.IRunnable action) => RunOnUiThread(action.Run);
 
         public void Recreate()
         {
