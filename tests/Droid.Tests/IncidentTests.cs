@@ -1,12 +1,9 @@
-using System.Linq;
 using System.Threading.Tasks;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using MvvmCross;
 using PelviDor.Mobile.Application.Core.ViewModels.Anomalies;
 using PelviDor.Mobile.Application.Droid;
-using PelviDor.Mobile.Application.Droid.Controls.Views;
 using PelviDor.Mobile.Application.ViewModels;
-using PelviDor.Mobile.Busines.Entities.Operation;
 using Constants = PelviDor.Mobile.Presentation.Logic.Common.Constants;
 using Xunit;
 
@@ -19,19 +16,9 @@ namespace Droid.Tests
         {
             await Phone.EnsureStartedAsync();
             var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
-            if (Phone.TopViewModel() is LoginViewModel login)
-            {
-                login.User = "0010100042";
-                login.Password = "ruta42";
-                Phone.Menu("Continuar");
-            }
+            Phone.SignIn();
 
-            Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?
-                .SelectMany(g => g.ChildrenAsObservable).Any(s => s.Id == "0010100000003") == true);
-            Phone.Row<ServicesExpandableRecyclerView>(Resource.Id.servicesExpandableRecyclerView, item => (item as IServicePresentation)?.Id == "0010100000003").PerformClick();
-            Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes[0].SelectedServices.Any(s => s.Id == "0010100000003"));
-            Phone.View<Android.Views.View>(Resource.Id.Drawer_BaseView_OptionsFloatingActionButton).PerformClick();
-            Phone.WaitFor<ServicesDetailViewModel>();
+            Phone.OpenDetails("0010100000003");
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_ADDINCIDENT.ResourceKey));
             Phone.WaitFor<AnomalySelectionViewModel>();
             Phone.Row<Android.Support.V7.Widget.RecyclerView>(Resource.Id.anomalies, item => item != null).PerformClick();
@@ -42,9 +29,7 @@ namespace Droid.Tests
             Phone.WaitFor<MainServicesViewModel>();
 
             // The driver logs off from the main menu, as the other tests find the app.
-            Android.App.ActivityThread.Current.TopActivity.SelectOptionsItem(new Android.Views.MenuItem(0, Android.Resource.Id.Home, 0, null));
-            Phone.Menu(texts.GetText(Constants.OPTIONBASE_LOGOFF.ResourceKey));
-            Phone.WaitFor<LoginViewModel>();
+            Phone.LogOff();
         }
     }
 }

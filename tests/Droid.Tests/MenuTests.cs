@@ -4,10 +4,7 @@ using Android.App;
 using Android.Content;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using MvvmCross;
-using Resource = PelviDor.Mobile.Application.Droid.Resource;
-using PelviDor.Mobile.Application.Droid.Controls.Views;
 using PelviDor.Mobile.Application.ViewModels;
-using PelviDor.Mobile.Busines.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Libraries.Interfaces.UserManagement;
 using PelviDor.Mobile.Presentation.Logic.Common;
@@ -22,12 +19,7 @@ namespace Droid.Tests
         {
             await Phone.EnsureStartedAsync();
             var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
-            if (Phone.TopViewModel() is LoginViewModel login)
-            {
-                login.User = "0010100042";
-                login.Password = "ruta42";
-                Phone.Menu("Continuar");
-            }
+            Phone.SignIn();
 
             Phone.WaitFor<MainServicesViewModel>();
             // The main screen hands its menu to the host, which shows the main view model's options.
@@ -37,10 +29,7 @@ namespace Droid.Tests
             Assert.Contains(Enumerable.Range(0, top.OptionsMenu.Size()).Select(top.OptionsMenu.GetItem), i => i.TitleFormatted?.ToString() == search);
 
             // The driver opens a service's details.
-            Phone.Row<ServicesExpandableRecyclerView>(Resource.Id.servicesExpandableRecyclerView, item => (item as IServicePresentation)?.Id == "0010100000003").PerformClick();
-            Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes[0].SelectedServices.Any(s => s.Id == "0010100000003"));
-            Phone.View<Android.Views.View>(Resource.Id.Drawer_BaseView_OptionsFloatingActionButton).PerformClick();
-            Phone.WaitFor<ServicesDetailViewModel>();
+            Phone.OpenDetails("0010100000003");
 
             // The home button opens the driver's main menu: the profile's options, and log off.
             top = ActivityThread.Current.TopActivity;

@@ -2,11 +2,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using MvvmCross;
-using PelviDor.Mobile.Application.Droid;
-using PelviDor.Mobile.Application.Droid.Controls.Views;
 using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Business.Entities.Operation.Payment;
-using PelviDor.Mobile.Busines.Entities.Operation;
 using Constants = PelviDor.Mobile.Presentation.Logic.Common.Constants;
 using Xunit;
 
@@ -19,20 +16,10 @@ namespace Droid.Tests
         {
             await Phone.EnsureStartedAsync();
             var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
-            if (Phone.TopViewModel() is LoginViewModel login)
-            {
-                login.User = "0010100042";
-                login.Password = "ruta42";
-                Phone.Menu("Continuar");
-            }
+            Phone.SignIn();
 
             // The delivery that collects 24.50: its details, its amounts, then the payment.
-            Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?
-                .SelectMany(g => g.ChildrenAsObservable).Any(s => s.Id == "0010100000003") == true);
-            Phone.Row<ServicesExpandableRecyclerView>(Resource.Id.servicesExpandableRecyclerView, item => (item as IServicePresentation)?.Id == "0010100000003").PerformClick();
-            Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes[0].SelectedServices.Any(s => s.Id == "0010100000003"));
-            Phone.View<Android.Views.View>(Resource.Id.Drawer_BaseView_OptionsFloatingActionButton).PerformClick();
-            Phone.WaitFor<ServicesDetailViewModel>();
+            Phone.OpenDetails("0010100000003");
             Phone.Menu("Continuar");
             Phone.WaitFor<ValorizationViewModel>();
             Phone.Menu("Continuar");
@@ -55,10 +42,7 @@ namespace Droid.Tests
             Phone.WaitFor<ServicesDetailViewModel>();
             Android.App.ActivityThread.Current.Back();
             Phone.WaitFor<MainServicesViewModel>();
-            var top = Android.App.ActivityThread.Current.TopActivity;
-            top.SelectOptionsItem(new Android.Views.MenuItem(0, Android.Resource.Id.Home, 0, null));
-            Phone.Menu(texts.GetText(Constants.OPTIONBASE_LOGOFF.ResourceKey));
-            Phone.WaitFor<LoginViewModel>();
+            Phone.LogOff();
         }
     }
 }

@@ -9,9 +9,17 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Views;
+using JalvaNex.Libraries.Core.Services.LanguageBinder;
+using MvvmCross;
+using PelviDor.Mobile.Application.Droid.Controls.Views;
+using PelviDor.Mobile.Application.ViewModels;
+using PelviDor.Mobile.Busines.Entities.Operation;
+using PelviDor.Mobile.Presentation.Logic.Views.Signature.SignatureTypes;
 using MvvmCross.Views;
 using PelviDor.Mobile.Application.Droid.Views;
 using PelviDor.Server;
+using Constants = PelviDor.Mobile.Presentation.Logic.Common.Constants;
+using Resource = PelviDor.Mobile.Application.Droid.Resource;
 using SupportFragment = Android.Support.V4.App.Fragment;
 using SupportFragmentActivity = Android.Support.V4.App.FragmentActivity;
 
@@ -200,6 +208,57 @@ namespace Droid.Tests
                 Thread.Sleep(100);
             }
             throw new InvalidOperationException($"The menu has no {text}; it has {last}.");
+        }
+
+        /// <summary>
+        /// Signs the README's driver in, unless the test before left the app signed in.
+        /// </summary>
+        public static void SignIn()
+        {
+            if (TopViewModel() is LoginViewModel login)
+            {
+                login.User = "0010100042";
+                login.Password = "ruta42";
+                Menu("Continuar");
+            }
+        }
+
+        /// <summary>
+        /// Opens a service's details as the driver does: taps its row in the main list, sees it
+        /// selected, then taps the action button.
+        /// </summary>
+        public static void OpenDetails(string number)
+        {
+            WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?
+                .SelectMany(g => g.ChildrenAsObservable).Any(s => s.Id == number) == true);
+            Row<ServicesExpandableRecyclerView>(Resource.Id.servicesExpandableRecyclerView, item => (item as IServicePresentation)?.Id == number).PerformClick();
+            WaitFor<MainServicesViewModel>(m => m.ServiceTypes[0].SelectedServices.Any(s => s.Id == number));
+            View<View>(Resource.Id.Drawer_BaseView_OptionsFloatingActionButton).PerformClick();
+            WaitFor<ServicesDetailViewModel>();
+        }
+
+        /// <summary>
+        /// From the details: "Continuar", the amounts' "Continuar", then the signature screen, which
+        /// first shows its first signature type: the driver swipes to no signature and accepts.
+        /// </summary>
+        public static void FinishWithoutSignature()
+        {
+            Menu("Continuar");
+            WaitFor<ValorizationViewModel>();
+            Menu("Continuar");
+            var signature = WaitFor<SignatureViewModel>(s => s.SelectedSignatureType != null && s.SignatureTypes?.Any(t => t.SignatureType is NoSignatureType) == true);
+            View<SignatureViewPager>(Resource.Id.pager).SetCurrentItem(signature.SignatureTypes.IndexOf(signature.SignatureTypes.First(t => t.SignatureType is NoSignatureType)), true);
+            Menu("Aceptar");
+        }
+
+        /// <summary>
+        /// Logs off from the driver's main menu, as the next test (the tests share the app) finds it.
+        /// </summary>
+        public static void LogOff()
+        {
+            ActivityThread.Current.TopActivity.SelectOptionsItem(new Android.Views.MenuItem(0, Android.Resource.Id.Home, 0, null));
+            Menu(Mvx.IoCProvider.Resolve<ITextLanguageBinder>().GetText(Constants.OPTIONBASE_LOGOFF.ResourceKey));
+            WaitFor<LoginViewModel>();
         }
 
         /// <summary>

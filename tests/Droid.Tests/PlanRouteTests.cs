@@ -17,12 +17,7 @@ namespace Droid.Tests
         {
             await Phone.EnsureStartedAsync();
             var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
-            if (Phone.TopViewModel() is LoginViewModel login)
-            {
-                login.User = "0010100042";
-                login.Password = "ruta42";
-                Phone.Menu("Continuar");
-            }
+            Phone.SignIn();
 
             Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.Any() == true);
             Android.Locations.LocationManager.SetHostLocation(40.4168, -3.7038);
@@ -39,9 +34,7 @@ namespace Droid.Tests
             Assert.True(await Mvx.IoCProvider.Resolve<IRoutePlannerService>().StopsExistAsync());
 
             // The driver logs off from the main menu, as the other tests find the app.
-            Android.App.ActivityThread.Current.TopActivity.SelectOptionsItem(new Android.Views.MenuItem(0, Android.Resource.Id.Home, 0, null));
-            Phone.Menu(texts.GetText(Constants.OPTIONBASE_LOGOFF.ResourceKey));
-            Phone.WaitFor<LoginViewModel>();
+            Phone.LogOff();
         }
     }
 }
