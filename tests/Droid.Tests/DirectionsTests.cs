@@ -19,19 +19,23 @@ namespace Droid.Tests
         {
             await Phone.EnsureStartedAsync();
             var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
-            if (Phone.TopViewModel() is LoginViewModel login)
+            Phone.SignIn();
+            // Solving counts the open groups' services: after a planned route the service stands in the unplanned
+            // group, which the driver opens (again, when the first download after signing in rebuilds the list).
+            var solve = texts.GetText(Constants.OPTIONBASE_SOLVEDIRECTION.ResourceKey);
+            Phone.WaitFor<MainServicesViewModel>(m =>
             {
-                login.User = "0010100042";
-                login.Password = "ruta42";
-                Phone.Menu("Continuar");
-            }
-            var group = Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?
-                .SelectMany(g => g.ChildrenAsObservable).Any(s => s.Id == "0010100000011") == true)
-                .ServiceTypes[0].GroupedServices.First(g => g.ChildrenAsObservable.Any(s => s.Id == "0010100000011"));
-
-            // Solving counts the open groups' services: after a planned route it stands in the unplanned group, which the driver opens.
-            group.IsExpanded = true;
-            Phone.Menu(texts.GetText(Constants.OPTIONBASE_SOLVEDIRECTION.ResourceKey));
+                var group = m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.FirstOrDefault(g => g.ChildrenAsObservable.Any(s => s.Id == "0010100000011"));
+                if (group == null)
+                {
+                    return false;
+                }
+                group.IsExpanded = true;
+                var top = ActivityThread.Current.TopActivity;
+                top.InvalidateOptionsMenu();
+                return Enumerable.Range(0, top.OptionsMenu.Size()).Any(i => top.OptionsMenu.GetItem(i).TitleFormatted?.ToString() == solve);
+            });
+            Phone.Menu(solve);
 
             // The points' pager shows the first point, the service the driver solves.
             Phone.WaitFor<SolveDirectionsViewModel>(s => s.SelectedMapPoint?.Number == "0010100000011");
@@ -44,9 +48,7 @@ namespace Droid.Tests
             Phone.WaitFor<MainServicesViewModel>();
             var solved = Phone.ServerService("0010100000011", s => s["Latitud"] != null);
             Assert.Equal(40.4155, (double)solved["Latitud"], 4);
-            ActivityThread.Current.TopActivity.SelectOptionsItem(new Android.Views.MenuItem(0, Android.Resource.Id.Home, 0, null));
-            Phone.Menu(texts.GetText(Constants.OPTIONBASE_LOGOFF.ResourceKey));
-            Phone.WaitFor<LoginViewModel>();
+            Phone.LogOff();
         }
     }
 }
