@@ -26,8 +26,8 @@ namespace PelviDor.Mobile.Business.Entities.Messaging
         Read = 6,
         NoTask = 7,
         Unread = 8,
-        Finished = 9,
-        NonFinishable = 10,
-        Done = 11,
+        Finished = Completed,
+        NonFinishable = Refused,
+        Done = Completed,
     }
 }

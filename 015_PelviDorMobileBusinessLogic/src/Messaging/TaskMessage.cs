@@ -135,11 +135,8 @@ namespace PelviDor.Mobile.Business.Logic.Messaging
                 case TaskStateEnum.Accepted:
                     return OperationTypeEnum.TaskMessageAccepted;
                 case TaskStateEnum.Refused:
-                case TaskStateEnum.NonFinishable:
                     return OperationTypeEnum.TaskMessageRefused;
                 case TaskStateEnum.Completed:
-                case TaskStateEnum.Finished:
-                case TaskStateEnum.Done:
                     return OperationTypeEnum.TaskMessageFinalized;
                 default:
                     return OperationTypeEnum.TaskMessageAssigned;
