@@ -19,7 +19,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         NotDelivered = 8,
         Delivered = 9,
         DeletedRecord = 10,
-        Assign = 11,
+        Assign = Add,
         Accepted = 12,
         ServiceRefused = 13,
         CreateAssignment = 14,
