@@ -204,8 +204,9 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         DeliveryAssignment = AutoAssignDelivery,
         [ServiceType(ServiceTypeEnum.Picking)]
         PickingAssignment = AutoAssignPicking,
-        // No single bit is left for the names below: each is the sign bit plus its own pair of
-        // lower bits, so Has() stays exact as long as two of them are not combined.
+        // No single bit is left for the names below that are not set to a member: each is the
+        // sign bit plus its own pair of lower bits, so Has() stays exact as long as two of them
+        // are not combined.
         RecTrasladoCen = unchecked((long)0x8000000000000000UL) | 0x3L,
         GuardarArchivo = unchecked((long)0x8000000000000000UL) | 0x5L,
         DeliveryWeb = unchecked((long)0x8000000000000000UL) | 0x9L,
@@ -220,9 +221,12 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         StockPickingDelivered = unchecked((long)0x8000000000000000UL) | 0x1001L,
         PointCorner = unchecked((long)0x8000000000000000UL) | 0x4001L,
         DeliveryNotifyService = unchecked((long)0x8000000000000000UL) | 0x8001L,
-        ServiceConfirmation = unchecked((long)0x8000000000000000UL) | 0x20001L,
-        PublicServiceConfirmation = unchecked((long)0x8000000000000000UL) | 0x40001L,
-        NotifyAboutClosedDelivery = unchecked((long)0x8000000000000000UL) | 0x80001L,
+        [ServiceType(ServiceTypeEnum.Delivery)]
+        ServiceConfirmation = ConfirmationDeliveries,
+        [ServiceType(ServiceTypeEnum.Picking)]
+        PublicServiceConfirmation = ConfirmationPickings,
+        [ServiceType(ServiceTypeEnum.Delivery)]
+        NotifyAboutClosedDelivery = ReopenDeliveries,
         CreateVehicle = unchecked((long)0x8000000000000000UL) | 0x100001L,
         UpdateVehicle = unchecked((long)0x8000000000000000UL) | 0x200001L,
         ArrivalServiceAssignment = unchecked((long)0x8000000000000000UL) | 0x400001L,
