@@ -588,7 +588,7 @@ namespace PelviDor.Mobile.Business.Entities.Sync
         ServInfo = 293,
         AS400 = 294,
         ServiceDelivery = FinalizedMobileOperationDelivery,
-        ServicePicking = MobileOperationFinalizeServiceV2,
+        ServicePicking = FinishSeviceAndAffectedVolumes,
         ServiceException = DeliveryAddIssue,
         ServiceExpedition = 298,
         InternationalTracking = 299,
