@@ -79,7 +79,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
         Picking = 0x100000000L,
-        Delivery = 0x200000000L,
+        [ServiceType(ServiceTypeEnum.Delivery)]
+        Delivery = AutoAssignDelivery,
         DeliveryOne = 0x400000000L,
         DeliveryTwo = 0x800000000L,
         None = 0x1000000000L,

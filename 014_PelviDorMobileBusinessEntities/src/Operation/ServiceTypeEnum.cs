@@ -31,7 +31,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         Reopened = 0x1000,
         Interfranchise = NonDocumentedDelivery,
         Paquete = NonDocumentedPicking,
-        ServicioRecogidaLogistica = 0x8000,
+        ServicioRecogidaLogistica = Picking,
         Regularized = 0x10000,
         AssignmentIt = 0x20000,
         Recogida = 0x40000,
