@@ -18,7 +18,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Routes
         Departure = 7,
         Intervention = 8,
         Download = Entry,
-        FranchiseRoutes = Entry,
+        FranchiseRoutes = Exit,
         ROUTE_OPERATION = 11,
         ROUTE_PREPARATION = 12,
         DELIVERY = Entry,
