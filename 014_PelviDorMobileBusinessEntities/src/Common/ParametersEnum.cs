@@ -129,7 +129,7 @@ namespace PelviDor.Mobile.Business.Entities.Common
         CitiboxAssistancePhoneNumber = 99,
         SOLVE_DIRECTIONS_STARTING_POINT = 100,
         COUNTRY_CODE = 101,
-        DAILY_LIMIT_PLAN_ROUTE = 102,
+        DAILY_LIMIT_PLAN_ROUTE = ROUTINGDAILYLIMITUSES,
         MAX_LOCATIONS_PER_REQUEST = 103,
         ProMaxNumberLocationPerRequestId = 104,
         TMSWorkingSchedule = 105,
