@@ -22,7 +22,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
         NotSignDoubt = 12,
-        MustValidateFiscalIdOnSignature = 13,
+        MustValidateFiscalIdOnSignature = AllowsNextPalletCodeInputAutomatically,
         PartialServiceEnabled = 14,
         AllVolumesMustBeReadWhenSigning = ServiceWithUnreadVolumesNotAllowed,
         AllowsManualSignTypeInput = 16,
