@@ -49,5 +49,21 @@ namespace Presentation.Tests
 
             Assert.True(await assignment.CanSubmitAsync());
         }
+
+        [Theory]
+        [InlineData(ServiceAssignmentTypeEnum.ReopenDeliveries, "E001010010100000044")]
+        [InlineData(ServiceAssignmentTypeEnum.ConfirmationDeliveries, "E001010010100000045")]
+        [InlineData(ServiceAssignmentTypeEnum.ConfirmationPickings, "R001010010100000046")]
+        public async Task AScanOnTheDriversMenuAssignmentsHasItsProcessor(ServiceAssignmentTypeEnum assignmentType, string barcode)
+        {
+            // The driver's main menu opens these by the assignment types' own names.
+            var assignment = new ServiceAssignmentPresentation("processor-tests-" + assignmentType);
+            await assignment.InitializeAsync(assignmentType, "scanner-tests", BarcodeReadTypeEnum.Single);
+
+            await assignment.ProcessBarcodeAsync(barcode, ServicePickTypeEnum.ParcelAndEnvelopePickType);
+
+            // The service number: the barcode without its type and destination franchise.
+            Assert.Contains(barcode.Substring(6), assignment.Assignments.Keys);
+        }
     }
 }
