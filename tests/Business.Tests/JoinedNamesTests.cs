@@ -50,6 +50,17 @@ namespace Business.Tests
         }
 
         [Fact]
+        public async Task TheNotificationsNewPickingsCountTheUnreadPickings()
+        {
+            var allServices = await AllServices.Instance;
+            // The kind the push notification counts its new pickings by.
+            var before = allServices.GetUnreadServicesTypeCounter(ServiceTypeEnum.CustomerPickup, true);
+            await allServices.AddNewEntityAsync(new ServiceEntity { Number = NewNumber(), RecordUID = Guid.NewGuid(), ServiceType = ServiceTypeEnum.Picking, IsUnread = true, AssignedMessengerID = "00042" });
+
+            Assert.Equal(before + 1, allServices.GetUnreadServicesTypeCounter(ServiceTypeEnum.CustomerPickup, true));
+        }
+
+        [Fact]
         public async Task AKnownPickingMayBeConfirmed()
         {
             var number = NewNumber();
