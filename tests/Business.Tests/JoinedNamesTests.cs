@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using MvvmCross;
+using PelviDor.Mobile.Business.Entities.Common;
 using PelviDor.Mobile.Business.Entities.Messaging;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Sync;
@@ -81,6 +82,14 @@ namespace Business.Tests
             await new AssignmentTypeRegressionStates().ProcessAssignmentsAsync(assignments, selectedAssignmentOperation: new AssignmentOperation("R1", "Ausente", 1));
 
             Assert.Contains(await MobileOperationsList.Instance.GetOperationsToSendAsync(), o => o.OperationType == OperationTypeEnum.RegressionsEstats && o.Parameters.Contains(number));
+        }
+
+        [Fact]
+        public void ThePlanRoutesDailyLimitMessageReadsTheParameterThePlannerChecks()
+        {
+            var kept = new ParametersTypeConverter().Parse(new ReferenceRecord { ID = "ROUTINGDAILYLIMITUSES", Text = "3", RowVersion = new List<byte>() });
+
+            Assert.Equal(ParametersEnum.DAILY_LIMIT_PLAN_ROUTE.ToString(), kept.Name);
         }
 
         [Fact]
