@@ -479,12 +479,12 @@ namespace PelviDor.Mobile.Application.ViewModels
                             CurrentPage.CurrentBarcodeIsInvalid = true;
                             CurrentPage.CurrentBarcodeHasError = true;
                             CurrentPage.CurrentBarcodeMessage
-                                = TextSource.GetText("Label_Message_InvalidCode");
+                                = string.Format(TextSource.GetText("Label_Message_InvalidCode"), barcodeText);
                         }
                         else
                         {
                             await NotificationManager.DelayedPublishAsync(
-                                new NotificationGenericMessage(this, TextSource.GetText("Label_Message_InvalidCode")), Constants.NOTIFICATIONCHANNEL_DEFAULT, true);
+                                new NotificationGenericMessage(this, string.Format(TextSource.GetText("Label_Message_InvalidCode"), barcodeText)), Constants.NOTIFICATIONCHANNEL_DEFAULT, true);
                         }
 
                         await BarcodeReadFeedback.FeedbackAsync(SoundTypeEnum.BarcodeReadKo);

@@ -48,9 +48,12 @@ namespace PelviDor.Mobile.Business.Entities.UserManagement.Profile
         Inbox = 16,
         GuessKeyboard = 17,
         Telemetrics = 18,
+        [StringValue("MainCategory_Base_Title")]
         Base = 19,
+        [StringValue("MainCategory_Statistics_Title")]
         Statistics = 20,
         DestinationFranchise = 21,
+        [StringValue("MainCategory_InternalMessages_Title")]
         InternalMessages = 22,
         Operations = 23,
     }
