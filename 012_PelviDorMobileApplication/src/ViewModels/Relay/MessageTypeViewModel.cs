@@ -90,6 +90,8 @@ namespace PelviDor.Mobile.Application.ViewModels.Relay
             }
         }
 
+        public override Task<IList<KeyValuePair<string, string>>> GetUsualExpressionsAsync() => ParentPresentation.GetUsualExpressionsAsync();
+
         protected override IList<IOption> CreateProvidedContextCommands()
         {
             var options = base.CreateProvidedContextCommands();

@@ -196,6 +196,14 @@ namespace PelviDor.Mobile.Application.ViewModels.Relay
 
         public abstract void UpdateSubsetList();
 
+        /// <summary>
+        /// The usual expressions the driver may add to a new relay of this page (none here).
+        /// </summary>
+        public virtual Task<IList<KeyValuePair<string, string>>> GetUsualExpressionsAsync()
+        {
+            return Task.FromResult<IList<KeyValuePair<string, string>>>(new List<KeyValuePair<string, string>>());
+        }
+
         public virtual Task UpdateOverdueRelaysAsync(IEnumerable<Message> overdueRelays)
         {
             return Task.FromResult(true);

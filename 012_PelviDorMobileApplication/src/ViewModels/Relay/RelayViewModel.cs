@@ -18,6 +18,8 @@ using PelviDor.Mobile.Application.Core.Extensions;
 using MvvmCross.ViewModels;
 using JalvaNex.Plugins.Notification.Core;
 using PelviDor.Mobile.Business.Entities.Messaging;
+using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
+using PelviDor.Mobile.Presentation.Logic.Common;
 
 namespace PelviDor.Mobile.Application.ViewModels.Relay
 {
@@ -78,6 +80,7 @@ namespace PelviDor.Mobile.Application.ViewModels.Relay
 
         public ICommand PageSelectedCommand => _pageSelectedCommand;
         private SubscriptionToken _messagesDownloadedToken;
+        private SubscriptionToken _usualExpressionSelectedToken;
 
         public RelayViewModel(IServicesFacade servicesFacade) : base(servicesFacade)
         {
@@ -178,11 +181,54 @@ namespace PelviDor.Mobile.Application.ViewModels.Relay
                 case "MENUITEMID_DELETESELECTED":
                     await DeleteSelectedAsync();
                     break;
+                case "MENUITEMID_USUALEXPRESSIONS":
+                    await ShowUsualExpressionsAsync();
+                    break;
                 default:
                     return await base.ProcessOptionAsync(selectedOptionId);
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// The driver picks one of the current page's usual expressions from a list
+        /// (<see cref="ListPickerViewModel"/>); the one picked is added to the page's new relay.
+        /// </summary>
+        private async Task ShowUsualExpressionsAsync()
+        {
+            if (CurrentPage == null)
+            {
+                return;
+            }
+
+            var expressions = await CurrentPage.GetUsualExpressionsAsync();
+
+            if (_usualExpressionSelectedToken == null)
+            {
+                _usualExpressionSelectedToken = NotificationManager.Subscribe<NotificationOptionSelectedMessage>(OnUsualExpressionSelectedAsync, ViewModelContext);
+            }
+
+            await NavigateAsync<ListPickerViewModel, ListPickerParameters>(new ListPickerParameters
+            {
+                Mode = InitializeModeEnum.StandAlone,
+                JsonAvailOptions = JsonConverter.SerializeObject(expressions),
+                Title = TextSource.GetText(Constants.OPTIONBASE_USUALEXPRESSIONS.ResourceKey),
+                Context = ViewModelContext
+            });
+        }
+
+        private Task OnUsualExpressionSelectedAsync(NotificationOptionSelectedMessage message)
+        {
+            NotificationManager.Unsubscribe(_usualExpressionSelectedToken);
+            _usualExpressionSelectedToken = null;
+
+            if (CurrentPage != null)
+            {
+                CurrentPage.NewRelayBody += message.Option.Value;
+            }
+
+            return Task.FromResult(true);
         }
 
         protected override Task ProcessBarcodeReaderResultAsync(string barcodeText, JalvaNex.Plugins.Barcode.Common.SymbologyEnum symbology)
