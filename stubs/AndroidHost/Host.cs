@@ -479,6 +479,13 @@ namespace AndroidHost
             {
                 return true;
             }
+            // A dialog with buttons or items waits for the person: the work behind it (a
+            // navigation whose screen asks as it opens) waits too.
+            if (Dialog.Open.Any(d => d.IsShowing && d is AlertDialog alert && (alert.Items != null
+                    || new[] { DialogButtonType.Positive, DialogButtonType.Negative, DialogButtonType.Neutral }.Select(b => alert.GetButton((int)b)).Any(b => b.Visibility == ViewStates.Visible && b.Text != null))))
+            {
+                return false;
+            }
             lock (_navigating)
             {
                 if (_navigation == null || _navigating.Any(n => Navigating(n.Key, DateTime.UtcNow - n.Value)))
@@ -490,12 +497,6 @@ namespace AndroidHost
             if (top is MvvmCross.Platforms.Android.Views.MvxSplashScreenActivity)
             {
                 return true;
-            }
-            // A dialog with buttons or items waits for the person: the work behind it waits too.
-            if (Dialog.Open.Any(d => d.IsShowing && d is AlertDialog alert && (alert.Items != null
-                    || new[] { DialogButtonType.Positive, DialogButtonType.Negative, DialogButtonType.Neutral }.Select(b => alert.GetButton((int)b)).Any(b => b.Visibility == ViewStates.Visible && b.Text != null))))
-            {
-                return false;
             }
             return top != null && Screens(top).Select(Reflection.ViewModelOf)
                 .Any(vm => vm?.GetType().GetProperty("IsBusy")?.GetValue(vm) is true
