@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using JalvaNex.Libraries.Core.Services.LanguageBinder;
+using MvvmCross;
+using MvvmCross.Droid.Support.V7.RecyclerView;
+using PelviDor.Mobile.Application.Droid;
+using PelviDor.Mobile.Application.ViewModels;
+using PelviDor.Mobile.Business.Entities.Common;
+using PelviDor.Mobile.Business.Logic.Common;
+using PelviDor.Mobile.Libraries.Interfaces.Common;
+using PelviDor.Mobile.Libraries.Utilities;
+using Constants = PelviDor.Mobile.Presentation.Logic.Common.Constants;
+using Xunit;
+
+namespace Droid.Tests
+{
+    public class TextsTests
+    {
+        private static HostViewModel OpenDriversMenu()
+        {
+            var top = ActivityThread.Current.TopActivity;
+            top.SelectOptionsItem(new Android.Views.MenuItem(0, Android.Resource.Id.Home, 0, null));
+            var host = (HostViewModel)((MvvmCross.Views.IMvxView)top).ViewModel;
+            for (var waited = 0; waited < 300 && host.MainMenuOptions.Count == 0; waited++)
+            {
+                Android.OS.Looper.MainLooper?.RunPending();
+                System.Threading.Thread.Sleep(100);
+            }
+            return host;
+        }
+
+        [Fact]
+        public async Task TheMainListCountsShowTheirNumbersAndTheDriversMenuItsGroupsTitles()
+        {
+            await Phone.EnsureStartedAsync();
+            var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+            Phone.SignIn();
+
+            // The count of the selected services over the list's: "...: 0/6".
+            var list = Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.ServicesCount > 0).ServiceTypes[0];
+            var counts = Phone.View<Android.Widget.TextView>(Resource.Id.selectedServicesInfo, v => v.Text?.EndsWith($"0/{list.ServicesCount}") == true);
+            Assert.Equal(string.Format(texts.GetText("LabelTemplate_Item_AllServices_Main"), 0, list.ServicesCount), counts.Text);
+
+            // Each group of the driver's main menu has its text, not its category's name.
+            var host = OpenDriversMenu();
+            Assert.All(host.MainMenuOptions, g => Assert.False(string.IsNullOrEmpty(g.Text) || g.Text == g.Id, g.Id));
+
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_LOGOFF.ResourceKey));
+            Phone.WaitFor<LoginViewModel>();
+        }
+
+        [Fact]
+        public async Task TheMessagesPagesHaveTheirTitlesAndAUsualExpressionGoesIntoTheMessage()
+        {
+            await Phone.EnsureStartedAsync();
+            var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+            Phone.SignIn();
+            Phone.WaitFor<MainServicesViewModel>();
+
+            // The route's usual expression for messages, as the reference download adds it.
+            var expressions = (UsualExpressionsManager)await Mvx.IoCProvider.Resolve<IAsyncLoadableFactory<IUsualExpressionsManager>>().LoadAndGetInstanceAsync();
+            var expression = new UsualExpression { RecordUID = Guid.NewGuid(), Context = UsualExpressionContextEnum.Internal.GetStringVal(), Statement = "Vuelvo en diez minutos" };
+            await expressions.AddNewEntityAsync(expression);
+            try
+            {
+                var host = OpenDriversMenu();
+                host.ProcessOptionCommand.Execute(host.MainMenuOptions.First(g => g.Id == "InternalMessages").ChildrenAsObservable.First().Id);
+                var messages = Phone.WaitFor<MessagesViewModel>(m => m.RelaySubsets.Count == 2);
+                Assert.All(messages.RelaySubsets, p => Assert.NotEqual(p.Presentation.Key.ToString(), p.PageTitle));
+
+                // Usual Expressions lists them; the one picked is added to the new message.
+                Phone.Menu(texts.GetText(Constants.OPTIONBASE_USUALEXPRESSIONS.ResourceKey));
+                Phone.WaitFor<ListPickerViewModel>(p => p.Options?.Any(o => o.Value == expression.Statement) == true);
+                var picker = ((Android.Views.ViewGroup)ActivityThread.Current.TopActivity.ContentView).ChildViews.OfType<MvxRecyclerView>().Single();
+                picker.ViewHolders.First(h => h is IMvxRecyclerViewHolder row && ((KeyValuePair<string, string>)row.DataContext).Value == expression.Statement)
+                    .ItemView.PerformClick();
+                messages = Phone.WaitFor<MessagesViewModel>(m => m.CurrentPage?.NewRelayBody == expression.Statement);
+                messages.CurrentPage.NewRelayBody = "";
+            }
+            finally
+            {
+                await expressions.RemoveEntityAsync(expression.RecordUID);
+            }
+
+            Phone.LogOff();
+        }
+
+        [Fact]
+        public async Task AnUnknownCodeOnSelfAssignmentShowsTheCode()
+        {
+            await Phone.EnsureStartedAsync();
+            var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+            Phone.SignIn();
+            Phone.WaitFor<MainServicesViewModel>();
+
+            OpenDriversMenu().ProcessOptionCommand.Execute("AssignDeliveries");
+            Phone.WaitFor<SelfAssignViewModel>();
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_BARCODE.ResourceKey));
+            for (var waited = 0; waited < 300 && !ZXing.Mobile.MobileBarcodeScanner.IsScanning; waited++)
+            {
+                Android.OS.Looper.MainLooper?.RunPending();
+                System.Threading.Thread.Sleep(100);
+            }
+            ZXing.Mobile.MobileBarcodeScanner.Deliver("12345");
+
+            var dialog = Phone.WaitForDialog();
+            Assert.Equal(string.Format(texts.GetText("Label_Message_InvalidCode"), "12345"), dialog.MessageText);
+            dialog.ClickButton((int)DialogButtonType.Positive);
+
+            // Leaving the self-assignment for the log off asks first.
+            OpenDriversMenu();
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_LOGOFF.ResourceKey));
+            Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
+            Phone.WaitFor<LoginViewModel>();
+        }
+    }
+}
