@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Business.Tests;
@@ -16,9 +17,11 @@ namespace Presentation.Tests
         public async Task APickUpAsKept_IsListedAmongTheFinishedPickings()
         {
             await TestEnvironment.EnsureInitializedAsync();
+            // The group of today's operations is named by its text, whatever another test left registered.
+            TestSetup.Reset(new Dictionary<string, string> { ["Label_Item_Group_Date_Today"] = "Hoy" });
             // A pick-up is kept under the operation PickingService finishes it with.
             var operationId = Guid.NewGuid();
-            await MobileOperationsList.Instance.AddOperationAsync(OperationTypeEnum.FinishSeviceAndAffectedVolumes, new UploadOperation(new MobileOperationFinalizeServiceModel()), operationId);
+            await MobileOperationsList.Instance.AddOperationAsync(OperationTypeEnum.FinishSeviceAndAffectedVolumes, new UploadOperation(new MobileOperationFinalizeServiceModel()), operationId, DateTime.Now, false);
 
             var history = new OperationsHistoryPresentation("history-tests");
             await history.InitializeAsync();
