@@ -15,6 +15,8 @@ namespace PelviDor.Server
         private const string TaskType = "2";
         private const string InternalMessageType = "1";
         private const string ScheduleType = "12";
+        private const string FranchiseServiceType = "6";
+        private const string MyFranchiseRecipient = "00000";
 
         /// <summary>
         /// Applies one uploaded operation and tells what it changed.
@@ -40,11 +42,13 @@ namespace PelviDor.Server
                         Value(parameters, "TaskId"));
                 case "Message":
                     // A sent message carries its text in the operation's details and its recipient
-                    // in the information; it is kept for the sender.
-                    return AddMessage(store, caller, InternalMessageType, Value(parameters, "SendToEveryone") == "1" ? null : caller.UserID,
-                        Value(parameters, "MessageText") ?? ServerStore.Text(operation, "Detail"), Value(parameters, "MessageId"));
+                    // in the information: "00000" is the sender's franchise, kept for each of its
+                    // drivers; none is everyone, of every franchise.
+                    return AddMessage(store, caller, InternalMessageType, null,
+                        Value(parameters, "MessageText") ?? ServerStore.Text(operation, "Detail"), Value(parameters, "MessageId"),
+                        ServerStore.Text(operation, "Information") == MyFranchiseRecipient ? caller.FranchiseID : null);
                 case "TaskState":
-                    return ChangeTaskState(store, caller, Value(parameters, "TaskId"), Value(parameters, "State"));
+                    return ChangeTaskState(store, caller, Value(parameters, "TaskId"), Value(parameters, "State"), Value(parameters, "Notes"));
                 case "MessageRead":
                     return Value(parameters, "DeleteDate") != null
                         ? ChangeMessage(store, caller, Value(parameters, "MessageId"), "Deleted", "true")
@@ -53,11 +57,23 @@ namespace PelviDor.Server
                 case "VehicleExit":
                     return ChangeSchedule(store, caller, kind, parameters);
                 case "ExtraRoute":
-                    return AddSchedule(store, caller, Value(parameters, "ExtraRouteId"), Value(parameters, "ExtraRouteName"), Value(parameters, "ExtraRouteServiceTypeId"),
-                        Value(parameters, "ExtraRouteVehicleTypeId"), Value(parameters, "PredictedEnterDate"), Value(parameters, "PredictedExitDate"), Value(parameters, "ExtraRouteProviderLicensePlate"), "", "");
+                    // The app sends one operation for each stop of the route (its own platform's
+                    // first, under the schedule's id) and its code without the leading "D": the
+                    // route is one schedule, kept under the app's id; the other stops add none.
+                    var route = "D" + Value(parameters, "ExtraRouteId");
+                    if (FindSchedule(store, caller, null, route) != null)
+                    {
+                        return $"schedule {route} stop at {Value(parameters, "ExtraRoutePlatformCode")} kept";
+                    }
+                    return AddSchedule(store, caller, route, Value(parameters, "ExtraRouteName"), Value(parameters, "ExtraRouteServiceTypeId"),
+                        Value(parameters, "ExtraRouteVehicleTypeId"), Value(parameters, "PredictedEnterDate"), Value(parameters, "PredictedExitDate"), Value(parameters, "ExtraRouteProviderLicensePlate"), "", "",
+                        Value(parameters, "ExtraRouteRecordUid"));
                 case "AddVehicle":
-                    return AddSchedule(store, caller, Value(parameters, "RouteId"), Value(parameters, "RouteName"), "0",
-                        Value(parameters, "VehicleType"), Value(parameters, "EntryDate"), "", Value(parameters, "LicensePlate"), "0", Value(parameters, "EntryDate"));
+                    // A franchise vehicle's schedule is of the franchise service type, as the app
+                    // keeps it, under the app's id.
+                    return AddSchedule(store, caller, Value(parameters, "RouteId"), Value(parameters, "RouteName"), FranchiseServiceType,
+                        Value(parameters, "VehicleType"), Value(parameters, "EntryDate"), "", Value(parameters, "LicensePlate"), "0", Value(parameters, "EntryDate"),
+                        Value(parameters, "RecordUid"));
                 case "G3":
                     var captureId = Value(parameters, "CaptureID") ?? "";
                     store.Section("G3Answers")[captureId] = new JsonObject
@@ -125,6 +141,15 @@ namespace PelviDor.Server
                     service["AssignedMessengerID"] = "";
                     change = "is unassigned";
                     break;
+                case "Regression":
+                    // The service goes back to the state the driver chose (its G3 code).
+                    service["RegressionState"] = Value(parameters, "G3code");
+                    change = $"regressed to {Value(parameters, "G3code")}";
+                    break;
+                case "Removed":
+                    // The device tells that a service the download no longer lists (finished,
+                    // cancelled or given to another driver) left it; the service stays as it is.
+                    return $"service {number} left the device of {Value(parameters, "Messenger") ?? caller.UserID}";
                 case "Position":
                     if (!double.TryParse(Value(parameters, "Latitude"), NumberStyles.Float, CultureInfo.InvariantCulture, out var latitude)
                         || !double.TryParse(Value(parameters, "Longitude"), NumberStyles.Float, CultureInfo.InvariantCulture, out var longitude))
@@ -147,7 +172,8 @@ namespace PelviDor.Server
         /// A task or message made on the device keeps the device's id (AppID), by which its later
         /// changes name it; the sender's device already holds it, so it is not sent back there.
         /// </summary>
-        private static string AddMessage(ServerStore store, Caller caller, string messageType, string userId, string text, string appId = null)
+        private static string AddMessage(ServerStore store, Caller caller, string messageType, string userId, string text, string appId = null,
+                                         string franchiseId = "", string recordUid = null)
         {
             var messages = store.Array("UserMessages");
             var id = messages.OfType<JsonObject>().Select(m => int.TryParse(ServerStore.Text(m, "ID"), out var n) ? n : 0).DefaultIfEmpty().Max() + 1;
@@ -155,14 +181,15 @@ namespace PelviDor.Server
             {
                 ["MessageType"] = messageType,
                 ["ID"] = id.ToString(),
-                ["FranchiseID"] = caller.FranchiseID,
+                ["FranchiseID"] = franchiseId == "" ? caller.FranchiseID : franchiseId,
                 ["UserID"] = userId,
                 ["Text"] = text ?? "",
                 ["SentBy"] = caller.UserID,
-                ["AppID"] = appId
+                ["AppID"] = appId,
+                ["RecordUID"] = recordUid
             };
             messages.Add(message);
-            return $"{(messageType == TaskType ? "task" : "message")} {id} kept for {userId ?? "everyone"}";
+            return $"{(messageType == TaskType ? "task" : "message")} {id} kept for {userId ?? (franchiseId == null ? "everyone" : "the drivers of " + message["FranchiseID"])}";
         }
 
         private static string ChangeMessage(ServerStore store, Caller caller, string id, string field, string value)
@@ -179,9 +206,9 @@ namespace PelviDor.Server
         }
 
         /// <summary>
-        /// The task's new state is the fourth field of its text.
+        /// The task's new state is the fourth field of its text, the driver's notes the fifth.
         /// </summary>
-        private static string ChangeTaskState(ServerStore store, Caller caller, string id, string state)
+        private static string ChangeTaskState(ServerStore store, Caller caller, string id, string state, string notes)
         {
             var task = FindMessage(store, caller, id);
             if (task == null)
@@ -194,9 +221,10 @@ namespace PelviDor.Server
                 fields.Add("");
             }
             fields[3] = state ?? "";
+            fields[4] = notes ?? fields[4];
             task["Text"] = string.Join("|", fields);
             store.Touch(SyncEndpoints.MessageUid(task));
-            return $"task {id} is in state {state}";
+            return $"task {id} is in state {state}" + (notes == null ? "" : $", notes \"{notes}\"");
         }
 
         /// <summary>
@@ -225,11 +253,7 @@ namespace PelviDor.Server
         /// </summary>
         private static string ChangeSchedule(ServerStore store, Caller caller, string kind, JsonObject parameters)
         {
-            var scheduleId = Value(parameters, "VehicleScheduleId");
-            var routeCode = Value(parameters, "VehicleRouteCode");
-            var schedule = store.Array("UserMessages").OfType<JsonObject>()
-                .Where(m => ServerStore.Text(m, "MessageType") == ScheduleType && ServerStore.Text(m, "FranchiseID") == caller.FranchiseID)
-                .FirstOrDefault(m => ServerStore.Text(m, "ID") == scheduleId || ServerStore.Text(m, "Text")?.Split('|')[0] == routeCode);
+            var schedule = FindSchedule(store, caller, Value(parameters, "VehicleScheduleId"), Value(parameters, "VehicleRouteCode"));
             if (schedule == null)
             {
                 return null;
@@ -247,11 +271,22 @@ namespace PelviDor.Server
             return $"schedule {fields[0]} {(kind == "VehicleEntry" ? "entered" : "left")} at {now}";
         }
 
+        private static JsonObject FindSchedule(ServerStore store, Caller caller, string scheduleId, string routeCode)
+        {
+            return store.Array("UserMessages").OfType<JsonObject>()
+                .Where(m => ServerStore.Text(m, "MessageType") == ScheduleType && ServerStore.Text(m, "FranchiseID") == caller.FranchiseID)
+                .FirstOrDefault(m => ServerStore.Text(m, "ID") == scheduleId || ServerStore.Text(m, "Text")?.Split('|')[0] == routeCode);
+        }
+
+        /// <summary>
+        /// A schedule the device made is kept under the device's record id, so the next download
+        /// updates the device's own copy rather than adding a second one.
+        /// </summary>
         private static string AddSchedule(ServerStore store, Caller caller, string route, string description, string serviceType, string vehicleType,
-                                          string enter, string exit, string plate, string active, string entered)
+                                          string enter, string exit, string plate, string active, string entered, string recordUid)
         {
             var text = string.Join("|", route, description, serviceType ?? "0", vehicleType ?? "0", enter ?? DateTime.Now.ToString("s"), exit ?? "", "", plate ?? "", active, "", entered ?? "", caller.UserName);
-            AddMessage(store, caller, ScheduleType, caller.UserID, text);
+            AddMessage(store, caller, ScheduleType, caller.UserID, text, null, "", recordUid);
             return $"schedule {route} added";
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the company's server written for this project: a small ASP.NET server on 127.0.0.1
-// that answers the calls of RemoteStore, MobilePaymentRemoteStore (027) and CourierService (021)
+// that answers the calls of RemoteStore, MobilePaymentRemoteStore (027), CourierService (021) and
+// AppCenterManager (015)
 // from its own data file (server-data.json) and keeps what the app uploads (StateFile).
 // Settings (command line "--Port 5080", environment or appsettings.json): Port (0 picks a free one),
 // PathBase (the path of the app's server address, also answered without it), DataFile, StateFile.
@@ -63,6 +64,7 @@ namespace PelviDor.Server
             SyncEndpoints.Map(app, store);
             PaymentEndpoints.Map(app, store);
             CourierEndpoints.Map(app, store);
+            AppCenterEndpoints.Map(app, store);
             return app;
         }
     }

@@ -9,6 +9,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 
 namespace PelviDor.Server
 {
@@ -19,7 +20,10 @@ namespace PelviDor.Server
         private static readonly string[] _objectSections = { "Versions", "Snapshots", "PushRegistrations", "UsersGps", "Orders", "CourierTokens", "Deposits", "OperationKinds", "StatisticsSent", "G3Answers" };
         private static readonly string[] _arraySections = { "Franchises", "Users", "Devices", "Services", "ReferenceRecords", "UserMessages", "Operations", "Files", "CourierClients", "CourierBoxes", "PaymentProviders" };
 
+        private static readonly Regex _dateToken = new Regex(@"\{Today(?<offset>[+-]\d+)?(?::(?<format>[^}]+))?\}");
+
         private readonly string _stateFile;
+        private readonly DateTime _started = DateTime.UtcNow;
 
         public ServerStore(string dataFile, string stateFile)
         {
@@ -78,6 +82,11 @@ namespace PelviDor.Server
         /// The franchise's day, in its time zone (as FranchiseDate answers).
         /// </summary>
         public DateTime Today(string franchiseId) => FranchiseTime(franchiseId, DateTime.UtcNow).Date;
+
+        /// <summary>
+        /// The franchise's day when the server started, which the data's dates are relative to.
+        /// </summary>
+        public DateTime StartDay(string franchiseId) => FranchiseTime(franchiseId, _started).Date;
 
         public DateTime FranchiseTime(string franchiseId, DateTime utc)
         {
@@ -202,6 +211,28 @@ namespace PelviDor.Server
         }
 
         #endregion
+
+        /// <summary>
+        /// A copy of the record whose texts have "{Today}", "{Today-1}", "{Today+1}", ... (a day
+        /// relative to <paramref name="day"/>, written yyyy-MM-dd, or in the format given after a
+        /// colon, e.g. "{Today+1:yyyyMMdd}") replaced by that day; a record without them is
+        /// returned as it is.
+        /// </summary>
+        public static JsonObject WithDates(JsonObject item, DateTime day)
+        {
+            if (!item.Any(p => p.Value?.GetValueKind() == JsonValueKind.String && p.Value.GetValue<string>().Contains("{Today")))
+            {
+                return item;
+            }
+            var copy = item.DeepClone().AsObject();
+            foreach (var name in copy.Where(p => p.Value?.GetValueKind() == JsonValueKind.String).Select(p => p.Key).ToList())
+            {
+                copy[name] = _dateToken.Replace(copy[name].GetValue<string>(), m => day
+                    .AddDays(m.Groups["offset"].Success ? int.Parse(m.Groups["offset"].Value) : 0)
+                    .ToString(m.Groups["format"].Success ? m.Groups["format"].Value : "yyyy-MM-dd"));
+            }
+            return copy;
+        }
 
         public static string Text(JsonObject item, string name)
         {

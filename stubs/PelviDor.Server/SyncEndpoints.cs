@@ -51,7 +51,7 @@ namespace PelviDor.Server
                                     && !_finalStates.Contains(ServerStore.Text(s, "CurrentState"))
                                     && (ServerStore.Text(s, "AssignedMessengerID") == caller.UserID
                                         || (withUnassigned && string.IsNullOrEmpty(ServerStore.Text(s, "AssignedMessengerID")))))
-                        .Select(s => (ServiceUid(s), s));
+                        .Select(s => (ServiceUid(s), ServerStore.WithDates(s, store.StartDay(caller.FranchiseID))));
                     var download = store.Diff(ServerStore.Text(request, "LastSnapshotID"), visible);
                     store.Save();
                     return Json(download.ToResponse("NewServices", "UpdatedServices", "DeletedServices"));
@@ -70,12 +70,12 @@ namespace PelviDor.Server
                     var visible = store.Array("ReferenceRecords").OfType<JsonObject>()
                         .Where(r => IsFor(r, "FranchiseID", caller.FranchiseID) && IsFor(r, "Platform", platform.ToString()))
                         .Select(r => (ServerStore.RecordUid(r, $"reference/{ServerStore.Text(r, "MessageType")}/{ServerStore.Text(r, "ID")}/{ServerStore.Text(r, "FranchiseID")}"),
-                                      ReferenceRecord(r, serverUrl)))
+                                      ServerStore.WithDates(ReferenceRecord(r, serverUrl), store.StartDay(caller.FranchiseID))))
                         .GroupBy(r => r.Item1)
                         .Select(g => g.Last())
                         .Concat(store.Array("Users").OfType<JsonObject>()
                             .Where(u => ServerStore.Text(u, "FranchiseID") == caller.FranchiseID)
-                            .Select(u => CredentialsRecord(u)));
+                            .Select(u => CredentialsRecord(ServerStore.WithDates(u, store.StartDay(caller.FranchiseID)))));
                     var download = store.Diff(ServerStore.Text(request, "LastSnapshotID"), visible);
                     var response = download.ToResponse("NewMessages", "UpdatedMessages", "DeletedMessages");
                     response["TerminalValidation"] = store.TerminalValidation(caller, caller.DeviceID, null);
@@ -91,12 +91,12 @@ namespace PelviDor.Server
                 lock (store.Lock)
                 {
                     KeepGps(store, caller, request);
-                    // A message the driver deleted is no longer sent, nor one its device made; the
-                    // day's statistics follow.
+                    // A message the driver deleted is no longer sent, nor one its device made; one
+                    // without a franchise is for every franchise; the day's statistics follow.
                     var visible = store.Array("UserMessages").OfType<JsonObject>()
-                        .Where(m => ServerStore.Text(m, "FranchiseID") == caller.FranchiseID && IsFor(m, "UserID", caller.UserID) && ServerStore.Text(m, "Deleted") != "true"
+                        .Where(m => IsFor(m, "FranchiseID", caller.FranchiseID) && IsFor(m, "UserID", caller.UserID) && ServerStore.Text(m, "Deleted") != "true"
                                     && !(ServerStore.Text(m, "AppID") != null && ServerStore.Text(m, "SentBy") == caller.UserID))
-                        .Select(m => (MessageUid(m), WithDates(m, store.Today(caller.FranchiseID))))
+                        .Select(m => (MessageUid(m), ServerStore.WithDates(m, store.StartDay(caller.FranchiseID))))
                         .Concat(DailyStatistics.For(store, caller));
                     var download = store.Diff(ServerStore.Text(request, "LastSnapshotID"), visible);
                     store.Save();
@@ -116,7 +116,7 @@ namespace PelviDor.Server
                     if (service != null)
                     {
                         var uid = ServiceUid(service);
-                        answer = service.DeepClone().AsObject();
+                        answer = ServerStore.WithDates(service, store.StartDay(ServerStore.Text(service, "AssignedFranchiseID"))).DeepClone().AsObject();
                         answer["RecordUID"] = uid;
                         answer["RowVersion"] = ServerStore.RowVersion(store.VersionOf(uid));
                     }
@@ -258,24 +258,6 @@ namespace PelviDor.Server
                 ["ID"] = ServerStore.Text(record, "ID"),
                 ["Text"] = ServerStore.Text(record, "Text")?.Replace("{ServerUrl}", serverUrl)
             };
-        }
-
-        /// <summary>
-        /// "{Today}", "{Today-1}" and "{Today+1}" in a message's text become the franchise's date
-        /// (yyyy-MM-dd), so schedules and tasks fall around the day the server runs.
-        /// </summary>
-        private static JsonObject WithDates(JsonObject message, DateTime today)
-        {
-            var text = ServerStore.Text(message, "Text");
-            if (text == null || !text.Contains("{Today"))
-            {
-                return message;
-            }
-            var copy = message.DeepClone().AsObject();
-            copy["Text"] = text.Replace("{Today-1}", today.AddDays(-1).ToString("yyyy-MM-dd"))
-                               .Replace("{Today+1}", today.AddDays(1).ToString("yyyy-MM-dd"))
-                               .Replace("{Today}", today.ToString("yyyy-MM-dd"));
-            return copy;
         }
 
         /// <summary>

@@ -1,6 +1,8 @@
+using System.Linq;
 using System.Threading.Tasks;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using MvvmCross;
+using PelviDor.Mobile.Application.Core.Services.ALVIVODetailItems;
 using PelviDor.Mobile.Application.Core.ViewModels.Anomalies;
 using PelviDor.Mobile.Application.Droid;
 using PelviDor.Mobile.Application.ViewModels;
@@ -22,7 +24,12 @@ namespace Droid.Tests
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_ADDINCIDENT.ResourceKey));
             Phone.WaitFor<AnomalySelectionViewModel>();
             Phone.Row<Android.Support.V7.Widget.RecyclerView>(Resource.Id.anomalies, item => item != null).PerformClick();
-            Phone.WaitFor<AnomalyViewModel>();
+            var incident = Phone.WaitFor<AnomalyViewModel>(a => a.DetailItems?.OfType<ALVIVODetailItemList>().Any(l => l.Options?.Any() == true) == true);
+
+            // Motivo is a mandatory list: the driver picks one of its options before accepting.
+            var motivo = incident.DetailItems.OfType<ALVIVODetailItemList>().Single();
+            Assert.False(motivo.IsValid());
+            motivo.OptionClickCommand.Execute(motivo.Options.Single(o => o.Key == "Local cerrado"));
 
             // The incident is saved and its screen gives way to the main list.
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_CONFIRM.ResourceKey));

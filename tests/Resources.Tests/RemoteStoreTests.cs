@@ -90,13 +90,13 @@ namespace Resources.Tests
                 UserName = UserName, Password = Password, DeviceID = Device, Operations = new System.Collections.Generic.List<MobileOperation>
                 {
                     Operation(OperationTypeEnum.TaskMessageAdded, new { taskId, subject = "Llamar al cliente", recipient = UserName, state = 2 }),
-                    Operation(OperationTypeEnum.TaskMessageFinalized, new { taskId, state = 9 })
+                    Operation(OperationTypeEnum.TaskMessageFinalized, new { taskId, state = 9, notes = "Llamado a las 10" })
                 }
             });
             var messages = await _store.GetUserMessagesAsync(new UserMessagesRequest { UserName = UserName, Password = Password, DeviceID = Device, UserID = "00042", FranchiseID = "00101" });
 
             Assert.DoesNotContain(messages.NewMessages, m => m.Text.StartsWith("Llamar al cliente"));
-            Assert.Contains(_server.Store.Array("UserMessages"), m => ServerStore.Text(m.AsObject(), "Text") == "Llamar al cliente|||9|");
+            Assert.Contains(_server.Store.Array("UserMessages"), m => ServerStore.Text(m.AsObject(), "Text") == "Llamar al cliente|||9|Llamado a las 10");
         }
 
         [Fact]
