@@ -11,9 +11,9 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Assistants
 
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
-        IncomingPackage = 3,
-        Delivery = 4,
-        Picking = 5,
+        IncomingPackage = Capture1,
+        Delivery = Capture2,
+        Picking = Capture3,
         Header = 6,
         SecondaryLabel = 7,
         Slipper = 8,
