@@ -6,6 +6,7 @@ using JalvaNex.Plugins.Media.Core;
 using JalvaNex.Plugins.Sms.Core;
 using MvvmCross;
 using PelviDor.Mobile.Application.ViewModels;
+using PelviDor.Mobile.Libraries.Interfaces.Common;
 using PelviDor.Mobile.Plugins.BitmapCreator;
 using Xunit;
 
@@ -26,6 +27,8 @@ namespace Droid.Tests
             Assert.EndsWith(".Droid", Mvx.IoCProvider.Resolve<IMediaPicker>().GetType().Assembly.GetName().Name);
             Assert.EndsWith(".Droid", Mvx.IoCProvider.Resolve<ISmsManager>().GetType().Assembly.GetName().Name);
             Assert.EndsWith(".Droid", Mvx.IoCProvider.Resolve<IBitmapCreator>().GetType().Assembly.GetName().Name);
+            // The version Setup reports is the manifest's, which the data's minimum version is checked against.
+            Assert.Equal("4.2.0.0", Mvx.IoCProvider.Resolve<IAppInfo>().AppVersion);
         }
     }
 }
