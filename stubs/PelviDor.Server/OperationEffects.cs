@@ -57,11 +57,12 @@ namespace PelviDor.Server
                 case "VehicleExit":
                     return ChangeSchedule(store, caller, kind, parameters);
                 case "ExtraRoute":
-                    // The app sends one operation for each stop of the route (its own platform's
-                    // first, under the schedule's id) and its code without the leading "D": the
-                    // route is one schedule, kept under the app's id; the other stops add none.
+                    // The app sends one operation for each stop of the route and its code without
+                    // the leading "D": the route is one schedule, the stop at the driver's own
+                    // platform (whose code is the franchise), kept under the app's id; the other
+                    // stops add none.
                     var route = "D" + Value(parameters, "ExtraRouteId");
-                    if (FindSchedule(store, caller, null, route) != null)
+                    if (Value(parameters, "ExtraRoutePlatformCode") != caller.FranchiseID)
                     {
                         return $"schedule {route} stop at {Value(parameters, "ExtraRoutePlatformCode")} kept";
                     }
