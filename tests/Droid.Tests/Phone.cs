@@ -215,8 +215,10 @@ namespace Droid.Tests
         /// </summary>
         public static void SignIn()
         {
-            if (TopViewModel() is LoginViewModel login)
+            if (TopViewModel() is LoginViewModel)
             {
+                // The login clears the password as it initializes: the driver types once it has.
+                var login = WaitFor<LoginViewModel>(l => l.InitializeTask?.IsCompleted != false);
                 login.User = "0010100042";
                 login.Password = "ruta42";
                 Menu("Continuar");
