@@ -644,7 +644,33 @@ namespace Android.Views
 
         #region Input
 
-        public event EventHandler Click;
+        /// <summary>
+        /// The Click handlers are the view's one click listener, as on Android: adding one replaces
+        /// a listener set with SetOnClickListener, and setting a listener replaces the handlers.
+        /// </summary>
+        public event EventHandler Click
+        {
+            add
+            {
+                var handlers = _clickListener as ClickHandlers ?? new ClickHandlers();
+                handlers.Handlers += value;
+                SetOnClickListener(handlers);
+            }
+            remove
+            {
+                if (_clickListener is ClickHandlers handlers)
+                {
+                    handlers.Handlers -= value;
+                }
+            }
+        }
+
+        sealed class ClickHandlers : Java.Lang.Object, IOnClickListener
+        {
+            public EventHandler Handlers;
+
+            public void OnClick(View v) => Handlers?.Invoke(v, EventArgs.Empty);
+        }
 
         public event EventHandler<LongClickEventArgs> LongClick;
 
@@ -672,27 +698,21 @@ namespace Android.Views
             _longClickListener = l;
         }
 
-        public bool HasOnClickListeners => _clickListener != null || Click != null;
+        public bool HasOnClickListeners => _clickListener != null;
 
-        /// <summary>A click: the listener and the Click handlers run (nothing runs on a disabled view).</summary>
+        /// <summary>A click: the click listener runs (nothing runs on a disabled view).</summary>
         public virtual bool PerformClick()
         {
             if (!Enabled)
             {
                 return false;
             }
-            var handled = false;
-            if (_clickListener != null)
+            if (_clickListener == null)
             {
-                _clickListener.OnClick(this);
-                handled = true;
+                return false;
             }
-            if (Click != null)
-            {
-                Click(this, EventArgs.Empty);
-                handled = true;
-            }
-            return handled;
+            _clickListener.OnClick(this);
+            return true;
         }
 
         public virtual bool PerformLongClick()
