@@ -37,8 +37,10 @@ namespace AndroidHost
   check <view> [on|off]        tick the check box or switch (or set it)
   menu [n]                     list the options menu, or select its item n; home presses the home button
   answer <positive|negative|neutral|item n>   answer the open dialog
+  date <yyyy-mm-dd> | time <hh:mm>   set the open date or time picker (then answer positive)
   back | background | foreground
-  scan <code> [camera|honeywell|datawedge|datalogic|dorrora]   read a barcode (default: the scanner the app uses)
+  scan <code> [camera|honeywell|datawedge|datalogic|dorrora] [symbology]   read a barcode (default: the scanner
+                               the app uses; the symbology as ZXing names it, default CODE_128, e.g. QR_CODE)
   gps <latitude> <longitude>   set the position
   photo | cancel               take the picture the app asked the camera for, or back out of the camera
   search <text>                type into the places search the app shows, which lists what it finds
@@ -86,6 +88,17 @@ namespace AndroidHost
                     _shown.Add("[camera] the app opened the camera: type photo or cancel");
                 }
                 return true;
+            };
+            // The app ends its process (Process.KillProcess): so does the host; when the app set an
+            // alarm to start its launcher activity (a restart, as after a channel change), with the
+            // exit code that has run.sh start a fresh process.
+            ActivityThread.Current.ProcessKilled += (sender, e) =>
+            {
+                var launcher = ActivityThread.Current.LauncherActivity()?.FullName;
+                var restart = AlarmManager.Scheduled.Any(a => a.Intent?.Component?.ClassName == launcher);
+                Console.WriteLine(restart ? "=== the app ended its process; its alarm starts it again in a fresh one" : "=== the app ended its process");
+                Console.Out.Flush();
+                Environment.Exit(restart ? Program.RestartExitCode : 0);
             };
             Plugin.Media.MediaImplementation.CameraOpened += (sender, e) =>
             {
@@ -198,6 +211,10 @@ namespace AndroidHost
                     return true;
                 case "answer":
                     Answer(rest);
+                    return true;
+                case "date":
+                case "time":
+                    Pick(verb, rest);
                     return true;
                 case "back":
                     ActivityThread.Current.Back();
@@ -370,6 +387,15 @@ namespace AndroidHost
                     .Where(b => b.Button.Visibility == ViewStates.Visible && b.Button.Text != null)
                     .Select(b => $"{b.Item1} \"{b.Button.Text}\"");
                 text.Append(" buttons: " + string.Join(", ", buttons));
+            }
+            switch (dialog)
+            {
+                case DatePickerDialog date:
+                    text.Append($" date {date.DatePicker.Year:D4}-{date.DatePicker.Month + 1:D2}-{date.DatePicker.DayOfMonth:D2}");
+                    break;
+                case TimePickerDialog time:
+                    text.Append($" time {time.TimePicker.Hour:D2}:{time.TimePicker.Minute:D2}");
+                    break;
             }
             return text.ToString();
         }
@@ -635,39 +661,69 @@ namespace AndroidHost
         }
 
         /// <summary>
+        /// Sets the open date picker (yyyy-mm-dd) or time picker (hh:mm), as a person turns its wheels.
+        /// </summary>
+        private static void Pick(string kind, string value)
+        {
+            var dialog = Dialog.Open.LastOrDefault(d => d.IsShowing);
+            var culture = System.Globalization.CultureInfo.InvariantCulture;
+            switch (dialog)
+            {
+                case DatePickerDialog date when kind == "date":
+                    var day = DateTime.ParseExact(value ?? string.Empty, "yyyy-MM-dd", culture);
+                    date.UpdateDate(day.Year, day.Month - 1, day.Day);
+                    break;
+                case TimePickerDialog time when kind == "time":
+                    var hour = TimeSpan.ParseExact(value ?? string.Empty, "h\\:mm", culture);
+                    time.UpdateTime(hour.Hours, hour.Minutes);
+                    break;
+                default:
+                    throw new InvalidOperationException($"No {kind} picker is open.");
+            }
+        }
+
+        /// <summary>
         /// The barcode goes to the scanner the app uses: a camera scan that waits, the claimed
         /// Honeywell readers, the DataWedge profile the app set up, else the Datalogic and Dorrora
-        /// devices' listeners. Naming a scanner sends it there only.
+        /// devices' listeners. Naming a scanner sends it there only. The symbology (as ZXing names it,
+        /// CODE_128 by default) goes to each scanner under its own name for it.
         /// </summary>
         private static void Scan(string text)
         {
-            var parts = (text ?? throw new ArgumentException("scan <code> [scanner]")).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            var parts = (text ?? throw new ArgumentException("scan <code> [scanner] [symbology]")).Split(' ', StringSplitOptions.RemoveEmptyEntries);
             var code = parts[0];
-            switch (parts.Length > 1 ? parts[1] : null)
+            var scanners = new[] { "camera", "honeywell", "datawedge", "datalogic", "dorrora" };
+            var format = Enum.Parse<ZXing.BarcodeFormat>(parts.Skip(1).FirstOrDefault(p => !scanners.Contains(p)) ?? "CODE_128", true);
+            // Datalogic's and DataWedge's names: QRCODE, LABEL-TYPE-QRCODE; Honeywell's: its constant Qr.
+            var name = format.ToString().Replace("_", string.Empty);
+            var honeywell = (uint?)typeof(Honeywell.AIDC.CrossPlatform.BarcodeSymbologies).GetFields()
+                .FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase) || string.Equals(f.Name + "CODE", name, StringComparison.OrdinalIgnoreCase))
+                ?.GetValue(null) ?? Honeywell.AIDC.CrossPlatform.BarcodeSymbologies.Code128;
+            switch (parts.Skip(1).FirstOrDefault(scanners.Contains))
             {
                 case "camera":
-                    ZXing.Mobile.MobileBarcodeScanner.Deliver(code);
+                    ZXing.Mobile.MobileBarcodeScanner.Deliver(code, format);
                     return;
                 case "honeywell":
-                    Honeywell.AIDC.HoneywellScanner.Scan(code);
+                    Honeywell.AIDC.HoneywellScanner.Scan(code, honeywell);
                     return;
                 case "datawedge":
-                    Symbol.DataWedge.DataWedgeService.Scan(code);
+                    Symbol.DataWedge.DataWedgeService.Scan(code, "LABEL-TYPE-" + name);
                     return;
                 case "datalogic":
-                    Com.Datalogic.DatalogicScanner.Scan(code);
+                    Com.Datalogic.DatalogicScanner.Scan(code, name);
                     return;
                 case "dorrora":
                     Android.Barcode.Device.DorroraScanner.Scan(code);
                     return;
             }
-            if ((ZXing.Mobile.MobileBarcodeScanner.IsScanning && ZXing.Mobile.MobileBarcodeScanner.Deliver(code))
-                || Honeywell.AIDC.HoneywellScanner.Scan(code) > 0
-                || Symbol.DataWedge.DataWedgeService.Scan(code))
+            if ((ZXing.Mobile.MobileBarcodeScanner.IsScanning && ZXing.Mobile.MobileBarcodeScanner.Deliver(code, format))
+                || Honeywell.AIDC.HoneywellScanner.Scan(code, honeywell) > 0
+                || Symbol.DataWedge.DataWedgeService.Scan(code, "LABEL-TYPE-" + name))
             {
                 return;
             }
-            Com.Datalogic.DatalogicScanner.Scan(code);
+            Com.Datalogic.DatalogicScanner.Scan(code, name);
             Android.Barcode.Device.DorroraScanner.Scan(code);
         }
 

@@ -3,6 +3,7 @@
 # on 127.0.0.1 and the app through the host example, which sends the app's HTTP to that server.
 # Usage: stubs/AndroidHost/run.sh [--fresh]   (--fresh: a new install, the app's data and the server's
 # changes are dropped). Port: PELVIDOR_SERVER_PORT (default 5080). Input: typed lines, or a file piped in.
+# When the app ends its process to be started again (the host exits with 75), a fresh process starts it.
 set -euo pipefail
 cd "$(dirname "$0")/../.."
 port="${PELVIDOR_SERVER_PORT:-5080}"
@@ -22,4 +23,9 @@ for _ in $(seq 100); do
     fi
     sleep 0.2
 done
-dotnet stubs/AndroidHost/bin/Debug/net10.0/AndroidHost.dll --data "$run/AppData" --server "http://127.0.0.1:$port"
+status=75
+while [ "$status" = 75 ]; do
+    status=0
+    dotnet stubs/AndroidHost/bin/Debug/net10.0/AndroidHost.dll --data "$run/AppData" --server "http://127.0.0.1:$port" || status=$?
+done
+exit "$status"

@@ -232,12 +232,17 @@ namespace Android.App
             return null;
         }
 
-        /// <summary>The launcher activity: the activity whose IntentFilter has MAIN and LAUNCHER.</summary>
-        public static Type FindLauncherActivity(System.Reflection.Assembly assembly)
+        /// <summary>The launcher activity: [Activity(MainLauncher = true)] or the activity whose IntentFilter has MAIN and LAUNCHER.</summary>
+        public static Type FindLauncherActivity(System.Reflection.Assembly assembly) => assembly.GetTypes().FirstOrDefault(IsLauncher);
+
+        /// <summary>The app's launcher activity, among the loaded assemblies.</summary>
+        public Type LauncherActivity() => AppTypes().FirstOrDefault(IsLauncher);
+
+        static bool IsLauncher(Type t)
         {
-            return assembly.GetTypes().FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t)
+            return typeof(Activity).IsAssignableFrom(t)
                 && (t.GetCustomAttributes(typeof(ActivityAttribute), false).Cast<ActivityAttribute>().Any(a => a.MainLauncher)
-                    || t.GetCustomAttributes(typeof(IntentFilterAttribute), false).Cast<IntentFilterAttribute>().Any(f => f.Actions.Contains(Intent.ActionMain) && (f.Categories ?? new string[0]).Contains(Intent.CategoryLauncher))));
+                    || t.GetCustomAttributes(typeof(IntentFilterAttribute), false).Cast<IntentFilterAttribute>().Any(f => f.Actions.Contains(Intent.ActionMain) && (f.Categories ?? new string[0]).Contains(Intent.CategoryLauncher)));
         }
 
         /// <summary>Starts an activity of the given type and runs it up to resumed.</summary>
@@ -283,6 +288,10 @@ namespace Android.App
                 if (intent.Action == null)
                 {
                     return null;
+                }
+                if (intent.Action == Intent.ActionMain)
+                {
+                    return LauncherActivity();
                 }
                 return AppTypes().FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t)
                     && t.GetCustomAttributes(typeof(IntentFilterAttribute), false).Cast<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action)));
@@ -386,9 +395,15 @@ namespace Android.App
         /// <summary>An outside screen the app started for a result answers (the host example handled the intent).</summary>
         public void DeliverResult(Activity activity, int requestCode, Result resultCode, Intent data) => activity.DeliverResult(requestCode, resultCode, data);
 
-        /// <summary>The user presses back on the top activity.</summary>
+        /// <summary>The user presses back: an open dialog takes it (cancelled, when it may be), else the top activity.</summary>
         public void Back()
         {
+            var dialog = Dialog.Open.LastOrDefault(d => d.IsShowing);
+            if (dialog != null)
+            {
+                dialog.OnBackPressed();
+                return;
+            }
             TopActivity?.OnBackPressed();
             FlushFinished();
         }

@@ -1203,10 +1203,35 @@ namespace Android.App
 
         public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation) => Set((int)type, triggerAtMillis, operation);
 
+        static readonly System.Collections.Generic.List<PendingIntent> _scheduled = new System.Collections.Generic.List<PendingIntent>();
+
+        /// <summary>The alarms set that have not gone off: the system keeps them when the app's process ends.</summary>
+        public static System.Collections.Generic.IReadOnlyList<PendingIntent> Scheduled
+        {
+            get
+            {
+                lock (_scheduled)
+                {
+                    return _scheduled.ToArray();
+                }
+            }
+        }
+
         public void Set(int type, long triggerAtMillis, PendingIntent operation)
         {
             var delay = Math.Max(0, triggerAtMillis - Java.Lang.JavaSystem.CurrentTimeMillis());
-            System.Threading.Tasks.Task.Delay(TimeSpan.FromMilliseconds(delay)).ContinueWith(_ => operation.Send());
+            lock (_scheduled)
+            {
+                _scheduled.Add(operation);
+            }
+            System.Threading.Tasks.Task.Delay(TimeSpan.FromMilliseconds(delay)).ContinueWith(_ =>
+            {
+                lock (_scheduled)
+                {
+                    _scheduled.Remove(operation);
+                }
+                operation.Send();
+            });
         }
 
         public void Cancel(PendingIntent operation)

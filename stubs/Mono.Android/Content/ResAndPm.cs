@@ -572,7 +572,16 @@ namespace Android.Content.PM
             return new ApplicationInfo { PackageName = packageName, DataDir = thread.DataDirectory };
         }
 
-        public Intent GetLaunchIntentForPackage(string packageName) => _packages.Contains(packageName) || packageName == PackageName ? new Intent(Intent.ActionMain).SetPackage(packageName) : null;
+        /// <summary>The app's own launch intent names its launcher activity, as Android's does.</summary>
+        public Intent GetLaunchIntentForPackage(string packageName)
+        {
+            if (packageName == PackageName)
+            {
+                var launcher = ActivityThread.Current.LauncherActivity();
+                return launcher == null ? null : new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher).SetPackage(packageName).SetComponent(new ComponentName(packageName, launcher.FullName));
+            }
+            return _packages.Contains(packageName) ? new Intent(Intent.ActionMain).SetPackage(packageName) : null;
+        }
 
         public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => new List<ResolveInfo>();
 
