@@ -21,7 +21,8 @@ namespace AndroidHost
 
         /// <summary>
         /// Lists the views of the screen on top (its activity, its visible fragments, open dialogs),
-        /// numbered for the actions: bound views, views with an id, lists with one line a row.
+        /// numbered for the actions: bound views, views with an id, lists with one line a row and,
+        /// under a row, the views a person acts on in it, numbered list.row.n.
         /// </summary>
         private void PrintViews()
         {
@@ -64,6 +65,11 @@ namespace AndroidHost
                         continue;
                     }
                     Console.WriteLine($"    {new string(' ', depth * 2)}[{i}] {string.Join(" | ", Texts(rows[i]))}");
+                    var inRow = RowViews(rows[i]).ToList();
+                    for (var k = 0; k < inRow.Count; k++)
+                    {
+                        Console.WriteLine($"    {new string(' ', depth * 2 + 4)}{_views.Count - 1}.{i}.{k} {Describe(inRow[k])}");
+                    }
                 }
                 return;
             }
@@ -91,6 +97,32 @@ namespace AndroidHost
                     return list.ChildViews.ToList();
                 default:
                     return null;
+            }
+        }
+
+        /// <summary>
+        /// The visible views of a list's row that a person acts on (text fields, check boxes and
+        /// switches, spinners, buttons), but those of lists inside it.
+        /// </summary>
+        private static IEnumerable<View> RowViews(View row)
+        {
+            foreach (var child in (row as ViewGroup)?.ChildViews ?? Enumerable.Empty<View>())
+            {
+                if (child.Visibility != ViewStates.Visible)
+                {
+                    continue;
+                }
+                if (child is EditText || child is Button || child is AbsSpinner)
+                {
+                    yield return child;
+                }
+                else if (!IsList(child))
+                {
+                    foreach (var inner in RowViews(child))
+                    {
+                        yield return inner;
+                    }
+                }
             }
         }
 
@@ -159,15 +191,23 @@ namespace AndroidHost
         }
 
         /// <summary>
-        /// A view by its number in the last "views" listing, or by its id name or text on the screen now.
+        /// A view by its number in the "views" listing of the screen as it is now, or by its id name
+        /// or text; list.row.n is view n of a list's row (the list by its number or id name).
         /// </summary>
         private View View(string key)
         {
+            PrintViewsQuietly();
+            var inRow = key.Split('.');
+            if (inRow.Length == 3)
+            {
+                var rows = Rows(View(inRow[0])) ?? throw new ArgumentException($"{inRow[0]} is not a list.");
+                return RowViews(rows.ElementAtOrDefault(int.Parse(inRow[1])) ?? throw new ArgumentException($"No row {inRow[1]} in {inRow[0]}."))
+                           .ElementAtOrDefault(int.Parse(inRow[2])) ?? throw new ArgumentException($"No view {key} on the screen; type views.");
+            }
             if (int.TryParse(key, out var index))
             {
-                return index >= 0 && index < _views.Count ? _views[index] : throw new ArgumentException($"No view {key} in the last listing; type views.");
+                return index >= 0 && index < _views.Count ? _views[index] : throw new ArgumentException($"No view {key} on the screen; type views.");
             }
-            PrintViewsQuietly();
             return _views.FirstOrDefault(v => v.Id > 0 && Reflection.IdName(v.Id) == key)
                    ?? _views.FirstOrDefault(v => v is TextView t && t.Text == key)
                    ?? throw new ArgumentException($"No view {key} on the screen; type views.");
