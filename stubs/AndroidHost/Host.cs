@@ -29,7 +29,8 @@ namespace AndroidHost
                                (names are paths, as in bindings: List[i].Name)
   select <List> <@item>        add the item to a list of the view model, as a tapped selectable list does
   views                        list the views of the screen (bound views, views with an id, lists and their rows)
-                               a view below is its number in the last listing, its id name or its text:
+                               a view below is its number in the listing, its id name or its text;
+                               list.row.n is view n under a list's row (the list by number or id name):
   click <view>                 tap the view
   type <view> <text>           type the text into the view (done <view>: the keyboard's done key)
   item <list> <n>              tap row n of a list (or marker n of a map); choose <spinner> <n> picks item n

@@ -198,11 +198,11 @@ namespace AndroidHost
         {
             PrintViewsQuietly();
             var inRow = key.Split('.');
-            if (inRow.Length == 3)
+            if (inRow.Length == 3 && int.TryParse(inRow[1], out var row) && int.TryParse(inRow[2], out var inRowIndex))
             {
                 var rows = Rows(View(inRow[0])) ?? throw new ArgumentException($"{inRow[0]} is not a list.");
-                return RowViews(rows.ElementAtOrDefault(int.Parse(inRow[1])) ?? throw new ArgumentException($"No row {inRow[1]} in {inRow[0]}."))
-                           .ElementAtOrDefault(int.Parse(inRow[2])) ?? throw new ArgumentException($"No view {key} on the screen; type views.");
+                return RowViews(rows.ElementAtOrDefault(row) ?? throw new ArgumentException($"No row {row} in {inRow[0]}."))
+                           .ElementAtOrDefault(inRowIndex) ?? throw new ArgumentException($"No view {key} on the screen; type views.");
             }
             if (int.TryParse(key, out var index))
             {
