@@ -72,6 +72,11 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Components.Adapters
                 var item = GetItem(holder.AdapterPosition);
                 if (!selected.Contains(item))
                 {
+                    if (_list.SingleSelection && selected.Count > 0)
+                    {
+                        selected.Clear();
+                        NotifyDataSetChanged();
+                    }
                     selected.Add(item);
                 }
                 else

@@ -43,5 +43,8 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Components.Controls
                 Adapter?.NotifyDataSetChanged();
             }
         }
+
+        /// <summary>Whether one item at most is selected: a tapped row's item then takes the place of the one selected.</summary>
+        public bool SingleSelection { get; set; }
     }
 }

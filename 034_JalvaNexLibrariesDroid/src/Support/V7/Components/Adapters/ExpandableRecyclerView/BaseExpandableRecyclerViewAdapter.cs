@@ -73,6 +73,10 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Components.Adapters.ExpandableRecy
                 }
                 else
                 {
+                    if (_list.SingleSelection)
+                    {
+                        selected.Clear();
+                    }
                     selected.Add(item);
                 }
             }

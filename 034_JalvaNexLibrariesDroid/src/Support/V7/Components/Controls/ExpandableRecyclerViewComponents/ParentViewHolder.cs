@@ -85,5 +85,8 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Components.Controls.ExpandableRecy
         /// tapped child row is added to it, or taken out when it is in it.
         /// </summary>
         public System.Collections.IList SelectedItems { get; set; }
+
+        /// <summary>Whether one child at most is selected: a tapped child then takes the place of the one selected.</summary>
+        public bool SingleSelection { get; set; }
     }
 }
