@@ -447,7 +447,16 @@ namespace MvvmCross.Platforms.Android.Binding
                 return false;
             }
 
-            value = property.GetValue(owner);
+            try
+            {
+                value = property.GetValue(owner);
+            }
+            catch (TargetInvocationException)
+            {
+                // A getter that throws leaves the binding unset, as MvvmCross's source binding does.
+                return false;
+            }
+
             ValueType = property.PropertyType;
             if (step.Index == null)
             {
