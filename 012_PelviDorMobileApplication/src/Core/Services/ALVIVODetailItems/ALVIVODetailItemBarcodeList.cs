@@ -99,7 +99,16 @@ namespace PelviDor.Mobile.Application.Core.Services.ALVIVODetailItems
 			set { if (_barcodesValues != value) { _barcodesValues = value; RaisePropertyChanged(() => BarcodesValues); } }
 		}
 
-		public ICommand TakeBarcodesCommand { get; set; }
+		private ICommand _takeBarcodesCommand;
+		/// <summary>
+		/// Handed on by the incident after its fields are shown, so the change is told to the
+		/// field's view.
+		/// </summary>
+		public ICommand TakeBarcodesCommand
+		{
+			get { return _takeBarcodesCommand; }
+			set { if (_takeBarcodesCommand != value) { _takeBarcodesCommand = value; RaisePropertyChanged(() => TakeBarcodesCommand); } }
+		}
 
 		/// <summary>
 		/// OnSetValue is assigned before anything else so later setters and Refresh can call it.

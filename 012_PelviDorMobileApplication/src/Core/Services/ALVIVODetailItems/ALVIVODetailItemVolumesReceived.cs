@@ -127,7 +127,23 @@ namespace PelviDor.Mobile.Application.Core.Services.ALVIVODetailItems
 
         public int MinVolumes { get; set; }
 
-        public System.Windows.Input.ICommand ChangeVolumesCommand { get; set; }
+        private System.Windows.Input.ICommand _changeVolumesCommand;
+        /// <summary>
+        /// Handed on by the incident after its fields are shown, so the change is told to the
+        /// field's view.
+        /// </summary>
+        public System.Windows.Input.ICommand ChangeVolumesCommand
+        {
+            get => _changeVolumesCommand;
+            set
+            {
+                if (_changeVolumesCommand != value)
+                {
+                    _changeVolumesCommand = value;
+                    RaisePropertyChanged(() => ChangeVolumesCommand);
+                }
+            }
+        }
 
         public ALVIVODetailItemVolumesReceived(string anomalyType, Dictionary<string, string> settings, Action onSetValue,
             AnomalyExecutionBase anomalyExecution) : base(anomalyType, settings)
