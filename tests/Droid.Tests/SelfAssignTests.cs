@@ -1,0 +1,52 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Views;
+using Android.Views.InputMethods;
+using Android.Widget;
+using JalvaNex.Libraries.Droid.Support.V4.Components.Controls;
+using PelviDor.Mobile.Application.Droid;
+using PelviDor.Mobile.Application.ViewModels;
+using Xunit;
+
+namespace Droid.Tests
+{
+    public class SelfAssignTests
+    {
+        [Fact]
+        public async Task ABarcodeTypedOnTheSelfAssignmentIsAcceptedWithTheKeyboardsDoneAndTheServerAssignsIt()
+        {
+            await Phone.EnsureStartedAsync();
+            Phone.SignIn();
+            Phone.WaitFor<MainServicesViewModel>();
+
+            // Assign Deliveries from the driver's main menu opens the self-assignment.
+            ActivityThread.Current.TopActivity.SelectOptionsItem(new Android.Views.MenuItem(0, Android.Resource.Id.Home, 0, null));
+            var host = (HostViewModel)((MvvmCross.Views.IMvxView)ActivityThread.Current.TopActivity).ViewModel;
+            for (var waited = 0; waited < 300 && host.MainMenuOptions.Count == 0; waited++)
+            {
+                Android.OS.Looper.MainLooper?.RunPending();
+                System.Threading.Thread.Sleep(100);
+            }
+            host.ProcessOptionCommand.Execute("AssignDeliveries");
+            Phone.WaitFor<SelfAssignViewModel>();
+
+            // The driver types the barcode and presses the keyboard's done: the service is added.
+            var barcode = Edits(Phone.View<FragmentViewPager>(Resource.Id.externalViewPager, p => Edits(p).Any())).First();
+            barcode.RequestFocus();
+            barcode.Text = "E001010010100000012";
+            barcode.OnEditorAction(ImeAction.Done);
+            Phone.WaitFor<SelfAssignViewModel>(s => s.AssignmentTypes?.FirstOrDefault()?.Assignments?.Any() == true);
+            Phone.Menu("Aceptar");
+
+            var assigned = Phone.ServerService("0010100000012", s => (string)s["AssignedMessengerID"] == "00042");
+            Assert.Equal("00042", (string)assigned["AssignedMessengerID"]);
+
+            Phone.WaitFor<MainServicesViewModel>();
+            Phone.LogOff();
+        }
+
+        private static System.Collections.Generic.IEnumerable<EditText> Edits(View view) =>
+            view is ViewGroup group ? group.ChildViews.SelectMany(c => c is EditText e ? new[] { e } : Edits(c)) : Enumerable.Empty<EditText>();
+    }
+}
