@@ -11,8 +11,9 @@ namespace JalvaNex.Plugins.Notification
 {
     /// <summary>
     /// The messaging between view models, presentation, business logic and views. One-way messages
-    /// go to every subscriber of their exact type in the channel they are published in; a two-way
-    /// message (a question) goes to one such subscriber, whose answer the publisher awaits.
+    /// go to every subscriber of their type or of a type they derive from, in the channel they are
+    /// published in; a two-way message (a question) goes to one such subscriber, whose answer the
+    /// publisher awaits.
     /// Channels are plain names; "DEFAULT" is the one used when none is given.
     /// </summary>
     public interface INotificationService

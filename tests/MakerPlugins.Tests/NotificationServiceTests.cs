@@ -48,7 +48,7 @@ namespace MakerPlugins.Tests
         }
 
         [Fact]
-        public async Task OneWayMessageReachesItsTypeAndContextUntilUnsubscribed()
+        public async Task OneWayMessageReachesItsTypeAndBaseTypesInItsContextUntilUnsubscribed()
         {
             var received = new List<string>();
             var token = _service.Subscribe<NotificationTextMessage>(m => { received.Add("text:" + m.Message); return Task.CompletedTask; });
@@ -60,7 +60,18 @@ namespace MakerPlugins.Tests
             _service.Unsubscribe(token);
             await _service.PublishAsync(new NotificationTextMessage(this, "3"));
 
-            Assert.Equal(new[] { "text:1", "generic:2" }, received);
+            Assert.Equal(new[] { "text:1", "text:2", "generic:2" }, received);
+        }
+
+        [Fact]
+        public async Task QuestionOfADerivedTypeIsAnsweredByItsOwnTypeBeforeItsBase()
+        {
+            _service.Subscribe<DerivedQuestion, NotificationQuestionCustomAnswerResult>(q => Task.FromResult(new NotificationQuestionCustomAnswerResult("own", 0)));
+            _service.Subscribe<NotificationQuestionWithCustomAnswerMessage, NotificationQuestionCustomAnswerResult>(q => Task.FromResult(new NotificationQuestionCustomAnswerResult("base", 0)));
+
+            var answer = await _service.PublishAsync<NotificationQuestionCustomAnswerResult>(new DerivedQuestion(this));
+
+            Assert.Equal("own", answer.SelectedAnswer);
         }
 
         [Fact]
@@ -73,6 +84,13 @@ namespace MakerPlugins.Tests
             _service.Subscribe<NotificationTextMessage>(m => { delivered.TrySetResult(m.Message); return Task.CompletedTask; });
 
             Assert.Equal("refresh", await delivered.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+        }
+    
+        private sealed class DerivedQuestion : NotificationQuestionWithCustomAnswerMessage
+        {
+            public DerivedQuestion(object sender) : base(sender, "Which?", new List<string> { "a" })
+            {
+            }
         }
     }
 }

@@ -14,7 +14,8 @@ namespace JalvaNex.Plugins.Notification.Core
 {
     /// <summary>
     /// Keeps the subscriptions by message type and channel and delivers the messages to them. A
-    /// message goes to the subscriptions of its exact type; a subscription made without a channel
+    /// message goes to the subscriptions of its type and of the types it derives from (a question
+    /// to the last one of its own type, else of the nearest base); a subscription made without a channel
     /// and a message published without one both use <see cref="DefaultChannel"/>.
     /// </summary>
     public class NotificationService : INotificationService
@@ -89,7 +90,7 @@ namespace JalvaNex.Plugins.Notification.Core
 
                 waiting = oneWayHandler == null
                     ? new List<PendingMessage>()
-                    : _pendingMessages.Where(p => p.Message.GetType() == messageType && p.Channel == token.Channel).ToList();
+                    : _pendingMessages.Where(p => messageType.IsInstanceOfType(p.Message) && p.Channel == token.Channel).ToList();
                 _pendingMessages.RemoveAll(waiting.Contains);
             }
 
@@ -107,9 +108,13 @@ namespace JalvaNex.Plugins.Notification.Core
         {
             lock (_lock)
             {
-                return _subscriptions
-                    .Where(s => s.Token.MessageType == messageType && s.Token.Channel == channel && (twoWay ? s.TwoWayHandler != null : s.OneWayHandler != null))
+                var subscriptions = _subscriptions
+                    .Where(s => s.Token.MessageType.IsAssignableFrom(messageType) && s.Token.Channel == channel && (twoWay ? s.TwoWayHandler != null : s.OneWayHandler != null))
                     .ToList();
+
+                // A question goes to one answerer: those of its own type come last, so they answer
+                // before those of a base type.
+                return twoWay ? subscriptions.OrderBy(s => Depth(s.Token.MessageType)).ToList() : subscriptions;
             }
         }
 
@@ -176,7 +181,7 @@ namespace JalvaNex.Plugins.Notification.Core
 
                 lock (_lock)
                 {
-                    if ((userInteraction || forceMessage) && !_subscriptions.Any(s => s.Token.MessageType == message.GetType() && s.Token.Channel == channel && s.OneWayHandler != null))
+                    if ((userInteraction || forceMessage) && !_subscriptions.Any(s => s.Token.MessageType.IsInstanceOfType(message) && s.Token.Channel == channel && s.OneWayHandler != null))
                     {
                         _pendingMessages.Add(new PendingMessage(message, channel));
                         return;
@@ -223,6 +228,20 @@ namespace JalvaNex.Plugins.Notification.Core
         #endregion
 
         private static string NormalizeChannel(string channel) => string.IsNullOrEmpty(channel) ? DefaultChannel : channel;
+
+        /// <summary>
+        /// How many types a type derives from: the more derived, the deeper.
+        /// </summary>
+        private static int Depth(Type type)
+        {
+            var depth = 0;
+            for (var baseType = type.BaseType; baseType != null; baseType = baseType.BaseType)
+            {
+                depth++;
+            }
+
+            return depth;
+        }
 
         #region Nested types
 
