@@ -239,14 +239,23 @@ namespace Droid.Tests
 
         /// <summary>
         /// From the details: "Continuar", the amounts' "Continuar", then the signature screen, which
-        /// first shows its first signature type: the driver swipes to no signature and accepts.
+        /// first shows its first signature type: the driver swipes to no signature and accepts. A
+        /// delivery without point corners is told so first: the driver closes that message.
         /// </summary>
         public static void FinishWithoutSignature()
         {
             Menu("Continuar");
             WaitFor<ValorizationViewModel>();
             Menu("Continuar");
-            var signature = WaitFor<SignatureViewModel>(s => s.SelectedSignatureType != null && s.SignatureTypes?.Any(t => t.SignatureType is NoSignatureType) == true);
+            var signature = WaitFor<SignatureViewModel>(s =>
+            {
+                if (s.SelectedSignatureType == null && Dialog.Open.LastOrDefault(d => d.IsShowing) is AlertDialog message)
+                {
+                    message.ClickButton(Android.Content.DialogInterface.ButtonPositive);
+                }
+
+                return s.SelectedSignatureType != null && s.SignatureTypes?.Any(t => t.SignatureType is NoSignatureType) == true;
+            });
             View<SignatureViewPager>(Resource.Id.pager).SetCurrentItem(signature.SignatureTypes.IndexOf(signature.SignatureTypes.First(t => t.SignatureType is NoSignatureType)), true);
             Menu("Aceptar");
         }

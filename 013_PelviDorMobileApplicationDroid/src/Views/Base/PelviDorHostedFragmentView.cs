@@ -87,6 +87,15 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
 
         protected override string MessagesChannel => (ViewModel as PelviDorViewModel)?.ViewModelContext ?? base.MessagesChannel;
 
+        /// <summary>
+        /// Whether this is the newest hosted screen shown: of the screens that listen to a message,
+        /// only it shows it, once.
+        /// </summary>
+        protected bool ShowsMessages => (Activity as Android.Support.V4.App.FragmentActivity)?.SupportFragmentManager.Fragments.OfType<PelviDorHostedFragmentView>().LastOrDefault(f => f.IsVisible) == this;
+
+        protected override Task OnNotificationGenericMessageAsync(JalvaNex.Plugins.Notification.Messages.OneWay.NotificationGenericMessage message)
+            => ShowsMessages ? base.OnNotificationGenericMessageAsync(message) : Task.CompletedTask;
+
         #endregion
     }
 
@@ -180,10 +189,13 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
                 SubscribeEvent<NotificationUpdateSimpleMenuMessage>(OnUpdateMenuAsync, TypedViewModel.ViewModelContext);
             }
 
-            // Questions with answers to pick come on the default channel too (the services
-            // confirmation's), where the host activity leaves them to the screen it hosts.
+            // Messages and questions come on the default channel too (the scans' on the details,
+            // the services confirmation's questions), where the host activity leaves them to the
+            // screen it hosts.
             if (MessagesChannel != JalvaNex.Plugins.Notification.Core.NotificationService.DefaultChannel)
             {
+                SubscribeEvent<JalvaNex.Plugins.Notification.Messages.OneWay.NotificationGenericMessage>(OnNotificationGenericMessageAsync);
+                SubscribeEvent<NotificationGenericQuestionMessage, NotificationGenericQuestionResult>(OnNotificationGenericQuestionMessageAsync);
                 SubscribeEvent<NotificationQuestionWithCustomAnswerMessage, NotificationQuestionCustomAnswerResult>(OnNotificationQuestionWithCustomAnswerMessageAsync);
             }
         }
