@@ -7,10 +7,12 @@ using JalvaNex.Plugins.Notification.Core;
 using MvvmCross.ViewModels;
 using PelviDor.Mobile.Application.Core.Models.ViewModelParameters;
 using PelviDor.Mobile.Application.Core.Services;
+using PelviDor.Mobile.Application.ViewModels.Base;
 using PelviDor.Mobile.Application.ViewModels.Relay;
 using PelviDor.Mobile.Business.Entities.Messaging;
 using PelviDor.Mobile.Presentation.Logic.Common;
 using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
+using PelviDor.Mobile.Presentation.Logic.Views.Relays;
 
 namespace PelviDor.Mobile.Application.ViewModels
 {
@@ -85,6 +87,28 @@ namespace PelviDor.Mobile.Application.ViewModels
         #endregion
 
         #region --- Actions Exectution ---
+
+        /// <summary>
+        /// Sends a new message while listening, on the messages' channel, to the result the
+        /// presentation publishes (see <see cref="OnSubmitResultAsync"/>).
+        /// </summary>
+        public Task AddNewMessageAsync(NewMessagePresentation message)
+        {
+            return TrySubmitAsync(PresentationContainer.InternalMessages.Context, () => PresentationContainer.InternalMessages.AddNewMessageAsync(message));
+        }
+
+        /// <summary>
+        /// A message refused (an empty one) is told to the driver on this screen.
+        /// </summary>
+        protected override async Task OnSubmitResultAsync(NotificationSubmitMessage submitMessage)
+        {
+            await base.OnSubmitResultAsync(submitMessage);
+
+            if (submitMessage?.Result == SubmitResultEnum.Error)
+            {
+                await this.PublishErrorNotificationAsync(submitMessage.Message, context: ViewModelContext);
+            }
+        }
 
         private async Task DeleteAsync(System.Func<MessageTypeEnum, Task> delete)
         {

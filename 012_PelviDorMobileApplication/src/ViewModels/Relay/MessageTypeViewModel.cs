@@ -72,7 +72,7 @@ namespace PelviDor.Mobile.Application.ViewModels.Relay
             => DoWorkAsync(async () =>
             {
                 var np = new NewMessagePresentation { Body = NewRelayBody, SendToMyFranchise = SelectedNewRelayRecipient.IsMyFranchise };
-                await ParentPresentation.AddNewMessageAsync(np);
+                await Parent.AddNewMessageAsync(np);
 
                 UpdateSubsetList();
                 UpdateCounters();
