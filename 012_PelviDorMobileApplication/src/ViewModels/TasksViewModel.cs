@@ -110,6 +110,8 @@ namespace PelviDor.Mobile.Application.ViewModels
             // The UI-bound collection and page selection are changed on the main thread only.
             InvokeOnMainThread(() =>
             {
+                // A reload (the tasks changed) replaces the pages.
+                RelaySubsets.Clear();
                 RelaySubsets.SafeAddRange(subsets);
                 // This is null when no subset matches the requested type, which gives an index of
                 // -1 below.
