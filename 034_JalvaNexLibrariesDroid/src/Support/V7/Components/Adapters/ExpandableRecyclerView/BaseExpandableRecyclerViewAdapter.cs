@@ -2,6 +2,7 @@
 // groups (IGroupItem) whose rows are each group followed, while it is expanded, by its children.
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Windows.Input;
 using Android.Views;
 using JalvaNex.Libraries.Core.Models;
@@ -31,6 +32,7 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Components.Adapters.ExpandableRecy
         where TChildViewHolder : RecyclerView.ViewHolder
     {
         private readonly HashSet<IGroupItem> _collapsed = new HashSet<IGroupItem>();
+        private readonly List<INotifyCollectionChanged> _watchedChildren = new List<INotifyCollectionChanged>();
         private List<object> _rows = new List<object>();
 
         protected BaseExpandableRecyclerViewAdapter(IMvxAndroidBindingContext bindingContext) : base(bindingContext)
@@ -84,6 +86,45 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Components.Adapters.ExpandableRecy
         {
             _collapsed.Clear();
             base.SetItemsSource(value);
+            WatchChildren();
+        }
+
+        protected override void OnItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            WatchChildren();
+            base.OnItemsSourceCollectionChanged(sender, e);
+        }
+
+        /// <summary>A group's children added or removed change the rows too: the adapter watches each group's children.</summary>
+        private void WatchChildren()
+        {
+            lock (_watchedChildren)
+            {
+                foreach (var children in _watchedChildren)
+                {
+                    children.CollectionChanged -= OnChildrenChanged;
+                }
+
+                _watchedChildren.Clear();
+                if (ItemsSource == null)
+                {
+                    return;
+                }
+
+                foreach (var item in ItemsSource)
+                {
+                    if ((item as IGroupItem)?.Children is INotifyCollectionChanged children)
+                    {
+                        children.CollectionChanged += OnChildrenChanged;
+                        _watchedChildren.Add(children);
+                    }
+                }
+            }
+        }
+
+        private void OnChildrenChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            NotifyDataSetChanged();
         }
 
         /// <summary>The rows: each group, then its children unless it is collapsed.</summary>
