@@ -40,6 +40,7 @@ namespace AndroidHost
   back | background | foreground
   scan <code> [camera|honeywell|datawedge|datalogic|dorrora]   read a barcode (default: the scanner the app uses)
   gps <latitude> <longitude>   set the position
+  gps off | gps on             turn the phone's GPS off or on (the app hears the providers change)
   photo | cancel               take the picture the app asked the camera for, or back out of the camera
   search <text>                type into the places search the app shows, which lists what it finds
   place <n>                    choose place n of the places search
@@ -213,6 +214,11 @@ namespace AndroidHost
                     return true;
                 case "gps":
                 {
+                    if (rest == "off" || rest == "on")
+                    {
+                        LocationManager.SetHostProviderEnabled(LocationManager.GpsProvider, rest == "on");
+                        return true;
+                    }
                     var position = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => double.Parse(p, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
                     LocationManager.SetHostLocation(position[0], position[1]);
                     Plugin.Geolocator.CrossGeolocator.SetPosition(position[0], position[1]);

@@ -475,9 +475,10 @@ namespace Android.Content
 
         public string GetAction(int index) => _actions[index];
 
+        /// <summary>As Android matches: the intent's action is one of the filter's, and each of the intent's categories is one of the filter's (the filter may name more).</summary>
         internal bool Matches(Intent intent)
         {
-            return intent.Action != null && _actions.Contains(intent.Action) && _categories.All(c => intent.HasCategory(c));
+            return intent.Action != null && _actions.Contains(intent.Action) && intent.Categories.All(c => _categories.Contains(c));
         }
     }
 

@@ -308,6 +308,21 @@ namespace PelviDor.Mobile.Application.ViewModels.Base
                 SubscribeEvent<NotificationScannerEnableResultMessage>(OnScannerEnabledAsync);
             }
 
+            if (SubscribeInvalidTerminalNotification)
+            {
+                SubscribeEvent<Business.Logic.Notifications.NotificationInvalidTerminalMessage>(OnInvalidTerminalAsync);
+            }
+
+            if (SubscribeNotificationDeletedDatabaseErrorMessage)
+            {
+                SubscribeEvent<Libraries.Interfaces.Resources.Local.NotificationDeletedDatabaseErrorMessage>(OnDeletedDatabaseAsync);
+            }
+
+            if (SubscribeNotificationGpsDisabledMessage)
+            {
+                SubscribeEvent<Core.Messages.NotificationGpsDisabledMessage>(OnGpsDisabledAsync);
+            }
+
             if (HasPromotedAction)
             {
                 PromotedAction = await CreatePromotedActionAsync();
@@ -464,6 +479,56 @@ namespace PelviDor.Mobile.Application.ViewModels.Base
         protected virtual Task ProcessBarcodeReaderResultAsync(string barcodeText, SymbologyEnum symbology) => Task.CompletedTask;
 
         protected string GetServiceNumberFromBarcode(string barcodeText) => ServiceBarcodeLogic.Instance.GetServiceNumber(barcodeText);
+
+        #endregion
+
+        #region Terminal, database and GPS notifications
+
+        /// <summary>
+        /// The messages each screen reached: every screen that subscribes gets the same message,
+        /// and only the first reacts to it.
+        /// </summary>
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, object> _messagesReactedTo = new System.Runtime.CompilerServices.ConditionalWeakTable<object, object>();
+
+        private static bool IsFirstToReact(object message) => _messagesReactedTo.TryAdd(message, null);
+
+        /// <summary>
+        /// The server refuses the terminal: the driver is told why, as the login tells it, while
+        /// the sync that found it goes on.
+        /// </summary>
+        private async Task OnInvalidTerminalAsync(Business.Logic.Notifications.NotificationInvalidTerminalMessage message)
+        {
+            if (IsFirstToReact(message))
+            {
+                var text = await this.GetTerminalValidationMessageAsync(message.Value, await ParametersManagerFactory.LoadAndGetInstanceAsync());
+                _ = this.PublishGenericBlockingNotificationAsync(text, NotificationSeverityEnum.Information);
+            }
+        }
+
+        /// <summary>
+        /// The app's database was deleted (and made again, empty): the session it held is gone, so
+        /// the driver signs in again, which downloads the data.
+        /// </summary>
+        private async Task OnDeletedDatabaseAsync(Libraries.Interfaces.Resources.Local.NotificationDeletedDatabaseErrorMessage message)
+        {
+            if (IsFirstToReact(message) && LoggedUser.UserLoggedIn)
+            {
+                await LoggedUser.LogoffUserAsync(GeneralConfiguration, BarcodeReader, ServicesFacade.BluetoothManager);
+                await NavigateAsync<LoginViewModel, LoginParameters>(new LoginParameters(), NavigationStackModeEnum.ClearFirst);
+            }
+        }
+
+        /// <summary>
+        /// The GPS was turned off: the driver is asked to turn it on (the location settings) or
+        /// to go on without it.
+        /// </summary>
+        private async Task OnGpsDisabledAsync(Core.Messages.NotificationGpsDisabledMessage message)
+        {
+            if (IsFirstToReact(message))
+            {
+                await this.EnsureGpsIsEnabledAsync(GpsManager);
+            }
+        }
 
         #endregion
 
