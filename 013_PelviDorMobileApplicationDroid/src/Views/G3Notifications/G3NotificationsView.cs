@@ -56,6 +56,12 @@ namespace PelviDor.Mobile.Application.Droid.Views.G3Notifications
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             var view = base.OnCreateView(inflater, container, savedInstanceState);
+            var recyclerView = view.FindViewById<MvvmCross.Droid.Support.V7.RecyclerView.MvxRecyclerView>(Resource.Id.Recycler);
+            if (recyclerView != null)
+            {
+                // Each detail is shown as the row of its kind (the contract terms' row opens them).
+                recyclerView.Adapter = new PelviDor.Mobile.Application.Droid.Controls.Adapters.NotificationsRecyclerViewAdapter(BindingContext as MvvmCross.Platforms.Android.Binding.BindingContext.IMvxAndroidBindingContext);
+            }
             var padView = view.FindViewById<SignaturePadView>(Resource.Id.signatureView);
             if (padView != null)
             {
