@@ -63,10 +63,21 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
         protected ITextLanguageBinder TextSource => Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
 
         /// <summary>
-        /// Back pressed on this screen; true when handled here.
+        /// Back pressed on this screen; true when handled here: the view model goes back as it
+        /// allows (its OnBack asks or stays where the screen needs it), as its BackCommand does.
         /// </summary>
         protected virtual bool OnBackPressed()
         {
+            if (ViewModel is JalvaNex.Libraries.Core.ViewModels.ViewModel viewModel)
+            {
+                if (viewModel.BackCommand.CanExecute(null))
+                {
+                    viewModel.BackCommand.Execute(null);
+                }
+
+                return true;
+            }
+
             return false;
         }
 
@@ -74,6 +85,27 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
         /// The host activity hands the back key to the screen on top first.
         /// </summary>
         internal bool PerformBackPressed() => OnBackPressed();
+
+        /// <summary>
+        /// The host's action button advances this screen as its menu does: only while the view
+        /// model offers its advance option, enabled.
+        /// </summary>
+        internal void TakeActionButton()
+        {
+            if (Activity?.FindViewById<BindableFloatingActionButton>(Resource.Id.Drawer_BaseView_OptionsFloatingActionButton) is BindableFloatingActionButton button
+                && ViewModel is ContextualMenuViewModel viewModel)
+            {
+                button.Command = new MvvmCross.Commands.MvxCommand(() =>
+                {
+                    viewModel.UpdateAvailableContextCommands();
+                    var advance = viewModel.AvailableContextCommands?.FirstOrDefault(o => o.Id == PelviDor.Mobile.Presentation.Logic.Common.Constants.MENUITEMID_ADVANCE);
+                    if (advance != null && advance.IsActive && advance.IsEnabled && viewModel.ProcessOptionCommand.CanExecute(advance.Id))
+                    {
+                        viewModel.ProcessOptionCommand.Execute(advance.Id);
+                    }
+                });
+            }
+        }
 
         #region Messages and questions of the view model
 
@@ -155,6 +187,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
             }
 
             HandViewModelToSimpleHost();
+            TakeActionButton();
         }
 
         public override void OnDestroy()
@@ -291,6 +324,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
                 && below.ViewModel is PelviDorViewModel belowViewModel)
             {
                 _ = host.OnHostedViewShownAsync(belowViewModel);
+                (below as PelviDorHostedFragmentView)?.TakeActionButton();
             }
         }
 
