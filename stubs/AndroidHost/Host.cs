@@ -34,6 +34,7 @@ namespace AndroidHost
   type <view> <text>           type the text into the view (done <view>: the keyboard's done key)
   item <list> <n>              tap row n of a list (or marker n of a map); choose <spinner> <n> picks item n
   swipe <pager> <n>            swipe the pager to page n
+  drag <list> <from> <to>      drag row from of a list that sorts by drag to row to
   check <view> [on|off]        tick the check box or switch (or set it)
   menu [n]                     list the options menu, or select its item n; home presses the home button
   answer <positive|negative|neutral|item n>   answer the open dialog
@@ -184,6 +185,9 @@ namespace AndroidHost
                     return true;
                 case "swipe":
                     Swipe(rest);
+                    return true;
+                case "drag":
+                    Drag(rest);
                     return true;
                 case "check":
                     Check(rest);

@@ -231,6 +231,24 @@ namespace AndroidHost
             pager.SetCurrentItem(int.Parse(parts[1]), true);
         }
 
+        /// <summary>
+        /// "drag list from to": drags row from to row to, as a person does on a list sorted by drag:
+        /// the list's touch helper reports each row the dragged one passes.
+        /// </summary>
+        private void Drag(string text)
+        {
+            var parts = (text ?? string.Empty).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            var list = View(parts[0]) as RecyclerView ?? throw new ArgumentException($"{parts[0]} is not a list.");
+            var helper = Enumerable.Range(0, list.ItemDecorationCount).Select(list.GetItemDecorationAt).OfType<Android.Support.V7.Widget.Helper.ItemTouchHelper>().FirstOrDefault()
+                         ?? throw new ArgumentException($"{parts[0]} is not sorted by drag.");
+            var from = int.Parse(parts[1]);
+            var to = int.Parse(parts[2]);
+            for (var step = Math.Sign(to - from); from != to; from += step)
+            {
+                helper.Move(from, from + step);
+            }
+        }
+
         /// <summary>"check box [on|off]": ticks the box (or sets it).</summary>
         private void Check(string text)
         {

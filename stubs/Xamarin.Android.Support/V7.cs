@@ -696,6 +696,10 @@ namespace Android.Support.V7.Widget
 
         public void RemoveItemDecoration(ItemDecoration decor) => _decorations.Remove(decor);
 
+        public int ItemDecorationCount => _decorations.Count;
+
+        public ItemDecoration GetItemDecorationAt(int index) => _decorations[index];
+
         public void AddOnScrollListener(OnScrollListener listener) => _scrollListeners.Add(listener);
 
         public void RemoveOnScrollListener(OnScrollListener listener) => _scrollListeners.Remove(listener);
@@ -1141,7 +1145,7 @@ namespace Android.Support.V7.Widget
 
 namespace Android.Support.V7.Widget.Helper
 {
-    /// <summary>Swipe and drag of rows: the host example swipes a row with Swipe.</summary>
+    /// <summary>Swipe and drag of rows: the host example swipes a row with Swipe and drags one past its neighbour with Move.</summary>
     public class ItemTouchHelper : Android.Support.V7.Widget.RecyclerView.ItemDecoration
     {
         public const int Left = 4;
@@ -1159,7 +1163,13 @@ namespace Android.Support.V7.Widget.Helper
             _callback = callback;
         }
 
-        public void AttachToRecyclerView(Android.Support.V7.Widget.RecyclerView recyclerView) => _view = recyclerView;
+        /// <summary>Attached, it is one of the list's item decorations, as Android's is.</summary>
+        public void AttachToRecyclerView(Android.Support.V7.Widget.RecyclerView recyclerView)
+        {
+            _view?.RemoveItemDecoration(this);
+            _view = recyclerView;
+            _view?.AddItemDecoration(this);
+        }
 
         public void Swipe(int position, int direction)
         {
