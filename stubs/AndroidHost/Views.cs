@@ -144,6 +144,9 @@ namespace AndroidHost
                 case Android.Gms.Maps.MapView map:
                     line += $" {map.Map.Markers.Count} marker(s)" + string.Concat(map.Map.Markers.Select((m, i) => $" [{i}] {m.Title}"));
                     break;
+                case ImageView image when image.Bitmap != null:
+                    line += $" (picture {image.Bitmap.Width}x{image.Bitmap.Height})";
+                    break;
                 case SignaturePad.SignaturePadView pad:
                     line += pad.IsBlank ? " (blank)" : " (signed)";
                     break;

@@ -22,8 +22,9 @@ namespace PelviDor.Mobile.Application.Droid.Views
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             var view = base.OnCreateView(inflater, container, savedInstanceState);
-            // Pages are bound to this fragment's child manager so they are torn down with it.
-            SetChildFragmentManagerInViewPagerAdapter(view, Resource.Id.VPPageContainer, Resource.String.previews);
+            // Pages are bound to this fragment's child manager so they are torn down with it; each
+            // is an image preview.
+            SetChildFragmentManagerInViewPagerAdapter(view, Resource.Id.VPPageContainer, Resource.Layout.ViewPagerItem_ImagePreviewViewTemplate);
             return view;
         }
 

@@ -15,5 +15,13 @@ namespace PelviDor.Mobile.Application.Droid.Views
     public class NotificationPhotoPreviewView : PelviDorHostedFragmentView<NotificationPhotoPreviewViewModel>
     {
         public override bool AlwaysReplaceFragment => true;
+
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Android.OS.Bundle savedInstanceState)
+        {
+            var view = base.OnCreateView(inflater, container, savedInstanceState);
+            // The photo is a page of the pager, an image preview, as on the manifest's preview.
+            SetChildFragmentManagerInViewPagerAdapter(view, Resource.Id.VPPageContainer, Resource.Layout.ViewPagerItem_ImagePreviewViewTemplate);
+            return view;
+        }
     }
 }

@@ -1049,7 +1049,12 @@ namespace Android.Widget
 
         public Drawable Drawable { get; private set; }
 
-        public Bitmap Bitmap => (Drawable as BitmapDrawable)?.Bitmap;
+        /// <summary>The bitmap shown (set: shown, as SetImageBitmap; MvvmCross binds it as "Bitmap").</summary>
+        public Bitmap Bitmap
+        {
+            get => (Drawable as BitmapDrawable)?.Bitmap;
+            set => SetImageBitmap(value);
+        }
 
         public int ImageResourceId { get; private set; }
 

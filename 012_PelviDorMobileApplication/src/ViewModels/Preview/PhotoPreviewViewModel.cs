@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Threading.Tasks;
 using MvvmCross;
@@ -25,6 +26,12 @@ namespace PelviDor.Mobile.Application.ViewModels.Preview
             private set => SetProperty(ref _image, value);
         }
 
+        /// <summary>
+        /// The pages the preview screens' pager shows: the photo, as an image preview of its own
+        /// copy of the content.
+        /// </summary>
+        public ObservableCollection<ImagePreviewModel> Previews { get; } = new ObservableCollection<ImagePreviewModel>();
+
         protected PhotoPreviewViewModel(IServicesFacade servicesFacade) : base(servicesFacade)
         {
         }
@@ -51,6 +58,11 @@ namespace PelviDor.Mobile.Application.ViewModels.Preview
             {
                 content.Seek(0, SeekOrigin.Begin);
                 Image = await BitmapCreator.CreateBitmapAsync(content);
+
+                var page = new MemoryStream();
+                content.Seek(0, SeekOrigin.Begin);
+                await content.CopyToAsync(page);
+                Previews.Add(new ImagePreviewModel(PageTitle, page));
             }
         }
 
@@ -58,6 +70,10 @@ namespace PelviDor.Mobile.Application.ViewModels.Preview
         {
             Image?.Dispose();
             Image = null;
+            foreach (var preview in Previews)
+            {
+                preview.Dispose();
+            }
             base.DisposeManagedResources();
         }
     }
