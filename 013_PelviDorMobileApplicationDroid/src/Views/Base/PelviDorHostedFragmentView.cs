@@ -87,16 +87,22 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
         internal bool PerformBackPressed() => OnBackPressed();
 
         /// <summary>
-        /// The host's action button advances this screen as its menu does: only while the view
-        /// model offers its advance option, enabled.
+        /// The host's action button advances the screen the host hosts as its menu does: only while
+        /// its view model offers its advance option, enabled.
         /// </summary>
         internal void TakeActionButton()
         {
-            if (Activity?.FindViewById<BindableFloatingActionButton>(Resource.Id.Drawer_BaseView_OptionsFloatingActionButton) is BindableFloatingActionButton button
-                && ViewModel is ContextualMenuViewModel viewModel)
+            var activity = Activity;
+            if (activity?.FindViewById<BindableFloatingActionButton>(Resource.Id.Drawer_BaseView_OptionsFloatingActionButton) is BindableFloatingActionButton button)
             {
                 button.Command = new MvvmCross.Commands.MvxCommand(() =>
                 {
+                    // The screen the host hosts when the button is tapped.
+                    if (!(((activity as IMvxView)?.ViewModel as HostViewModel)?.HostedViewModel is ContextualMenuViewModel viewModel))
+                    {
+                        return;
+                    }
+
                     viewModel.UpdateAvailableContextCommands();
                     var advance = viewModel.AvailableContextCommands?.FirstOrDefault(o => o.Id == PelviDor.Mobile.Presentation.Logic.Common.Constants.MENUITEMID_ADVANCE);
                     if (advance != null && advance.IsActive && advance.IsEnabled && viewModel.ProcessOptionCommand.CanExecute(advance.Id))
@@ -324,7 +330,6 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
                 && below.ViewModel is PelviDorViewModel belowViewModel)
             {
                 _ = host.OnHostedViewShownAsync(belowViewModel);
-                (below as PelviDorHostedFragmentView)?.TakeActionButton();
             }
         }
 
