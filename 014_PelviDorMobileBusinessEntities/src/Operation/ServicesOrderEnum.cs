@@ -25,7 +25,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         ProgrammedStartTime = 6,
         [StringValue("Label_Dialog_Item_PlannedRoute")]
         ByPlannedRoute = PlannedRoute,
-        Reverse = 8,
+        [StringValue("Label_Dialog_Item_OrderManual")]
+        Reverse = Manual,
         Route = 9,
         None = 10,
         Planning = 11,
