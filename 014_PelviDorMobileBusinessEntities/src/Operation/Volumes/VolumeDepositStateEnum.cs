@@ -14,6 +14,6 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Volumes
         // that member (the callers set and read it under both names); the rest follow on.
         CancelDueToIncident = 4,
         DepositedWithDeliveryAfterFinalize = 5,
-        NotDeposited = 6,
+        NotDeposited = None,
     }
 }
