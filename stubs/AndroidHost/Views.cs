@@ -144,6 +144,9 @@ namespace AndroidHost
                 case Android.Gms.Maps.MapView map:
                     line += $" {map.Map.Markers.Count} marker(s)" + string.Concat(map.Map.Markers.Select((m, i) => $" [{i}] {m.Title}"));
                     break;
+                case Android.Gms.Maps.StreetViewPanoramaView street:
+                    line += $" {street.Panorama.Location?.Position?.ToString() ?? "(no position)"}";
+                    break;
                 case SignaturePad.SignaturePadView pad:
                     line += pad.IsBlank ? " (blank)" : " (signed)";
                     break;

@@ -897,10 +897,30 @@ namespace Android.Gms.Maps
 
         public StreetViewPanorama Panorama => _panorama;
 
-        public void GetStreetViewPanoramaAsync(IOnStreetViewPanoramaReadyCallback callback) => callback.OnStreetViewPanoramaReady(_panorama);
+        readonly List<IOnStreetViewPanoramaReadyCallback> _pendingCallbacks = new List<IOnStreetViewPanoramaReadyCallback>();
+        bool _created;
+
+        /// <summary>As on Android, the panorama is handed over once the view is created (OnCreate), not within the call.</summary>
+        public void GetStreetViewPanoramaAsync(IOnStreetViewPanoramaReadyCallback callback)
+        {
+            if (_created)
+            {
+                callback.OnStreetViewPanoramaReady(_panorama);
+            }
+            else
+            {
+                _pendingCallbacks.Add(callback);
+            }
+        }
 
         public void OnCreate(Bundle savedInstanceState)
         {
+            _created = true;
+            foreach (var callback in _pendingCallbacks)
+            {
+                callback.OnStreetViewPanoramaReady(_panorama);
+            }
+            _pendingCallbacks.Clear();
         }
 
         public void OnResume()

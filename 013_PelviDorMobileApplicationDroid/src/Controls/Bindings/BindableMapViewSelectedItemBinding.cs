@@ -8,8 +8,8 @@ using MvvmCross.Platforms.Android.Binding.Target;
 namespace PelviDor.Mobile.Application.Droid.Controls.Bindings
 {
     /// <summary>
-    /// Links the selected map point to the view model; it is OneWay by default, but taps on marks
-    /// are still pushed back through OnSelectMark.
+    /// Links the selected map point to the view model; it is OneWay by default, so a layout binds
+    /// it TwoWay for taps on marks to be pushed back through OnSelectMark.
     /// </summary>
     public class BindableMapViewSelectedItemBinding : MvxAndroidTargetBinding
     {
