@@ -52,11 +52,11 @@ namespace JalvaNex.Libraries.Droid.Support.V7.Components.Adapters.ExpandableRecy
             _list = recyclerView as Controls.ExpandableRecyclerViewComponents.ExpandableRecyclerView;
         }
 
-        /// <summary>A tapped child row is selected or unselected (where selection is enabled or a selection list is bound), then ItemClick runs.</summary>
+        /// <summary>A tapped child row is selected or unselected (where a selection list is bound when it is tapped, which may be after its row came), then ItemClick runs.</summary>
         public override void OnViewAttachedToWindow(Java.Lang.Object holder)
         {
             base.OnViewAttachedToWindow(holder);
-            if ((SelectionEnabled || _list?.SelectedItems != null) && holder is TChildViewHolder && holder is IMvxRecyclerViewHolder child)
+            if (holder is TChildViewHolder && holder is IMvxRecyclerViewHolder child)
             {
                 child.Click = _selectCommand ?? (_selectCommand = new MvxCommand<object>(ToggleSelection, item => ItemClick?.CanExecute(item) ?? true));
             }
