@@ -666,6 +666,16 @@ namespace Android.Support.V7.Widget
 
         public virtual void SetAdapter(Adapter adapter)
         {
+            if (adapter != _adapter)
+            {
+                // As on Android, another adapter's rows are not reused: the new adapter makes its own holders.
+                foreach (var holder in _holders)
+                {
+                    _adapter?.OnViewRecycled(holder);
+                }
+                _holders.Clear();
+                RemoveAllViews();
+            }
             _adapter?.Detach(this);
             _adapter = adapter;
             _adapter?.Attach(this);

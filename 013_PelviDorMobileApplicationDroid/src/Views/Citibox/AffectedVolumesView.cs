@@ -9,7 +9,9 @@ using System.ComponentModel;
 using PelviDor.Mobile.Application.Core.Messages;
 using PelviDor.Mobile.Application.Core.ViewModels.Base;
 using PelviDor.Mobile.Application.Core.ViewModels.Citibox;
+using PelviDor.Mobile.Application.Droid.Controls.Adapters;
 using PelviDor.Mobile.Application.Droid.Views.Base;
+using JalvaNex.Libraries.Droid.Support.V7.Components.Controls;
 using PelviDor.Mobile.Presentation.Logic.Common.Notifications;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using MvvmCross;
@@ -62,6 +64,12 @@ namespace PelviDor.Mobile.Application.Droid.Views.Citibox
             // only at first creation.
             if (_depositParcelBusyIndicator == null)
                 _depositParcelBusyIndicator = CreateProgressDialog();
+
+            // The volumes' list takes the adapter that hands a tapped volume to the view model,
+            // which deposits it.
+            var recyclerView = view.FindViewById<SelectableRecyclerView>(Resource.Id.Recycler);
+            if (recyclerView != null)
+                recyclerView.Adapter = new AffectedVolumesRecyclerViewAdapter { AffectedVolumesViewModel = TypedViewModel };
 
             return view;
         }

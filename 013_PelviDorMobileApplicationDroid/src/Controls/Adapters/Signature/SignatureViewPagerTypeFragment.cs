@@ -44,6 +44,9 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Adapters.Signature
                 case SignatureCaptureTypeEnum.COMPLETE:
                     templateId = Resource.Layout.signatureviewpagerfragment_image;
                     break;
+                case SignatureCaptureTypeEnum.Citibox:
+                    templateId = Resource.Layout.ViewPagerItem_SignatureTypeCitiboxViewTemplate;
+                    break;
                 default:
                     templateId = 0;
                     break;
