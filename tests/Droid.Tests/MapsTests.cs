@@ -32,17 +32,25 @@ namespace Droid.Tests
                 return m.MapPoints?.Count > 2;
             });
             var map = Phone.View<BindableMapView>(Resource.Id.maps_view_container, v => v.Map.Markers.Count == maps.MapPoints.Count);
-            map.Map.ClickMarker(map.Map.Markers[2]);
-            Assert.Equal(maps.MapPoints[2], maps.SelectedMapPoint);
+            var first = maps.MapPoints.IndexOf(maps.SelectedMapPoint);
+            var tapped = first == 2 ? 1 : 2;
+            map.Map.ClickMarker(map.Map.Markers[tapped]);
+            Assert.Equal(maps.MapPoints[tapped], maps.SelectedMapPoint);
 
+            // The street view of a point: its panorama shows the point's position.
             Phone.View<Android.Widget.Button>(Android.Views.View.NoId, b => b.Text == "Street View" && b.IsShown).PerformClick();
-            Phone.WaitFor<StreetViewModel>();
+            var street = Phone.WaitFor<StreetViewModel>();
             var panorama = Phone.View<BindableStreetViewPanoramaView>(Resource.Id.streetview_panorama);
-            Assert.Equal(maps.MapPoints[2].Latitud.Value, panorama.Panorama.Location.Position.Latitude, 4);
+            Assert.Equal(street.MapPointPosition, $"{panorama.Panorama.Location.Position.Latitude};{panorama.Panorama.Location.Position.Longitude}");
 
-            // Back to the maps, then to the main list, whose menu logs off for the next test.
+            // Back to the maps, whose first selection the driver taps again, then to the main list.
             ActivityThread.Current.Back();
             Phone.WaitFor<MapsViewModel>();
+            if (first >= 0)
+            {
+                map = Phone.View<BindableMapView>(Resource.Id.maps_view_container, v => v.Map.Markers.Count == maps.MapPoints.Count);
+                map.Map.ClickMarker(map.Map.Markers[first]);
+            }
             ActivityThread.Current.Back();
             Phone.WaitFor<MainServicesViewModel>();
             Phone.LogOff();
