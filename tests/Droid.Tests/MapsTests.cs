@@ -22,18 +22,24 @@ namespace Droid.Tests
             await Phone.EnsureStartedAsync();
             var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
             Phone.SignIn();
-            Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.Any() == true);
+            // The map shows the services of the open groups (a planned route leaves some closed): the driver opens them.
+            var main = Phone.WaitFor<MainServicesViewModel>(m =>
+            {
+                var groups = m.ServiceTypes?.FirstOrDefault()?.GroupedServices;
+                groups?.ToList().ForEach(g => g.IsExpanded = true);
+                return groups?.Any() == true;
+            });
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_SHOWMAPS.ResourceKey));
 
             // The services without a position are told first, when there are any.
-            var maps = Phone.WaitFor<MapsViewModel>(m =>
+            if (main.ServiceTypes[0].GroupedServices.SelectMany(g => g.ChildrenAsObservable).Any(s => !s.HasGpsLocation))
             {
-                (Dialog.Open.LastOrDefault(d => d.IsShowing) as AlertDialog)?.ClickButton((int)DialogButtonType.Positive);
-                return m.MapPoints?.Count > 2;
-            });
+                Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
+            }
+            var maps = Phone.WaitFor<MapsViewModel>(m => m.MapPoints?.Count > 1);
             var map = Phone.View<BindableMapView>(Resource.Id.maps_view_container, v => v.Map.Markers.Count == maps.MapPoints.Count);
             var first = maps.MapPoints.IndexOf(maps.SelectedMapPoint);
-            var tapped = first == 2 ? 1 : 2;
+            var tapped = first == 1 ? 0 : 1;
             map.Map.ClickMarker(map.Map.Markers[tapped]);
             Assert.Equal(maps.MapPoints[tapped], maps.SelectedMapPoint);
 
