@@ -179,6 +179,9 @@ namespace AndroidHost
                 case ImageView image when image.Bitmap != null:
                     line += $" (picture {image.Bitmap.Width}x{image.Bitmap.Height})";
                     break;
+                case Android.Gms.Maps.StreetViewPanoramaView street:
+                    line += $" {street.Panorama.Location?.Position?.ToString() ?? "(no position)"}";
+                    break;
                 case SignaturePad.SignaturePadView pad:
                     line += pad.IsBlank ? " (blank)" : " (signed)";
                     break;

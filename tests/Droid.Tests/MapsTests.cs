@@ -1,0 +1,65 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.Gms.Maps;
+using JalvaNex.Libraries.Core.Services.LanguageBinder;
+using MvvmCross;
+using PelviDor.Mobile.Application.Droid.Controls.Views.Maps;
+using PelviDor.Mobile.Application.ViewModels;
+using PelviDor.Mobile.Application.ViewModels.Maps;
+using PelviDor.Mobile.Presentation.Logic.Common;
+using Xunit;
+using Resource = PelviDor.Mobile.Application.Droid.Resource;
+
+namespace Droid.Tests
+{
+    public class MapsTests
+    {
+        [Fact]
+        public async Task ATappedMarkerSelectsItsServiceWhoseStreetViewShowsItsPosition()
+        {
+            await Phone.EnsureStartedAsync();
+            var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+            Phone.SignIn();
+            // The map shows the services of the open groups (a planned route leaves some closed): the driver opens them.
+            var main = Phone.WaitFor<MainServicesViewModel>(m =>
+            {
+                var groups = m.ServiceTypes?.FirstOrDefault()?.GroupedServices;
+                groups?.ToList().ForEach(g => g.IsExpanded = true);
+                return groups?.Any() == true;
+            });
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_SHOWMAPS.ResourceKey));
+
+            // The services without a position are told first, when there are any.
+            if (main.ServiceTypes[0].GroupedServices.SelectMany(g => g.ChildrenAsObservable).Any(s => !s.HasGpsLocation))
+            {
+                Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
+            }
+            var maps = Phone.WaitFor<MapsViewModel>(m => m.MapPoints?.Count > 1);
+            var map = Phone.View<BindableMapView>(Resource.Id.maps_view_container, v => v.Map.Markers.Count == maps.MapPoints.Count);
+            var first = maps.MapPoints.IndexOf(maps.SelectedMapPoint);
+            var tapped = first == 1 ? 0 : 1;
+            map.Map.ClickMarker(map.Map.Markers[tapped]);
+            Assert.Equal(maps.MapPoints[tapped], maps.SelectedMapPoint);
+
+            // The street view of a point: its panorama shows the point's position.
+            Phone.View<Android.Widget.Button>(Android.Views.View.NoId, b => b.Text == "Street View" && b.IsShown).PerformClick();
+            var street = Phone.WaitFor<StreetViewModel>();
+            var panorama = Phone.View<BindableStreetViewPanoramaView>(Resource.Id.streetview_panorama);
+            Assert.Equal(street.MapPointPosition, $"{panorama.Panorama.Location.Position.Latitude};{panorama.Panorama.Location.Position.Longitude}");
+
+            // Back to the maps, whose first selection the driver taps again, then to the main list.
+            ActivityThread.Current.Back();
+            Phone.WaitFor<MapsViewModel>();
+            if (first >= 0)
+            {
+                map = Phone.View<BindableMapView>(Resource.Id.maps_view_container, v => v.Map.Markers.Count == maps.MapPoints.Count);
+                map.Map.ClickMarker(map.Map.Markers[first]);
+            }
+            ActivityThread.Current.Back();
+            Phone.WaitFor<MainServicesViewModel>();
+            Phone.LogOff();
+        }
+    }
+}
