@@ -102,7 +102,7 @@ namespace AndroidHost
 
         /// <summary>
         /// The visible views of a list's row that a person acts on (text fields, check boxes and
-        /// switches, spinners, buttons), but those of lists inside it.
+        /// switches, spinners, buttons, any other view that takes a tap), but those of lists inside it.
         /// </summary>
         private static IEnumerable<View> RowViews(View row)
         {
@@ -112,7 +112,7 @@ namespace AndroidHost
                 {
                     continue;
                 }
-                if (child is EditText || child is Button || child is AbsSpinner)
+                if (child is EditText || child is Button || child is AbsSpinner || child.HasOnClickListeners)
                 {
                     yield return child;
                 }

@@ -37,6 +37,8 @@ namespace Droid.Tests
             barcode.Text = "E001010010100000012";
             barcode.OnEditorAction(ImeAction.Done);
             Phone.WaitFor<SelfAssignViewModel>(s => s.AssignmentTypes?.FirstOrDefault()?.Assignments?.Any() == true);
+            // The app says the barcode is right; the driver closes the message, then accepts.
+            Phone.WaitForDialog().ClickButton((int)Android.Content.DialogButtonType.Positive);
             Phone.Menu("Aceptar");
 
             var assigned = Phone.ServerService("0010100000012", s => (string)s["AssignedMessengerID"] == "00042");

@@ -75,9 +75,10 @@ namespace Droid.Tests
                 // Usual Expressions lists them; the one picked is added to the new message.
                 Phone.Menu(texts.GetText(Constants.OPTIONBASE_USUALEXPRESSIONS.ResourceKey));
                 Phone.WaitFor<ListPickerViewModel>(p => p.Options?.Any(o => o.Value == expression.Statement) == true);
-                var picker = ((Android.Views.ViewGroup)ActivityThread.Current.TopActivity.ContentView).ChildViews.OfType<MvxRecyclerView>().Single();
-                picker.ViewHolders.First(h => h is IMvxRecyclerViewHolder row && ((KeyValuePair<string, string>)row.DataContext).Value == expression.Statement)
-                    .ItemView.PerformClick();
+                Android.Support.V7.Widget.RecyclerView.ViewHolder Row() => ((Android.Views.ViewGroup)ActivityThread.Current.TopActivity.ContentView).ChildViews.OfType<MvxRecyclerView>().Single()
+                    .ViewHolders.FirstOrDefault(h => h is IMvxRecyclerViewHolder row && ((KeyValuePair<string, string>)row.DataContext).Value == expression.Statement);
+                Phone.WaitFor<ListPickerViewModel>(p => Row() != null);
+                Row().ItemView.PerformClick();
                 messages = Phone.WaitFor<MessagesViewModel>(m => m.CurrentPage?.NewRelayBody == expression.Statement);
                 messages.CurrentPage.NewRelayBody = "";
             }
