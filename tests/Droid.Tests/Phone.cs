@@ -263,6 +263,22 @@ namespace Droid.Tests
         }
 
         /// <summary>
+        /// Opens the driver's main menu (the toolbar's home) and waits for its options.
+        /// </summary>
+        public static HostViewModel OpenDriversMenu()
+        {
+            var top = ActivityThread.Current.TopActivity;
+            top.SelectOptionsItem(new Android.Views.MenuItem(0, Android.Resource.Id.Home, 0, null));
+            var host = (HostViewModel)((IMvxView)top).ViewModel;
+            for (var waited = 0; waited < 300 && host.MainMenuOptions.Count == 0; waited++)
+            {
+                Android.OS.Looper.MainLooper?.RunPending();
+                Thread.Sleep(100);
+            }
+            return host;
+        }
+
+        /// <summary>
         /// Logs off from the driver's main menu, as the next test (the tests share the app) finds it.
         /// </summary>
         public static void LogOff()

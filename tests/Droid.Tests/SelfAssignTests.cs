@@ -21,13 +21,7 @@ namespace Droid.Tests
             Phone.WaitFor<MainServicesViewModel>();
 
             // Assign Deliveries from the driver's main menu opens the self-assignment.
-            ActivityThread.Current.TopActivity.SelectOptionsItem(new Android.Views.MenuItem(0, Android.Resource.Id.Home, 0, null));
-            var host = (HostViewModel)((MvvmCross.Views.IMvxView)ActivityThread.Current.TopActivity).ViewModel;
-            for (var waited = 0; waited < 300 && host.MainMenuOptions.Count == 0; waited++)
-            {
-                Android.OS.Looper.MainLooper?.RunPending();
-                System.Threading.Thread.Sleep(100);
-            }
+            var host = Phone.OpenDriversMenu();
             host.ProcessOptionCommand.Execute("AssignDeliveries");
             Phone.WaitFor<SelfAssignViewModel>();
 

@@ -20,19 +20,6 @@ namespace Droid.Tests
 {
     public class TextsTests
     {
-        private static HostViewModel OpenDriversMenu()
-        {
-            var top = ActivityThread.Current.TopActivity;
-            top.SelectOptionsItem(new Android.Views.MenuItem(0, Android.Resource.Id.Home, 0, null));
-            var host = (HostViewModel)((MvvmCross.Views.IMvxView)top).ViewModel;
-            for (var waited = 0; waited < 300 && host.MainMenuOptions.Count == 0; waited++)
-            {
-                Android.OS.Looper.MainLooper?.RunPending();
-                System.Threading.Thread.Sleep(100);
-            }
-            return host;
-        }
-
         [Fact]
         public async Task TheMainListCountsShowTheirNumbersAndTheDriversMenuItsGroupsTitles()
         {
@@ -46,7 +33,7 @@ namespace Droid.Tests
             Assert.Equal(string.Format(texts.GetText("LabelTemplate_Item_AllServices_Main"), 0, list.ServicesCount), counts.Text);
 
             // Each group of the driver's main menu has its text, not its category's name.
-            var host = OpenDriversMenu();
+            var host = Phone.OpenDriversMenu();
             Assert.All(host.MainMenuOptions, g => Assert.False(string.IsNullOrEmpty(g.Text) || g.Text == g.Id, g.Id));
 
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_LOGOFF.ResourceKey));
@@ -67,7 +54,7 @@ namespace Droid.Tests
             await expressions.AddNewEntityAsync(expression);
             try
             {
-                var host = OpenDriversMenu();
+                var host = Phone.OpenDriversMenu();
                 host.ProcessOptionCommand.Execute(host.MainMenuOptions.First(g => g.Id == "InternalMessages").ChildrenAsObservable.First().Id);
                 var messages = Phone.WaitFor<MessagesViewModel>(m => m.RelaySubsets.Count == 2);
                 Assert.All(messages.RelaySubsets, p => Assert.NotEqual(p.Presentation.Key.ToString(), p.PageTitle));
@@ -98,7 +85,7 @@ namespace Droid.Tests
             Phone.SignIn();
             Phone.WaitFor<MainServicesViewModel>();
 
-            OpenDriversMenu().ProcessOptionCommand.Execute("AssignDeliveries");
+            Phone.OpenDriversMenu().ProcessOptionCommand.Execute("AssignDeliveries");
             Phone.WaitFor<SelfAssignViewModel>();
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_BARCODE.ResourceKey));
             for (var waited = 0; waited < 300 && !ZXing.Mobile.MobileBarcodeScanner.IsScanning; waited++)
@@ -113,7 +100,7 @@ namespace Droid.Tests
             dialog.ClickButton((int)DialogButtonType.Positive);
 
             // Leaving the self-assignment for the log off asks first.
-            OpenDriversMenu();
+            Phone.OpenDriversMenu();
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_LOGOFF.ResourceKey));
             Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
             Phone.WaitFor<LoginViewModel>();
