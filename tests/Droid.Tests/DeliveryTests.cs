@@ -35,6 +35,7 @@ namespace Droid.Tests
             // The app's sync uploads the completed delivery.
             var delivered = Phone.ServerService("0010100000001", s => (string)s["CurrentState"] == "FIN");
             Assert.Equal("FIN", (string)delivered["CurrentState"]);
+            Phone.LogOff();
         }
     }
 }

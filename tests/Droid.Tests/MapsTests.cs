@@ -22,17 +22,19 @@ namespace Droid.Tests
             await Phone.EnsureStartedAsync();
             var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
             Phone.SignIn();
-            // The map shows the services of the open groups (a planned route leaves some closed): the driver opens them.
+            // The map shows the services of the open groups (a planned route leaves some closed): the driver opens them
+            // once the sign-in's downloads, which build the groups again, are done.
+            var sync = await PelviDor.Mobile.Business.Logic.Sync.Synchronization.Instance;
             var main = Phone.WaitFor<MainServicesViewModel>(m =>
             {
-                var groups = m.ServiceTypes?.FirstOrDefault()?.GroupedServices;
+                var groups = sync.IsSyncing ? null : m.ServiceTypes?.FirstOrDefault()?.GroupedServices;
                 groups?.ToList().ForEach(g => g.IsExpanded = true);
                 return groups?.Any() == true;
             });
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_SHOWMAPS.ResourceKey));
 
             // The services without a position are told first, when there are any.
-            if (main.ServiceTypes[0].GroupedServices.SelectMany(g => g.ChildrenAsObservable).Any(s => !s.HasGpsLocation))
+            if (main.ServiceTypes[0].GroupedServices.Where(g => g.IsExpanded).SelectMany(g => g.ChildrenAsObservable).Any(s => !s.HasGpsLocation))
             {
                 Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
             }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.Json.Nodes;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -92,7 +93,18 @@ namespace Droid.Tests
             OpenMainMenuOption("ToDoListMobileView");
             var pages = Phone.WaitFor<TasksViewModel>(t => t.RelaySubsets.Count > 0).RelaySubsets.Count;
 
-            // A push of pending messages shows the app's notification; its "read all" reloads the tasks.
+            // The office sends the driver a message, and its push of pending messages shows the app's
+            // notification once the sync has it; the notification's "read all" reloads the tasks.
+            var sync = await PelviDor.Mobile.Business.Logic.Sync.Synchronization.Instance;
+            Phone.WaitFor<TasksViewModel>(t => !sync.IsSyncing);
+            lock (Phone.Server.Lock)
+            {
+                Phone.Server.Array("UserMessages").Add(new JsonObject
+                {
+                    ["MessageType"] = "1", ["ID"] = "n1", ["FranchiseID"] = "00101", ["UserID"] = "00042", ["Text"] = "Llamar a la base",
+                });
+                Phone.Server.Save();
+            }
             Firebase.Messaging.FirebaseMessaging.Deliver(new Firebase.Messaging.RemoteMessage(new Dictionary<string, string>
             {
                 ["DeviceID"] = "PDA-00101-01", ["FranchiseID"] = "00101", ["Id"] = "n1", ["Type"] = "MessagePending", ["UserID"] = "00042",

@@ -39,6 +39,11 @@ namespace Droid.Tests
         public static string ServerStateFile => Path.Combine(DataFolder, "server-state.json");
 
         /// <summary>
+        /// What the server replacement keeps, as the office changes it.
+        /// </summary>
+        public static ServerStore Server { get; private set; }
+
+        /// <summary>
         /// The screen the app came to after its start.
         /// </summary>
         public static object StartScreen { get; private set; }
@@ -50,6 +55,7 @@ namespace Droid.Tests
             Directory.CreateDirectory(DataFolder);
             var server = ServerProgram.Build(new[] { "--Port", "0", "--StateFile", ServerStateFile });
             await server.StartAsync();
+            Server = (ServerStore)server.Services.GetService(typeof(ServerStore));
             HttpClient.DefaultProxy = new WebProxy(server.Urls.First());
             ActivityThread.Current.DataDirectory = Path.Combine(DataFolder, "AppData");
             ActivityThread.Current.Launch(typeof(SplashScreen));
@@ -90,11 +96,11 @@ namespace Droid.Tests
 
         /// <summary>
         /// Lets the app work until the screen on top shows a view model of the type, done with its
-        /// work (fails after 60 s).
+        /// work (fails after the seconds given, 60 by default).
         /// </summary>
-        public static T WaitFor<T>(Func<T, bool> ready = null) where T : class
+        public static T WaitFor<T>(Func<T, bool> ready = null, int seconds = 60) where T : class
         {
-            for (var waited = 0; waited < 600; waited++)
+            for (var waited = 0; waited < seconds * 10; waited++)
             {
                 Android.OS.Looper.MainLooper?.RunPending();
                 if (TopViewModel() is T viewModel && (viewModel as JalvaNex.Libraries.Core.ViewModels.ViewModel)?.IsBusy != true
@@ -233,8 +239,20 @@ namespace Droid.Tests
         {
             WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?
                 .SelectMany(g => g.ChildrenAsObservable).Any(s => s.Id == number) == true);
-            Row<ServicesExpandableRecyclerView>(Resource.Id.servicesExpandableRecyclerView, item => (item as IServicePresentation)?.Id == number).PerformClick();
-            WaitFor<MainServicesViewModel>(m => m.ServiceTypes[0].SelectedServices.Any(s => s.Id == number));
+            // A tap while the first load still sets the list's page is cleared with the page's
+            // selection: the driver, seeing the row not selected, taps it again.
+            for (var taps = 1; ; taps++)
+            {
+                Row<ServicesExpandableRecyclerView>(Resource.Id.servicesExpandableRecyclerView, item => (item as IServicePresentation)?.Id == number).PerformClick();
+                try
+                {
+                    WaitFor<MainServicesViewModel>(m => m.ServiceTypes[0].SelectedServices.Any(s => s.Id == number), 10);
+                    break;
+                }
+                catch (TimeoutException) when (taps < 3)
+                {
+                }
+            }
             View<View>(Resource.Id.Drawer_BaseView_OptionsFloatingActionButton).PerformClick();
             WaitFor<ServicesDetailViewModel>();
         }
