@@ -1,0 +1,44 @@
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.Widget;
+using JalvaNex.Libraries.Core.Services.LanguageBinder;
+using MvvmCross;
+using PelviDor.Mobile.Application.Core.ViewModels;
+using PelviDor.Mobile.Application.ViewModels;
+using Xunit;
+using Resource = PelviDor.Mobile.Application.Droid.Resource;
+
+namespace Droid.Tests
+{
+    public class AboutTests
+    {
+        [Fact]
+        public async Task OneTapOnCheckForUpdatesGivesOneAnswer()
+        {
+            await Phone.EnsureStartedAsync();
+            Phone.SignIn();
+            Phone.WaitFor<MainServicesViewModel>();
+
+            Phone.OpenDriversMenu().ProcessOptionCommand.Execute("NoProfile");
+            Phone.WaitFor<AboutViewModel>(a => a.ViewVisible);
+            Phone.View<TextView>(Resource.Id.TVCheckForUpdatesLabel).PerformClick();
+
+            // The answer, and no second one after it.
+            var answer = Phone.WaitForDialog();
+            for (var waited = 0; waited < 20; waited++)
+            {
+                Android.OS.Looper.MainLooper?.RunPending();
+                Thread.Sleep(100);
+            }
+            Assert.Equal(Mvx.IoCProvider.Resolve<ITextLanguageBinder>().GetText("Label_Message_NoUpdates"), answer.MessageText);
+            Assert.Single(Dialog.Open.Where(d => d.IsShowing));
+            answer.ClickButton((int)DialogButtonType.Positive);
+            Assert.DoesNotContain(Dialog.Open, d => d.IsShowing);
+
+            Phone.LogOff();
+        }
+    }
+}
