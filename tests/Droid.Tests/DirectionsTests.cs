@@ -21,11 +21,12 @@ namespace Droid.Tests
             var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
             Phone.SignIn();
             // Solving counts the open groups' services: after a planned route the service stands in the unplanned
-            // group, which the driver opens (again, when the first download after signing in rebuilds the list).
+            // group, which the driver opens once the downloads after signing in, which rebuild the list, are done.
             var solve = texts.GetText(Constants.OPTIONBASE_SOLVEDIRECTION.ResourceKey);
+            var sync = await PelviDor.Mobile.Business.Logic.Sync.Synchronization.Instance;
             Phone.WaitFor<MainServicesViewModel>(m =>
             {
-                var group = m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.FirstOrDefault(g => g.ChildrenAsObservable.Any(s => s.Id == "0010100000011"));
+                var group = sync.IsSyncing ? null : m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.FirstOrDefault(g => g.ChildrenAsObservable.Any(s => s.Id == "0010100000011"));
                 if (group == null)
                 {
                     return false;
