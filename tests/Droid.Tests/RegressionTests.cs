@@ -1,0 +1,52 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Android.Views;
+using Android.Views.InputMethods;
+using Android.Widget;
+using JalvaNex.Libraries.Droid.Support.V4.Components.Controls;
+using PelviDor.Mobile.Application.Droid;
+using PelviDor.Mobile.Application.ViewModels;
+using Xunit;
+
+namespace Droid.Tests
+{
+    public class RegressionTests
+    {
+        [Fact]
+        public async Task RegressionStatesSendsTheReasonTheDriverChoseForTheServiceRead()
+        {
+            await Phone.EnsureStartedAsync();
+            Phone.SignIn();
+            Phone.WaitFor<MainServicesViewModel>();
+
+            // Regression States from the driver's main menu opens its self-assignment.
+            Phone.OpenDriversMenu().ProcessOptionCommand.Execute("UpdatePackagesDeliveryCourier");
+            Phone.WaitFor<SelfAssignViewModel>();
+
+            // The driver types the service's barcode (the keyboard's done reads it) and closes the app's message.
+            var page = Phone.View<FragmentViewPager>(Resource.Id.externalViewPager, p => Edits(p).Count() == 2);
+            var barcode = Edits(page).First();
+            barcode.RequestFocus();
+            barcode.Text = "E001010010100000009";
+            barcode.OnEditorAction(ImeAction.Done);
+            Phone.WaitFor<SelfAssignViewModel>(s => s.AssignmentTypes?.FirstOrDefault()?.Assignments?.Any() == true);
+            Phone.WaitForDialog().ClickButton((int)Android.Content.DialogButtonType.Positive);
+
+            // The reason (the second, RPL) from the spinner and the notes under the list, then Aceptar.
+            Views<Spinner>(page).Single().PerformClick(1);
+            Edits(page).Last().Text = "Cliente ausente";
+            Phone.Menu("Aceptar");
+
+            var regressed = Phone.ServerService("0010100000009", s => (string)s["RegressionState"] == "RPL");
+            Assert.Equal("RPL", (string)regressed?["RegressionState"]);
+
+            Phone.WaitFor<MainServicesViewModel>();
+            Phone.LogOff();
+        }
+
+        private static System.Collections.Generic.IEnumerable<EditText> Edits(View view) => Views<EditText>(view);
+
+        private static System.Collections.Generic.IEnumerable<T> Views<T>(View view) where T : View =>
+            view is ViewGroup group ? group.ChildViews.SelectMany(c => c is T t ? new[] { t } : Views<T>(c)) : Enumerable.Empty<T>();
+    }
+}
