@@ -256,7 +256,18 @@ namespace MvvmCross.Platforms.Android.Binding
                 return;
             }
 
-            OnSourceChanged();
+            // A new data context is no echo of this binding's own change: its value is taken even
+            // while the binding sets its source (a row that change rebuilds is bound again).
+            var updating = _updating;
+            _updating = false;
+            try
+            {
+                OnSourceChanged();
+            }
+            finally
+            {
+                _updating = updating;
+            }
         }
 
         private void OnSourceChanged()
