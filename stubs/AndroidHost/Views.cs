@@ -1,6 +1,7 @@
 // Host example written for this project: the views of the screen on top as a person sees them (the
 // bound views, the views the app's code finds by id, lists with their rows, pagers, maps) and what a
-// person does with them (click, type, tap a row, swipe a pager, check a box, choose a spinner item).
+// person does with them (click, type, tap a row, swipe a pager, check a box, choose a spinner item,
+// slide a seek bar).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -182,6 +183,9 @@ namespace AndroidHost
                 case Android.Gms.Maps.StreetViewPanoramaView street:
                     line += $" {street.Panorama.Location?.Position?.ToString() ?? "(no position)"}";
                     break;
+                case SeekBar seekBar:
+                    line += $" {seekBar.Progress} of {seekBar.Max}";
+                    break;
                 case SignaturePad.SignaturePadView pad:
                     line += pad.IsBlank ? " (blank)" : " (signed)";
                     break;
@@ -303,6 +307,17 @@ namespace AndroidHost
             var box = view as CompoundButton ?? Descendants(view).OfType<CompoundButton>().FirstOrDefault()
                       ?? throw new ArgumentException($"{parts[0]} is not a check box.");
             box.Checked = parts.Length > 1 ? parts[1] == "on" : !box.Checked;
+        }
+
+        /// <summary>
+        /// "slide seekbar value": drags the slider's thumb to the value, as a person does: the seek
+        /// bar tells its listeners of the touch and of the change as the user's.
+        /// </summary>
+        private void Slide(string text)
+        {
+            var parts = (text ?? string.Empty).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            var seekBar = View(parts[0]) as SeekBar ?? throw new ArgumentException($"{parts[0]} is not a slider.");
+            seekBar.Slide(int.Parse(parts[1]));
         }
 
         private static IEnumerable<View> Descendants(View view)
