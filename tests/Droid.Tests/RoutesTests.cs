@@ -3,9 +3,16 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
+using Android.Content;
+using Android.Views;
+using Android.Widget;
 using JalvaNex.Libraries.Droid.Support.V4.Components.Controls;
 using JalvaNex.Libraries.Droid.Support.V7.Components.Controls.ExpandableRecyclerViewComponents;
+using MvvmCross.Droid.Support.V7.RecyclerView;
+using MvvmCross.Platforms.Android.Binding;
+using PelviDor.Mobile.Application.Core.Models.Routes;
 using PelviDor.Mobile.Application.Core.Models.Vehicle;
+using PelviDor.Mobile.Application.Core.ViewModels.Routes.ExtraRoutes;
 using PelviDor.Mobile.Application.Droid;
 using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Application.ViewModels.RouteDetails;
@@ -27,11 +34,7 @@ namespace Droid.Tests
 
             // The routes driver's first screen is the routes; on the entries' page a tap on RT-101 selects it,
             // which offers Continuar.
-            Phone.WaitFor<RoutesViewModel>();
-            Phone.View<FragmentViewPager>(Resource.Id.routesViewPager).SetCurrentItem(0, true);
-            Phone.Row<ExpandableRecyclerView>(Android.Views.View.NoId, item => (item as Route)?.RouteCode == "RT-101").PerformClick();
-            Assert.Equal("RT-101", Phone.WaitFor<RoutesViewModel>(r => r.CurrentManagementType?.HasRoutesSelected == true).CurrentManagementType.SelectedGroupedRoutes.Single().RouteCode);
-            Phone.Menu("Continuar");
+            ContinueWith("RT-101");
 
             // A ribbon too short is refused with the app's error; a good one is accepted.
             Phone.WaitFor<RoutePlatformDetailsEntryViewModel>();
@@ -56,14 +59,115 @@ namespace Droid.Tests
             Phone.LogOff();
         }
 
-        /// <summary>The fields of the route (a schedule record) as the server keeps it.</summary>
+        [Fact]
+        public async Task TheFranchiseRouteIsEnteredAndAnExtraRouteIsAddedThroughTheirScreens()
+        {
+            await Phone.EnsureStartedAsync();
+            var login = Phone.WaitFor<LoginViewModel>(l => l.InitializeTask?.IsCompleted != false);
+            login.User = "0010100045";
+            login.Password = "ruta45";
+            Phone.Menu("Continuar");
+
+            // RT-104, today's franchise route: tapped, Continuar, the franchise and user typed, Accept.
+            ContinueWith("RT-104");
+            Phone.WaitFor<RouteFranchiseDetailsEntryViewModel>();
+            Phone.Type(Resource.Id.providerCodeEditText, "0010100045");
+            Phone.Menu("Accept");
+
+            // An extra route: the first stop's platform chosen in its row (Getafe, which names the
+            // route and adds a stop: the row keeps showing it), the description typed, Continuar.
+            Phone.WaitFor<RoutesViewModel>();
+            Phone.Menu("Add Extra Platform Route");
+            var stop = ((ViewGroup)Phone.Row<MvxRecyclerView>(View.NoId, item => (item as NewPlatform)?.Index == 1)).ChildViews.OfType<Spinner>().Single();
+            stop.SetSelection(0);
+            Assert.Equal("D0102", Phone.WaitFor<ExtraRoutePlatformViewModel>(e => e.NewPlatforms.Count == 2).RouteCode);
+            Assert.Equal(0, stop.SelectedItemPosition);
+            Bound<EditText>("RouteDescription").Text = "COS-GET";
+            Phone.Menu("Continuar");
+
+            // Its vehicle, service and merchandise types, its date (the picker's day) and observations.
+            Phone.WaitFor<ExtraRouteServiceViewModel>(e => e.VehiclesTypes?.Count > 0 && e.ServicesTypes?.Count > 0 && e.MerchandiseTypes?.Count > 0);
+            Phone.View<Spinner>(Resource.Id.spinnerVehicleTypes).SetSelection(0);
+            Bound<Spinner>("ServicesTypes").SetSelection(0);
+            Bound<Spinner>("MerchandiseTypes").SetSelection(0);
+            Phone.View<View>(Resource.Id.dateEdit).PerformClick();
+            Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
+            Phone.Type(Resource.Id.observationsEditText, "Traspaso urgente");
+            Phone.Menu("Continuar");
+
+            // Its provider: driver, phone, plate, brand, a network provider's code of seven; Accept.
+            Phone.WaitFor<ExtraRouteProviderViewModel>(e => e.ProviderTypes?.Count > 0);
+            Bound<EditText>("DriverInfo").Text = "Juan Perez";
+            Bound<EditText>("PhoneNumber").Text = "600123456";
+            Phone.Type(Resource.Id.licensePalteEditText, "9876ABC");
+            Bound<EditText>("VehicleBrand").Text = "Iveco";
+            Bound<Spinner>("ProviderTypes").SetSelection(0);
+            Phone.Type(Resource.Id.providerCodeEditText, "1234567");
+            Phone.Menu("Accept");
+            Phone.WaitFor<RoutesViewModel>();
+
+            // The sync sends both: the server keeps RT-104's entry and the extra route's schedule.
+            string[] entered = null, extra = null;
+            for (var waited = 0; waited < 900 && (entered?[10].Length is null or 0 || extra == null); waited++)
+            {
+                entered = Schedule("104");
+                extra = Schedule("D0102");
+                Android.OS.Looper.MainLooper?.RunPending();
+                Thread.Sleep(100);
+            }
+            Assert.NotEmpty(entered[10]);
+            Assert.Equal(("COS-GET", "9876ABC"), (extra[1], extra[7]));
+
+            Phone.LogOff();
+        }
+
+        /// <summary>
+        /// The driver taps the route on the entries' page, sees it selected and picks Continuar. The
+        /// sign-in's downloads and the page's filter build the list again now and then, which clears
+        /// the selection: the driver, seeing the row unselected a moment later, taps it again.
+        /// </summary>
+        private static void ContinueWith(string code)
+        {
+            Phone.WaitFor<RoutesViewModel>();
+            Phone.View<FragmentViewPager>(Resource.Id.routesViewPager, pager => pager.Adapter?.Count > 0).SetCurrentItem(0, true);
+            for (var taps = 1; ; taps++)
+            {
+                try
+                {
+                    Phone.Row<ExpandableRecyclerView>(View.NoId, item => (item as Route)?.RouteCode == code).PerformClick();
+                }
+                catch (System.ArgumentException) when (taps < 3)
+                {
+                    // The app built the list again while the driver looked for the row.
+                    continue;
+                }
+                var routes = Phone.WaitFor<RoutesViewModel>(r => r.CurrentManagementType?.HasRoutesSelected == true, 10);
+                for (var waited = 0; waited < 20; waited++)
+                {
+                    Android.OS.Looper.MainLooper?.RunPending();
+                    Thread.Sleep(100);
+                }
+                if (routes.CurrentManagementType.HasRoutesSelected || taps == 3)
+                {
+                    Assert.Equal(code, routes.CurrentManagementType.SelectedGroupedRoutes.Single().RouteCode);
+                    break;
+                }
+            }
+            Phone.Menu("Continuar");
+        }
+
+        /// <summary>The view of the screen whose first binding shows the property.</summary>
+        private static T Bound<T>(string property) where T : View =>
+            Phone.View<T>(View.NoId, v => MvxViewBinder.BindingText(v)?.Split(';')[0].Trim().EndsWith(" " + property) == true);
+
+        /// <summary>The fields of the route (a schedule record, by its id or route code) as the server keeps it.</summary>
         private static string[] Schedule(string id)
         {
             try
             {
                 var state = JsonNode.Parse(File.ReadAllText(Phone.ServerStateFile));
                 var text = (string)(state?["UserMessages"] as JsonArray)?.OfType<JsonObject>()
-                    .FirstOrDefault(m => (string)m["MessageType"] == "12" && (string)m["ID"] == id)?["Text"];
+                    .FirstOrDefault(m => (string)m["MessageType"] == "12" && ((string)m["ID"] == id || ((string)m["Text"])?.StartsWith(id + "|") == true))?["Text"];
                 return text?.Split('|').Concat(Enumerable.Repeat("", 12)).ToArray();
             }
             catch (System.Exception e) when (e is IOException || e is System.Text.Json.JsonException)
