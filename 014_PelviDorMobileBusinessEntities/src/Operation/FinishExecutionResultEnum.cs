@@ -32,7 +32,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         FinishingOperation = 0x20000,
         Busy = 0x40000,
         MissingPhotoFile = 0x80000,
-        Ok = 0x100000,
+        Ok = Finished,
         DependentServicePendingConfirm = ConfirmationNeeded,
         FinishedWithAllServicesSigned = 0x400000,
         FinishedWithAllServicesPhoto = 0x800000,

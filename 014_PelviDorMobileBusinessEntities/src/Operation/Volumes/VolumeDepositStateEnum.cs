@@ -13,7 +13,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation.Volumes
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
         CancelDueToIncident = 4,
-        DepositedWithDeliveryAfterFinalize = 5,
+        DepositedWithDeliveryAfterFinalize = DepositFinalized,
         NotDeposited = None,
     }
 }
