@@ -36,5 +36,44 @@ namespace Droid.Tests
             // The driver logs off from the main menu, as the other tests find the app.
             Phone.LogOff();
         }
+
+        [Fact]
+        public async Task TheDriverDragsAPlannedStopAndTheRouteKeepsTheNewOrder()
+        {
+            await Phone.EnsureStartedAsync();
+            var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+            var planner = Mvx.IoCProvider.Resolve<IRoutePlannerService>();
+            Phone.SignIn();
+
+            // A planned route to reorder.
+            Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.Any() == true);
+            Android.Locations.LocationManager.SetHostLocation(40.4168, -3.7038);
+            Plugin.Geolocator.CrossGeolocator.SetPosition(40.4168, -3.7038);
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_PLANROUTE.ResourceKey));
+            Phone.WaitFor<PlanRouteViewModel>(p => p.ViewVisible && p.AllowUnsolvedDirectionsOption);
+            Phone.View<Android.Widget.CheckBox>(Android.Views.View.NoId).Checked = true;
+            Phone.Menu("Continuar");
+            Phone.WaitFor<ConfirmRouteViewModel>();
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_CONFIRM.ResourceKey));
+            Phone.WaitFor<MainServicesViewModel>();
+
+            // The driver drags the first stop two rows down, plans the route in that order and accepts it.
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_REORDERSTOPS.ResourceKey));
+            var reorder = Phone.WaitFor<ReorderPlannedRouteViewModel>(r => r.Stops?.Count > 2);
+            var first = reorder.Stops[0].PlannedRouteStop.Id;
+            var list = Phone.View<JalvaNex.Libraries.Droid.Support.V7.Components.Controls.DragSortSelectableRecyclerView>(Android.Views.View.NoId, l => l.ViewHolders.Count() > 2);
+            var drag = Enumerable.Range(0, list.ItemDecorationCount).Select(list.GetItemDecorationAt).OfType<Android.Support.V7.Widget.Helper.ItemTouchHelper>().Single();
+            drag.Move(0, 1);
+            drag.Move(1, 2);
+            Assert.Equal(first, reorder.Stops[2].PlannedRouteStop.Id);
+            var order = reorder.Stops.Select(s => s.PlannedRouteStop.Id).ToList();
+            Phone.Menu("Continuar");
+            Phone.WaitFor<ConfirmRouteViewModel>();
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_CONFIRM.ResourceKey));
+            Phone.WaitFor<MainServicesViewModel>();
+            Assert.Equal(order, (await planner.GetStopsAsync()).Select(s => s.Id).ToList());
+
+            Phone.LogOff();
+        }
     }
 }
