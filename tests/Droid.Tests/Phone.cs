@@ -61,15 +61,6 @@ namespace Droid.Tests
             ActivityThread.Current.Launch(typeof(SplashScreen));
             // The screen after the initialization one (whose view model is no PelviDorViewModel), in its host.
             StartScreen = WaitFor<PelviDor.Mobile.Application.ViewModels.Base.PelviDorViewModel>();
-            // The new install's first sign-in downloads everything and builds the lists again as it
-            // goes: the driver signs in once and off, and the tests find a phone used before.
-            if (StartScreen is LoginViewModel)
-            {
-                var sync = await PelviDor.Mobile.Business.Logic.Sync.Synchronization.Instance;
-                SignIn();
-                WaitFor<MainServicesViewModel>(m => !sync.IsSyncing && m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.Any() == true);
-                LogOff();
-            }
         }
 
         /// <summary>
