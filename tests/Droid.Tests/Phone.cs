@@ -156,6 +156,11 @@ namespace Droid.Tests
             throw new TimeoutException($"The screen shows no view {id}.");
         }
 
+        /// <summary>
+        /// The views of the type inside the view, in the order they are laid out.
+        /// </summary>
+        public static IEnumerable<T> ViewsIn<T>(View view) where T : View => Tree(view).Skip(1).OfType<T>();
+
         private static IEnumerable<View> Tree(View view)
         {
             yield return view;

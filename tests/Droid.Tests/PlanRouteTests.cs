@@ -19,18 +19,7 @@ namespace Droid.Tests
             var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
             Phone.SignIn();
 
-            Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.Any() == true);
-            Android.Locations.LocationManager.SetHostLocation(40.4168, -3.7038);
-            Plugin.Geolocator.CrossGeolocator.SetPosition(40.4168, -3.7038);
-            Phone.Menu(texts.GetText(Constants.OPTIONBASE_PLANROUTE.ResourceKey));
-
-            // Two services have no position: Continuar waits for the driver to tick that they stay out.
-            Phone.WaitFor<PlanRouteViewModel>(p => p.ViewVisible && p.AllowUnsolvedDirectionsOption);
-            Phone.View<Android.Widget.CheckBox>(Android.Views.View.NoId).Checked = true;
-            Phone.Menu("Continuar");
-            Phone.WaitFor<ConfirmRouteViewModel>();
-            Phone.Menu(texts.GetText(Constants.OPTIONBASE_CONFIRM.ResourceKey));
-            Phone.WaitFor<MainServicesViewModel>();
+            PlanRoute(texts);
             Assert.True(await Mvx.IoCProvider.Resolve<IRoutePlannerService>().StopsExistAsync());
 
             // The driver logs off from the main menu, as the other tests find the app.
@@ -46,16 +35,7 @@ namespace Droid.Tests
             Phone.SignIn();
 
             // A planned route to reorder.
-            Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.Any() == true);
-            Android.Locations.LocationManager.SetHostLocation(40.4168, -3.7038);
-            Plugin.Geolocator.CrossGeolocator.SetPosition(40.4168, -3.7038);
-            Phone.Menu(texts.GetText(Constants.OPTIONBASE_PLANROUTE.ResourceKey));
-            Phone.WaitFor<PlanRouteViewModel>(p => p.ViewVisible && p.AllowUnsolvedDirectionsOption);
-            Phone.View<Android.Widget.CheckBox>(Android.Views.View.NoId).Checked = true;
-            Phone.Menu("Continuar");
-            Phone.WaitFor<ConfirmRouteViewModel>();
-            Phone.Menu(texts.GetText(Constants.OPTIONBASE_CONFIRM.ResourceKey));
-            Phone.WaitFor<MainServicesViewModel>();
+            PlanRoute(texts);
 
             // The driver drags the first stop two rows down, plans the route in that order and accepts it.
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_REORDERSTOPS.ResourceKey));
@@ -74,6 +54,24 @@ namespace Droid.Tests
             Assert.Equal(order, (await planner.GetStopsAsync()).Select(s => s.Id).ToList());
 
             Phone.LogOff();
+        }
+
+        /// <summary>
+        /// From the main list: Plan Route from here; two services have no position, so Continuar
+        /// waits for the driver to tick that they stay out; then the confirmed route is accepted.
+        /// </summary>
+        private static void PlanRoute(ITextLanguageBinder texts)
+        {
+            Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.Any() == true);
+            Android.Locations.LocationManager.SetHostLocation(40.4168, -3.7038);
+            Plugin.Geolocator.CrossGeolocator.SetPosition(40.4168, -3.7038);
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_PLANROUTE.ResourceKey));
+            Phone.WaitFor<PlanRouteViewModel>(p => p.ViewVisible && p.AllowUnsolvedDirectionsOption);
+            Phone.View<Android.Widget.CheckBox>(Android.Views.View.NoId).Checked = true;
+            Phone.Menu("Continuar");
+            Phone.WaitFor<ConfirmRouteViewModel>();
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_CONFIRM.ResourceKey));
+            Phone.WaitFor<MainServicesViewModel>();
         }
     }
 }

@@ -24,8 +24,8 @@ namespace Droid.Tests
             Phone.WaitFor<SelfAssignViewModel>();
 
             // The driver types the service's barcode (the keyboard's done reads it) and closes the app's message.
-            var page = Phone.View<FragmentViewPager>(Resource.Id.externalViewPager, p => Edits(p).Count() == 2);
-            var barcode = Edits(page).First();
+            var page = Phone.View<FragmentViewPager>(Resource.Id.externalViewPager, p => Phone.ViewsIn<EditText>(p).Count() == 2);
+            var barcode = Phone.ViewsIn<EditText>(page).First();
             barcode.RequestFocus();
             barcode.Text = "E001010010100000009";
             barcode.OnEditorAction(ImeAction.Done);
@@ -33,8 +33,8 @@ namespace Droid.Tests
             Phone.WaitForDialog().ClickButton((int)Android.Content.DialogButtonType.Positive);
 
             // The reason (the second, RPL) from the spinner and the notes under the list, then Aceptar.
-            Views<Spinner>(page).Single().PerformClick(1);
-            Edits(page).Last().Text = "Cliente ausente";
+            Phone.ViewsIn<Spinner>(page).Single().PerformClick(1);
+            Phone.ViewsIn<EditText>(page).Last().Text = "Cliente ausente";
             Phone.Menu("Aceptar");
 
             var regressed = Phone.ServerService("0010100000009", s => (string)s["RegressionState"] == "RPL");
@@ -43,10 +43,5 @@ namespace Droid.Tests
             Phone.WaitFor<MainServicesViewModel>();
             Phone.LogOff();
         }
-
-        private static System.Collections.Generic.IEnumerable<EditText> Edits(View view) => Views<EditText>(view);
-
-        private static System.Collections.Generic.IEnumerable<T> Views<T>(View view) where T : View =>
-            view is ViewGroup group ? group.ChildViews.SelectMany(c => c is T t ? new[] { t } : Views<T>(c)) : Enumerable.Empty<T>();
     }
 }

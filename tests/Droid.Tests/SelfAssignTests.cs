@@ -26,7 +26,7 @@ namespace Droid.Tests
             Phone.WaitFor<SelfAssignViewModel>();
 
             // The driver types the barcode and presses the keyboard's done: the service is added.
-            var barcode = Edits(Phone.View<FragmentViewPager>(Resource.Id.externalViewPager, p => Edits(p).Any())).First();
+            var barcode = Phone.ViewsIn<EditText>(Phone.View<FragmentViewPager>(Resource.Id.externalViewPager, p => Phone.ViewsIn<EditText>(p).Any())).First();
             barcode.RequestFocus();
             barcode.Text = "E001010010100000012";
             barcode.OnEditorAction(ImeAction.Done);
@@ -41,8 +41,5 @@ namespace Droid.Tests
             Phone.WaitFor<MainServicesViewModel>();
             Phone.LogOff();
         }
-
-        private static System.Collections.Generic.IEnumerable<EditText> Edits(View view) =>
-            view is ViewGroup group ? group.ChildViews.SelectMany(c => c is EditText e ? new[] { e } : Edits(c)) : Enumerable.Empty<EditText>();
     }
 }
