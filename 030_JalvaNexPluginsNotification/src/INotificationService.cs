@@ -53,8 +53,10 @@ namespace JalvaNex.Plugins.Notification
         /// Publishes the message a moment later, on a worker, and returns at once without waiting
         /// for the subscribers. A message that answers a user's action
         /// (<paramref name="userInteraction"/>: a scan, a closed screen) or that must be shown
-        /// (<paramref name="forceMessage"/>) must reach the user: when it finds no subscriber then,
-        /// it is kept and goes to the first handler that subscribes to its type and channel.
+        /// (<paramref name="forceMessage"/>) must reach the user: when it finds no subscriber then
+        /// (a navigation under way), it is kept and goes to the first handler that subscribes to
+        /// its type and channel within <see cref="NotificationService.KeepTime"/>, the screen the
+        /// navigation brings up; later it is dropped, so it shows on no other screen.
         /// </summary>
         Task DelayedPublishAsync(INotificationOneWayMessage message, string channel = NotificationService.DefaultChannel, bool userInteraction = false, bool forceMessage = false);
 

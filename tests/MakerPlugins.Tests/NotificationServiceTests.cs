@@ -85,6 +85,21 @@ namespace MakerPlugins.Tests
 
             Assert.Equal("refresh", await delivered.Task.WaitAsync(TimeSpan.FromSeconds(5)));
         }
+
+        [Fact]
+        public async Task DelayedMessageKeptLongerThanANavigationReachesNoLaterScreen()
+        {
+            var service = new NotificationService { PublishDelay = TimeSpan.Zero, KeepTime = TimeSpan.FromMilliseconds(200) };
+            var delivered = new List<string>();
+
+            // A scan's message found no screen, and none came up while it was kept.
+            await service.DelayedPublishAsync(new NotificationTextMessage(this, "Barcode Correct"), "DEFAULT", true);
+            await Task.Delay(1000);
+            service.Subscribe<NotificationTextMessage>(m => { delivered.Add(m.Message); return Task.CompletedTask; });
+            await Task.Delay(500);
+
+            Assert.Empty(delivered);
+        }
     
         private sealed class DerivedQuestion : NotificationQuestionWithCustomAnswerMessage
         {

@@ -29,7 +29,7 @@ namespace JalvaNex.Plugins.Notification.Core
         private readonly List<Subscription> _subscriptions = new List<Subscription>();
 
         /// <summary>
-        /// Delayed messages that found no subscriber and wait for the first one.
+        /// Delayed messages that found no subscriber and wait for the first one, for <see cref="KeepTime"/>.
         /// </summary>
         private readonly List<PendingMessage> _pendingMessages = new List<PendingMessage>();
 
@@ -41,6 +41,13 @@ namespace JalvaNex.Plugins.Notification.Core
         /// How long <see cref="DelayedPublishAsync"/> waits before it publishes.
         /// </summary>
         public TimeSpan PublishDelay { get; set; } = TimeSpan.FromMilliseconds(250);
+
+        /// <summary>
+        /// How long a delayed message that found no subscriber waits for one: the time the screen
+        /// that a navigation under way brings up takes to subscribe. Later, the screen the message
+        /// answered is gone and the message is dropped, so it shows on no other screen.
+        /// </summary>
+        public TimeSpan KeepTime { get; set; } = TimeSpan.FromSeconds(10);
 
         #endregion
 
@@ -87,6 +94,7 @@ namespace JalvaNex.Plugins.Notification.Core
             lock (_lock)
             {
                 _subscriptions.Add(new Subscription(token, oneWayHandler, twoWayHandler));
+                _pendingMessages.RemoveAll(p => DateTime.UtcNow - p.KeptAt > KeepTime);
 
                 waiting = oneWayHandler == null
                     ? new List<PendingMessage>()
@@ -266,6 +274,8 @@ namespace JalvaNex.Plugins.Notification.Core
             public INotificationOneWayMessage Message { get; }
 
             public string Channel { get; }
+
+            public DateTime KeptAt { get; } = DateTime.UtcNow;
 
             public PendingMessage(INotificationOneWayMessage message, string channel)
             {
