@@ -255,7 +255,8 @@ namespace PelviDor.Mobile.Resources.Local.SQLiteDB
         {
             return SafeExecuteAsync<DateTime>(METHOD_NAME_SELECT_MAX_OPERATION_TIME, (string methodName, SQLiteConnection connection) =>
             {
-                return Task.FromResult<DateTime>(connection.Table<DBModel.MobileOperation>().Max(mo => mo.OperationTime));
+                // No operation yet (the database made again after it was deleted): no time.
+                return Task.FromResult<DateTime>(connection.Table<DBModel.MobileOperation>().Select(mo => mo.OperationTime).DefaultIfEmpty().Max());
             });
         }
 

@@ -308,6 +308,10 @@ namespace PelviDor.Mobile.Resources.Local.SQLiteDB
                 // deleted.
                 if (!await storageManager.FileExistsAsync(dbPath))
                 {
+                    // The connection still opens the deleted file, where no write goes: the
+                    // database is made again on a new one.
+                    _connection?.Dispose();
+                    _connection = null;
                     await EnsureConnectionIsInitializedAsync(false);
                     return true;
                 }

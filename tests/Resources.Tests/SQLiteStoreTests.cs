@@ -2,8 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using JalvaNex.Plugins.Notification;
+using MvvmCross;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Sync;
+using PelviDor.Mobile.Libraries.Interfaces.Resources.Local;
 using PelviDor.Mobile.Resources.Local.SQLiteDB;
 using Xunit;
 
@@ -28,6 +31,27 @@ namespace Resources.Tests
             Assert.True(File.Exists(Path.Combine(TestEnvironment.AppDataFolder, DatabaseConfiguration.DefaultDbPath)));
             Assert.Equal((service.CustomerName, service.RecordUID, ServiceStateTypeEnum.ToBeDelivered), (readService.CustomerName, readService.RecordUID, readService.CurrentState));
             Assert.Equal(operation.ID, Assert.Single(pending).ID);
+        }
+
+        [Fact]
+        public async Task ADeletedDatabaseIsToldAndMadeAgainForTheNextWrites()
+        {
+            TestEnvironment.EnsureInitialized();
+            var store = new SQLiteStore();
+            await store.OpenAsync();
+            var told = false;
+            Mvx.IoCProvider.Resolve<INotificationService>().Subscribe<NotificationDeletedDatabaseErrorMessage>(m => { told = true; return Task.CompletedTask; });
+
+            // The file goes while the app has it open: the write that finds it fails and tells it.
+            File.Delete(Path.Combine(TestEnvironment.AppDataFolder, DatabaseConfiguration.DefaultDbPath));
+            var operation = new MobileOperation { ID = Guid.NewGuid(), OperationType = OperationTypeEnum.WSFinalizarServicio, State = OperationStateEnum.Confirmed, OperationTime = DateTime.Now, Parameters = "{}" };
+            await Assert.ThrowsAnyAsync<Exception>(() => store.Operations.InsertAsync(operation));
+            Assert.True(told);
+
+            // The database is made again, empty: no operation time (the login reads it), and writes go in.
+            Assert.Equal(DateTime.MinValue, await store.Operations.GetMaxOperationTimeAsync());
+            await store.Services.InsertAsync(new ServiceEntity { Number = "0010100002", RecordUID = Guid.NewGuid() });
+            Assert.NotNull(await store.Services.SelectAsync("0010100002"));
         }
     }
 }

@@ -507,15 +507,24 @@ namespace PelviDor.Mobile.Application.ViewModels.Base
 
         /// <summary>
         /// The app's database was deleted (and made again, empty): the session it held is gone, so
-        /// the driver signs in again, which downloads the data.
+        /// the lists and sync states read from it are emptied as the database is, and the driver
+        /// signs in again, which downloads the data. The write that found it (the sync's, or one
+        /// holding the database) waits for this message's subscribers, and the log off stops the
+        /// sync and writes: it runs apart.
         /// </summary>
-        private async Task OnDeletedDatabaseAsync(Libraries.Interfaces.Resources.Local.NotificationDeletedDatabaseErrorMessage message)
+        private Task OnDeletedDatabaseAsync(Libraries.Interfaces.Resources.Local.NotificationDeletedDatabaseErrorMessage message)
         {
             if (IsFirstToReact(message) && LoggedUser.UserLoggedIn)
             {
-                await LoggedUser.LogoffUserAsync(GeneralConfiguration, BarcodeReader, ServicesFacade.BluetoothManager);
-                await NavigateAsync<LoginViewModel, LoginParameters>(new LoginParameters(), NavigationStackModeEnum.ClearFirst);
+                _ = Task.Run(async () =>
+                {
+                    await Business.Logic.Sync.SyncReset.ResetAsync(Business.Entities.Sync.SyncTypeEnum.ReferenceData);
+                    await LoggedUser.LogoffUserAsync(GeneralConfiguration, BarcodeReader, ServicesFacade.BluetoothManager);
+                    await NavigateAsync<LoginViewModel, LoginParameters>(new LoginParameters(), NavigationStackModeEnum.ClearFirst);
+                });
             }
+
+            return Task.CompletedTask;
         }
 
         /// <summary>
