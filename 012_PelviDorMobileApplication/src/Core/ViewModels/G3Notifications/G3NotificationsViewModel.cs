@@ -377,8 +377,9 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.G3Notifications
                 PageSubTitle = _notificationContent.screensubtitle;
                 // From here on DetailItems is the same list object as
                 // _notificationContent.controls. The Remove calls below therefore change the
-                // content's own controls too.
-                DetailItems = _notificationContent.controls;
+                // content's own controls too. The view is told of the list once they are done (its
+                // rows read the list and the terms' command as they are bound).
+                _detailItems = _notificationContent.controls;
 
                 // Manage all the possible controls
                 if (DetailItems.Any(a => a.Type == NotificationDetailItemTypeEnum.ContractTerms))
@@ -428,6 +429,8 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.G3Notifications
                     PhotoErrorMessage = "Error";
                     PhotoResult = null;
                 }
+
+                await RaisePropertyChanged(() => DetailItems);
 
                 // Clean and Confirm depend on the flags set above, so they are recalculated only
                 // after all controls have been processed.

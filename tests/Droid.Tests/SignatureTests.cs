@@ -1,0 +1,191 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.Views;
+using Android.Widget;
+using JalvaNex.Libraries.Core.Services.LanguageBinder;
+using JalvaNex.Libraries.Droid.Support.V4.Components.Controls;
+using JalvaNex.Libraries.Droid.Support.V7.Components.Controls;
+using MvvmCross;
+using PelviDor.Mobile.Application.Core.Services.NotificationsDetailItems;
+using PelviDor.Mobile.Application.Core.ViewModels.G3Notifications;
+using PelviDor.Mobile.Application.Droid;
+using PelviDor.Mobile.Application.Droid.Controls.Views;
+using PelviDor.Mobile.Application.ViewModels;
+using PelviDor.Mobile.Business.Entities.Operation;
+using PelviDor.Mobile.Busines.Entities.Operation;
+using PelviDor.Mobile.Presentation.Logic.Views.Signature.SignatureTypes;
+using Constants = PelviDor.Mobile.Presentation.Logic.Common.Constants;
+using Xunit;
+
+namespace Droid.Tests
+{
+    /// <summary>
+    /// The signature screens a person reaches through their views: a picking's terms and
+    /// satisfaction, a G3 notification's terms row.
+    /// </summary>
+    public class SignatureTests
+    {
+        [Fact]
+        public async Task APickingsSignatureOpensItsTermsAndTheSatisfactionChosenReachesTheServer()
+        {
+            await Phone.EnsureStartedAsync();
+            Phone.SignIn();
+
+            // Picking 02, from the pickings' page: its details, Continuar, Continuar.
+            Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.ElementAtOrDefault(1)?.GroupedServices?.SelectMany(g => g.ChildrenAsObservable).Any(s => s.Id == "0010100000002") == true);
+            Phone.View<FragmentViewPager>(Resource.Id.myViewPager).SetCurrentItem(1, true);
+            for (var taps = 1; ; taps++)
+            {
+                // A tap the first load clears is tapped again.
+                Phone.Row<ServicesExpandableRecyclerView>(Resource.Id.servicesExpandableRecyclerView, item => (item as IServicePresentation)?.Id == "0010100000002").PerformClick();
+                try
+                {
+                    Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes[1].SelectedServices.Any(s => s.Id == "0010100000002"), 10);
+                    break;
+                }
+                catch (System.TimeoutException) when (taps < 3)
+                {
+                }
+            }
+            Phone.View<View>(Resource.Id.Drawer_BaseView_OptionsFloatingActionButton).PerformClick();
+            Phone.WaitFor<ServicesDetailViewModel>();
+            Phone.Menu("Continuar");
+            Phone.WaitFor<ValorizationViewModel>();
+            Phone.Menu("Continuar");
+
+            // The signature screen first says the picking has no point corners: the driver closes that message.
+            var signature = Phone.WaitFor<SignatureViewModel>(s =>
+            {
+                if (s.SelectedSignatureType == null && Dialog.Open.LastOrDefault(d => d.IsShowing) is AlertDialog message)
+                {
+                    message.ClickButton((int)DialogButtonType.Positive);
+                }
+
+                return s.SelectedSignatureType != null && s.SignatureTypes?.Any(t => t.SignatureType is SigningSignatureType) == true;
+            });
+
+            // On the signature page, the terms button opens the acceptance terms; back returns.
+            Page(signature).OfType<Button>().First(b => b.Text == "Condiciones").PerformClick();
+            Phone.WaitFor<AcceptanceTermsViewModel>();
+            ActivityThread.Current.Back();
+
+            // Firmar opens the capture; Satisfacción lists the levels, and "Good" closes the list.
+            Page(Phone.WaitFor<SignatureViewModel>()).OfType<Button>().First(b => b.Text == "Firmar").PerformClick();
+            var capture = Phone.WaitFor<SignatureCaptureViewModel>();
+            Phone.View<Button>(View.NoId, b => b.Text == "Satisfacción").PerformClick();
+            var levels = (ListView)Phone.WaitForDialog().ContentView.FindViewById(Resource.Id.LeagueSelector);
+            Assert.Equal(capture.SatisfactionLevels.Count, levels.Count);
+            levels.PerformItemClick(levels.GetChildAt(1), 1, 1);
+            Assert.Equal(ServiceSatisfactionEnum.Good, capture.Satisfaction);
+
+            // The driver signs, says who signed and accepts: the picking reaches the server with the satisfaction.
+            Phone.View<SignaturePad.SignaturePadView>(Resource.Id.signature_pad).AddStroke(Enumerable.Range(0, 20).Select(i => new System.Drawing.PointF(20 + i * 10, 100 + i % 5 * 10)).ToArray());
+            Phone.Menu("Continuar");
+            var edits = Page(Phone.WaitFor<SignatureViewModel>()).OfType<EditText>().ToList();
+            edits[0].Text = "Ana Perez";
+            edits[1].Text = "12345678Z";
+            Phone.Menu("Aceptar");
+            Phone.WaitFor<MainServicesViewModel>();
+            JsonNode sent = null;
+            for (var waited = 0; waited < 600 && sent == null; waited++)
+            {
+                Android.OS.Looper.MainLooper?.RunPending();
+                Thread.Sleep(100);
+                lock (Phone.Server.Lock)
+                {
+                    sent = (Phone.Server.Root["Operations"] as JsonArray)?.Where(o => (string)o["OperationType"] == "FinishSeviceAndAffectedVolumes")
+                        .Select(o => JsonNode.Parse((string)o["Parameters"])).FirstOrDefault(p => (string)p["serviceNumber"] == "0010100000002");
+                }
+            }
+            Assert.Equal(1, (int)sent["serviceSatisfaction"]);
+
+            Phone.LogOff();
+        }
+
+        [Fact]
+        public async Task AG3NotificationsContractTermsRowOpensTheTerms()
+        {
+            await Phone.EnsureStartedAsync();
+            Phone.SignIn();
+            Phone.WaitFor<MainServicesViewModel>();
+
+            Firebase.Messaging.FirebaseMessaging.Deliver(new Firebase.Messaging.RemoteMessage(new Dictionary<string, string>
+            {
+                ["IsG3Notification"] = "true",
+                ["notif_content"] = "{\"captureID\":\"3e1c0a52-7a4b-4c11-9d0e-5f6a7b8c9d0e\",\"screentitle\":\"Firma del cliente\",\"capturetype\":\"signature\",\"controls\":["
+                    + "{\"Type\":\"ContractTerms\",\"Text\":\"Condiciones del contrato\"},{\"Type\":\"SignaturePad\",\"Parameter\":\"firma\"}]}",
+            }));
+            Phone.WaitFor<G3NotificationsViewModel>();
+            Phone.Row<MvvmCross.Droid.Support.V7.RecyclerView.MvxRecyclerView>(Resource.Id.Recycler, item => item is NotificationDetailItemContractTerms).PerformClick();
+            Phone.WaitFor<AcceptanceTermsViewModel>();
+
+            // Back to the notification, which the driver leaves once asked.
+            ActivityThread.Current.Back();
+            Phone.WaitFor<G3NotificationsViewModel>();
+            ActivityThread.Current.Back();
+            Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
+            Phone.WaitFor<MainServicesViewModel>();
+            Phone.LogOff();
+        }
+
+        /// <summary>
+        /// The views of the signature type's page the pager shows (the page the driver swiped to,
+        /// the complete signature: the pager turns to it).
+        /// </summary>
+        private static IEnumerable<View> Page(SignatureViewModel signature)
+        {
+            var pager = Phone.View<SignatureViewPager>(Resource.Id.pager);
+            pager.SetCurrentItem(signature.SignatureTypes.IndexOf(signature.SignatureTypes.First(t => t.SignatureType is SigningSignatureType)), true);
+            View page = null;
+            for (var waited = 0; waited < 100 && (page = (pager.CurrentPageObject as Android.Support.V4.App.Fragment)?.View) == null; waited++)
+            {
+                Android.OS.Looper.MainLooper?.RunPending();
+                Thread.Sleep(100);
+            }
+            return Tree(page);
+        }
+
+        private static IEnumerable<View> Tree(View view) =>
+            new[] { view }.Concat((view as ViewGroup)?.ChildViews.SelectMany(Tree) ?? Enumerable.Empty<View>());
+    }
+
+    public class ManualOrderTests
+    {
+        [Fact]
+        public async Task TwoServicesReorderedByDragKeepTheirOrderAfterAccept()
+        {
+            await Phone.EnsureStartedAsync();
+            var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+            Phone.SignIn();
+            Phone.WaitFor<MainServicesViewModel>(m => Order(m).Count > 2);
+
+            // The manual order, chosen among the orders; its first Accept numbers the services.
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_ORDERSERVICES.ResourceKey));
+            var orders = Phone.WaitForDialog();
+            orders.ClickItem(System.Array.IndexOf(orders.Items, texts.GetText("Label_Dialog_Item_OrderManual")));
+            var manual = texts.GetText(Constants.OPTIONBASE_MANUALORDERSERVICES.ResourceKey);
+            var accept = texts.GetText(Constants.OPTIONBASE_CONFIRM.ResourceKey);
+            Phone.Menu(manual);
+            Phone.Menu(accept);
+
+            // Again, the driver drags the first row below the second and accepts.
+            Phone.Menu(manual);
+            var list = Phone.View<DragSortSelectableRecyclerView>(Resource.Id.MainViewDragSortList, l => l.ViewHolders.Count > 2);
+            var before = list.ViewHolders.Select(h => ((IServicePresentation)((MvvmCross.Droid.Support.V7.RecyclerView.IMvxRecyclerViewHolder)h).DataContext).Id).ToList();
+            Enumerable.Range(0, list.ItemDecorationCount).Select(list.GetItemDecorationAt).OfType<Android.Support.V7.Widget.Helper.ItemTouchHelper>().Single().Move(0, 1);
+            Phone.Menu(accept);
+            var expected = new[] { before[1], before[0] }.Concat(before.Skip(2)).ToList();
+            Phone.WaitFor<MainServicesViewModel>(m => !m.Parent.IsInManualSortMode && Order(m).SequenceEqual(expected), 30);
+
+            Phone.LogOff();
+        }
+
+        private static List<string> Order(MainServicesViewModel main) =>
+            main.ServiceTypes?.FirstOrDefault()?.GroupedServices?.SelectMany(g => g.ChildrenAsObservable).Select(s => s.Id).ToList() ?? new List<string>();
+    }
+}
