@@ -23,20 +23,16 @@ namespace Droid.Tests
             // Solving counts the open groups' services: after a planned route the service stands in the unplanned
             // group, which the driver opens once the downloads after signing in, which rebuild the list, are done.
             var solve = texts.GetText(Constants.OPTIONBASE_SOLVEDIRECTION.ResourceKey);
-            var sync = await PelviDor.Mobile.Business.Logic.Sync.Synchronization.Instance;
-            Phone.WaitFor<MainServicesViewModel>(m =>
+            PelviDor.Mobile.Business.Logic.Common.GroupItem<PelviDor.Mobile.Busines.Entities.Operation.IServicePresentation> Group(MainServicesViewModel m) => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.FirstOrDefault(g => g.ChildrenAsObservable.Any(s => s.Id == "0010100000011"));
+            var main = Phone.WaitForSynced<MainServicesViewModel>(m => Group(m) != null);
+            // The driver opens the group again while the menu lacks the option (a download closed it).
+            Phone.Menu(solve, () =>
             {
-                var group = sync.IsSyncing ? null : m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.FirstOrDefault(g => g.ChildrenAsObservable.Any(s => s.Id == "0010100000011"));
-                if (group == null)
+                if (Group(main) is { } group)
                 {
-                    return false;
+                    group.IsExpanded = true;
                 }
-                group.IsExpanded = true;
-                var top = ActivityThread.Current.TopActivity;
-                top.InvalidateOptionsMenu();
-                return Enumerable.Range(0, top.OptionsMenu.Size()).Any(i => top.OptionsMenu.GetItem(i).TitleFormatted?.ToString() == solve);
             });
-            Phone.Menu(solve);
 
             // The points' pager shows the first point, the service the driver solves.
             Phone.WaitFor<SolveDirectionsViewModel>(s => s.SelectedMapPoint?.Number == "0010100000011");

@@ -24,14 +24,8 @@ namespace Droid.Tests
             Phone.SignIn();
             // The map shows the services of the open groups (a planned route leaves some closed): the driver opens them
             // once the sign-in's downloads, which build the groups again, are done.
-            var sync = await PelviDor.Mobile.Business.Logic.Sync.Synchronization.Instance;
-            var main = Phone.WaitFor<MainServicesViewModel>(m =>
-            {
-                var groups = sync.IsSyncing ? null : m.ServiceTypes?.FirstOrDefault()?.GroupedServices;
-                groups?.ToList().ForEach(g => g.IsExpanded = true);
-                return groups?.Any() == true;
-            });
-            Phone.Menu(texts.GetText(Constants.OPTIONBASE_SHOWMAPS.ResourceKey));
+            var main = Phone.WaitForSynced<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.Any() == true);
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_SHOWMAPS.ResourceKey), () => main.ServiceTypes[0].GroupedServices.ToList().ForEach(g => g.IsExpanded = true));
 
             // The services without a position are told first, when there are any.
             if (main.ServiceTypes[0].GroupedServices.Where(g => g.IsExpanded).SelectMany(g => g.ChildrenAsObservable).Any(s => !s.HasGpsLocation))

@@ -95,8 +95,7 @@ namespace Droid.Tests
 
             // The office sends the driver a message, and its push of pending messages shows the app's
             // notification once the sync has it; the notification's "read all" reloads the tasks.
-            var sync = await PelviDor.Mobile.Business.Logic.Sync.Synchronization.Instance;
-            Phone.WaitFor<TasksViewModel>(t => !sync.IsSyncing);
+            Phone.WaitForSynced<TasksViewModel>();
             lock (Phone.Server.Lock)
             {
                 Phone.Server.Array("UserMessages").Add(new JsonObject

@@ -48,7 +48,47 @@ namespace Droid.Tests
         /// </summary>
         public static object StartScreen { get; private set; }
 
-        public static Task EnsureStartedAsync() => _start.Value;
+        /// <summary>
+        /// The app started, on the login: a test that failed may have left it elsewhere (a screen, a
+        /// question): the driver answers and logs off, so one failure does not fail the tests after it.
+        /// </summary>
+        public static async Task EnsureStartedAsync()
+        {
+            await _start.Value;
+            for (var tries = 0; tries < 3 && !(TopViewModel() is LoginViewModel); tries++)
+            {
+                try
+                {
+                    Answer();
+                    ActivityThread.Current.TopActivity.SelectOptionsItem(new Android.Views.MenuItem(0, Android.Resource.Id.Home, 0, null));
+                    Menu(Mvx.IoCProvider.Resolve<ITextLanguageBinder>().GetText(Constants.OPTIONBASE_LOGOFF.ResourceKey), seconds: 10);
+                    WaitFor<object>(v => Answer() && v is LoginViewModel, 20);
+                }
+                catch (Exception e) when (e is TimeoutException || e is InvalidOperationException)
+                {
+                    ActivityThread.Current.Back();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Answers the dialogs on the screen yes (a list without buttons is closed with back); true.
+        /// </summary>
+        private static bool Answer()
+        {
+            foreach (var dialog in Dialog.Open.Where(d => d.IsShowing).Reverse().ToList())
+            {
+                if (dialog is AlertDialog alert && alert.GetButton((int)Android.Content.DialogButtonType.Positive).Visibility == ViewStates.Visible)
+                {
+                    alert.ClickButton((int)Android.Content.DialogButtonType.Positive);
+                }
+                else
+                {
+                    ActivityThread.Current.Back();
+                }
+            }
+            return true;
+        }
 
         private static async Task StartAsync()
         {
@@ -103,14 +143,16 @@ namespace Droid.Tests
             for (var waited = 0; waited < seconds * 10; waited++)
             {
                 Android.OS.Looper.MainLooper?.RunPending();
+                // A screen is shown once its view model's Initialize is done too (the view comes first).
                 if (TopViewModel() is T viewModel && (viewModel as JalvaNex.Libraries.Core.ViewModels.ViewModel)?.IsBusy != true
-                    && (ready == null || ready(viewModel)))
+                    && (ready == null || ready(viewModel)) && (viewModel as MvvmCross.ViewModels.IMvxViewModel)?.InitializeTask?.IsCompleted != false)
                 {
                     return viewModel;
                 }
                 Thread.Sleep(100);
             }
-            throw new TimeoutException($"The app did not show {typeof(T).Name}; on top: {TopViewModel()?.GetType().Name}, {(Dialog.Open.LastOrDefault(d => d.IsShowing) as AlertDialog)?.MessageText}.");
+            var hosted = ((ActivityThread.Current.TopActivity as IMvxView)?.ViewModel as HostViewModel)?.HostedViewModel;
+            throw new TimeoutException($"The app did not show {typeof(T).Name}; on top: {TopViewModel()?.GetType().Name} (hosted: {hosted?.GetType().Name}), {(Dialog.Open.LastOrDefault(d => d.IsShowing) as AlertDialog)?.MessageText}.");
         }
 
         /// <summary>
@@ -194,14 +236,17 @@ namespace Droid.Tests
         }
 
         /// <summary>
-        /// Picks the item of the screen's options menu with the text, as the driver taps it.
+        /// Picks the item of the screen's options menu with the text, as the driver taps it (waits up
+        /// to the seconds given for it).
         /// </summary>
-        public static void Menu(string text)
+        public static void Menu(string text, Action each = null, int seconds = 60)
         {
             string last = null;
             var steady = 0;
-            for (var waited = 0; waited < 600; waited++)
+            for (var waited = 0; waited < seconds * 10; waited++)
             {
+                // What the driver does again while waiting for the item (a group the app closed opened again).
+                each?.Invoke();
                 var top = ActivityThread.Current.TopActivity;
                 top.InvalidateOptionsMenu();
                 var items = Enumerable.Range(0, top.OptionsMenu.Size()).Select(top.OptionsMenu.GetItem).Where(i => i.IsVisible && i.IsEnabled).ToList();
@@ -228,8 +273,8 @@ namespace Droid.Tests
         {
             if (TopViewModel() is LoginViewModel)
             {
-                // The login clears the password as it initializes: the driver types once it has.
-                var login = WaitFor<LoginViewModel>(l => l.InitializeTask?.IsCompleted != false);
+                // The login clears the password as it initializes: the driver types once it has (WaitFor).
+                var login = WaitFor<LoginViewModel>();
                 login.User = "0010100042";
                 login.Password = "ruta42";
                 Menu("Continuar");
@@ -237,29 +282,50 @@ namespace Droid.Tests
         }
 
         /// <summary>
-        /// Opens a service's details as the driver does: taps its row in the main list, sees it
-        /// selected, then taps the action button.
+        /// Opens a service's details as the driver does: taps its row in the list of the page (0
+        /// deliveries, 1 pickings), sees it selected, then taps the action button.
         /// </summary>
-        public static void OpenDetails(string number)
+        public static void OpenDetails(string number, int page = 0)
         {
-            WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?
+            bool Selected(MainServicesViewModel m) => m.ServiceTypes[page].SelectedServices.Any(s => s.Id == number);
+            WaitForSynced<MainServicesViewModel>(m => m.ServiceTypes?.ElementAtOrDefault(page)?.GroupedServices?
                 .SelectMany(g => g.ChildrenAsObservable).Any(s => s.Id == number) == true);
-            // A tap while the first load still sets the list's page is cleared with the page's
-            // selection: the driver, seeing the row not selected, taps it again.
+            if (page > 0)
+            {
+                View<JalvaNex.Libraries.Droid.Support.V4.Components.Controls.FragmentViewPager>(Resource.Id.myViewPager).SetCurrentItem(page, true);
+            }
+            // The app builds the list again now and then (the sync, the page's first load), which clears
+            // the selection: the driver, seeing the row not selected before or after the action button
+            // (which then does nothing), taps it again.
             for (var taps = 1; ; taps++)
             {
-                Row<ServicesExpandableRecyclerView>(Resource.Id.servicesExpandableRecyclerView, item => (item as IServicePresentation)?.Id == number).PerformClick();
                 try
                 {
-                    WaitFor<MainServicesViewModel>(m => m.ServiceTypes[0].SelectedServices.Any(s => s.Id == number), 10);
-                    break;
+                    if (!Selected(WaitFor<MainServicesViewModel>()))
+                    {
+                        Row<ServicesExpandableRecyclerView>(Resource.Id.servicesExpandableRecyclerView, item => (item as IServicePresentation)?.Id == number).PerformClick();
+                        WaitFor<MainServicesViewModel>(Selected, 10);
+                    }
+                    View<View>(Resource.Id.Drawer_BaseView_OptionsFloatingActionButton).PerformClick();
+                    if (WaitFor<object>(v => v is ServicesDetailViewModel || v is MainServicesViewModel m && !Selected(m), 60) is ServicesDetailViewModel)
+                    {
+                        break;
+                    }
                 }
                 catch (TimeoutException) when (taps < 3)
                 {
                 }
             }
-            View<View>(Resource.Id.Drawer_BaseView_OptionsFloatingActionButton).PerformClick();
             WaitFor<ServicesDetailViewModel>();
+        }
+
+        /// <summary>
+        /// As <see cref="WaitFor{T}"/>, with the app's sync idle too (its downloads build the lists again).
+        /// </summary>
+        public static T WaitForSynced<T>(Func<T, bool> ready = null, int seconds = 60) where T : class
+        {
+            var sync = PelviDor.Mobile.Business.Logic.Sync.Synchronization.Instance.Task.GetAwaiter().GetResult();
+            return WaitFor<T>(v => !sync.IsSyncing && (ready == null || ready(v)), seconds);
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace Droid.Tests
         public async Task TheFranchiseRouteIsEnteredAndAnExtraRouteIsAddedThroughTheirScreens()
         {
             await Phone.EnsureStartedAsync();
-            var login = Phone.WaitFor<LoginViewModel>(l => l.InitializeTask?.IsCompleted != false);
+            var login = Phone.WaitFor<LoginViewModel>();
             login.User = "0010100045";
             login.Password = "ruta45";
             Phone.Menu("Continuar");

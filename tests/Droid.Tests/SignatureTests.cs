@@ -37,23 +37,7 @@ namespace Droid.Tests
             Phone.SignIn();
 
             // Picking 02, from the pickings' page: its details, Continuar, Continuar.
-            Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes?.ElementAtOrDefault(1)?.GroupedServices?.SelectMany(g => g.ChildrenAsObservable).Any(s => s.Id == "0010100000002") == true);
-            Phone.View<FragmentViewPager>(Resource.Id.myViewPager).SetCurrentItem(1, true);
-            for (var taps = 1; ; taps++)
-            {
-                // A tap the first load clears is tapped again.
-                Phone.Row<ServicesExpandableRecyclerView>(Resource.Id.servicesExpandableRecyclerView, item => (item as IServicePresentation)?.Id == "0010100000002").PerformClick();
-                try
-                {
-                    Phone.WaitFor<MainServicesViewModel>(m => m.ServiceTypes[1].SelectedServices.Any(s => s.Id == "0010100000002"), 10);
-                    break;
-                }
-                catch (System.TimeoutException) when (taps < 3)
-                {
-                }
-            }
-            Phone.View<View>(Resource.Id.Drawer_BaseView_OptionsFloatingActionButton).PerformClick();
-            Phone.WaitFor<ServicesDetailViewModel>();
+            Phone.OpenDetails("0010100000002", 1);
             Phone.Menu("Continuar");
             Phone.WaitFor<ValorizationViewModel>();
             Phone.Menu("Continuar");
