@@ -267,7 +267,8 @@ namespace Droid.Tests
         }
 
         /// <summary>
-        /// Signs the README's driver in, unless the test before left the app signed in.
+        /// Signs the README's driver in, unless the test before left the app signed in; the main list
+        /// shows the deliveries.
         /// </summary>
         public static void SignIn()
         {
@@ -278,6 +279,7 @@ namespace Droid.Tests
                 login.User = "0010100042";
                 login.Password = "ruta42";
                 Menu("Continuar");
+                MainPage(0);
             }
         }
 
@@ -290,10 +292,6 @@ namespace Droid.Tests
             bool Selected(MainServicesViewModel m) => m.ServiceTypes[page].SelectedServices.Any(s => s.Id == number);
             WaitForSynced<MainServicesViewModel>(m => m.ServiceTypes?.ElementAtOrDefault(page)?.GroupedServices?
                 .SelectMany(g => g.ChildrenAsObservable).Any(s => s.Id == number) == true);
-            if (page > 0)
-            {
-                View<JalvaNex.Libraries.Droid.Support.V4.Components.Controls.FragmentViewPager>(Resource.Id.myViewPager).SetCurrentItem(page, true);
-            }
             // The app builds the list again now and then (the sync, the page's first load), which clears
             // the selection: the driver, seeing the row not selected before or after the action button
             // (which then does nothing), taps it again.
@@ -301,7 +299,7 @@ namespace Droid.Tests
             {
                 try
                 {
-                    if (!Selected(WaitFor<MainServicesViewModel>()))
+                    if (!Selected(MainPage(page)))
                     {
                         Row<ServicesExpandableRecyclerView>(Resource.Id.servicesExpandableRecyclerView, item => (item as IServicePresentation)?.Id == number).PerformClick();
                         WaitFor<MainServicesViewModel>(Selected, 10);
@@ -318,6 +316,20 @@ namespace Droid.Tests
             }
             WaitFor<ServicesDetailViewModel>();
         }
+
+        /// <summary>
+        /// Turns the main list to the page (0 deliveries, 1 pickings; it opens on the page the last
+        /// session left), as the driver swipes, until the app shows that page's list.
+        /// </summary>
+        public static MainServicesViewModel MainPage(int page) => WaitFor<MainServicesViewModel>(m =>
+        {
+            if (m.ServiceTypes?.Count > page && m.CurrentServiceType == m.ServiceTypes[page] && m.SelectedServiceTypeIndex == page)
+            {
+                return true;
+            }
+            View<JalvaNex.Libraries.Droid.Support.V4.Components.Controls.FragmentViewPager>(Resource.Id.myViewPager).SetCurrentItem(page, true);
+            return false;
+        });
 
         /// <summary>
         /// As <see cref="WaitFor{T}"/>, with the app's sync idle too (its downloads build the lists again).
