@@ -178,7 +178,7 @@ namespace PelviDor.Mobile.Application.ViewModels.RouteDetails
             {
                 // Shown for failed parses and for any barcode type other than the franchise and
                 // plate types.
-                await NotificationManager.DelayedPublishAsync(new NotificationGenericMessage(this, TextSource.GetText("Label_Message_InvalidCode")), "DEFAULT", true);
+                await NotificationManager.DelayedPublishAsync(new NotificationGenericMessage(this, string.Format(TextSource.GetText("Label_Message_InvalidCode"), barcodeText)), "DEFAULT", true);
             }
         }
         #endregion

@@ -311,7 +311,7 @@ namespace PelviDor.Mobile.Application.ViewModels.RouteDetails
                 await this.NotificationManager.DelayedPublishAsync(
                     new NotificationGenericMessage(
                         this,
-                        this.TextSource.GetText("Label_Message_InvalidCode")),
+                        string.Format(this.TextSource.GetText("Label_Message_InvalidCode"), barcodeText)),
                     "DEFAULT");
             }
         }

@@ -232,7 +232,7 @@ namespace PelviDor.Mobile.Application.ViewModels.RouteDetails
             else
             {
                 await NotificationManager.DelayedPublishAsync(new NotificationGenericMessage(this,
-                    TextSource.GetText("Label_Message_InvalidCode")));
+                    string.Format(TextSource.GetText("Label_Message_InvalidCode"), barcodeText)));
             }
         }
     }

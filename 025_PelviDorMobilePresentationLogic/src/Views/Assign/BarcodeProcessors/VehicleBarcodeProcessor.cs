@@ -127,7 +127,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Assign.BarcodeProcessors
                 // No route matched, so SelectedRoute keeps its previous value and the driver gets
                 // the error sound and an invalid-code message.
                 await BarcodeReadFeedback.FeedbackAsync(SoundTypeEnum.Error);
-                await NotificationManager.DelayedPublishAsync(new NotificationGenericMessage(this, TextSource.GetText("Label_Message_InvalidCode")), "DEFAULT", true);
+                await NotificationManager.DelayedPublishAsync(new NotificationGenericMessage(this, string.Format(TextSource.GetText("Label_Message_InvalidCode"), barcode)), "DEFAULT", true);
             }
         }
     }

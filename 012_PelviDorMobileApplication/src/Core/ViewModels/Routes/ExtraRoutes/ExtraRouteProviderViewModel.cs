@@ -608,7 +608,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Routes.ExtraRoutes
             }
             else
             {
-                await NotificationManager.DelayedPublishAsync(new NotificationGenericMessage(this, TextSource.GetText("Label_Message_InvalidCode")));
+                await NotificationManager.DelayedPublishAsync(new NotificationGenericMessage(this, string.Format(TextSource.GetText("Label_Message_InvalidCode"), barcodeText)));
             }
         }            
     }
