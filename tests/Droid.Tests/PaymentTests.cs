@@ -26,6 +26,9 @@ namespace Droid.Tests
 
             // The driver picks Mymoid (as the list's row does), requests the order and asks whether it is paid.
             var payment = Phone.WaitFor<PaymentViewModel>(p => p.AvailablePaymentTypes.Any(t => t.PaymentType == MobilePaymentTypeEnum.Mymoid));
+            // Its subtitle names what it collects for: one service, one volume.
+            Assert.Equal(string.Format(texts.GetText("Label_Page_SubTitle_Payment_Delivery_Template"), 1, 1), payment.PageSubTitle);
+            Assert.EndsWith("1 1", payment.PageSubTitle);
             payment.PaymentSelectedCommand.Execute(payment.AvailablePaymentTypes.First(t => t.PaymentType == MobilePaymentTypeEnum.Mymoid));
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_REQUESTPAYMENT.ResourceKey));
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_CONFIRMPAYMENT.ResourceKey));

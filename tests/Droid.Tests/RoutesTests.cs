@@ -36,8 +36,20 @@ namespace Droid.Tests
             // which offers Continuar.
             ContinueWith("RT-101");
 
-            // A ribbon too short is refused with the app's error; a good one is accepted.
+            // A code that is no ribbon is refused, the code read shown in the message.
             Phone.WaitFor<RoutePlatformDetailsEntryViewModel>();
+            Phone.Menu("Barcode Reader");
+            for (var waited = 0; waited < 300 && !ZXing.Mobile.MobileBarcodeScanner.IsScanning; waited++)
+            {
+                Android.OS.Looper.MainLooper?.RunPending();
+                Thread.Sleep(100);
+            }
+            ZXing.Mobile.MobileBarcodeScanner.Deliver("12345");
+            var invalid = Phone.WaitForDialog();
+            Assert.Equal("Invalid Code: 12345", invalid.MessageText);
+            invalid.ClickButton((int)DialogButtonType.Positive);
+
+            // A ribbon too short is refused with the app's error; a good one is accepted.
             Phone.Type(Resource.Id.layoutSecurityCode, "SEAL");
             Assert.NotNull(Phone.WaitFor<RoutePlatformDetailsEntryViewModel>(e => e.RibbonCodeError != null).RibbonCodeError);
             Phone.Type(Resource.Id.layoutSecurityCode, "SEAL-0001");

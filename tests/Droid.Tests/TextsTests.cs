@@ -36,8 +36,12 @@ namespace Droid.Tests
             var host = Phone.OpenDriversMenu();
             Assert.All(host.MainMenuOptions, g => Assert.False(string.IsNullOrEmpty(g.Text) || g.Text == g.Id, g.Id));
 
-            Phone.Menu(texts.GetText(Constants.OPTIONBASE_LOGOFF.ResourceKey));
-            Phone.WaitFor<LoginViewModel>();
+            // The operations history's pages have their titles, not their types' names.
+            host.ProcessOptionCommand.Execute("OperationsHistory");
+            var history = Phone.WaitFor<OperationsHistoryViewModel>(h => h.OperationTypes?.Count > 0);
+            Assert.All(history.OperationTypes, p => Assert.False(string.IsNullOrEmpty(p.PageTitle) || p.PageTitle == p.OperationType.Key.ToString(), p.PageTitle));
+
+            Phone.LogOff();
         }
 
         [Fact]
