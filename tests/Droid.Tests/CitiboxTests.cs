@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.Views;
@@ -33,7 +32,7 @@ namespace Droid.Tests
             for (var volume = 1; volume <= 3; volume++)
             {
                 Phone.Menu("Barcode Reader");
-                Scan($"E001010010100000009{volume:000}", ZXing.BarcodeFormat.CODE_128);
+                Phone.Scan($"E001010010100000009{volume:000}", ZXing.BarcodeFormat.CODE_128);
                 Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
             }
             Phone.Menu("Continuar");
@@ -53,9 +52,9 @@ namespace Droid.Tests
             });
             Phone.View<SignatureViewPager>(Resource.Id.pager).SetCurrentItem(signature.SignatureTypes.IndexOf(signature.SignatureTypes.First(t => t.SignatureType is CitiboxSignatureType)), true);
             Phone.View<Button>(View.NoId, b => b.Text == "Barcode" && b.IsShown).PerformClick();
-            Scan("CBX123456", ZXing.BarcodeFormat.QR_CODE);
+            Phone.Scan("CBX123456", ZXing.BarcodeFormat.QR_CODE);
             // The button's camera reads on until the driver stops it (the menu's Barcode Reader).
-            WaitForScanner();
+            Phone.WaitForScanner();
             Phone.Menu("Barcode Reader");
             var phone = (View)Phone.View<MultiAutoCompleteTextViewLayout>(View.NoId, v => v.IsShown);
             while (!(phone is TextView))
@@ -82,21 +81,6 @@ namespace Droid.Tests
             // The app's sync uploads the whole delivery once the last volume is in.
             Assert.Equal("FIN", (string)Phone.ServerService("0010100000009", s => (string)s["CurrentState"] == "FIN")["CurrentState"]);
             Phone.LogOff();
-        }
-
-        private static void Scan(string code, ZXing.BarcodeFormat format)
-        {
-            WaitForScanner();
-            ZXing.Mobile.MobileBarcodeScanner.Deliver(code, format);
-        }
-
-        private static void WaitForScanner()
-        {
-            for (var waited = 0; waited < 300 && !ZXing.Mobile.MobileBarcodeScanner.IsScanning; waited++)
-            {
-                Android.OS.Looper.MainLooper?.RunPending();
-                Thread.Sleep(100);
-            }
         }
     }
 }

@@ -47,12 +47,7 @@ namespace Droid.Tests
 
             // The scan's message is published in the default channel; the details, on top, show it.
             Phone.Menu(Texts.GetText(Constants.OPTIONBASE_BARCODE.ResourceKey));
-            for (var waited = 0; waited < 300 && !ZXing.Mobile.MobileBarcodeScanner.IsScanning; waited++)
-            {
-                Android.OS.Looper.MainLooper?.RunPending();
-                Thread.Sleep(100);
-            }
-            ZXing.Mobile.MobileBarcodeScanner.Deliver("12AB");
+            Phone.Scan("12AB");
             var dialog = Phone.WaitForDialog();
             Assert.Equal(Texts.GetText("Message_Info_InvalidBarcode"), dialog.MessageText);
             Assert.IsType<ServicesDetailViewModel>(Phone.TopViewModel());

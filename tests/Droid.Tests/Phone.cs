@@ -314,7 +314,6 @@ namespace Droid.Tests
                 {
                 }
             }
-            WaitFor<ServicesDetailViewModel>();
         }
 
         /// <summary>
@@ -417,6 +416,27 @@ namespace Droid.Tests
                 Thread.Sleep(100);
             }
             return service;
+        }
+
+        /// <summary>
+        /// A code read by the camera the app opened, once it is scanning.
+        /// </summary>
+        public static void Scan(string code, ZXing.BarcodeFormat format = ZXing.BarcodeFormat.CODE_128)
+        {
+            WaitForScanner();
+            ZXing.Mobile.MobileBarcodeScanner.Deliver(code, format);
+        }
+
+        /// <summary>
+        /// Lets the app work until the camera it opened is scanning (up to 30 s).
+        /// </summary>
+        public static void WaitForScanner()
+        {
+            for (var waited = 0; waited < 300 && !ZXing.Mobile.MobileBarcodeScanner.IsScanning; waited++)
+            {
+                Android.OS.Looper.MainLooper?.RunPending();
+                Thread.Sleep(100);
+            }
         }
     }
 }

@@ -39,12 +39,7 @@ namespace Droid.Tests
             // A code that is no ribbon is refused, the code read shown in the message.
             Phone.WaitFor<RoutePlatformDetailsEntryViewModel>();
             Phone.Menu("Barcode Reader");
-            for (var waited = 0; waited < 300 && !ZXing.Mobile.MobileBarcodeScanner.IsScanning; waited++)
-            {
-                Android.OS.Looper.MainLooper?.RunPending();
-                Thread.Sleep(100);
-            }
-            ZXing.Mobile.MobileBarcodeScanner.Deliver("12345");
+            Phone.Scan("12345");
             var invalid = Phone.WaitForDialog();
             Assert.Equal("Invalid Code: 12345", invalid.MessageText);
             invalid.ClickButton((int)DialogButtonType.Positive);

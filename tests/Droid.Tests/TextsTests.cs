@@ -92,12 +92,7 @@ namespace Droid.Tests
             Phone.OpenDriversMenu().ProcessOptionCommand.Execute("AssignDeliveries");
             Phone.WaitFor<SelfAssignViewModel>();
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_BARCODE.ResourceKey));
-            for (var waited = 0; waited < 300 && !ZXing.Mobile.MobileBarcodeScanner.IsScanning; waited++)
-            {
-                Android.OS.Looper.MainLooper?.RunPending();
-                System.Threading.Thread.Sleep(100);
-            }
-            ZXing.Mobile.MobileBarcodeScanner.Deliver("12345");
+            Phone.Scan("12345");
 
             var dialog = Phone.WaitForDialog();
             Assert.Equal(string.Format(texts.GetText("Label_Message_InvalidCode"), "12345"), dialog.MessageText);
