@@ -25,9 +25,9 @@ namespace PelviDor.Mobile.Application.Droid.Views
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             var view = base.OnCreateView(inflater, container, savedInstanceState);
-            // Pager pages must use the child fragment manager so they belong to this fragment,
-            // titled with the previews string.
-            SetChildFragmentManagerInViewPagerAdapter(view, Resource.Id.VPPageContainer, Resource.String.previews);
+            // Pager pages must use the child fragment manager so they belong to this fragment;
+            // each is an execution's preview page, as on the signature previews.
+            SetChildFragmentManagerInViewPagerAdapter(view, Resource.Id.VPPageContainer, Resource.Layout.page_execution_signature_preview_content);
             return view;
         }
 

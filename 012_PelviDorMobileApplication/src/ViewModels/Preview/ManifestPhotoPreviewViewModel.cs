@@ -12,6 +12,11 @@ namespace PelviDor.Mobile.Application.ViewModels.Preview
     {
         private string _photoPath;
 
+        /// <summary>
+        /// The title the manifest's photo is saved with, which its preview's page shows.
+        /// </summary>
+        public override string PageTitle => TextSource.GetText("Photo_Manifest_Title");
+
         public ManifestPhotoPreviewViewModel(IServicesFacade servicesFacade) : base(servicesFacade)
         {
         }
