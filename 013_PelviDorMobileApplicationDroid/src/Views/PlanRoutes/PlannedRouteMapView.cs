@@ -33,8 +33,8 @@ namespace PelviDor.Mobile.Application.Droid.Views.PlanRoutes
             _mapView = view.FindViewById<Controls.Views.PlannedRouteMaps.PlannedRouteMapView>(Resource.Id.mapView);
             _mapView?.OnCreate(savedInstanceState);
 
-            // Pager tabs are hosted as child fragments of this screen.
-            SetChildFragmentManagerInViewPagerAdapter(view, Resource.Id.viewPagerMap, Resource.Layout.pagerTabStrip);
+            // Pager tabs are hosted as child fragments of this screen, a stop a page.
+            SetChildFragmentManagerInViewPagerAdapter(view, Resource.Id.viewPagerMap, Resource.Layout.ViewPagerItem_PlannedRouteMap);
 
             return view;
         }
