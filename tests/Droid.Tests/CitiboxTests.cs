@@ -29,7 +29,13 @@ namespace Droid.Tests
             var amounts = Phone.Row<MvxRecyclerView>(View.NoId, item => item is PelviDor.Mobile.Application.ViewModels.Valorization.AmountModel);
             ((ViewGroup)amounts).ChildViews.OfType<ImageView>().First(i => i.Visibility == ViewStates.Visible).PerformClick();
             Phone.WaitFor<VolumesReceivedViewModel>();
-            for (var volume = 1; volume <= 3; volume++)
+            // The first volume's code is typed, and the keyboard's done key reads it; the others are scanned.
+            var typed = Phone.View<EditText>(View.NoId, e => e.IsShown);
+            typed.Text = "E001010010100000009001";
+            typed.OnEditorAction(Android.Views.InputMethods.ImeAction.Done);
+            Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
+            Phone.WaitFor<VolumesReceivedViewModel>(v => v.GroupedVolumes.Single().ChildrenAsObservable.Count == 1);
+            for (var volume = 2; volume <= 3; volume++)
             {
                 Phone.Menu("Barcode Reader");
                 Phone.Scan($"E001010010100000009{volume:000}", ZXing.BarcodeFormat.CODE_128);

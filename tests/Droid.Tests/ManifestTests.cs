@@ -51,7 +51,7 @@ namespace Droid.Tests
             Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
             Phone.View<Spinner>(View.NoId).SetSelection(1);
 
-            // The photo, then its preview, which shows it.
+            // The photo, then its preview, which shows it under its title.
             Phone.View<Button>(View.NoId, b => b.Text == "Foto").PerformClick();
             for (var waited = 0; waited < 100 && !Plugin.Media.MediaImplementation.PressShutter(true); waited++)
             {
@@ -61,6 +61,7 @@ namespace Droid.Tests
             Phone.View<Button>(View.NoId, b => b.Text == "Ver").PerformClick();
             Phone.WaitFor<ManifestPhotoPreviewViewModel>(p => p.Previews.Count == 1);
             Phone.View<ImageView>(View.NoId, i => i.Bitmap != null);
+            Phone.View<TextView>(View.NoId, t => t.Text == texts.GetText("Photo_Manifest_Title") && t.IsShown);
             Assert.DoesNotContain(Dialog.Open, d => d.IsShowing);
             ActivityThread.Current.Back();
 

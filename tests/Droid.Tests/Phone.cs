@@ -342,12 +342,14 @@ namespace Droid.Tests
         /// <summary>
         /// From the details: "Continuar", the amounts' "Continuar", then the signature screen, which
         /// first shows its first signature type: the driver swipes to no signature and accepts. A
-        /// delivery without point corners is told so first: the driver closes that message.
+        /// delivery without point corners is told so first: the driver closes that message. What the
+        /// driver does on the amounts, if anything, comes before their "Continuar".
         /// </summary>
-        public static void FinishWithoutSignature()
+        public static void FinishWithoutSignature(Action amounts = null)
         {
             Menu("Continuar");
             WaitFor<ValorizationViewModel>();
+            amounts?.Invoke();
             Menu("Continuar");
             var signature = WaitFor<SignatureViewModel>(s =>
             {

@@ -5,7 +5,12 @@ using MvvmCross;
 using PelviDor.Mobile.Application.Core.ViewModels.PlanRoute;
 using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Business.Logic.Operation.Routing;
+using Android.Widget;
+using JalvaNex.Libraries.Droid.Support.V4.Components.Controls;
+using PelviDor.Mobile.Application.Droid.Controls.Views.Maps;
+using PelviDor.Mobile.Application.ViewModels.Maps;
 using Xunit;
+using Resource = PelviDor.Mobile.Application.Droid.Resource;
 using Constants = PelviDor.Mobile.Presentation.Logic.Common.Constants;
 
 namespace Droid.Tests
@@ -53,6 +58,34 @@ namespace Droid.Tests
             Phone.WaitFor<MainServicesViewModel>();
             Assert.Equal(order, (await planner.GetStopsAsync()).Select(s => s.Id).ToList());
 
+            Phone.LogOff();
+        }
+
+        [Fact]
+        public async Task EachStopOfThePlannedRoutesMapShowsItsTimeAndTitleAndItsStreetView()
+        {
+            await Phone.EnsureStartedAsync();
+            var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+            Phone.SignIn();
+            PlanRoute(texts);
+
+            // The map's pager shows the selected stop: its arrival time and title; its street view shows its position.
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_MAPPLANROUTE.ResourceKey));
+            Phone.WaitFor<PlannedRouteMapViewModel>(m => m.StopPoints?.Count > 1);
+            Phone.View<FragmentViewPager>(Resource.Id.viewPagerMap).SetCurrentItem(1, true);
+            var stop = Phone.WaitFor<PlannedRouteMapViewModel>(m => m.SelectedMapPoint == m.StopPoints[1]).StopPoints[1];
+            Android.Views.View Page(FragmentViewPager p) => p.ChildViews.FirstOrDefault(c => p.CurrentPageObject != null && p.Adapter.IsViewFromObject(c, p.CurrentPageObject));
+            var page = Page(Phone.View<FragmentViewPager>(Resource.Id.viewPagerMap, p => Page(p) is Android.Views.View v
+                && Phone.ViewsIn<TextView>(v).Any(t => t.Text == stop.ArrivalTime) && Phone.ViewsIn<TextView>(v).Any(t => t.Text == stop.Title)));
+            Phone.ViewsIn<Button>(page).Single(b => b.Text == "Street View").PerformClick();
+            Phone.WaitFor<StreetViewModel>();
+            var panorama = Phone.View<BindableStreetViewPanoramaView>(Resource.Id.streetview_panorama);
+            Assert.Equal((stop.Latitud, stop.Longitud), (panorama.Panorama.Location.Position.Latitude, panorama.Panorama.Location.Position.Longitude));
+
+            Android.App.ActivityThread.Current.Back();
+            Phone.WaitFor<PlannedRouteMapViewModel>();
+            Android.App.ActivityThread.Current.Back();
+            Phone.WaitFor<MainServicesViewModel>();
             Phone.LogOff();
         }
 
