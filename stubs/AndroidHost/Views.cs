@@ -147,7 +147,7 @@ namespace AndroidHost
             }
         }
 
-        /// <summary>One line for a view: its class, id name and what it shows.</summary>
+        /// <summary>One line for a view: its class, id name and what it shows (a text field's error too).</summary>
         private static string Describe(View view)
         {
             var line = view.GetType().Name + (view.Id > 0 ? " " + Reflection.IdName(view.Id) : string.Empty);
@@ -157,7 +157,8 @@ namespace AndroidHost
                     line += (box.Checked ? " [x]" : " [ ]") + $" \"{box.Text}\"";
                     break;
                 case EditText edit:
-                    line += $" \"{edit.Text}\"" + (string.IsNullOrEmpty(edit.Text) && !string.IsNullOrEmpty(edit.Hint) ? $" (hint \"{edit.Hint}\")" : string.Empty);
+                    line += $" \"{edit.Text}\"" + (string.IsNullOrEmpty(edit.Text) && !string.IsNullOrEmpty(edit.Hint) ? $" (hint \"{edit.Hint}\")" : string.Empty)
+                            + (edit.Error != null ? $" (error \"{edit.Error}\")" : string.Empty);
                     break;
                 case TextView text when !string.IsNullOrEmpty(text.Text):
                     line += $" \"{text.Text}\"";

@@ -71,7 +71,10 @@ namespace Droid.Tests
                 Phone.Row<MvxRecyclerView>(Resource.Id.Recycler, item => item is AffectedVolume).FindViewWithTag("AffectedVolumeLinearLayout").PerformClick();
                 var box = Phone.WaitFor<OpenCitiboxBoxViewModel>();
                 Phone.View<Button>(View.NoId, b => b.Text == "Abrir" && b.IsShown).PerformClick();
-                Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
+                // The dialog that opens the box reads the box and its code.
+                var open = Phone.WaitForDialog();
+                Assert.Equal(new[] { box.BoxDescription, box.BoxCode }, Phone.ViewsIn<TextView>(open.ContentView).Select(t => t.Text).Where(t => !string.IsNullOrEmpty(t)));
+                open.ClickButton((int)DialogButtonType.Positive);
                 Phone.View<CheckBox>(View.NoId, c => c.Text == box.DepositedPackageConfirm && c.IsShown).Checked = true;
                 Phone.Menu(box.TextSource.GetText(PelviDor.Mobile.Presentation.Logic.Common.Constants.OPTIONBASE_CONFIRM.ResourceKey));
             }

@@ -13,6 +13,7 @@ using MvvmCross.Platforms.Android.Binding;
 using PelviDor.Mobile.Application.Core.Models.Routes;
 using PelviDor.Mobile.Application.Core.Models.Vehicle;
 using PelviDor.Mobile.Application.Core.ViewModels.Routes.ExtraRoutes;
+using PelviDor.Mobile.Application.Core.ViewModels.Routes.Vehicles;
 using PelviDor.Mobile.Application.Droid;
 using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Application.ViewModels.RouteDetails;
@@ -104,6 +105,7 @@ namespace Droid.Tests
 
             // Its provider: driver, phone, plate, brand, a network provider's code of seven; Accept.
             Phone.WaitFor<ExtraRouteProviderViewModel>(e => e.ProviderTypes?.Count > 0);
+            Assert.NotEmpty(Phone.View<CheckBox>(Resource.Id.checkboxVehicleEntryTimeEnabled).Text);
             Bound<EditText>("DriverInfo").Text = "Juan Perez";
             Bound<EditText>("PhoneNumber").Text = "600123456";
             Phone.Type(Resource.Id.licensePalteEditText, "9876ABC");
@@ -124,6 +126,24 @@ namespace Droid.Tests
             }
             Assert.NotEmpty(entered[10]);
             Assert.Equal(("COS-GET", "9876ABC"), (extra[1], extra[7]));
+
+            Phone.LogOff();
+        }
+
+        [Fact]
+        public async Task TheVehicleEntrysConditionBoxesReadTheirTexts()
+        {
+            await Phone.EnsureStartedAsync();
+            var login = Phone.WaitFor<LoginViewModel>();
+            login.User = "0010100045";
+            login.Password = "ruta45";
+            Phone.Menu("Continuar");
+
+            Phone.WaitFor<RoutesViewModel>();
+            Phone.Menu("Add Franchise Vehicle Entry");
+            var entry = Phone.WaitFor<AddVehicleEntryViewModel>();
+            Assert.Equal(entry.TextSource.GetText("Label_item_BadStateVehicle"), Phone.View<CheckBox>(Resource.Id.vehicleBadCondition).Text);
+            Phone.View<CheckBox>(View.NoId, c => c.Text == entry.TextSource.GetText("Label_item_IncorrectCorporateImage"));
 
             Phone.LogOff();
         }

@@ -117,6 +117,38 @@ namespace Droid.Tests
             Phone.LogOff();
         }
 
+        [Fact]
+        public async Task AG3PhotoCaptureShowsNoErrorOnceThePhotoIsTaken()
+        {
+            await Phone.EnsureStartedAsync();
+            Phone.SignIn();
+            Phone.WaitFor<MainServicesViewModel>();
+
+            Firebase.Messaging.FirebaseMessaging.Deliver(new Firebase.Messaging.RemoteMessage(new Dictionary<string, string>
+            {
+                ["IsG3Notification"] = "true",
+                ["notif_content"] = "{\"captureID\":\"6f1c2b3a-1d2e-4f50-8a9b-0c1d2e3f4a5b\",\"screentitle\":\"Foto del paquete\",\"capturetype\":\"image\",\"controls\":["
+                    + "{\"Type\":\"CaptureImage\",\"Parameter\":\"foto\"}]}",
+            }));
+            var g3 = Phone.WaitFor<G3NotificationsViewModel>(g => g.HasPhotoCapture);
+            var error = Phone.View<TextView>(View.NoId, t => t.Text == g3.PhotoErrorMessage && t.IsShown);
+
+            // The photo taken, its error line is gone.
+            Phone.View<Button>(View.NoId, b => b.Text == "Foto").PerformClick();
+            for (var waited = 0; waited < 100 && !Plugin.Media.MediaImplementation.PressShutter(true); waited++)
+            {
+                Thread.Sleep(100);
+            }
+            Phone.WaitFor<G3NotificationsViewModel>(g => !g.CaptureImageIsEmpty);
+            Assert.False(error.IsShown);
+
+            // The driver leaves the notification once asked.
+            ActivityThread.Current.Back();
+            Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
+            Phone.WaitFor<MainServicesViewModel>();
+            Phone.LogOff();
+        }
+
         /// <summary>
         /// The views of the signature type's page the pager shows (the page the driver swiped to,
         /// the complete signature: the pager turns to it).
