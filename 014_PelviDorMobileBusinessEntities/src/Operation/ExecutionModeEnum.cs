@@ -13,9 +13,9 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
         Normal = 4,
-        Manual = 5,
-        Delivery = 6,
-        ConfirmDeliveryOrder = 7,
+        Manual = Confirmation,
+        Delivery = Confirmation,
+        ConfirmDeliveryOrder = Confirmation,
         OrdinaryService = 8,
         ReadOnly = 9,
         Express = 10,

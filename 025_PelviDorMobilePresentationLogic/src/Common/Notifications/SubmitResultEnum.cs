@@ -53,7 +53,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Common.Notifications {
         SubmitSuccess_ItemFinalized_LinkedAcceptShipment = 29,
         SubmitSuccess_PostCheckListRequired = PostCheckList,
         Success = Concluded,
-        SuccessWithMissingServices = 30,
+        SuccessWithMissingServices = MissingValorizations,
         Successful = 31
     }
 }
