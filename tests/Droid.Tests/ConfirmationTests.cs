@@ -2,6 +2,10 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Android.Views.InputMethods;
+using Android.Widget;
+using JalvaNex.Libraries.Droid.Support.V4.Components.Controls;
+using PelviDor.Mobile.Application.Droid;
 using PelviDor.Mobile.Application.ViewModels;
 using Xunit;
 
@@ -34,6 +38,35 @@ namespace Droid.Tests
             Assert.True(sent);
 
             // The driver logs off (the tests share the app).
+            Phone.LogOff();
+        }
+
+        [Fact]
+        public async Task ConfirmPickingsGoesOnToTheExecutionWhoseFinishReachesTheServer()
+        {
+            await Phone.EnsureStartedAsync();
+            Phone.SignIn();
+            Phone.WaitFor<MainServicesViewModel>();
+
+            // Confirm Pickings from the driver's main menu opens its self-assignment.
+            Phone.OpenDriversMenu().ProcessOptionCommand.Execute("ZPlatformConfirmation");
+            Phone.WaitFor<SelfAssignViewModel>();
+
+            // The driver types picking 04's barcode (the keyboard's done reads it) and closes the app's message.
+            var barcode = Phone.ViewsIn<EditText>(Phone.View<FragmentViewPager>(Resource.Id.externalViewPager, p => Phone.ViewsIn<EditText>(p).Any())).First();
+            barcode.RequestFocus();
+            barcode.Text = "R001010010100000004";
+            barcode.OnEditorAction(ImeAction.Done);
+            Phone.WaitFor<SelfAssignViewModel>(s => s.AssignmentTypes?.FirstOrDefault()?.Assignments?.Any() == true);
+            Phone.WaitForDialog().ClickButton((int)Android.Content.DialogButtonType.Positive);
+
+            // "Continuar" goes on to the amounts and the signature: the picking is finished there.
+            Phone.FinishWithoutSignature();
+
+            var picked = Phone.ServerService("0010100000004", s => (string)s["CurrentState"] == "FIR");
+            Assert.Equal("FIR", (string)picked?["CurrentState"]);
+
+            Phone.WaitFor<MainServicesViewModel>();
             Phone.LogOff();
         }
     }
