@@ -39,7 +39,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Common.Notifications {
         KO = 23,
         MissingFiles = ErrorMissingFiles,
         MissingPhotoFiles = 24,
-        MissingValorizations = 25,
+        MissingValorizations = ProcessConfirmedServices,
         NotAllowed = 26,
         NothingToSubmit = Concluded,
         OkDataProcessed = 27,
@@ -53,7 +53,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Common.Notifications {
         SubmitSuccess_ItemFinalized_LinkedAcceptShipment = 29,
         SubmitSuccess_PostCheckListRequired = PostCheckList,
         Success = Concluded,
-        SuccessWithMissingServices = MissingValorizations,
+        SuccessWithMissingServices = ProcessConfirmedServices,
         Successful = 31
     }
 }
