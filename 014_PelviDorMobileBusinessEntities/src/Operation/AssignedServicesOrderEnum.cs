@@ -19,8 +19,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation
 
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
-        None = 5,
-        StampingHourAdv = 6,
+        None = BeginingByAssignationOrder,
+        StampingHourAdv = BeginingByAssignationOrder,
         [StringValue("Label_Item_AssignedServicesOrder_Begining_Configuration")]
         AscendingOrder = BeginingByAssignationOrder,
         [StringValue("Label_Item_AssignedServicesOrder_BeginingInverted_Configuration")]

@@ -12,9 +12,9 @@ namespace PelviDor.Mobile.Business.Entities.Operation
 
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
-        Service = 4,
-        Volume = 5,
-        Retour = 6,
+        Service = Barcode19,
+        Volume = Barcode22,
+        Retour = Barcode12,
         GENE = 7,
         SOURCE = 8,
         OldEan128 = 9,

@@ -506,10 +506,10 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                 if (order == ServicesOrderEnum.Reverse)
                 {
                     // Jobs not passed in are appended to the caller's list, which is modified in
-                    // place. A null list is passed through unchanged.
+                    // place, in their saved order. A null list is passed through unchanged.
                     if (servicesToOrder != null)
                     {
-                        foreach (var service in Services.Values.Except(servicesToOrder))
+                        foreach (var service in Services.Values.Except(servicesToOrder).OrderBy(s => s.Order))
                         {
                             servicesToOrder.Add(service);
                         }
