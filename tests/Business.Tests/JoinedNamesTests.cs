@@ -71,6 +71,22 @@ namespace Business.Tests
         }
 
         [Fact]
+        public void AVolumesCodeIsTheVolumeTheRefusedAndAffectedVolumesTake_AServicesCodeTheirService()
+        {
+            Assert.Equal(ServiceBarcodeTypeEnum.Volume, ServiceBarcodeLogic.Instance.GetBarcodeType("E001010010100000007001"));
+            Assert.Equal(ServiceBarcodeTypeEnum.Service, ServiceBarcodeLogic.Instance.GetBarcodeType("E001010010100000007"));
+        }
+
+        [Fact]
+        public async Task AKnownPickingMayBeAssignedAsAPicking()
+        {
+            var number = NewNumber();
+            await (await AllServices.Instance).AddNewEntityAsync(new ServiceEntity { Number = number, RecordUID = Guid.NewGuid(), ServiceType = ServiceTypeEnum.Picking, AssignedMessengerID = "00042" });
+
+            Assert.True(await AssignmentTypeFactory.GetAssignmetType(ServiceAssignmentTypeEnum.AutoAssignPicking).ValidateServiceTypeAsync(number));
+        }
+
+        [Fact]
         public async Task RegressionStatesSendsTheAssignmentsTheScansAdd()
         {
             var number = NewNumber();

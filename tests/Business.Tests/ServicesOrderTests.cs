@@ -4,8 +4,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using PelviDor.Mobile.Business.Entities.Configuration;
 using PelviDor.Mobile.Business.Entities.Operation;
+using PelviDor.Mobile.Business.Logic.Configuration.ConfigurationTypes;
 using PelviDor.Mobile.Business.Logic.Operation.Services.Order;
 using PelviDor.Mobile.Busines.Entities.Operation;
+using PelviDor.Mobile.Libraries.Interfaces.Common;
 using PelviDor.Mobile.Libraries.Interfaces.Configuration;
 using Xunit;
 
@@ -42,6 +44,21 @@ namespace Business.Tests
             var ordered = await manual.OrderServicesAsync(services);
 
             Assert.Equal(expected, string.Join(",", ordered.Select(s => s.Number)));
+        }
+
+        [Fact]
+        public async Task OnANewInstallTheSettingsDefaultIsAnOptionAndKeepsTheNewServicesAsGiven()
+        {
+            var setting = new ConfigurationAssignedServicesOrder(ConfigurationTypeEnum.AssignedServicesOrder, TestDouble<IGeneralConfiguration>.Create(), TestDouble<IParametersManager>.Create());
+            await setting.InitializeAsync();
+            Assert.Contains(setting.Value, setting.Options.Keys);
+            TestEnvironment.Configuration[ConfigurationTypeEnum.AssignedServicesOrder] = setting.Value;
+            var services = new[] { Service("C", -1), Service("A", -1), Service("B", -1) };
+
+            var manual = await ServicesOrderFactory.GetServicesOrderAsync(ServicesOrderEnum.Manual);
+            await manual.UpdateServicesOrderAsync(services);
+
+            Assert.Equal("C,A,B", string.Join(",", (await manual.OrderServicesAsync(services)).Select(s => s.Number)));
         }
 
         [Fact]

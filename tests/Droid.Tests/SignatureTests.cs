@@ -141,35 +141,47 @@ namespace Droid.Tests
     public class ManualOrderTests
     {
         [Fact]
-        public async Task TwoServicesReorderedByDragKeepTheirOrderAfterAccept()
+        public async Task TwoServicesReorderedByDragKeepTheirOrderAfterAccept_AndThePickingsReorderKeepsTheDeliveries()
         {
             await Phone.EnsureStartedAsync();
             var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
             Phone.SignIn();
             Phone.WaitFor<MainServicesViewModel>(m => Order(m).Count > 2);
 
-            // The manual order, chosen among the orders; its first Accept numbers the services.
+            // The manual order, chosen among the orders; the driver drags the first row below the
+            // second and accepts (on a new install, the services' first numbers).
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_ORDERSERVICES.ResourceKey));
             var orders = Phone.WaitForDialog();
             orders.ClickItem(System.Array.IndexOf(orders.Items, texts.GetText("Label_Dialog_Item_OrderManual")));
             var manual = texts.GetText(Constants.OPTIONBASE_MANUALORDERSERVICES.ResourceKey);
             var accept = texts.GetText(Constants.OPTIONBASE_CONFIRM.ResourceKey);
-            Phone.Menu(manual);
-            Phone.Menu(accept);
+            var expected = DragFirstBelowSecond(manual, accept, 0);
 
-            // Again, the driver drags the first row below the second and accepts.
+            // Then the pickings: the deliveries keep their manual order.
+            DragFirstBelowSecond(manual, accept, 1);
+            Assert.Equal(expected, Numbered(Phone.WaitFor<MainServicesViewModel>(m => Order(m).Count == expected.Count), 0));
+
+            Phone.LogOff();
+        }
+
+        private static List<string> DragFirstBelowSecond(string manual, string accept, int page)
+        {
+            Phone.MainPage(page);
             Phone.Menu(manual);
             var list = Phone.View<DragSortSelectableRecyclerView>(Resource.Id.MainViewDragSortList, l => l.ViewHolders.Count > 2);
             var before = list.ViewHolders.Select(h => ((IServicePresentation)((MvvmCross.Droid.Support.V7.RecyclerView.IMvxRecyclerViewHolder)h).DataContext).Id).ToList();
             Enumerable.Range(0, list.ItemDecorationCount).Select(list.GetItemDecorationAt).OfType<Android.Support.V7.Widget.Helper.ItemTouchHelper>().Single().Move(0, 1);
             Phone.Menu(accept);
             var expected = new[] { before[1], before[0] }.Concat(before.Skip(2)).ToList();
-            Phone.WaitFor<MainServicesViewModel>(m => !m.Parent.IsInManualSortMode && Order(m).SequenceEqual(expected), 30);
-
-            Phone.LogOff();
+            // The list shows it, and its services have their new numbers (the other list's too).
+            Phone.WaitFor<MainServicesViewModel>(m => !m.Parent.IsInManualSortMode && Order(m, page).SequenceEqual(expected) && Numbered(m, page).SequenceEqual(expected), 30);
+            return expected;
         }
 
-        private static List<string> Order(MainServicesViewModel main) =>
-            main.ServiceTypes?.FirstOrDefault()?.GroupedServices?.SelectMany(g => g.ChildrenAsObservable).Select(s => s.Id).ToList() ?? new List<string>();
+        private static IEnumerable<string> Numbered(MainServicesViewModel main, int page) =>
+            main.ServiceTypes[page].ServicesFlatList.OrderBy(s => s.Parent.Order).Select(s => s.Id).ToList();
+
+        private static List<string> Order(MainServicesViewModel main, int page = 0) =>
+            main.ServiceTypes?.ElementAtOrDefault(page)?.GroupedServices?.SelectMany(g => g.ChildrenAsObservable).Select(s => s.Id).ToList() ?? new List<string>();
     }
 }
