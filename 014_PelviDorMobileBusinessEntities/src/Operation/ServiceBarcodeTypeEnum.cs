@@ -17,11 +17,11 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         Retour = Barcode12,
         GENE = 7,
         SOURCE = 8,
-        OldEan128 = 9,
-        Ean19 = 10,
-        Ean22 = 11,
-        Barcode22Digits = 12,
-        ParcelBc = 13,
+        OldEan128 = Barcode12,
+        Ean19 = Barcode19,
+        Ean22 = Barcode22,
+        Barcode22Digits = Barcode22,
+        ParcelBc = Barcode22,
         Invalid = 14,
     }
 }
