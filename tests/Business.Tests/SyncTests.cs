@@ -89,6 +89,18 @@ namespace Business.Tests
         }
 
         [Fact]
+        public async Task AFinishedTaskDownloadedAgainIsNotCountedAmongTheNewTasks()
+        {
+            var list = await MessagesList.Instance;
+            var before = await list.GetUnreadTasksCountAsync(MessageTypeEnum.Task);
+            await list.AddNewEntityAsync(new UserMessageTypeConverter().Parse(new UserMessage { MessageType = "2", ID = "79", RecordUID = Guid.NewGuid(), RowVersion = new() { 1 }, Text = "Revisar furgoneta|Comprobar las ruedas|2026-12-20T18:00:00|Completed" }));
+
+            var after = await list.GetUnreadTasksCountAsync(MessageTypeEnum.Task);
+            await list.RemoveEntityAsync("792");
+            Assert.Equal(before, after);
+        }
+
+        [Fact]
         public async Task AMessageMarkedReadIsInTheStateTheReadPageLists()
         {
             var message = new UserMessageTypeConverter().Parse(new UserMessage { MessageType = "1", ID = "78", RecordUID = Guid.NewGuid(), RowVersion = new() { 1 }, Text = "Llego tarde a la base" });

@@ -73,14 +73,17 @@ namespace PelviDor.Mobile.Business.Logic.Messaging
             return (await GetUnreadMessagesAsync(messageType)).Count;
         }
 
-        public Task<List<Message>> GetUnreadTasksAsync(MessageTypeEnum messageType)
+        /// <summary>
+        /// Unread tasks neither completed nor refused.
+        /// </summary>
+        public async Task<List<Message>> GetUnreadTasksAsync(MessageTypeEnum messageType)
         {
-            return GetUnreadMessagesAsync(messageType);
+            return (await GetUnreadMessagesAsync(messageType)).Where(IsUnfinished).ToList();
         }
 
-        public Task<int> GetUnreadTasksCountAsync(MessageTypeEnum messageType)
+        public async Task<int> GetUnreadTasksCountAsync(MessageTypeEnum messageType)
         {
-            return GetUnreadCountAsync(messageType);
+            return (await GetUnreadTasksAsync(messageType)).Count;
         }
 
         /// <summary>
