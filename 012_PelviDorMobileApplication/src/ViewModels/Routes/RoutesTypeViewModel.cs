@@ -203,6 +203,7 @@ namespace PelviDor.Mobile.Application.ViewModels.Routes
 
         public async Task RefreshList(IEnumerable<Route> routes)
         {
+            _routesFlatenList = routes;
             await UpdateRoutesList(routes);
         }
 
