@@ -227,6 +227,12 @@ namespace PelviDor.Mobile.Application.Droid.Views
 
         private Task OnShowMapPointDirections(NotificationShowMapPointDirections obj)
         {
+            // A screen shown over this one (the maps) opens the directions itself.
+            if (!ShowsMessages)
+            {
+                return Task.FromResult(true);
+            }
+
             // Invariant culture keeps the decimal point a dot, because a comma would break the
             // latitude,longitude pair.
             var latitude = obj.Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture);
