@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
@@ -53,6 +54,41 @@ namespace Droid.Tests
                 map = Phone.View<BindableMapView>(Resource.Id.maps_view_container, v => v.Map.Markers.Count == maps.MapPoints.Count);
                 map.Map.ClickMarker(map.Map.Markers[first]);
             }
+            ActivityThread.Current.Back();
+            Phone.WaitFor<MainServicesViewModel>();
+            Phone.LogOff();
+        }
+
+        [Fact]
+        public async Task ShowDirectionOnTheUsersMapOpensThePhonesMapOnce()
+        {
+            await Phone.EnsureStartedAsync();
+            var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+            // Another driver of the franchise has synced from the Puerta del Sol.
+            lock (Phone.Server.Lock)
+            {
+                Phone.Server.Section("UsersGps")["0010100043"] = new JsonObject { ["UserId"] = "00043", ["Username"] = "0010100043", ["GpsInformation"] = "40.4168;-3.7038" };
+                Phone.Server.Save();
+            }
+            Phone.SignIn();
+            var main = Phone.WaitForSynced<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.Any() == true);
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_SHOWMAPS.ResourceKey), () => main.ServiceTypes[0].GroupedServices.ToList().ForEach(g => g.IsExpanded = true));
+            if (main.ServiceTypes[0].GroupedServices.Where(g => g.IsExpanded).SelectMany(g => g.ChildrenAsObservable).Any(s => !s.HasGpsLocation))
+            {
+                Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
+            }
+
+            // The users' map: the driver taps the other driver's marker and asks for directions.
+            Phone.WaitFor<MapsViewModel>();
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_VIEWUSERS.ResourceKey));
+            var maps = Phone.WaitFor<MapsViewModel>(m => m.MapPoints?.Any(p => p.Number == "00043") == true);
+            var map = Phone.View<BindableMapView>(Resource.Id.maps_view_container, v => v.Map.Markers.Count == maps.MapPoints.Count);
+            map.Map.ClickMarker(map.Map.Markers[maps.MapPoints.IndexOf(maps.MapPoints.First(p => p.Number == "00043"))]);
+            var shown = ActivityThread.Current.Shown.Count;
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_SHOWADDRESS.ResourceKey));
+            Phone.WaitFor<MapsViewModel>(m => ActivityThread.Current.Shown.Skip(shown).Any(s => s.Kind == "intent"));
+            Assert.Equal("geo:40.4168,-3.7038?q=40.4168,-3.7038(00043)", Assert.Single(ActivityThread.Current.Shown.Skip(shown), s => s.Kind == "intent").Text);
+
             ActivityThread.Current.Back();
             Phone.WaitFor<MainServicesViewModel>();
             Phone.LogOff();

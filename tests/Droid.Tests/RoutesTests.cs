@@ -128,6 +128,34 @@ namespace Droid.Tests
             Phone.LogOff();
         }
 
+        [Fact]
+        public async Task OnTheRoutesOpenedAtSignInASearchThenAllGivesEveryRouteBack()
+        {
+            await Phone.EnsureStartedAsync();
+            var login = Phone.WaitFor<LoginViewModel>();
+            login.User = "0010100045";
+            login.Password = "ruta45";
+            Phone.Menu("Continuar");
+
+            // The entries' page, once the sign-in's downloads have listed its routes; a search for RT-103 leaves it alone.
+            var routes = Phone.WaitForSynced<RoutesViewModel>(r => r.RoutesTypes?.FirstOrDefault()?.GroupedRoutes?.Any() == true);
+            Phone.View<FragmentViewPager>(Resource.Id.routesViewPager, pager => pager.Adapter?.Count > 0).SetCurrentItem(0, true);
+            Phone.Menu("Search");
+            var search = Phone.WaitForDialog();
+            search.FindViewById<EditText>(Resource.Id.FilterCode).Text = "9012";
+            search.ClickButton((int)DialogButtonType.Positive);
+            var page = Phone.WaitFor<RoutesViewModel>(r => r.CurrentManagementType?.GroupedRoutes.SelectMany(g => g.ChildrenAsObservable).Count() == 1).CurrentManagementType;
+
+            // "All" lists the page's routes again.
+            var searched = page.GroupedRoutes;
+            Phone.Menu("Search");
+            Phone.WaitForDialog().ClickButton((int)DialogButtonType.Negative);
+            Phone.WaitFor<RoutesViewModel>(r => page.GroupedRoutes != searched);
+            Assert.Equal(new[] { "RT-101", "RT-103", "RT-104" }, page.GroupedRoutes.SelectMany(g => g.ChildrenAsObservable).Select(r => r.RouteCode).OrderBy(c => c));
+
+            Phone.LogOff();
+        }
+
         /// <summary>
         /// The driver taps the route on the entries' page, sees it selected and picks Continuar. The
         /// sign-in's downloads and the page's filter build the list again now and then, which clears
