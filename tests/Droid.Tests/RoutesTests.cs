@@ -138,20 +138,21 @@ namespace Droid.Tests
             Phone.Menu("Continuar");
 
             // The entries' page, once the sign-in's downloads have listed its routes; a search for RT-103 leaves it alone.
-            var routes = Phone.WaitForSynced<RoutesViewModel>(r => r.RoutesTypes?.FirstOrDefault()?.GroupedRoutes?.Any() == true);
+            Phone.WaitForSynced<RoutesViewModel>(r => r.RoutesTypes?.FirstOrDefault()?.GroupedRoutes?.Any() == true);
             Phone.View<FragmentViewPager>(Resource.Id.routesViewPager, pager => pager.Adapter?.Count > 0).SetCurrentItem(0, true);
+            var all = Codes(Phone.WaitFor<RoutesViewModel>(r => r.CurrentPageIndex == 0).CurrentManagementType);
             Phone.Menu("Search");
             var search = Phone.WaitForDialog();
             search.FindViewById<EditText>(Resource.Id.FilterCode).Text = "9012";
             search.ClickButton((int)DialogButtonType.Positive);
-            var page = Phone.WaitFor<RoutesViewModel>(r => r.CurrentManagementType?.GroupedRoutes.SelectMany(g => g.ChildrenAsObservable).Count() == 1).CurrentManagementType;
+            var page = Phone.WaitFor<RoutesViewModel>(r => Codes(r.CurrentManagementType).SequenceEqual(new[] { "RT-103" })).CurrentManagementType;
 
             // "All" lists the page's routes again.
             var searched = page.GroupedRoutes;
             Phone.Menu("Search");
             Phone.WaitForDialog().ClickButton((int)DialogButtonType.Negative);
             Phone.WaitFor<RoutesViewModel>(r => page.GroupedRoutes != searched);
-            Assert.Equal(new[] { "RT-101", "RT-103", "RT-104" }, page.GroupedRoutes.SelectMany(g => g.ChildrenAsObservable).Select(r => r.RouteCode).OrderBy(c => c));
+            Assert.Equal(all, Codes(page));
 
             Phone.LogOff();
         }
@@ -190,6 +191,8 @@ namespace Droid.Tests
             }
             Phone.Menu("Continuar");
         }
+
+        private static string[] Codes(RoutesTypeViewModel page) => page.GroupedRoutes.SelectMany(g => g.ChildrenAsObservable).Select(r => r.RouteCode).OrderBy(c => c).ToArray();
 
         /// <summary>The view of the screen whose first binding shows the property.</summary>
         private static T Bound<T>(string property) where T : View =>
