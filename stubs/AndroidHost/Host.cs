@@ -119,7 +119,7 @@ namespace AndroidHost
             Settle(TimeSpan.FromSeconds(120));
             Print();
             string line;
-            while (Prompt() && (line = input.ReadLine()) != null)
+            while (Prompt() && (line = ReadLine(input)) != null)
             {
                 line = line.Trim();
                 if (line.Length == 0 || line.StartsWith("#"))
@@ -270,7 +270,12 @@ namespace AndroidHost
                     Tap(rest);
                     return true;
                 case "wait":
-                    Thread.Sleep(TimeSpan.FromSeconds(rest == null ? 2 : double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)));
+                    var until = DateTime.UtcNow + TimeSpan.FromSeconds(rest == null ? 2 : double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture));
+                    while (DateTime.UtcNow < until)
+                    {
+                        Thread.Sleep(100);
+                        Android.OS.Looper.MainLooper.RunPending();
+                    }
                     return true;
                 default:
                     Console.WriteLine("Unknown action; type help.");
@@ -382,6 +387,19 @@ namespace AndroidHost
             {
                 return true;
             }
+        }
+
+        /// <summary>
+        /// The next typed line; while the person types, the UI thread runs what the app posts to it.
+        /// </summary>
+        private static string ReadLine(TextReader input)
+        {
+            var line = System.Threading.Tasks.Task.Run(input.ReadLine);
+            while (!line.Wait(100))
+            {
+                Android.OS.Looper.MainLooper.RunPending();
+            }
+            return line.Result;
         }
 
         private static string DescribeDialog(Dialog dialog)

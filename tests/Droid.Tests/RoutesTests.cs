@@ -82,12 +82,14 @@ namespace Droid.Tests
             Phone.Menu("Accept");
 
             // An extra route: the first stop's platform chosen in its row (Getafe, which names the
-            // route and adds a stop: the row keeps showing it), the description typed, Continuar.
+            // route and adds a stop: the row keeps showing it; as on a phone, each stop's spinner
+            // chooses its first platform as its platforms come, and so adds the next stop), the
+            // description typed, Continuar.
             Phone.WaitFor<RoutesViewModel>();
             Phone.Menu("Add Extra Platform Route");
             var stop = ((ViewGroup)Phone.Row<MvxRecyclerView>(View.NoId, item => (item as NewPlatform)?.Index == 1)).ChildViews.OfType<Spinner>().Single();
             stop.SetSelection(0);
-            Assert.Equal("D0102", Phone.WaitFor<ExtraRoutePlatformViewModel>(e => e.NewPlatforms.Count == 2).RouteCode);
+            Assert.Equal("D0102", Phone.WaitFor<ExtraRoutePlatformViewModel>(e => e.NewPlatforms.Count >= 2).RouteCode);
             Assert.Equal(0, stop.SelectedItemPosition);
             Bound<EditText>("RouteDescription").Text = "COS-GET";
             Phone.Menu("Continuar");

@@ -59,7 +59,9 @@ namespace Droid.Tests
             try
             {
                 var host = Phone.OpenDriversMenu();
-                host.ProcessOptionCommand.Execute(host.MainMenuOptions.First(g => g.Id == "InternalMessages").ChildrenAsObservable.First().Id);
+                // The driver's tap, on the UI thread (where the screen's start goes on after its awaits).
+                var option = host.MainMenuOptions.First(g => g.Id == "InternalMessages").ChildrenAsObservable.First().Id;
+                new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() => host.ProcessOptionCommand.Execute(option));
                 var messages = Phone.WaitFor<MessagesViewModel>(m => m.RelaySubsets.Count == 2);
                 Assert.All(messages.RelaySubsets, p => Assert.NotEqual(p.Presentation.Key.ToString(), p.PageTitle));
 

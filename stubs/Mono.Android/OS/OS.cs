@@ -300,6 +300,12 @@ namespace Android.OS
         [ThreadStatic]
         static Looper _current;
         readonly BlockingQueueLite _queue = new BlockingQueueLite();
+        readonly LooperSynchronizationContext _context;
+
+        Looper()
+        {
+            _context = new LooperSynchronizationContext(this);
+        }
 
         public static Looper MainLooper => _main;
 
@@ -313,10 +319,14 @@ namespace Android.OS
             }
         }
 
+        /// <summary>
+        /// Makes the calling thread the UI thread: what awaits there goes on there, as on Android.
+        /// </summary>
         public static void PrepareMainLooper()
         {
             _current = _main;
             _main.ThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
+            SynchronizationContext.SetSynchronizationContext(_main._context);
         }
 
         public Java.Lang.Thread Thread => new Java.Lang.Thread();
@@ -333,15 +343,29 @@ namespace Android.OS
 
         internal void RemoveAll(Func<Action, bool> match) => _queue.Remove(match);
 
-        /// <summary>Runs the messages that are due now; the host example calls it between its steps.</summary>
+        /// <summary>
+        /// Runs the messages that are due now on the calling thread, which is the looper's thread
+        /// from then on (the host example and the tests call it between their steps); what they
+        /// await goes on on this looper.
+        /// </summary>
         public int RunPending()
         {
+            ThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(_context);
             var count = 0;
-            Action action;
-            while ((action = _queue.TakeDue()) != null)
+            try
             {
-                action();
-                count++;
+                Action action;
+                while ((action = _queue.TakeDue()) != null)
+                {
+                    action();
+                    count++;
+                }
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
             }
             return count;
         }
@@ -360,6 +384,21 @@ namespace Android.OS
         bool _quit;
 
         public void Quit() => _quit = true;
+
+        /// <summary>Posts the continuations of what runs on the looper back to it.</summary>
+        sealed class LooperSynchronizationContext : SynchronizationContext
+        {
+            readonly Looper _looper;
+
+            public LooperSynchronizationContext(Looper looper)
+            {
+                _looper = looper;
+            }
+
+            public override void Post(SendOrPostCallback d, object state) => _looper.Post(() => d(state), 0);
+
+            public override SynchronizationContext CreateCopy() => this;
+        }
 
         sealed class BlockingQueueLite
         {

@@ -377,7 +377,7 @@ namespace Android.Widget
         }
 
         /// <summary>Builds one child a row, from the adapter.</summary>
-        internal void Refresh()
+        internal virtual void Refresh()
         {
             var adapter = RawAdapter;
             var old = Children.ToList();
@@ -759,16 +759,23 @@ namespace Android.Widget
         {
         }
 
-        public override ISpinnerAdapter Adapter
+        /// <summary>
+        /// As a phone's spinner: once it has items (its adapter set, or items come to it) and none is
+        /// chosen, it chooses the first and tells its listener, in its next layout (posted to the UI
+        /// thread, after the work that gave the items).
+        /// </summary>
+        internal override void Refresh()
         {
-            get => base.Adapter;
-            set
+            base.Refresh();
+            if (Count > 0 && SelectedItemPosition < 0)
             {
-                base.Adapter = value;
-                if (value != null && value.Count > 0 && SelectedItemPosition < 0)
+                Post(() =>
                 {
-                    SetSelection(0);
-                }
+                    if (Count > 0 && SelectedItemPosition < 0)
+                    {
+                        SetSelection(0);
+                    }
+                });
             }
         }
     }

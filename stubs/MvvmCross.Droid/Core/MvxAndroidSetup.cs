@@ -64,7 +64,7 @@ namespace MvvmCross.Platforms.Android.Core
         {
             var presenter = Presenter;
             Mvx.IoCProvider.RegisterSingleton<IMvxViewPresenter>(presenter);
-            return new MvxViewDispatcher(presenter);
+            return new MvxAndroidViewDispatcher(presenter);
         }
 
         /// <summary>The assemblies whose views the layouts name (a list that overrides add to).</summary>

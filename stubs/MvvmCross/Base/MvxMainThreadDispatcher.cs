@@ -1,5 +1,6 @@
-// Replacement for MvvmCross written for this project: the main (UI) thread dispatcher. Here no UI
-// thread exists apart from the host's, so the actions run on the caller's thread.
+// Replacement for MvvmCross written for this project: the main (UI) thread dispatcher. The portable
+// one runs the actions on the caller's thread; the Android half (stubs/MvvmCross.Droid) posts them
+// to the UI thread.
 using System;
 using System.Threading.Tasks;
 using MvvmCross.Exceptions;
