@@ -43,5 +43,32 @@ namespace Droid.Tests
             Phone.WaitFor<MainServicesViewModel>();
             Phone.LogOff();
         }
+
+        [Fact]
+        public async Task RegressionStatesWithTheReasonUntouchedSendsTheFirstReason()
+        {
+            await Phone.EnsureStartedAsync();
+            Phone.SignIn();
+            Phone.WaitFor<MainServicesViewModel>();
+            Phone.OpenDriversMenu().ProcessOptionCommand.Execute("UpdatePackagesDeliveryCourier");
+            Phone.WaitFor<SelfAssignViewModel>();
+
+            // The barcode read, the message closed and only the notes typed: the spinner shows its first reason, RAL.
+            var page = Phone.View<FragmentViewPager>(Resource.Id.externalViewPager, p => Phone.ViewsIn<EditText>(p).Count() == 2);
+            var barcode = Phone.ViewsIn<EditText>(page).First();
+            barcode.RequestFocus();
+            barcode.Text = "E001010010100000011";
+            barcode.OnEditorAction(ImeAction.Done);
+            Phone.WaitFor<SelfAssignViewModel>(s => s.AssignmentTypes?.FirstOrDefault()?.Assignments?.Any() == true);
+            Phone.WaitForDialog().ClickButton((int)Android.Content.DialogButtonType.Positive);
+            Phone.ViewsIn<EditText>(page).Last().Text = "Cliente ausente";
+            Phone.Menu("Aceptar");
+
+            var regressed = Phone.ServerService("0010100000011", s => (string)s["RegressionState"] == "RAL");
+            Assert.Equal("RAL", (string)regressed?["RegressionState"]);
+
+            Phone.WaitFor<MainServicesViewModel>();
+            Phone.LogOff();
+        }
     }
 }

@@ -169,6 +169,52 @@ namespace Droid.Tests
             Phone.LogOff();
         }
 
+        [Fact]
+        public async Task ADragThenCancelShowsTheSavedOrderBuiltAgainOnTheUiThread()
+        {
+            await Phone.EnsureStartedAsync();
+            var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+            Phone.SignIn();
+            var main = Phone.WaitFor<MainServicesViewModel>(m => Order(m).Count > 2);
+            var saved = Order(main);
+
+            // The list built again reaches the views on the UI thread, one change at a time.
+            var changes = 0;
+            var offUiThread = 0;
+            void Watch(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+            {
+                if (e.PropertyName == "GroupedServices")
+                {
+                    Interlocked.Increment(ref changes);
+                    if (Android.OS.Looper.MyLooper() != Android.OS.Looper.MainLooper)
+                    {
+                        Interlocked.Increment(ref offUiThread);
+                    }
+                }
+            }
+
+            var services = main.ServiceTypes[0];
+            services.PropertyChanged += Watch;
+            try
+            {
+                // The driver drags the first row below the second, then cancels.
+                Phone.Menu(texts.GetText(Constants.OPTIONBASE_MANUALORDERSERVICES.ResourceKey));
+                var list = Phone.View<DragSortSelectableRecyclerView>(Resource.Id.MainViewDragSortList, l => l.ViewHolders.Count > 2);
+                Enumerable.Range(0, list.ItemDecorationCount).Select(list.GetItemDecorationAt).OfType<Android.Support.V7.Widget.Helper.ItemTouchHelper>().Single().Move(0, 1);
+                Phone.Menu(texts.GetText(Constants.OPTIONBASE_CANCEL.ResourceKey));
+                List<string> Shown() => Phone.View<ServicesExpandableRecyclerView>(Resource.Id.servicesExpandableRecyclerView).ViewHolders
+                    .OfType<MvvmCross.Droid.Support.V7.RecyclerView.IMvxRecyclerViewHolder>().Select(h => (h.DataContext as IServicePresentation)?.Id).Where(id => id != null).ToList();
+                Phone.WaitFor<MainServicesViewModel>(m => !m.Parent.IsInManualSortMode && Volatile.Read(ref changes) > 0 && Shown().SequenceEqual(saved), 30);
+            }
+            finally
+            {
+                services.PropertyChanged -= Watch;
+            }
+
+            Assert.Equal(0, offUiThread);
+            Phone.LogOff();
+        }
+
         private static List<string> Order(MainServicesViewModel main) =>
             main.ServiceTypes?.FirstOrDefault()?.GroupedServices?.SelectMany(g => g.ChildrenAsObservable).Select(s => s.Id).ToList() ?? new List<string>();
     }
