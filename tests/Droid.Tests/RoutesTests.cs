@@ -82,16 +82,16 @@ namespace Droid.Tests
             Phone.Type(Resource.Id.providerCodeEditText, "0010100045");
             Phone.Menu("Accept");
 
-            // An extra route: the first stop's platform chosen in its row (Getafe, which names the
-            // route and adds a stop: the row keeps showing it; as on a phone, each stop's spinner
-            // chooses its first platform as its platforms come, and so adds the next stop), the
-            // description typed, Continuar.
+            // An extra route: the first stop's platform chosen in its row (Getafe, after the
+            // spinner's prompt, which each stop's spinner shows first and which adds no stop; Getafe
+            // names the route and adds one stop: the row keeps showing it), the description typed,
+            // Continuar.
             Phone.WaitFor<RoutesViewModel>();
             Phone.Menu("Add Extra Platform Route");
             var stop = ((ViewGroup)Phone.Row<MvxRecyclerView>(View.NoId, item => (item as NewPlatform)?.Index == 1)).ChildViews.OfType<Spinner>().Single();
-            stop.SetSelection(0);
-            Assert.Equal("D0102", Phone.WaitFor<ExtraRoutePlatformViewModel>(e => e.NewPlatforms.Count >= 2).RouteCode);
-            Assert.Equal(0, stop.SelectedItemPosition);
+            stop.SetSelection(1);
+            Assert.Equal("D0102", Phone.WaitFor<ExtraRoutePlatformViewModel>(e => e.NewPlatforms.Count == 2).RouteCode);
+            Assert.Equal(1, stop.SelectedItemPosition);
             Bound<EditText>("RouteDescription").Text = "COS-GET";
             Phone.Menu("Continuar");
 

@@ -4,8 +4,6 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using MvvmCross.Binding.Extensions;
-using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.Views;
 using System;
 using System.Collections;
@@ -24,7 +22,7 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views
 
         public SpinnerDefaultEmpty(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-            _adapter = new SpinnerDefaultEmptyAdapter(this, MvxAndroidBindingContextHelpers.Current())
+            _adapter = new SpinnerDefaultEmptyAdapter(this)
             {
                 ItemTemplateId = MvxAttributeHelpers.ReadListItemTemplateId(context, attrs),
                 DropDownItemTemplateId = MvxAttributeHelpers.ReadDropDownListItemTemplateId(context, attrs)
@@ -68,70 +66,32 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views
         }
 
         /// <summary>
-        /// Rows of the spinner: one a item of ItemsSource.
+        /// Rows of the spinner: one a item of ItemsSource, as MvxSpinner's MvxAdapter (so SelectedItem
+        /// binds through it); without a template, row 0 shows HintValue in light gray.
         /// </summary>
-        private sealed class SpinnerDefaultEmptyAdapter : BaseAdapter<object>
+        private sealed class SpinnerDefaultEmptyAdapter : MvxAdapter
         {
             private readonly SpinnerDefaultEmpty _spinner;
-            private readonly IMvxAndroidBindingContext _bindingContext;
-            private IEnumerable _itemsSource;
 
-            public SpinnerDefaultEmptyAdapter(SpinnerDefaultEmpty spinner, IMvxAndroidBindingContext bindingContext)
+            public SpinnerDefaultEmptyAdapter(SpinnerDefaultEmpty spinner) : base(spinner.Context)
             {
                 _spinner = spinner;
-                _bindingContext = bindingContext;
             }
-
-            public int ItemTemplateId { get; set; }
-
-            public int DropDownItemTemplateId { get; set; }
-
-            public IEnumerable ItemsSource
-            {
-                get => _itemsSource;
-                set
-                {
-                    _itemsSource = value;
-                    NotifyDataSetChanged();
-                }
-            }
-
-            public override int Count => _itemsSource.Count();
-
-            public override object this[int position] => _itemsSource.ElementAt(position);
-
-            public override long GetItemId(int position) => position;
 
             public override View GetView(int position, View convertView, ViewGroup parent)
             {
-                return GetBoundView(position, convertView, parent, ItemTemplateId);
+                return ItemTemplateId != 0 ? base.GetView(position, convertView, parent) : GetTextView(position, convertView, parent);
             }
 
             public override View GetDropDownView(int position, View convertView, ViewGroup parent)
             {
-                return GetBoundView(position, convertView, parent, DropDownItemTemplateId != 0 ? DropDownItemTemplateId : ItemTemplateId);
+                return ItemTemplateId != 0 || DropDownItemTemplateId != 0 ? base.GetDropDownView(position, convertView, parent) : GetTextView(position, convertView, parent);
             }
 
-            private View GetBoundView(int position, View convertView, ViewGroup parent, int templateId)
+            private View GetTextView(int position, View convertView, ViewGroup parent)
             {
                 var item = this[position];
-                var context = parent?.Context ?? _spinner.Context;
-
-                if (templateId != 0)
-                {
-                    // A recycled row keeps its bindings and only takes the new item.
-                    var rowContext = convertView == null ? null : MvxAndroidBindingContextHelpers.FindBindingContext(convertView);
-                    if (rowContext != null)
-                    {
-                        rowContext.DataContext = item;
-                        return convertView;
-                    }
-
-                    rowContext = new MvxAndroidBindingContext(context, _bindingContext?.LayoutInflaterHolder, item);
-                    return rowContext.BindingInflate(templateId, parent, false);
-                }
-
-                var textView = convertView as TextView ?? new TextView(context);
+                var textView = convertView as TextView ?? new TextView(parent?.Context ?? _spinner.Context);
                 if (position == 0)
                 {
                     textView.Text = _spinner.HintValue ?? item?.ToString();

@@ -674,10 +674,10 @@ namespace PelviDor.Mobile.Application.ViewModels.Routes.ExtraRoutes
 
             if (StopType == 1)
             {
-                // A platform stop counts as incomplete when nothing is selected, or when the
-                // selected code contains the empty-platform label without its last three
+                // A platform stop counts as incomplete when nothing is selected (or the spinner's
+                // prompt, which has no code), or when the selected code contains the empty-platform label without its last three
                 // characters.
-                redirectionsUncomplete = NewPlatforms.Exists(a => a.SelectedPlatform == null || a.SelectedPlatform.Code.Contains(TextSource.GetText("Label_Item_PlatformEmpty").Substring(0, TextSource.GetText("Label_Item_PlatformEmpty").Length - 3)));
+                redirectionsUncomplete = NewPlatforms.Exists(a => a.SelectedPlatform?.Code == null || a.SelectedPlatform.Code.Contains(TextSource.GetText("Label_Item_PlatformEmpty").Substring(0, TextSource.GetText("Label_Item_PlatformEmpty").Length - 3)));
             }
             else
             {

@@ -46,9 +46,9 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Routes.ExtraRoutes
             StringBuilder routeCode = new StringBuilder();
             routeCode.Append($"D{$"{CurrentUserPlatform.Id:00}"}");
 
-            // Any platform whose Code contains the empty-placeholder text, minus its last three
-            // characters, is skipped. Remaining ids are de-duplicated and kept in list order.
-            List<int> platformIds = NewPlatforms.Where(a => a.SelectedPlatform != null && !a.SelectedPlatform.Code.Contains(TextSource.GetText("Label_Item_PlatformEmpty").Substring(0, TextSource.GetText("Label_Item_PlatformEmpty").Length - 3))).SafeSelect(a => a.SelectedPlatform.Id).Distinct().ToList();
+            // The spinner's prompt (no Code) and any platform whose Code contains the
+            // empty-placeholder text, minus its last three characters, are skipped. Remaining ids are de-duplicated and kept in list order.
+            List<int> platformIds = NewPlatforms.Where(a => a.SelectedPlatform?.Code != null && !a.SelectedPlatform.Code.Contains(TextSource.GetText("Label_Item_PlatformEmpty").Substring(0, TextSource.GetText("Label_Item_PlatformEmpty").Length - 3))).SafeSelect(a => a.SelectedPlatform.Id).Distinct().ToList();
 
             foreach (int platformCode in platformIds)
             {
@@ -76,7 +76,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Routes.ExtraRoutes
 
             foreach (var item in NewPlatforms)
             {
-                if (item.SelectedPlatform != null &&
+                if (item.SelectedPlatform?.Code != null &&
                     !item.SelectedPlatform.Code.Contains(TextSource.GetText("Label_Item_PlatformEmpty")) &&
                     !planifications.Contains(item.SelectedPlatform.ShortName))
                 {
@@ -122,9 +122,9 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Routes.ExtraRoutes
         /// <returns> true si se cumplen las condiciones mínimas, si no false</returns>
         public override bool VerifyIfCanAdvance()
         {
-            // Only the first entry is checked: it must hold a real platform, not the placeholder,
-            // for the route to be accepted.
-            return !String.IsNullOrWhiteSpace(RouteDescription) && RouteDescription != RouteDescriptionEmptyInfo && NewPlatforms.SafeCount() > 0 && NewPlatforms[0].SelectedPlatform != null && !NewPlatforms[0].SelectedPlatform.Code.Contains(TextSource.GetText("Label_Item_PlatformEmpty"));
+            // Only the first entry is checked: it must hold a real platform, not the placeholder
+            // or the spinner's prompt (no Code), for the route to be accepted.
+            return !String.IsNullOrWhiteSpace(RouteDescription) && RouteDescription != RouteDescriptionEmptyInfo && NewPlatforms.SafeCount() > 0 && NewPlatforms[0].SelectedPlatform?.Code != null && !NewPlatforms[0].SelectedPlatform.Code.Contains(TextSource.GetText("Label_Item_PlatformEmpty"));
         }
 
         #endregion Metodos
