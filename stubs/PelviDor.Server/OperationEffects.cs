@@ -240,10 +240,15 @@ namespace PelviDor.Server
             return recipient.Length > 5 && recipient.StartsWith(caller.FranchiseID, StringComparison.Ordinal) ? recipient.Substring(5) : recipient;
         }
 
+        /// <summary>
+        /// The caller names the messages it downloads: those of its franchise and those of none
+        /// (for everyone).
+        /// </summary>
         private static JsonObject FindMessage(ServerStore store, Caller caller, string id)
         {
             return store.Array("UserMessages").OfType<JsonObject>()
-                .FirstOrDefault(m => (ServerStore.Text(m, "ID") == id || ServerStore.Text(m, "AppID") == id) && ServerStore.Text(m, "FranchiseID") == caller.FranchiseID);
+                .FirstOrDefault(m => (ServerStore.Text(m, "ID") == id || ServerStore.Text(m, "AppID") == id)
+                                     && (string.IsNullOrEmpty(ServerStore.Text(m, "FranchiseID")) || ServerStore.Text(m, "FranchiseID") == caller.FranchiseID));
         }
 
         /// <summary>

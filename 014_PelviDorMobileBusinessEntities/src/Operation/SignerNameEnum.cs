@@ -20,10 +20,14 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         CitiBox,
 
         // Names the other parts use for this enum: a name set to another member stands for
-        // that member (the callers set and read it under both names); the rest follow on.
-        DestinationAuthorized = 6,
-        Customer = 7,
-        EnvelopeValidator = 8,
-        NotSign = 9,
+        // that member (the callers set and read it under both names).
+        [StringValue("00SELLO", "SELLO")]
+        DestinationAuthorized = DeliveryPhotoSignature,
+        [StringValue("49SELLO", "SELLO")]
+        Customer = PickingPhotoSignature,
+        [StringValue("BUZON", "BUZON")]
+        EnvelopeValidator = MailSignature,
+        [StringValue("AUTORIZADO", "AUTORIZADO")]
+        NotSign = NoSignature,
     }
 }
