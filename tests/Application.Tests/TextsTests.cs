@@ -1,10 +1,15 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
+using JalvaNex.Libraries.Utilities.Attributes;
 using MvvmCross;
+using PelviDor.Mobile.Application.Core.Models.Routes;
+using PelviDor.Mobile.Business.Entities.Operation;
+using PelviDor.Mobile.Libraries.Interfaces.Configuration;
 using Xunit;
 
 namespace Application.Tests
@@ -26,6 +31,23 @@ namespace Application.Tests
             Assert.Equal(string.Format((string)texts["Label_ItemPlanRoutes_SubTitle"], 3, "A"), binder.GetText("Label_ItemPlanRoutes_SubTitle", 3, "A"));
             // A text the resources lack is empty on the screen.
             Assert.Equal(string.Empty, binder.GetText("No_Such_Text"));
+        }
+
+        /// <summary>
+        /// The keys that the routes' shown fields, the configuration's rows, the services order and
+        /// the search fields give the text source have their texts.
+        /// </summary>
+        [Fact]
+        public async Task TheKeysTheEnumsGiveTheTextSourceHaveTexts()
+        {
+            await AppHost.EnsureInitializedAsync();
+            var binder = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+            var keys = new[] { typeof(RoutesVisibleFieldsEnum), typeof(ConfigurationTypeEnum), typeof(AssignedServicesOrderEnum), typeof(ServiceFieldFilterEnum) }
+                .SelectMany(t => t.GetFields().Select(f => f.GetCustomAttribute<StringValueAttribute>()?.Value))
+                .Where(k => k?.StartsWith("Label_") == true).Distinct().ToList();
+
+            Assert.Equal(12, keys.Count);
+            Assert.All(keys, k => Assert.False(string.IsNullOrEmpty(binder.GetText(k)), k));
         }
 
         /// <summary>

@@ -14,6 +14,7 @@ using PelviDor.Mobile.Business.Logic.Messaging;
 using PelviDor.Mobile.Business.Logic.Operation;
 using PelviDor.Mobile.Business.Logic.Operation.Services;
 using PelviDor.Mobile.Business.Logic.Sync;
+using PelviDor.Mobile.Libraries.Utilities;
 using Xunit;
 
 namespace Business.Tests
@@ -31,6 +32,20 @@ namespace Business.Tests
             ((AssignmentTypeBase)AssignmentTypeFactory.GetAssignmetType(assignmentType)).ServiceTypeForEmptyService;
 
         private static string NewNumber() => "00101" + new Random().Next(10000000, 99999999);
+
+        [Fact]
+        public void TheSignerNamesTheServicesGiveAreTheFirstCommitsMembersWithTheirCodes()
+        {
+            var delivery = ServiceFactory.Instance.GetServiceLogic(ServiceTypeEnum.Delivery);
+            var picking = ServiceFactory.Instance.GetServiceLogic(ServiceTypeEnum.Picking);
+
+            Assert.Equal(SignerNameEnum.NoSignature.GetStringVal(), delivery.GetNoSignatureSignerName());
+            Assert.Equal(SignerNameEnum.MailSignature.GetStringVal(), delivery.GetMailSignerName());
+            Assert.Equal(SignerNameEnum.DeliveryPhotoSignature.GetStringVal(), delivery.GetPhotoSignerName(new ServiceEntity()));
+            Assert.Equal(SignerNameEnum.PickingPhotoSignature.GetStringVal(), picking.GetPhotoSignerName(new ServiceEntity()));
+            Assert.Equal(new[] { "AUTORIZADO", "BUZON", "00SELLO", "49SELLO" },
+                new[] { SignerNameEnum.NotSign, SignerNameEnum.EnvelopeValidator, SignerNameEnum.DestinationAuthorized, SignerNameEnum.Customer }.Select(n => n.GetCode()));
+        }
 
         [Fact]
         public async Task ATaskSetToAFinishingStateTheTasksOffer_IsNoLongerLate()

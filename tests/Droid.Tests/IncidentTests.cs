@@ -2,6 +2,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using MvvmCross;
+using Android.App;
+using PelviDor.Mobile.Application.Core.Models.Anomalies;
 using PelviDor.Mobile.Application.Core.Services.ALVIVODetailItems;
 using PelviDor.Mobile.Application.Core.ViewModels.Anomalies;
 using PelviDor.Mobile.Application.Droid;
@@ -13,6 +15,69 @@ namespace Droid.Tests
 {
     public class IncidentTests
     {
+        /// <summary>
+        /// The wrong address incident needs a volume received: with the address typed and no volume
+        /// read, Accept is kept back.
+        /// </summary>
+        [Fact]
+        public async Task TheWrongAddressIncidentKeepsAcceptBackWhileNoVolumeIsRead()
+        {
+            var incident = await OpenIncidentAsync("Direccion incorrecta", a => a.DetailItems?.OfType<ALVIVODetailItemVolumesReceived>().Any() == true);
+
+            incident.DetailItems.OfType<ALVIVODetailItemText>().First().Value = "Calle de Alcala 122";
+            Assert.Single(incident.DetailItems, d => !d.IsValid());
+            Assert.False(incident.DetailItems.OfType<ALVIVODetailItemVolumesReceived>().Single().IsValid());
+            Assert.False(incident.AvailableContextCommands.Single(o => o.Id == Constants.OPTIONBASE_CONFIRM.Id).IsActive);
+
+            LeaveAndLogOff();
+        }
+
+        /// <summary>
+        /// A refused volume's code typed on the barcode list is checked against the field's pattern:
+        /// a code that is no volume's reads the app's message.
+        /// </summary>
+        [Fact]
+        public async Task ARefusedVolumesTypedCodeIsReadOrRefusedWithTheAppsMessage()
+        {
+            var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+            await OpenIncidentAsync("Rehusado por el destinatario", a => a.DetailItems?.OfType<ALVIVODetailItemBarcodeList>().Any() == true);
+            Phone.Row<Android.Support.V7.Widget.RecyclerView>(Resource.Id.RVDeliveryList, item => item is ALVIVODetailItemBarcodeList).PerformClick();
+            var list = Phone.WaitFor<AnomalyBarcodeListViewModel>();
+
+            list.BarcodeNumber = "12345";
+            Assert.False(list.BarcodeValid);
+            Assert.Equal(texts.GetText("Label_MessageError_InvalidBarcode"), list.ErrorMessage);
+            list.BarcodeNumber = "E001010010100000001001";
+            Assert.True(list.BarcodeValid);
+
+            LeaveAndLogOff();
+        }
+
+        /// <summary>
+        /// Logs off from the driver's main menu with the incident open: the app asks first whether
+        /// to drop it.
+        /// </summary>
+        private static void LeaveAndLogOff()
+        {
+            ActivityThread.Current.TopActivity.SelectOptionsItem(new Android.Views.MenuItem(0, Android.Resource.Id.Home, 0, null));
+            Phone.Menu(Mvx.IoCProvider.Resolve<ITextLanguageBinder>().GetText(Constants.OPTIONBASE_LOGOFF.ResourceKey));
+            Phone.WaitForDialog().ClickButton((int)Android.Content.DialogButtonType.Positive);
+            Phone.WaitFor<LoginViewModel>();
+        }
+
+        private static async Task<AnomalyViewModel> OpenIncidentAsync(string name, System.Func<AnomalyViewModel, bool> ready)
+        {
+            await Phone.EnsureStartedAsync();
+            var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+            Phone.SignIn();
+
+            Phone.OpenDetails("0010100000001");
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_ADDINCIDENT.ResourceKey));
+            Phone.WaitFor<AnomalySelectionViewModel>();
+            Phone.Row<Android.Support.V7.Widget.RecyclerView>(Resource.Id.anomalies, item => (item as Anomaly)?.State?.Name == name).PerformClick();
+            return Phone.WaitFor(ready);
+        }
+
         [Fact]
         public async Task AnIncidentAcceptedFromTheDetailsClosesItsScreenForTheMainList()
         {

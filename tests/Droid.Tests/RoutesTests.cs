@@ -133,6 +133,39 @@ namespace Droid.Tests
         /// sign-in's downloads and the page's filter build the list again now and then, which clears
         /// the selection: the driver, seeing the row unselected a moment later, taps it again.
         /// </summary>
+        [Fact]
+        public async Task TheRoutesShowFieldsReadTheirTexts_AndRT102ShowsItsEntryTime()
+        {
+            await Phone.EnsureStartedAsync();
+            var login = Phone.WaitFor<LoginViewModel>();
+            login.User = "0010100045";
+            login.Password = "ruta45";
+            Phone.Menu("Continuar");
+            Phone.WaitFor<RoutesViewModel>();
+
+            // The fields the rows may show read their texts; the driver ticks the latest real hour.
+            Phone.Menu("Main Services Show Fields");
+            var dialog = Phone.WaitForDialog();
+            var fields = Phone.ViewsIn<Android.Support.V7.Widget.RecyclerView>(dialog.ContentView).Single();
+            Assert.Equal(new[] { "Vehicle Type And Service", "Latest Real Hour" },
+                fields.ViewHolders.OfType<IMvxRecyclerViewHolder>().Select(h => ((RouteVisibleField)h.DataContext).Description));
+            ((Android.Support.V7.Widget.RecyclerView.ViewHolder)fields.ViewHolders.OfType<IMvxRecyclerViewHolder>()
+                .Single(h => ((RouteVisibleField)h.DataContext).VisibleFieldType == RoutesVisibleFieldsEnum.RealLatestHour)).ItemView.PerformClick();
+            dialog.ClickButton((int)DialogButtonType.Positive);
+
+            // RT-102, on the exits' page, entered at 08:05.
+            var row = Phone.Row<ExpandableRecyclerView>(View.NoId, item => (item as Route)?.RouteCode == "RT-102");
+            for (var waited = 0; waited < 100 && !Phone.ViewsIn<TextView>(row).Any(t => t.Text.Contains("08:05")); waited++)
+            {
+                Android.OS.Looper.MainLooper?.RunPending();
+                Thread.Sleep(100);
+                row = Phone.Row<ExpandableRecyclerView>(View.NoId, item => (item as Route)?.RouteCode == "RT-102");
+            }
+            Assert.Contains(Phone.ViewsIn<TextView>(row), t => t.Text.Contains("Route Entry Time Info: 08:05"));
+
+            Phone.LogOff();
+        }
+
         private static void ContinueWith(string code)
         {
             Phone.WaitFor<RoutesViewModel>();

@@ -53,9 +53,11 @@ namespace Droid.Tests
                 return s.SelectedSignatureType != null && s.SignatureTypes?.Any(t => t.SignatureType is SigningSignatureType) == true;
             });
 
-            // On the signature page, the terms button opens the acceptance terms; back returns.
+            // On the signature page, the terms button opens the acceptance terms, a page a language
+            // with its text; back returns.
             Page(signature).OfType<Button>().First(b => b.Text == "Condiciones").PerformClick();
-            Phone.WaitFor<AcceptanceTermsViewModel>();
+            var terms = Phone.WaitFor<AcceptanceTermsViewModel>(t => t.AcceptanceTerms.Any());
+            Assert.All(terms.AcceptanceTerms, page => Assert.False(string.IsNullOrWhiteSpace(page.Terms), page.Language));
             ActivityThread.Current.Back();
 
             // Firmar opens the capture; Satisfacción lists the levels, and "Good" closes the list.

@@ -74,6 +74,18 @@ namespace Resources.Tests
         }
 
         [Fact]
+        public async Task AMessageSentForEveryoneIsDeletedByItsSender()
+        {
+            var id = Guid.NewGuid().ToString();
+            await UploadAsync("0010100042", "ruta42", "PDA-00101-01",
+                Operation(OperationTypeEnum.NewInternalMessage, new { messageId = id }, "", "Para todos"),
+                Operation(OperationTypeEnum.MessageDeleted, new { messageId = id, readDate = "", deleteDate = DateTime.Now.ToString() }));
+
+            var message = _server.Store.Array("UserMessages").OfType<JsonObject>().Single(m => ServerStore.Text(m, "AppID") == id);
+            Assert.Equal("true", ServerStore.Text(message, "Deleted"));
+        }
+
+        [Fact]
         public async Task AMessageToMyFranchiseReachesTheFranchisesOtherDrivers()
         {
             await UploadAsync("0010100042", "ruta42", "PDA-00101-01",
