@@ -47,7 +47,7 @@ namespace Droid.Tests
             list.BarcodeNumber = "12345";
             Assert.False(list.BarcodeValid);
             Assert.Equal(texts.GetText("Label_MessageError_InvalidBarcode"), list.ErrorMessage);
-            list.BarcodeNumber = "E001010010100000001001";
+            list.BarcodeNumber = "E001010010100000011001";
             Assert.True(list.BarcodeValid);
 
             LeaveAndLogOff();
@@ -71,7 +71,7 @@ namespace Droid.Tests
             var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
             Phone.SignIn();
 
-            Phone.OpenDetails("0010100000001");
+            Phone.OpenDetails("0010100000011");
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_ADDINCIDENT.ResourceKey));
             Phone.WaitFor<AnomalySelectionViewModel>();
             Phone.Row<Android.Support.V7.Widget.RecyclerView>(Resource.Id.anomalies, item => (item as Anomaly)?.State?.Name == name).PerformClick();
