@@ -10,6 +10,7 @@ using MvvmCross;
 using PelviDor.Mobile.Application.Core.Models.Routes;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Libraries.Interfaces.Configuration;
+using PelviDor.Mobile.Libraries.Utilities;
 using Xunit;
 
 namespace Application.Tests
@@ -48,6 +49,9 @@ namespace Application.Tests
 
             Assert.Equal(12, keys.Count);
             Assert.All(keys, k => Assert.False(string.IsNullOrEmpty(binder.GetText(k)), k));
+            // The configuration's row reads its label under the enum's resource key.
+            Assert.Equal(binder.GetText("ConfigurationTypeEnum_AssignedServicesOrder"), ConfigurationTypeEnum.AssignedServicesOrder.GetStringVal());
+            Assert.NotEmpty(ConfigurationTypeEnum.AssignedServicesOrder.GetStringVal());
         }
 
         /// <summary>
