@@ -121,6 +121,10 @@ namespace PelviDor.Server
                         change += $", its return {service["ReturnPicked"]} picked";
                     }
                     break;
+                case "PartialDelivery":
+                    // Some of the service's volumes are delivered; the service stays as it is, so
+                    // the download does not carry it again.
+                    return $"service {number} is partly delivered ({Value(parameters, "VolumesProcessed")} volumes)";
                 case "Issue":
                     service["CurrentState"] = isPicking ? "INR" : "INC";
                     service["IssueCode"] = Value(parameters, "G3code");
