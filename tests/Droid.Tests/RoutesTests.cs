@@ -205,6 +205,7 @@ namespace Droid.Tests
             dialog.ClickButton((int)DialogButtonType.Positive);
 
             // RT-102, on the exits' page, entered at 08:05.
+            Phone.View<FragmentViewPager>(Resource.Id.routesViewPager, pager => pager.Adapter?.Count > 1).SetCurrentItem(1, true);
             var row = Phone.Row<ExpandableRecyclerView>(View.NoId, item => (item as Route)?.RouteCode == "RT-102");
             for (var waited = 0; waited < 100 && !Phone.ViewsIn<TextView>(row).Any(t => t.Text.Contains("08:05")); waited++)
             {
