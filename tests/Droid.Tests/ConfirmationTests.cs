@@ -52,10 +52,10 @@ namespace Droid.Tests
             Phone.OpenDriversMenu().ProcessOptionCommand.Execute("ZPlatformConfirmation");
             Phone.WaitFor<SelfAssignViewModel>();
 
-            // The driver types picking 04's barcode (the keyboard's done reads it) and closes the app's message.
+            // The driver types picking 06's barcode (the keyboard's done reads it) and closes the app's message.
             var barcode = Phone.ViewsIn<EditText>(Phone.View<FragmentViewPager>(Resource.Id.externalViewPager, p => Phone.ViewsIn<EditText>(p).Any())).First();
             barcode.RequestFocus();
-            barcode.Text = "R001010010100000004";
+            barcode.Text = "R001010010100000006";
             barcode.OnEditorAction(ImeAction.Done);
             Phone.WaitFor<SelfAssignViewModel>(s => s.AssignmentTypes?.FirstOrDefault()?.Assignments?.Any() == true);
             Phone.WaitForDialog().ClickButton((int)Android.Content.DialogButtonType.Positive);
@@ -63,7 +63,7 @@ namespace Droid.Tests
             // "Continuar" goes on to the amounts and the signature: the picking is finished there.
             Phone.FinishWithoutSignature();
 
-            var picked = Phone.ServerService("0010100000004", s => (string)s["CurrentState"] == "FIR");
+            var picked = Phone.ServerService("0010100000006", s => (string)s["CurrentState"] == "FIR");
             Assert.Equal("FIR", (string)picked?["CurrentState"]);
 
             Phone.WaitFor<MainServicesViewModel>();
