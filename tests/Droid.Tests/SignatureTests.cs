@@ -193,7 +193,7 @@ namespace Droid.Tests
 
             // Then the pickings: the deliveries keep their manual order.
             DragFirstBelowSecond(manual, accept, 1);
-            Assert.Equal(expected, Numbered(Phone.WaitFor<MainServicesViewModel>(m => Order(m).Count == expected.Count), 0));
+            Assert.Equal(expected, Numbered(Phone.WaitFor<MainServicesViewModel>(m => Order(m).Count == expected.Count && Numbered(m, 0).SequenceEqual(expected), 30), 0));
 
             Phone.LogOff();
         }
