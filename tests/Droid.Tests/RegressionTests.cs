@@ -16,21 +16,7 @@ namespace Droid.Tests
         public async Task RegressionStatesSendsTheReasonTheDriverChoseForTheServiceRead()
         {
             await Phone.EnsureStartedAsync();
-            Phone.SignIn();
-            Phone.WaitFor<MainServicesViewModel>();
-
-            // Regression States from the driver's main menu opens its self-assignment.
-            Phone.OpenDriversMenu().ProcessOptionCommand.Execute("UpdatePackagesDeliveryCourier");
-            Phone.WaitFor<SelfAssignViewModel>();
-
-            // The driver types the service's barcode (the keyboard's done reads it) and closes the app's message.
-            var page = Phone.View<FragmentViewPager>(Resource.Id.externalViewPager, p => Phone.ViewsIn<EditText>(p).Count() == 2);
-            var barcode = Phone.ViewsIn<EditText>(page).First();
-            barcode.RequestFocus();
-            barcode.Text = "E001010010100000009";
-            barcode.OnEditorAction(ImeAction.Done);
-            Phone.WaitFor<SelfAssignViewModel>(s => s.AssignmentTypes?.FirstOrDefault()?.Assignments?.Any() == true);
-            Phone.WaitForDialog().ClickButton((int)Android.Content.DialogButtonType.Positive);
+            var page = ReadInRegressionStates("E001010010100000009");
 
             // The reason (the second, RPL) from the spinner and the notes under the list, then Aceptar.
             Phone.ViewsIn<Spinner>(page).Single().PerformClick(1);
@@ -48,19 +34,9 @@ namespace Droid.Tests
         public async Task RegressionStatesWithTheReasonUntouchedSendsTheFirstReason()
         {
             await Phone.EnsureStartedAsync();
-            Phone.SignIn();
-            Phone.WaitFor<MainServicesViewModel>();
-            Phone.OpenDriversMenu().ProcessOptionCommand.Execute("UpdatePackagesDeliveryCourier");
-            Phone.WaitFor<SelfAssignViewModel>();
 
             // The barcode read, the message closed and only the notes typed: the spinner shows its first reason, RAL.
-            var page = Phone.View<FragmentViewPager>(Resource.Id.externalViewPager, p => Phone.ViewsIn<EditText>(p).Count() == 2);
-            var barcode = Phone.ViewsIn<EditText>(page).First();
-            barcode.RequestFocus();
-            barcode.Text = "E001010010100000011";
-            barcode.OnEditorAction(ImeAction.Done);
-            Phone.WaitFor<SelfAssignViewModel>(s => s.AssignmentTypes?.FirstOrDefault()?.Assignments?.Any() == true);
-            Phone.WaitForDialog().ClickButton((int)Android.Content.DialogButtonType.Positive);
+            var page = ReadInRegressionStates("E001010010100000011");
             Phone.ViewsIn<EditText>(page).Last().Text = "Cliente ausente";
             Phone.Menu("Aceptar");
 
@@ -69,6 +45,26 @@ namespace Droid.Tests
 
             Phone.WaitFor<MainServicesViewModel>();
             Phone.LogOff();
+        }
+
+        /// <summary>
+        /// Regression States from the driver's main menu opens its self-assignment; the driver types
+        /// the service's barcode (the keyboard's done reads it) and closes the app's message.
+        /// </summary>
+        private static FragmentViewPager ReadInRegressionStates(string code)
+        {
+            Phone.SignIn();
+            Phone.WaitFor<MainServicesViewModel>();
+            Phone.OpenDriversMenu().ProcessOptionCommand.Execute("UpdatePackagesDeliveryCourier");
+            Phone.WaitFor<SelfAssignViewModel>();
+            var page = Phone.View<FragmentViewPager>(Resource.Id.externalViewPager, p => Phone.ViewsIn<EditText>(p).Count() == 2);
+            var barcode = Phone.ViewsIn<EditText>(page).First();
+            barcode.RequestFocus();
+            barcode.Text = code;
+            barcode.OnEditorAction(ImeAction.Done);
+            Phone.WaitFor<SelfAssignViewModel>(s => s.AssignmentTypes?.FirstOrDefault()?.Assignments?.Any() == true);
+            Phone.WaitForDialog().ClickButton((int)Android.Content.DialogButtonType.Positive);
+            return page;
         }
     }
 }

@@ -179,11 +179,6 @@ namespace Droid.Tests
             Phone.LogOff();
         }
 
-        /// <summary>
-        /// The driver taps the route on the entries' page, sees it selected and picks Continuar. The
-        /// sign-in's downloads and the page's filter build the list again now and then, which clears
-        /// the selection: the driver, seeing the row unselected a moment later, taps it again.
-        /// </summary>
         [Fact]
         public async Task TheRoutesShowFieldsReadTheirTexts_AndRT102ShowsItsEntryTime()
         {
@@ -218,6 +213,11 @@ namespace Droid.Tests
             Phone.LogOff();
         }
 
+        /// <summary>
+        /// The driver taps the route on the entries' page, sees it selected and picks Continuar. The
+        /// sign-in's downloads and the page's filter build the list again now and then, which clears
+        /// the selection: the driver, seeing the row unselected a moment later, taps it again.
+        /// </summary>
         private static void ContinueWith(string code)
         {
             Phone.WaitFor<RoutesViewModel>();
