@@ -202,7 +202,7 @@ namespace Droid.Tests
         {
             Phone.MainPage(page);
             Phone.Menu(manual);
-            var list = Phone.View<DragSortSelectableRecyclerView>(Resource.Id.MainViewDragSortList, l => l.ViewHolders.Count > 2);
+            var list = Phone.View<DragSortSelectableRecyclerView>(Resource.Id.MainViewDragSortList, l => l.ViewHolders.Count > 1);
             var before = list.ViewHolders.Select(h => ((IServicePresentation)((MvvmCross.Droid.Support.V7.RecyclerView.IMvxRecyclerViewHolder)h).DataContext).Id).ToList();
             Enumerable.Range(0, list.ItemDecorationCount).Select(list.GetItemDecorationAt).OfType<Android.Support.V7.Widget.Helper.ItemTouchHelper>().Single().Move(0, 1);
             Phone.Menu(accept);
