@@ -97,12 +97,16 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
             }
         }
 
+        /// <summary>Whether its adapter gave it a click; a holder made without one never takes the list's.</summary>
+        internal bool ClickGiven { get; private set; }
+
         public ICommand Click
         {
             get => _click;
             set
             {
                 _click = value;
+                ClickGiven = true;
                 if (_click != null && ItemView != null)
                 {
                     ItemView.Click -= OnItemViewClick;
@@ -284,8 +288,11 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
             base.OnViewAttachedToWindow(holder);
             if (holder is IMvxRecyclerViewHolder viewHolder)
             {
-                viewHolder.Click = ItemClick ?? viewHolder.Click;
-                viewHolder.LongClick = ItemLongClick ?? viewHolder.LongClick;
+                if ((viewHolder as MvxRecyclerViewHolder)?.ClickGiven != false)
+                {
+                    viewHolder.Click = ItemClick ?? viewHolder.Click;
+                    viewHolder.LongClick = ItemLongClick ?? viewHolder.LongClick;
+                }
                 viewHolder.OnAttachedToWindow();
             }
         }
