@@ -1,7 +1,7 @@
 // Host example written for this project: the views of the screen on top as a person sees them (the
 // bound views, the views the app's code finds by id, lists with their rows, pagers, maps) and what a
 // person does with them (click, type, tap a row, swipe a pager, check a box, choose a spinner item,
-// slide a seek bar).
+// slide a seek bar, turn a number picker).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -187,6 +187,11 @@ namespace AndroidHost
                 case SeekBar seekBar:
                     line += $" {seekBar.Progress} of {seekBar.Max}";
                     break;
+                case NumberPicker picker:
+                    var shown = picker.GetDisplayedValues() ?? new string[0];
+                    line += $" {picker.Value} of {picker.MinValue}..{picker.MaxValue}" + (shown.Length > 0 ? $" \"{shown.ElementAtOrDefault(picker.Value - picker.MinValue)}\":" : string.Empty)
+                            + string.Concat(shown.Select((v, i) => $" [{picker.MinValue + i}] {v}"));
+                    break;
                 case SignaturePad.SignaturePadView pad:
                     line += pad.IsBlank ? " (blank)" : " (signed)";
                     break;
@@ -312,12 +317,19 @@ namespace AndroidHost
 
         /// <summary>
         /// "slide seekbar value": drags the slider's thumb to the value, as a person does: the seek
-        /// bar tells its listeners of the touch and of the change as the user's.
+        /// bar tells its listeners of the touch and of the change as the user's; a number picker is
+        /// turned to the value.
         /// </summary>
         private void Slide(string text)
         {
             var parts = (text ?? string.Empty).Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            var seekBar = View(parts[0]) as SeekBar ?? throw new ArgumentException($"{parts[0]} is not a slider.");
+            var view = View(parts[0]);
+            if (view is NumberPicker picker)
+            {
+                picker.Turn(int.Parse(parts[1]));
+                return;
+            }
+            var seekBar = view as SeekBar ?? throw new ArgumentException($"{parts[0]} is not a slider.");
             seekBar.Slide(int.Parse(parts[1]));
         }
 

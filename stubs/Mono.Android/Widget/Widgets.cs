@@ -1333,18 +1333,22 @@ namespace Android.Widget
 
         public void SetFormatter(IFormatter formatter) => Formatter = formatter;
 
+        /// <summary>Set by code, as on a phone, it tells no listener.</summary>
         public int Value
         {
             get => _value;
-            set
+            set => _value = Math.Max(MinValue, Math.Min(MaxValue, value));
+        }
+
+        /// <summary>The user turns the wheel to a value: the listeners are told of the change.</summary>
+        public void Turn(int value)
+        {
+            var old = _value;
+            Value = value;
+            if (old != _value)
             {
-                var old = _value;
-                _value = Math.Max(MinValue, Math.Min(MaxValue, value));
-                if (old != _value)
-                {
-                    _listener?.OnValueChange(this, old, _value);
-                    ValueChanged?.Invoke(this, new ValueChangeEventArgs(this, old, _value));
-                }
+                _listener?.OnValueChange(this, old, _value);
+                ValueChanged?.Invoke(this, new ValueChangeEventArgs(this, old, _value));
             }
         }
 
