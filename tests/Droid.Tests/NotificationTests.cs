@@ -6,11 +6,13 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Locations;
+using Android.Widget;
 using JalvaNex.Libraries.Core.Services.LanguageBinder;
 using MvvmCross;
 using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Presentation.Logic.Common;
 using Xunit;
+using Resource = PelviDor.Mobile.Application.Droid.Resource;
 
 namespace Droid.Tests
 {
@@ -115,6 +117,44 @@ namespace Droid.Tests
             manager.Active[2000].Actions.First().Value.Send();
             Phone.WaitFor<TasksViewModel>(t => reloaded);
             Assert.Equal(pages, tasks.RelaySubsets.Count);
+
+            Phone.LogOff();
+        }
+
+        [Fact]
+        public async Task ANewTaskGoesToTheUserTurnedToOnThePicker()
+        {
+            await Phone.EnsureStartedAsync();
+            Phone.WaitFor<LoginViewModel>();
+            Phone.SignIn();
+            Phone.WaitFor<MainServicesViewModel>();
+            OpenMainMenuOption("ToDoListMobileView");
+            Phone.WaitFor<TasksViewModel>();
+            Phone.Menu(Texts.GetText(Constants.OPTIONBASE_ADDTASK.ResourceKey));
+            Phone.WaitFor<TaskNewViewModel>();
+
+            // The user picker shows the franchise's users; the driver turns it to 00043's and accepts.
+            Phone.View<Android.Views.View>(Resource.Id.new_task_select_user_value_text_view).PerformClick();
+            var dialog = Phone.WaitForDialog();
+            var picker = Phone.ViewsIn<NumberPicker>(dialog.CustomView).Single();
+            picker.Turn(picker.MinValue + System.Array.FindIndex(picker.GetDisplayedValues(), u => u.StartsWith("00043-")));
+            dialog.ClickButton((int)DialogButtonType.Positive);
+            Phone.Type(Resource.Id.text_view_task_description, "Revisar el furgon");
+            Phone.Type(Resource.Id.new_task_message_body_value_text_view, "Antes de salir");
+            Phone.Menu(Texts.GetText(Constants.OPTIONBASE_CONFIRM.ResourceKey));
+
+            // The sync uploads it, and the server keeps it for 00043.
+            JsonObject task = null;
+            for (var waited = 0; waited < 900 && task == null; waited++)
+            {
+                Android.OS.Looper.MainLooper?.RunPending();
+                Thread.Sleep(100);
+                lock (Phone.Server.Lock)
+                {
+                    task = Phone.Server.Array("UserMessages").OfType<JsonObject>().FirstOrDefault(m => ((string)m["Text"])?.StartsWith("Revisar el furgon|") == true);
+                }
+            }
+            Assert.Equal("00043", (string)task?["UserID"]);
 
             Phone.LogOff();
         }

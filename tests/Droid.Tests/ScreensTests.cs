@@ -2,8 +2,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Views;
+using JalvaNex.Libraries.Core.Models;
+using MvvmCross.Droid.Support.V7.RecyclerView;
 using PelviDor.Mobile.Application.Droid;
+using PelviDor.Mobile.Application.Droid.Controls.Views;
 using PelviDor.Mobile.Application.Droid.Views.Base;
+using PelviDor.Mobile.Application.ViewModels;
 using Xunit;
 
 namespace Droid.Tests
@@ -27,6 +31,28 @@ namespace Droid.Tests
                 Assert.True(layout != null, screen.Name);
                 Assert.NotNull(inflater.Inflate((int)layout.GetRawConstantValue(), null));
             }
+        }
+
+        [Fact]
+        public async Task AGroupRowsTapOnlyCollapsesAndExpandsIt()
+        {
+            await Phone.EnsureStartedAsync();
+            Phone.SignIn();
+            Phone.MainPage(0);
+            Phone.WaitForSynced<MainServicesViewModel>();
+            var list = Phone.View<ServicesExpandableRecyclerView>(Resource.Id.servicesExpandableRecyclerView,
+                l => l.ViewHolders.Count > 1 && l.ViewHolders[0] is IMvxRecyclerViewHolder { DataContext: IGroupItem });
+            var rows = list.ViewHolders.Count;
+            var services = ((IGroupItem)((IMvxRecyclerViewHolder)list.ViewHolders[0]).DataContext).Children.Cast<object>().Count();
+
+            // The first tap hides the group's services, the second shows them again; neither hands the
+            // group to the list's service selection.
+            list.ViewHolders[0].ItemView.PerformClick();
+            Assert.Equal(rows - services, list.ViewHolders.Count);
+            list.ViewHolders[0].ItemView.PerformClick();
+            Assert.Equal(rows, list.ViewHolders.Count);
+
+            Phone.LogOff();
         }
     }
 }
