@@ -30,7 +30,6 @@ namespace PelviDor.Mobile.Business.Entities.Sync
         // Names the other parts use for this enum: a name set to another member stands for
         // that member (the callers set and read it under both names); the rest follow on.
         Activities = 10,
-        Photo = 11,
         ImageSignature = 12,
         ImagePhoto = 13,
         ImageDocumentPhoto = 14,
@@ -44,5 +43,7 @@ namespace PelviDor.Mobile.Business.Entities.Sync
         Signature = Signatures,
         [StringValue("2")]
         Image = Images,
+        [StringValue("2")]
+        Photo = Images,
     }
 }
