@@ -155,7 +155,7 @@ namespace Droid.Tests
         /// The views of the signature type's page the pager shows (the page the driver swiped to,
         /// the complete signature: the pager turns to it).
         /// </summary>
-        private static IEnumerable<View> Page(SignatureViewModel signature)
+        internal static IEnumerable<View> Page(SignatureViewModel signature)
         {
             var pager = Phone.View<SignatureViewPager>(Resource.Id.pager);
             pager.SetCurrentItem(signature.SignatureTypes.IndexOf(signature.SignatureTypes.First(t => t.SignatureType is SigningSignatureType)), true);
