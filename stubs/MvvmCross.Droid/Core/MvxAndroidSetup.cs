@@ -38,6 +38,7 @@ namespace MvvmCross.Platforms.Android.Core
                 new MvvmCross.Platforms.Android.Binding.ResourceHelpers.MvxAppResourceTypeFinder(ExecutableAssembly));
             Mvx.IoCProvider.RegisterSingleton<MvvmCross.Base.IMvxResourceLoader>(new MvvmCross.Plugin.ResourceLoader.Platforms.Android.MvxAndroidResourceLoader());
             Mvx.IoCProvider.RegisterSingleton<MvvmCross.UI.IMvxNativeColor>(new MvvmCross.Plugin.Color.Platforms.Android.MvxAndroidColor());
+            Mvx.IoCProvider.RegisterSingleton<MvvmCross.Plugin.PhoneCall.IMvxPhoneCallTask>(new MvvmCross.Plugin.PhoneCall.Platforms.Android.MvxPhoneCallTask());
             base.InitializeFirstChance();
         }
 
