@@ -126,7 +126,7 @@ namespace PelviDor.Mobile.Business.Entities.Common
         CitiboxClientId = 96,
         CitiboxClientSecretId = 97,
         SupportPhone = 98,
-        CitiboxAssistancePhoneNumber = 99,
+        CitiboxAssistancePhoneNumber = CitiboxPhoneSupport,
         SOLVE_DIRECTIONS_STARTING_POINT = 100,
         COUNTRY_CODE = 101,
         DAILY_LIMIT_PLAN_ROUTE = ROUTINGDAILYLIMITUSES,

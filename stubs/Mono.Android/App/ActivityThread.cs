@@ -177,6 +177,8 @@ namespace Android.App
                     return Remember(name, new Android.Media.AudioManager());
                 case Context.KeyguardService:
                     return Remember(name, new KeyguardManager());
+                case Context.TelephonyService:
+                    return Remember(name, new Android.Telephony.TelephonyManager());
                 default:
                     return SystemServiceFactory?.Invoke(context, name);
             }

@@ -401,10 +401,65 @@ namespace Android.Text.Style
 
 namespace Android.Telephony
 {
-    /// <summary>The phone's telephony service (the app names the namespace only).</summary>
+    /// <summary>The phone's telephony service: its call state, which the host sets, told to the listeners.</summary>
     public class TelephonyManager : Java.Lang.Object
     {
+        private readonly List<PhoneStateListener> _callStateListeners = new List<PhoneStateListener>();
+
         public string NetworkOperatorName { get; set; } = "StandIn";
+
+        public CallState CallState { get; private set; }
+
+        /// <summary>A listener of the call state is told the state at once, and each change after.</summary>
+        public void Listen(PhoneStateListener listener, PhoneStateListenerFlags events)
+        {
+            lock (_callStateListeners)
+            {
+                _callStateListeners.Remove(listener);
+                if ((events & PhoneStateListenerFlags.CallState) == 0)
+                {
+                    return;
+                }
+                _callStateListeners.Add(listener);
+            }
+            listener.OnCallStateChanged(CallState, string.Empty);
+        }
+
+        /// <summary>The host: the phone's call begins (Offhook) or ends (Idle).</summary>
+        public void SetHostCallState(CallState state, string phoneNumber = "")
+        {
+            CallState = state;
+            List<PhoneStateListener> listeners;
+            lock (_callStateListeners)
+            {
+                listeners = new List<PhoneStateListener>(_callStateListeners);
+            }
+            foreach (var listener in listeners)
+            {
+                listener.OnCallStateChanged(state, phoneNumber);
+            }
+        }
+    }
+
+    public class PhoneStateListener : Java.Lang.Object
+    {
+        public virtual void OnCallStateChanged([GeneratedEnum] CallState state, string phoneNumber)
+        {
+        }
+    }
+
+    public enum CallState
+    {
+        Idle = 0,
+        Ringing = 1,
+        Offhook = 2
+    }
+
+    [Flags]
+    public enum PhoneStateListenerFlags
+    {
+        None = 0,
+        CallState = 32
     }
 }
 
