@@ -172,16 +172,14 @@ namespace PelviDor.Mobile.Application.ViewModels
         /// </summary>
         public override async Task Initialize()
         {
+            // Created before the first await so OnViewShownAsync has something to await even if
+            // the view is shown while initialization is still in progress.
+            _initializationTask = new TaskCompletionSource<int>();
             await this.DoWorkAsync(async () =>
                                    {
                                        await base.Initialize();
                                        try
                                        {
-                                           // Created before StartAsync so OnViewShownAsync has
-                                           // something to await even if it runs while
-                                           // initialization is still in progress.
-                                           _initializationTask = new TaskCompletionSource<int>();
-
                                            if (NavigationParameters != null)
                                            {
                                                await StartAsync(
