@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Android.App;
 using Android.Views.InputMethods;
 using Android.Widget;
 using JalvaNex.Libraries.Droid.Support.V4.Components.Controls;
@@ -25,6 +26,12 @@ namespace Droid.Tests
 
             // The confirmation screen lists it; advancing and answering yes sends the confirmation.
             Phone.WaitFor<ServicesConfirmationViewModel>(c => c.Confirmations.Any(x => x.ServiceNumber == "0010100000007"));
+            // "Llamar" hands the confirmation's phone to the phone's dialer.
+            var shown = ActivityThread.Current.Shown.Count;
+            Phone.View<Button>(Android.Views.View.NoId, b => b.Text == "Llamar" && b.IsShown).PerformClick();
+            Phone.WaitFor<ServicesConfirmationViewModel>(c => ActivityThread.Current.Shown.Skip(shown).Any(m => m.Kind == "intent"));
+            var dial = Assert.Single(ActivityThread.Current.Shown.Skip(shown), m => m.Kind == "intent");
+            Assert.Equal((Android.Content.Intent.ActionDial, "tel:900100300"), (dial.Title, dial.Text));
             Phone.Menu("Continuar");
             Phone.WaitForDialog().ClickItem(0);
             Phone.WaitFor<MainServicesViewModel>();

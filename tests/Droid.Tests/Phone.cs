@@ -237,9 +237,10 @@ namespace Droid.Tests
 
         /// <summary>
         /// Picks the item of the screen's options menu with the text, as the driver taps it (waits up
-        /// to the seconds given for it).
+        /// to the seconds given for it); on the UI thread when asked, where what the tap starts goes
+        /// on after its awaits.
         /// </summary>
-        public static void Menu(string text, Action each = null, int seconds = 60)
+        public static void Menu(string text, Action each = null, int seconds = 60, bool onUiThread = false)
         {
             string last = null;
             var steady = 0;
@@ -257,7 +258,14 @@ namespace Droid.Tests
                 var item = items.FirstOrDefault(i => i.TitleFormatted?.ToString() == text);
                 if (item != null && steady >= 5)
                 {
-                    top.SelectOptionsItem(item);
+                    if (onUiThread)
+                    {
+                        new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() => top.SelectOptionsItem(item));
+                    }
+                    else
+                    {
+                        top.SelectOptionsItem(item);
+                    }
                     return;
                 }
                 Android.OS.Looper.MainLooper?.RunPending();
