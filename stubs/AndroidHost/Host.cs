@@ -37,7 +37,7 @@ namespace AndroidHost
   swipe <pager> <n>            swipe the pager to page n
   drag <list> <from> <to>      drag row from of a list that sorts by drag to row to
   check <view> [on|off]        tick the check box or switch (or set it)
-  slide <view> <value>         drag a slider (seek bar) to the value
+  slide <view> <value>         drag a slider (seek bar) to the value, or turn a number picker to it
   menu [n]                     list the options menu, or select its item n; home presses the home button
   answer <positive|negative|neutral|item n>   answer the open dialog
   date <yyyy-mm-dd> | time <hh:mm>   set the open date or time picker (then answer positive)

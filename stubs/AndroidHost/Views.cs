@@ -187,6 +187,9 @@ namespace AndroidHost
                 case SeekBar seekBar:
                     line += $" {seekBar.Progress} of {seekBar.Max}";
                     break;
+                case NumberPicker picker:
+                    line += $" {picker.Value} of {picker.MinValue}..{picker.MaxValue}";
+                    break;
                 case SignaturePad.SignaturePadView pad:
                     line += pad.IsBlank ? " (blank)" : " (signed)";
                     break;
@@ -312,12 +315,19 @@ namespace AndroidHost
 
         /// <summary>
         /// "slide seekbar value": drags the slider's thumb to the value, as a person does: the seek
-        /// bar tells its listeners of the touch and of the change as the user's.
+        /// bar tells its listeners of the touch and of the change as the user's. A number picker's
+        /// wheel is turned to the value (within its limits).
         /// </summary>
         private void Slide(string text)
         {
             var parts = (text ?? string.Empty).Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            var seekBar = View(parts[0]) as SeekBar ?? throw new ArgumentException($"{parts[0]} is not a slider.");
+            var view = View(parts[0]);
+            if (view is NumberPicker picker)
+            {
+                picker.Value = int.Parse(parts[1]);
+                return;
+            }
+            var seekBar = view as SeekBar ?? throw new ArgumentException($"{parts[0]} is not a slider.");
             seekBar.Slide(int.Parse(parts[1]));
         }
 

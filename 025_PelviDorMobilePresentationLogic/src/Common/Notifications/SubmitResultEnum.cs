@@ -24,7 +24,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Common.Notifications {
         BasicExecutionData = 14,
         CheckPendingServicesGoBack = 15,
         CitiboxAssign = Citibox,
-        CloseIvoBeforeBack = 16,
+        CloseIvoBeforeBack = IncidentWithSignature,
         Completed = Concluded,
         Confirmation = ProcessUnconfirmedServices,
         DigitalizeDocument = 17,

@@ -7,9 +7,10 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Photos {
         Assignment = 1,
         Manifest = 2,
         Anomaly = 3,
-        // Contexts the screens use besides the ones above.
+        // Contexts the screens use besides the ones above; a delivery's incident keeps its photos
+        // as the anomaly's.
         FreeCapture = 4,
-        DeliveriesAnomaly = 5,
+        DeliveriesAnomaly = Anomaly,
         MarkServicesAnomaly = 6,
     }
 }

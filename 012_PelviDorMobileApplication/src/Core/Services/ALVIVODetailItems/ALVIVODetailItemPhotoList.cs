@@ -18,6 +18,7 @@ namespace PelviDor.Mobile.Application.Core.Services.ALVIVODetailItems
         private int _minPhotos;
         private int _maxPhotos;
         private string _minPhotosErrorMessage;
+        private ICommand _takePhotoCommand;
 
         public int TotalPhotos { get; set; }
 
@@ -99,7 +100,18 @@ namespace PelviDor.Mobile.Application.Core.Services.ALVIVODetailItems
             }
         }
 
-        public ICommand TakePhotoCommand { get; set; }
+        public ICommand TakePhotoCommand
+        {
+            get => _takePhotoCommand;
+            set
+            {
+                if (_takePhotoCommand != value)
+                {
+                    _takePhotoCommand = value;
+                    RaisePropertyChanged(() => TakePhotoCommand);
+                }
+            }
+        }
 
         public ALVIVODetailItemPhotoList(string anomalyType, Dictionary<string, string> settings, Action onSetValue)
             : base(anomalyType, settings)

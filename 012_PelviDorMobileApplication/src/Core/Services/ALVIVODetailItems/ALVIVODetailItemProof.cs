@@ -20,6 +20,8 @@ namespace PelviDor.Mobile.Application.Core.Services.ALVIVODetailItems
         private string _errorMessage;
         private string _currentCompletedText;
         private bool _hasSignature;
+        private ICommand _signatureCommand;
+        private ICommand _deleteSignatureCommand;
 
         public string PendingText
         {
@@ -125,8 +127,31 @@ namespace PelviDor.Mobile.Application.Core.Services.ALVIVODetailItems
             }
         }
 
-        public ICommand SignatureCommand { get; set; }
-        public ICommand DeleteSignatureCommand { get; set; }
+        public ICommand SignatureCommand
+        {
+            get => _signatureCommand;
+            set
+            {
+                if (_signatureCommand != value)
+                {
+                    _signatureCommand = value;
+                    RaisePropertyChanged(() => SignatureCommand);
+                }
+            }
+        }
+
+        public ICommand DeleteSignatureCommand
+        {
+            get => _deleteSignatureCommand;
+            set
+            {
+                if (_deleteSignatureCommand != value)
+                {
+                    _deleteSignatureCommand = value;
+                    RaisePropertyChanged(() => DeleteSignatureCommand);
+                }
+            }
+        }
 
         public ALVIVODetailItemProof(string anomalyType, Dictionary<string, string> settings, Action onSetValue)
             : base(anomalyType, settings)
