@@ -20,12 +20,12 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         Delivered = 9,
         DeletedRecord = 10,
         Assign = Add,
-        Accepted = 12,
+        Accepted = Add,
         ServiceRefused = 13,
         CreateAssignment = 14,
         New = 15,
-        Normal = 16,
-        ReopenDelivery = 17,
+        Normal = Add,
+        ReopenDelivery = Add,
         Service = Add,
     }
 }

@@ -205,6 +205,12 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         DeliveryAssignment = AutoAssignDelivery,
         [ServiceType(ServiceTypeEnum.Picking)]
         PickingAssignment = AutoAssignPicking,
+        [ServiceType(ServiceTypeEnum.Delivery)]
+        CreateVehicle = LoadVehicle,
+        [ServiceType(ServiceTypeEnum.Delivery)]
+        UpdateVehicle = UnloadVehicle,
+        [ServiceType(ServiceTypeEnum.Delivery)]
+        ServiceReview = MarkTransit,
         // No single bit is left for the names below that are not set to a member: each is the
         // sign bit plus its own pair of lower bits, so Has() stays exact as long as two of them
         // are not combined.
@@ -228,13 +234,10 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         PublicServiceConfirmation = ConfirmationPickings,
         [ServiceType(ServiceTypeEnum.Delivery)]
         NotifyAboutClosedDelivery = ReopenDeliveries,
-        CreateVehicle = unchecked((long)0x8000000000000000UL) | 0x100001L,
-        UpdateVehicle = unchecked((long)0x8000000000000000UL) | 0x200001L,
         ArrivalServiceAssignment = unchecked((long)0x8000000000000000UL) | 0x400001L,
         DepartureServiceAssignment = unchecked((long)0x8000000000000000UL) | 0x800001L,
         DocumentationPicking = unchecked((long)0x8000000000000000UL) | 0x1000001L,
         BranchConfirmationPicking = unchecked((long)0x8000000000000000UL) | 0x2000001L,
-        ServiceReview = unchecked((long)0x8000000000000000UL) | 0x4000001L,
         RouteToPlatform = unchecked((long)0x8000000000000000UL) | 0x8000001L,
         DeliveriesFinished = unchecked((long)0x8000000000000000UL) | 0x10000001L,
         PickingToPlatform = unchecked((long)0x8000000000000000UL) | 0x20000001L,

@@ -42,7 +42,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Common.Notifications {
         MissingValorizations = ProcessConfirmedServices,
         NotAllowed = 26,
         NothingToSubmit = Concluded,
-        OkDataProcessed = 27,
+        OkDataProcessed = Concluded,
         PaymentOrderConfirm = 28,
         Photo = DigitalizeDocument,
         RequireSignature = ProcessUnconfirmedServices,
