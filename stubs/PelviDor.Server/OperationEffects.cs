@@ -86,7 +86,7 @@ namespace PelviDor.Server
                     };
                     return $"G3 capture {captureId} answered {Value(parameters, "Status")}";
                 default:
-                    return ApplyToService(store, caller, kind, parameters);
+                    return ApplyToService(store, caller, kind, parameters, ServerStore.Text(operation, "OperationType"));
             }
         }
 
@@ -94,7 +94,7 @@ namespace PelviDor.Server
         /// A service operation names its service, or the parent of what it did; the change raises
         /// the service's row version, so the next download carries it.
         /// </summary>
-        private static string ApplyToService(ServerStore store, Caller caller, string kind, JsonObject parameters)
+        private static string ApplyToService(ServerStore store, Caller caller, string kind, JsonObject parameters, string type)
         {
             var number = Value(parameters, "ServiceNumber") ?? Value(parameters, "ParentServiceNumber");
             var service = store.Array("Services").OfType<JsonObject>()
@@ -155,6 +155,24 @@ namespace PelviDor.Server
                     // The device tells that a service the download no longer lists (finished,
                     // cancelled or given to another driver) left it; the service stays as it is.
                     return $"service {number} left the device of {Value(parameters, "Messenger") ?? caller.UserID}";
+                case "Platform":
+                    // Platform work (departure, arrival, pass, review, withhold, pre-classification):
+                    // the service's last platform operation and the franchise whose platform it names.
+                    service["PlatformOperation"] = type;
+                    service["Platform"] = Value(parameters, "Franchise") ?? caller.FranchiseID;
+                    change = $"is at platform {service["Platform"]} ({type})";
+                    break;
+                case "Marked":
+                    // A picking or transit marking keeps the state the driver chose (its G3 code).
+                    service["MarkedState"] = Value(parameters, "G3code");
+                    change = $"is marked {Value(parameters, "G3code")}";
+                    break;
+                case "Vehicle":
+                    // A load names the route the vehicle leaves on; an unload clears it.
+                    var loaded = type.StartsWith("Load", StringComparison.Ordinal);
+                    service["VehicleRoute"] = loaded ? Value(parameters, "RouteCode") : "";
+                    change = $"is {(loaded ? "loaded on" : "unloaded from")} route {Value(parameters, "RouteCode")} ({Value(parameters, "LicensePlate") ?? "no plate"})";
+                    break;
                 case "Position":
                     if (!double.TryParse(Value(parameters, "Latitude"), NumberStyles.Float, CultureInfo.InvariantCulture, out var latitude)
                         || !double.TryParse(Value(parameters, "Longitude"), NumberStyles.Float, CultureInfo.InvariantCulture, out var longitude))
