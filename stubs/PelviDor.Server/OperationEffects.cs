@@ -142,6 +142,23 @@ namespace PelviDor.Server
                     service["AssignedMessengerID"] = caller.UserID;
                     change = "is assigned to " + caller.UserID;
                     break;
+                case "Take":
+                    // Taken at the platform, or for distribution: the driver's, in the state the
+                    // operation gives (72 picked in platform, 16 to distribute).
+                    service["AssignedMessengerID"] = caller.UserID;
+                    service["FinalState"] = Value(parameters, "State") ?? ServerStore.Text(service, "FinalState");
+                    change = $"is taken by {caller.UserID}" + (Value(parameters, "State") == null ? "" : $" in state {Value(parameters, "State")}");
+                    break;
+                case "Arrival":
+                    service["ArrivedVolumes"] = Value(parameters, "PartialVolumes");
+                    change = $"arrived from the platform ({Value(parameters, "PartialVolumes")} volumes read)";
+                    break;
+                case "Mark":
+                    // The state the driver marked (its G3 code), with the driver's notes if any.
+                    service["MarkedState"] = Value(parameters, "G3code");
+                    change = "is marked" + (Value(parameters, "G3code") == null ? "" : " " + Value(parameters, "G3code"))
+                        + (Value(parameters, "Notes") == null ? "" : $" ({Value(parameters, "Notes")})");
+                    break;
                 case "Unassign":
                     service["AssignedMessengerID"] = "";
                     change = "is unassigned";

@@ -230,8 +230,10 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         NotifyAboutClosedDelivery = ReopenDeliveries,
         CreateVehicle = unchecked((long)0x8000000000000000UL) | 0x100001L,
         UpdateVehicle = unchecked((long)0x8000000000000000UL) | 0x200001L,
-        ArrivalServiceAssignment = unchecked((long)0x8000000000000000UL) | 0x400001L,
-        DepartureServiceAssignment = unchecked((long)0x8000000000000000UL) | 0x800001L,
+        [ServiceType(ServiceTypeEnum.Delivery)]
+        ArrivalServiceAssignment = ReceiveAndAssignDeliveryForDistribution,
+        [ServiceType(ServiceTypeEnum.Delivery)]
+        DepartureServiceAssignment = PickAndAssignDeliveryForDistribution,
         DocumentationPicking = unchecked((long)0x8000000000000000UL) | 0x1000001L,
         BranchConfirmationPicking = unchecked((long)0x8000000000000000UL) | 0x2000001L,
         ServiceReview = unchecked((long)0x8000000000000000UL) | 0x4000001L,

@@ -25,6 +25,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Assign
         static Dictionary<ServiceAssignmentTypeEnum, Func<bool, Type>> _allProcessorTypes = new Dictionary<ServiceAssignmentTypeEnum, Func<bool, Type>>
         {
             {ServiceAssignmentTypeEnum.DeliveryAssignment, (bool anyFranchiseOptionSelected) => { return anyFranchiseOptionSelected ? typeof(PlatformAnyFranchiseBarcodeProcessor) :typeof(PlatformBarcodeProcessor); } },
+            {ServiceAssignmentTypeEnum.Platform, (bool anyFranchiseOptionSelected) => { return anyFranchiseOptionSelected ? typeof(PlatformAnyFranchiseBarcodeProcessor) :typeof(PlatformBarcodeProcessor); } },
             {ServiceAssignmentTypeEnum.PassThroughPlatform, (bool anyFranchiseOptionSelected) => typeof(PassThroughPlatformProcessor) },
             {ServiceAssignmentTypeEnum.RemoveFromPointCorner, (bool anyFranchiseOptionSelected) => typeof(RemoveFromPointCornerBarcodeProcessor) },
             {ServiceAssignmentTypeEnum.PointCorner, (bool anyFranchiseOptionSelected) => typeof(PointCornerBarcodeProcessor) },
