@@ -156,6 +156,7 @@ namespace PelviDor.Server
                 case "Mark":
                     // The state the driver marked (its G3 code), with the driver's notes if any.
                     service["MarkedState"] = Value(parameters, "G3code");
+                    service["MarkNotes"] = Value(parameters, "Notes");
                     change = "is marked" + (Value(parameters, "G3code") == null ? "" : " " + Value(parameters, "G3code"))
                         + (Value(parameters, "Notes") == null ? "" : $" ({Value(parameters, "Notes")})");
                     break;

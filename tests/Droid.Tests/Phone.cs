@@ -267,17 +267,17 @@ namespace Droid.Tests
         }
 
         /// <summary>
-        /// Signs the README's driver in, unless the test before left the app signed in; the main list
-        /// shows the deliveries.
+        /// Signs the README's driver (or the user given) in, unless the test before left the app
+        /// signed in; the main list shows the deliveries.
         /// </summary>
-        public static void SignIn()
+        public static void SignIn(string user = "0010100042", string password = "ruta42")
         {
             if (TopViewModel() is LoginViewModel)
             {
                 // The login clears the password as it initializes: the driver types once it has (WaitFor).
                 var login = WaitFor<LoginViewModel>();
-                login.User = "0010100042";
-                login.Password = "ruta42";
+                login.User = user;
+                login.Password = password;
                 Menu("Continuar");
                 MainPage(0);
             }
