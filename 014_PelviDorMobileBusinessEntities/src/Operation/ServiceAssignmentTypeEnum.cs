@@ -234,8 +234,10 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         PublicServiceConfirmation = ConfirmationPickings,
         [ServiceType(ServiceTypeEnum.Delivery)]
         NotifyAboutClosedDelivery = ReopenDeliveries,
-        ArrivalServiceAssignment = unchecked((long)0x8000000000000000UL) | 0x400001L,
-        DepartureServiceAssignment = unchecked((long)0x8000000000000000UL) | 0x800001L,
+        [ServiceType(ServiceTypeEnum.Delivery)]
+        ArrivalServiceAssignment = ReceiveAndAssignDeliveryForDistribution,
+        [ServiceType(ServiceTypeEnum.Delivery)]
+        DepartureServiceAssignment = PickAndAssignDeliveryForDistribution,
         DocumentationPicking = unchecked((long)0x8000000000000000UL) | 0x1000001L,
         BranchConfirmationPicking = unchecked((long)0x8000000000000000UL) | 0x2000001L,
         RouteToPlatform = unchecked((long)0x8000000000000000UL) | 0x8000001L,
