@@ -154,7 +154,8 @@ namespace PelviDor.Server
                     change = $"arrived from the platform ({Value(parameters, "PartialVolumes")} volumes read)";
                     break;
                 case "Mark":
-                    // The state the driver marked (its G3 code), with the driver's notes if any.
+                    // A delivery, picking, service or transit marking: the state the driver marked (its G3
+                    // code), with the driver's notes if any.
                     service["MarkedState"] = Value(parameters, "G3code");
                     service["MarkNotes"] = Value(parameters, "Notes");
                     change = "is marked" + (Value(parameters, "G3code") == null ? "" : " " + Value(parameters, "G3code"))
@@ -179,11 +180,6 @@ namespace PelviDor.Server
                     service["PlatformOperation"] = type;
                     service["Platform"] = Value(parameters, "Franchise") ?? caller.FranchiseID;
                     change = $"is at platform {service["Platform"]} ({type})";
-                    break;
-                case "Marked":
-                    // A picking or transit marking keeps the state the driver chose (its G3 code).
-                    service["MarkedState"] = Value(parameters, "G3code");
-                    change = $"is marked {Value(parameters, "G3code")}";
                     break;
                 case "Vehicle":
                     // A load names the route the vehicle leaves on; an unload clears it.
