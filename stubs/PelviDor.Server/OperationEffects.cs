@@ -155,6 +155,14 @@ namespace PelviDor.Server
                     // The device tells that a service the download no longer lists (finished,
                     // cancelled or given to another driver) left it; the service stays as it is.
                     return $"service {number} left the device of {Value(parameters, "Messenger") ?? caller.UserID}";
+                case "PointCorner":
+                    // A service left in, taken from or moved towards a point corner keeps the
+                    // corner the operation names: the driver's own, the one chosen, or none.
+                    service["PointCorner"] = Value(parameters, "PointCodeOperation") ?? "";
+                    change = Value(parameters, "PointCodeOperation") == null
+                        ? "with no point corner"
+                        : $"with point corner {Value(parameters, "PointCodeOperation")} ({Value(parameters, "PointNameOperation")})";
+                    break;
                 case "Position":
                     if (!double.TryParse(Value(parameters, "Latitude"), NumberStyles.Float, CultureInfo.InvariantCulture, out var latitude)
                         || !double.TryParse(Value(parameters, "Longitude"), NumberStyles.Float, CultureInfo.InvariantCulture, out var longitude))
