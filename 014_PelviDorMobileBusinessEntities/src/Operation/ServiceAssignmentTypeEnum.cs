@@ -205,6 +205,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         DeliveryAssignment = AutoAssignDelivery,
         [ServiceType(ServiceTypeEnum.Picking)]
         PickingAssignment = AutoAssignPicking,
+        [ServiceType(ServiceTypeEnum.Delivery)]
+        PointCorner = AssignInPointCorner,
         // No single bit is left for the names below that are not set to a member: each is the
         // sign bit plus its own pair of lower bits, so Has() stays exact as long as two of them
         // are not combined.
@@ -220,7 +222,6 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         B = unchecked((long)0x8000000000000000UL) | 0x401L,
         Service = unchecked((long)0x8000000000000000UL) | 0x801L,
         StockPickingDelivered = unchecked((long)0x8000000000000000UL) | 0x1001L,
-        PointCorner = unchecked((long)0x8000000000000000UL) | 0x4001L,
         DeliveryNotifyService = unchecked((long)0x8000000000000000UL) | 0x8001L,
         [ServiceType(ServiceTypeEnum.Delivery)]
         ServiceConfirmation = ConfirmationDeliveries,

@@ -762,16 +762,28 @@ namespace Android.Widget
         /// <summary>
         /// As a phone's spinner: once it has items (its adapter set, or items come to it) and none is
         /// chosen, it chooses the first and tells its listener, in its next layout (posted to the UI
-        /// thread, after the work that gave the items).
+        /// thread, after the work that gave the items); a gone spinner has no layout, so it chooses
+        /// once it is shown.
         /// </summary>
         internal override void Refresh()
         {
             base.Refresh();
+            ChooseFirstInNextLayout();
+        }
+
+        protected override void OnVisibilityChanged(View changedView, [GeneratedEnum] ViewStates visibility)
+        {
+            base.OnVisibilityChanged(changedView, visibility);
+            ChooseFirstInNextLayout();
+        }
+
+        private void ChooseFirstInNextLayout()
+        {
             if (Count > 0 && SelectedItemPosition < 0)
             {
                 Post(() =>
                 {
-                    if (Count > 0 && SelectedItemPosition < 0)
+                    if (Count > 0 && SelectedItemPosition < 0 && Visibility != ViewStates.Gone)
                     {
                         SetSelection(0);
                     }
