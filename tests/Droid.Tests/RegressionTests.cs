@@ -18,8 +18,8 @@ namespace Droid.Tests
             await Phone.EnsureStartedAsync();
             var page = ReadInRegressionStates("E001010010100000009");
 
-            // The reason (the second, RPL) from the spinner and the notes under the list, then Aceptar.
-            Phone.ViewsIn<Spinner>(page).Single().PerformClick(1);
+            // The reason (the second, RPL) from the spinner shown (the point corners' is gone) and the notes under the list, then Aceptar.
+            Phone.ViewsIn<Spinner>(page).Single(s => s.Visibility == ViewStates.Visible).PerformClick(1);
             Phone.ViewsIn<EditText>(page).Last().Text = "Cliente ausente";
             Phone.Menu("Aceptar");
 
