@@ -187,6 +187,14 @@ namespace PelviDor.Server
                     service["VehicleRoute"] = loaded ? Value(parameters, "RouteCode") : "";
                     change = $"is {(loaded ? "loaded on" : "unloaded from")} route {Value(parameters, "RouteCode")} ({Value(parameters, "LicensePlate") ?? "no plate"})";
                     break;
+                case "PointCorner":
+                    // A service left in, taken from or moved towards a point corner keeps the
+                    // corner the operation names: the driver's own, the one chosen, or none.
+                    service["PointCorner"] = Value(parameters, "PointCodeOperation") ?? "";
+                    change = Value(parameters, "PointCodeOperation") == null
+                        ? "with no point corner"
+                        : $"with point corner {Value(parameters, "PointCodeOperation")} ({Value(parameters, "PointNameOperation")})";
+                    break;
                 case "Position":
                     if (!double.TryParse(Value(parameters, "Latitude"), NumberStyles.Float, CultureInfo.InvariantCulture, out var latitude)
                         || !double.TryParse(Value(parameters, "Longitude"), NumberStyles.Float, CultureInfo.InvariantCulture, out var longitude))
