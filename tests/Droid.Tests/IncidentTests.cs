@@ -186,7 +186,7 @@ namespace Droid.Tests
                 }
             }
             Assert.Equal("{\"EMB\":\"True\",\"BDA\":\"3\",\"FDA\":\"" + System.DateTime.Now.ToString("dd/MM/yyyy") + "\",\"FOT\":\"1\",\"FIR\":\"True\",\"DAN\":[\"Caja rota\",\"Contenido roto\"],"
-                         + "\"PointTypeOperation\":\"PUD\",\"PointCodeOperation\":\"PUD-02\"}", values?.ToJsonString());
+                         + "\"PointTypeOperation\":\"PC\",\"PointCodeOperation\":\"PC02\"}", values?.ToJsonString());
 
             Phone.LogOff();
         }
