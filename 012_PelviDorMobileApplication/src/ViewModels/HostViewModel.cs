@@ -617,6 +617,8 @@ namespace PelviDor.Mobile.Application.ViewModels
                     return this.NavigateAsync<ServicesConfirmationViewModel, ServicesConfirmationParameters>(new ServicesConfirmationParameters());
                 case ProfileParameterEnum.NoProfile:
                     return this.NavigateAsync<AboutViewModel, AboutParameters>(new AboutParameters());
+                case ProfileParameterEnum.PackageConsultation:
+                    return this.NavigateAsync<ServicesDetailViewModel, ServicesDetailParameters>(new ServicesDetailParameters { Mode = InitializeModeEnum.First, ExecutionMode = ExecutionModeEnum.Online, IsOnline = true });
                 case ProfileParameterEnum.ZPlataformLDMVehicleEntryCollector:
                     return this.NavigateAsync<RoutesViewModel, RoutesParameters>(new RoutesParameters { ManagementType = RouteTypeEnum.Entry });
                 case ProfileParameterEnum.ZPlatformLDMVehicleExitCollector:

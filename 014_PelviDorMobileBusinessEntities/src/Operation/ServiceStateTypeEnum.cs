@@ -38,7 +38,7 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         ENDROUTE = 17,
         UNASSIGNED = 18,
         Incident = 19,
-        Finalized = 20,
+        Finalized = Delivered,
         Finished = 21,
         ASSIGNED = 22,
         WAITING = 23,

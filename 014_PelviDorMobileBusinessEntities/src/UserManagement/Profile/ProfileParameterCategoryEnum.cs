@@ -52,9 +52,11 @@ namespace PelviDor.Mobile.Business.Entities.UserManagement.Profile
         Base = 19,
         [StringValue("MainCategory_Statistics_Title")]
         Statistics = 20,
+        [StringValue("MainCategory_DestinationFranchise_Title")]
         DestinationFranchise = 21,
         [StringValue("MainCategory_InternalMessages_Title")]
         InternalMessages = 22,
+        [StringValue("MainCategory_Operations_Title")]
         Operations = 23,
     }
 }
