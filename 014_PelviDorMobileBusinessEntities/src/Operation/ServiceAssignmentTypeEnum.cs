@@ -196,6 +196,8 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         [ServiceType(ServiceTypeEnum.Delivery)]
         PlatformWithhold = WithholdInPlatform,
         [ServiceType(ServiceTypeEnum.Delivery)]
+        Find = WithholdInPlatform,
+        [ServiceType(ServiceTypeEnum.Delivery)]
         PlatformPass = PassThroughPlatform,
         [ServiceType(ServiceTypeEnum.Delivery)]
         ConfirmDeliveries = ConfirmationDeliveries,
@@ -247,7 +249,6 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         FinishServicesInPuntoCorner = unchecked((long)0x8000000000000000UL) | 0x1000000001L,
         FinishTransitByTransporter = unchecked((long)0x8000000000000000UL) | 0x2000000001L,
         Pickups = unchecked((long)0x8000000000000000UL) | 0x4000000001L,
-        Find = unchecked((long)0x8000000000000000UL) | 0x8000000001L,
         DELIVERY_ASSIGNATED = unchecked((long)0x8000000000000000UL) | 0x10000000001L,
         DELIVERY_SCANNED = unchecked((long)0x8000000000000000UL) | 0x20000000001L,
         DELIVERY_DONE = unchecked((long)0x8000000000000000UL) | 0x40000000001L,
