@@ -72,10 +72,7 @@ namespace Droid.Tests
         {
             await Phone.EnsureStartedAsync();
             var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
-            var login = Phone.WaitFor<LoginViewModel>();
-            login.User = "0010100043";
-            login.Password = "ruta43";
-            Phone.Menu("Continuar");
+            Phone.SignIn("0010100043", "ruta43");
 
             // Delivery 15: its details, Continuar, Continuar; the signature screen first says it has no point corners.
             Phone.OpenDetails("0010100000015");

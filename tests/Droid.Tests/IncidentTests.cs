@@ -72,13 +72,13 @@ namespace Droid.Tests
             Phone.WaitFor<LoginViewModel>();
         }
 
-        private static async Task<AnomalyViewModel> OpenIncidentAsync(string name, System.Func<AnomalyViewModel, bool> ready)
+        private static async Task<AnomalyViewModel> OpenIncidentAsync(string name, System.Func<AnomalyViewModel, bool> ready, string service = "0010100000011")
         {
             await Phone.EnsureStartedAsync();
             var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
             Phone.SignIn();
 
-            Phone.OpenDetails("0010100000011");
+            Phone.OpenDetails(service);
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_ADDINCIDENT.ResourceKey));
             Phone.WaitFor<AnomalySelectionViewModel>();
             Phone.Row<Android.Support.V7.Widget.RecyclerView>(Resource.Id.anomalies, item => (item as Anomaly)?.State?.Name == name).PerformClick();
@@ -118,14 +118,8 @@ namespace Droid.Tests
         [Fact]
         public async Task AnIncidentsOtherFieldTypesAreFilledThroughTheirRowsAndReachTheServer()
         {
-            await Phone.EnsureStartedAsync();
+            var incident = await OpenIncidentAsync("Mercancia danada", a => a.DetailItems?.OfType<AlvivoDetailItemPointList>().Any(p => p.Options.Count == 2) == true, "0010100000003");
             var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
-            Phone.SignIn();
-            Phone.OpenDetails("0010100000003");
-            Phone.Menu(texts.GetText(Constants.OPTIONBASE_ADDINCIDENT.ResourceKey));
-            Phone.WaitFor<AnomalySelectionViewModel>();
-            Phone.Row<RecyclerView>(Resource.Id.anomalies, item => (item as Anomaly)?.Description == "Mercancia danada").PerformClick();
-            var incident = Phone.WaitFor<AnomalyViewModel>(a => a.DetailItems?.OfType<AlvivoDetailItemPointList>().Any(p => p.Options.Count == 2) == true);
             View Row<T>() => Phone.Row<RecyclerView>(Resource.Id.RVDeliveryList, item => item is T);
 
             Phone.ViewsIn<CheckBox>(Row<ALVIVODetailItemBool>()).Single().Checked = true;

@@ -13,11 +13,7 @@ namespace Droid.Tests
         public async Task APointCornerOptionRefusesAServiceOfTheOtherKindAndSendsItsOwnWithTheCornerChosenOrTheDriversOwn()
         {
             await Phone.EnsureStartedAsync();
-            var login = Phone.WaitFor<LoginViewModel>();
-            login.User = "0010100046";
-            login.Password = "ruta46";
-            Phone.Menu("Continuar");
-            Phone.WaitFor<MainServicesViewModel>();
+            Phone.SignIn("0010100046", "ruta46");
 
             // Automatic In Point Corner Removal Collector: the driver chooses Punto Lavapies, then scans
             // the unassigned delivery (refused: the option takes pickings) and the unassigned picking.

@@ -15,11 +15,7 @@ namespace Droid.Tests
         {
             await Phone.EnsureStartedAsync();
             // 0010100046's profile turns on Reopen Deliveries on the services' information.
-            var login = Phone.WaitFor<LoginViewModel>();
-            login.User = "0010100046";
-            login.Password = "ruta46";
-            Phone.Menu("Continuar");
-            Phone.WaitFor<MainServicesViewModel>();
+            Phone.SignIn("0010100046", "ruta46");
 
             // Services Information opens the details online; the driver types the code of a delivery
             // another driver finished, which is not on the phone: the app asks the server for it.
