@@ -30,10 +30,7 @@ namespace Droid.Tests
             Phone.Menu("Continuar");
             Phone.WaitFor<PhotoSequencialCaptureViewModel>();
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_TAKEPHOTO.ResourceKey));
-            for (var waited = 0; waited < 100 && !Plugin.Media.MediaImplementation.PressShutter(true); waited++)
-            {
-                Thread.Sleep(100);
-            }
+            Phone.TakePhoto();
 
             // Its preview: one page, titled 1/1, with the picture.
             Phone.View<Button>(View.NoId, b => b.Text == "Ver" && b.IsShown).PerformClick();

@@ -76,28 +76,14 @@ namespace Droid.Tests
 
             // Delivery 15: its details, Continuar, Continuar; the signature screen first says it has no point corners.
             Phone.OpenDetails("0010100000015");
-            Phone.Menu("Continuar");
-            Phone.WaitFor<ValorizationViewModel>();
-            Phone.Menu("Continuar");
-            var signature = Phone.WaitFor<SignatureViewModel>(s =>
-            {
-                if (s.SelectedSignatureType == null && Dialog.Open.LastOrDefault(d => d.IsShowing) is AlertDialog message)
-                {
-                    message.ClickButton((int)DialogButtonType.Positive);
-                }
-
-                return s.SelectedSignatureType != null;
-            });
+            Phone.ToSignature();
 
             // Two photos from the signature screen's "Add Photos", then the signature, its signer and Aceptar.
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_ADDPHOTOS.ResourceKey));
             for (var taken = 1; taken <= 2; taken++)
             {
                 Phone.Menu(texts.GetText(Constants.OPTIONBASE_TAKEPHOTO.ResourceKey));
-                for (var waited = 0; waited < 100 && !Plugin.Media.MediaImplementation.PressShutter(true); waited++)
-                {
-                    Thread.Sleep(100);
-                }
+                Phone.TakePhoto();
                 Phone.WaitFor<PhotoFreeCaptureViewModel>(p => p.TotalTakenPhotos == taken);
             }
             Phone.Menu("Continuar");

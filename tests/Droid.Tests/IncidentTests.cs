@@ -135,10 +135,7 @@ namespace Droid.Tests
             Row<ALVIVODetailItemPhotoList>().PerformClick();
             Phone.WaitFor<PhotoFreeCaptureViewModel>();
             Phone.Menu(texts.GetText(Constants.OPTIONBASE_TAKEPHOTO.ResourceKey));
-            for (var waited = 0; waited < 100 && !Plugin.Media.MediaImplementation.PressShutter(true); waited++)
-            {
-                System.Threading.Thread.Sleep(100);
-            }
+            Phone.TakePhoto();
             Phone.WaitFor<PhotoFreeCaptureViewModel>(p => p.HasPhotos);
             Phone.Menu("Continuar");
             Phone.WaitFor<AnomalyViewModel>(a => Phone.ViewsIn<EditText>(Row<ALVIVODetailItemPhotoList>()).Single().Text == "1 fotos");

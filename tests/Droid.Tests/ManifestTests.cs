@@ -53,10 +53,7 @@ namespace Droid.Tests
 
             // The photo, then its preview, which shows it under its title.
             Phone.View<Button>(View.NoId, b => b.Text == "Foto").PerformClick();
-            for (var waited = 0; waited < 100 && !Plugin.Media.MediaImplementation.PressShutter(true); waited++)
-            {
-                Thread.Sleep(100);
-            }
+            Phone.TakePhoto();
             Phone.WaitFor<ManifestDeliveriesViewModel>(m => m.HasPhotoStream);
             Phone.View<Button>(View.NoId, b => b.Text == "Ver").PerformClick();
             Phone.WaitFor<ManifestPhotoPreviewViewModel>(p => p.Previews.Count == 1);

@@ -348,26 +348,35 @@ namespace Droid.Tests
         }
 
         /// <summary>
-        /// From the details: "Continuar", the amounts' "Continuar", then the signature screen, which
-        /// first shows its first signature type: the driver swipes to no signature and accepts. A
-        /// delivery without point corners is told so first: the driver closes that message. What the
-        /// driver does on the amounts, if anything, comes before their "Continuar".
+        /// From the details: "Continuar", the amounts' "Continuar", then the signature screen once it
+        /// shows a signature type (and is as the test waits for, if it says). A service without point
+        /// corners is told so first: the driver closes that message. What the driver does on the
+        /// amounts, if anything, comes before their "Continuar".
         /// </summary>
-        public static void FinishWithoutSignature(Action amounts = null)
+        public static SignatureViewModel ToSignature(Func<SignatureViewModel, bool> ready = null, Action amounts = null)
         {
             Menu("Continuar");
             WaitFor<ValorizationViewModel>();
             amounts?.Invoke();
             Menu("Continuar");
-            var signature = WaitFor<SignatureViewModel>(s =>
+            return WaitFor<SignatureViewModel>(s =>
             {
                 if (s.SelectedSignatureType == null && Dialog.Open.LastOrDefault(d => d.IsShowing) is AlertDialog message)
                 {
                     message.ClickButton(Android.Content.DialogInterface.ButtonPositive);
                 }
 
-                return s.SelectedSignatureType != null && s.SignatureTypes?.Any(t => t.SignatureType is NoSignatureType) == true;
+                return s.SelectedSignatureType != null && (ready == null || ready(s));
             });
+        }
+
+        /// <summary>
+        /// From the details to the signature screen (<see cref="ToSignature"/>), which first shows its
+        /// first signature type: the driver swipes to no signature and accepts.
+        /// </summary>
+        public static void FinishWithoutSignature(Action amounts = null)
+        {
+            var signature = ToSignature(s => s.SignatureTypes?.Any(t => t.SignatureType is NoSignatureType) == true, amounts);
             View<SignatureViewPager>(Resource.Id.pager).SetCurrentItem(signature.SignatureTypes.IndexOf(signature.SignatureTypes.First(t => t.SignatureType is NoSignatureType)), true);
             Menu("Aceptar");
         }
@@ -426,6 +435,17 @@ namespace Droid.Tests
                 Thread.Sleep(100);
             }
             return service;
+        }
+
+        /// <summary>
+        /// The camera the app opened takes its picture, once it is open (up to 10 s).
+        /// </summary>
+        public static void TakePhoto()
+        {
+            for (var waited = 0; waited < 100 && !Plugin.Media.MediaImplementation.PressShutter(true); waited++)
+            {
+                Thread.Sleep(100);
+            }
         }
 
         /// <summary>

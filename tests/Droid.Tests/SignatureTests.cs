@@ -38,20 +38,9 @@ namespace Droid.Tests
 
             // Picking 02, from the pickings' page: its details, Continuar, Continuar.
             Phone.OpenDetails("0010100000002", 1);
-            Phone.Menu("Continuar");
-            Phone.WaitFor<ValorizationViewModel>();
-            Phone.Menu("Continuar");
 
             // The signature screen first says the picking has no point corners: the driver closes that message.
-            var signature = Phone.WaitFor<SignatureViewModel>(s =>
-            {
-                if (s.SelectedSignatureType == null && Dialog.Open.LastOrDefault(d => d.IsShowing) is AlertDialog message)
-                {
-                    message.ClickButton((int)DialogButtonType.Positive);
-                }
-
-                return s.SelectedSignatureType != null && s.SignatureTypes?.Any(t => t.SignatureType is SigningSignatureType) == true;
-            });
+            var signature = Phone.ToSignature(s => s.SignatureTypes?.Any(t => t.SignatureType is SigningSignatureType) == true);
 
             // On the signature page, the terms button opens the acceptance terms, a page a language
             // with its text; back returns.
@@ -137,10 +126,7 @@ namespace Droid.Tests
 
             // The photo taken, its error line is gone.
             Phone.View<Button>(View.NoId, b => b.Text == "Foto").PerformClick();
-            for (var waited = 0; waited < 100 && !Plugin.Media.MediaImplementation.PressShutter(true); waited++)
-            {
-                Thread.Sleep(100);
-            }
+            Phone.TakePhoto();
             Phone.WaitFor<G3NotificationsViewModel>(g => !g.CaptureImageIsEmpty);
             Assert.False(error.IsShown);
 
