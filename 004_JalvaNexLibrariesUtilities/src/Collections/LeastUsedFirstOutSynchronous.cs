@@ -146,15 +146,28 @@ namespace JalvaNex.Libraries.Utilities.Collections
 
         public List<TValue> ToList()
         {
-            // Entries with no ExpiresOn fail the comparison, so only dated, unexpired entries are
-            // listed.
-            if (_expiresAfter.HasValue)
+            lock (_lock)
             {
-                var now = DateTime.UtcNow;
-                return _itemsDict.Values.Where(w => w.ExpiresOn > now).Select(e => e.Object).ToList();
+                resetEvent.WaitOne();
+                resetEvent.Reset();
             }
 
-            return _itemsDict.Values.Select(e => e.Object).ToList();
+            try
+            {
+                // Entries with no ExpiresOn fail the comparison, so only dated, unexpired entries are
+                // listed.
+                if (_expiresAfter.HasValue)
+                {
+                    var now = DateTime.UtcNow;
+                    return _itemsDict.Values.Where(w => w.ExpiresOn > now).Select(e => e.Object).ToList();
+                }
+
+                return _itemsDict.Values.Select(e => e.Object).ToList();
+            }
+            finally
+            {
+                resetEvent.Set();
+            }
         }
 
         /// <summary>
