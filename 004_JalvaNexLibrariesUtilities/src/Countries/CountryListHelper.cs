@@ -53,24 +53,27 @@ namespace JalvaNex.Libraries.Utilities.Countries
 
         public static IEnumerable<CountryName> GetCountriesNames(string culture)
         {
-            // Cache is keyed by the full culture name, so "fr-FR" and "fr-CA" load the same file
-            // separately into two entries.
-            if (!CachedCountriesList.ContainsKey(culture))
+            lock (CachedCountriesList)
             {
-                // Uses only the first two letters, e.g. "pt-BR" reads "CountriesList-pt.json"; a
-                // culture shorter than two characters throws here.
-                string shortCulture = culture.ToLower().Substring(0, 2);
-                string countriesListJson = GetCountriesListJson(CountriesConstants.ResourceName + "-" + shortCulture + ".json");
-                Dictionary<string, string> dico = JsonConvert.DeserializeObject<Dictionary<string,string>>(countriesListJson);
+                // Cache is keyed by the full culture name, so "fr-FR" and "fr-CA" load the same file
+                // separately into two entries.
+                if (!CachedCountriesList.ContainsKey(culture))
+                {
+                    // Uses only the first two letters, e.g. "pt-BR" reads "CountriesList-pt.json"; a
+                    // culture shorter than two characters throws here.
+                    string shortCulture = culture.ToLower().Substring(0, 2);
+                    string countriesListJson = GetCountriesListJson(CountriesConstants.ResourceName + "-" + shortCulture + ".json");
+                    Dictionary<string, string> dico = JsonConvert.DeserializeObject<Dictionary<string,string>>(countriesListJson);
 
-                // A missing resource or empty JSON is not cached, so the lookup is retried on
-                // every call for that culture.
-                if (dico != null && dico.Any())
-                    CachedCountriesList.Add(culture, dico.Select(e => new CountryName { Code = e.Key, Name = e.Value }));
+                    // A missing resource or empty JSON is not cached, so the lookup is retried on
+                    // every call for that culture.
+                    if (dico != null && dico.Any())
+                        CachedCountriesList.Add(culture, dico.Select(e => new CountryName { Code = e.Key, Name = e.Value }));
+                }
+
+                // The static cache is a plain Dictionary, accessed only while holding a lock on it.
+                return CachedCountriesList.ContainsKey(culture) ? CachedCountriesList[culture] : Enumerable.Empty<CountryName>();
             }
-
-            // The static cache is a plain Dictionary with no locking.
-            return CachedCountriesList.ContainsKey(culture) ? CachedCountriesList[culture] : Enumerable.Empty<CountryName>();
         }
 
         private static string GetCountriesListJson(string filename)
