@@ -52,8 +52,11 @@ namespace JalvaNex.Libraries.Utilities.DataCleaner
             // cleanable object alive; callers must keep their own reference.
             WeakDataCleanerSubscription subscription = new WeakDataCleanerSubscription(cleanableObject, contexts.ToList(), DataCleanerLogger);
             DataCleanerLogger.Trace("DataClean - Registering ICleanable object for context(s): " + string.Join(",", contexts));
-            // This write is not taken under _lockObject, unlike removal and lookup.
-            _subscriptions.SafeAddOrUpdate(subscription.Id, (IDataCleanerSubscription)subscription);
+            // This write is taken under _lockObject, like removal and lookup.
+            lock (_lockObject)
+            {
+                _subscriptions.SafeAddOrUpdate(subscription.Id, (IDataCleanerSubscription)subscription);
+            }
             // The token shares the subscription's Contexts list rather than a copy, so changes to
             // one are seen by the other.
             return new DataCleanerSubscriptionToken(subscription.Contexts, subscription.Id);
