@@ -32,8 +32,8 @@ namespace JalvaNex.Libraries.Utilities.UnitsConversions
             if (standardUnitToAssociate == null)
                 throw new Exception("The '" + standardUnit + "' was not found.");
 
-            // Duplicates are not rejected here, but a later lookup over them makes SingleOrDefault
-            // throw.
+            // Duplicates are not rejected here; a later lookup over them takes the first one
+            // registered.
             Add(new StandardUnitsEquivalency()
             {
                 Category = category,
@@ -61,8 +61,8 @@ namespace JalvaNex.Libraries.Utilities.UnitsConversions
         public BaseUnit GetStandardUnit(UnitCategory? category, string foreignUnit)
         {
             // A null category matches entries of every category, so the same foreign unit
-            // registered under two categories throws here.
-            var standardUnit = this.SingleOrDefault(w =>
+            // registered under two categories yields the first one registered.
+            var standardUnit = this.FirstOrDefault(w =>
                ((w.Category == category || !category.HasValue) // search even by category
                 && w.ForeignUnit.Equals(foreignUnit, StringComparison.OrdinalIgnoreCase)));
 
