@@ -18,8 +18,8 @@ namespace JalvaNex.Libraries.Utilities.UnitsConversions
         private readonly static Dictionary<UnitType, List<BaseUnit>> _allUnits = new Dictionary<UnitType, List<BaseUnit>>() { { UnitType.Standard, null }, { UnitType.Custom, null }, { UnitType.CustomVolatile, null } };
         private readonly static Dictionary<UnitType, List<UnitsConversion>> _allConversions = new Dictionary<UnitType, List<UnitsConversion>>() { { UnitType.Standard, null }, { UnitType.Custom, null }, { UnitType.CustomVolatile, null } };
         /// <summary>
-        /// This holds results, including misses, for every type. It is only trimmed per type by the
-        /// Clear methods.
+        /// This holds results, including misses, for every type. It is trimmed per type by the
+        /// Clear methods and when a conversion is registered.
         /// </summary>
         private static List<CachedConversion> _cachedConversions = new List<CachedConversion>();
 
@@ -226,7 +226,7 @@ namespace JalvaNex.Libraries.Utilities.UnitsConversions
                     }
                     // Misses are cached too, with a null Conversion. A repeat lookup then reuses
                     // the null and moves on to the next type without searching again. These
-                    // entries stay until the matching Clear method removes them.
+                    // entries stay until the matching Clear method or a new registration removes them.
                     _cachedConversions.Add(new CachedConversion() { Type = type, Category = category, UnitA = fromUnit, UnitB = toUnit, Conversion = converter });
                 }
 
@@ -281,11 +281,12 @@ namespace JalvaNex.Libraries.Utilities.UnitsConversions
         private static void RegisterConversion(UnitType type, UnitCategory category, string fromUnit, string toUnit, double multiplier, double divider)
         {
             if (_allConversions[type] == null) _allConversions[type] = new List<UnitsConversion>();
-            // Only category and UnitA are matched. Registering a second conversion from the same
-            // unit replaces the earlier one, even when its target unit differs.
-            var existing = _allConversions[type].SingleOrDefault(w => w.Category == category && w.UnitA == fromUnit);
+            // Category, UnitA and UnitB are matched. Registering the same unit pair again
+            // replaces the earlier one; other target units are kept.
+            var existing = _allConversions[type].SingleOrDefault(w => w.Category == category && w.UnitA == fromUnit && w.UnitB == toUnit);
             if (existing != null) _allConversions[type].Remove(existing);
             _allConversions[type].Add(new UnitsConversion() { Category = category, UnitA = fromUnit, UnitB = toUnit, Conversion = new Conversion() { Divider = divider, Multiplier = multiplier } });
+            _cachedConversions.RemoveAll(w => w.Type == type);
         }
 
         /// <summary>
