@@ -142,12 +142,12 @@ namespace JalvaNex.Libraries.Utilities.ValueConverter
 
         public string ConvertDateToString(DateTime value, string format = null)
         {
-            return value.ToString(format ?? DefaultDateConversionFormat);
+            return value.ToString(format ?? DefaultDateConversionFormat, DefaultDateTimeConversionCultureInfo);
         }
 
         public string ConvertDateTimeToString(DateTime value, string format = null)
         {
-            return value.ToString(format ?? DefaultDateTimeConversionFormat);
+            return value.ToString(format ?? DefaultDateTimeConversionFormat, DefaultDateTimeConversionCultureInfo);
         }
 
         public string ConvertEnumToString<E>(E enumValue)
