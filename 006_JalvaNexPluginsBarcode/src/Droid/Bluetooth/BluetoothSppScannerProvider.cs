@@ -133,7 +133,7 @@ namespace JalvaNex.Plugins.Barcode.Droid.Bluetooth
 
                     device.FetchUuidsWithSdp(); // IMPORTANT: this is a blocking call but required so that GetUuids() returns the device's actual (and not the database cached) UUIDs.
 
-                    if (device.GetUuids().Any(a => a.Uuid.ToString() == SPP_UUID.ToString()))
+                    if (device.GetUuids()?.Any(a => a.Uuid.ToString() == SPP_UUID.ToString()) == true)
                     {
                         // Android discovery slows down RFCOMM connections, so it is stopped before
                         // connecting.
@@ -156,6 +156,10 @@ namespace JalvaNex.Plugins.Barcode.Droid.Bluetooth
 
                             await Listener.OnScannerEnabledAsync(this);
                         }
+                    }
+                    else
+                    {
+                        await Listener.OnScannerEnableErrorAsync(this, new InvalidOperationException($"The device with the address '{BluetoothDeviceMacAddress}' does not offer the serial port service."));
                     }
                 }
             }
