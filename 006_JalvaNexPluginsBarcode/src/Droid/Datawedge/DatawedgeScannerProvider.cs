@@ -325,7 +325,7 @@ namespace JalvaNex.Plugins.Barcode.Droid.Datawedge
             else
             {
                 if(ContinuousMode)
-                    return ScanContinuouslyAsync(delayBetweenScans.Value);                
+                    return ScanContinuouslyAsync(delayBetweenScans ?? DelayBetweenScansInContinuousMode);                
                 else
                     return ScanAsync();
             }
@@ -387,7 +387,10 @@ namespace JalvaNex.Plugins.Barcode.Droid.Datawedge
             {
                 Handler handler = new Handler();
                 handler.PostDelayed(() =>
-                SendScannerTriggerIntent(DWAPI_START_SCANNING), (long)DelayBetweenScansInContinuousMode.TotalMilliseconds);
+                {
+                    if (_hasOngoingScan)
+                        SendScannerTriggerIntent(DWAPI_START_SCANNING);
+                }, (long)DelayBetweenScansInContinuousMode.TotalMilliseconds);
             }
             else
             {
