@@ -150,7 +150,7 @@ namespace JalvaNex.Plugins.Barcode.Droid.Dorrora
             else
             {
                 if (ContinuousMode)
-                    return ScanContinuouslyAsync(delayBetweenScans.Value);
+                    return ScanContinuouslyAsync(delayBetweenScans ?? TimeSpan.FromMilliseconds(DelayBetweenScans));
                 else
                     return ScanAsync();
             }
@@ -184,6 +184,8 @@ namespace JalvaNex.Plugins.Barcode.Droid.Dorrora
                 Handler handler = new Handler();
                 handler.PostDelayed(() => SendScannerTriggerIntent(SoftTriggerDorroraScanner), (long)DelayBetweenScans);
             }
+            else
+                _triggerStateOn = false;
         }
 
         #endregion
