@@ -197,15 +197,17 @@ namespace JalvaNex.Plugins.Barcode.Droid.Honeywell
         }
 
         /// <summary>
-        /// This method does not call EnsureSdkManagerIsInitializedAsync. The reader must already
-        /// exist from an earlier call, or _barcodeReader is null here. The delayBetweenScans
-        /// argument is not stored. The rescan delay comes from DelayBetweenScans.
+        /// This method calls EnsureSdkManagerIsInitializedAsync first, so the reader is opened if
+        /// needed. The delayBetweenScans argument is stored in DelayBetweenScans, which sets the
+        /// rescan delay.
         /// </summary>
-        public override Task ScanContinuouslyAsync(TimeSpan delayBetweenScans)
+        public override async Task ScanContinuouslyAsync(TimeSpan delayBetweenScans)
         {
+            await EnsureSdkManagerIsInitializedAsync();
+            DelayBetweenScans = delayBetweenScans;
             ContinuousMode = true;
             _triggerStateOn = true;
-            return _barcodeReader.SoftwareTriggerAsync(true);
+            await _barcodeReader.SoftwareTriggerAsync(true);
         }
 
         public override Task ToggleScanAsync(TimeSpan? delayBetweenScans)
@@ -274,7 +276,8 @@ namespace JalvaNex.Plugins.Barcode.Droid.Honeywell
                 // to 1000 ms. In continuous mode each result therefore re-arms the trigger.
                 Handler handler = new Handler(Looper.MainLooper);
                 handler.PostDelayed(() => {
-                    ScanAsync();
+                    if (ContinuousMode)
+                        ScanAsync();
                 }, (long)DelayBetweenScans.TotalMilliseconds);
             }
             else
