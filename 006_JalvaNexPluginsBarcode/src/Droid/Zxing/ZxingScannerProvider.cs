@@ -22,6 +22,7 @@ namespace JalvaNex.Plugins.Barcode.Droid.Zxing
         private bool _hasOngoingScan = false;
         private readonly TimeSpan _minimumContinuousDelay = new TimeSpan(0, 0, 0, 0, 1200);
         private CancellationTokenSource _continuousScanCancelToken = null;
+        private bool _lastScanErrored = false;
 
         public override string Description { get; set; } = "Zxing.NET";
         [ScannerProviderConfiguration] protected bool UseCustomOverlay { get; private set; } = false;
@@ -111,8 +112,9 @@ namespace JalvaNex.Plugins.Barcode.Droid.Zxing
                 // Perform scanning
                 bool success = await InternalScanAsync();
 
-                // A failed, empty or cancelled scan restarts right away with no pause.
-                if (success)
+                // An empty or cancelled scan restarts right away with no pause; a scan that
+                // raised an error waits the delay before retrying.
+                if (success || _lastScanErrored)
                 {
                     // If a scan is succesful, delay for the specified amount of time before
                     // the next one. If no scan was found, do not wait for next scan
@@ -146,6 +148,7 @@ namespace JalvaNex.Plugins.Barcode.Droid.Zxing
             try
             {
                 _hasOngoingScan = true;
+                _lastScanErrored = false;
                 var configs = new MobileBarcodeScanningOptions();
                 configs.CameraResolutionSelector = this.OnCameraResolutionSelector;
 
@@ -163,6 +166,7 @@ namespace JalvaNex.Plugins.Barcode.Droid.Zxing
             {
                  // Errors go to the listener instead of being thrown, and the scan counts as
                  // unsuccessful.
+                 _lastScanErrored = true;
                  await this.Listener.OnScanErrorAsync(this, ex, "");
             }
             finally
