@@ -117,7 +117,7 @@ namespace JalvaNex.Plugins.Barcode.ProductBarcodes.Composing
                 {
                     // The value is converted with ToString, so its format follows the current
                     // culture.
-                    aiValue = this.BaseValues.Where(w => w.Key.Equals(item.Source, StringComparison.OrdinalIgnoreCase)).SingleOrDefault().Value.ToString();
+                    aiValue = this.BaseValues.Where(w => w.Key.Equals(item.Source, StringComparison.OrdinalIgnoreCase)).SingleOrDefault().Value?.ToString();
 
                     if (string.IsNullOrWhiteSpace(aiValue))
                     {
