@@ -30,18 +30,9 @@ namespace JalvaNex.Plugins.Barcode.ProductBarcodes
             _usageParameter = usageParameter;
             _processing = new EAN128ProcessParameter(_processParameter);
 
-            // The usage parameter is parsed only when the process parameter names at least one
-            // quantity AI; otherwise an empty, unused one is taken.
-            if (_processing.IaQtyValid)
-            {
-                _usage = new EAN128UsageParameter(_usageParameter);
-            }
-            else
-            {
-                //o parametro de tratamento não tem formato válido, logo ignorar attrUso.
-                //não interessa o parametro de uso
-                _usage = EAN128UsageParameter.Empty;
-            }
+            // The usage parameter is always parsed; without a quantity AI it is kept only when it
+            // names an exception attribute (checked below).
+            _usage = new EAN128UsageParameter(_usageParameter);
             
             //caso não exista attrUso no produto, e tiver a capacidade de detectar a quantidade,isentar do usage
             //usage ignorado, pois não interessa a quantidade lida for utizada no produto, nem tiver prioridade pra qualquer outro,
