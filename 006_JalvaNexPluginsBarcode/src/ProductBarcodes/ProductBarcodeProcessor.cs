@@ -476,7 +476,7 @@ namespace JalvaNex.Plugins.Barcode.ProductBarcodes
                     else
                         EAN128AppIdentifiers.Add(kv.Key, kv.Value);
 
-                    if (EAN128Manager.Processing.IaComplementary.ContainsKey(kv.Key))
+                    if (EAN128Manager != null && EAN128Manager.Processing.IaComplementary.ContainsKey(kv.Key))
                     {
                         if (EAN128AttribValues.ContainsKey(EAN128Manager.Processing.IaComplementary[kv.Key]))
                             EAN128AttribValues[EAN128Manager.Processing.IaComplementary[kv.Key]] = kv.Value;
@@ -487,8 +487,10 @@ namespace JalvaNex.Plugins.Barcode.ProductBarcodes
 
                 // After StartNewBarcode this is empty, so a scan without 01 or 02 stays
                 // incomplete.
-                if (_productBarcode == "")
+                if (string.IsNullOrEmpty(_productBarcode))
                     ReadComplete = false;
+                else if (EAN128Manager == null)
+                    ReadComplete = true;
                 else if (EAN128Manager.Processing.RequireSSCC && string.IsNullOrEmpty(ContainerSSCC))
                     ReadComplete = false;
                 else
