@@ -122,13 +122,26 @@ namespace JalvaNex.Plugins.Bluetooth.Droid
                     // connection attempt.
                     bluetoothAdapter.CancelDiscovery();
 
-                    using (var socket = bluetoothDevice.CreateRfcommSocketToServiceRecord(Java.Util.UUID.FromString(serviceUUID)))
+                    for (int attempt = 0; ; attempt++)
                     {
-                        await ConnectSocketAsync(socket, maxNumberOfRetries, delayBetweenRetries);
-                        // Success means the socket was still connected after the post-connect
-                        // delay.
-                        success = socket.IsConnected;
-                        socket.Close();
+                        using (var socket = bluetoothDevice.CreateRfcommSocketToServiceRecord(Java.Util.UUID.FromString(serviceUUID)))
+                        {
+                            try
+                            {
+                                await ConnectSocketAsync(socket, 0, delayBetweenRetries);
+                            }
+                            catch (Exception) when (attempt < maxNumberOfRetries)
+                            {
+                                // A failed connect closes the socket, so each retry uses a new one.
+                                await Task.Delay(delayBetweenRetries ?? TimeSpan.FromMilliseconds(150));
+                                continue;
+                            }
+                            // Success means the socket was still connected after the post-connect
+                            // delay.
+                            success = socket.IsConnected;
+                            socket.Close();
+                        }
+                        break;
                     }
                 }
                 catch (Exception e)
