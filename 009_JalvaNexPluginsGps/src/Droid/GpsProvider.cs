@@ -185,6 +185,8 @@ namespace JalvaNex.Plugins.Gps.Droid
 			if (GeoLocator != null)
 			{
 				GeoLocatorSubscribed = true;
+				GeoLocator.PositionChanged -= GeoLocator_PositionChanged;
+				GeoLocator.PositionError -= GeoLocator_PositionError;
 				GeoLocator.PositionChanged += GeoLocator_PositionChanged;
 				GeoLocator.PositionError += GeoLocator_PositionError;
 			}
