@@ -68,8 +68,7 @@ namespace JalvaNex.Plugins.Media.Droid
                 Directory   = options.Directory
             };
 
-            // A null result means the user backed out. In that case no callback of any kind runs,
-            // because the parameters are only stored after this returns.
+            // A null result means the user backed out, which is reported through onCancel.
             using (var file = await CrossMedia.Current.TakePhotoAsync(cameraOptions))
             {
                 // Must be set before ProcessPictureAsync, which reads both the options and the
@@ -78,6 +77,8 @@ namespace JalvaNex.Plugins.Media.Droid
 
                 if (file != null)
                     await ProcessPictureAsync(file);
+                else
+                    onCancel?.Invoke();
             }
         }
 
@@ -140,6 +141,8 @@ namespace JalvaNex.Plugins.Media.Droid
 
             using (var file = await CrossMedia.Current.PickPhotoAsync(pickMediaOptions))
             {
+                if (file == null)
+                    onCancel?.Invoke();
                 if (file != null)
                     if (file.Path != null)
                     {
@@ -205,7 +208,7 @@ namespace JalvaNex.Plugins.Media.Droid
         }
 
         /// <summary>
-        /// Only Rotate90 is acted on. For every other orientation the file is left untouched.
+        /// Rotate90, Rotate180 and Rotate270 are acted on. For every other orientation the file is left untouched.
         /// </summary>
         private async Task RotateAndSavePhotoAsync(string photoPath, ImageOrientationEnum orientation)
         {
@@ -226,9 +229,11 @@ namespace JalvaNex.Plugins.Media.Droid
                     switch (orientation)
                     {
                         case ImageOrientationEnum.Rotate90:
+                        case ImageOrientationEnum.Rotate180:
+                        case ImageOrientationEnum.Rotate270:
                             using (var mtx = new Matrix())
                             {
-                                mtx.PreRotate(90);
+                                mtx.PreRotate(orientation == ImageOrientationEnum.Rotate90 ? 90 : orientation == ImageOrientationEnum.Rotate180 ? 180 : 270);
                                 using (var rotatedPhotoBitmap = Bitmap.CreateBitmap(originalPhotoBitmap, 0, 0, originalPhotoBitmap.Width, originalPhotoBitmap.Height, mtx, false))
                                 {
                                     rotatedPhotoStream = new MemoryStream();
