@@ -60,7 +60,7 @@ namespace PelviDor.Mobile.Application.Core.Models.Configuration
         /// </summary>
         public async override Task LoadProperties(ConfigurationBase configurationBase)
         {
-            base.LoadProperties(configurationBase);
+            await base.LoadProperties(configurationBase);
             MinLength = (configurationBase as ConfigurationAlphaNumeric).MinLength;
             MaxLength = (configurationBase as ConfigurationAlphaNumeric).MaxLength;
             MultiLine = (configurationBase as ConfigurationAlphaNumeric).MultiLine;
