@@ -48,7 +48,7 @@ namespace PelviDor.Mobile.Application.Core.Models.Configuration
         /// </summary>
         public async override Task LoadProperties(ConfigurationBase configurationBase)
         {
-            base.LoadProperties(configurationBase);
+            await base.LoadProperties(configurationBase);
             MinDate = (configurationBase as ConfigurationDate).MinDate;
             MaxDate = (configurationBase as ConfigurationDate).MaxDate;
         }
