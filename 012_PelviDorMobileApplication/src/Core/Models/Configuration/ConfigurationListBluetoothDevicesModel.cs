@@ -254,7 +254,7 @@ namespace PelviDor.Mobile.Application.Core.Models.Configuration
                 // The fallback was taken even though the stored device was not the disabled one.
                 // This means the stored device is not in the list, so its stored name is shown
                 // instead of the disabled label.
-                if(DisplayValue == GeneralConfiguration.GetBluetoothDisabledKey() && savedValue.MacAddress != GeneralConfiguration.GetBluetoothDisabledKey())
+                if(SelectedOptions.First().Key == GeneralConfiguration.GetBluetoothDisabledKey() && savedValue.MacAddress != GeneralConfiguration.GetBluetoothDisabledKey())
                 {
                     //Elemento no sincronizado en el móvil
                     DisplayValue = savedValue.Name;
@@ -341,13 +341,13 @@ namespace PelviDor.Mobile.Application.Core.Models.Configuration
                 SelectedOptions = new ObservableCollection<ConfigurationBluetoothDeviceSelected>();
 
                 // When a confirmed option exists, the method returns here, so the _saveExecuted
-                // step below never runs for it. If the device is no longer paired, FirstOrDefault
-                // adds null.
+                // step below never runs for it. If the device is no longer paired, the disabled-key
+                // option is selected.
                 if (_currentSelectedOption != null) 
                 {
                     //Actualizamos la selección con la nueva de la lista.
                     SelectedOptions.Clear();
-                    SelectedOptions.Add(Options.FirstOrDefault(a => a.Key == _currentSelectedOption.Key));
+                    SelectedOptions.Add(Options.FirstOrDefault(a => a.Key == _currentSelectedOption.Key) ?? Options.FirstOrDefault(a => a.Key == GeneralConfiguration.GetBluetoothDisabledKey()));
                     // Clear and Add change the collection's contents but not the property itself,
                     // so the property change is raised explicitly to refresh bindings.
                     await RaisePropertyChanged(() => SelectedOptions);
