@@ -149,11 +149,10 @@ namespace PelviDor.Mobile.Application.Core.Models.Configuration
             }
             else
             {
-                // Order matters here. The position setter first shows 20 / 5 = 4, which would read
-                // 25 seconds, and then the next line sets the text from position 3, which reads
-                // the stored 20.
-                ProgressValue = Convert.ToInt32(configurationBase.Value) / 5;
-                EfectiveValue = (ProgressValue - 1).ToString();
+                // The position setter shows 20 / 5 - 1 = 3, which reads the stored 20, and the
+                // next line sets the text again in case the position did not change.
+                ProgressValue = (Convert.ToInt32(configurationBase.Value) / 5) - 1;
+                EfectiveValue = ProgressValue.ToString();
             }
 
             // Raises the change again so the view picks up the position even when the setter saw
