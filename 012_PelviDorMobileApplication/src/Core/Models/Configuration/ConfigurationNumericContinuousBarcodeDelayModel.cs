@@ -145,10 +145,9 @@ namespace PelviDor.Mobile.Application.Core.Models.Configuration
             }
             else
             {
-                // Stored 500 first sets position 5, which would show 600ms. The next line corrects
-                // the text to position 4, which shows 500ms.
-                ProgressValue = Convert.ToInt32(configurationBase.Value) / 100;
-                EfectiveValue = (ProgressValue - 1).ToString();
+                // Stored 500 sets position 4, which shows 500ms.
+                ProgressValue = (Convert.ToInt32(configurationBase.Value) / 100) - 1;
+                EfectiveValue = ProgressValue.ToString();
             }
 
             // Forces a change notification so the view's slider position matches the loaded value.
