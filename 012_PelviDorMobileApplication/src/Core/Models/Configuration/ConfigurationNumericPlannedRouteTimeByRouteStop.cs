@@ -147,15 +147,14 @@ namespace PelviDor.Mobile.Application.Core.Models.Configuration
             }
             else if (configurationBase.Value == "0.5")
             {
-                ProgressValue = Convert.ToDecimal(0.5);
-                EfectiveValue = "0.5";
+                ProgressValue = 0;
+                EfectiveValue = "0";
             }
             else
             {
-                // Stored 2 first sets position 4, which would read 2.5. The text is then set from
-                // position 3 so it reads 2.0.
-                ProgressValue = Convert.ToDecimal(configurationBase.Value) / Convert.ToDecimal(0.5);
-                EfectiveValue = (ProgressValue - 1).ToString();
+                // Stored 2 sets position 2 / 0.5 - 1 = 3, which reads 2.0.
+                ProgressValue = (Convert.ToDecimal(configurationBase.Value) / Convert.ToDecimal(0.5)) - 1;
+                EfectiveValue = ProgressValue.ToString();
             }
 
             // Re-raises the change so the view shows the loaded position.
