@@ -123,12 +123,11 @@ namespace PelviDor.Mobile.Application.Core.Models.Configuration
             {
                 if (!(configurationBase.Value == "5"))
                 {
-                    // ProgressValue here is the stored minutes divided by 5, and its setter
-                    // briefly writes a value one step too high. The next line overwrites it with
-                    // position minus 1, so this order must stay. Example: "20" gives progress 4
-                    // and then position 3, which shows 20.
-                    this.ProgressValue = Convert.ToInt32(configurationBase.Value) / 5;
-                    this.EfectiveValue = (ProgressValue - 1).ToString();
+                    // ProgressValue here is the stored minutes divided by 5, minus 1, and the
+                    // next line writes the same position to EfectiveValue. Example: "20" gives
+                    // position 3, which shows 20.
+                    this.ProgressValue = Convert.ToInt32(configurationBase.Value) / 5 - 1;
+                    this.EfectiveValue = ProgressValue.ToString();
                 }
                 else
                 {
