@@ -127,11 +127,11 @@ namespace PelviDor.Mobile.Application.Core.Models.Configuration
                 // path below.
                 if (!(configurationBase.Value == "0.5"))
                 {
-                    // ProgressValue is the stored value divided by 0.5, and the next line
-                    // overwrites the EfectiveValue set by its setter with position minus 1.
-                    // Example: "2" gives 4, then position 3, which shows 2.
-                    this.ProgressValue = decimal.Parse(configurationBase.Value.Replace(",", "."), new CultureInfo("en-US")) / Convert.ToDecimal(0.5);
-                    this.EfectiveValue = (ProgressValue - 1).ToString();
+                    // ProgressValue is the stored value divided by 0.5, minus 1, and the next line
+                    // sets EfectiveValue from that position.
+                    // Example: "2" gives position 3, which shows 2.
+                    this.ProgressValue = decimal.Parse(configurationBase.Value.Replace(",", "."), new CultureInfo("en-US")) / Convert.ToDecimal(0.5) - 1;
+                    this.EfectiveValue = ProgressValue.ToString();
                 }
                 else
                 {
