@@ -176,7 +176,7 @@ namespace PelviDor.Mobile.Application.Core.Models.Routes
                 // is read for its length, so it must not be null.
                 if (value.Length == 5)
                 {
-                    _newPlatformSelectedAction.Invoke(this);
+                    _newPlatformSelectedAction?.Invoke(this);
                     FranchiseCodeError = null;
                 }
                 else
@@ -229,7 +229,7 @@ namespace PelviDor.Mobile.Application.Core.Models.Routes
 
         #region Constructor
         /// <summary>
-        /// Either callback may be null, but the matching action invokes it without a null check.
+        /// Either callback may be null, but a platform selection invokes the selection callback without a null check.
         /// </summary>
         public NewPlatform(Func<NewPlatform, Task> actionFunc, Func<NewPlatform, Task> newPlatformSelectedAction, DateTime originPlatformDate)
         {
@@ -250,7 +250,7 @@ namespace PelviDor.Mobile.Application.Core.Models.Routes
         #region Action
         void OnItemAction()
         {
-            _actionFunc.Invoke(this);
+            _actionFunc?.Invoke(this);
         }
 
         void OnPlatformSelected()
