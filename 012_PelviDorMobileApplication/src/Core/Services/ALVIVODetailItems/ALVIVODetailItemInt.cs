@@ -66,11 +66,8 @@ namespace PelviDor.Mobile.Application.Core.Services.ALVIVODetailItems
 			{
 				try
 				{
-					// A value that does not parse leaves number at 0, so it passes whenever 0 lies
-					// in the range.
-					int.TryParse(Value, out var number);
-
-					if (number < MinValue || number > MaxValue)
+					// A value that does not parse is treated as out of range.
+					if (!int.TryParse(Value, out var number) || number < MinValue || number > MaxValue)
 					{
 						ErrorMessage = "Error"; 
 					}
