@@ -185,16 +185,16 @@ namespace PelviDor.Mobile.Application.Core.Services.ALVIVODetailItems.ALVIVODeta
         }
 
         /// <summary>
-        /// SelectedOption must be set before output is requested, or both entries throw.
+        /// With no point selected, both entries carry a null output.
         /// </summary>
         public override IEnumerable<AnomalyItemOutput> GetOutput()
         {
             return new List<AnomalyItemOutput>
             {
                 new AnomalyItemOutput
-                    {Output = SelectedOption.Type, ParameterName = PointTypeOperation, Type = AnomalyType},
+                    {Output = SelectedOption?.Type, ParameterName = PointTypeOperation, Type = AnomalyType},
                 new AnomalyItemOutput
-                    {Output = SelectedOption.Code, ParameterName = PointCodeOperation, Type = AnomalyType}
+                    {Output = SelectedOption?.Code, ParameterName = PointCodeOperation, Type = AnomalyType}
             };
         }
 
@@ -202,6 +202,6 @@ namespace PelviDor.Mobile.Application.Core.Services.ALVIVODetailItems.ALVIVODeta
         /// A non-mandatory entry is always valid, even with no point selected.
         /// </summary>
         public override bool IsValid()
-            => !Mandatory || ErrorMessage.IsNullOrEmpty();
+            => !Mandatory || (SelectedOption != null && ErrorMessage.IsNullOrEmpty());
     }
 }
