@@ -59,7 +59,7 @@ namespace PelviDor.Mobile.Application.Core.Services
         }
 
         /// <summary>
-        /// With checkBeforeRequesting set, the request runs only when everything is already
+        /// With checkBeforeRequesting set, the request runs only when some permission is not yet
         /// granted. Otherwise the method skips the request and returns true.
         /// </summary>
         public async Task<bool> RequestPermissionsAsync(bool checkBeforeRequesting=false)
@@ -70,7 +70,7 @@ namespace PelviDor.Mobile.Application.Core.Services
 
                 if (checkBeforeRequesting)
                 {
-                    results = await CheckPermissionsStatusAsync();
+                    results = !await CheckPermissionsStatusAsync();
                 }
 
                 if (results)
