@@ -373,6 +373,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Anomalies
                         Number = b.Number,
                         Image = Icon,
                         VolumesDisplayValue = b.VolumesDisplayValue,
+                        Volumes = b.Volumes,
                         VolumesIds = b.VolumesIds,
                         PickType = b.PickType,
                     });
@@ -473,6 +474,8 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Anomalies
 		}
         private void OnAcceptBarcode()
         {
+            if (BarcodeNumber.IsNullOrEmpty())
+                return;
             ValidateBarcode(BarcodeNumber, false);
             AddBarcode(BarcodeNumber, false);
         }
@@ -514,6 +517,8 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Anomalies
 					if (barcodeType == ServiceBarcodeTypeEnum.Volume)
 					{
                         String numVol = ServiceBarcodeLogic.Instance.GetVolumes(barcode);
+                        if (b != null && b.VolumesIds == null)
+                            b.VolumesIds = new List<string>();
 						// For example, a row showing "2/5" becomes "3/5" after a third distinct
 						// parcel is scanned.
 						if (b != null && !b.VolumesIds.Contains(numVol))
