@@ -260,7 +260,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Anomalies
                 Options = new ObservableCollection<MultiSelectListOption>(filteredOptions);
             }
             // Selections are rebuilt from the filtered instances. Any selected option hidden by
-            // the filter is dropped, and it stays unselected after the search is cleared.
+            // the filter is kept, so it is still selected after the search is cleared.
             var selectedOptionsCopy = SelectedOptions.ToList();
             SelectedOptions.Clear();
 
@@ -269,6 +269,10 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Anomalies
                 if (Options.Any(s=>s.Value == op.Value))
                 {
                     SelectedOptions.Add(Options.First(o => o.Value == op.Value));                    
+                }
+                else
+                {
+                    SelectedOptions.Add(op);
                 }
             }
             if (_subTitleExpression != null)
