@@ -323,9 +323,10 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.G3Notifications
             base.ReloadFromBundle(state);
 
             // The content is saved as its raw JSON string, so after a reload it is rebuilt by
-            // deserializing that string. Only _notificationContent is restored here;
-            // _contentString stays as it was after construction.
-            _notificationContent = JsonConvert.DeserializeObject<NotificationContent>(state.GetValue("NotificationContent", string.Empty));
+            // deserializing that string. Both _contentString and _notificationContent are
+            // restored here.
+            _contentString = state.GetValue("NotificationContent", string.Empty);
+            _notificationContent = JsonConvert.DeserializeObject<NotificationContent>(_contentString);
         }
 
         /// <summary>
