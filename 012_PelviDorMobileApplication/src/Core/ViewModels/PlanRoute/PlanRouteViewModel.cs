@@ -501,6 +501,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.PlanRoute
 					PlanRouteRequest existingPlanRouteRequest = await RoutePlannerService.GetExistingPlanRouteRequest(AddNewDeliveries, AddNewPickings).ConfigureAwait(false);
 					if (existingPlanRouteRequest != null)
 					{
+						_routeStartTime = new DateTime(Math.Max(existingPlanRouteRequest.StartTime.Ticks, DateTimeExtensions.GetCurrentDateTime(DateTime.Now).Ticks), DateTimeKind.Utc);
 						await OnPlanRouteAsync(existingPlanRouteRequest).ConfigureAwait(true);
 					}
 				}
