@@ -245,9 +245,9 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.PlanRoute
             if (SelectedMapPoint == null)
                 return;
 
-            // One entry per child of the stop, taken from its parent service number. Several
-            // children of the same service give repeated numbers here.
-            var servicesIds = SelectedMapPoint.ConfirmationRouteStop.ChildrenAsObservable.Select(s => s.Parent.Number).ToList();
+            // One entry per service among the children of the stop, taken from its parent service
+            // number. Several children of the same service give a single number here.
+            var servicesIds = SelectedMapPoint.ConfirmationRouteStop.ChildrenAsObservable.Select(s => s.Parent.Number).Distinct().ToList();
 
             // Cargamos los servicios seleccionados por el usuario
             var services = (await AllServices.Instance).GetServices(servicesIds);
