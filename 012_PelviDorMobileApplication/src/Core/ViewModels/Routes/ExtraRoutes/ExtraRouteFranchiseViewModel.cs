@@ -51,7 +51,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Routes.ExtraRoutes
             foreach (string franchiseCode in franchiseCodes)
             {
                 //Sólo se incluirán plataformas distintas a la de usuario
-                if ($"{franchiseCode:00}" != $"{CurrentUserPlatform.Id:00}")
+                if ($"{Convert.ToInt32(franchiseCode):00}" != $"{CurrentUserPlatform.Id:00}")
                 {
                     // Each remaining franchise adds F plus the number padded to two digits. With
                     // id 61 and codes "2" and "61", the result is "D61F02". A non-numeric code
