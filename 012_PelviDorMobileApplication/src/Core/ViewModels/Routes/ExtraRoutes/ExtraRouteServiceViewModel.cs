@@ -355,8 +355,10 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Routes.ExtraRoutes
             bundle.Data.Add("EntryTime", this._entryTime.ToString());
             // _platforms and _stopType follow different paths: _platforms is persisted here but
             // never set by Prepare, while _stopType and _platformsSerialized are set by Prepare
-            // but not persisted.
+            // and persisted below.
             bundle.Data.Add("Platforms", JsonConverter.SerializeObject(_platforms));
+            bundle.Data.Add("StopType", this._stopType.ToString());
+            bundle.Data.Add("PlatformsSerialized", this._platformsSerialized);
 
             base.SaveStateToBundle(bundle);
         }
@@ -369,6 +371,8 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Routes.ExtraRoutes
             this._routeDescription = state.GetValue("RouteDescription", "");
             this._currentUserPlatformCode = state.GetValue("CurrentUserPlatformCode", "");
             this._entryTime = state.GetValue<DateTime>("EntryTime", DateTime.MinValue);
+            this._stopType = state.GetValue<int>("StopType", 0);
+            this._platformsSerialized = state.GetValue("PlatformsSerialized", "");
             // With no saved value this deserializes an empty string, which Json.NET turns into
             // null rather than an empty list.
             this._platforms = JsonConverter.DeserializeObject<List<KeyValuePair<string, DateTime>>>(state.GetValue("Platforms", ""));
