@@ -224,7 +224,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Routes.Vehicles
             {
                 // Same rule as Franchise: more than 4 characters are needed. User is later passed
                 // to Convert.ToInt32, so it must also be numeric.
-                if (String.IsNullOrEmpty(User) || User.Length <= 4)
+                if (String.IsNullOrEmpty(User) || User.Length <= 4 || !int.TryParse(User, out _))
                 {
                     return TextSource.GetText("Message_Error_Obligatory");
                 }
