@@ -342,9 +342,12 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.VolumesReceived
             VolumeReceived newVolume = _volumesReceivedExecution.GetVolume(serviceNumber, volumeNumber, volumeReference);
             // Assumes a group already exists for the service number; if none matches, AddChild
             // throws on null.
-            var currentGroup = GroupedVolumes.FirstOrDefault(g => g.Id == serviceNumber);
-            currentGroup.AddChild(newVolume);
-            currentGroup.Volumes = _volumesReceivedExecution.GetGroupVolumeInfo(serviceNumber);
+            this.InvokeOnMainThread(() =>
+            {
+                var currentGroup = GroupedVolumes.FirstOrDefault(g => g.Id == serviceNumber);
+                currentGroup.AddChild(newVolume);
+                currentGroup.Volumes = _volumesReceivedExecution.GetGroupVolumeInfo(serviceNumber);
+            }, true);
 
         }
 
