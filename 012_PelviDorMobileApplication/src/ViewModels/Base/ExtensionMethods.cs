@@ -47,11 +47,11 @@ namespace PelviDor.Mobile.Application.ViewModels.Base
                     message = TextSource.GetText("Message_Error_Common_TMAppVersionObsolete");
                     break;
                 case TerminalValidationEnum.NotWorkingTime:
-                    // The schedule parameter is split on '|'; with two or more parts the fourth
-                    // part is used, so the value must have at least four parts or indexing throws.
-                    // With a single part that part is shown as is.
+                    // The schedule parameter is split on '|'; with four or more parts the fourth
+                    // part is used.
+                    // With fewer parts the first part is shown as is.
                     var tmRange = (await parametersManager.GetTypedValueAsync<string>(ParametersEnum.TMSWorkingSchedule)).Split(new [] { '|' });
-                    message = tmRange.Length > 1 ? tmRange[3] : tmRange[0];
+                    message = tmRange.Length > 3 ? tmRange[3] : tmRange[0];
                     break;
                 case TerminalValidationEnum.NotAuthorized:
                 case TerminalValidationEnum.NotRegistered:
