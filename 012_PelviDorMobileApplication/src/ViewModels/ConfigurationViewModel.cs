@@ -301,9 +301,9 @@ namespace PelviDor.Mobile.Application.ViewModels
                 {
                     // Only the first child of the first group is compared, so this relies on the
                     // channel setting always being listed first. The stored Value is compared with
-                    // the Value of the option chosen in the list, and the question is only asked
+                    // the Key of the option chosen in the list, and the question is only asked
                     // when they differ.
-                    if (Configurations[0].ChildrenAsObservable[0].Value != ((ConfigurationListModel)Configurations[0].ChildrenAsObservable[0]).SelectedOption.Value)
+                    if (Configurations[0].ChildrenAsObservable[0].Value != ((ConfigurationListModel)Configurations[0].ChildrenAsObservable[0]).SelectedOption.Key)
                     {
                         if (((NotificationQuestionAnswerResult)await NotificationManager.PublishGenericQuestionNotificationAsync(TextSource.GetText("Message_Question_ConfirmChangeChannel"), NotificationTwoWayAnswersGroupEnum.YesNo)).Answer == NotificationTwoWayAnswersEnum.No)
                         {
