@@ -70,6 +70,8 @@ namespace PelviDor.Mobile.Application.ViewModels
         /// </value>
         public PelviDorViewModel HostedViewModel { get; set; }
 
+        private IDisposable _hostedViewModelSubscription;
+
         /// <summary>
         /// Reuses the existing contextual menu instead of building a new one for each hosted
         /// screen.
@@ -162,7 +164,7 @@ namespace PelviDor.Mobile.Application.ViewModels
             {
                 // A weak subscription, so the host does not keep the replaced hosted view model
                 // alive.
-                HostedViewModel.WeakSubscribe(OnHostedViewModelPropertyChanged);
+                _hostedViewModelSubscription = HostedViewModel.WeakSubscribe(OnHostedViewModelPropertyChanged);
                 // Pushes the host's menu state down to a newly shown child.
                 HostedViewModel.IsMenuOptionsVisible = IsMenuOptionsVisible;
             }
