@@ -170,10 +170,13 @@ namespace PelviDor.Mobile.Application.ViewModels
             if (!_hasStarted)
                 await DoWorkAsync(async () =>
                 {
-                    // CloseAppAsync is awaited but the code does not return afterwards, so the
-                    // location check below still runs after the close is requested.
+                    // CloseAppAsync is awaited and the code returns afterwards, so the
+                    // location check below does not run after the close is requested.
                     if (!await EnsureGrantedPermissionsAsync())
+                    {
                         await CloseAppAsync();
+                        return;
+                    }
 
                     if (LocationPermissionService.CheckLocationPermissionStatus())
                     {
