@@ -514,7 +514,7 @@ namespace PelviDor.Mobile.Application.ViewModels.Main
                 var filterEvaluator = Mvx.IoCProvider.Resolve<IServiceExpressionEvaluator>();
                 var selectedServices = await GetVisibleFieldsAsync(false);
 
-                foreach (var filter in Filters)
+                foreach (var filter in Filters ?? Enumerable.Empty<ServiceListFieldFilter>())
                 {
                     if (!string.IsNullOrEmpty(filter.Value))
                     {
