@@ -274,7 +274,7 @@ namespace PelviDor.Mobile.Application.ViewModels
                             config.Settings = config.Settings.OrderBy(a => a.Order).ToList();
                         }
 
-                        if (config != null)
+                        if (config?.Settings != null)
                         {
                             foreach (var item in config.Settings)
                             {
@@ -309,9 +309,9 @@ namespace PelviDor.Mobile.Application.ViewModels
                     {
                         ServiceTypes = new ObservableCollection<MainItemFilteredListViewModel>(tempItems);
                         // CurrentServiceType is set before the index is reset to 0. Its setter
-                        // logs the page switch, which reads ListDefinition, so this must be
-                        // non-null. With an empty list, FirstOrDefault gives null, and a change
-                        // from a previous value to null would fail in LogChangePageAsync.
+                        // logs the page switch, which reads ListDefinition when a tab is set.
+                        // With an empty list, FirstOrDefault gives null, and no page switch is
+                        // logged.
                         CurrentServiceType = ServiceTypes.FirstOrDefault();
                         RaiseExistServicesProperties();
                         SelectedServiceTypeIndex = 0;
@@ -362,9 +362,13 @@ namespace PelviDor.Mobile.Application.ViewModels
 
         public async Task ForceServicesAsync(string listId)
         {
-            // If no list matches listId, IndexOf(null) gives -1 and the indexer throws. The match
+            // If no list matches listId, IndexOf(null) gives -1 and nothing is changed. The match
             // ignores case.
             int serviceIndex = ServiceTypes.IndexOf(ServiceTypes.FirstOrDefault(i => i.ListDefinition.Id.Equals(listId, StringComparison.OrdinalIgnoreCase)));
+            if (serviceIndex < 0)
+            {
+                return;
+            }
             CurrentServiceType = ServiceTypes[serviceIndex];
             // The message carries the index so views can switch tabs. The page is then stored as
             // the last one opened.
@@ -410,9 +414,8 @@ namespace PelviDor.Mobile.Application.ViewModels
 
         private async void OnConfirmServiceVisibleFields()
         {
-            // When SelectedServiceType is null, the awaited expression is a null Task, and
-            // awaiting it throws a NullReferenceException.
-            await SelectedServiceType?.SetVisibleFieldsAsync();
+            // When SelectedServiceType is null, a completed task is awaited instead.
+            await (SelectedServiceType?.SetVisibleFieldsAsync() ?? Task.CompletedTask);
         }
 
         /// <summary>
@@ -508,8 +511,12 @@ namespace PelviDor.Mobile.Application.ViewModels
         
 		private Task LogChangePageAsync()
 		{
-			// Throws if CurrentServiceType is null. The returned task is not awaited by the
+			// Nothing is logged if CurrentServiceType is null. The returned task is not awaited by the
 			// setter, so failures are not observed there.
+			if (CurrentServiceType == null)
+			{
+				return Task.CompletedTask;
+			}
 			return AnalyticsManager.ViewSwitchedAsync(Parent, CurrentServiceType.ListDefinition.AnalyticsId);
 		}
 
