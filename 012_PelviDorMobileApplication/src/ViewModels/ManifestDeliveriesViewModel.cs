@@ -430,32 +430,36 @@ namespace PelviDor.Mobile.Application.ViewModels
         private void AddDelivery(string barcode, bool showNotification, bool manualRead)
         {
             // The work runs in the background, so the caller returns before validation and
-            // insertion finish. Reading BarcodeValid after the await relies on
-            // ValidateBarcodeAsync having just set it for this barcode.
+            // insertion finish. Validity is decided for this barcode itself rather than read
+            // back from the shared BarcodeValid flag.
             Task.Run(async () =>
             {
                 await ValidateBarcodeAsync(barcode, showNotification);
 
-                if (BarcodeValid)
+                if (!string.IsNullOrEmpty(barcode) && ServiceBarcodeLogic.Instance.ValidateManifestDelivery(barcode))
                 {
                     // Duplicates are checked by the service number taken from the barcode, not by
                     // the raw barcode text.
                     var serviceNumber = ServiceBarcodeLogic.Instance.GetServiceNumber(barcode);
-                    //no permitimos tener en la lista 2 veces la misma barra
-                    if (Deliveries.Count(a => a.ServiceNumber == serviceNumber) > 0)
-                    {
-                        Device.PlaySound(SoundTypeEnum.Ok);
-                        await NotificationManager.DelayedPublishAsync(new NotificationGenericMessage(this, TextSource.GetText("Common_Notification_RepeatedBarcode")), "DEFAULT", true);
-                        BarcodeValid = false;
-                        return;
-                    }
 
-                    Device.PlaySound(SoundTypeEnum.Tap);
-
-                    // Deliveries is a bound ObservableCollection, so it is changed on the main
-                    // thread, not on the Task.Run worker.
+                    // Deliveries is a bound ObservableCollection, so it is checked and changed on
+                    // the main thread, not on the Task.Run worker.
                     InvokeOnMainThread(() =>
                     {
+                        //no permitimos tener en la lista 2 veces la misma barra
+                        if (Deliveries.Count(a => a.ServiceNumber == serviceNumber) > 0)
+                        {
+                            BarcodeValid = false;
+                            Task.Run(async () =>
+                            {
+                                Device.PlaySound(SoundTypeEnum.Ok);
+                                await NotificationManager.DelayedPublishAsync(new NotificationGenericMessage(this, TextSource.GetText("Common_Notification_RepeatedBarcode")), "DEFAULT", true);
+                            });
+                            return;
+                        }
+
+                        Device.PlaySound(SoundTypeEnum.Tap);
+
                         if (Deliveries.Count() == 0)
                         {
                             // The first delivery in the list gets true and the current UTC time.
