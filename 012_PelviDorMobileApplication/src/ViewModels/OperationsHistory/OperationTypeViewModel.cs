@@ -147,9 +147,10 @@ namespace PelviDor.Mobile.Application.ViewModels.OperationsHistory
                             AllOperations.Where(
                                 a => a.ChildrenAsObservable
                                     .SafeAny(b => b.Detail.StartsWith(Filter)))
+                            .Select(a => new OperationTypeGroupItem(a.Id, a.Title, a.ChildrenAsObservable, a.Order, a.Icon) { IsExpanded = a.IsExpanded })
                             .ToArray());
-                    // This mutates the shared group objects, so their children stay filtered until
-                    // ApplyFilter runs again with an empty Filter.
+                    // The kept groups are copies, so filtering their children leaves the groups of
+                    // AllOperations whole for the next filter or an empty one.
                     operations.SafeForEach(a => a.ApplyFilter(Filter));
                 }
 
