@@ -299,7 +299,7 @@ private async void OnPageSelected(int pageIndex)
 			await LoadSelectedOperationTypesAsync();
 		}
 		// The page reloads with the current selection and with the amounts-only flag.
-		CurrentPage.LoadOperations(useSelectedOperationTypes: false, operationsTypesList: SelectedOperationsTypes.Select(a => a.Type).ToList(), justOneAmount: ShowOnlyAmountsModeEnabled);
+		CurrentPage.LoadOperations(useSelectedOperationTypes: CurrentPage.OperationType.Key == OperationTypesViewEnum.SpecialOperationsWithDayMenu && SelectedOperationsTypes.Count() > 0, operationsTypesList: SelectedOperationsTypes.Select(a => a.Type).ToList(), justOneAmount: ShowOnlyAmountsModeEnabled);
 	}
 
 
