@@ -252,9 +252,9 @@ namespace PelviDor.Mobile.Application.ViewModels
         {
             await base.OnSubmitResultAsync(submitMessage);
 
-            if (submitMessage.Result == SubmitResultEnum.Successful)
+            if (submitMessage.Result != SubmitResultEnum.Successful && submitMessage.Result != SubmitResultEnum.MissingFiles && submitMessage.Result != SubmitResultEnum.RequireSignature && submitMessage.Result != SubmitResultEnum.NothingToSubmit)
             {
-                // After a result reported as Successful, the message is published as an error
+                // After an error result, the message is published as an error
                 // popup on the "DEFAULT" channel instead of navigating away.
                 await NotificationManager.PublishAsync(new NotificationGenericMessage(this, submitMessage.Message, NotificationModeEnum.ClosePopup, NotificationSeverityEnum.Error), "DEFAULT");
             }
