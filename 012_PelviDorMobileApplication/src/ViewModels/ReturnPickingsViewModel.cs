@@ -343,6 +343,11 @@ namespace PelviDor.Mobile.Application.ViewModels
                     {
                         this.AddToUnPickedGroup(returnToUpdate);
                     }
+                    // Wait until the group changes queued on the main thread have run, so the next
+                    // notification sees any group created by this one.
+                    var mainThreadFlushed = new TaskCompletionSource<bool>();
+                    InvokeOnMainThread(() => mainThreadFlushed.TrySetResult(true));
+                    await mainThreadFlushed.Task;
                     await this.RaisePropertyChanged(() => PageSubTitle);
                 }
                 finally
