@@ -140,7 +140,7 @@ namespace PelviDor.Mobile.Application.ViewModels.RouteDetails
 
             set
             {
-                if (this._efectiveValue != value)
+                if (this._efectiveValue != value * 5)
                 {
                     if (Convert.ToInt32(value) == 0)
                     {
