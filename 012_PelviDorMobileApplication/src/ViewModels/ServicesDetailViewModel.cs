@@ -365,7 +365,8 @@ namespace PelviDor.Mobile.Application.ViewModels
 				}
 				// Volume management is read only from the first service's setting, and that
 				// setting then applies to all pages.
-				var volumesManagement = await ServicesDetailPresentation.SafeFirstOrDefault().Service.GetVolumesManagement();
+				var firstService = ServicesDetailPresentation.SafeFirstOrDefault()?.Service;
+				var volumesManagement = firstService is null ? (VolumesManagementEnum?)null : await firstService.GetVolumesManagement();
 				HasVolumeManagement = volumesManagement == VolumesManagementEnum.Active;
 
 				// The page index is reset before the list is rebuilt, so the first page shows
@@ -665,13 +666,12 @@ namespace PelviDor.Mobile.Application.ViewModels
 		{
 			await base.OnSubmitResultAsync(submitMessage);
 
-			// This case shows the error and then still falls through to the valorization
-			// navigation below.
+			// This case shows the error and stays on this screen without navigating.
 			if (submitMessage.Result == SubmitResultEnum.CheckPendingServicesGoBack)
 			{
 				await this.PublishErrorNotificationAsync((submitMessage.Message));
 			}
-			if (submitMessage.Result == SubmitResultEnum.GotoPreCheckList)
+			else if (submitMessage.Result == SubmitResultEnum.GotoPreCheckList)
 			{
 				await this.NavigateAsync<PreCheckListViewModel, PreCheckListParameters>(
 					new PreCheckListParameters { Mode  = this.Mode });
