@@ -119,9 +119,8 @@ namespace PelviDor.Mobile.Application.ViewModels
             // Only staff whose ValidUntil date is today or later are offered; times of day are
             // ignored on both sides.
             Users = new ObservableCollection<Credentials>(TempUsers.SafeWhere(a => a.ValidUntil.Date >= DateTime.Now.GetCurrentDateTime().Date));
-            // Throws if the logged user is absent from the filtered list, since Names is read from
-            // the default result.
-            string dest = Users.SafeFirstOrDefault(a => a.Username == LoggedUser.User.Username).Names;
+            // If the logged user is absent from the filtered list, the name part is left empty.
+            string dest = Users.SafeFirstOrDefault(a => a.Username == LoggedUser.User.Username)?.Names;
             // The zero-padded five-digit prefix is what submit and detail loading cut back out
             // with Substring(0, 5), so this format and those calls must change together.
             TaskUserID = string.Format("{0:00000}-{1}", Convert.ToInt32(LoggedUser.User.UserID), dest );
