@@ -62,6 +62,7 @@ namespace PelviDor.Mobile.Application.ViewModels
         public TaskNewViewModel(IServicesFacade servicesFacade) : base(servicesFacade)
         {
             _bodyLostFocusCommand = new MvxCommand(OnBodyLostFocus);
+            _subjectLostFocusCommand = new MvxCommand(OnSubjectLostFocus);
         }
 
         #endregion
@@ -240,6 +241,11 @@ namespace PelviDor.Mobile.Application.ViewModels
             SubjectHasFocus = true;
         }
 
+        private void OnSubjectLostFocus()
+        {
+            SubjectHasFocus = false;
+        }
+
         #endregion
 
         #region --- Base Members ---
@@ -262,9 +268,9 @@ namespace PelviDor.Mobile.Application.ViewModels
             // expires today is still listed.
             Users = new ObservableCollection<Credentials>(users.SafeWhere(a => a.ValidUntil.Date >= DateTime.Now.GetCurrentDateTime().Date)); //sacar caducados
 
-            // Reads Names straight off the result, so this throws if the logged user is not among
-            // the valid credentials of the store.
-            var tmpUser = Users.SafeFirstOrDefault(a => a.Username == LoggedUser.User.Username).Names; 
+            // Reads Names off the result, leaving it null if the logged user is not among the
+            // valid credentials of the store.
+            var tmpUser = Users.SafeFirstOrDefault(a => a.Username == LoggedUser.User.Username)?.Names; 
 
             // The assignee is encoded as a five-digit zero-padded id, a dash, then the name. For
             // example, id 42 and "Ana" give "00042-Ana". Submission later takes the first five
