@@ -219,9 +219,8 @@ namespace PelviDor.Mobile.Application.ViewModels
                 // Rerunning Initialize reloads the data. The current page is then marked read and
                 // its list refreshed, in that order.
                 await Initialize();
-                // When CurrentPage is null, the conditional produces a null task, and awaiting it
-                // throws.
-                await CurrentPage?.MarkAllAsReadAsync();
+                // When CurrentPage is null, there is no page to mark as read.
+                if (CurrentPage != null) await CurrentPage.MarkAllAsReadAsync();
                 CurrentPage?.UpdateSubsetList();
             }, TextSource.GetText(I18N.Message_Busy_Loading));
         }
