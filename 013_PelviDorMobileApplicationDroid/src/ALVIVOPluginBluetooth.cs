@@ -142,15 +142,27 @@ namespace PelviDor.Mobile.Application.Droid
 						// Discovery slows and can break RFCOMM connects, so it is cancelled first.
 						bluetoothAdapter.CancelDiscovery();
 
-						using (var socket = bluetoothDevice.CreateRfcommSocketToServiceRecord(UUID.FromString(serviceUUID)))
+						// A socket whose connect failed is closed, so every attempt uses a fresh socket.
+						for (var attempt = 0; ; attempt++)
 						{
-							await ConnectSocketAsync(socket, maxNumberOfRetries, delayBetweenRetries);
+							using (var socket = bluetoothDevice.CreateRfcommSocketToServiceRecord(UUID.FromString(serviceUUID)))
+							{
+								try
+								{
+									await ConnectSocketAsync(socket, 0, delayBetweenRetries);
 
-							// Read before Close so the result reflects the connect attempt.
-							var isConnected = socket.IsConnected;
-							socket.Close();
+									// Read before Close so the result reflects the connect attempt.
+									var isConnected = socket.IsConnected;
+									socket.Close();
 
-							return isConnected;
+									return isConnected;
+								}
+								catch (Exception) when (attempt < maxNumberOfRetries)
+								{
+								}
+							}
+
+							await Task.Delay(delayBetweenRetries ?? new TimeSpan(0, 0, 0, 0, 150));
 						}
 					}
 				}
