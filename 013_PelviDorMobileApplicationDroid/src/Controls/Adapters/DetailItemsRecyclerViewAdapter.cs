@@ -146,7 +146,7 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Adapters
                 }
             }
 
-            return Resource.Layout.card_detail_item_string_text;
+            return ALVIVODetailItemTypeText;
         }
 
         override protected View InflateViewForHolder(ViewGroup parent, int viewType, IMvxAndroidBindingContext bindingContext)
