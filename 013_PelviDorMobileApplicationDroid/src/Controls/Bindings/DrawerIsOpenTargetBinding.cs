@@ -25,7 +25,7 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Bindings
 			_drawerLayout.DrawerOpened += _drawerLayout_DrawerOpened;
 		}
 
-		public override MvxBindingMode DefaultMode => MvxBindingMode.OneWay;
+		public override MvxBindingMode DefaultMode => MvxBindingMode.TwoWay;
 
 		private void _drawerLayout_DrawerOpened(object sender, DrawerLayout.DrawerOpenedEventArgs e)
         {
