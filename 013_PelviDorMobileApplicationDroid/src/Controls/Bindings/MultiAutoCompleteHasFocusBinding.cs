@@ -24,7 +24,7 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Bindings
 
         public override Type TargetType => typeof(bool);
 
-        public override MvxBindingMode DefaultMode => MvxBindingMode.OneWay;
+        public override MvxBindingMode DefaultMode => MvxBindingMode.OneWayToSource;
 
         protected override void SetValueImpl(object target, object value)
         {
