@@ -7,8 +7,8 @@ using MvvmCross.Platforms.Android.Binding.Target;
 namespace PelviDor.Mobile.Application.Droid.Controls.Bindings
 {
     /// <summary>
-    /// Links the selected stop on the planned-route map to the view model; it is OneWay by default,
-    /// but selections on the map are still raised through OnSelectMark.
+    /// Links the selected stop on the planned-route map to the view model; it is TwoWay by default,
+    /// so selections on the map are raised through OnSelectMark.
     /// </summary>
     public class PlannedRouteMapViewSelectedItemBinding : MvxAndroidTargetBinding
     {
@@ -20,7 +20,7 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Bindings
 
         public override Type TargetType => typeof(StopPoint);
 
-        public override MvxBindingMode DefaultMode => MvxBindingMode.OneWay;
+        public override MvxBindingMode DefaultMode => MvxBindingMode.TwoWay;
 
         protected override void SetValueImpl(object target, object value)
         {
