@@ -1,5 +1,6 @@
 using Android.Text;
 using Android.Widget;
+using MvvmCross.Binding;
 using MvvmCross.Platforms.Android.Binding.Target;
 using MvvmCross.Platforms.Android.WeakSubscription;
 using System;
@@ -19,6 +20,8 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Bindings
         }
 
         public override Type TargetType => typeof(string);
+
+        public override MvxBindingMode DefaultMode => MvxBindingMode.TwoWay;
 
         MvxAndroidTargetEventSubscription<TextView, AfterTextChangedEventArgs> _subscription;
 
