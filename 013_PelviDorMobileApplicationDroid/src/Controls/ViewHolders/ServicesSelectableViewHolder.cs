@@ -44,7 +44,10 @@ namespace PelviDor.Mobile.Application.Droid.Controls.ViewHolders
 
             private void ServiceInfoRecyclerView_Touch(object sender, View.TouchEventArgs e)
             {
-                ExecuteCommand();
+                if (e.Event != null && e.Event.ActionMasked == MotionEventActions.Up)
+                {
+                    ExecuteCommand();
+                }
             }
 
             private void ServiceInfoRecyclerView_Click(object sender, EventArgs e)
@@ -75,7 +78,10 @@ namespace PelviDor.Mobile.Application.Droid.Controls.ViewHolders
             /// </summary>
             public void OnTouchEvent(RecyclerView recyclerView, MotionEvent @event)
             {
-                ExecuteCommand();
+                if (@event != null && @event.ActionMasked == MotionEventActions.Up)
+                {
+                    ExecuteCommand();
+                }
             }
 
             /// <summary>
