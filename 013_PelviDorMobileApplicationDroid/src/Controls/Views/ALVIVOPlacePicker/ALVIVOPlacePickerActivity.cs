@@ -238,10 +238,7 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views.ALVIVOPlacePicker
 
         public void BindPlaces(List<Place> places)
         {
-            if (_placeAdapter == null)
-            {
-                _placeAdapter = new PlacePickerAdapter(places, _placePickerRecyclerView, this);
-            }
+            _placeAdapter = new PlacePickerAdapter(places, _placePickerRecyclerView, this);
             _placePickerRecyclerView.SetAdapter(_placeAdapter);
 
             // Clear removes the previous pins before the new set is added, so pins never pile up
@@ -318,7 +315,7 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views.ALVIVOPlacePicker
                     locationResult.AddOnSuccessListener(this);
                 }
             }
-            catch (System.Security.SecurityException e)
+            catch (Java.Lang.SecurityException e)
             {
                 PelviDor.Mobile.Libraries.Logging.LoggingManager.Instance.ErrorAsync(e);
             }
