@@ -102,7 +102,7 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views.ALVIVOPlacePicker.Aux
                 {
                     var photoMetaData = new PhotoMetadataBuilder()
                         .A(photo.Photo_Reference)
-                        .SetAttributions(photo.Html_Attributions.ToString())
+                        .SetAttributions(string.Join(", ", photo.Html_Attributions))
                         .SetHeight(photo.Height)
                         .SetWidth(photo.Width)
                         .Build();
