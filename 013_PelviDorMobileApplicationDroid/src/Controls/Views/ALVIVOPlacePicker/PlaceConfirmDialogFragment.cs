@@ -17,6 +17,7 @@ using MvvmCross.Platforms.Android;
 using System;
 using System.Text;
 using System.Linq;
+using System.Globalization;
 using Android.Util;
 using Google.Places;
 using Java.Net;
@@ -137,7 +138,7 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views.ALVIVOPlacePicker
 
                 if (!PlacesApi.IsInitialized)
                 {
-                    PlacesApi.Initialize(_context, "YOUR_GOOGLE_PLACES_API_KEY");
+                    PlacesApi.Initialize(_context, _googleApiKey);
                 }
 
                 var placeRepository = new PlaceRepository(
@@ -160,7 +161,7 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views.ALVIVOPlacePicker
         /// </summary>
         private string GetFinalMapUrl()
         {
-            return string.Format("https://maps.googleapis.com/maps/api/staticmap?size=" + 640 + "x" + 320 +
+            return string.Format(CultureInfo.InvariantCulture, "https://maps.googleapis.com/maps/api/staticmap?size=" + 640 + "x" + 320 +
                 "&markers=color:red|{0:0.000000},{1:0.000000}&key=" +
                 _googleApiKey, _place.LatLng.Latitude, _place.LatLng.Longitude);
         }
