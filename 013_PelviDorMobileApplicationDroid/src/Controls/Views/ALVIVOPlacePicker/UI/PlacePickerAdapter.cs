@@ -84,6 +84,10 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views.ALVIVOPlacePicker.UI
         private void Place_Click(object sender, EventArgs e)
         {
             var position = _recyclerView.GetChildAdapterPosition((View)sender);
+            if (position == RecyclerView.NoPosition)
+            {
+                return;
+            }
             var place = _places[position];
             _alviVoPlacePickerActivity.ShowConfirmPlacePopup(place);
         }
