@@ -41,8 +41,8 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views
 
                         var latestStartRange = texts[0].Length;
 
-                        ss.SetSpan(new TextAppearanceSpan(Context, ResourceALVIVO.Style.ConfirmRoutePlace_TextDateCommit), 0, latestStartRange - 1, SpanTypes.ExclusiveExclusive);
-                        ss.SetSpan(new TextAppearanceSpan(Context, ResourceALVIVO.Style._normalSpanPrimaryDark), latestStartRange, textCompose.Length - 1, SpanTypes.ExclusiveExclusive);
+                        ss.SetSpan(new TextAppearanceSpan(Context, ResourceALVIVO.Style.ConfirmRoutePlace_TextDateCommit), 0, latestStartRange, SpanTypes.ExclusiveExclusive);
+                        ss.SetSpan(new TextAppearanceSpan(Context, ResourceALVIVO.Style._normalSpanPrimaryDark), latestStartRange, textCompose.Length, SpanTypes.ExclusiveExclusive);
 
                         // This raises TextChanged again. The joined text has no '&', so that pass
                         // changes nothing and the handler does not loop.
