@@ -51,6 +51,15 @@ namespace PelviDor.Mobile.Application
             {
                 string[] permissions = { Android.Manifest.Permission.AccessFineLocation, Android.Manifest.Permission.AccessCoarseLocation, Android.Manifest.Permission.AccessBackgroundLocation };
 
+                // From Android 11 background location is asked for on its own, once foreground location is granted.
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.R &&
+                    (int)currentActivity.Activity.ApplicationContext.ApplicationInfo.TargetSdkVersion >= (int)BuildVersionCodes.R)
+                {
+                    permissions = EasyPermissions.HasPermissions(currentActivity.Activity, new[] { Android.Manifest.Permission.AccessFineLocation, Android.Manifest.Permission.AccessCoarseLocation })
+                        ? new[] { Android.Manifest.Permission.AccessBackgroundLocation }
+                        : new[] { Android.Manifest.Permission.AccessFineLocation, Android.Manifest.Permission.AccessCoarseLocation };
+                }
+
                 // Request code 2 comes back in the permission result callback and identifies this
                 // request there.
                 permissionRequest = new PermissionRequest.Builder(currentActivity.Activity, _requestLocationCode, permissions)
