@@ -240,7 +240,15 @@ namespace Firebase.Messaging
             {
                 var service = (FirebaseMessagingService)Activator.CreateInstance(type, true);
                 service.OnCreate();
-                service.OnMessageReceived(message);
+                // Firebase calls OnMessageReceived on a worker thread of its own, while the app's
+                // main thread goes on running what is posted to it.
+                var received = System.Threading.Tasks.Task.Run(() => service.OnMessageReceived(message));
+                while (!received.IsCompleted)
+                {
+                    Android.OS.Looper.MainLooper?.RunPending();
+                    System.Threading.Thread.Sleep(10);
+                }
+                received.GetAwaiter().GetResult();
                 service.OnDestroy();
                 count++;
             }

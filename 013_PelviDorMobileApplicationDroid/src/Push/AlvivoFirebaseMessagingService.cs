@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Media;
@@ -46,7 +47,12 @@ namespace PelviDor.Mobile.Application.Droid.Push
 
         #region Event Implementation
 
-        public override async void OnMessageReceived(RemoteMessage message)
+        public override void OnMessageReceived(RemoteMessage message)
+        {
+            Task.Run(() => HandleMessageAsync(message)).Wait();
+        }
+
+        private async Task HandleMessageAsync(RemoteMessage message)
         {
             try
             {
