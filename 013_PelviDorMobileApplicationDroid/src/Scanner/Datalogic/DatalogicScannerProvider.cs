@@ -77,9 +77,9 @@ namespace PelviDor.Mobile.Application.Droid.Scanner.Datalogic
         {
             get
             {
-                // Unlike the Unitech provider, this uses the top activity. Registration and
-                // unregistration each use whichever activity is on top at that moment, and a null
-                // activity makes these calls throw.
+                // Unlike the Unitech provider, this uses the top activity. The receiver is
+                // registered and unregistered on its application context, so a change of top
+                // activity in between does not matter; a null activity makes these calls throw.
                 IMvxAndroidCurrentTopActivity androidCurrentTopActivity = Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>();
                 return androidCurrentTopActivity.Activity;
             }
@@ -427,8 +427,8 @@ namespace PelviDor.Mobile.Application.Droid.Scanner.Datalogic
 
             try
             {
-                var barcodeString = broadcastReceiverIntent.GetStringExtra("com.datalogic.decode.intentwedge.barcode_string");
-                var barcodeType = broadcastReceiverIntent.GetStringExtra("com.datalogic.decode.intentwedge.barcode_type");
+                var barcodeString = broadcastReceiverIntent.GetStringExtra(this.DecodeIntentExtraBarcodeString);
+                var barcodeType = broadcastReceiverIntent.GetStringExtra(this.DecodeIntentExtraBarcodeType);
 
                 // Only newline characters are stripped from both ends. A missing string or type
                 // extra throws here, and the error reaches the listener as a scan error.
@@ -462,7 +462,7 @@ namespace PelviDor.Mobile.Application.Droid.Scanner.Datalogic
                 // ConfigureAsync sets the same action and category on the intent wedge.
                 scannerDataBroadcastIntentFilter.AddCategory(this.BroadcastReceiverCategory);
 
-                CurrentContext.RegisterReceiver(_scannerDataBroadcastReceiver, scannerDataBroadcastIntentFilter);
+                CurrentContext.ApplicationContext.RegisterReceiver(_scannerDataBroadcastReceiver, scannerDataBroadcastIntentFilter);
             }
         }
 
@@ -477,7 +477,7 @@ namespace PelviDor.Mobile.Application.Droid.Scanner.Datalogic
                 {
                     // UnregisterReceiver throws if the receiver is not registered here. The
                     // surrounding catch makes a repeated disable a no-op.
-                    CurrentContext.UnregisterReceiver(_scannerDataBroadcastReceiver);
+                    CurrentContext.ApplicationContext.UnregisterReceiver(_scannerDataBroadcastReceiver);
                     _scannerDataBroadcastReceiver.Dispose();
                 }
             }
