@@ -79,7 +79,9 @@ namespace PelviDor.Mobile.Application.Droid.Scanner
 			// has a target.
 			EnsureSdkManagerIsInitialized();
 
-            // This goes to the listener directly and leaves _triggerStateOn unchanged.
+            // This goes to the listener directly and clears _triggerStateOn so a pending rearm keeps
+            // the reader off.
+            _triggerStateOn = false;
             _scannerManager.ToggleBarcodeReader(false);
             return Task.FromResult(true);
 		}
@@ -116,6 +118,7 @@ namespace PelviDor.Mobile.Application.Droid.Scanner
 
 		public override Task ScanContinuouslyAsync(TimeSpan delayBetweenScans)
 		{
+			DelayBetweenScans = delayBetweenScans;
 			ToggleBarcodeReader(true, true);
 			return Task.FromResult(true);
 		}
@@ -151,7 +154,10 @@ namespace PelviDor.Mobile.Application.Droid.Scanner
                 {
                     // Uses the state at rearm time, so stopping during the delay keeps the reader
                     // off.
-                    this.ToggleBarcodeReader(_triggerStateOn, true);
+                    if (_scannerManager != null)
+                    {
+                        this.ToggleBarcodeReader(_triggerStateOn, true);
+                    }
                 }, (long)DelayBetweenScans.TotalMilliseconds);
 
             }
