@@ -486,7 +486,10 @@ namespace PelviDor.Mobile.Application.Droid.Scanner.Unitech
                 {
                     // ScanAsync restarts the timeout. In continuous mode, the timer only fires
                     // after a full timeout with no reads.
-                    ScanAsync();
+                    if (_hasOngoingScan == true)
+                    {
+                        ScanAsync();
+                    }
                 }, (long)DelayBetweenScansInContinuousMode.TotalMilliseconds);
             }
             else
@@ -539,6 +542,15 @@ namespace PelviDor.Mobile.Application.Droid.Scanner.Unitech
                     // Disposing clears the receiver's provider reference and zeroes its Handle.
                     // The next CreateScannerBroadcastReceiver therefore builds a new one.
                     _scannerDataBroadcastReceiver.Dispose();
+                }
+            }
+            catch (Exception) { }
+            try
+            {
+                if (_scannerDataTypeBroadcastReceiver != null)
+                {
+                    CurrentContext.UnregisterReceiver(_scannerDataTypeBroadcastReceiver);
+                    _scannerDataTypeBroadcastReceiver.Dispose();
                 }
             }
             catch (Exception) { }
