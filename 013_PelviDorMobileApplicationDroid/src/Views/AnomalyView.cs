@@ -41,10 +41,6 @@ namespace PelviDor.Mobile.Application.Droid.Views
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            // Subscribes on every view creation, before the base call, so scans arriving while the
-            // view is rebuilt still reach the handler.
-            NotificationManager.Subscribe<NotificationDetailItemBarcodeReceivedMessage>(OnDetailItemBarcodeReceived);
-
             var view = base.OnCreateView(inflater, container, savedInstanceState);
             _recyclerView = view.FindViewById<MvxRecyclerView>(Resource.Id.RVDeliveryList);
             if (_recyclerView != null)
@@ -62,6 +58,7 @@ namespace PelviDor.Mobile.Application.Droid.Views
             #region DetailItemList
             SubscribeEvent<NotificationShowDetailItemListOptions>(OnNotificationShowDetailItemListOptions);
             SubscribeEvent<NotificationDetailItemListSelectedMessage>(OnDetailItemListSelected);
+            SubscribeEvent<NotificationDetailItemBarcodeReceivedMessage>(OnDetailItemBarcodeReceived);
             #endregion
         }
 
