@@ -200,7 +200,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
 			// Sino se ha enviado nombre de bottom view o no existe la vista, aseguramos que no se muestra el bottomSheet
 			if (_bottomSheetLayout != null)
 			{
-				for(var i = 0; i < _bottomSheetLayout.ChildCount; i++)
+				for(var i = _bottomSheetLayout.ChildCount - 1; i >= 0; i--)
 				{
 					if (_bottomSheetLayout.GetChildAt(i) != null)
 					{
@@ -221,7 +221,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
 			_bottomSheetLayout = FindViewById<LinearLayout>(Resource.Id.bottomSheetLayout);
 			if (_bottomSheetLayout != null)
 			{
-				for (var i = 0; i < _bottomSheetLayout.ChildCount; i++)
+				for (var i = _bottomSheetLayout.ChildCount - 1; i >= 0; i--)
 				{
 					if (_bottomSheetLayout.GetChildAt(i) != null)
 					{
