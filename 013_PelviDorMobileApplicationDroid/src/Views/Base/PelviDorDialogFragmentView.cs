@@ -40,6 +40,10 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
 		#endregion
 
 
+		protected PelviDorDialogFragmentView()
+		{
+		}
+
 		public PelviDorDialogFragmentView(TViewModel viewModel, Context context)
 		{
             this.ViewModel = viewModel;
@@ -51,7 +55,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
 			// The binding context must exist before BindingInflate is used below.
 			this.EnsureBindingContextIsSet();
 
-			var builder = new AlertDialog.Builder(this._context);
+			var builder = new AlertDialog.Builder(this._context ?? this.Activity);
 			var view = this.GetAndSetContentView();
 
 			builder.SetView(view);
