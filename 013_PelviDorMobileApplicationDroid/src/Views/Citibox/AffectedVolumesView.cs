@@ -60,8 +60,8 @@ namespace PelviDor.Mobile.Application.Droid.Views.Citibox
         {
             var view = base.OnCreateView(inflater, container, savedInstanceState);
 
-            // The dialog is built once and reused when the view is recreated, so its texts are set
-            // only at first creation.
+            // The dialog is built when the view is created and released when the view is destroyed,
+            // so its texts are set at each creation.
             if (_depositParcelBusyIndicator == null)
                 _depositParcelBusyIndicator = CreateProgressDialog();
 
@@ -73,6 +73,14 @@ namespace PelviDor.Mobile.Application.Droid.Views.Citibox
 
             return view;
         }
+
+        public override void OnDestroyView()
+        {
+            _depositParcelBusyIndicator?.Dismiss();
+            _depositParcelBusyIndicator = null;
+            base.OnDestroyView();
+        }
+
         protected override void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             base.OnPropertyChanged(sender, e);
