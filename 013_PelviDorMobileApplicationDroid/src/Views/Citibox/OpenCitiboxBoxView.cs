@@ -76,7 +76,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.Citibox
         }
         public bool OnKey(IDialogInterface dialog, [GeneratedEnum] Keycode keyCode, KeyEvent e)
         {
-            if (keyCode == Keycode.Back)
+            if (keyCode == Keycode.Back && e.Action == KeyEventActions.Up)
             {
                 ((OpenCitiboxBoxViewModel)this.ViewModel).CloseCurrent();
             }
