@@ -111,6 +111,11 @@ namespace PelviDor.Mobile.Application.Droid.Views
             // instead.
             base.OnCreate(bundle);
 
+            // Created before the first await; OnResume registers these receivers,
+            // so they must exist before the first resume.
+            NotificationSwipeReceiver = new NotificationSwipeReceiver();
+            NotificationReadAllReceiver = new NotificationReadAllReceiver();
+
             //Push notifications for g3 app
             string content = "";
             if (Intent.Extras != null && Intent.Extras.ContainsKey(CONTENT_KEY))
@@ -140,15 +145,11 @@ namespace PelviDor.Mobile.Application.Droid.Views
             ReadAllInfo = ACTION_READ_ALL == Intent.Action;
             if (ReadAllInfo)
             {
-                // Not awaited, so the read-all work overlaps with the rest of OnCreate and runs
-                // again in OnResume while ReadAllInfo is still set.
+                // Not awaited, so the read-all work overlaps with the rest of OnCreate; the flag
+                // is cleared so OnResume does not run it again.
+                ReadAllInfo = false;
                 OnPushNotificationReadAllActionClickAsync();
             }
-
-            // Created only after the intent has been handled; OnResume registers these receivers,
-            // so they must exist before the first resume.
-            NotificationSwipeReceiver = new NotificationSwipeReceiver();
-            NotificationReadAllReceiver = new NotificationReadAllReceiver();
         }
 
         protected override void OnNewIntent(Intent intent)
@@ -238,10 +239,11 @@ namespace PelviDor.Mobile.Application.Droid.Views
                 PushNotificationContent = string.Empty;
             }
 
-            // Also runs after the g3 branch. Because ReadAllInfo is never reset here, it repeats
-            // on every resume until a new intent clears it.
+            // Also runs after the g3 branch. ReadAllInfo is reset first, so the work runs once
+            // per read-all intent.
             if (ReadAllInfo)
             {
+                ReadAllInfo = false;
                 await OnPushNotificationReadAllActionClickAsync();
             }
         }
