@@ -25,6 +25,11 @@ namespace PelviDor.Mobile.Application.Droid.Views
     [Activity(Theme = "@style/AppThemeDarkActionBar")]
     public class InitializationView : AppCompatSimpleMenuActivityBase<InitializationViewModel>, EasyPermissions.IPermissionCallbacks
     {
+        /// <summary>
+        /// The request code LocationPermissionService asks for the location permissions with.
+        /// </summary>
+        private const int LocationPermissionRequestCode = 2;
+
         public override bool SubscribeBusyNotifications => false;
 
         protected override System.Reflection.FieldInfo GetPageViewFieldInfo(string pageName)
@@ -80,6 +85,10 @@ namespace PelviDor.Mobile.Application.Droid.Views
             // Permission results go to Plugin.Permissions so that its pending requests complete;
             // the EasyPermissions callbacks below decide what follows.
             PermissionsImplementation.Current.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            // Only the location request is EasyPermissions'; its callbacks would also run for
+            // Plugin.Permissions' own requests.
+            if (requestCode == LocationPermissionRequestCode)
+                EasyPermissions.OnRequestPermissionsResult(requestCode, permissions, Array.ConvertAll(grantResults, g => (int)g), this);
         }
 
         public void OnPermissionsDenied(int p0, IList<string> p1)
