@@ -51,8 +51,8 @@ namespace PelviDor.Mobile.Application.Droid.Views.Main
         #region MvvmCross Override Methods
 
         /// <summary>
-        /// Returns null when no context was passed, as after recreation through the parameterless
-        /// constructor.
+        /// Returns the base dialog when no context was passed, as after recreation through the
+        /// parameterless constructor.
         /// </summary>
         public override Dialog OnCreateDialog(Bundle savedState)
         {
@@ -104,7 +104,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.Main
                 // Create the Dialog here
                 return popupBuilder.Create();
             }
-            return null;
+            return base.OnCreateDialog(savedState);
         }
 
         #endregion MvvmCross Override Methods
