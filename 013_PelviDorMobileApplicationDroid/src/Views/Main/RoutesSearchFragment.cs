@@ -31,6 +31,10 @@ namespace PelviDor.Mobile.Application.Droid.Views.Main
 
         #region Constructors
 
+        public RoutesSearchFragment() : base()
+        {
+        }
+
         public RoutesSearchFragment(Context context) : base()
         {
             _context = context;
@@ -43,10 +47,17 @@ namespace PelviDor.Mobile.Application.Droid.Views.Main
         {
             this.EnsureBindingContextIsSet();
 
+            // Recreated through the parameterless constructor, it has no view model to filter
+            // with.
+            if (ViewModel == null)
+            {
+                return base.OnCreateDialog(savedState);
+            }
+
             var dialogView = this.BindingInflate(Resource.Layout.viewRouteFilterVisible, null);
 
             //Create pop up
-            var popupBuilder = new AlertDialog.Builder(_context);
+            var popupBuilder = new AlertDialog.Builder(_context ?? Activity);
 
             popupBuilder.SetView(dialogView);
 
