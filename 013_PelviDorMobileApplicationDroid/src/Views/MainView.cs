@@ -243,7 +243,14 @@ namespace PelviDor.Mobile.Application.Droid.Views
             // spaces in the label become '+'.
             var gmmIntentUri = Android.Net.Uri.Parse("geo:" + coordinates + "?q=" + coordinates + "(" + obj.Number.Replace(' ', '+') + ")");
             var mapIntent = new Android.Content.Intent(Android.Content.Intent.ActionView, gmmIntentUri);
-            StartActivity(mapIntent);
+            try
+            {
+                StartActivity(mapIntent);
+            }
+            catch (Android.Content.ActivityNotFoundException ex)
+            {
+                LoggingManager.Instance.ErrorAsync(ex);
+            }
 
             return Task.FromResult(true);
         }

@@ -1003,4 +1003,8 @@ namespace Android.Content
         public const int ButtonNegative = -2;
         public const int ButtonNeutral = -3;
     }
+
+    public class ActivityNotFoundException : Java.Lang.RuntimeException
+    {
+    }
 }
