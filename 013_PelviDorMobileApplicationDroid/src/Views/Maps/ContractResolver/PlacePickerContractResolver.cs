@@ -87,9 +87,8 @@ namespace PelviDor.Mobile.Application.Droid.Views.Maps.ContractResolver
             // A missing price level becomes 0, so 0 cannot be told apart from a real level of
             // zero.
             PriceLevel = place.PriceLevel != null ? (int)(place.PriceLevel.IntValue()) : 0;
-            // Convert.ToInt32 rounds the rating to an integer, e.g. 4.6 becomes 5, before it is
-            // stored in a float.
-            Rating = place.Rating != null ? Convert.ToInt32(place.Rating) : 0;
+            // The rating keeps its fractional part, e.g. 4.6 stays 4.6, when stored in a float.
+            Rating = place.Rating != null ? Convert.ToSingle(place.Rating) : 0;
             Viewport = place.Viewport;
             WebsiteUri = place.WebsiteUri;
         }
