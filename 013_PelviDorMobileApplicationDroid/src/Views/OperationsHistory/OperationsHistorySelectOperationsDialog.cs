@@ -40,6 +40,10 @@ namespace PelviDor.Mobile.Application.Droid.Views.OperationsHistory
             _context = context;
         }
 
+        public OperationsHistorySelectOperationsFragment()
+        {
+        }
+
         public override Dialog OnCreateDialog(Bundle savedState)
         {
             // The binding context must exist before BindingInflate, otherwise bindings in the
@@ -49,7 +53,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.OperationsHistory
 
 
 
-            var alertDialog = new AlertDialog.Builder(_context);
+            var alertDialog = new AlertDialog.Builder(_context ?? Activity);
             alertDialog.SetView(view);
 
             // Both buttons share one click handler, which tells them apart by view id.
