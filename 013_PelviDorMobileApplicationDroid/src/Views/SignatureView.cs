@@ -123,7 +123,7 @@ namespace PelviDor.Mobile.Application.Droid.Views
                 }
                 else
                 {
-                    DepositParcelBusyIndicator.Hide();
+                    DepositParcelBusyIndicator?.Hide();
                 }
             }
         }
