@@ -37,9 +37,9 @@ namespace PelviDor.Mobile.Business.Logic.AppCenter
                 return;
             }
 
-            // Parsing uses the current culture; a malformed part throws instead of falling back to
+            // Parsing uses the invariant culture; a malformed part throws instead of falling back to
             // defaults.
-            if (!DateTime.TryParseExact(values[0], _dateFormat, CultureInfo.CurrentCulture, DateTimeStyles.None, out var startDate))
+            if (!DateTime.TryParseExact(values[0], _dateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out var startDate))
             {
                 throw new ArgumentException($"The parameter value is invalid ({rawParam}). The 'StartDateToUpdateVersion' part is incorrectly formatted.", nameof(rawParam));
             }
@@ -50,7 +50,7 @@ namespace PelviDor.Mobile.Business.Logic.AppCenter
             // so the update is forced once it is offered.
             if (values.Length > 1)
             {
-                if (!DateTime.TryParseExact(values[1], _dateFormat, CultureInfo.CurrentCulture, DateTimeStyles.None, out var endDate))
+                if (!DateTime.TryParseExact(values[1], _dateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out var endDate))
                 {
                     throw new ArgumentException($"The parameter value is invalid ({rawParam}). The 'EndDateToForceUpdateVersion' part is incorrectly formatted.", nameof(rawParam));
                 }
