@@ -681,8 +681,15 @@ namespace PelviDor.Mobile.Business.Logic.Assignment
                 {
                     // The state is changed to Deleted before removal, so the local change is
                     // recorded while the service still exists in the list.
-                    await ServicesLocalChangesFactory.ChangeServiceStateAsync(service, ServiceStateTypeEnum.Deleted);
-                    await allServices.RemoveEntityAsync(service.RecordUID);
+                    if (service != null)
+                    {
+                        await ServicesLocalChangesFactory.ChangeServiceStateAsync(service, ServiceStateTypeEnum.Deleted);
+                        await allServices.RemoveEntityAsync(service.RecordUID);
+                    }
+                    else
+                    {
+                        service = GetEmptyService(assignment.ServiceNumber, assignment.Franchise);
+                    }
 
                     var model = new MobileOperationNonDocumentedDeletedModel
                     {
