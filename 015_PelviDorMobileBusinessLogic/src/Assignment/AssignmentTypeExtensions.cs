@@ -35,14 +35,13 @@ namespace PelviDor.Mobile.Business.Logic.Assignment
                 }
                 else
                 {
-                    // A fully assigned shipment is always reported again, but with the barcodes
-                    // already registered rather than the scanned ones.
+                    // A fully assigned shipment is always reported again, with the scanned barcodes.
                     if (assignment.AssignedVolumes == assignment.TotalVolumes)
                     {
                         newAssignments.Add(new AssignmentTypeBase.NewAssignment
                         {
                             Assignment = assignment,
-                            Barcodes = foundAssignment.Barcodes
+                            Barcodes = assignment.Barcodes
                         });
                     }
                     else
