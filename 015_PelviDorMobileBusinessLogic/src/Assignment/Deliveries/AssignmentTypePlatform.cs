@@ -180,7 +180,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Deliveries
 					}
 					else
 					{
-						List<string> barcodesToAdd = item.Barcodes.Except(existingAssignment.Barcodes).ToList();
+						List<string> barcodesToAdd = item.Barcodes.Except(existingAssignment.Barcodes ?? new List<string>()).ToList();
 						if (barcodesToAdd.Count > 0)
 						{
 							newAssignments.Add(new { Assignment = item, Barcodes = barcodesToAdd });
