@@ -173,7 +173,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Pickings
                 ParentServiceNumber = this.Assignments.FirstOrDefault().Value.ServiceNumber,
                 G3Code = this._selectedAssignmentOperation.Id,
                 AssignmentOperationDescription = this._selectedAssignmentOperation.Description,
-                NumberOfPictures = this._photos.Count,
+                NumberOfPictures = this._photos?.Count ?? 0,
                 ImagesFileNames = this._photosFileNames,
                 SavedImages = Convert.ToInt32(this._photosSaveResult),
                 StateType = state.StateType.GetStringVal(),
@@ -181,17 +181,19 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Pickings
             };
 
             model.AnomalyValues = new Dictionary<string, object>();
-            // Detail values must not be null here; every anomaly output is copied under its own
+            // Detail values may be null; every anomaly output is copied under its own
             // key.
-            foreach (var item in this._detailItemsValues)
+            foreach (var item in this._detailItemsValues ?? new Dictionary<string, AnomalyItemOutput>())
             {
                 model.AnomalyValues.Add(item.Key, item.Value.Output);
             }
             // se añaden los parámetros de volumen si existen
             AddVolumeParameter(assignment, model);
-            // Each upload gets its own Guid, separate from the keys in _operationIds that were
+            // Each upload takes its own Guid from the keys in _operationIds that were
             // used for the photos.
-            return await MobileOperationsFactory.GetUploadOperationAsync(service, operationType, model, Guid.NewGuid());
+            var operationId = _operationIds.FirstOrDefault(o => o.Value == assignment.ServiceNumber).Key;
+            _operationIds.Remove(operationId);
+            return await MobileOperationsFactory.GetUploadOperationAsync(service, operationType, model, operationId == Guid.Empty ? Guid.NewGuid() : operationId);
         }
     }
 }
