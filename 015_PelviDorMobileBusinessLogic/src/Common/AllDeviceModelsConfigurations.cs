@@ -123,6 +123,10 @@ namespace PelviDor.Mobile.Business.Logic.Common
                     var currentDeviceModelConfig = _allDeviceModelConfigurations.First(condition);
                     var index = _allDeviceModelConfigurations.IndexOf(currentDeviceModelConfig);
                     _allDeviceModelConfigurations[index] = device;
+                    if (currentDeviceModelConfig.RecordUID != device.RecordUID)
+                    {
+                        await DataAccess.DeleteAsync(currentDeviceModelConfig);
+                    }
                 }
                 else
                 {
