@@ -54,9 +54,9 @@ namespace PelviDor.Mobile.Business.Logic.Common
                 // leaks into a later result.
                 _resultText = "";
                 _resultSecond = "";
-                // .Result blocks until the task completes; the route parser awaits real I/O, so
-                // calling this on a thread with a synchronization context can deadlock.
-                if (BarcodeTypesMeyhods[type].Invoke(type, barcode).Result)
+                // .Result blocks until the task completes; the parser is started on the thread pool
+                // so its continuations do not need the caller's synchronization context.
+                if (Task.Run(() => BarcodeTypesMeyhods[type].Invoke(type, barcode)).Result)
                 {
                     return _resultText + _resultSecond;
                 }
@@ -136,8 +136,7 @@ namespace PelviDor.Mobile.Business.Logic.Common
         }
 
         /// <summary>
-        /// This always returns true, even on no match, so a "FU" entry stops ProcessBarcode from
-        /// trying any later types.
+        /// Returns true only on a match, so ProcessBarcode goes on to later types otherwise.
         /// </summary>
         public Task<bool> FranquiciaAndUserBarcodeProcessAsync(string type, string barcode)
         {
@@ -152,8 +151,9 @@ namespace PelviDor.Mobile.Business.Logic.Common
                 _resultText = regex.Replace(barcode, franqDataValue).Substring(2, 4);
                 // For F12345U67890 the user group is "U67890"; Substring(2) gives "7890".
                 _resultSecond = regex.Replace(barcode, userDataValue).Substring(2);
+                return Task.FromResult(true);
             }
-            return Task.FromResult(true);
+            return Task.FromResult(false);
         }
     }
 }
