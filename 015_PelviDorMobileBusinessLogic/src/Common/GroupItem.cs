@@ -71,9 +71,15 @@ namespace PelviDor.Mobile.Business.Logic.Common
 			{
 				if (_children != value)
 				{
-					// The input is copied, and the existing subscription stays on the old
-					// collection, so changes to the new one no longer refresh Counter.
+					// The input is copied, and an existing subscription is moved to the new
+					// collection, so its changes keep refreshing Counter.
 					_children = new ObservableCollection<T>(value as IEnumerable<T>);
+
+					if (_childChangedSubscription != null)
+					{
+						_childChangedSubscription.Dispose();
+						_childChangedSubscription = ChildrenAsObservable.WeakSubscribe(OnChildrenChanged);
+					}
 
 					RaisePropertyChanged(() => Children);
 				}
