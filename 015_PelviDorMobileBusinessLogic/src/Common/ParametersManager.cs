@@ -251,12 +251,14 @@ namespace PelviDor.Mobile.Business.Logic.Common
         }
 
         /// <summary>
-        /// Matches by RecordUID, not by name. With several defaults sharing an empty RecordUID, an
-        /// entity with an empty RecordUID updates whichever one the enumeration yields first.
+        /// Matches by name first, then by a non-empty RecordUID, so an entity with an empty
+        /// RecordUID and an unknown name updates nothing.
         /// </summary>
         public async Task<bool> UpdateEntityAsync(Parameter entity)
         {
-            var parameter = Parameters.Values.FirstOrDefault(p => p.RecordUID == entity.RecordUID);
+            var parameter = entity.Name != null && Parameters.TryGetValue(entity.Name, out var byName)
+                ? byName
+                : Parameters.Values.FirstOrDefault(p => p.RecordUID != Guid.Empty && p.RecordUID == entity.RecordUID);
 
             if (parameter == null)
             {
@@ -363,8 +365,7 @@ namespace PelviDor.Mobile.Business.Logic.Common
 
             if (listToUpdate.Count > 0)
             {
-                // This call returns null on any failure, which would throw here on
-                // ChangedEntities.
+                // This call rethrows any failure after logging it.
                 var response = await UpdateListOfEntitiesAsync(listToUpdate);
                 itemsUpdated = response.ChangedEntities;
                 excludedItems.AddRange(response.ExcludedEntities);
@@ -398,8 +399,7 @@ namespace PelviDor.Mobile.Business.Logic.Common
 
         /// <summary>
         /// Matches by trimmed name. Names not found are returned as excluded. Any exception, a
-        /// store failure included, is logged where caught and then turned into a null result
-        /// instead of being rethrown.
+        /// store failure included, is logged and then rethrown.
         /// </summary>
         public async Task<AddOrUpdateEntitiesResponse> UpdateListOfEntitiesAsync(List<Parameter> list)
         {
@@ -446,16 +446,20 @@ namespace PelviDor.Mobile.Business.Logic.Common
                 }
 
                 // Log types are re-read after every batch update, whether or not PARAM_LOG_TIPOS
-                // was in it; an empty value throws here and the method then returns null.
+                // was in it; an empty value throws here and the exception is rethrown.
                 var logTypesParam = await GetTypedValueAsync<string>(ParametersEnum.PARAM_LOG_TIPOS);
                 LoggingManager.Instance.SetLogTypes(logTypesParam);
                 await OnCollectionChangedAsync(parametersToUpdate, ListItemOperationEnum.Update);
 
                 // Two updated parameters with the same RecordUID make ToDictionary throw, which
-                // also ends up as a null result.
+                // is also rethrown.
                 return new AddOrUpdateEntitiesResponse(parametersToUpdate.ToDictionary(s => s.RecordUID, r => r.RowVersion), excludedItems);
             }
-            catch (Exception) { return null; }
+            catch (Exception ex)
+            {
+                await LoggingManager.Instance.ErrorAsync(ex);
+                throw;
+            }
         }
 
         /// <summary>
