@@ -92,7 +92,7 @@ namespace PelviDor.Mobile.Business.Logic.Common
             string storageCardFullPath = String.IsNullOrEmpty(storageCardSubstitute) ? storageCardPath : storageCardSubstitute;
             // Contains and Replace are ordinal, so every occurrence of the card path is swapped,
             // not just a leading one.
-            if(path.Contains(storageCardPath))
+            if(storageCardPath != "" && path.Contains(storageCardPath))
             {
                 path = path.Replace(storageCardPath, storageCardFullPath);
             };
