@@ -444,6 +444,11 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Assistants
             var assistantA = await allAssistants.GetAsync(serviceA.Assistant);
             var assistantB = await allAssistants.GetAsync(serviceB.Assistant);
 
+            if (assistantA is null || assistantB is null)
+            {
+                return false;
+            }
+
             // The first service decides the direction. For delivery, both assistants must be
             // DELIVER or DELIVER_PICK. Otherwise, both must be PICK or DELIVER_PICK.
             if (serviceA.IsDeliveryType())
