@@ -44,9 +44,10 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Assistants.CaptureEngines
             }
             catch (Exception ex)
             {
-                // The logging task is not awaited, so a failed start is only logged and no cancel
-                // or error callback is raised.
+                // The logging task is not awaited; a failed start is logged and then raised
+                // through the error callback.
                 LoggingManager.Instance.ErrorAsync(ex);
+                OnCaptureError(ex);
             }
         }
 
