@@ -460,7 +460,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
             var serviceExecution = _execution.ServicesExecution[service.Number];
 
             // Fill barcodes to the current associated service
-            serviceExecution.Barcodes = barcodes.ToList();
+            serviceExecution.Barcodes = barcodes?.ToList() ?? serviceExecution.Barcodes;
             // Add ServiceEntity. WARNING: this is not serialized
             serviceExecution.Parent = service;
 
@@ -874,8 +874,8 @@ namespace PelviDor.Mobile.Business.Logic.Operation
 
         /// <summary>
         /// Handler for service list changes published on the "allservices" channel. It holds the
-        /// lock for its whole run, so it must not call SerializeAsync. It does not, although
-        /// CancelPaymentOrderAsync below does, which blocks while this lock is held.
+        /// lock for its whole run, so it must not call SerializeAsync. It does not, and it cancels
+        /// payments through RequestCancelPaymentOrderAsync, which does not save.
         /// </summary>
         private async Task AllServices_CollectionChanged(NotificationCollectionChangedMessage message)
         {
@@ -969,7 +969,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                             // payment is kept.
                             if (MyMoidIsPending && (!canExecute || confirmServiceContext))
                             {
-                                await CancelPaymentOrderAsync();
+                                await RequestCancelPaymentOrderAsync();
                                 ClearPaymentInfo();
 
                                 paymentNullified = true;
@@ -2032,6 +2032,14 @@ namespace PelviDor.Mobile.Business.Logic.Operation
 
         public async Task CancelPaymentOrderAsync()
         {
+            if (await RequestCancelPaymentOrderAsync())
+            {
+                await SerializeAsync();
+            }
+        }
+
+        private async Task<bool> RequestCancelPaymentOrderAsync()
+        {
             var orderResult = await SafeRequestPaymentOrderAsync(nameof(CurrentExecution) + ".CancelPaymentOrder",
                                                                  async () =>
             {
@@ -2044,9 +2052,8 @@ namespace PelviDor.Mobile.Business.Logic.Operation
             {
                 PaymentInfo.OrderID = "";
                 PaymentInfo.State = MobilePaymentStateEnum.Canceled;
-
-                await SerializeAsync();
             }
+            return orderResult.Successful;
         }
 
         public async Task VerifyPaymentOrderAsync()
