@@ -125,7 +125,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
             op.Details = service.Number;
             op.Information = service.AssignedMessengerID;
             op.AuxId = service.Number;
-            await MobileOperationsList.Instance.AddOperationAsync(OperationTypeEnum.UnassignPicking, op, Guid.NewGuid());
+            await MobileOperationsList.Instance.AddOperationAsync(type, op, Guid.NewGuid());
         }
 
         public override async Task<bool> MustNotifyChangeFromFranchiseAsync(ServiceEntity localService, ServiceEntity updatedService)
