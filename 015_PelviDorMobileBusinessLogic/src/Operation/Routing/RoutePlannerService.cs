@@ -623,7 +623,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Routing
                                 Latest = timeLimit.ToUnixTimeSeconds()
                             }
                         },
-                    Duration = Convert.ToInt64(deliverytime.Value) * serviceGroup.Children.SafeCount(),
+                    Duration = Convert.ToInt64(deliverytime.Value) * 60 * serviceGroup.Children.SafeCount(),
                     PreparationTime = (long)(Convert.ToDouble(preparationtime.Value) * 60)
                 });
             }
