@@ -212,10 +212,15 @@ namespace PelviDor.Mobile.Business.Logic.Operation
         {
             using (await _persistenceLock.LockAsync())
             {
-                // An empty list writes nothing and leaves any earlier cache file in place;
-                // ClearAsync is the path that deletes it.
+                // An empty list writes nothing and deletes any earlier cache file, so it is not
+                // restored later.
                 if (Assignments.Count == 0)
                 {
+                    string emptyListPath = await GetAssignmentListPathAsync();
+                    if (await StorageManager.FileExistsAsync(StorageLocation.Cache, emptyListPath))
+                    {
+                        await StorageManager.DeleteFileAsync(StorageLocation.Cache, emptyListPath);
+                    }
                     return;
                 }
 
