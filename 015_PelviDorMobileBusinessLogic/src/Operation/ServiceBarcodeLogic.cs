@@ -200,7 +200,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
 
         public string GetBarcode22Valuesfrom7To19(string barcode)
         {
-            return barcode.Substring(6);
+            return barcode.Substring(6, 13);
         }
 
 
