@@ -644,7 +644,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
             // after creation, once the time of day plus the due interval reaches the limit's time.
             // Other limits compare full timestamps. With a 30-minute interval, a current time of
             // 17:40 and a limit of 18:00, 18:10 >= 18:00 makes the service due.
-            bool flag = (endTime.Year == DefaultTimeLimit.Year) ? (currentTime.Day >= service.CreatedOn.Day + 1 && currentTime.AddMinutes(num).TimeOfDay >= endTime.TimeOfDay) : (currentTime.AddMinutes(num) >= endTime);
+            bool flag = (endTime.Year == DefaultTimeLimit.Year) ? (currentTime.Date > service.CreatedOn.Date && currentTime.AddMinutes(num).TimeOfDay >= endTime.TimeOfDay) : (currentTime.AddMinutes(num) >= endTime);
 
             switch (service.ServiceType)
             {
@@ -771,7 +771,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                                     var parameter = allStateParameters.FirstOrDefault(a => a.Id.ToString() == p && a.Language.ToLower().Contains(_currentCulture.ToLower()));
                                     if (parameter != null)
                                     {
-                                        var behaviorsList = parameter.Settings?.Split(';').ToList();
+                                        var behaviorsList = parameter.Settings?.Split(';').ToList() ?? new List<string>();
                                         var behavior = new Dictionary<string, string>();
                                         foreach (var b in behaviorsList)
                                         {
@@ -796,7 +796,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                                                         // Settings "type=behaviour;Function=KeepSelected"
                                                         // give true, and any other Function value gives
                                                         // false.
-                                                        return behavior[BEHAVIOUR_FUNCTION].ToLower() == BEHAVIOUR_CONST_KEEPSELECTED.ToLower();
+                                                        return behavior.First(k => k.Key.ToLower() == BEHAVIOUR_FUNCTION.ToLower()).Value.ToLower() == BEHAVIOUR_CONST_KEEPSELECTED.ToLower();
                                                     }
                                                 }
                                             }
@@ -1158,9 +1158,10 @@ namespace PelviDor.Mobile.Business.Logic.Operation
         public DateTimeOffset GetEndTimeForRoute(ServiceEntity service, DateTimeOffset routeStartTime)
         {
             DateTime limitForLimitedPickings = GetTimeLimit(service);
+            DateTime limitForRoute = GetTimeLimit(service, true);
             // Open-ended limits, limits before the route start and limits already past all end at
             // 23:59:59 on the route start day, with a zero offset.
-            if (CanBeExecutedAtAnyTime(limitForLimitedPickings) || limitForLimitedPickings < routeStartTime || limitForLimitedPickings < DateTime.Now.GetCurrentDateTime())
+            if (CanBeExecutedAtAnyTime(limitForLimitedPickings) || limitForRoute < routeStartTime || limitForRoute < DateTime.Now.GetCurrentDateTime())
             {
                 return new DateTimeOffset(routeStartTime.Year, routeStartTime.Month, routeStartTime.Day, 23, 59, 59, TimeSpan.Zero);
             }
