@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -87,8 +88,8 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services.GpsLocationManagemen
                     //En aquest punt tenim el servei descarregat i possiblement amb modificacions pel splits. Nomes cal buscar el servei
                     //i modificar-li els camps corresponents. Ens el quedam llest i generam la mobile operation
                     string lat = postprocessedAddress.Result.LocationLat.ToString();
-                    // Converted with the current culture, so the decimal separator depends on
-                    // device locale, for example "41,38" versus "41.38".
+                    // Converted with the current culture, in which the listeners read them back;
+                    // the server's copy in CreateMobileOperationAsync is culture-invariant.
                     string lon = postprocessedAddress.Result.LocationLng.ToString();
 
                     // The local service is updated first, then listeners are notified, then the
@@ -146,8 +147,8 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services.GpsLocationManagemen
             model.PlaceId = postprocessedAddress.Result.PlaceId.ToString();
             model.FormattedAddress = postprocessedAddress.Result.FormattedAddress;
             model.CountryCode = postprocessedAddress.Result.CountryCode;
-            model.Latitude = postprocessedAddress.Result.LocationLat.ToString();
-            model.Longitude = postprocessedAddress.Result.LocationLng.ToString();
+            model.Latitude = postprocessedAddress.Result.LocationLat.ToString(CultureInfo.InvariantCulture);
+            model.Longitude = postprocessedAddress.Result.LocationLng.ToString(CultureInfo.InvariantCulture);
             model.ServiceDate = service.CreatedOn.ToString("dd/MM/yyyy HH:mm:ss");
             // Delivery services use the primary customer address fields and pickups use the second
             // customer's fields. The operation type below follows the same split.
