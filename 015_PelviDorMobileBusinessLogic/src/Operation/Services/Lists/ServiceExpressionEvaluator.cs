@@ -217,11 +217,14 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services.Lists
 
         private void EvaluateService(FilterInfo filterInfo, IServicePresentation service, string fieldToSearchValue, List<IServicePresentation> result)
         {
-            filterInfo.ExpressionContext.Variables["_service"] = service.Parent;
-            filterInfo.ExpressionContext.Variables["_filter"] = fieldToSearchValue;
-            filterInfo.Expression.Owner = service.Parent;
-            if (filterInfo.Expression.Evaluate())
-                result.Add(service);
+            lock (filterInfo.ExpressionContext)
+            {
+                filterInfo.ExpressionContext.Variables["_service"] = service.Parent;
+                filterInfo.ExpressionContext.Variables["_filter"] = fieldToSearchValue;
+                filterInfo.Expression.Owner = service.Parent;
+                if (filterInfo.Expression.Evaluate())
+                    result.Add(service);
+            }
         }
 
         /// <summary>
@@ -316,15 +319,19 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services.Lists
                     orderLog.AppendLine("Create Expression end");
                 }
 
-                orderLog.AppendLine("add expression variables init");
-                expressionContext.Variables["_service"] = serviceToEvaluate;
-                expressionContext.Variables["_order"] = orderType;
-                expression.Owner = serviceToEvaluate;
-                orderLog.AppendLine("add expression variables end");
+                string valueResult;
+                lock (expressionContext)
+                {
+                    orderLog.AppendLine("add expression variables init");
+                    expressionContext.Variables["_service"] = serviceToEvaluate;
+                    expressionContext.Variables["_order"] = orderType;
+                    expression.Owner = serviceToEvaluate;
+                    orderLog.AppendLine("add expression variables end");
 
-                // Any result type is converted with ToString; a null result would throw and come
-                // back as an error result.
-                var valueResult = expression.Evaluate().ToString();
+                    // Any result type is converted with ToString; a null result would throw and come
+                    // back as an error result.
+                    valueResult = expression.Evaluate().ToString();
+                }
                 orderLog.Append("GetValue end");
 
                 return FunctionResult<string>.Success(valueResult);
