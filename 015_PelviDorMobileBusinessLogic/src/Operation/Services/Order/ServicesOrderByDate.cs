@@ -197,8 +197,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services.Order
                     if (dateY != null)
                     {
                         // Two parsed dates compare by value. The format has no year, so parsing
-                        // assumes the current year, and dates in a different year can sort out of
-                        // order.
+                        // picks the current, next or previous year in which the weekday matches.
                         return ((DateTime)dateX).CompareTo((DateTime)dateY);
                     }
                     // A parsed x against a label y: older dates go first and later dates go last.
@@ -227,9 +226,16 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services.Order
                 DateTime parsedDate = DateTime.Now;
                 // Parsing must use the same format and culture as the key builder, or every date
                 // key becomes null.
-                bool result = DateTime.TryParseExact(dateAsString, DATE_GROUPBY_STRINGFORMAT, CultureInfo.CurrentCulture, DateTimeStyles.None, out parsedDate);
+                int currentYear = DateTimeExtensions.GetCurrentDateTime(DateTime.Now).Year;
+                foreach (int year in new[] { currentYear, currentYear + 1, currentYear - 1 })
+                {
+                    if (DateTime.TryParseExact(dateAsString + " " + year.ToString(CultureInfo.InvariantCulture), DATE_GROUPBY_STRINGFORMAT + " yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out parsedDate))
+                    {
+                        return parsedDate;
+                    }
+                }
 
-                return result ? parsedDate : (DateTime?)null;
+                return (DateTime?)null;
             }
 
             /// <summary>
