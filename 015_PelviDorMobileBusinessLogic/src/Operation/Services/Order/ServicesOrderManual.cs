@@ -115,9 +115,9 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services.Order
                     break;
             }
             
-            // The store write is not awaited, so this method can return before the new numbers are
-            // saved, and a failure there never reaches the caller.
-            Task.Run(() => { LocalStore.Services.UpdateAsync(servicesToOrder); });
+            // The store write is awaited, so this method returns only after the new numbers are
+            // saved, and a failure there reaches the caller.
+            await LocalStore.Services.UpdateAsync(servicesToOrder);
         }
 
         /// <summary>
