@@ -255,7 +255,10 @@ namespace PelviDor.Mobile.Business.Logic.Operation
 
                     // The cached instance is reported, so the response carries the cached
                     // RecordUID and RowVersion.
-                    updatedItems.Add(_statistics[entity.Date][index]);
+                    if (!updatedItems.Contains(_statistics[entity.Date][index]))
+                    {
+                        updatedItems.Add(_statistics[entity.Date][index]);
+                    }
                 }
                 else
                 {
