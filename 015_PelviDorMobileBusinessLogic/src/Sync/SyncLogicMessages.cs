@@ -185,10 +185,14 @@ namespace PelviDor.Mobile.Business.Logic.Sync
 					hasSchedules = true;
 
 					Schedule schedule = this._scheduleConverter.Parse(um);
-					await _schedulesList.UpdateEntityAsync(schedule);
-					// Schedule updates are always counted as persisted, because the result of
-					// UpdateEntityAsync is not checked.
-					persistedItems.Add(schedule.RecordUID, schedule.RowVersion);
+					if (await _schedulesList.UpdateEntityAsync(schedule))
+					{
+						persistedItems.Add(schedule.RecordUID, schedule.RowVersion);
+					}
+					else
+					{
+						excludedItems.Add(schedule.RecordUID);
+					}
 				}
 				else
 				{
