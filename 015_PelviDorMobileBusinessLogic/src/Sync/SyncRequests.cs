@@ -66,7 +66,7 @@ namespace PelviDor.Mobile.Business.Logic.Sync
         public async Task<FranchiseGpsInfoRequest> GetFranchiseGpsInfoRequestAsync()
         {
             FranchiseGpsInfoRequest request = new FranchiseGpsInfoRequest();
-            var userNameAndPass = await GetUserNameAndPasswordAsync();
+            var userNameAndPass = LoggedUser.UserLoggedIn ? await GetUserNameAndPasswordAsync() : new Tuple<String, String>("", "");
             request.UserName = userNameAndPass.Item1;
             request.Password = userNameAndPass.Item2;
             request.DeviceID = Device.DeviceId;
