@@ -92,9 +92,9 @@ namespace PelviDor.Mobile.Business.Logic.Sync
                 await (Mvx.IoCProvider.Resolve<IAllServiceListsDefinitions>() as ISyncable).RemoveAllEntitiesAsync();
                 await (Mvx.IoCProvider.Resolve<IAllServiceListConfigs>() as ISyncable).RemoveAllEntitiesAsync();
 
-                // This goes through the overload that reads LoggedUser.User, so a logged-in user
-                // is required here. Services and traces already reset above are cleared again.
-                await ResetAsync(SyncTypeEnum.Services | SyncTypeEnum.LastTraces);
+                // This passes the given user id on, so no logged-in user is required here.
+                // Services and traces already reset above are cleared again.
+                await ResetAsync(SyncTypeEnum.Services | SyncTypeEnum.LastTraces, userID);
                 await SyncProcessedItems.DeleteAsync();
             }
 
