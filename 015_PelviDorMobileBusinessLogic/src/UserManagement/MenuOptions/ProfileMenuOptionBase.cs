@@ -51,13 +51,14 @@ namespace PelviDor.Mobile.Business.Logic.UserManagement.MenuOptions
                 {
                     _counter = value;
                     RaisePropertyChanged(() => Counter);
+                    RaisePropertyChanged(() => IsCounterVisible);
                 }
             }
         }
 
         /// <summary>
-        /// Derived from Counter but not notified by its setter; bindings only see a change when
-        /// IsCounterVisible is raised explicitly.
+        /// Derived from Counter; the Counter setter raises its change notification whenever
+        /// Counter changes.
         /// </summary>
         public bool IsCounterVisible => (this.Counter > 0);
 
