@@ -312,22 +312,21 @@ namespace PelviDor.Mobile.Business.Logic.UserManagement
         {
             // Comprobar antes de nada si el usuario tiene puesto el parámetro de tipo de recogida a Servicio     HD PK
             var pickupHD = await GetParameterAsync(ProfileParameterEnum.HD);
-            // Unlike GetParamValueAsync, this does not guard a null Value, so a matching row with
-            // a null Value throws here.
-            if (pickupHD != null && pickupHD.Value.ToLower() == bool.TrueString.ToLower())
+            // As in GetParamValueAsync, a matching row with a null Value counts as false.
+            if (pickupHD != null && pickupHD.Value.GetValueIfNull().ToLower() == bool.TrueString.ToLower())
             {
                 return true;    
             }  
             
             var pickupPK = await GetParameterAsync(ProfileParameterEnum.PK);
-            if (pickupPK != null && pickupPK.Value.ToLower() == bool.TrueString.ToLower())
+            if (pickupPK != null && pickupPK.Value.GetValueIfNull().ToLower() == bool.TrueString.ToLower())
             {
                 return true;    
             } 
             
             // Parámetro de perfiles ("permitirListados")
             var allowsService = await GetParameterAsync(ProfileParameterEnum.ALLOWSERVICELISTS);
-            if (allowsService != null && allowsService.Value.ToLower() == bool.TrueString.ToLower())
+            if (allowsService != null && allowsService.Value.GetValueIfNull().ToLower() == bool.TrueString.ToLower())
             {
                 return true;    
             }   
@@ -375,8 +374,8 @@ namespace PelviDor.Mobile.Business.Logic.UserManagement
             var anomalies = new List<string>();
             foreach (var anomalyParam in anomaliesParams)
             {
-                // The ?. only guards a null parameter. A null Value throws.
-                var anomalyValues = anomalyParam?.Value.Split(';');
+                // A null parameter or a null Value is skipped.
+                var anomalyValues = anomalyParam?.Value?.Split(';');
                 foreach (var anomaly in anomalyValues ?? Enumerable.Empty<string>())
                 {
                     // Values keep their original case and are de-duplicated by exact match.
@@ -399,7 +398,7 @@ namespace PelviDor.Mobile.Business.Logic.UserManagement
             var anomalies = new List<string>();
             foreach (var anomalyParam in anomaliesParams)
             {
-                var anomalyValues = anomalyParam?.Value.Split(';');
+                var anomalyValues = anomalyParam?.Value?.Split(';');
                 foreach (var anomaly in anomalyValues ?? Enumerable.Empty<string>())
                 {
                     // The check runs on the raw value but the lowercased value is stored. So "X"
