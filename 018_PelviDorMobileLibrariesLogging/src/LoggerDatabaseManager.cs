@@ -18,8 +18,7 @@ namespace PelviDor.Mobile.Libraries.Logging
     public class LoggerDatabaseManager
     {
         /// <summary>
-        /// Shared by all callers with no locking; concurrent create, commit or rollback calls touch
-        /// this list unsynchronized.
+        /// Shared by all callers; every access to this list is done while holding a lock on it.
         /// </summary>
         private List<LogTransaction> _transactions = new List<LogTransaction>();
 
@@ -400,7 +399,8 @@ namespace PelviDor.Mobile.Libraries.Logging
         public Guid CreateNewTransaction()
         {
             var transaction = new LogTransaction();
-            _transactions.Add(transaction);
+            lock (_transactions)
+                _transactions.Add(transaction);
 
             return transaction.Id;
         }
@@ -422,7 +422,8 @@ namespace PelviDor.Mobile.Libraries.Logging
 
             // The transaction is removed even if the insert failed, because SafeExecute does not
             // surface errors, so its entries are then lost.
-            _transactions.Remove(transaction);
+            lock (_transactions)
+                _transactions.Remove(transaction);
         }
 
         /// <summary>
@@ -436,14 +437,17 @@ namespace PelviDor.Mobile.Libraries.Logging
             if (transaction == null)
                 return;
 
-            _transactions.Remove(transaction);
+            lock (_transactions)
+                _transactions.Remove(transaction);
         }
 
         private LogTransaction GetTransaction(Guid transactionId)
         {
             // Returns null for an unknown id and logs a warning; callers treat null as "nothing to
             // do" or as a direct insert.
-            var transaction = _transactions.SafeFirstOrDefault(t => t.Id == transactionId);
+            LogTransaction transaction;
+            lock (_transactions)
+                transaction = _transactions.SafeFirstOrDefault(t => t.Id == transactionId);
 
             if (transaction == null)
             {
