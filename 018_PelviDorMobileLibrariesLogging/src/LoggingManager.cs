@@ -262,7 +262,7 @@ namespace PelviDor.Mobile.Libraries.Logging
         => SafeLogAsync(async () =>
         {
             bool analyzerLog = true;
-            if (e.Data.Contains(LOG_KEY))
+            if (e != null && e.Data.Contains(LOG_KEY))
             {
                 analyzerLog = Convert.ToBoolean(e.Data[LOG_KEY]);
             }
