@@ -44,9 +44,9 @@ namespace PelviDor.Mobile.Libraries.Utilities
 				FieldInfo fi = type.GetTypeInfo().GetDeclaredField(value.GetMemberName());
 
 				StringValueAttribute[] attrs =
-				   fi.GetCustomAttributes(typeof(StringValueAttribute),
+				   fi?.GetCustomAttributes(typeof(StringValueAttribute),
 										   false) as StringValueAttribute[];
-				if (attrs.Length > 0)
+				if (attrs != null && attrs.Length > 0)
 				{
 					_stringValues.Add(value, attrs[0]);
 					output = attrs[0].Value;
@@ -78,9 +78,9 @@ namespace PelviDor.Mobile.Libraries.Utilities
 			{
 				FieldInfo fi = type.GetTypeInfo().GetDeclaredField(value.GetMemberName());
 				StringValueAttribute[] attrs =
-				   fi.GetCustomAttributes(typeof(StringValueAttribute),
+				   fi?.GetCustomAttributes(typeof(StringValueAttribute),
 										   false) as StringValueAttribute[];
-				if (attrs.Length > 0)
+				if (attrs != null && attrs.Length > 0)
 				{
 					_stringValues.Add(value, attrs[0]);
 					output = attrs[0].Code;
