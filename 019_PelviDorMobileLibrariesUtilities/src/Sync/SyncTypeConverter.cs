@@ -100,14 +100,14 @@ namespace PelviDor.Mobile.Libraries.Utilities.Sync
 
 				try
 				{
-					// For nullable target types the value is copied as is only when the underlying
-					// types match; otherwise targetValue stays null and the target is set to null.
+					// For nullable target types the value is converted to the underlying type only when the
+					// underlying types match; otherwise targetValue stays null and the target is set to null.
 					if (propertyAttribute.TargetPropertyType.IsNullable())
 					{
 						Type underlyingType = Nullable.GetUnderlyingType(propertyAttribute.TargetPropertyType);
 						if (underlyingType == targetProperty.PropertyType)
 						{
-							targetValue = originValue;
+							targetValue = originValue.GetType() == underlyingType ? originValue : Convert.ChangeType(originValue, underlyingType, CultureInfo.CurrentCulture);
 						}
 						else
 						{
@@ -116,7 +116,7 @@ namespace PelviDor.Mobile.Libraries.Utilities.Sync
 								Type targetUnderlyingType = Nullable.GetUnderlyingType(targetProperty.PropertyType);
 								if (underlyingType == targetUnderlyingType)
 								{
-									targetValue = originValue;
+									targetValue = originValue.GetType() == underlyingType ? originValue : Convert.ChangeType(originValue, underlyingType, CultureInfo.CurrentCulture);
 								}
 							}
 						}
