@@ -34,11 +34,23 @@ namespace PelviDor.Mobile.Plugins.Courier.Common
                 is HttpStatusCode.BadRequest 
                 or HttpStatusCode.Unauthorized)
             {
-                // A body that is not JSON throws here; an empty body deserializes to null and the
-                // next line throws NullReferenceException.
-                var result = JsonConvert.DeserializeObject<ErrorInfo>(await
+                // A body that is not JSON, or an empty body, gets the generic "unknown_api_error"
+                // with this status.
+                ErrorInfo result;
+                try
+                {
+                    result = JsonConvert.DeserializeObject<ErrorInfo>(await
                                                                           responseMessage.Content
                                                                                          .ReadAsStringAsync());
+                }
+                catch (JsonReaderException)
+                {
+                    result = null;
+                }
+                result ??= GetErrorInfo("unknown_api_error",
+                                        responseMessage.ReasonPhrase ?? string.Empty,
+                                        string.Empty,
+                                        ErrorTypeEnum.ApiError);
                 if (result.Detail == null)
                 {
                     result.Detail = string.Empty;
