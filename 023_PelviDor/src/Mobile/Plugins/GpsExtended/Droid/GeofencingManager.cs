@@ -205,7 +205,8 @@ namespace PelviDor.Mobile.Plugins.GpsExtended.Droid
             if (_geofencePendingIntent == null)
             {
                 var intent = new Intent(Application.Context, typeof(GeofenceTransitionsIntentService));
-                _geofencePendingIntent = PendingIntent.GetService(Application.Context, 0, intent, PendingIntentFlags.UpdateCurrent);
+                var flags = Build.VERSION.SdkInt >= BuildVersionCodes.S ? PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Mutable : PendingIntentFlags.UpdateCurrent;
+                _geofencePendingIntent = PendingIntent.GetService(Application.Context, 0, intent, flags);
             }
 
             return _geofencePendingIntent;
