@@ -54,12 +54,16 @@ namespace PelviDor.Plugins.Image
                             {
                                 textPaint.MeasureText($"{imageInfo.OperationTitle}", ref textRect);
                             }
+                            else
+                            {
+                                textPaint.MeasureText($"{imageInfo.SignerName}{imageInfo.FormattedDate}{imageInfo.ServicesInfo}", ref textRect);
+                            }
 
                             // Only a signer name that is null or empty is skipped; a
                             // whitespace-only name still reserves a row and is drawn trimmed.
                             bool hasCompleteDetails = !string.IsNullOrEmpty(imageInfo.SignerName);
-                            // Canvas height is the photo height plus text rows of one title-height
-                            // each: six with a signer, five without. With no photo one extra row
+                            // Canvas height is the photo height plus text rows of one measured text
+                            // height each: six with a signer, five without. With no photo one extra row
                             // replaces it, e.g. title height 15 gives 15 + 15*5 = 90.
                             var newHeight = (imageFromStream?.Height ?? textRect.Height) + textRect.Height * (hasCompleteDetails ? 6 : 5);
                             int width = imageFromStream?.Width ?? DEFAULT_IMAGE_WIDTH;
