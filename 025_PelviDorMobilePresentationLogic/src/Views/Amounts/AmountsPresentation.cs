@@ -167,6 +167,8 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Amounts
                     _volumesToDeliver = value;
                     RaisePropertyChanged(() => VolumesToDeliver);
                     RaisePropertyChanged(() => FormattedVolumes);
+                    RaisePropertyChanged(() => ShowWarning);
+                    RaisePropertyChanged(() => ShowError);
                 }
             }
         }
