@@ -38,11 +38,11 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Assign
                 return;
             }
             // A service that is not stored locally is not rejected here. Only a known service
-            // whose current state is Closed or Invoiced is refused.
+            // that is not finalized is refused.
             var serviceDB = await (await AllServices.Instance).GetServiceAsync(serviceNumber);
             if (serviceDB != null)
             {
-                if (serviceDB.UpToDateState == ServiceStateTypeEnum.Closed || serviceDB.UpToDateState == ServiceStateTypeEnum.Invoiced)
+                if (!serviceDB.IsFinalized())
                 {
                     await BarcodeReadFeedback.FeedbackAsync(JalvaNex.Plugins.Device.Core.SoundTypeEnum.Error);
                     await NotificationManager.DelayedPublishAsync(new JalvaNex.Plugins.Notification.Messages.OneWay.NotificationGenericMessage(this,
