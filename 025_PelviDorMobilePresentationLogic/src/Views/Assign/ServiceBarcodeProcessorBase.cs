@@ -368,9 +368,9 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Assign
             var response = await NotificationManager.PublishAsync<NotificationAskFranchiseResult>(
                     new NotificationAskFranchiseMessage(this, question), NotificationsContext);
 
-            // Picks the option text whose value matches the chosen answer. First throws if the
-            // returned answer is not among the question's options, for example NoAnswer.
-            AssignmentTypeManager.FranchiseQuestionResponse = $"Franquicia destino no coincide: Seleccionado {response.Question.Options.First(a => a.Value == response.AssignAnswer).Key}";
+            // Picks the option text whose value matches the chosen answer. If the returned answer
+            // is not among the question's options, for example NoAnswer, the option text is empty.
+            AssignmentTypeManager.FranchiseQuestionResponse = $"Franquicia destino no coincide: Seleccionado {response.Question.Options.FirstOrDefault(a => a.Value == response.AssignAnswer).Key}";
 
             OnAskFranchiseResult(response, barcode);
         }
