@@ -67,9 +67,9 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Details
 				if (_pickType != value)
 				{
 					_pickType = value;
-					// This raises the change for Service, not for PickType, so bindings to
-					// PickType are not refreshed by this setter.
-					RaisePropertyChanged(() => Service);
+					// This raises the change for PickType, so bindings to PickType are
+					// refreshed by this setter.
+					RaisePropertyChanged(() => PickType);
 				}
 			}
 		}
@@ -85,9 +85,9 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Details
 				if (_presentation != value)
 				{
 					_presentation = value;
-					// This also raises Service and not Presentation. Changes made inside the
+					// This raises Presentation when the collection is replaced. Changes made inside the
 					// collection itself are reported only by the collection.
-					RaisePropertyChanged(() => Service);
+					RaisePropertyChanged(() => Presentation);
 				}
 			}
 		}
