@@ -125,11 +125,9 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Details
                         // OperationLate is set on the shared execution as soon as any one service
                         // is waiting. Once set, no later service in the loop clears it.
                         currentExecution.Execution.OperationLate = true;
+                        // Execution.Date is the waiting date of the service whenever a service
+                        // is waiting.
                         currentExecution.Execution.Date = await service.WaitingDatetimeAsync(states, allStateParameters);
-                        // The waiting date read just above is overwritten at once, so
-                        // Execution.Date ends up as the current time whenever a service is
-                        // waiting.
-                        currentExecution.Execution.Date = DateTimeExtensions.GetCurrentDateTime(DateTime.Now);
                         currentExecution.Execution.ServiceLateInfo = serviceLateInfo;
                     }
                     logCheckPoint = $"Add service execution: {serv.Key}";
@@ -422,10 +420,10 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Details
             {
                 await CurrentExecution.Instance.RemoveServiceExecutionAsync(serviceNumber);
 
-                CurrentExecution.Instance.Execution.ParentServiceNumber = multipleDetails.First().Service.Number;
+                CurrentExecution.Instance.Execution.ParentServiceNumber = multipleDetails.First().Service?.Number;
                 await PersistExecutionAsync();
             }
-            return multipleDetails.First().Service.Number;
+            return multipleDetails.First().Service?.Number;
         }
 
         /// <summary>
