@@ -69,6 +69,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.ReturnPicking
                 {
                     _associatedServicePicked = value;
                     RaisePropertyChanged(() => AssociatedServicePicked);
+                    RaisePropertyChanged(() => AssociatedServicePickedImage);
 
                     // Resolved from the IoC container on every change, so the notification service
                     // must be registered before this flag is set. The publish is not awaited.
