@@ -88,7 +88,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Signature.SignatureTypes
 
             // A locked name turns off both manual entry and the default-name suggestion.
             Signer = new SignerPresentation(currentName: currentName
-                , nameNotEditable: mustSetSignerNameManually
+                , nameNotEditable: signerNameLocked
                 , mustSetSignerManually: !signerNameLocked
                 , regexToValidateName: OngoingExecution.Execution.AcknowledgedByRegex
                 , mustSetDefaultNameAsSuggestion: !signerNameLocked
