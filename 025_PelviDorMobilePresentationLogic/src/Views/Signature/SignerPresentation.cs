@@ -277,7 +277,16 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Signature
         public ObservableCollection<SignerIdTypeBaseClass> SignerIdTypes
         {
             get { return _signerIdTypes; }
-            set { SignerIdTypes = value; }
+            set
+            {
+                if (value != _signerIdTypes)
+                {
+                    var items = value.ToList();
+                    _signerIdTypes.Clear();
+                    foreach (var item in items)
+                        _signerIdTypes.Add(item);
+                }
+            }
         }
         SignerIdTypeBaseClass _selectedSignerIdType;
         public SignerIdTypeBaseClass SelectedSignerIdType
@@ -318,7 +327,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Signature
         {
             get
             {
-                var signerType = _signerTypesDefinitions.FirstOrDefault(st => st.Id == SelectedSignerType.Id);
+                var signerType = _signerTypesDefinitions?.FirstOrDefault(st => st.Id == SelectedSignerType?.Id);
 
                 return _emailSuggestions;
             }
