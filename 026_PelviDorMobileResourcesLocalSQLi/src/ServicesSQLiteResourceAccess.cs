@@ -24,7 +24,7 @@ namespace PelviDor.Mobile.Resources.Local.SQLiteDB
                {
                    // Every stored RecordUID is parsed as a Guid for the comparison, so a row
                    // holding a string that is not a valid Guid makes the query throw.
-                   var result = connection.Table<DBEntity.ServiceEntity>().Where(s => recordUIDs.Any(r => r == new Guid(s.RecordUID)));
+                   var result = connection.Table<DBEntity.ServiceEntity>().AsEnumerable().Where(s => recordUIDs.Any(r => r == new Guid(s.RecordUID)));
 
                    // The result is materialised with ToList inside the call, so the rows are read
                    // while the connection is still held.
