@@ -229,7 +229,7 @@ namespace PelviDor.Mobile.Application.Core.Models.Routes
 
         #region Constructor
         /// <summary>
-        /// Either callback may be null, but a platform selection invokes the selection callback without a null check.
+        /// Either callback may be null.
         /// </summary>
         public NewPlatform(Func<NewPlatform, Task> actionFunc, Func<NewPlatform, Task> newPlatformSelectedAction, DateTime originPlatformDate)
         {
@@ -255,7 +255,7 @@ namespace PelviDor.Mobile.Application.Core.Models.Routes
 
         void OnPlatformSelected()
         {
-            _newPlatformSelectedAction.Invoke(this);
+            _newPlatformSelectedAction?.Invoke(this);
         }
         #endregion
     }
