@@ -145,10 +145,9 @@ namespace PelviDor.Mobile.Application.Core.Models.Configuration
             }
             else
             {
-                // Stored 15 first sets position 3, which would show 20. Setting the text from
-                // position 2 then shows the stored 15.
-                ProgressValue = Convert.ToInt32(configurationBase.Value) / 5;
-                EfectiveValue = (ProgressValue - 1).ToString();
+                // Stored 15 sets position 15 / 5 - 1 = 2, which shows the stored 15.
+                ProgressValue = (Convert.ToInt32(configurationBase.Value) / 5) - 1;
+                EfectiveValue = ProgressValue.ToString();
             }
 
             await ((MvxNotifyPropertyChanged)this).RaisePropertyChanged(() => ProgressValue);

@@ -150,10 +150,9 @@ namespace PelviDor.Mobile.Application.Core.Models.Configuration
             }
             else
             {
-                // Stored 30 first sets position 6, which would read 35. The text is then set from
-                // position 5 so it reads 30.
-                ProgressValue = Convert.ToInt32(configurationBase.Value) / 5;
-                EfectiveValue = (ProgressValue - 1).ToString();
+                // Stored 30 sets position 30 / 5 - 1 = 5, which reads 30.
+                ProgressValue = (Convert.ToInt32(configurationBase.Value) / 5) - 1;
+                EfectiveValue = ProgressValue.ToString();
             }
 
             // Re-raises the change so the view shows the loaded position.
