@@ -126,7 +126,7 @@ namespace PelviDor.Mobile.Application.Core.Models.Configuration
         /// </summary>
         public override async Task LoadProperties(ConfigurationBase configurationBase)
         {
-            base.LoadProperties(configurationBase);
+            await base.LoadProperties(configurationBase);
             var maxVal = Convert.ToInt32((configurationBase as ConfigurationNumeric).MaxValue);
             // A maximum of 1000 gives 1000 / 100 - 1 = 9 positions, and the top position shows
             // 1000ms.

@@ -125,7 +125,7 @@ namespace PelviDor.Mobile.Application.Core.Models.Configuration
         /// </summary>
         public override async Task LoadProperties(ConfigurationBase configurationBase)
         {
-            base.LoadProperties(configurationBase);
+            await base.LoadProperties(configurationBase);
             // The stored value is not read here, so the slider always starts at 100ms.
             ProgressValue = 0;
             EfectiveValue = "0";
