@@ -35,5 +35,21 @@ namespace Application.Tests
 
             Assert.Equal(listed.Count, groups.Sum(g => g.ChildrenAsObservable.Count));
         }
+
+        [Fact]
+        public async Task TheStopTimeSliderLoadsAtThePositionOfItsStoredValue()
+        {
+            await AppHost.StartToLoginAsync();
+            var general = Mvx.IoCProvider.Resolve<IGeneralConfiguration>();
+            var stopTime = general.Configurations[ConfigurationTypeEnum.PlannedRouteTimeByRouteStop].Clone();
+            stopTime.Value = "2";
+
+            var groups = await ConfigurationsFactory.CreateConfigurations(new[] { stopTime });
+
+            // Position p reads (p + 1) * 0.5, so the stored 2 sits at position 3.
+            var slider = (ConfigurationNumericPlannedRouteTimeByRouteStop)groups.Single().ChildrenAsObservable.Single();
+            Assert.Equal(3, slider.ProgressValue);
+            Assert.Equal(2m, decimal.Parse(slider.GetValue()));
+        }
     }
 }
