@@ -102,12 +102,19 @@ namespace PelviDor.Mobile.Application.Droid.Views
             _viewPager.Adapter = new SignatureViewPagerAdapter(base.ChildFragmentManager, Resource.Layout.signature_item, BindingContext as IMvxAndroidBindingContext, null);
             _viewPager.TitlePropertyName = "PageTitle";
 
-            // The dialog is built only once, so it survives repeated view creation.
+            // The dialog is built when the view is created and released when the view is destroyed.
             if (_depositParcelBusyIndicator == null)
             {
                 _depositParcelBusyIndicator = CreateProgressDialog();
             }
             return view;
+        }
+
+        public override void OnDestroyView()
+        {
+            _depositParcelBusyIndicator?.Dismiss();
+            _depositParcelBusyIndicator = null;
+            base.OnDestroyView();
         }
 
         protected override void OnPropertyChanged(object sender, PropertyChangedEventArgs e)

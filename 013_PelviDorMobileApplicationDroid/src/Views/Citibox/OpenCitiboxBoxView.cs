@@ -190,6 +190,14 @@ namespace PelviDor.Mobile.Application.Droid.Views.Citibox
 
             return view;
         }
+
+        public override void OnDestroyView()
+        {
+            _depositParcelBusyIndicator?.Dismiss();
+            _depositParcelBusyIndicator = null;
+            base.OnDestroyView();
+        }
+
         protected override void SubscribeMessageEvents()
         {
             base.SubscribeMessageEvents();

@@ -82,14 +82,21 @@ namespace PelviDor.Mobile.Application.Droid.Views.PlanRoutes
             var changeROrderButton = rootView.FindViewById<ImageButton>(Resource.Id.ButtonChangeOrder);
             TooltipCompat.SetTooltipText(changeROrderButton, TextSource.GetText("Label_Item_LateDeliveryLeaveInFranchise"));
 
-            // The dialog is created once per fragment instance, so returning to this view does not
-            // stack a second dialog.
+            // The dialog is created with the view and released when the view is destroyed, so
+            // returning to this view does not stack a second dialog.
             if (_planRouteBusyIndicator == null)
             {
                 _planRouteBusyIndicator = CreateProgressDialog();
             }
 
             return rootView;
+        }
+
+        public override void OnDestroyView()
+        {
+            _planRouteBusyIndicator?.Dismiss();
+            _planRouteBusyIndicator = null;
+            base.OnDestroyView();
         }
 
         protected override void SubscribeMessageEvents()

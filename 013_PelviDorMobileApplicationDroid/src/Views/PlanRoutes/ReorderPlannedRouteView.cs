@@ -98,6 +98,13 @@ namespace PelviDor.Mobile.Application.Droid.Views.PlanRoutes
             _mapView?.OnPause();
         }
 
+        public override void OnDestroyView()
+        {
+            _planRouteBusyIndicator?.Dismiss();
+            _planRouteBusyIndicator = null;
+            base.OnDestroyView();
+        }
+
         public override void OnDestroy()
         {
             base.OnDestroy();
