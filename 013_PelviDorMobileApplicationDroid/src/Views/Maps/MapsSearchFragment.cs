@@ -211,7 +211,14 @@ namespace PelviDor.Mobile.Application.Droid.Views.Maps
             // throws.
             var uri = Android.Net.Uri.Parse("geo:" + coordinates + "?q=" + coordinates + "(" + obj.Number.Replace(' ', '+') + ")");
             var intent = new Intent(Intent.ActionView, uri);
-            StartActivity(intent);
+            try
+            {
+                StartActivity(intent);
+            }
+            catch (ActivityNotFoundException ex)
+            {
+                PelviDor.Mobile.Libraries.Logging.LoggingManager.Instance.ErrorAsync(ex);
+            }
 
             return Task.FromResult(true);
         }

@@ -85,7 +85,14 @@ namespace PelviDor.Mobile.Application.Droid.Views.PlanRoutes
             // Example: 40.4,-3.7 and number "A 12" give geo:40.4,-3.7?q=40.4,-3.7(A+12).
             var uri = Uri.Parse("geo:" + PosXY + "?q=" + PosXY + "(" + obj.Number.Replace(' ', '+') + ")");
             var intent = new Intent(Intent.ActionView, uri);
-            StartActivity(intent);
+            try
+            {
+                StartActivity(intent);
+            }
+            catch (ActivityNotFoundException ex)
+            {
+                PelviDor.Mobile.Libraries.Logging.LoggingManager.Instance.ErrorAsync(ex);
+            }
             return Task.FromResult(true);
         }
     }
