@@ -190,8 +190,8 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Deliveries
         }
 
         /// <summary>
-        /// Relies on ProcessAssignmentsAsync having set the selected operation, photos and detail
-        /// values; a null for any of them throws here.
+        /// Relies on ProcessAssignmentsAsync having set the selected operation; a null for it
+        /// throws here, while missing photos or detail values count as none.
         /// </summary>
         protected override async Task<UploadOperation> GetMobileOperationModelAsync(ServiceAssignment assignment, OperationTypeEnum operationType, ServiceEntity service)
         {
@@ -203,7 +203,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Deliveries
                 ParentServiceNumber = Assignments.FirstOrDefault().Value.ServiceNumber,
                 G3Code = _selectedAssignmentOperation.Id,
                 AssignmentOperationDescription = _selectedAssignmentOperation.Description,
-                NumberOfPictures = _photos.Count,
+                NumberOfPictures = _photos?.Count ?? 0,
                 SavedImages = Convert.ToInt32(_photosSaveResult),
                 ImagesFileNames = _photosFileNames,
                 StateType = states.StateType.GetStringVal()
@@ -211,14 +211,16 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Deliveries
 
             mobileOperation.AnomalyValues = new Dictionary<string, object>();
 
-            foreach (var item in _detailItemsValues)
+            foreach (var item in _detailItemsValues ?? new Dictionary<string, AnomalyItemOutput>())
             {
                 mobileOperation.AnomalyValues.Add(item.Key, item.Value.Output);
             }
 
             AddVolumeParameter(assignment, mobileOperation);
 
-            return await MobileOperationsFactory.GetUploadOperationAsync(service, operationType, mobileOperation, Guid.NewGuid());
+            // The operation takes the Guid its photos were saved under.
+            var operationId = _operationIds.FirstOrDefault(o => o.Value == assignment.ServiceNumber).Key;
+            return await MobileOperationsFactory.GetUploadOperationAsync(service, operationType, mobileOperation, operationId == Guid.Empty ? Guid.NewGuid() : operationId);
         }
     }
 }
