@@ -77,8 +77,8 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Transit
 
         /// <summary>
         /// Does nothing for a null or empty set. Otherwise selectedAssignmentOperation must be
-        /// non-null, since its Id is read to look up the state; detailItemsValues must also be
-        /// non-null, since later steps read it.
+        /// non-null, since its Id is read to look up the state; null detailItemsValues count as
+        /// none.
         /// </summary>
         public override async Task ProcessAssignmentsAsync(Dictionary<string, ServiceAssignment> assignments, 
                                                            PhotosList photos = null, 
@@ -88,7 +88,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Transit
             if (assignments == null || !assignments.Any())
                 return;
 
-			_detailItemsValues = detailItemsValues;
+			_detailItemsValues = detailItemsValues ?? new Dictionary<string, AnomalyItemOutput>();
             _selectedAssignmentOperation = selectedAssignmentOperation;
             // New Guids each run, so repeated processing never reuses operation ids.
             _operationIds = assignments.Values.ToDictionary(k => Guid.NewGuid(), v => v.ServiceNumber);
@@ -164,7 +164,9 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Transit
                                        _detailItemsValues.ToDictionary(k => k.Key, v => (object)v.Value.Output));
             AddVolumeParameter(assignment, model); 
 
-            return await MobileOperationsFactory.GetUploadOperationAsync(service, operationType, model, Guid.NewGuid());
+            // The operation takes the Guid its photos were saved under.
+            var operationId = _operationIds.FirstOrDefault(o => o.Value == assignment.ServiceNumber).Key;
+            return await MobileOperationsFactory.GetUploadOperationAsync(service, operationType, model, operationId == Guid.Empty ? Guid.NewGuid() : operationId);
         }
 
 		public override Task<string> GetImageIdAsync(string serviceNumber)
