@@ -24,6 +24,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Services
     {
         private PhotosList _photos;
         private List<string> _photosFileNames;
+        private Dictionary<Guid, string> _serviceImages = new Dictionary<Guid, string>();
 
         public override ServiceTypeEnum ServiceTypeForEmptyService => ServiceTypeEnum.ServicioNoDocumentado;
         public override bool MustAskConfirmationOnExitIfEmpty => false;
@@ -90,7 +91,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Services
 
             // One fresh Guid per assignment, keyed to its service number, so each service gets its
             // own image entry even though all share the same photos.
-            var serviceImages = assignments.Values.ToDictionary(k => Guid.NewGuid(), v => v.ServiceNumber);
+            _serviceImages = assignments.Values.ToDictionary(k => Guid.NewGuid(), v => v.ServiceNumber);
 
             // Reset before saving so a failed or photo-less run never carries over the previous
             // submission's result.
@@ -99,7 +100,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Services
             // was built.
             _assignmentDate = DateTime.Now.GetCurrentDateTime();
             // The first assignment's service number names the saved photo set; with several
-            // assignments, the others are linked through serviceImages.
+            // assignments, the others are linked through _serviceImages.
             var serviceNumber = assignments.First().Value.ServiceNumber;
             var operationDescription = TextSource.GetText("ServiceAssignmentLogic_MarkService_ImageTitle");
             operationDescription = AppendVolumesDescription(operationDescription, assignments);
@@ -110,7 +111,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Services
                     parentServiceNumber: serviceNumber,
                     completedServicesTitle: operationDescription,
                     state: "",
-                    operationIds: serviceImages);
+                    operationIds: _serviceImages);
 
             // These must be set before the base call, because GetMobileOperationModelAsync reads
             // them while building each operation.
@@ -134,7 +135,7 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Services
                 PickType = assignment.PickType.GetIntValue(),
                 Franchise = assignment.Franchise,
                 Notes = assignment.Notes,
-                NumberPictures = _photos.Count,
+                NumberPictures = _photos?.Count ?? 0,
                 SavedImages = (int) _photosSaveResult,
                 ImagesFileNames = _photosFileNames,
                 Result = (int) _photosSaveResult,
@@ -143,8 +144,10 @@ namespace PelviDor.Mobile.Business.Logic.Assignment.Services
                         OperationTypeEnum.PickingsMarchandise)
             };
             AddVolumeParameter(assignment, operationsModel);
+            // The operation takes the Guid its photos were saved under.
+            var operationId = _serviceImages.FirstOrDefault(o => o.Value == assignment.ServiceNumber).Key;
             return await MobileOperationsFactory
-                .GetUploadOperationAsync(service, operationType, operationsModel, Guid.NewGuid());
+                .GetUploadOperationAsync(service, operationType, operationsModel, operationId == Guid.Empty ? Guid.NewGuid() : operationId);
         }
 
         /// <summary>
