@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Logic.Assignment;
+using PelviDor.Mobile.Business.Logic.Common;
 using PelviDor.Mobile.Business.Logic.Operation;
 using Xunit;
 
@@ -47,6 +49,15 @@ namespace Business.Tests
             Assert.Equal("0010100001234567".Length - 3, logic.GetServiceNumber(twelve).Length);
             Assert.Equal("00102", logic.GetDestinationFranchise(nineteen));
             Assert.Equal("00101", logic.GetSourceFranchise(nineteen));
+        }
+
+        [Fact]
+        public void AScannedServiceCodeIsReadAfterAFranchiseAndUserType()
+        {
+            var read = new BarcodeManagerSelector().ProcessBarcode(new List<string> { "FU", "S19" }, "D0010200101X1234567");
+
+            Assert.Equal(ServiceBarcodeLogic.Instance.GetBarcode19Valuesfrom7To19("D0010200101X1234567"), read);
+            Assert.NotEmpty(read);
         }
     }
 }
