@@ -383,12 +383,16 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services.Lists
                     orderLog.AppendLine("Create Expression end");
                 }
 
-                orderLog.AppendLine("add expression variables init");
-                expressionContext.Variables["_service"] = serviceToEvaluate;
-                expression.Owner = serviceToEvaluate;
-                orderLog.AppendLine("add expression variables end");
+                string valueResult;
+                lock (expressionContext)
+                {
+                    orderLog.AppendLine("add expression variables init");
+                    expressionContext.Variables["_service"] = serviceToEvaluate;
+                    expression.Owner = serviceToEvaluate;
+                    orderLog.AppendLine("add expression variables end");
 
-                var valueResult = expression.Evaluate().ToString();
+                    valueResult = expression.Evaluate().ToString();
+                }
                 orderLog.Append("GetIconName end");
 
                 return FunctionResult<string>.Success(valueResult);
