@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using PelviDor.Mobile.Business.Entities.Configuration;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Logic.Configuration.ConfigurationTypes;
+using PelviDor.Mobile.Business.Logic.Operation;
 using PelviDor.Mobile.Business.Logic.Operation.Services.Order;
 using PelviDor.Mobile.Busines.Entities.Operation;
 using PelviDor.Mobile.Libraries.Interfaces.Common;
@@ -79,6 +80,16 @@ namespace Business.Tests
             Assert.Equal(new[] { "T1", "T2" }, Numbers(groups[2]));
             Assert.Equal(new[] { "I1" }, Numbers(groups[0]));
             Assert.True(groups[2].IsExpanded && !groups[1].IsExpanded);
+        }
+
+        [Fact]
+        public void AnIncidentWithATimeOnlyLimitIsLateTheDayAfterItWasCreatedAlsoInTheNextMonth()
+        {
+            var service = Service("I1", limit: new DateTime(1901, 1, 1, 10, 0, 0), state: ServiceStateTypeEnum.Incident);
+            service.AssignedMessengerID = TestEnvironment.LoggedUser.User.UserID;
+            service.CreatedOn = new DateTime(2026, 1, 31, 8, 0, 0);
+
+            Assert.True(service.IsOverdue(new DateTime(2026, 2, 1, 12, 0, 0)));
         }
 
         [Fact]
