@@ -141,7 +141,7 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Details
 
         public static int IndexOf(this IList<IDetailsPresentation> multipleDetails, string serviceNumber)
         {
-            var service = multipleDetails.FirstOrDefault(s => s.Service.Number == serviceNumber);
+            var service = multipleDetails.FirstOrDefault(s => s.Service?.Number == serviceNumber);
             if (serviceNumber == null) return -1;
 
             return multipleDetails.IndexOf(service);
