@@ -34,6 +34,33 @@ namespace Resources.Tests
         }
 
         [Fact]
+        public async Task ReadsServicesBackByTheirRecordIds()
+        {
+            TestEnvironment.EnsureInitialized();
+            var store = new SQLiteStore();
+            await store.OpenAsync();
+            var service = new ServiceEntity { Number = "0010100003", RecordUID = Guid.NewGuid() };
+            await store.Services.InsertAsync(service);
+
+            var read = await store.Services.SelectAsync(new System.Collections.Generic.List<Guid> { service.RecordUID });
+
+            Assert.Equal("0010100003", Assert.Single(read).Number);
+        }
+
+        [Fact]
+        public async Task KeepsTheReturnServiceCodeOfAService()
+        {
+            TestEnvironment.EnsureInitialized();
+            var store = new SQLiteStore();
+            await store.OpenAsync();
+            await store.Services.InsertAsync(new ServiceEntity { Number = "0010100004", RecordUID = Guid.NewGuid(), ReturnServiceCode = "0010100005" });
+
+            var read = await store.Services.SelectAsync("0010100004");
+
+            Assert.Equal("0010100005", read.ReturnServiceCode);
+        }
+
+        [Fact]
         public async Task ADeletedDatabaseIsToldAndMadeAgainForTheNextWrites()
         {
             TestEnvironment.EnsureInitialized();
