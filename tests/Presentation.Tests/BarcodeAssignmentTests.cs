@@ -50,6 +50,22 @@ namespace Presentation.Tests
             Assert.True(await assignment.CanSubmitAsync());
         }
 
+        [Fact]
+        public async Task ReopenDeliveries_TakesAStoredDeliveryOnlyOnceItIsDelivered()
+        {
+            var allServices = await PelviDor.Mobile.Business.Logic.Operation.AllServices.Instance;
+            await allServices.AddNewEntityAsync(new ServiceEntity { Number = "0010100000048", RecordUID = System.Guid.NewGuid(), ServiceType = ServiceTypeEnum.Delivery, CurrentState = ServiceStateTypeEnum.Delivered, UpToDateState = ServiceStateTypeEnum.Delivered, AssignedMessengerID = "00042" });
+            await allServices.AddNewEntityAsync(new ServiceEntity { Number = "0010100000049", RecordUID = System.Guid.NewGuid(), ServiceType = ServiceTypeEnum.Delivery, CurrentState = ServiceStateTypeEnum.ToBeDelivered, UpToDateState = ServiceStateTypeEnum.ToBeDelivered, AssignedMessengerID = "00042" });
+            var assignment = new ServiceAssignmentPresentation("reopen-tests");
+            await assignment.InitializeAsync(ServiceAssignmentTypeEnum.ReopenDeliveries, "scanner-tests", BarcodeReadTypeEnum.Single);
+
+            await assignment.ProcessBarcodeAsync("E001010010100000048", ServicePickTypeEnum.ParcelAndEnvelopePickType);
+            await assignment.ProcessBarcodeAsync("E001010010100000049", ServicePickTypeEnum.ParcelAndEnvelopePickType);
+
+            // The delivered one is reopened; the one still to be delivered is refused as not finalized.
+            Assert.Equal(new[] { "0010100000048" }, assignment.Assignments.Keys);
+        }
+
         [Theory]
         [InlineData(ServiceAssignmentTypeEnum.ReopenDeliveries, "E001010010100000044")]
         [InlineData(ServiceAssignmentTypeEnum.ConfirmationDeliveries, "E001010010100000045")]
