@@ -565,7 +565,7 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views.ALVIVOPlacePicker
         {
             //Check if Places API is initialized.
             if (!PlacesApi.IsInitialized)
-                PlacesApi.Initialize(ApplicationContext, "YOUR_GOOGLE_PLACES_API_KEY");
+                PlacesApi.Initialize(ApplicationContext, _googleApiKey);
 
             var repository = new PlaceRepository(PlacesApi.CreateClient(ApplicationContext), new GoogleMapsAPI(), _googleApiKey);
 
