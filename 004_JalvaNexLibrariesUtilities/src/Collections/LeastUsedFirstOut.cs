@@ -188,15 +188,22 @@ namespace JalvaNex.Libraries.Utilities.Collections
         /// <returns>List of items in cache</returns>
         public List<TValue> ToList()
         {
-            // Reads without the semaphore, and filters out expired entries that are still stored
-            // until their next lookup.
-            if (_expiresAfter.HasValue)
+            _semaphore.Wait();
+            try
             {
-                DateTime now = DateTime.UtcNow;
-                return _itemsDict.Values.Where(w => w.ExpiresOn > now).Select(e => e.Object).ToList();
+                // Filters out expired entries that are still stored until their next lookup.
+                if (_expiresAfter.HasValue)
+                {
+                    DateTime now = DateTime.UtcNow;
+                    return _itemsDict.Values.Where(w => w.ExpiresOn > now).Select(e => e.Object).ToList();
+                }
+                else
+                    return _itemsDict.Values.Select(e => e.Object).ToList();
             }
-            else
-                return _itemsDict.Values.Select(e => e.Object).ToList();
+            finally
+            {
+                _semaphore.Release();
+            }
         }
 
         /// <summary>Gets cached item count</summary>
