@@ -253,9 +253,9 @@ namespace JalvaNex.Libraries.Utilities.UnitsConversions
 
         public static BaseUnit GetUnitDetails(string unit)
         {
-            // SingleOrDefault throws if two foreign entries match the same spelling ignoring case.
-            // A foreign spelling takes precedence over a standard symbol.
-            var equivalency = ForeignEquivalencies.SingleOrDefault(w => w.ForeignUnit.Equals(unit, StringComparison.OrdinalIgnoreCase));
+            // The first foreign entry registered for the spelling, ignoring case, is taken. A
+            // foreign spelling takes precedence over a standard symbol.
+            var equivalency = ForeignEquivalencies.FirstOrDefault(w => w.ForeignUnit.Equals(unit, StringComparison.OrdinalIgnoreCase));
             if (equivalency != null) return equivalency.StandardUnit;
             else return StandardUnits.FirstOrDefault(w => w.Unit.Equals(unit, StringComparison.OrdinalIgnoreCase));
         }
