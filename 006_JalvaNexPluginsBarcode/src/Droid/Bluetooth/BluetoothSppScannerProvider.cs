@@ -195,7 +195,9 @@ namespace JalvaNex.Plugins.Barcode.Droid.Bluetooth
                 else
                 {
                     await Task.Delay(DelayBetweenRetries);
-                    await ConnectSocketAsync(socket, ++retries);
+                    // A failed connect closes the socket, so each retry uses a new one.
+                    _socket = socket.RemoteDevice.CreateRfcommSocketToServiceRecord(SPP_UUID);
+                    await ConnectSocketAsync(_socket, ++retries);
                 }
             }
         }
