@@ -210,8 +210,9 @@ namespace JalvaNex.Plugins.Barcode.ProductBarcodes
 
             Reference = string.Empty;
 
-            // With Required, or any unknown setting, Quantity stays null until a scan supplies it.
-            switch (EAN128Manager.Processing.QtyRequirements)
+            // With Required, any unknown setting or no manager, Quantity stays null until a scan
+            // supplies it.
+            switch (EAN128Manager?.Processing.QtyRequirements)
             {
                 case EAN128ProcessParameter.QtyAIRequirementsEnum.AssumeOneUnit:
                     Quantity = 1;
