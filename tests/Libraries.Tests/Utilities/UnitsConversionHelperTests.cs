@@ -39,6 +39,26 @@ namespace Libraries.Tests.Utilities
         }
 
         [Fact]
+        public void ConversionRegisteredAgainReplacesTheOneAlreadyUsed()
+        {
+            UnitsConversionHelper.RegisterCustomVolatileUnit(UnitCategory.Weight, "crate", "caja");
+            UnitsConversionHelper.RegisterCustomVolatileConversion(UnitCategory.Weight, "crate", "kg", 12, 1);
+            try
+            {
+                Assert.Equal(24, UnitsConversionHelper.Convert(UnitCategory.Weight, 2, "crate", "kg"));
+
+                UnitsConversionHelper.RegisterCustomVolatileConversion(UnitCategory.Weight, "crate", "kg", 10, 1);
+                UnitsConversionHelper.RegisterCustomVolatileConversion(UnitCategory.Weight, "crate", "lb", 30, 1);
+                Assert.Equal(20, UnitsConversionHelper.Convert(UnitCategory.Weight, 2, "crate", "kg"));
+                Assert.Equal(60, UnitsConversionHelper.Convert(UnitCategory.Weight, 2, "crate", "lb"));
+            }
+            finally
+            {
+                UnitsConversionHelper.ClearCustomVolatileUnits();
+            }
+        }
+
+        [Fact]
         public void ForeignSpellingResolvesToItsStandardUnit()
         {
             var equivalencies = new StandardUnitsEquivalencies();
