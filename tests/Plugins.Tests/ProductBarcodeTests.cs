@@ -71,6 +71,19 @@ namespace Plugins.Tests
         }
 
         [Fact]
+        public void Exception_attribute_gives_the_quantity_ai_the_default_parameter_lacks()
+        {
+            var manager = new EAN128Manager(",10", "1,,qtyParam");
+            manager.SetProduct("REF1", new System.Collections.Generic.Dictionary<string, string> { { "qtyParam", "310" } });
+
+            var processor = new ProductBarcodeProcessor(manager, "");
+            processor.StartNewBarcode();
+            processor.ProcessBarcode(new ProductBarcodeDefinition("01" + GTIN + "3102001250", SymbologyEnum.EAN128));
+            Assert.True(processor.ReadComplete);
+            Assert.Equal(12.5m, processor.Quantity);
+        }
+
+        [Fact]
         public void Gs1_128_composer_writes_ais_with_fnc1_after_variable_length_values()
         {
             var composer = new Gs1_128BarcodeComposer();
