@@ -84,6 +84,17 @@ namespace Plugins.Tests
         }
 
         [Fact]
+        public void Gs1_128_scan_without_a_manager_gives_the_product()
+        {
+            var processor = new ProductBarcodeProcessor(null, "");
+            processor.StartNewBarcode();
+            processor.ProcessBarcode(new ProductBarcodeDefinition("01" + GTIN + "10LOT42", SymbologyEnum.EAN128));
+
+            Assert.True(processor.ReadComplete);
+            Assert.Equal(GTIN, processor.ProductBarcode);
+        }
+
+        [Fact]
         public void Gs1_128_composer_writes_ais_with_fnc1_after_variable_length_values()
         {
             var composer = new Gs1_128BarcodeComposer();
