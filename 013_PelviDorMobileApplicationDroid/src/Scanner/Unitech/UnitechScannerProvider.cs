@@ -376,9 +376,9 @@ namespace PelviDor.Mobile.Application.Droid.Scanner.Unitech
             }
             else if (ContinuousMode == true)
             {
-                // Only the continuous branch reads the delay. A null argument there throws
-                // InvalidOperationException.
-                var delay = delayBetweenScans.Value;
+                // Only the continuous branch reads the delay. A null argument takes the delay
+                // stored by the last continuous scan.
+                var delay = delayBetweenScans ?? DelayBetweenScansInContinuousMode;
                 return ScanContinuouslyAsync(delay);
             }
             else
