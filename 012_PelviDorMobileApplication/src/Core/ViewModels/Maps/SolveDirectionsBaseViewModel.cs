@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -862,8 +863,8 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Maps
                 PlaceId = this._placeId,
                 FormattedAddress = address,
                 CountryCode = countryCode,
-                Latitude = latitude.ToString(),
-                Longitude = longitude.ToString(),
+                Latitude = latitude.ToString(CultureInfo.InvariantCulture),
+                Longitude = longitude.ToString(CultureInfo.InvariantCulture),
                 ServiceDate = service.CreatedOn.ToString("dd/MM/yyyy HH:mm:ss"),
                 ServiceAddress = service.GetCustomerAddressStreet(),
                 ServiceLocality = service.GetCustomerAddressLocation(),
