@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-// The arrays that Resource.Styleable's static constructor (Resource.3.Designer.cs) fills in,
+// The arrays that Resource.Styleable's static constructor (Resource.StyleableXml.Designer.cs) fills in,
 // declared here so the three parts of the Resource class build as one.
 namespace PelviDor.Mobile.Application.Droid
 {
