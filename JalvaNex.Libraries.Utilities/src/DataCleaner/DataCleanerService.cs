@@ -55,7 +55,7 @@ namespace JalvaNex.Libraries.Utilities.DataCleaner
             // This write is taken under _lockObject, like removal and lookup.
             lock (_lockObject)
             {
-                _subscriptions.SafeAddOrUpdate(subscription.Id, (IDataCleanerSubscription)subscription);
+                _subscriptions.SafeAddOrUpdate(subscription.Id, subscription);
             }
             // The token shares the subscription's Contexts list rather than a copy, so changes to
             // one are seen by the other.

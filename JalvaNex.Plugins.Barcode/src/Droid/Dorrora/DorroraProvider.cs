@@ -182,7 +182,7 @@ namespace JalvaNex.Plugins.Barcode.Droid.Dorrora
             if (ContinuousMode)
             {
                 Handler handler = new Handler();
-                handler.PostDelayed(() => SendScannerTriggerIntent(SoftTriggerDorroraScanner), (long)DelayBetweenScans);
+                handler.PostDelayed(() => SendScannerTriggerIntent(SoftTriggerDorroraScanner), DelayBetweenScans);
             }
             else
                 _triggerStateOn = false;

@@ -73,7 +73,7 @@ namespace JalvaNex.Plugins.Barcode.ProductBarcodes.Composing
                         case AiDefinition.AiKindEnum.FixedLength:
                             // Convert.ToInt32 rounds to even, so 2.5 becomes "2"; with length 6,
                             // 42 becomes "000042".
-                            aiValue = Convert.ToInt32(aiSourceValue).ToString("0").PadLeft((int)aiDef.Length, '0');
+                            aiValue = Convert.ToInt32(aiSourceValue).ToString("0").PadLeft(aiDef.Length, '0');
                             break;
                         case AiDefinition.AiKindEnum.Delimited:
                             aiValue = Convert.ToInt32(aiSourceValue).ToString("0");
@@ -83,7 +83,7 @@ namespace JalvaNex.Plugins.Barcode.ProductBarcodes.Composing
                             aiValue = Convert.ToInt32(aiSourceValue).ToString("0");
 
                             if (aiValue.Length < aiDef.MinLength)
-                                aiValue = aiValue.PadLeft((int)aiDef.MinLength, '0');
+                                aiValue = aiValue.PadLeft(aiDef.MinLength, '0');
 
                             variableLength = true;
                             
@@ -96,7 +96,7 @@ namespace JalvaNex.Plugins.Barcode.ProductBarcodes.Composing
                             aiSourceValue = aiSourceValue * Convert.ToInt32(Math.Pow(10, quantifier));
 
                             // Values that scale past the Int32 range throw OverflowException here.
-                            aiValue = Convert.ToInt32(aiSourceValue).ToString("0").PadLeft((int)aiDef.MinLength, '0');
+                            aiValue = Convert.ToInt32(aiSourceValue).ToString("0").PadLeft(aiDef.MinLength, '0');
                             break;
                     }
 
@@ -131,11 +131,11 @@ namespace JalvaNex.Plugins.Barcode.ProductBarcodes.Composing
                         // padded.
                         if (aiDef.Length > 0)
                         {
-                            if (aiValue.Length > aiDef.Length) aiValue = aiValue.Substring(0, (int)aiDef.Length);
+                            if (aiValue.Length > aiDef.Length) aiValue = aiValue.Substring(0, aiDef.Length);
                         }
                         else if (aiDef.MaxLength > 0)
                         {
-                            if (aiValue.Length > aiDef.MaxLength) aiValue = aiValue.Substring(0, (int)aiDef.MaxLength);
+                            if (aiValue.Length > aiDef.MaxLength) aiValue = aiValue.Substring(0, aiDef.MaxLength);
 
                             variableLength = true;
                         }
@@ -147,7 +147,7 @@ namespace JalvaNex.Plugins.Barcode.ProductBarcodes.Composing
 
             // The result keeps the bracketed AIs as human-readable text with FNC1 characters
             // between elements.
-            return string.Join(string.Empty, aiElements as IEnumerable<string>);
+            return string.Join(string.Empty, aiElements);
         }
 
         #endregion

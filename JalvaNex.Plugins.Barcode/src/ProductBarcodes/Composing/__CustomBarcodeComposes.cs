@@ -45,7 +45,7 @@ namespace JalvaNex.Plugins.Barcode.ProductBarcodes.Composing
                 aiElements.Add(string.Format(item.Key, value));
             }
 
-            return string.Join(string.Empty, aiElements as IEnumerable<string>);
+            return string.Join(string.Empty, aiElements);
         }
 
         #endregion
