@@ -68,8 +68,7 @@ namespace JalvaNex.Plugins.Barcode.Platforms.Android.HoneyWell
                 Model = "android sdk built for x86"
             });
 
-            var retList = devices;
-            return retList;
+            return devices;
         }
 
         public override Task CancelScanAsync()
