@@ -311,10 +311,10 @@ namespace JalvaNex.Libraries.Utilities.UnitsConversions
             else
             {
                 checkedConversions.Add(new CachedConversion() { Category = category, UnitA = toUnit, UnitB = fromUnit });
-                var conversion2 = _allConversions[type].SingleOrDefault(w => w.Category == category && w.UnitA == toUnit && w.UnitB == fromUnit);
-                if (conversion2 != null)
+                var reverseConversion = _allConversions[type].SingleOrDefault(w => w.Category == category && w.UnitA == toUnit && w.UnitB == fromUnit);
+                if (reverseConversion != null)
                 {
-                    converter = conversion2.Conversion.Invert();
+                    converter = reverseConversion.Conversion.Invert();
                 }
                 else
                 {

@@ -20,7 +20,7 @@ namespace JalvaNex.Plugins.Barcode.Droid.Datawedge
 	/// </summary>
 	public class DatawedgeScannerProvider : ScannerProvider
     {
-        private IMvxLog LL = Mvx.IoCProvider.Resolve<IMvxLogProvider>().GetLogFor("ValledexLogisticsCore");
+        private IMvxLog _log = Mvx.IoCProvider.Resolve<IMvxLogProvider>().GetLogFor("ValledexLogisticsCore");
 
         //Common Motorola manufacturer names
         private const string ZebraManufacturerCommonName = "zebra technologies";
@@ -269,7 +269,7 @@ namespace JalvaNex.Plugins.Barcode.Droid.Datawedge
             {
                 await CancelScanAsync();
 
-                LL.Debug(() => $"{this.GetType().Name}.DisableAsync");
+                _log.Debug(() => $"{this.GetType().Name}.DisableAsync");
                 SendScannerInputPluginIntent(DWAPI_DISABLE_SCANNER_BEAM);
                 UnregisterScannerBroadcastReceiver();
                 await base.DisableAsync();
@@ -284,7 +284,7 @@ namespace JalvaNex.Plugins.Barcode.Droid.Datawedge
             try
             {
                 CreateScannerBroadcastReceiver();
-                LL.Debug(() => $"{this.GetType().Name}.EnableAsync");
+                _log.Debug(() => $"{this.GetType().Name}.EnableAsync");
                 SendScannerInputPluginIntent(DWAPI_ENABLE_SCANNER_BEAM);
                 await base.EnableAsync();
                 await Listener.OnScannerEnabledAsync(this);
