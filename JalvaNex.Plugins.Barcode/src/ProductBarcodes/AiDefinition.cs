@@ -30,36 +30,36 @@ namespace JalvaNex.Plugins.Barcode.ProductBarcodes
             FixedLength = 0, Delimited, DynamicLength, DecimalQuantity, Date, DateTime
         }
 
-        public static AiDefinition GetDateAI(string ai, string descritpion)
+        public static AiDefinition GetDateAI(string ai, string description)
         {
             // Date fields are 6 characters long and date-time fields 10.
-            return new AiDefinition { AI = ai, AiKind = AiKindEnum.Date, Description = descritpion, Length = 6 };
+            return new AiDefinition { AI = ai, AiKind = AiKindEnum.Date, Description = description, Length = 6 };
         }
-        public static AiDefinition GetDateTimeAI(string ai, string descritpion)
+        public static AiDefinition GetDateTimeAI(string ai, string description)
         {
-            return new AiDefinition { AI = ai, AiKind = AiKindEnum.DateTime, Description = descritpion, Length = 10 };
+            return new AiDefinition { AI = ai, AiKind = AiKindEnum.DateTime, Description = description, Length = 10 };
         }
         
-        public static AiDefinition GetFixedLenghtAI(string ai, string descritpion, short length)
+        public static AiDefinition GetFixedLenghtAI(string ai, string description, short length)
         {
-            return new AiDefinition { AI = ai, AiKind = AiKindEnum.FixedLength, Description = descritpion, Length = length };
+            return new AiDefinition { AI = ai, AiKind = AiKindEnum.FixedLength, Description = description, Length = length };
         }
-        public static AiDefinition GetDynamicLenghtAI(string ai, string descritpion, short minLength, short maxLength)
+        public static AiDefinition GetDynamicLenghtAI(string ai, string description, short minLength, short maxLength)
         {
             // Only MinLength and MaxLength are set; Length stays 0 for range-based definitions.
-            return new AiDefinition { AI = ai, AiKind = AiKindEnum.DynamicLength, Description = descritpion, MinLength = minLength, MaxLength = maxLength };
+            return new AiDefinition { AI = ai, AiKind = AiKindEnum.DynamicLength, Description = description, MinLength = minLength, MaxLength = maxLength };
         }
-        public static AiDefinition GetDelimitedAI(string ai, string descritpion, short minLength, short maxLength)
+        public static AiDefinition GetDelimitedAI(string ai, string description, short minLength, short maxLength)
         {
-            return new AiDefinition { AI = ai, AiKind = AiKindEnum.Delimited, Description = descritpion, MinLength = minLength, MaxLength = maxLength };
+            return new AiDefinition { AI = ai, AiKind = AiKindEnum.Delimited, Description = description, MinLength = minLength, MaxLength = maxLength };
         }
-        public static AiDefinition GetDecimalQuantityAI(string ai, string descritpion, short length = 6)
+        public static AiDefinition GetDecimalQuantityAI(string ai, string description, short length = 6)
         {
-            return new AiDefinition { AI = ai, AiKind = AiKindEnum.DecimalQuantity, Description = descritpion, Length = length };
+            return new AiDefinition { AI = ai, AiKind = AiKindEnum.DecimalQuantity, Description = description, Length = length };
         }
-        public static AiDefinition GetDecimalQuantityAI(string ai, string descritpion, short minLength, short maxLength)
+        public static AiDefinition GetDecimalQuantityAI(string ai, string description, short minLength, short maxLength)
         {
-            return new AiDefinition { AI = ai, AiKind = AiKindEnum.DecimalQuantity, Description = descritpion, MinLength = minLength, MaxLength = maxLength };
+            return new AiDefinition { AI = ai, AiKind = AiKindEnum.DecimalQuantity, Description = description, MinLength = minLength, MaxLength = maxLength };
         }
         
     }
