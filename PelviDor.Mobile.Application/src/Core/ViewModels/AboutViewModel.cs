@@ -221,7 +221,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels
         {
             // Divides in double, so sizes below the unit still show, e.g. 512 bytes in KB is
             // "0.50". Formatting follows the current culture's decimal separator.
-            return (value / (double)Math.Pow(1024, (Int64)unit)).ToString("0.00");
+            return (value / Math.Pow(1024, (Int64)unit)).ToString("0.00");
 
         }
         private async Task OnCheckCommandAsync()

@@ -201,7 +201,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Base
             model.ParentServiceNumber = serviceNumber;
             model.Tracking = tracking;
             model.LabelCode = labelCode;
-            model.PickType = (int)pickType.GetIntValue();
+            model.PickType = pickType.GetIntValue();
 
             model.RecipientPhone = phoneNumber;
             // Action is always the ask-mailbox constant unless retry or cancel replaces it. The
