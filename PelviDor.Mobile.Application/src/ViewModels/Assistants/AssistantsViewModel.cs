@@ -130,7 +130,7 @@ namespace PelviDor.Mobile.Application.ViewModels.Assistants
 
             var states = await Mvx.IoCProvider.Resolve<Libraries.Interfaces.Anomalies.IStatesList>().GetStatesAsync();
             var anomalyList = new List<Anomaly>();
-            var all = new Anomaly();
+            var anomaly = new Anomaly();
             // With no state matching the item's G3Code, an empty Anomaly is still passed on, so
             // navigation happens either way.
             if (states.Any(s => s.G3Code == item.G3Code))
@@ -140,9 +140,9 @@ namespace PelviDor.Mobile.Application.ViewModels.Assistants
 
                 if (anomalyState != null)
                 {
-                    all.Description = anomalyState.Name;
-                    all.State = anomalyState;
-                    anomalyList.Add(all);
+                    anomaly.Description = anomalyState.Name;
+                    anomaly.State = anomalyState;
+                    anomalyList.Add(anomaly);
                 }
             }
             
@@ -153,7 +153,7 @@ namespace PelviDor.Mobile.Application.ViewModels.Assistants
                     ServiceNumber = CurrentExecution.Instance.Execution.ParentServiceNumber,
                     CountVolumes =
                         CurrentExecution.Instance.GetTotalVolumesCount(),
-                    Anomaly = all,
+                    Anomaly = anomaly,
                     AnomalyNavigationOrigin = AnomalyOrigin.CheckList,
                     IsDelivery = CurrentExecution.Instance.Execution.IsDeliveryType(),
                     InitialObservations = item.AnomalyObservations,
