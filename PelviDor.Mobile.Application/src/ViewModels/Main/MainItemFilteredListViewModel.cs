@@ -150,8 +150,7 @@ namespace PelviDor.Mobile.Application.ViewModels.Main
         {
             get
             {
-                var result = TextSource.GetText("LabelTemplate_Item_Volumes_Main");
-                return result;
+                return TextSource.GetText("LabelTemplate_Item_Volumes_Main");
             }
         }
 
