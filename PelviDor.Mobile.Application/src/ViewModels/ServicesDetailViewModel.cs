@@ -655,8 +655,8 @@ namespace PelviDor.Mobile.Application.ViewModels
 				case MENUITEMID_REFRESH:
 					// Reprocesses the current page's own barcode with its original pick type, so
 					// the online data downloads again.
-					var tmp = ServicesDetailPresentation.ElementAt(CurrentPageIndex);
-					await AddBarcodeAsync(tmp.ServiceBarcode, SymbologyEnum.OTHER, tmp.PickType);
+					var currentPage = ServicesDetailPresentation.ElementAt(CurrentPageIndex);
+					await AddBarcodeAsync(currentPage.ServiceBarcode, SymbologyEnum.OTHER, currentPage.PickType);
 					return true;
 				default:
 					return await base.ProcessOptionAsync(selectedOptionId);
