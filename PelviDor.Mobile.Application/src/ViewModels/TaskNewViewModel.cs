@@ -270,12 +270,12 @@ namespace PelviDor.Mobile.Application.ViewModels
 
             // Reads Names off the result, leaving it null if the logged user is not among the
             // valid credentials of the store.
-            var tmpUser = Users.SafeFirstOrDefault(a => a.Username == LoggedUser.User.Username)?.Names; 
+            var loggedUserNames = Users.SafeFirstOrDefault(a => a.Username == LoggedUser.User.Username)?.Names; 
 
             // The assignee is encoded as a five-digit zero-padded id, a dash, then the name. For
             // example, id 42 and "Ana" give "00042-Ana". Submission later takes the first five
             // characters as the id.
-            NewTaskUserID = $"{Convert.ToInt32(LoggedUser.User.UserID):00000}-{tmpUser}";
+            NewTaskUserID = $"{Convert.ToInt32(LoggedUser.User.UserID):00000}-{loggedUserNames}";
 
             var usualExpressions = await PresentationContainer.Tasks.GetUsualExpressionsAsync();
             UsualSentences = new ObservableCollection<string>(usualExpressions.Select(a => a.Value).ToList());
