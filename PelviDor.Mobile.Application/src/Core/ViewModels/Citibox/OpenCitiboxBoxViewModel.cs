@@ -610,14 +610,14 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Citibox
             });
             foreach (var item in userParameters)
             {
-                var aux = states.FirstOrDefault(s => s.G3Code == item.Value);
-                if (aux != null)
+                var state = states.FirstOrDefault(s => s.G3Code == item.Value);
+                if (state != null)
                 {
                     anomalies.Add(new Anomaly
                     {
-                        Description = aux.Name,
-                        Order = aux.Order,
-                        State = aux
+                        Description = state.Name,
+                        Order = state.Order,
+                        State = state
                     });
                 }
             }
