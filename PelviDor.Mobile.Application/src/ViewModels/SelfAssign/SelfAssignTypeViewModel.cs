@@ -563,7 +563,7 @@ namespace PelviDor.Mobile.Application.ViewModels.SelfAssign
             // Cada vez que se añade servicio a Recogidas pedidas.
             this.RaisePropertyChanged(() => this.Assignments);
 
-            // Cuando se lee un bulto aparece el layout verde o rojo en la parte superior de Operaciones varias. (PRO-6359)
+            // Cuando se lee un bulto aparece el layout verde o rojo en la parte superior de Operaciones varias.
             this.RaisePropertyChanged(() => this.ShowBarcodeDetails);
 
             // Scan details are filled only when this type has at least one assignment and the
