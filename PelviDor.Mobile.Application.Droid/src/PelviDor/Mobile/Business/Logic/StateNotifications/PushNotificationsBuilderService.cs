@@ -79,9 +79,9 @@ namespace PelviDor.Mobile.Business.Logic.StateNotifications
         protected INotificationService NotificationService =>
             _notificationService ??= Mvx.IoCProvider.Resolve<INotificationService>();
 
-        private ITextLanguageBinder _Ttextsource;
+        private ITextLanguageBinder _textSource;
         protected ITextLanguageBinder TextSource =>
-            _Ttextsource ??= Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+            _textSource ??= Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
 
         private ILoggedUser _loggedUser;
         protected ILoggedUser LoggedUser =>
