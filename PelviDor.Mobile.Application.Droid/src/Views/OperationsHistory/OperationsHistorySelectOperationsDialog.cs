@@ -104,7 +104,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.OperationsHistory
         /// </summary>
         public override bool AlwaysReplaceFragment => true;
 
-        private OperationsHistorySelectOperationsFragment _opeartionsHistorySelectOperationsFragment;
+        private OperationsHistorySelectOperationsFragment _operationsHistorySelectOperationsFragment;
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             View view = base.OnCreateView(inflater, container, savedInstanceState);
@@ -148,12 +148,12 @@ namespace PelviDor.Mobile.Application.Droid.Views.OperationsHistory
         private Task OnNotificationShowOperationsHistorySelectOperationsMessage(NotificationShowOperationsHistorySelectOperationsMessage msg)
         {
             // A new dialog is created for each request, and the previous reference is replaced.
-            _opeartionsHistorySelectOperationsFragment = new OperationsHistorySelectOperationsFragment(this.Context);
+            _operationsHistorySelectOperationsFragment = new OperationsHistorySelectOperationsFragment(this.Context);
 
             // The dialog shares this view's view model, so its confirm and cancel commands act on
             // this screen's selection.
-            _opeartionsHistorySelectOperationsFragment.ViewModel = (IMvxViewModel) TypedViewModel;
-            _opeartionsHistorySelectOperationsFragment.Show(ChildFragmentManager, "SelectOperations");
+            _operationsHistorySelectOperationsFragment.ViewModel = (IMvxViewModel) TypedViewModel;
+            _operationsHistorySelectOperationsFragment.Show(ChildFragmentManager, "SelectOperations");
 
             return Task.FromResult<bool>(true);
         }
