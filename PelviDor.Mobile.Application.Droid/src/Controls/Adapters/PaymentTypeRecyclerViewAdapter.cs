@@ -84,8 +84,8 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Adapters
             // The base creates the holder. Only its Id is overwritten with the shared identifier.
             var holder = base.OnCreateViewHolder(parent, viewType);
 
-            if (holder is MvxRecyclerViewHolder mvxloder)
-                mvxloder.Id = _mvxViewHolderId;
+            if (holder is MvxRecyclerViewHolder mvxHolder)
+                mvxHolder.Id = _mvxViewHolderId;
 
             return holder;
         }
