@@ -77,7 +77,7 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views
                 if (vista != null && vista.SupportFragmentManager.BackStackEntryCount > 0)
                 {
                     var backEntry = vista.SupportFragmentManager.GetBackStackEntryAt(vista.SupportFragmentManager.BackStackEntryCount - 1);
-                    Fragment routeFragmentByTag = (Fragment)vista.SupportFragmentManager.FindFragmentByTag(backEntry.Name);
+                    Fragment routeFragmentByTag = vista.SupportFragmentManager.FindFragmentByTag(backEntry.Name);
 
                     // Other fragment types, another activity or an empty back stack make the
                     // double tap do nothing.

@@ -152,7 +152,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.OperationsHistory
 
             // The dialog shares this view's view model, so its confirm and cancel commands act on
             // this screen's selection.
-            _operationsHistorySelectOperationsFragment.ViewModel = (IMvxViewModel) TypedViewModel;
+            _operationsHistorySelectOperationsFragment.ViewModel = TypedViewModel;
             _operationsHistorySelectOperationsFragment.Show(ChildFragmentManager, "SelectOperations");
 
             return Task.FromResult<bool>(true);

@@ -145,7 +145,7 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views.ALVIVOPlacePicker
             if (requestCode == AUTOCOMPLETE_REQUEST_CODE)
             {
                 // A cancelled or failed search leaves the map and selection untouched.
-                if ((int)resultCode == (int)Result.Ok)
+                if (resultCode == Result.Ok)
                 {
                     if (data != null)
                     {

@@ -86,7 +86,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.Maps.ContractResolver
             PhoneNumberFormatted = place.PhoneNumber;
             // A missing price level becomes 0, so 0 cannot be told apart from a real level of
             // zero.
-            PriceLevel = place.PriceLevel != null ? (int)(place.PriceLevel.IntValue()) : 0;
+            PriceLevel = place.PriceLevel != null ? place.PriceLevel.IntValue() : 0;
             // The rating keeps its fractional part, e.g. 4.6 stays 4.6, when stored in a float.
             Rating = place.Rating != null ? Convert.ToSingle(place.Rating) : 0;
             Viewport = place.Viewport;
