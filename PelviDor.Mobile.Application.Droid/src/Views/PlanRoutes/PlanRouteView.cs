@@ -190,7 +190,7 @@ namespace PelviDor.Mobile.Application.Droid.Views.PlanRoutes
                         {
                         }
                     }
-                    else if (resultCode == 2)
+                    else if (resultCode == global::Android.Gms.Location.Places.UI.PlacePicker.ResultError)
                     {
                         // Result code 2 is treated as a picker error, and its status is only
                         // logged.
