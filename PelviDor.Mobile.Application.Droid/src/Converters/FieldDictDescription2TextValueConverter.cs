@@ -12,8 +12,7 @@ namespace PelviDor.Mobile.Application.Droid.Converters
     {
         protected override string Convert(List<KeyValuePair<string, string>> value, Type targetType, object parameter, CultureInfo culture)
         {
-            var resultValue = value.First().Value;
-            return resultValue;
+            return value.First().Value;
         }
     }
 }

@@ -57,16 +57,14 @@ namespace PelviDor.Mobile.Application.Droid.Views.Base
         protected override FieldInfo GetPageViewFieldInfo(string pageName)
         {
             // Reflection over Resource.Layout; returns null when no layout has that name.
-            var fieldInfo = typeof(Resource.Layout).GetField(pageName);
-            return fieldInfo;
+            return typeof(Resource.Layout).GetField(pageName);
         }
 
         protected override int GetResourceIdFromImageId(string imageId)
         {
             // Image ids get the "ic_action_" prefix, so "save" resolves to drawable
             // ic_action_save; a missing drawable gives 0.
-            var imageResourceId = Resources.GetIdentifier(_actionBarDrawablePrefix + imageId, "drawable", ApplicationContext.PackageName);
-            return imageResourceId;
+            return Resources.GetIdentifier(_actionBarDrawablePrefix + imageId, "drawable", ApplicationContext.PackageName);
         }
 
         protected virtual int GetContentFrameLayoutId() => Resource.Id.fragment_hosted_host;
