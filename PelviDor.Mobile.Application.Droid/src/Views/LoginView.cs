@@ -84,7 +84,7 @@ namespace PelviDor.Mobile.Application.Droid.Views
 
             // The warning snackbar is indefinite and is raised again on every resume while the SDK
             // check fails.
-            VerifySDKVerionAndShowSnackBar();
+            VerifySDKVersionAndShowSnackBar();
         }
 
         public override void OnStart()
@@ -133,7 +133,7 @@ namespace PelviDor.Mobile.Application.Droid.Views
             }
         }
 
-        private void VerifySDKVerionAndShowSnackBar()
+        private void VerifySDKVersionAndShowSnackBar()
         {
             if (TypedViewModel.VerifySDKVersion())
             {
