@@ -38,10 +38,10 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views.Maps
             string[] currentGpsPosition = position.Split(';', StringSplitOptions.None);
             if (currentGpsPosition.Count() == 2)
             {
-                double longitud = Convert.ToDouble(currentGpsPosition[0]);
-                double latitud = Convert.ToDouble(currentGpsPosition[1]);
+                double latitud = Convert.ToDouble(currentGpsPosition[0]);
+                double longitud = Convert.ToDouble(currentGpsPosition[1]);
 
-                _latlng = new LatLng(longitud, latitud);
+                _latlng = new LatLng(latitud, longitud);
             }
         }
     }
