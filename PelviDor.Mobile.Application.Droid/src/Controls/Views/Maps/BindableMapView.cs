@@ -34,7 +34,7 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views.Maps
         private Activity _currentTopActivity;
 
         /// <summary>
-        /// A "latitude;longitude" pair read by MoveCameraToCurrentPosition, which always moves the
+        /// A "latitude;longitude" pair read by MoveCameraToDefaultPosition, which always moves the
         /// camera to this position.
         /// </summary>
         public const string MADRID_POSITION = "40.420177;-3.703928";
@@ -122,10 +122,10 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views.Maps
             this._map.UiSettings.MyLocationButtonEnabled = true;
             this._map.MarkerClick += _map_MarkerClick;
 
-            // The zoom is set instantly, then MoveCameraToCurrentPosition animates to the fallback
+            // The zoom is set instantly, then MoveCameraToDefaultPosition animates to the fallback
             // position.
             this._map.MoveCamera(CameraUpdateFactory.ZoomTo(ZoomDefaultLevel));
-            MoveCameraToCurrentPosition();
+            MoveCameraToDefaultPosition();
 
             // Only draw when no markers exist, so points already drawn against the ready map are
             // not drawn twice.
@@ -179,7 +179,7 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views.Maps
                     }
                     else
                     {
-                        MoveCameraToCurrentPosition();
+                        MoveCameraToDefaultPosition();
                     }
                 }
             }
@@ -416,13 +416,13 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views.Maps
             }
         }
 
-        private void MoveCameraToCurrentPosition()
+        private void MoveCameraToDefaultPosition()
         {
-            string[] currentGpsPosition = MADRID_POSITION.ToString().Split(';', StringSplitOptions.RemoveEmptyEntries);
+            string[] defaultPosition = MADRID_POSITION.ToString().Split(';', StringSplitOptions.RemoveEmptyEntries);
             // Parsed with the invariant culture so "." is read as the decimal separator on every
             // locale.
-            double latitud = Double.Parse(currentGpsPosition[0], System.Globalization.CultureInfo.InvariantCulture);
-            double longitud = Double.Parse(currentGpsPosition[1], System.Globalization.CultureInfo.InvariantCulture);
+            double latitud = Double.Parse(defaultPosition[0], System.Globalization.CultureInfo.InvariantCulture);
+            double longitud = Double.Parse(defaultPosition[1], System.Globalization.CultureInfo.InvariantCulture);
 
             using (var center = CameraUpdateFactory.NewLatLngZoom(new LatLng(latitud, longitud), _defaultPositionZoomLevel))
             {
