@@ -81,9 +81,9 @@ namespace PelviDor.Mobile.Application.Droid.Views.PlanRoutes
             // Invariant culture keeps a dot as decimal separator so the URI parses in any locale.
             string lat = obj.Latitude.ToString(CultureInfo.InvariantCulture);
             string lon = obj.Longitude.ToString(CultureInfo.InvariantCulture);
-            var PosXY = $"{lat},{lon}"; 
+            var coordinates = $"{lat},{lon}"; 
             // Example: 40.4,-3.7 and number "A 12" give geo:40.4,-3.7?q=40.4,-3.7(A+12).
-            var uri = Uri.Parse("geo:" + PosXY + "?q=" + PosXY + "(" + obj.Number.Replace(' ', '+') + ")");
+            var uri = Uri.Parse("geo:" + coordinates + "?q=" + coordinates + "(" + obj.Number.Replace(' ', '+') + ")");
             var intent = new Intent(Intent.ActionView, uri);
             try
             {
