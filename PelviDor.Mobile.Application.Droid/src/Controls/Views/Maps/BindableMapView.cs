@@ -418,7 +418,7 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views.Maps
 
         private void MoveCameraToDefaultPosition()
         {
-            string[] defaultPosition = MADRID_POSITION.ToString().Split(';', StringSplitOptions.RemoveEmptyEntries);
+            string[] defaultPosition = MADRID_POSITION.Split(';', StringSplitOptions.RemoveEmptyEntries);
             // Parsed with the invariant culture so "." is read as the decimal separator on every
             // locale.
             double latitud = Double.Parse(defaultPosition[0], System.Globalization.CultureInfo.InvariantCulture);
