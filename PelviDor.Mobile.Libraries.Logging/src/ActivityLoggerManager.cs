@@ -58,8 +58,8 @@ namespace PelviDor.Mobile.Libraries.Logging
         protected ILogger Logger => _logger ?? (_logger = MvvmCross.Mvx.IoCProvider.Resolve<ILogger>());
 
         protected IMvxJsonConverter JsonConverter => MvvmCross.Mvx.IoCProvider.Resolve<IMvxJsonConverter>();
-        private IStorageManager _storageManage;
-        protected IStorageManager StorageManager => _storageManage ?? (_storageManage = MvvmCross.Mvx.IoCProvider.Resolve<IStorageManager>());
+        private IStorageManager _storageManager;
+        protected IStorageManager StorageManager => _storageManager ?? (_storageManager = MvvmCross.Mvx.IoCProvider.Resolve<IStorageManager>());
 
         private IDevice _deviceService;
         protected IDevice DeviceService => _deviceService ?? (_deviceService = MvvmCross.Mvx.IoCProvider.Resolve<IDevice>());

@@ -46,8 +46,8 @@ namespace PelviDor.Mobile.Libraries.Logging
 
         protected IMvxJsonConverter JsonConverter => Mvx.IoCProvider.Resolve<IMvxJsonConverter>();
 
-        private IStorageManager _storageManage;
-        protected IStorageManager StorageManager => _storageManage ?? (_storageManage = Mvx.IoCProvider.Resolve<IStorageManager>());
+        private IStorageManager _storageManager;
+        protected IStorageManager StorageManager => _storageManager ?? (_storageManager = Mvx.IoCProvider.Resolve<IStorageManager>());
 
         private IDevice _deviceService;
         protected IDevice DeviceService => _deviceService ?? (_deviceService = Mvx.IoCProvider.Resolve<IDevice>());

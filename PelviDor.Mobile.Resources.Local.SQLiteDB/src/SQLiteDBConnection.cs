@@ -46,7 +46,7 @@ namespace PelviDor.Mobile.Resources.Local.SQLiteDB
 
         private string _databasePath = "";
 
-        private IStorageManager? _storageManage;
+        private IStorageManager? _storageManager;
 
         private SQLiteConnection? _connection;
 
@@ -64,7 +64,7 @@ namespace PelviDor.Mobile.Resources.Local.SQLiteDB
         ///     Gets the storage manager. Its the gateway to access the SQLite Database file
         /// </summary>
         /// <value>The storage manager.</value>
-        protected IStorageManager StorageManager => _storageManage ?? (_storageManage = Mvx.IoCProvider.Resolve<IStorageManager>());
+        protected IStorageManager StorageManager => _storageManager ?? (_storageManager = Mvx.IoCProvider.Resolve<IStorageManager>());
 
         /// <summary>
         /// Always true, so every caller shares _connection and the ExecuteNewConnection branches
