@@ -1347,16 +1347,16 @@ namespace PelviDor.Mobile.Business.Entities.Operation
         /// The backing field's spelling differs from the property name. The notification uses the
         /// property, so bindings go by LastChangeSourceUser.
         /// </summary>
-        private string _lastChangeSourcUser;
+        private string _lastChangeSourceUser;
 
         public string LastChangeSourceUser
         {
-            get { return this._lastChangeSourcUser; }
+            get { return this._lastChangeSourceUser; }
             set
             {
-                if (this._lastChangeSourcUser != value)
+                if (this._lastChangeSourceUser != value)
                 {
-                    this._lastChangeSourcUser = value;
+                    this._lastChangeSourceUser = value;
                     this.RaisePropertyChanged(() => this.LastChangeSourceUser);
                 }
             }

@@ -87,7 +87,7 @@ namespace PelviDor.Mobile.Business.Entities.Sync
         private string _assistant;
         private Nullable<int> _completionTries;
         private string _lastChangeSourceFranchise;
-        private string _lastChangeSourcUser;
+        private string _lastChangeSourceUser;
         private string _customer2Contact;
         private Nullable<DateTime> _timeLimitStart;
         private Nullable<DateTime> _timeLimit2Start;
@@ -253,7 +253,7 @@ namespace PelviDor.Mobile.Business.Entities.Sync
         public string Assistant { get => _assistant; set { if (_assistant != value) { _assistant = value; this.RaisePropertyChanged(() => Assistant); } } }
         public Nullable<int> CompletionTries { get => _completionTries; set { if (_completionTries != value) { _completionTries = value; this.RaisePropertyChanged(() => CompletionTries); } } }
         public string LastChangeSourceFranchise { get => _lastChangeSourceFranchise; set { if (_lastChangeSourceFranchise != value) { _lastChangeSourceFranchise = value; this.RaisePropertyChanged(() => LastChangeSourceFranchise); } } }
-        public string LastChangeSourceUser { get => _lastChangeSourcUser; set { if (_lastChangeSourcUser != value) { _lastChangeSourcUser = value; this.RaisePropertyChanged(() => LastChangeSourceUser); } } }
+        public string LastChangeSourceUser { get => _lastChangeSourceUser; set { if (_lastChangeSourceUser != value) { _lastChangeSourceUser = value; this.RaisePropertyChanged(() => LastChangeSourceUser); } } }
         public string Customer2Contact { get => _customer2Contact; set { if (_customer2Contact != value) { _customer2Contact = value; this.RaisePropertyChanged(() => Customer2Contact); } } }
 
         /// <summary>
