@@ -17,7 +17,7 @@ namespace PelviDor.Mobile.Libraries.Logging
 {
     public class LoggingManager
     {
-        private const string TraceWI1779 = "1779";
+        private const string ExecutionTraceTag = "1779";
 
         #region Fields
 
@@ -445,18 +445,18 @@ namespace PelviDor.Mobile.Libraries.Logging
         /// </summary>
         public static LoggingManager Instance = new LoggingManager();
 
-        #region Trace log wi
+        #region Trace log
 
-        public Task LogWI1779Async(string message, string context)
-            => LogWIAsync(TraceWI1779, message, context);
+        public Task LogExecutionTraceAsync(string message, string context)
+            => LogTaggedTraceAsync(ExecutionTraceTag, message, context);
         /// <summary>
-        /// Builds "[wiTrace] [context] message". For example, context "Sync" and message "start"
+        /// Builds "[traceTag] [context] message". For example, context "Sync" and message "start"
         /// give "[1779] [Sync] start". The entry goes to Exhaustive through the shared Instance,
         /// either within the given transaction or on its own.
         /// </summary>
-        private async Task LogWIAsync(string wiTrace, string message, string context, Guid? transactionId = null)
+        private async Task LogTaggedTraceAsync(string traceTag, string message, string context, Guid? transactionId = null)
         {
-            var newMessage = $"[{wiTrace}] [{context}] {message}";
+            var newMessage = $"[{traceTag}] [{context}] {message}";
             if (transactionId != null)
                 await Instance.InfoInTransactionAsync(newMessage, transactionId.Value);
             else

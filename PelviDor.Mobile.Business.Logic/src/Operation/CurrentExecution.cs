@@ -761,7 +761,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
 
         public async Task CancelExecutionAsync()
         {
-            await LoggingManager.Instance.LogWI1779Async(new StringBuilder()
+            await LoggingManager.Instance.LogExecutionTraceAsync(new StringBuilder()
                                                 .AppendLine("Cancelling the execution")
                                                 .AppendLine($"Execution is null: {_execution == null}")
                                                 .AppendLine($"ServicesExecution is null: {_execution?.ServicesExecution == null}")
@@ -789,7 +789,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                         await DeletePhotoAsync(this[serviceNumber].AssociatedDetailPhoto);
                     }
 
-                    await LoggingManager.Instance.LogWI1779Async(new StringBuilder()
+                    await LoggingManager.Instance.LogExecutionTraceAsync(new StringBuilder()
                                                             .AppendLine("Removing an execution")
                                                             .AppendLine($"Current services: {ServicesNumbers}")
                                                             .AppendLine($"Service number removed: {serviceNumber}")
@@ -860,7 +860,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
             // Clearing happens only for Terminate while the execution is still active.
             if (ExecutionActive && action == ExecutionChangedActionEnum.Terminate)
             {
-                await LoggingManager.Instance.LogWI1779Async(new StringBuilder()
+                await LoggingManager.Instance.LogExecutionTraceAsync(new StringBuilder()
                                                             .AppendLine("Clearing the execution on execution changed marked to terminate")
                                                             .AppendLine($"Execution is null: {_execution == null}")
                                                             .AppendLine($"ServicesExecution is null: {_execution?.ServicesExecution == null}")
@@ -913,7 +913,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                                         // If service updated is assigned to others it should be removed from the current execution
                                         if (!updatedService.IsAssignedToCurrentUser())
                                         {
-                                            await LoggingManager.Instance.LogWI1779Async(new StringBuilder()
+                                            await LoggingManager.Instance.LogExecutionTraceAsync(new StringBuilder()
                                                                                     .AppendLine("Removing an execution because the service was UPDATED on synchronization")
                                                                                     .AppendLine($"Current services: {ServicesNumbers}")
                                                                                     .AppendLine($"Service number removed: {change.ID}")
@@ -933,7 +933,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                                         }
                                         break;
                                     case ListItemOperationEnum.Deleted:
-                                        await LoggingManager.Instance.LogWI1779Async(new StringBuilder()
+                                        await LoggingManager.Instance.LogExecutionTraceAsync(new StringBuilder()
                                                                                     .AppendLine("Removing an execution because the service was DELETED on synchronization")
                                                                                     .AppendLine($"Current services: {ServicesNumbers}")
                                                                                     .AppendLine($"Service number removed: {change.ID}")
@@ -1169,7 +1169,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
 
             PaymentInfo.AvailablePaymentTypes.Clear();
 
-            await LoggingManager.Instance.LogWI1779Async(new StringBuilder()
+            await LoggingManager.Instance.LogExecutionTraceAsync(new StringBuilder()
                                                     .AppendLine("Getting the parent service.")
                                                     .AppendLine($"Execution is null: {_execution == null}")
                                                     .AppendLine($"ServicesExecution is null: {_execution?.ServicesExecution == null}")
@@ -1254,7 +1254,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                 {
                     await DeleteAssignmentsAsync();
 
-                    await LoggingManager.Instance.LogWI1779Async(new StringBuilder()
+                    await LoggingManager.Instance.LogExecutionTraceAsync(new StringBuilder()
                                                             .AppendLine("Clearing the execution list")
                                                             .AppendLine($"Current services: {ServicesNumbers}")
                                                             .AppendLine($"Current execution unique id: {_execution?.SignatureID.ToString() ?? "null"}")
@@ -1313,7 +1313,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
 
                 finishExecutionResult = await CompleteExecutionAsync(_execution);
 
-                await LoggingManager.Instance.LogWI1779Async(new StringBuilder()
+                await LoggingManager.Instance.LogExecutionTraceAsync(new StringBuilder()
                                                         .AppendLine("Clearing the execution on execution completed.")
                                                         .AppendLine($"Execution is null: {_execution == null}")
                                                         .AppendLine($"ServicesExecution is null: {_execution?.ServicesExecution == null}")
@@ -1702,7 +1702,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                 .AppendLine("Began new execution")
                 .AppendLine($"Execution unique id: {_execution.SignatureID}");
 
-            await LoggingManager.Instance.LogWI1779Async(logDetails.ToString(), context);
+            await LoggingManager.Instance.LogExecutionTraceAsync(logDetails.ToString(), context);
 
             FirstExecution = true;
 
@@ -1719,7 +1719,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                     .AppendLine($"Previous execution unique id: {previousExecution.SignatureID}")
                     .AppendLine($"Current execution unique id: {_execution?.SignatureID.ToString() ?? "null"}");
 
-                await LoggingManager.Instance.LogWI1779Async(logDetails.ToString(), context);
+                await LoggingManager.Instance.LogExecutionTraceAsync(logDetails.ToString(), context);
 
                 _execution.PaymentInfo = previousExecution.PaymentInfo;
                 // The new OperationExecution is expected to create ServicesExecution itself, so it
