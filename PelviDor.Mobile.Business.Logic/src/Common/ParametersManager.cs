@@ -388,13 +388,13 @@ namespace PelviDor.Mobile.Business.Logic.Common
 
             // The returned map joins inserted and updated RowVersions by RecordUID; a RecordUID
             // present in both lists throws on Add.
-            var t = listToAdd.ToDictionary(s => s.RecordUID, r => r.RowVersion);
-            foreach (var tt in itemsUpdated)
+            var changedEntities = listToAdd.ToDictionary(s => s.RecordUID, r => r.RowVersion);
+            foreach (var updatedItem in itemsUpdated)
             {
-                t.Add(tt.Key, tt.Value);
+                changedEntities.Add(updatedItem.Key, updatedItem.Value);
             }
 
-            return new AddOrUpdateEntitiesResponse(t, excludedItems);
+            return new AddOrUpdateEntitiesResponse(changedEntities, excludedItems);
         }
 
         /// <summary>
