@@ -161,10 +161,10 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Amounts
             item.AskID = false;
 
             string customerFiscalId = "";
-            var id = execution.ServicesExecution.Values.FirstOrDefault(s => !string.IsNullOrEmpty(s.CustomerFiscalID));
-            if (id != null)
+            var serviceWithFiscalId = execution.ServicesExecution.Values.FirstOrDefault(s => !string.IsNullOrEmpty(s.CustomerFiscalID));
+            if (serviceWithFiscalId != null)
             {
-                customerFiscalId = id.CustomerFiscalID.Trim();
+                customerFiscalId = serviceWithFiscalId.CustomerFiscalID.Trim();
 
                 if (string.IsNullOrEmpty(item.FiscalID))
                     item.FiscalID = customerFiscalId.Trim();
