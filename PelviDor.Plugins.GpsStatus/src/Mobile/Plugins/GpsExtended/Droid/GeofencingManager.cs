@@ -19,7 +19,7 @@ namespace PelviDor.Mobile.Plugins.GpsExtended.Droid
 
         private const int FastestIntervalInSeconds = 900;
 
-        private const int Priority = (int)(LocationRequest.PriorityBalancedPowerAccuracy);
+        private const int Priority = LocationRequest.PriorityBalancedPowerAccuracy;
 
         private const int LoiteringInSeconds = 300;
 
