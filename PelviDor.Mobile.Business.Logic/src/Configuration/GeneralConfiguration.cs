@@ -171,11 +171,10 @@ namespace PelviDor.Mobile.Business.Logic.Configuration
 
                 foreach (var configurationBase in _configurations.Values)
                 {
-                    var config = configurationBase;
                     // The current Value is passed as the fallback, so a key with nothing stored
                     // keeps its default or previously loaded value.
                     var newValue = await GetConfigurationValueAsync(configurationBase.ConfigurationType, configurationBase.ConfigurationPersistenceKey, configurationBase.Value);
-                    config.Value = newValue;
+                    configurationBase.Value = newValue;
                     
                     if (!calledFromInit)
                     {

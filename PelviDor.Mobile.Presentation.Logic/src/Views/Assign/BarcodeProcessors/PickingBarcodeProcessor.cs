@@ -25,11 +25,9 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Assign.BarcodeProcessors
             string barcodeFranchise,
             string barcode)
         {
-            var finalFranchise = barcodeFranchise;
-
             if (barcodeFranchise == LoggedUser.User.StoreID)
             {
-                await FinishBarcodeProcessAsync(finalFranchise, serviceNumber, barcode);
+                await FinishBarcodeProcessAsync(barcodeFranchise, serviceNumber, barcode);
             }
             else
             {
