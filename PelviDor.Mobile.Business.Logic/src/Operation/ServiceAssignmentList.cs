@@ -256,11 +256,11 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                 {
                     // Deserializing runs the private constructor, which also resolves the path and
                     // storage services from the IoC container.
-                    var temp = JsonConvert.DeserializeObject<ServiceAssignmentList>(dataFile);
-                    Assignments = temp.Assignments;
+                    var persistedList = JsonConvert.DeserializeObject<ServiceAssignmentList>(dataFile);
+                    Assignments = persistedList.Assignments;
                     // Photos is never written by PersistAsync, so what this assigns depends on how
                     // the deserialized instance builds it.
-                    Photos = temp.Photos;
+                    Photos = persistedList.Photos;
                 }
             }
         }
