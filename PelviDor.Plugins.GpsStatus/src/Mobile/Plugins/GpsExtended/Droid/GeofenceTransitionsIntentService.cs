@@ -50,21 +50,21 @@ namespace PelviDor.Mobile.Plugins.GpsExtended.Droid
 
                 // One transition is reported per triggering fence, and every fence gets the same
                 // triggering device location, not the fence center.
-                foreach (var t in triggeringGeofences)
+                foreach (var triggeringGeofence in triggeringGeofences)
                 {
                     // The reported definition has no radius, so it stays 0.
-                    var geofenceTransition1 = new GeofenceTransition
+                    var transition = new GeofenceTransition
                     {
                         Geofence = new GeofenceDefinition
                         {
-                            Id = t.RequestId,
+                            Id = triggeringGeofence.RequestId,
                             Latitude = geofencingEvent.TriggeringLocation.Latitude,
                             Longitude = geofencingEvent.TriggeringLocation.Longitude
                         },
                         TransitionType = geofenceTransition == Geofence.GeofenceTransitionEnter ? GeofenceTransitionTypeEnum.Enter : GeofenceTransitionTypeEnum.Exit,
                     };
 
-                    Listener?.OnGeofenceTransition(geofenceTransition1);
+                    Listener?.OnGeofenceTransition(transition);
                 }
 
                 var geofenceTransitionDetails = GetGeofenceTransitionDetails(this, geofenceTransition, triggeringGeofences);
