@@ -180,11 +180,11 @@ namespace PelviDor.Mobile.Business.Logic.Sync
 						this.CurrentStep = 10;
 						await syncStateList.UpdateSyncStateAsync(this.State, true);
 						syncStateUpdated = true;
-						SyncResult res2 = new SyncResult();
-						res2 = await SynchronizeAsync(request);
+						SyncResult nextBatchResult = new SyncResult();
+						nextBatchResult = await SynchronizeAsync(request);
 
-						syncResult.Result = res2.Result;
-						syncResult.TransferedItems += res2.TransferedItems;
+						syncResult.Result = nextBatchResult.Result;
+						syncResult.TransferedItems += nextBatchResult.TransferedItems;
 					}
 				}
 			}
