@@ -52,15 +52,15 @@ namespace PelviDor.Mobile.Presentation.Logic.Views.Relays
             // list.
             var messagesList = await MessagesList.Instance;
 
-            var res1 = await messagesList.GetUnfinishedTasksAsync();
+            var unfinishedTasks = await messagesList.GetUnfinishedTasksAsync();
             // Subset order matters: unfinished tasks come first, overdue second, each sorted by
             // ascending DueDate.
-            subSets.Add(await GetSubsetPresentationAsync(res1.OrderBy(m => m.DueDate), MessageTypeEnum.Task, true));
+            subSets.Add(await GetSubsetPresentationAsync(unfinishedTasks.OrderBy(m => m.DueDate), MessageTypeEnum.Task, true));
 
             // Overdue is measured against the current device time at the moment the subsets are
             // built.
-            var res2 = await messagesList.GetOverdueTasksAsync(DateTime.Now.GetCurrentDateTime());
-            subSets.Add(await GetSubsetPresentationAsync(res2.OrderBy(m => m.DueDate), MessageTypeEnum.LateTask, true));
+            var overdueTasks = await messagesList.GetOverdueTasksAsync(DateTime.Now.GetCurrentDateTime());
+            subSets.Add(await GetSubsetPresentationAsync(overdueTasks.OrderBy(m => m.DueDate), MessageTypeEnum.LateTask, true));
 
             return subSets;
         }
