@@ -4,10 +4,14 @@ using System.Linq;
 using System.Threading.Tasks;
 using MvvmCross;
 using MvvmCross.Localization;
+using Business.Tests;
+using JalvaNex.Plugins.Device.Core;
+using PelviDor.Mobile.Application.Core.Services;
 using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Application.ViewModels.Base;
 using PelviDor.Mobile.Business.Entities.Common;
 using PelviDor.Mobile.Business.Entities.Sync;
+using PelviDor.Mobile.Business.Logic.Common;
 using PelviDor.Mobile.Libraries.Interfaces.Common;
 using Xunit;
 
@@ -32,6 +36,28 @@ namespace Application.Tests
             var message = await ExtensionMethods.GetTerminalValidationMessageAsync(null, TerminalValidationEnum.NotWorkingTime, new WorkingSchedule("08:00-20:00|L-V"));
 
             Assert.Equal("08:00-20:00", message);
+        }
+
+        /// <summary>
+        /// An Android below the minimum the parameters set, past its start date, is told so: the
+        /// answer waits for the parameters, which the first call reads from storage.
+        /// </summary>
+        [Fact]
+        public async Task AnAndroidBelowTheMinimumVersionIsToldSoOnceTheParametersAreRead()
+        {
+            await AppHost.EnsureInitializedAsync();
+            var parameters = TestDouble<IParametersManager>.Create(p => p
+                .Answer(nameof(IParametersManager.ExistsAsync), a => Task.FromResult((ParametersEnum)a[0] == ParametersEnum.MinSDKVersion))
+                .Answer(nameof(IParametersManager.GetTypedValueAsync), a => Task.FromResult("30|20200101|Actualice Android")));
+            var factory = TestDouble<IAsyncLoadableFactory<IParametersManager>>.Create(f => f
+                .Answer(nameof(IAsyncLoadableFactory<IParametersManager>.LoadAndGetInstanceAsync), a => Task.Delay(100).ContinueWith(t => parameters)));
+            var login = new LoginViewModel(TestDouble<IServicesFacade>.Create(f => f
+                .Answer(nameof(IServicesFacade.ParametersManagerFactory), a => factory)
+                .Answer(nameof(IServicesFacade.Device), a => Mvx.IoCProvider.Resolve<IDevice>())), TestDouble<ITerminateLogic>.Create());
+
+            // The phone's Android is 29.
+            Assert.True(await login.VerifySDKVersion());
+            Assert.Equal("Actualice Android", login.MinSDKVersionErrorMessage);
         }
 
         /// <summary>

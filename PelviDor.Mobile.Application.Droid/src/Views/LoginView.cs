@@ -133,9 +133,9 @@ namespace PelviDor.Mobile.Application.Droid.Views
             }
         }
 
-        private void VerifySDKVersionAndShowSnackBar()
+        private async void VerifySDKVersionAndShowSnackBar()
         {
-            if (TypedViewModel.VerifySDKVersion())
+            if (await TypedViewModel.VerifySDKVersion())
             {
                 var snackbar = Snackbar.Make(_view.FindViewById<Android.Support.Design.Widget.CoordinatorLayout>(Resource.Id.coordinatorLayout_main), Resource.String.LoginView_VersionSDK, Snackbar.LengthIndefinite);
 

@@ -450,14 +450,13 @@ namespace PelviDor.Mobile.Application.ViewModels
 			base.OnBack();
 		}
 
-		public bool VerifySDKVersion()
+		public async Task<bool> VerifySDKVersion()
 		{
 			bool invalidVersion = false;
 
-			// The work is started through DoWorkAsync with a busy message and its task is not
-			// awaited here, so this method returns whatever invalidVersion holds at the moment
-			// control comes back to it.
-			this.DoWorkAsync(async () =>
+			// The work runs through DoWorkAsync with a busy message and is awaited, so the answer
+			// is given once the parameters have been read.
+			await this.DoWorkAsync(async () =>
 			{
 				var parametersManager = await ParametersManagerFactory.LoadAndGetInstanceAsync();
 
