@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using MvvmCross;
 using MvvmCross.Localization;
+using MvvmCross.ViewModels;
 using Business.Tests;
 using JalvaNex.Plugins.Device.Core;
 using PelviDor.Mobile.Application.Core.Services;
@@ -58,6 +59,27 @@ namespace Application.Tests
             // The phone's Android is 29.
             Assert.True(await login.VerifySDKVersion());
             Assert.Equal("Actualice Android", login.MinSDKVersionErrorMessage);
+        }
+
+        /// <summary>
+        /// The file upload, opened from the login once the user and password are typed, keeps the
+        /// user in the state saved when the app goes to the background, and not the password.
+        /// </summary>
+        [Fact]
+        public async Task TheFileUploadsSavedStateKeepsTheUserAndNotThePassword()
+        {
+            var login = await AppHost.StartToLoginAsync();
+            login.User = "0010100042";
+            login.Password = "ruta42";
+            var mark = AppHost.Screens.Shown.Count;
+            await login.ProcessOptionAsync("MENUITEMID_FILEUPLOAD");
+            var upload = await AppHost.Screens.WaitForAsync<FileUploadViewModel>(mark);
+
+            var state = new MvxBundle();
+            upload.SaveState(state);
+
+            Assert.Equal("0010100042", state.Data["User"]);
+            Assert.DoesNotContain("ruta42", state.Data.Values);
         }
 
         /// <summary>

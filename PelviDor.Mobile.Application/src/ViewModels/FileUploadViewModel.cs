@@ -190,12 +190,11 @@ namespace PelviDor.Mobile.Application.ViewModels
         /// <param name="bundle">The bundle to store values</param>
         protected override void SaveStateToBundle(IMvxBundle bundle)
         {
-            // Must save all properties needed in Prepare method, to reload the ViewModel if application is closed in background
+            // Must save all properties needed in Prepare method, to reload the ViewModel if application is closed in background,
+            // but the password: the system may keep the bundle outside the app, so after the process is killed in the
+            // background the driver types it again at the login.
 
             bundle.Data.Add("User", User);
-            // The password is stored in the bundle so Prepare's data survives the process being
-            // killed in the background.
-            bundle.Data.Add("Password", Password);
 
             // Base state is saved after the local values; ReloadFromBundle restores base state
             // first and then these keys.
