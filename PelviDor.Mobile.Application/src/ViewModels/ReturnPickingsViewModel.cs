@@ -381,14 +381,15 @@ namespace PelviDor.Mobile.Application.ViewModels
                 case SubmitResultEnum.SubmitSuccess:
                     message = submitMessage.Message;
                     goto default;
-                // When files are missing, the error is handled and the user stays on this screen
-                // instead of returning to main.
+                // When files are missing, or the finish fails with no message of its own, the error
+                // is shown and the user stays on this screen instead of returning to main.
                 case SubmitResultEnum.SubmitErrorMissingFiles:
                     await OnSubmiteErrorMissingFilesAsync(submitMessage.Message);
                     shouldCloseExecutionProcess = false;
                     goto default;
                 case SubmitResultEnum.SubmitErrorWithNoMessage:
-                    message = TextSource.GetText("Message_Success_OperationCompleted");
+                    await this.PublishErrorNotificationAsync(TextSource.GetText("Common_UnableToSubmit"), NotificationModeEnum.Default, "DEFAULT");
+                    shouldCloseExecutionProcess = false;
                     goto default;
                 // These two results go to their own screens and return early, skipping the default
                 // navigation to the main screen.
