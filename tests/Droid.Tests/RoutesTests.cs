@@ -1,13 +1,16 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
+using Android.App;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
 using JalvaNex.Libraries.Droid.Support.V4.Components.Controls;
 using JalvaNex.Libraries.Droid.Support.V7.Components.Controls.ExpandableRecyclerViewComponents;
+using MvvmCross;
 using MvvmCross.Droid.Support.V7.RecyclerView;
 using MvvmCross.Platforms.Android.Binding;
 using PelviDor.Mobile.Application.Core.Models.Routes;
@@ -18,6 +21,7 @@ using PelviDor.Mobile.Application.Droid;
 using PelviDor.Mobile.Application.ViewModels;
 using PelviDor.Mobile.Application.ViewModels.RouteDetails;
 using PelviDor.Mobile.Application.ViewModels.Routes;
+using PelviDor.Mobile.Libraries.Interfaces.Configuration;
 using Xunit;
 
 namespace Droid.Tests
@@ -129,6 +133,37 @@ namespace Droid.Tests
             Assert.NotEmpty(entered[10]);
             Assert.Equal(("COS-GET", "9876ABC"), (extra[1], extra[7]));
 
+            Phone.LogOff();
+        }
+
+        [Fact]
+        public async Task WithAnHourAndAHalfBetweenStopsTheExtraRoutesFirstStopIsAnHourAndAHalfAfterItsStart()
+        {
+            await Phone.EnsureStartedAsync();
+            var login = Phone.WaitFor<LoginViewModel>();
+            login.User = "0010100045";
+            login.Password = "ruta45";
+            Phone.Menu("Continuar");
+            Phone.WaitFor<RoutesViewModel>();
+
+            // The driver's time between stops is an hour and a half (the setting's slider goes by halves).
+            var between = Mvx.IoCProvider.Resolve<IGeneralConfiguration>().Configurations[ConfigurationTypeEnum.ExtraRouteTimeBetweenStops];
+            var before = between.Value;
+            between.Value = 1.5m.ToString();
+            try
+            {
+                Phone.Menu("Add Extra Platform Route");
+                var extra = Phone.WaitFor<ExtraRoutePlatformViewModel>(e => e.NewPlatforms?.Count == 1);
+                Assert.Equal(TimeSpan.FromMinutes(90), extra.NewPlatforms[0].Time - extra.Time);
+            }
+            finally
+            {
+                between.Value = before;
+            }
+
+            ActivityThread.Current.Back();
+            Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
+            Phone.WaitFor<RoutesViewModel>();
             Phone.LogOff();
         }
 

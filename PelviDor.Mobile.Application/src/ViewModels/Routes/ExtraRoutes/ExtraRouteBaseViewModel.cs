@@ -353,7 +353,7 @@ namespace PelviDor.Mobile.Application.ViewModels.Routes.ExtraRoutes
                     var timeBetweenStops = await GeneralConfiguration.GetConfigurationAsync(ConfigurationTypeEnum.ExtraRouteTimeBetweenStops);
                     _timeBetweenStopsDecimal = Convert.ToDecimal(timeBetweenStops.Value);
                     int timeBetweenStopsLong = (int)_timeBetweenStopsDecimal;
-                    decimal minutesBetweenStops = _timeBetweenStopsDecimal - timeBetweenStopsLong;
+                    decimal minutesBetweenStops = (_timeBetweenStopsDecimal - timeBetweenStopsLong) * 60;
 
                     if (NewPlatforms != null && NewPlatforms.Count() > 1)
                     {
@@ -528,7 +528,7 @@ namespace PelviDor.Mobile.Application.ViewModels.Routes.ExtraRoutes
                 var timeBetweenStops = await GeneralConfiguration.GetConfigurationAsync(ConfigurationTypeEnum.ExtraRouteTimeBetweenStops);
                 _timeBetweenStopsDecimal = Convert.ToDecimal(timeBetweenStops.Value);
                 int timeBetweenStopsLong = (int)_timeBetweenStopsDecimal;
-                decimal minutesBetweenStops = _timeBetweenStopsDecimal - timeBetweenStopsLong;
+                decimal minutesBetweenStops = (_timeBetweenStopsDecimal - timeBetweenStopsLong) * 60;
 
                 // The first stop is placed one interval after the start time.
                 first.Time = Time.AddHours(timeBetweenStopsLong);
@@ -637,7 +637,7 @@ namespace PelviDor.Mobile.Application.ViewModels.Routes.ExtraRoutes
             foreach (var item in platformsList)
             {
                 int timeBetweenStopsLong = (int)_timeBetweenStopsDecimal;
-                decimal minutesBetweenStops = _timeBetweenStopsDecimal - timeBetweenStopsLong;
+                decimal minutesBetweenStops = (_timeBetweenStopsDecimal - timeBetweenStopsLong) * 60;
 
                 item.Time = dateBefore.AddHours(timeBetweenStopsLong);
                 item.Time = item.Time.AddMinutes(Convert.ToDouble(minutesBetweenStops));
@@ -693,7 +693,7 @@ namespace PelviDor.Mobile.Application.ViewModels.Routes.ExtraRoutes
                 newPlatform.Index = NewPlatforms.Count() + 1;
 
                 int timeBetweenStopsLong = (int)_timeBetweenStopsDecimal;
-                decimal minutesBetweenStops = _timeBetweenStopsDecimal - timeBetweenStopsLong;
+                decimal minutesBetweenStops = (_timeBetweenStopsDecimal - timeBetweenStopsLong) * 60;
 
                 // The new stop is timed one interval after the current last stop.
                 var lastTime = NewPlatforms.Last().Time;
