@@ -838,9 +838,11 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Maps
 
                         await this.NavigateAsync<SignatureViewModel, SignatureParameters>(parameters, NavigationStackModeEnum.ClearBeforePush);
                     }
-
-                    //Si la pantalla de detalle era la última anterior regresamos a la pantalla principal....
-                    this.OnGoToMain();
+                    else
+                    {
+                        //Si la pantalla de detalle era la última anterior regresamos a la pantalla principal....
+                        this.OnGoToMain();
+                    }
                 }
             }
             catch (Exception ex)
