@@ -27,9 +27,9 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Anomalies.Execution
 
         public override bool HasMinVolumesRead(int minVolumes)
         {
-            // Tests AssignedVolumes, not VolumesRead, against the minimum, and gives false when
-            // there are no assignments.
-            return ServiceAssignmentList.Instance.Assignments?.Values.All(a => a.AssignedVolumes >= minVolumes) ?? false;
+            // Tests the volumes read of every assignment against the minimum, as AllVolumesAreRead
+            // does, and gives false when there is no assignment list.
+            return PresentationContainer.Assignment.Assignments?.Values.All(a => a.VolumesRead >= minVolumes) ?? false;
         }
     }
 }
