@@ -60,6 +60,32 @@ namespace Droid.Tests
         }
 
         [Fact]
+        public async Task AMarkerLeftOnTheMapWhenNoListIsGivenStillSelectsItsService()
+        {
+            await Phone.EnsureStartedAsync();
+            var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+            Phone.SignIn();
+            var main = Phone.WaitForSynced<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.Any() == true);
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_SHOWMAPS.ResourceKey), () => main.ServiceTypes[0].GroupedServices.ToList().ForEach(g => g.IsExpanded = true));
+            if (main.ServiceTypes[0].GroupedServices.Where(g => g.IsExpanded).SelectMany(g => g.ChildrenAsObservable).Any(s => !s.HasGpsLocation))
+            {
+                Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
+            }
+            var maps = Phone.WaitFor<MapsViewModel>(m => m.MapPoints?.Count > 1);
+            var map = Phone.View<BindableMapView>(Resource.Id.maps_view_container, v => v.Map.Markers.Count == maps.MapPoints.Count);
+
+            // No list leaves the markers in place, and a tap on one selects its service.
+            map.FillUpMap(null);
+            var tapped = maps.MapPoints.IndexOf(maps.SelectedMapPoint) == 1 ? 0 : 1;
+            map.Map.ClickMarker(map.Map.Markers[tapped]);
+            Assert.Equal(maps.MapPoints[tapped], maps.SelectedMapPoint);
+
+            ActivityThread.Current.Back();
+            Phone.WaitFor<MainServicesViewModel>();
+            Phone.LogOff();
+        }
+
+        [Fact]
         public async Task ShowDirectionOnTheUsersMapOpensThePhonesMapOnce()
         {
             await Phone.EnsureStartedAsync();

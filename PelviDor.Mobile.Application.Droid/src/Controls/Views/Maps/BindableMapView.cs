@@ -144,7 +144,7 @@ namespace PelviDor.Mobile.Application.Droid.Controls.Views.Maps
         {
             try
             {
-                _points = markers;
+                _points = markers ?? _points;
                 if (markers != null)
                 {
                     CleanMap();
