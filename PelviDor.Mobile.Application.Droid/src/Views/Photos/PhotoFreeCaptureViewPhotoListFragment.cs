@@ -33,6 +33,13 @@ namespace PelviDor.Mobile.Application.Droid.Views.Photos
         }
 
         /// <summary>
+        /// Parameterless constructor for the framework recreating the fragment.
+        /// </summary>
+        public PhotoFreeCaptureViewPhotoListFragment()
+        {
+        }
+
+        /// <summary>
         /// Modify initial data once the page appears.
         /// </summary>
         public override void OnResume()
