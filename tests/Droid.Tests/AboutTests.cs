@@ -1,4 +1,7 @@
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
@@ -38,6 +41,46 @@ namespace Droid.Tests
             answer.ClickButton((int)DialogButtonType.Positive);
             Assert.DoesNotContain(Dialog.Open, d => d.IsShowing);
 
+            Phone.LogOff();
+        }
+
+        [Fact]
+        public async Task TheScreenAnswersWhileItsIconIsStillDownloading()
+        {
+            await Phone.EnsureStartedAsync();
+            // The release's icon lies on a server that is slow to answer.
+            var iconServer = new TcpListener(IPAddress.Loopback, 0);
+            iconServer.Start();
+            var iconAnswered = new ManualResetEventSlim();
+            _ = Task.Run(async () =>
+            {
+                using (await iconServer.AcceptTcpClientAsync())
+                {
+                    await Task.Delay(15000);
+                    iconServer.Stop();
+                }
+                iconAnswered.Set();
+            });
+            var release = Phone.Server.Array("AppCenterReleases").OfType<JsonObject>().First();
+            lock (Phone.Server.Lock)
+            {
+                release["app_icon_url"] = $"http://127.0.0.1:{((IPEndPoint)iconServer.LocalEndpoint).Port}/icon.png";
+            }
+            Phone.SignIn();
+            Phone.WaitFor<MainServicesViewModel>();
+
+            Phone.OpenDriversMenu().ProcessOptionCommand.Execute("NoProfile");
+            Phone.WaitFor<AboutViewModel>(a => a.ViewVisible);
+            Phone.View<TextView>(Resource.Id.TVCheckForUpdatesLabel).PerformClick();
+            var answer = Phone.WaitForDialog();
+            Assert.False(iconAnswered.IsSet);
+            answer.ClickButton((int)DialogButtonType.Positive);
+
+            iconAnswered.Wait(20000);
+            lock (Phone.Server.Lock)
+            {
+                release["app_icon_url"] = "";
+            }
             Phone.LogOff();
         }
     }

@@ -1,5 +1,7 @@
+using System;
 using System.ComponentModel;
 using System.Net;
+using System.Threading.Tasks;
 using Android.Graphics;
 using Android.OS;
 using Android.Runtime;
@@ -7,6 +9,7 @@ using Android.Views;
 using Android.Widget;
 using PelviDor.Mobile.Application.Core.ViewModels;
 using PelviDor.Mobile.Application.Droid.Views.Base;
+using PelviDor.Mobile.Libraries.Logging;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using PelviDor.Mobile.Application.ViewModels;
 
@@ -41,14 +44,22 @@ namespace PelviDor.Mobile.Application.Droid.Views
         /// Reloads the icon only when IconUrl changes to a non-empty value; other property changes
         /// are ignored.
         /// </summary>
-        protected override void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
+        protected override async void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             base.OnPropertyChanged(sender, e);
             if (e.PropertyName != "IconUrl" || string.IsNullOrEmpty(TypedViewModel.IconUrl)) return;
-            // The download runs synchronously on the thread raising the change, and any network
-            // exception propagates from here.
-            var bitmap = GetImageBitmapFromUrl(TypedViewModel.IconUrl);
-            if (_imageView != null) _imageView.SetImageBitmap(bitmap);
+            // The download runs off the UI thread and the icon is set back on it; a failed
+            // download is logged and leaves the icon unset.
+            try
+            {
+                var iconUrl = TypedViewModel.IconUrl;
+                var bitmap = await Task.Run(() => GetImageBitmapFromUrl(iconUrl));
+                if (_imageView != null) _imageView.SetImageBitmap(bitmap);
+            }
+            catch (Exception ex)
+            {
+                await LoggingManager.Instance.ErrorAsync(ex);
+            }
         }
 
         #endregion
