@@ -55,6 +55,22 @@ namespace Libraries.Tests.Entities
         }
 
         [Fact]
+        public void AnAnomalySentAgainStillSendsItsNotes()
+        {
+            var model = new MobileOperationAddIssueModel
+            {
+                StateType = "A",
+                AnomalyValues = new Dictionary<string, object> { { "Notes", "n" }, { "Reason", "X" } }
+            };
+
+            Serialize(model);
+            var json = Serialize(model);
+
+            Assert.Equal("n", (string)json["Notes"]);
+            Assert.Null(((JObject)json["anomalyValues"]).Property("Notes"));
+        }
+
+        [Fact]
         public void TransitFromAnAffectedServiceSendsNoAnomalyDetails()
         {
             var model = new MobileOperationMarkTransitModel

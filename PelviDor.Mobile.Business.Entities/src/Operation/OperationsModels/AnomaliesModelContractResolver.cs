@@ -83,9 +83,13 @@ namespace PelviDor.Mobile.Business.Entities.Operation.OperationsModels
 
                 if (tempNotes.HasValue)
                 {
-                    // This removes Notes from the model itself, so a second serialization of the
-                    // same model no longer writes the Notes field.
-                    AnomaliesModel.AnomalyValues.Remove(ANOMALYVALUES_PARAMETER_NOTES);
+                    // AnomalyValues is written without Notes from a copy, so the model itself keeps
+                    // Notes and a second serialization writes the Notes field again.
+                    JsonProperty anomalyValues = properties.FirstOrDefault(jp => jp.UnderlyingName == "AnomalyValues");
+                    if (anomalyValues != null)
+                    {
+                        anomalyValues.ValueProvider = new AnomalyValueProvider(AnomaliesModel.AnomalyValues.Where(av => av.Key != ANOMALYVALUES_PARAMETER_NOTES).ToDictionary(av => av.Key, av => av.Value));
+                    }
 
                     JsonProperty nota = CreateNewProperty(tempNotes.Value);
 
