@@ -7,6 +7,7 @@ using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Sync;
 using PelviDor.Mobile.Business.Logic.Operation;
 using PelviDor.Mobile.Business.Logic.Sync;
+using PelviDor.Mobile.Plugins.GpsExtended.Geofencing;
 using PelviDor.Mobile.Resources.Local;
 using Xunit;
 
@@ -35,6 +36,19 @@ namespace Business.Tests
             Assert.Equal((number, "TI", true, "00042", "00101"), ((string)parameters["serviceNumber"], (string)parameters["readType"], (bool)parameters["isDelivery"], (string)parameters["user"], (string)parameters["franchise"]));
             Assert.False((await allServices.GetServiceAsync(number)).IsUnread);
             Assert.Equal(OperationStateEnum.Idle, confirmed.State);
+        }
+
+        [Fact]
+        public async Task EnteringADeliverysGeofenceQueuesItsArrival()
+        {
+            var number = "00101" + new Random().Next(10000, 99999);
+            var allServices = await AllServices.Instance;
+            await allServices.AddNewEntityAsync(new ServiceEntity { Number = number, RecordUID = Guid.NewGuid(), ServiceType = ServiceTypeEnum.Delivery, AssignedMessengerID = "00042" });
+
+            await allServices.OnGeofenceEnteredAsync(new GeofenceTransition { Geofence = new GeofenceDefinition { Id = number, Latitude = 40.4, Longitude = -3.7 } });
+
+            Assert.Contains(await MobileOperationsList.Instance.GetOperationsToSendAsync(), o => o.Detail == number && o.OperationType == OperationTypeEnum.NearbyMobileDelivery);
+            Assert.True((await allServices.GetServiceAsync(number)).HasCreatedGeofenceMO);
         }
     }
 }

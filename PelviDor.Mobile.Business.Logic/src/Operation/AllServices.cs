@@ -611,7 +611,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                     return;
                 }
 
-                OperationTypeEnum type = (service.IsDeliveryType()) ? OperationTypeEnum.DeliveryNearLocation : OperationTypeEnum.PickingNearLocation;
+                OperationTypeEnum type = (service.IsDeliveryType()) ? OperationTypeEnum.NearbyMobileDelivery : OperationTypeEnum.NearbyMobilePicking;
                 var model = new MobileOperationServiceNearLocationModel
                 {
                     Latitude = geofenceTransition.Geofence.Latitude.ToString(),
