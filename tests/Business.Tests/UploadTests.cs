@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using MvvmCross;
@@ -7,8 +9,11 @@ using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Sync;
 using PelviDor.Mobile.Business.Logic.Operation;
 using PelviDor.Mobile.Business.Logic.Sync;
+using PelviDor.Mobile.Libraries.Logging;
 using PelviDor.Mobile.Plugins.GpsExtended.Geofencing;
 using PelviDor.Mobile.Resources.Local;
+using Microsoft.AppCenter;
+using Microsoft.AppCenter.Crashes;
 using Xunit;
 
 namespace Business.Tests
@@ -49,6 +54,32 @@ namespace Business.Tests
 
             Assert.Contains(await MobileOperationsList.Instance.GetOperationsToSendAsync(), o => o.Detail == number && o.OperationType == OperationTypeEnum.NearbyMobileDelivery);
             Assert.True((await allServices.GetServiceAsync(number)).HasCreatedGeofenceMO);
+        }
+
+        [Fact]
+        public async Task AnArrivalQueuedOnEnteringAGeofenceReportsNoError()
+        {
+            var number = "00101" + new Random().Next(10000, 99999);
+            var allServices = await AllServices.Instance;
+            await allServices.AddNewEntityAsync(new ServiceEntity { Number = number, RecordUID = Guid.NewGuid(), ServiceType = ServiceTypeEnum.Picking, AssignedMessengerID = "00042" });
+            // The geocoding log on, with the crash reports its errors go to.
+            var reported = new StringWriter();
+            var listener = new TextWriterTraceListener(reported);
+            Trace.Listeners.Add(listener);
+            AppCenter.Start("tests", typeof(Crashes));
+            LoggingManager.Instance.SetLogTypes("g");
+            try
+            {
+                await allServices.OnGeofenceEnteredAsync(new GeofenceTransition { Geofence = new GeofenceDefinition { Id = number, Latitude = 40.4, Longitude = -3.7 } });
+            }
+            finally
+            {
+                LoggingManager.Instance.SetLogTypes("");
+                Trace.Listeners.Remove(listener);
+            }
+
+            Assert.Contains(await MobileOperationsList.Instance.GetOperationsToSendAsync(), o => o.Detail == number && o.OperationType == OperationTypeEnum.NearbyMobilePicking);
+            Assert.DoesNotContain("Error generating MO for geofence", reported.ToString());
         }
     }
 }

@@ -642,9 +642,6 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                 }
 
                 await GeofencingManager.RemoveFenceAsync(serviceNumber);
-
-                propertyInformation.Append("Teste Rita");
-                throw new Exception();
             }
             catch (Exception ex)
             {
