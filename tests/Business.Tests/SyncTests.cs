@@ -113,5 +113,18 @@ namespace Business.Tests
             await list.RemoveEntityAsync("781");
             Assert.Equal(MessageStateEnum.RECIBIDO, state);
         }
+
+        [Fact]
+        public async Task AnUpdateOfANonDocumentedServiceStoresTheVolumesItKeeps()
+        {
+            var number = "00101" + new Random().Next(10000, 99999);
+            var allServices = await AllServices.Instance;
+            await allServices.AddNewEntityAsync(new ServiceEntity { Number = number, RecordUID = Guid.NewGuid(), ServiceType = ServiceTypeEnum.NonDocumentedDelivery, NumberOfVolumes = 2, AssignedMessengerID = "00042" });
+
+            await allServices.UpdateEntityAsync(new ServiceEntity { Number = number, RecordUID = Guid.NewGuid(), ServiceType = ServiceTypeEnum.NonDocumentedDelivery, NumberOfVolumes = 5, AssignedMessengerID = "00042", LastChangeSource = LastChangeSourceEnum.App });
+
+            var stored = await Mvx.IoCProvider.Resolve<Store>().Services.SelectAsync(number);
+            Assert.Equal((2, 2), ((await allServices.GetServiceAsync(number)).NumberOfVolumes, stored.NumberOfVolumes));
+        }
     }
 }

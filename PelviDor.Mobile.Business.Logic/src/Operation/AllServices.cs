@@ -928,9 +928,8 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                 localService.ServiceType = previousState.ServiceType;
             }
 
-            // Persists the incoming object, not the cached one, so the fields restored just above
-            // are not what gets written.
-            await DataAccess.Services.UpdateAsync(updatedService);
+            // Persists the cached job, with the fields restored just above and its geofence flags.
+            await DataAccess.Services.UpdateAsync(localService);
 
             if (updatedService.IsUnread)
             {
@@ -938,7 +937,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                 OnCollectionChanged(changes);
             }
 
-            await UpdateGeofenceAsync(updatedService);
+            await UpdateGeofenceAsync(localService);
 
             return true;
         }
