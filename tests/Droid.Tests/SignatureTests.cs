@@ -137,6 +137,41 @@ namespace Droid.Tests
             Phone.LogOff();
         }
 
+        [Fact]
+        public async Task AG3PhotoAcceptedReachesTheServerAsAPhoto()
+        {
+            await Phone.EnsureStartedAsync();
+            Phone.SignIn();
+            Phone.WaitFor<MainServicesViewModel>();
+
+            Firebase.Messaging.FirebaseMessaging.Deliver(new Firebase.Messaging.RemoteMessage(new Dictionary<string, string>
+            {
+                ["IsG3Notification"] = "true",
+                ["notif_content"] = "{\"captureID\":\"7a2d3c4b-2e3f-4a60-9b0c-1d2e3f4a5b6c\",\"screentitle\":\"Foto del paquete\",\"capturetype\":\"image\",\"controls\":["
+                    + "{\"Type\":\"CaptureImage\",\"Parameter\":\"foto\"}]}",
+            }));
+            Phone.WaitFor<G3NotificationsViewModel>(g => g.HasPhotoCapture);
+            Phone.View<Button>(View.NoId, b => b.Text == "Foto").PerformClick();
+            Phone.TakePhoto();
+            Phone.WaitFor<G3NotificationsViewModel>(g => !g.CaptureImageIsEmpty);
+            Phone.Menu("Accept");
+            Phone.WaitFor<MainServicesViewModel>();
+
+            // The sync sends the photo with the photos' upload type (2), not as a signature.
+            string type = null;
+            for (var waited = 0; waited < 600 && type == null; waited++)
+            {
+                Android.OS.Looper.MainLooper?.RunPending();
+                Thread.Sleep(100);
+                lock (Phone.Server.Lock)
+                {
+                    type = (string)(Phone.Server.Root["Files"] as JsonArray)?.FirstOrDefault(f => (string)f["FileName"] == "7a2d3c4b-2e3f-4a60-9b0c-1d2e3f4a5b6c")?["Type"];
+                }
+            }
+            Assert.Equal("2", type);
+            Phone.LogOff();
+        }
+
         /// <summary>
         /// The views of the signature type's page the pager shows (the page the driver swiped to,
         /// the complete signature: the pager turns to it).

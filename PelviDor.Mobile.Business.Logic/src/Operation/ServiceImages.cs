@@ -717,7 +717,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                 await LoggingManager.Instance.LogImagesInfoAsync("Signature image sucessfuly saved...");
                 result |= ImageSaveEnum.Ok;
 
-                await AddNewFileUploadAsync(photoLocation, FileUploadTypeEnum.NotificationSignature, operationGuid);
+                await AddNewFileUploadAsync(photoLocation, FileUploadTypeEnum.Photo, operationGuid);
             }
             else
             {
