@@ -22,7 +22,7 @@ namespace PelviDor.Mobile.Business.Entities.Common {
         /// <summary>Marcar entregas</summary>
         [StringValue("MarcarEnt", "MarcarEnt")] MarkDeliveries = 8,
         /// <summary>Marcar recogidas</summary>
-        [StringValue("MarcarRec", "MarcarRec")] MarkPickings = 7,
+        [StringValue("MarcarRec", "MarcarRec")] MarkPickings = 33,
         /// <summary>Marcar servicios</summary>
         [StringValue("MarcarEnv", "MarcarEnv")] MarkServices = 9,
         /// <summary>Preclasificar en planta</summary>
