@@ -34,8 +34,7 @@ namespace PelviDor.Mobile.Business.Logic.UserManagement.MenuOptions.Items
             // Unlike the internal messages entry, a null result is not guarded here.
             this.Counter = messages.Count;
 
-            // Counter's setter does not notify IsCounterVisible, so it is raised here to show or
-            // hide the badge.
+            // IsCounterVisible is raised here too, to show or hide the badge.
             await this.RaisePropertyChanged(() => IsCounterVisible);
         }
     }
