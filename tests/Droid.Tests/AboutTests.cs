@@ -22,15 +22,9 @@ namespace Droid.Tests
         public async Task OneTapOnCheckForUpdatesGivesOneAnswer()
         {
             await Phone.EnsureStartedAsync();
-            Phone.SignIn();
-            Phone.WaitFor<MainServicesViewModel>();
-
-            Phone.OpenDriversMenu().ProcessOptionCommand.Execute("NoProfile");
-            Phone.WaitFor<AboutViewModel>(a => a.ViewVisible);
-            Phone.View<TextView>(Resource.Id.TVCheckForUpdatesLabel).PerformClick();
+            var answer = CheckForUpdates();
 
             // The answer, and no second one after it.
-            var answer = Phone.WaitForDialog();
             for (var waited = 0; waited < 20; waited++)
             {
                 Android.OS.Looper.MainLooper?.RunPending();
@@ -66,13 +60,7 @@ namespace Droid.Tests
             {
                 release["app_icon_url"] = $"http://127.0.0.1:{((IPEndPoint)iconServer.LocalEndpoint).Port}/icon.png";
             }
-            Phone.SignIn();
-            Phone.WaitFor<MainServicesViewModel>();
-
-            Phone.OpenDriversMenu().ProcessOptionCommand.Execute("NoProfile");
-            Phone.WaitFor<AboutViewModel>(a => a.ViewVisible);
-            Phone.View<TextView>(Resource.Id.TVCheckForUpdatesLabel).PerformClick();
-            var answer = Phone.WaitForDialog();
+            var answer = CheckForUpdates();
             Assert.False(iconAnswered.IsSet);
             answer.ClickButton((int)DialogButtonType.Positive);
 
@@ -82,6 +70,20 @@ namespace Droid.Tests
                 release["app_icon_url"] = "";
             }
             Phone.LogOff();
+        }
+
+        /// <summary>
+        /// Signs in, opens the About screen from the driver's menu and taps Check for Updates; gives its answer.
+        /// </summary>
+        private static AlertDialog CheckForUpdates()
+        {
+            Phone.SignIn();
+            Phone.WaitFor<MainServicesViewModel>();
+
+            Phone.OpenDriversMenu().ProcessOptionCommand.Execute("NoProfile");
+            Phone.WaitFor<AboutViewModel>(a => a.ViewVisible);
+            Phone.View<TextView>(Resource.Id.TVCheckForUpdatesLabel).PerformClick();
+            return Phone.WaitForDialog();
         }
     }
 }

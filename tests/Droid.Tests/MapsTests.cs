@@ -22,17 +22,7 @@ namespace Droid.Tests
         {
             await Phone.EnsureStartedAsync();
             var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
-            Phone.SignIn();
-            // The map shows the services of the open groups (a planned route leaves some closed): the driver opens them
-            // once the sign-in's downloads, which build the groups again, are done.
-            var main = Phone.WaitForSynced<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.Any() == true);
-            Phone.Menu(texts.GetText(Constants.OPTIONBASE_SHOWMAPS.ResourceKey), () => main.ServiceTypes[0].GroupedServices.ToList().ForEach(g => g.IsExpanded = true));
-
-            // The services without a position are told first, when there are any.
-            if (main.ServiceTypes[0].GroupedServices.Where(g => g.IsExpanded).SelectMany(g => g.ChildrenAsObservable).Any(s => !s.HasGpsLocation))
-            {
-                Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
-            }
+            OpenTheMap(texts);
             var maps = Phone.WaitFor<MapsViewModel>(m => m.MapPoints?.Count > 1);
             var map = Phone.View<BindableMapView>(Resource.Id.maps_view_container, v => v.Map.Markers.Count == maps.MapPoints.Count);
             var first = maps.MapPoints.IndexOf(maps.SelectedMapPoint);
@@ -64,13 +54,7 @@ namespace Droid.Tests
         {
             await Phone.EnsureStartedAsync();
             var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
-            Phone.SignIn();
-            var main = Phone.WaitForSynced<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.Any() == true);
-            Phone.Menu(texts.GetText(Constants.OPTIONBASE_SHOWMAPS.ResourceKey), () => main.ServiceTypes[0].GroupedServices.ToList().ForEach(g => g.IsExpanded = true));
-            if (main.ServiceTypes[0].GroupedServices.Where(g => g.IsExpanded).SelectMany(g => g.ChildrenAsObservable).Any(s => !s.HasGpsLocation))
-            {
-                Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
-            }
+            OpenTheMap(texts);
             var maps = Phone.WaitFor<MapsViewModel>(m => m.MapPoints?.Count > 1);
             var map = Phone.View<BindableMapView>(Resource.Id.maps_view_container, v => v.Map.Markers.Count == maps.MapPoints.Count);
 
@@ -96,13 +80,7 @@ namespace Droid.Tests
                 Phone.Server.Section("UsersGps")["0010100043"] = new JsonObject { ["UserId"] = "00043", ["Username"] = "0010100043", ["GpsInformation"] = "40.4168;-3.7038" };
                 Phone.Server.Save();
             }
-            Phone.SignIn();
-            var main = Phone.WaitForSynced<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.Any() == true);
-            Phone.Menu(texts.GetText(Constants.OPTIONBASE_SHOWMAPS.ResourceKey), () => main.ServiceTypes[0].GroupedServices.ToList().ForEach(g => g.IsExpanded = true));
-            if (main.ServiceTypes[0].GroupedServices.Where(g => g.IsExpanded).SelectMany(g => g.ChildrenAsObservable).Any(s => !s.HasGpsLocation))
-            {
-                Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
-            }
+            OpenTheMap(texts);
 
             // The users' map: the driver taps the other driver's marker and asks for directions.
             Phone.WaitFor<MapsViewModel>();
@@ -118,6 +96,24 @@ namespace Droid.Tests
             ActivityThread.Current.Back();
             Phone.WaitFor<MainServicesViewModel>();
             Phone.LogOff();
+        }
+
+        /// <summary>
+        /// Signs in and opens the map of the deliveries as the driver does.
+        /// </summary>
+        private static void OpenTheMap(ITextLanguageBinder texts)
+        {
+            Phone.SignIn();
+            // The map shows the services of the open groups (a planned route leaves some closed): the driver opens them
+            // once the sign-in's downloads, which build the groups again, are done.
+            var main = Phone.WaitForSynced<MainServicesViewModel>(m => m.ServiceTypes?.FirstOrDefault()?.GroupedServices?.Any() == true);
+            Phone.Menu(texts.GetText(Constants.OPTIONBASE_SHOWMAPS.ResourceKey), () => main.ServiceTypes[0].GroupedServices.ToList().ForEach(g => g.IsExpanded = true));
+
+            // The services without a position are told first, when there are any.
+            if (main.ServiceTypes[0].GroupedServices.Where(g => g.IsExpanded).SelectMany(g => g.ChildrenAsObservable).Any(s => !s.HasGpsLocation))
+            {
+                Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
+            }
         }
     }
 }
