@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace PelviDor.Mobile.Application.Droid.Controls.Views.ALVIVOPlacePicker.AuxiliaryClasses
+namespace PelviDor.Mobile.Application.Droid.Controls.Views.ALVIVOPlacePicker.AuxiliaryClasses.ResultsAPI
 {
 	/// <summary>
 	/// Lowercase property names match the JSON keys, so renaming one breaks Newtonsoft.Json mapping
