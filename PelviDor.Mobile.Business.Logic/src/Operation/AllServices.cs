@@ -532,12 +532,12 @@ namespace PelviDor.Mobile.Business.Logic.Operation
         public async Task RegisterGeofencesAsync()
         {
             // The delegate is async, so SafeUseServicesList returns the Task as soon as the first
-            // await yields and releases the semaphore then; the loop over Services after that
-            // point runs without the lock.
+            // await yields and releases the semaphore then; the jobs are therefore copied before
+            // that first await, under the lock, and the loop runs over the copy.
             var currentServices = await SafeUseServicesList(async () =>
             {
                 var list = new List<ServiceEntity>();
-                foreach (var s in Services.Values)
+                foreach (var s in Services.Values.ToList())
                 {
                     if (await s.AllowGeofence())
                     {
