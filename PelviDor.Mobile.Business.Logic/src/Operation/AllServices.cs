@@ -210,11 +210,11 @@ namespace PelviDor.Mobile.Business.Logic.Operation
 
         public List<ServiceEntity> GetServices(List<string> servicesNumbers)
         {
-            // ToList runs after SafeUseServicesList has returned, so the Join over Services is
-            // enumerated outside the semaphore.
+            // ToList runs inside SafeUseServicesList, so the Join over Services is enumerated
+            // under the semaphore.
             return SafeUseServicesList(() =>
-                Services.Join(servicesNumbers, serv => serv.Key, number => number, (serv, number) => serv.Value))
-                    .ToList();
+                Services.Join(servicesNumbers, serv => serv.Key, number => number, (serv, number) => serv.Value)
+                    .ToList());
         }
 
         public List<ServiceEntity> GetServices(ServiceTypeEnum serviceTypes)
