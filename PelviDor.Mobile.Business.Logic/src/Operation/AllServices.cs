@@ -346,14 +346,14 @@ namespace PelviDor.Mobile.Business.Logic.Operation
 
         public async Task RemoveServicesAsync(ServiceStateTypeEnum state)
         {
-            // This method reads and removes from Services without the semaphore.
-            var list = Services.Values.Where(serv => serv.UpToDateState == state).ToList();
+            // Services is read and each job removed under the semaphore.
+            var list = await SafeUseServicesListAsync(() => Services.Values.Where(serv => serv.UpToDateState == state).ToList());
 
             if (list.Count > 0)
             {
                 foreach (var their in list)
                 {
-                    Services.Remove(their.Number);
+                    await SafeUseServicesListAsync(() => Services.Remove(their.Number));
                     // Each job leaves the map before its row is deleted. A failed delete leaves
                     // the job gone from memory but still in storage.
                     await DataAccess.Services.DeleteAsync(their);
