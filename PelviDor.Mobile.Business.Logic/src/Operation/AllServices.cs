@@ -366,14 +366,14 @@ namespace PelviDor.Mobile.Business.Logic.Operation
 
         public bool Contains(string serviceNumber)
         {
-            return Services.ContainsKey(serviceNumber);
+            return SafeUseServicesList(() => Services.ContainsKey(serviceNumber));
         }
 
         public async Task ReSyncCollectionAsync(IList<Guid> listOfServices)
         {
             // If any given record id is missing from the cache, the cache is treated as out of
             // sync. It is logged, emptied and reloaded from storage.
-            if (!listOfServices.All(r => Services.Any(s => s.Value.RecordUID == r)))
+            if (!await SafeUseServicesListAsync(() => listOfServices.All(r => Services.Any(s => s.Value.RecordUID == r))))
             {
                 await MobileOperationsList.Instance.AddApplicationErrorOperationAsync(
                     new InvalidOperationException("The Services Collection was not synced"), false);
@@ -499,8 +499,8 @@ namespace PelviDor.Mobile.Business.Logic.Operation
 
         public Task ChangeOrderAsync(ServicesOrderEnum order, IList<ServiceEntity> servicesToOrder = null)
         {
-            // Uses ServicesLock, not the semaphore, so this does not exclude the methods that
-            // guard Services with SafeUseServicesList.
+            // ServicesLock only serialises order changes; Services itself is read under the
+            // semaphore, as the other methods that guard it with SafeUseServicesList.
             lock (ServicesLock)
             {
                 if (order == ServicesOrderEnum.Reverse)
@@ -509,7 +509,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                     // place, in their saved order. A null list is passed through unchanged.
                     if (servicesToOrder != null)
                     {
-                        foreach (var service in Services.Values.Except(servicesToOrder).OrderBy(s => s.Order))
+                        foreach (var service in SafeUseServicesList(() => Services.Values.Except(servicesToOrder).OrderBy(s => s.Order).ToList()))
                         {
                             servicesToOrder.Add(service);
                         }
@@ -519,7 +519,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
                 {
                     // Every mode except Reverse reorders the whole cache and ignores the list
                     // passed in.
-                    servicesToOrder = Services.Values.ToList();
+                    servicesToOrder = SafeUseServicesList(() => Services.Values.ToList());
                 }
 
                 return ServicesOrderManager.ChangeOrderTypeAsync(order, servicesToOrder);
@@ -1246,7 +1246,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
         public async Task RemoveAllEntitiesAsync()
         {
             // Changes are built before clearing, because the list is empty afterwards.
-            List<ListItemChange> changes = GetListOfChanges(ListItemOperationEnum.Remove, Services.Values.ToArray());
+            List<ListItemChange> changes = GetListOfChanges(ListItemOperationEnum.Remove, await SafeUseServicesListAsync(() => Services.Values.ToArray()));
 
             await ServicesLocalChangesFactory.RemoveAllServicesAsync();
 
