@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using MvvmCross;
 using PelviDor.Mobile.Business.Entities.Operation;
 using PelviDor.Mobile.Business.Entities.Sync;
+using PelviDor.Mobile.Business.Logic.Assignment;
 using PelviDor.Mobile.Business.Logic.Operation;
 using PelviDor.Mobile.Business.Logic.Messaging;
 using PelviDor.Mobile.Business.Entities.Messaging;
@@ -125,6 +127,19 @@ namespace Business.Tests
 
             var stored = await Mvx.IoCProvider.Resolve<Store>().Services.SelectAsync(number);
             Assert.Equal((2, 2), ((await allServices.GetServiceAsync(number)).NumberOfVolumes, stored.NumberOfVolumes));
+        }
+
+        [Fact]
+        public async Task ADownloadedServiceWhoseUpdateIsRefusedIsReportedAsExcluded()
+        {
+            var number = "00101" + new Random().Next(10000, 99999);
+            var allServices = await AllServices.Instance;
+            await allServices.AddNewEntityAsync(new ServiceEntity { Number = number, RecordUID = Guid.NewGuid(), ServiceType = ServiceTypeEnum.NonDocumentedDelivery, FinalState = AssignmentTypeBase.ReopenedState, AssignedMessengerID = "00042" });
+            var downloaded = new ServiceEntity { Number = number, RecordUID = Guid.NewGuid(), ServiceType = ServiceTypeEnum.Delivery, AssignedMessengerID = "00077" };
+
+            var response = await allServices.AddListOfEntitiesAsync(new List<ServiceEntity> { downloaded });
+
+            Assert.Equal(new[] { downloaded.RecordUID }, response.ExcludedEntities);
         }
     }
 }

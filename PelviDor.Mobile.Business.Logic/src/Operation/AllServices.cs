@@ -1122,10 +1122,10 @@ namespace PelviDor.Mobile.Business.Logic.Operation
             if (servicesToUpdate.Count > 0)
             {
                 var updatedResponse = await UpdateListOfEntitiesInternalAsync(servicesToUpdate);
-                List<Guid> excludedItemsOnUpdate = new List<Guid>();
+                List<Guid> excludedItemsOnUpdate = updatedResponse.ExcludedEntities;
 
-                // Only the updated entities are merged here; the excluded ids from the update are
-                // not passed on.
+                // The updated entities are merged here, and the ids the update excluded are passed
+                // on as excluded.
                 foreach (var kvp in updatedResponse.ChangedEntities)
                 {
                     processedItems.Add(kvp.Key, kvp.Value);
