@@ -141,5 +141,17 @@ namespace Business.Tests
 
             Assert.Equal(new[] { downloaded.RecordUID }, response.ExcludedEntities);
         }
+
+        [Fact]
+        public async Task AnAssignmentOfAListedServiceQueuesNoReceivedOperation()
+        {
+            var number = "00101" + new Random().Next(10000, 99999);
+            var allServices = await AllServices.Instance;
+            await allServices.AddNewEntityAsync(new ServiceEntity { Number = number, RecordUID = Guid.NewGuid(), ServiceType = ServiceTypeEnum.Delivery, AssignedMessengerID = "00042" });
+
+            await allServices.AddListOfEntitiesFromAssignationAsync(new List<ServiceEntity> { new ServiceEntity { Number = number, RecordUID = Guid.NewGuid(), ServiceType = ServiceTypeEnum.Delivery, AssignedMessengerID = "00042" } });
+
+            Assert.DoesNotContain(await MobileOperationsList.Instance.GetOperationsToSendAsync(), o => o.Detail == number);
+        }
     }
 }

@@ -1121,7 +1121,7 @@ namespace PelviDor.Mobile.Business.Logic.Operation
 
             if (servicesToUpdate.Count > 0)
             {
-                var updatedResponse = await UpdateListOfEntitiesInternalAsync(servicesToUpdate);
+                var updatedResponse = await UpdateListOfEntitiesInternalAsync(servicesToUpdate, createMOs);
                 List<Guid> excludedItemsOnUpdate = updatedResponse.ExcludedEntities;
 
                 // The updated entities are merged here, and the ids the update excluded are passed
