@@ -49,6 +49,17 @@ namespace Business.Tests
         }
 
         [Fact]
+        public void ListFiltersWithoutExpressionsKeepEveryService()
+        {
+            var services = new[] { Service("D1", ServiceTypeEnum.Delivery, "00042"), Service("P1", ServiceTypeEnum.Picking, "00042") }
+                .Select(s => TestDouble<IServicePresentation>.Create(d => d.Answer(nameof(IServicePresentation.Parent), a => s))).ToList();
+
+            var result = _evaluator.Filter((SearchFilters)null, services, "Alcala");
+
+            Assert.Equal(new[] { "D1", "P1" }, result.Result.Select(s => s.Parent.Number));
+        }
+
+        [Fact]
         public void AnExpressionThatDoesNotCompileGivesAnErrorResult()
         {
             var result = _evaluator.Filter("NoSuchField = 1", new[] { Service("1", ServiceTypeEnum.Delivery, "00042") });

@@ -145,6 +145,12 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services.Lists
                 return FunctionResult<IEnumerable<IServicePresentation>>.Success(Enumerable.Empty<IServicePresentation>());
             }
 
+            // Without search filters there is no expression to narrow by, so every service is kept.
+            if (searchFilters == null)
+            {
+                return FunctionResult<IEnumerable<IServicePresentation>>.Success(servicesToFilter);
+            }
+
             try
             {
                 var commonInfo = new FilterInfo();
@@ -152,7 +158,6 @@ namespace PelviDor.Mobile.Business.Logic.Operation.Services.Lists
                 var pickingsInfo = new FilterInfo();
 
                 // A non-empty Common filter replaces the separate delivery and picking filters.
-                // Only the Common branch checks searchFilters for null.
                 if (searchFilters != null && !string.IsNullOrEmpty(searchFilters.Common))
                 {
                     CreateExpressionAndAddToList(commonInfo, searchFilters.Common, fieldToSearchValue, servicesToFilter);
