@@ -851,9 +851,7 @@ namespace PelviDor.Mobile.Application.ViewModels
                     }
                 case "MENUITEMID_CONFIRM":
                     {
-                        // The sort-completed message is published right after this call, without
-                        // waiting for the asynchronous void confirm to finish.
-                        OnConfirmManualSort();
+                        await OnConfirmManualSortAsync();
 
                         await NotificationManager.PublishAsync(new NotificationServicesSortCompletedMessage(this));
                         break;
@@ -1309,10 +1307,9 @@ namespace PelviDor.Mobile.Application.ViewModels
         }
 
         /// <summary>
-        /// Declared as asynchronous void, so callers cannot await it and its exceptions are not
-        /// observed by them. The flat list order is saved as the new manual order.
+        /// The flat list order is saved as the new manual order.
         /// </summary>
-        private async void OnConfirmManualSort()
+        private async Task OnConfirmManualSortAsync()
         {
             await SetIsInManualSortModeAsync(false);
             await PresentationContainer.Main.ChangeServicesOrderAsync(ServicesOrderEnum.Manual, ServicesViewModel.CurrentServiceType.ServicesFlatList);
