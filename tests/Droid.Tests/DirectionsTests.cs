@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Gms.Maps.Model;
@@ -19,6 +20,15 @@ namespace Droid.Tests
         {
             await Phone.EnsureStartedAsync();
             var texts = Mvx.IoCProvider.Resolve<ITextLanguageBinder>();
+            // The office gives the driver a picking at 11's address, which the deliveries' solving does not list.
+            lock (Phone.Server.Lock)
+            {
+                var picking = Phone.Server.Array("Services").OfType<JsonObject>().First(s => (string)s["Number"] == "0010100000010").DeepClone().AsObject();
+                (picking["Number"], picking["Barcode"], picking["CurrentState"], picking["CustomerAddressStreet"]) = ("0010100000017", "R001010010100000017", "REC", "Calle Mayor 12");
+                picking["Volumes"] = ((string)picking["Volumes"]).Replace("0010100000010", "0010100000017");
+                Phone.Server.Array("Services").Add(picking);
+                Phone.Server.Save();
+            }
             Phone.SignIn();
             // Solving counts the open groups' services: after a planned route the service stands in the unplanned
             // group, which the driver opens once the downloads after signing in, which rebuild the list, are done.
@@ -45,6 +55,8 @@ namespace Droid.Tests
             Phone.WaitFor<MainServicesViewModel>();
             var solved = Phone.ServerService("0010100000011", s => s["Latitud"] != null);
             Assert.Equal(40.4155, (double)solved["Latitud"], 4);
+            // The picking at the same address is given the same place.
+            Assert.Equal(40.4155, (double?)Phone.ServerService("0010100000017", s => s["Latitud"] != null)["Latitud"] ?? 0, 4);
             Phone.LogOff();
         }
     }

@@ -743,14 +743,15 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Maps
                 ServiceEntity currentService;
 
                 // From the signature flow the service is looked up among all services, not only
-                // the ones listed on this screen.
+                // the ones listed on this screen; otherwise a service not listed here (a sibling at
+                // the same address) is looked up among all services too.
                 if (this.NavigateFromSignature)
                 {
                     currentService = (await AllServices.Instance).GetService(lastServiceNumber);
                 }
                 else
                 {
-                    currentService = this.Services.FirstOrDefault(s => s.Number == lastServiceNumber);
+                    currentService = this.Services.FirstOrDefault(s => s.Number == lastServiceNumber) ?? (await AllServices.Instance).GetService(lastServiceNumber);
                 }
 
                 if (currentService != null)
