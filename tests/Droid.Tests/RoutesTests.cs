@@ -137,6 +137,29 @@ namespace Droid.Tests
         }
 
         [Fact]
+        public async Task AnExtraFranchiseRoutesStopWithLettersInItsCodeIsLeftOutOfTheRouteCode()
+        {
+            await Phone.EnsureStartedAsync();
+            var login = Phone.WaitFor<LoginViewModel>();
+            login.User = "0010100045";
+            login.Password = "ruta45";
+            Phone.Menu("Continuar");
+            Phone.WaitFor<RoutesViewModel>();
+
+            // The first stop's franchise typed adds a second stop, whose code the driver types with letters.
+            Phone.Menu("Add Extra Franchise Route");
+            EditText Code(int index) => ((ViewGroup)Phone.Row<MvxRecyclerView>(View.NoId, item => (item as NewPlatform)?.Index == index)).ChildViews.OfType<EditText>().Single();
+            Code(1).Text = "00202";
+            Code(2).Text = "MAD01";
+            Assert.Equal("D01F202", Phone.WaitFor<ExtraRouteFranchiseViewModel>().RouteCode);
+
+            ActivityThread.Current.Back();
+            Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
+            Phone.WaitFor<RoutesViewModel>();
+            Phone.LogOff();
+        }
+
+        [Fact]
         public async Task WithAnHourAndAHalfBetweenStopsTheExtraRoutesFirstStopIsAnHourAndAHalfAfterItsStart()
         {
             await Phone.EnsureStartedAsync();

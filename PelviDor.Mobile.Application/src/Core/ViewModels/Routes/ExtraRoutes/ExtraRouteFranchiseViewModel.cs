@@ -46,7 +46,8 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Routes.ExtraRoutes
             StringBuilder routeCode = new StringBuilder();
             // Starts with D and the user platform id padded to two digits, e.g. id 6 gives "D06".
             routeCode.Append($"D{$"{CurrentUserPlatform.Id:00}"}");
-            List<string> franchiseCodes = NewPlatforms.Where(a => !String.IsNullOrEmpty(a.FranchiseCode)).SafeSelect(a => a.FranchiseCode).Distinct().ToList();
+            // A code that is no number (letters typed or scanned) has no number to add and is left out.
+            List<string> franchiseCodes = NewPlatforms.Where(a => int.TryParse(a.FranchiseCode, out _)).SafeSelect(a => a.FranchiseCode).Distinct().ToList();
 
             foreach (string franchiseCode in franchiseCodes)
             {
@@ -54,8 +55,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Routes.ExtraRoutes
                 if ($"{Convert.ToInt32(franchiseCode):00}" != $"{CurrentUserPlatform.Id:00}")
                 {
                     // Each remaining franchise adds F plus the number padded to two digits. With
-                    // id 61 and codes "2" and "61", the result is "D61F02". A non-numeric code
-                    // throws.
+                    // id 61 and codes "2" and "61", the result is "D61F02".
                     routeCode.Append($"F{$"{Convert.ToInt32(franchiseCode):00}"}");
                 }
             }
@@ -76,7 +76,7 @@ namespace PelviDor.Mobile.Application.Core.ViewModels.Routes.ExtraRoutes
 
             foreach (var item in NewPlatforms)
             {
-                if (!String.IsNullOrEmpty(item.FranchiseCode))
+                if (int.TryParse(item.FranchiseCode, out _))
                 {
                     // Franchise numbers are normalised through int, so "00012" and "12" count as
                     // one entry. They are compared against the user platform ShortName, not its
