@@ -31,11 +31,7 @@ namespace Droid.Tests
         [Fact]
         public async Task ARouteTappedIsEnteredOnceItsRibbonIsGoodAndTheEntryReachesTheServer()
         {
-            await Phone.EnsureStartedAsync();
-            var login = Phone.WaitFor<LoginViewModel>();
-            login.User = "0010100045";
-            login.Password = "ruta45";
-            Phone.Menu("Continuar");
+            await SignInToTheRoutesAsync();
 
             // The routes driver's first screen is the routes; on the entries' page a tap on RT-101 selects it,
             // which offers Continuar.
@@ -74,11 +70,7 @@ namespace Droid.Tests
         [Fact]
         public async Task TheFranchiseRouteIsEnteredAndAnExtraRouteIsAddedThroughTheirScreens()
         {
-            await Phone.EnsureStartedAsync();
-            var login = Phone.WaitFor<LoginViewModel>();
-            login.User = "0010100045";
-            login.Password = "ruta45";
-            Phone.Menu("Continuar");
+            await SignInToTheRoutesAsync();
 
             // RT-104, today's franchise route: tapped, Continuar, the franchise and user typed, Accept.
             ContinueWith("RT-104");
@@ -139,11 +131,7 @@ namespace Droid.Tests
         [Fact]
         public async Task AnExtraFranchiseRoutesStopWithLettersInItsCodeIsLeftOutOfTheRouteCode()
         {
-            await Phone.EnsureStartedAsync();
-            var login = Phone.WaitFor<LoginViewModel>();
-            login.User = "0010100045";
-            login.Password = "ruta45";
-            Phone.Menu("Continuar");
+            await SignInToTheRoutesAsync();
             Phone.WaitFor<RoutesViewModel>();
 
             // The first stop's franchise typed adds a second stop, whose code the driver types with letters.
@@ -153,20 +141,14 @@ namespace Droid.Tests
             Code(2).Text = "MAD01";
             Assert.Equal("D01F202", Phone.WaitFor<ExtraRouteFranchiseViewModel>().RouteCode);
 
-            ActivityThread.Current.Back();
-            Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
-            Phone.WaitFor<RoutesViewModel>();
+            LeaveTheExtraRoute();
             Phone.LogOff();
         }
 
         [Fact]
         public async Task WithAnHourAndAHalfBetweenStopsTheExtraRoutesFirstStopIsAnHourAndAHalfAfterItsStart()
         {
-            await Phone.EnsureStartedAsync();
-            var login = Phone.WaitFor<LoginViewModel>();
-            login.User = "0010100045";
-            login.Password = "ruta45";
-            Phone.Menu("Continuar");
+            await SignInToTheRoutesAsync();
             Phone.WaitFor<RoutesViewModel>();
 
             // The driver's time between stops is an hour and a half (the setting's slider goes by halves).
@@ -184,20 +166,14 @@ namespace Droid.Tests
                 between.Value = before;
             }
 
-            ActivityThread.Current.Back();
-            Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
-            Phone.WaitFor<RoutesViewModel>();
+            LeaveTheExtraRoute();
             Phone.LogOff();
         }
 
         [Fact]
         public async Task TheVehicleEntrysConditionBoxesReadTheirTexts()
         {
-            await Phone.EnsureStartedAsync();
-            var login = Phone.WaitFor<LoginViewModel>();
-            login.User = "0010100045";
-            login.Password = "ruta45";
-            Phone.Menu("Continuar");
+            await SignInToTheRoutesAsync();
 
             Phone.WaitFor<RoutesViewModel>();
             Phone.Menu("Add Franchise Vehicle Entry");
@@ -211,11 +187,7 @@ namespace Droid.Tests
         [Fact]
         public async Task OnTheRoutesOpenedAtSignInASearchThenAllGivesEveryRouteBack()
         {
-            await Phone.EnsureStartedAsync();
-            var login = Phone.WaitFor<LoginViewModel>();
-            login.User = "0010100045";
-            login.Password = "ruta45";
-            Phone.Menu("Continuar");
+            await SignInToTheRoutesAsync();
 
             // The entries' page, once the sign-in's downloads have listed its routes; a search for RT-103 leaves it alone.
             Phone.WaitForSynced<RoutesViewModel>(r => r.RoutesTypes?.FirstOrDefault()?.GroupedRoutes?.Any() == true);
@@ -240,11 +212,7 @@ namespace Droid.Tests
         [Fact]
         public async Task TheRoutesShowFieldsReadTheirTexts_AndRT102ShowsItsEntryTime()
         {
-            await Phone.EnsureStartedAsync();
-            var login = Phone.WaitFor<LoginViewModel>();
-            login.User = "0010100045";
-            login.Password = "ruta45";
-            Phone.Menu("Continuar");
+            await SignInToTheRoutesAsync();
             Phone.WaitFor<RoutesViewModel>();
 
             // The fields the rows may show read their texts; the driver ticks the latest real hour.
@@ -304,6 +272,28 @@ namespace Droid.Tests
                 }
             }
             Phone.Menu("Continuar");
+        }
+
+        /// <summary>
+        /// Signs in as 0010100045, whose first screen is the routes, not the main list that Phone.SignIn waits for.
+        /// </summary>
+        private static async Task SignInToTheRoutesAsync()
+        {
+            await Phone.EnsureStartedAsync();
+            var login = Phone.WaitFor<LoginViewModel>();
+            login.User = "0010100045";
+            login.Password = "ruta45";
+            Phone.Menu("Continuar");
+        }
+
+        /// <summary>
+        /// Leaves an extra route without saving it, as the driver does: back, and the positive answer to the question it asks.
+        /// </summary>
+        private static void LeaveTheExtraRoute()
+        {
+            ActivityThread.Current.Back();
+            Phone.WaitForDialog().ClickButton((int)DialogButtonType.Positive);
+            Phone.WaitFor<RoutesViewModel>();
         }
 
         private static string[] Codes(RoutesTypeViewModel page) => page.GroupedRoutes.SelectMany(g => g.ChildrenAsObservable).Select(r => r.RouteCode).OrderBy(c => c).ToArray();
